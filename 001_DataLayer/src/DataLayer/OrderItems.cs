@@ -1,0 +1,11 @@
+namespace DataLayer
+{
+    public partial class OrderItems : BaseClass
+    {
+        public OrderItems()
+        {
+
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using System.Web;
+
+namespace DataLayer.Services.TransportationCosts.DSV
+{
+    public enum DsvTransportationCostsResultType
+    {
+        OK,
+        NOT_CALCULATED,
+        TRANSPORTATION_METHOD_UNKNOWN
+    }
+}

@@ -1,0 +1,9 @@
+namespace Models
+{
+   public class FooterLinkPostion
+    {
+        public int CustomerID { get; set; }
+        public int DesiredPosition { get; set; }
+        public int CurrentPosition { get; set; }
+    }
+}

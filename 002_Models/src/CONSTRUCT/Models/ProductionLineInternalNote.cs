@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ProductionLineInternalNote
+    {
+        public string InternalNote { get; set; }
+    }
+}

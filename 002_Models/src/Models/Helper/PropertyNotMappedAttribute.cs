@@ -1,0 +1,10 @@
+using System;
+
+namespace Models.Helper
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public class PropertyNotMappedAttribute : Attribute
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Models
+{    
+    public class SapOrderItemStateProperties
+    {
+        public DateTime Date { get; set; }
+        public string StateOptionCode { get; set; }
+    }  
+}

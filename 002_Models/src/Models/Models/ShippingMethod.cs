@@ -1,0 +1,9 @@
+namespace Models
+{
+    public class ShippingMethod
+    {
+        public int ShippingID { get; set; }
+        public string ShippingName { get; set; }
+        public bool IsDeleted { get; set; }
+    }
+}

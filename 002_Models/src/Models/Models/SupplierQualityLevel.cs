@@ -1,0 +1,10 @@
+namespace Models
+{
+    /// <summary>
+    /// Supplier Quality Level
+    /// </summary>
+    public class SupplierQualityLevel
+    {
+        public int? QualityLevel { get; set; }
+    }
+}

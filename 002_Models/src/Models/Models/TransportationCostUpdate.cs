@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Models
+{
+    public class TransportationCostUpdate
+    {
+        [Required]
+        public decimal Amount { get; set; }
+
+    }
+}

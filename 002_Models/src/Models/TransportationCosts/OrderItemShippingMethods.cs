@@ -1,0 +1,8 @@
+namespace Models.TransportationCosts
+{
+    public class OrderItemShippingMethods
+    {
+        public int ShoppingCartItemID { get; set; }
+        public string ShippingMethod { get; set; }
+    }
+}

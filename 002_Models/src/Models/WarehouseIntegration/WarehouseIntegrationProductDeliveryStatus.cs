@@ -1,0 +1,11 @@
+namespace Models.WarehouseIntegration
+{
+    public enum WarehouseIntegrationProductDeliveryStatus
+    {
+        NEW_IN_QUEUE = 1,
+        UPDATED_IN_QUEUE = 2,
+        SENT_TO_VENDOR = 10,
+        FAILED = 11,
+        INTERNAL_ERROR = 12
+    }
+}

@@ -1,0 +1,10 @@
+using System.Data;
+
+namespace Models
+{
+    public class ProductLikedUsersDataSet
+    {
+        public int ProductID { get; set; }
+        public DataSet ProductLikedUsers { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models.WarehouseIntegration
+{
+    public class DeliveryNoteNumberDTO
+    {
+        public string DeliveryNoteNumber { get; set; }
+    }
+
+}

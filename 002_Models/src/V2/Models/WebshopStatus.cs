@@ -1,0 +1,9 @@
+namespace Models
+{
+    public class WebshopStatus
+    {
+        public int CustomerID { get; set; }
+        public bool? Status { get; set; }
+    }
+
+}

@@ -1,0 +1,13 @@
+using DataLayer;
+using Models;
+using System.Net.Http;
+using System.Web.Http;
+using WebService.Models;
+using WebService.Utils;
+
+namespace WebService.Controllers
+{
+    public partial class OrderItemStatesController : ApiController
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using System.Web.Http;
+using WebService.Models;
+
+namespace WebService.Controllers
+{
+    /// <summary>
+    /// Used only to test authentication, 
+    /// </summary>
+    public class AuthenticationTestController : ApiController
+    {
+        /// <summary>
+        /// Only when you have sucessfuly logged in you should be able to access this method -> as a test case for token based authentication
+        /// </summary>
+        /// <returns></returns>
+        [BasicAuthentication]
+        public string GetAuthentication()
+        {
+            return "OK";
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WebService.PaymentForms
+{
+    public partial class PaymentForm
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm PensioPaymentForm;
+    }
+}

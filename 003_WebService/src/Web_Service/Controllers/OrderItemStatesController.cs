@@ -1,0 +1,54 @@
+using System.Linq.Expressions;
+using System.Net.Http;
+using System.Web;
+using System.Web.Http;
+using System.Web.Http.Cors;
+using System.Web.UI.WebControls;
+using Resources;
+using Newtonsoft.Json;
+using System.Data.SqlClient;
+using Newtonsoft.Json.Linq;
+using System.Web.Security;
+using static Resources.HttpRequestActionResult;
+using Models;
+using System.Net.Mail;
+using System.Net.Mime;
+using Microsoft.CSharp.RuntimeBinder;
+using DataLayer.Services;
+using System.Web.UI;
+using Errors;
+
+namespace WebService.Controllers
+{
+    public partial class OrderItemStatesController : ApiController
+    {
+        private bool checkSubOrderExist(dynamic subOrderItemsList, int suboderID)
+        {
+            bool check = false;
+            foreach (var subItem in subOrderItemsList)
+            {
+                if ((suboderID == (int)subItem.SuborderID) && (subItem.OrderItems != null) && (subItem.OrderItems.Count > 0))
+                {
+                    check = true;
+                }                
+            }
+            return check;
+        }
+
+        private bool checkSubOrderItemExist(dynamic subOrderItemsList, int orderItemID)
+        {
+            bool check = false;
+            foreach (var subItem in subOrderItemsList)
+            {
+                foreach (var orderItem in subItem.OrderItems)
+                {
+                    if (orderItemID == (int)orderItem.OrderItemID)
+                    {
+                        check = true;
+                    }
+                }
+            }
+            return check;
+        }
+    }
+}
