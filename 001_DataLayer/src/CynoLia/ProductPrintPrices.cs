@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using OGE = System.Configuration.ConfigurationManager;
-using static CommonDLL.LangData;
 using System.Data.Common;
 
 namespace DataLayer

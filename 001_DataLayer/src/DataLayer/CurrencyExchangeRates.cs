@@ -10,9 +10,8 @@ namespace DataLayer
     public partial class CurrencyExchangeRates : BaseClass
     {
 
-        public CurrencyExchangeRates() : base() { }
 
-        public CurrencyExchangeRates(SqlConnection Connection, SqlTransaction Transaction) : base(Connection, Transaction) { }
+        public CurrencyExchangeRates(SqlConnection Connection, SqlTransaction Transaction) : base() { }
 
         public List<CurrencyExchangeRateList> GetCurrencyExchangeRateLists(int customerTypeID)
         {

@@ -9,7 +9,6 @@ using System.IO;
 using System.Configuration;
 using System.Web;
 
-using Common.Data;
 
 namespace DataLayer
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml.Linq;
-using CommonDLL.CommonLogic;
 using Models;
 using Newtonsoft.Json;
 

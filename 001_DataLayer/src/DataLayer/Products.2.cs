@@ -7,7 +7,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
-using static CommonDLL.SQLServer;
 
 namespace DataLayer
 {

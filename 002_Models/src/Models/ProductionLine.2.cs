@@ -5,7 +5,6 @@ namespace Models
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.Collections.Generic;
-    using Constants;
     #endregion
 
     public class ProductionLine : BaseClass

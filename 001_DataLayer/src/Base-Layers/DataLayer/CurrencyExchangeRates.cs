@@ -12,7 +12,7 @@ using System.Runtime.Remoting.Contexts;
 
 namespace DataLayer
 {
-    public class CurrencyExchangeRates : BaseClass
+    public partial class CurrencyExchangeRates : BaseClass
     {
         public CurrencyExchangeRates()
         {

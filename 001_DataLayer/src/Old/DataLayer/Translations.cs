@@ -3,11 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Utils;
 using System.Data;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
-using DataLayer.Utility;
 
 namespace DataLayer
 {

@@ -9,11 +9,10 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using static CommonDLL.clsBrillo;
 
 namespace DataLayer
 {
-    public class Orders : BaseClass
+    public partial class Orders : BaseClass
     {
         public OrdersProfit getOrdersProfit(int? customerID, DateTime? orderPlacedFromDate, DateTime? orderPlacedToDate, int? adminCustomerID, bool includeCostPrice, bool excludeISPsProfit, bool excludeOrderItems, int? distributorUserID = null, bool excludeISPs = false, bool excludeInternalOrders = false, bool excludePPs = false, bool showPricesInEUR = false)
         {
