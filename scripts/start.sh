@@ -2,7 +2,9 @@
 # Starts the service: MariaDB (var/db, 127.0.0.1:3306) with the database loaded from
 # 001_DataLayer/Database/, fastcgi-mono-server4 (127.0.0.1:9000) with the site 003_WebService/,
 # and nginx on http://127.0.0.1:8080.  FRESH=1 drops and reloads the database.
+# HTTP_PORT, DB_PORT and FCGI_PORT move it to other ports (to run a second copy beside it).
 set -e
+HTTP_PORT=${HTTP_PORT:-8080} DB_PORT=${DB_PORT:-3306} FCGI_PORT=${FCGI_PORT:-9000}
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 SITE=$ROOT/003_WebService
 VAR=$ROOT/var
@@ -11,6 +13,7 @@ mkdir -p "$VAR/log" "$VAR/nginx" "$SITE/var/mail" "$SITE/var/files"
 
 # Web.config names the mail pickup folder and the files folder by absolute path.
 sed -i -e "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$SITE/var/mail\"#" \
+       -e "s#Server=127.0.0.1;Port=[0-9]*;#Server=127.0.0.1;Port=$DB_PORT;#" \
        -e "s#key=\"FilesPhysicalPath40\" value=\"[^\"]*\"#key=\"FilesPhysicalPath40\" value=\"$SITE/var/files/\"#" "$SITE/Web.config"
 
 sql() { mariadb --protocol=socket -S "$VAR/mysqld.sock" -uroot "$@"; }
@@ -19,7 +22,7 @@ if [ ! -d "$VAR/db/mysql" ]; then
   mariadb-install-db --datadir="$VAR/db" --user=root --auth-root-authentication-method=socket > "$VAR/log/install-db.log" 2>&1
 fi
 if ! sql -e 'select 1' > /dev/null 2>&1; then
-  mariadbd --datadir="$VAR/db" --user=root --bind-address=127.0.0.1 --port=3306 \
+  mariadbd --datadir="$VAR/db" --user=root --bind-address=127.0.0.1 --port=$DB_PORT \
     --socket="$VAR/mysqld.sock" --pid-file="$VAR/mysqld.pid" --log-error="$VAR/log/mariadb.log" \
     --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci > /dev/null 2>&1 &
   for i in $(seq 60); do sql -e 'select 1' > /dev/null 2>&1 && break; sleep 1; done
@@ -34,7 +37,7 @@ if [ "${FRESH:-0}" = 1 ] || ! sql -e 'use evrafen' > /dev/null 2>&1; then
 fi
 
 if [ ! -f "$VAR/fastcgi.pid" ] || ! kill -0 "$(cat "$VAR/fastcgi.pid")" 2> /dev/null; then
-  (cd "$SITE" && exec fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:9000 \
+  (cd "$SITE" && exec fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
      > "$VAR/log/fastcgi.log" 2>&1) &
   echo $! > "$VAR/fastcgi.pid"
 fi
@@ -49,10 +52,10 @@ http {
   fastcgi_temp_path $VAR/nginx;
   client_max_body_size 100m;
   server {
-    listen 127.0.0.1:8080;
+    listen 127.0.0.1:$HTTP_PORT;
     root $SITE;
     location / {
-      fastcgi_pass 127.0.0.1:9000;
+      fastcgi_pass 127.0.0.1:$FCGI_PORT;
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";
       fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
@@ -66,8 +69,8 @@ fi
 
 # The first request compiles the site; wait until Web API answers.
 for i in $(seq 120); do
-  code=$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8080/api/en/no-such-route || true)
+  code=$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:$HTTP_PORT/api/en/no-such-route || true)
   [ "$code" = 404 ] && break
   sleep 1
 done
-echo "service on http://127.0.0.1:8080 (answer to an unknown route: $code)"
+echo "service on http://127.0.0.1:$HTTP_PORT (answer to an unknown route: $code)"

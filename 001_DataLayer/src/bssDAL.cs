@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Web.Hosting;
+using Models;
 using Models.Helper;
 using Models.WarehouseIntegration;
 using Newtonsoft.Json;

@@ -9,7 +9,7 @@ namespace BackEnd.Tests
     // Calls the running service (scripts/start.sh) over HTTP and reads its JSON answers.
     public static class Api
     {
-        public const string Root = "http://127.0.0.1:8080/";
+        public static readonly string Root = "http://127.0.0.1:" + (System.Environment.GetEnvironmentVariable("HTTP_PORT") ?? "8080") + "/";
         static readonly HttpClient client = new HttpClient();
 
         public class Answer

@@ -97,7 +97,7 @@ namespace DataLayer
         }
 
         public List<EvraFenCommission> ProcessOrdersDataRows(IEnumerable<DataRow> rowsEvraFenCommissions,
-                                                IEnumerable<DataRow> rowsEvraFenCommissionRates)
+                                                IEnumerable<DataRow> rowsEvraFenCommissionRates = null)
         {
 
             List<EvraFenCommission> orders = new List<EvraFenCommission>();

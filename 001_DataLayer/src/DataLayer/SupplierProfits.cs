@@ -101,7 +101,7 @@ namespace DataLayer
         }
 
         public List<SupplierProfit> ProcessOrdersDataRows(IEnumerable<DataRow> rowsSupplierProfits,
-                                                IEnumerable<DataRow> rowsSupplierProfitRates)
+                                                IEnumerable<DataRow> rowsSupplierProfitRates = null)
         {
 
             List<SupplierProfit> orders = new List<SupplierProfit>();

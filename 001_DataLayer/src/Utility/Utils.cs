@@ -14,7 +14,7 @@ namespace DataLayer
             else return value.Trim();
         }
 
-        public static decimal? LinkRound(decimal? amount)
+        public static decimal? LinkRound(this decimal? amount)
         {
             if (amount == null || amount <= 0) return amount; // "Zero" or Negative or Null
             var temp4 = Math.Truncate(amount.Value * 10000m) / 10000m;

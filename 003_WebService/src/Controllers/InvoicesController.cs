@@ -7,7 +7,7 @@ using Models;
 
 namespace WebService.Controllers
 {
-    public class InvoicesController : BaseController<Order>
+    public partial class InvoicesController : BaseController<Order>
     {
         List<OrderItem> GetSubOrderItems(dynamic order)
         {

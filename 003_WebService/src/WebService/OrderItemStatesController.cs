@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using System.Collections.Generic;
-using WebService.Services;
-using WebService.Classes;
 using Newtonsoft.Json;
 using DataLayer;
 using System.Web;

@@ -97,7 +97,7 @@ namespace DataLayer
         /// <param name="rowsCustomerFees">The rows Customer Fees.</param>
         /// <param name="rowsCustomerFeeRates">The rows Fee Rates.</param>
         /// <returns></returns>
-        public List<CustomerFee> ProcessOrdersDataRows(IEnumerable<System.Data.DataRow> rowsCustomerFees, IEnumerable<System.Data.DataRow> rowsCustomerFeeRates)
+        public List<CustomerFee> ProcessOrdersDataRows(IEnumerable<System.Data.DataRow> rowsCustomerFees, IEnumerable<System.Data.DataRow> rowsCustomerFeeRates = null)
         {
 
             List<CustomerFee> Fees = new List<CustomerFee>();

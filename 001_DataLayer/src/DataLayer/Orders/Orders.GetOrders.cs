@@ -392,7 +392,7 @@ namespace DataLayer
     /// <param name="unauthorizedOrder">Include unauthorized orders</param>
     /// <param name="deletedOrder">Include deleted orders</param>
     /// <param name="loggedInCustomerID">When not null shallow copies of orders that belong to the supplier customer futher down in the marketing hierarchy will be included in the result</param>
-    public Order getOrder(int? orderID, string languageCode, bool sampleOrder, bool suborders, bool unauthorizedOrder, bool deletedOrder = false, int? adminCustomerID = null, int? orderItemID =  null,
+    public Order getOrder(int? orderID, string languageCode, bool sampleOrder = false, bool suborders = true, bool unauthorizedOrder = false, bool deletedOrder = false, int? adminCustomerID = null, int? orderItemID =  null,
             int? userSupplierID = null, int? userUndersupplierID = null, int? distributorUserID = null, int? loggedInCustomerID = null, bool? isHistory = default)
         {
             Order order;

@@ -9,7 +9,7 @@ namespace DataLayer
 {
     public partial class Orders : BaseClass
     {
-        public List<Order> ProcessDataSet(DataSet ds, bool suborders, bool onlyUnauthorisedOrders, bool isOrdersSearch, bool deletedOrders, int? adminCustomerID, bool onlyProfitData, bool includeCostPrice, bool excludeISPsFromProfit)
+        public List<Order> ProcessDataSet(DataSet ds, bool suborders, bool onlyUnauthorisedOrders, bool isOrdersSearch, bool deletedOrders, int? adminCustomerID = null, bool onlyProfitData = false, bool includeCostPrice = false, bool excludeISPsFromProfit = false)
         {
             List<Order> ReturnList = new List<Order>();
 

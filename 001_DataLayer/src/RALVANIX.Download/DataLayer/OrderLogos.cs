@@ -14,7 +14,7 @@ namespace DataLayer
         {
         }
 
-        public List<OrderLogo> ProcessOrderItemDataRows(IEnumerable<DataRow> rowsOrderLogos, IEnumerable<DataRow> rowsOrderLogoColors)
+        public List<OrderLogo> ProcessOrderItemDataRows(IEnumerable<DataRow> rowsOrderLogos, IEnumerable<DataRow> rowsOrderLogoColors = null)
         {
             List<OrderLogo> orderLogos = new List<OrderLogo>();
             OrderLogo orderLogo;

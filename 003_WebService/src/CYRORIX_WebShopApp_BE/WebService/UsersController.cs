@@ -7,7 +7,6 @@ using System.Web;
 using System.Web.Http;
 using System.Web.Http.ModelBinding;
 using DataLayer;
-using WebService.Models;
 using System.Net.Mail;
 using System.Data;
 using System.Data.SqlClient;
@@ -17,7 +16,6 @@ using WebService.Utils;
 using System.Threading.Tasks;
 using Models;
 using WebService.Controllers;
-using AdminShopController = WebService.ControllersNC.AdminShopController;
 
 namespace WebService.Controllers
 {

@@ -12,7 +12,6 @@ using System.Web.Http;
 using System.Web.Http.Cors;
 using WebService.Utils;
 using AltaPay.Service;
-using NUnit.Framework;
 using AltaPay.Util;
 using SystemLog = System.Diagnostics;
 
@@ -200,7 +199,6 @@ namespace WebService.Controllers
         #endregion
 
         #region Altapay - 
-        [SetUp]
         public void Setup(string prefix)
         {
             if (prefix == "P")

@@ -5,13 +5,10 @@ using System.Web.Http;
 
 using Models;
 using DataLayer;
-using WebService.Security;
 using System.Net.Http;
 using System.Web.Http.Description;
 using System.Net.Mail;
-using WebService.Clients;
 using System.Data;
-using WebService.WritingDataTable;
 
 namespace WebService.Controllers
 {

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Net.Http;
 using Database = Models.Database;
 using AO = Models.AccountOrder;
-using echoes;
 using ExcelDataReader;
 using System.Configuration;
 using System.Web.Http;
@@ -18,7 +17,6 @@ using Models;
 using System.Web;
 using Models.Stripe;
 using Newtonsoft.Json;
-using AmazonGlobal;
 using Contact = Models.Contact;
 
 namespace WebService.Controllers

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Cors;
-using WebService.Models;
 using WebService.Utils;
 
 namespace WebService.Controllers

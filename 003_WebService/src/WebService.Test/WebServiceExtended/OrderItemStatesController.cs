@@ -2,7 +2,6 @@ using DataLayer;
 using Models;
 using System.Net.Http;
 using System.Web.Http;
-using WebService.Models;
 using WebService.Utils;
 
 namespace WebService.Controllers

@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Cors;
-using WebService.Models;
 
 namespace WebService.Controllers
 {

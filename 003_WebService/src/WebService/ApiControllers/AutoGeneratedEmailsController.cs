@@ -8,7 +8,6 @@ using WebService.Utils;
 using System.IO;
 using System.Dynamic;
 using System.Linq.Expressions;
-using WebService.Infrastructure;
 
 namespace WebService.Controllers
 {

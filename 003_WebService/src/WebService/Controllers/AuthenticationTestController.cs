@@ -1,5 +1,5 @@
 using System.Web.Http;
-using WebService.Models;
+using WebService.Filters;
 
 namespace WebService.Controllers
 {

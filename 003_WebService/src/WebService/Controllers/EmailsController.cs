@@ -11,7 +11,6 @@ using System.Net;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using WebService.Security;
 using EvoPdf;
 using System.Web.Script.Serialization;
 using System.Drawing;

@@ -3,7 +3,6 @@ using log4net;
 using Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ServerStuff;
 using System;
 using System.Dynamic;
 using System.Net.Http;
@@ -12,7 +11,6 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Web.Http;
 using System.Web.UI;
-using WebService.SendNotification;
 using WebService.Utils;
 
 namespace WebService.Controllers

@@ -8,7 +8,6 @@ using System.Web.Http.ModelBinding;
 using DataLayer;
 using Models;
 using WebService.Utils;
-using WebService.ViewModel;
 
 namespace WebService.Controllers
 {

@@ -11,7 +11,6 @@ using System.Net;
 using System.IO;
 using log4net.Core;
 using System.Net.Mail;
-using WebService.EDM;
 using System.Configuration;
 using Newtonsoft.Json;
 using System.Data.OleDb;

@@ -8,10 +8,7 @@ using MimeKit;
 using Newtonsoft.Json;
 using System.Web.Http.ModelBinding.Binders;
 using WebService.Utils;
-using WebService.Structures;
-using WebService.WebServices;
 using System.Web.UI.WebControls;
-using WebService.Attributes;
 using AltaPayApi;
 
 namespace WebService.Controllers

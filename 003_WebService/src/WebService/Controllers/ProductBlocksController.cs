@@ -1,6 +1,5 @@
 namespace WebService.Controllers
 {
-    using BusinessLogicLayer;
     using DataLayer;
     using log4net.Core;
     using Models;

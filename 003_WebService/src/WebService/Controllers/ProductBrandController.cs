@@ -9,8 +9,6 @@ using DataLayer;
 using log4net.Core;
 using Models;
 using WebService.Utils;
-using WebService.ViewModel;
-using WebService.Models;
 
 namespace WebService.Controllers
 {

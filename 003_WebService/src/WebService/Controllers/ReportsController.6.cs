@@ -15,7 +15,7 @@ using evohtmltopdf;
 
 namespace WebService.Controllers
 {
-    public class ReportsController : ApiController
+    public partial class ReportsController : ApiController
     {
         private bool isOrderItemDispatchedOnDate(OrderItem oi, DateTime? ddFrom, DateTime? ddTo)
 

@@ -8,9 +8,7 @@ using System.Web;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using log4net;
-using QueryHelper = global::DataLayer.DataStored.QueryHelper;
 using DataLayer;
-using WebService.App_Start;
 
 namespace WebService.Controllers
 {

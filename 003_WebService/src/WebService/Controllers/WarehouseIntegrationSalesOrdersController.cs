@@ -12,8 +12,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Text;
 using System.Web.Http;
-using WebService.Utils.Saga.Invoice;
-using WebService.Utils.Saga.SalesOrders;
 
 namespace WebService.Controllers
 {

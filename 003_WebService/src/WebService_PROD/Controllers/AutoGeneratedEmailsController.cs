@@ -13,7 +13,6 @@ using Amazon.SimpleEmail.Model;
 using DataLayer;
 using System.Net.Mail;
 using System.Data;
-using Models.Order;
 using System.Threading.Tasks;
 using WebService.Utils;
 using System.Configuration;

@@ -6,14 +6,12 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;
-using WebService.Libraries;
-using WebService.Models;
 using System.Web.Http.Cors;
 using ExcelDataReader;
 
 namespace WebService.Controllers
 {
-    public class ReportsController : ApiController
+    public partial class ReportsController : ApiController
     {
         private bool isOrderItemPaidByInvoice(OrderItem oi) {
             if (oi.OrderItemStates != null){

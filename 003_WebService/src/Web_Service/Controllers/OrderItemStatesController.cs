@@ -4,19 +4,16 @@ using System.Web;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using System.Web.UI.WebControls;
-using Resources;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 using Newtonsoft.Json.Linq;
 using System.Web.Security;
-using static Resources.HttpRequestActionResult;
 using Models;
 using System.Net.Mail;
 using System.Net.Mime;
 using Microsoft.CSharp.RuntimeBinder;
 using DataLayer.Services;
 using System.Web.UI;
-using Errors;
 
 namespace WebService.Controllers
 {

@@ -4,7 +4,6 @@ using log4net;
 using Models;
 using Newtonsoft.Json;
 using System.Web.Http;
-using WebService.Classes;
 
 namespace WebService.Controllers
 {

@@ -1,5 +1,4 @@
 using DataLayer;
-using DataLayer.Utils;
 using ExcelDataReader;
 using Microsoft.Win32;
 using Models;
@@ -15,10 +14,6 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Http;
 using System.Web.Http.Cors;
-using WebService.HtmlToExcel;
-using WebService.Mailers;
-using WebService.Models;
-using WebService.ORM;
 using WebService.Utils;
 
 namespace WebService.Controllers

@@ -11,9 +11,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using WebService.Analytical;
-using WebService.Reports;
-using WebService.Services;
 
 namespace WebService.Controllers
 {

@@ -10,7 +10,6 @@ using System.Net.Http;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Results;
-using WebService.helper;
 using Formatting = Newtonsoft.Json.Formatting;
 
 namespace WebService.Controllers

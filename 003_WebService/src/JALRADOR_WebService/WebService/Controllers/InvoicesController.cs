@@ -10,7 +10,6 @@ using System.Web.Http.Description;
 using System.Web.Http.Results;
 using System.Web.UI.WebControls;
 using WebService.Utils;
-using WebService.Utils.MicrosoftOffice;
 
 
 namespace WebService.Controllers

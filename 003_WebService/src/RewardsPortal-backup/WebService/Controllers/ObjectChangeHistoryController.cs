@@ -4,8 +4,6 @@ using System.Web;
 using System.Web.Http;
 using Models;
 using WebService.Utils;
-using WebService.ViewModel;
-using WebService.Models;
 
 namespace WebService.Controllers
 {

@@ -12,8 +12,6 @@ namespace WebService.Controllers
 {
     public partial class OrdersController : BaseController<Order>
     {
-        AltaPay.Service.IMerchantApi _api;
-
         [HttpGet]
         [Route("api/{language_id}/orders")]
         public BasePagingClass<Order> GetOrders()

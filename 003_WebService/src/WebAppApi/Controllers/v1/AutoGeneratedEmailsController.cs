@@ -12,7 +12,6 @@ using DataLayer;
 using WebService.Utils;
 using Models;
 using ExcelDataReader;
-using WebService.Servicehelpers;
 using System;
 
 #endregion

@@ -5,18 +5,14 @@ using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Web;
 using System.Web.Http;
-using Utility;
 using log4net;
 using DataLayer;
 using Models.BuyingOrder;
 using static Models.Config.EstimationReftypeandRemarks;
 using Models.Reports;
-using DataClass;
 using System.Web.Http.Results;
 using Newtonsoft.Json.Linq;
 using System.Data.SqlClient;
-using WebService.BusinessLogic.Sales;
-using WebService.Dependency;
 using WebService.Controllers;
 
 namespace WebService.Controllers

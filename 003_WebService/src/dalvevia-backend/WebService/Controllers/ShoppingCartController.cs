@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using WebService.ActionFilters;
 using System.Web;
 using Models.Users;
 using Models.TransportationCosts;
@@ -14,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using Models.Orders;
 using WebService.Utils;
 using System.Configuration;
+using ShoppingCart = Models.ShoppingCart;
 
 namespace WebService.Controllers
 {

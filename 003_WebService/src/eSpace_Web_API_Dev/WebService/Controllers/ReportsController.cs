@@ -11,7 +11,6 @@ using MimeKit;
 using Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using WebService.Model;
 
 namespace WebService.Controllers
 {

@@ -12,7 +12,6 @@ using WebService.Utils;
 using static WebService.Utils.CommonUtils;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
-using static WebService.Utils.Validation;
 using ExcelDataReader;
 
 namespace WebService.Controllers

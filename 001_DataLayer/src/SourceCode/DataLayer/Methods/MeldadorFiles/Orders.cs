@@ -71,7 +71,7 @@ namespace DataLayer
                         _SqlDataAdapter.TableMappings.Add("Table21", "CurrencyExchangeRates");
 
                         _SqlDataAdapter.Fill(_ds);
-                        _Orders = ProcessDataSet(_ds, true, false, false, false, adminCustomerID, includeProductPriceReferences: true, includeCostPrice: includeCostPrice, exludeISPsProfit: excludeISPsProfit);
+                        _Orders = ProcessDataSet(_ds, true, false, false, false, adminCustomerID, onlyProfitData: true, includeCostPrice: includeCostPrice, excludeISPsFromProfit: excludeISPsProfit);
 
 
                         _OrdersProfit.CurrencyID = 2;

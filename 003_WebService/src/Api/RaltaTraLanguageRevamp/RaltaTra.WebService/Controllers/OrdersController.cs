@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using System.Web.UI;
-using WebService.LanguageProviders;
-using WebService.Models;
 using WebService.Utils;
 
 namespace WebService.Controllers

@@ -4,13 +4,11 @@ using System.Net.Http.Headers;
 using System.Web.Http;
 using System.Web.Http.Cors;
 using DataLayer;
-using WebService.Util;
 using System.Net.Mail;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Models.Arguments;
 using WebService;
-using WebService.IO;
 
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Http.Formatting;

@@ -5,8 +5,6 @@ using System.Net;
 using System.Net.Http;
 using WebService.Utils;
 using System;
-using WebService.Utils.CustomExceptions;
-using WebService.ActionFilters;
 using AltaPayApi;
 using AltaPayApi.Types;
 using AltaPayApi.Types.Serializable;

@@ -2,29 +2,21 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
-using WebService.RepositoryInterfaces;
 using Models;
-using WebService.Helpers;
 using DataLayer;
 using WebService.Utils;
 using DataLayer.Models;
 using System.Net.Mail;
-using WebService.Utils.eVitec;
 using MimeKit;
 using System.Configuration;
 using System.IO;
 using evohtmltopdf;
-using WebService.Utils.Payment.TrustPay;
-using WebService.Utils.GRC;
-using WebService.Utils.Payment.PayPal;
 using System.Security.Cryptography;
-using WebService.Utils.Unifaun;
-using WebService.Utils.Unifaun.UnifaunModels;
 
 
 namespace WebService.Controllers
 {
-    public class InvoicesController : BaseController<Order>
+    public partial class InvoicesController : BaseController<Order>
     {
         private string GetOrditemLogoHtmlData(dynamic logo, int? ordQuantity, string languageCode, int CustomerID)
         {

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class BillShipper
+    {
+        public string AccountNumber { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class LabelImageFormat
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class LabelSpecification
+    {
+        public LabelImageFormat LabelImageFormat { get; set; }
+    }
+}

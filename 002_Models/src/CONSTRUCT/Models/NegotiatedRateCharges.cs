@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class NegotiatedRateCharges
+    {
+        public Charges TotalCharge { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class PackageResults
+    {
+        public ShippingLabel ShippingLabel { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class PackageWeight
+    {
+        public UnitOfMeasurements UnitOfMeasurement { get; set; }
+        public string Weight { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class Packages
+    {
+        public Packaging Packaging { get; set; }
+        public PackageWeight PackageWeight { get; set; }
+    }
+}

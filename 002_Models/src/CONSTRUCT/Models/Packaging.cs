@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class Packaging
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class PaymentInformation
+    {
+        public ShipmentCharge ShipmentCharge { get; set; }
+    }
+}

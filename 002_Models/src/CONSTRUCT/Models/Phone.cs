@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class Phone
+    {
+        public string Number { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class RateRequest
+    {
+        public Shipment Shipment { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class RateResponse
+    {
+        public RatedShipment RatedShipment { get; set; }
+    }
+}

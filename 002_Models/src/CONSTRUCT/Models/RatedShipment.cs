@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class RatedShipment
+    {
+        public dynamic ItemizedCharges { get; set; }
+        public NegotiatedRateCharges NegotiatedRateCharges { get; set; }
+    }
+}

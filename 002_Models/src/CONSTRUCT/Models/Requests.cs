@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class Requests
+    {
+        public string RequestOption { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class Response
+    {
+        public ResponseStatus ResponseStatus { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ResponseStatus
+    {
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class Service
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ShipFrom
+    {
+        public Address Address { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ShipTo
+    {
+        public Address Address { get; set; }
+    }
+}

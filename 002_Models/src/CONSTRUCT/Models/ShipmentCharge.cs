@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class ShipmentCharge
+    {
+        public string Type { get; set; }
+        public BillShipper BillShipper { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ShipmentCharges
+    {
+        public Charges TransportationCharges { get; set; }
+    }
+}

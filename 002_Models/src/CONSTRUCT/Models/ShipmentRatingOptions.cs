@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ShipmentRatingOptions
+    {
+        public string NegotiatedRatesIndicator { get; set; }
+    }
+}

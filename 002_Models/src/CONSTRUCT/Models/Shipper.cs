@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class Shipper
+    {
+        public string ShipperNumber { get; set; }
+        public Address Address { get; set; }
+    }
+}

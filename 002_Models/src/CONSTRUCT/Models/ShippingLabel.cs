@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class ShippingLabel
+    {
+        public LabelImageFormat ImageFormat { get; set; }
+    }
+}

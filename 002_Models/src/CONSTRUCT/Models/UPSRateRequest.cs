@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class UPSRateRequest
+    {
+        public RateRequest RateRequest { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class UPSRateResponse
+    {
+        public RateResponse RateResponse { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class UPSRateResponsewithCurencycode
+    {
+        public double UPSTransportationCost { get; set; }
+        public string UPSCurrency { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class UPSShipmentRequest
+    {
+        public ShipmentRequest ShipmentRequest { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class UPSShipmentResponse
+    {
+        public ShipmentResponse ShipmentResponse { get; set; }
+    }
+}

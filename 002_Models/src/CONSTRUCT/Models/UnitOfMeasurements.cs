@@ -1,0 +1,7 @@
+namespace Models
+{
+    public class UnitOfMeasurements
+    {
+        public string Code { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Models
+{
+    public class CustomerProductInfo
+    {
+        public List<BasicProduct> BasicProductInfo { get; set; }
+        public List<Translation> CustomerTranslations { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class TransportationShipmentServiceType
+    {
+        public int ShipmentServiceTypeID { get; set; }
+        public string Title { get; set; }
+    }
+}

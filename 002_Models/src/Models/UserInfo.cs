@@ -1,0 +1,8 @@
+namespace Models
+{
+    public class UserInfo
+    {
+        public int UserId { get; set; }
+        public string Email { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Models
+{
+    public class Warehouse : BaseClass
+    {
+        public int WarehouseID { get; set; }
+        public string Name { get; set; }
+        public int LogisticsVendorID { get; set; }
+        public string LogisticsVendorName { get; set; }
+        public string Address { get; set; }
+        public string City { get; set; }
+        public string PostalCode { get; set; }
+        public string Country { get; set; }
+        public string ContactPerson { get; set; }
+        public string Email { get; set; }
+        public string PhoneNumber { get; set; }
+        public decimal? HandlingPricePerOrderItem { get; set; }
+        public decimal? MinimumHandlingPricePerSuborder { get; set; }
+        public int? HandlingCurrencyID { get; set; }
+        public string HandlingCurrencyCode { get; set; }
+        public decimal? WarehousePackingCost { get; set; }
+        public bool IsEditable { get; set; }
+        public int TotalItemsCount { get; set; }
+    }
+}
