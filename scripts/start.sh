@@ -11,9 +11,9 @@ VAR=$ROOT/var
 DB=$ROOT/001_DataLayer/Database
 mkdir -p "$VAR/log" "$VAR/nginx" "$SITE/var/mail" "$SITE/var/files"
 
-# Web.config names the mail pickup folder and the files folder by absolute path.
+# Web.config names the mail pickup folder and the files folder by absolute path, and the ports.
 sed -i -e "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$SITE/var/mail\"#" \
-       -e "s#Server=127.0.0.1;Port=[0-9]*;#Server=127.0.0.1;Port=$DB_PORT;#" \
+       -e "s#Server=127.0.0.1;Port=[0-9]*;#Server=127.0.0.1;Port=$DB_PORT;#" -e "s#http://127.0.0.1:[0-9]*/#http://127.0.0.1:$HTTP_PORT/#g" \
        -e "s#key=\"FilesPhysicalPath40\" value=\"[^\"]*\"#key=\"FilesPhysicalPath40\" value=\"$SITE/var/files/\"#" "$SITE/Web.config"
 
 sql() { mariadb --protocol=socket -S "$VAR/mysqld.sock" -uroot "$@"; }

@@ -19,7 +19,7 @@ namespace Models
         public bool isAutomatic { get; set; }
 
         [Required(AllowEmptyStrings = false)]
-        public Object Properties { get; set; }
+        public dynamic Properties { get; set; }
 
         public DateTime? StartTime { get; set; }
         public DateTime? UpdateTime { get; set; }

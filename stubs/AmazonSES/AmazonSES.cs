@@ -62,7 +62,7 @@ namespace Amazon.SimpleEmail
                 smtp.PickupDirectoryLocation = PickupDirectory();
                 smtp.Send(mail);
             }
-            return new SendEmailResponse { MessageId = messageId, HttpStatusCode = System.Net.HttpStatusCode.OK };
+            return new SendEmailResponse { MessageId = messageId };
         }
 
         public void Dispose()
@@ -126,17 +126,12 @@ namespace Amazon.SimpleEmail.Model
 {
     public class Content
     {
-        public Content()
-        {
-        }
-
         public Content(string data)
         {
             Data = data;
         }
 
         public string Data { get; set; }
-        public string Charset { get; set; }
     }
 
     public class Body
@@ -166,7 +161,6 @@ namespace Amazon.SimpleEmail.Model
     public class SendEmailResponse
     {
         public string MessageId { get; set; }
-        public System.Net.HttpStatusCode HttpStatusCode { get; set; }
     }
 
     public class RawMessage

@@ -17,6 +17,6 @@ namespace Models
         public int? HandlingCurrencyID { get; set; }
         public string HandlingCurrencyCode { get; set; }
         public bool IsEditable { get; set; }
-        public int TotalItemsCount { get; set; }
+        public int? TotalItemsCount { get; set; }
     }
 }

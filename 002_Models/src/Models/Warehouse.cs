@@ -19,6 +19,6 @@ namespace Models
         public string HandlingCurrencyCode { get; set; }
         public decimal? WarehousePackingCost { get; set; }
         public bool IsEditable { get; set; }
-        public int TotalItemsCount { get; set; }
+        public int? TotalItemsCount { get; set; }
     }
 }

@@ -6,7 +6,6 @@ using System.Data;
 using System.Configuration;
 using Models;
 using Newtonsoft.Json;
-using Models.Enums;
 
 namespace DataLayer
 {

@@ -233,6 +233,12 @@ namespace Models
         /// </summary>
         public string PaymentTypeName { get; set; }
 
+        public enum PaymentType
+        {
+            PayByCreditCard = 1,
+            PayByPayPal = 2
+        }
+
         /// <summary>
         /// Flag that indicates is payment received
         /// </summary>

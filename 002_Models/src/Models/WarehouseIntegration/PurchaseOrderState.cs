@@ -14,5 +14,15 @@ namespace Models.WarehouseIntegration
         ERROR = 10,
 
         UNSUPPORTED_WAREHOUSE = 11,
+        InState = IN_QUEUE,
+        SentToWarehouse = SENT_TO_WAREHOUSE,
+        Received = RECEIVED,
+        ReceivedWithErrors = RECEIVED_WITH_ERROR,
+        Canceled = CANCELED,
+        Diferent = DEFLECTED,
+        ReceivedAtLogistical = ARRIVED,
+        PartialyReceived = START_RECEIVING,
+        Fault = ERROR,
+        WarehouseNotSupported = UNSUPPORTED_WAREHOUSE,
     }
 }

@@ -11,6 +11,15 @@ namespace Models.WarehouseIntegration
         ERROR = 10,
 
         UNSUPPORTED_WAREHOUSE = 11,
-        SENT_TO_WAREHOUSE_WITH_ERROR = 12
+        SENT_TO_WAREHOUSE_WITH_ERROR = 12,
+        StateCreated = IN_QUEUE,
+        StateSentToWarehouse = SENT_TO_WAREHOUSE,
+        SentToWarehouse = SENT_TO_WAREHOUSE,
+        StateDispatched = DISPATCHED,
+        StateDispatchedWithErrors = DISPATCHED_WITH_ERROR,
+        StateCanceled = CANCELED,
+        SOCreationFail = ERROR,
+        Unsupported = UNSUPPORTED_WAREHOUSE,
+        StateReceivedErrorsFromWarehouse = SENT_TO_WAREHOUSE_WITH_ERROR
     }
 }

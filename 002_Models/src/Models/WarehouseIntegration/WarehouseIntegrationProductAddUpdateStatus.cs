@@ -10,6 +10,10 @@ namespace Models.WarehouseIntegration
         NO_WAREHOUSE = 21,
         FAILED = 30,
         INTERNAL_ERROR = 31,
-        NONE = 900
+        NONE = 900,
+        Success = 901,
+        ProductNotFound = 902,
+        NotImplemented = 903,
+        FatalUpdateFail = 904
     }
 }

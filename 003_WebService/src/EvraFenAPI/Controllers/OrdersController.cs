@@ -20,7 +20,7 @@ namespace WebService.Controllers
     public partial class OrdersController : BaseController<Models.Order>
     {
         #region ePay Related
-        public DataSet SaveInvoiceData(Order order, string invoiceType, int subOrderID, CurrentInvoiceDetails ciDetails, int orderItemID, bool? isShipmentInvoice, DateTime? dispatchDate = null)
+        public DataSet SaveInvoiceData(Order order, string invoiceType, int subOrderID = 0, CurrentInvoiceDetails ciDetails = null, int orderItemID = 0, bool? isShipmentInvoice = null, DateTime? dispatchDate = null)
         {
             CommonUtils.Log4NetWriteRequestLog("POST", "Saving Invoice : " + order.OrderID, invoiceType, null, "EvraFenAPIRequestProcess");
             DataSet ds = null;
@@ -271,7 +271,7 @@ namespace WebService.Controllers
             {
                 Terminal = UAT_terminal,
                 ShopOrderId = orderManualID,
-                Amount = AltaPay.Service.Amount.Get(Amount, Currency.FromString(currencyCode)),
+                Amount = AltaPay.Service.Amount.Get(Amount, AltaPay.Service.Currency.FromString(currencyCode)),
                 FraudService = FraudService.NoFraudServiceCheck,
                 Config = config,
                 CustomerCreatedDate = DateTime.Now.ToString("yyyy-MM-dd"),

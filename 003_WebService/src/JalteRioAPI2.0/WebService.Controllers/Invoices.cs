@@ -80,7 +80,7 @@ namespace WebService.Controllers
                                         /* Filter suborder to match with the subordernumber */
                                         o.Suborders.RemoveAll(x => x.SuborderID != subOrderID);
 
-                                        DataSet invoice = orderController.SaveInvoiceData(o, "INVOICE", subOrderID, creationDate: null);
+                                        DataSet invoice = orderController.SaveInvoiceData(o, "INVOICE", subOrderID);
                                     }
                                     catch (Exception ex)
                                     {

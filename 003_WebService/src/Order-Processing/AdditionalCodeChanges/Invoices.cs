@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
-using Database = Models.Database;
-using AO = Models.AccountOrder;
 using ExcelDataReader;
 using System.Configuration;
 using System.Web.Http;
@@ -15,9 +13,7 @@ using System.Net.Http.Headers;
 using evohtmltopdf;
 using Models;
 using System.Web;
-using Models.Stripe;
 using Newtonsoft.Json;
-using Contact = Models.Contact;
 
 namespace WebService.Controllers
 {

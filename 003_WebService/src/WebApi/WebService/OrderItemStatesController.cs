@@ -154,7 +154,7 @@ namespace WebService.Controllers
                                         strOrder = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(order);
 
                                         string LogImageName = string.Empty;
-                                        LogImageName = generateTraceId();
+                                        LogImageName = ShoppingCartPricesController.GenerateTraceId();
                                         string fileName = LogImageName;
 
                                         string folderName = "ShipmentImage";

@@ -18,7 +18,7 @@ namespace WebService.Controllers
 
         public List<ProductionLineState> GetProductionLineStates()
         {
-            var languageId = RouteData.Values["language_id"] as string;
+            var languageId = RequestContext.RouteData.Values["language_id"] as string;
             bool showCounts = (HttpContext.Current.Request.QueryString["showCounts"] != null && HttpContext.Current.Request.QueryString["showCounts"].ToString().ToLower() == "true");
 
             int? id = null;

@@ -277,7 +277,7 @@ namespace WebService.Controllers
 
 
                                     //Eg: if the user choose the pyment type as inovice (paymentTypeid = 3)  or the user choose the payment type as back transfer (paymentTypeid = 4) in these both cases  we does not want to check whether user paid or not
-                                    if (ordersMain.PaymentTypeID == (int)Enums.PaymentType.Invoice || ordersMain.PaymentTypeID == (int)Enums.PaymentType.BankTransfer) { }
+                                    if (ordersMain.PaymentTypeID == (int)EnumPaymentType.PayByInvoice || ordersMain.PaymentTypeID == (int)EnumPaymentType.PayInAdvance) { }
                                     else
                                     {
                                         if (state.StateCode == "USER_PAID")

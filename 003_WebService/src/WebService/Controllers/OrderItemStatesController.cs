@@ -36,7 +36,7 @@ namespace WebService.Controllers
             {
                 CommonUtils.Log4NetWriteRequestLog("POST", ("RequestRequest" + " Weight: " + Weight), "Sending Email Error", "GetShipmentResponse : Request orderDetails: " + orderDetails, "EvraFenAPIRequestProcess");
                 string transactionID = string.Empty;
-                transactionID = generateTraceId();
+                transactionID = ShoppingCartPricesController.GenerateTraceId();
 
                 if (orderDetails.DeliveryCountry == "CH")
                 {

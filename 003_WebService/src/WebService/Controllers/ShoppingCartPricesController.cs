@@ -30,7 +30,7 @@ namespace WebService.Controllers
 
         public DHLRateResponsewithtransactionamount GetDHLRateResponse(ShoppingCartPrice cartPrice, double Weight,int Quantity, string originAddress, string originCity, string originPostalCode, string originCountry, ShoppingCartItemPrice item)
         {
-            var objRateResponse = new DHLRateResponse();
+            var objRateResponse = new Models.DHLRateResponse();
             var objDhlTransportation = new DHLRateResponsewithtransactionamount();
             double UPStransporationCost = 0.0;
             string UPSTransPortationType = String.Empty;
@@ -212,7 +212,7 @@ namespace WebService.Controllers
 
                         string myInput = new JavaScriptSerializer().Serialize(cartPrice);
 
-                        objRateResponse = new JavaScriptSerializer().Deserialize<DHLRateResponse>(results);
+                        objRateResponse = new JavaScriptSerializer().Deserialize<Models.DHLRateResponse>(results);
 
 							CommonUtils.Log4NetWriteRequestLog("POST", "GetDHLRateResponse : Request objRateResponse: "+objRateResponse+ "Request Weight: " + Weight, "Sending Email Error", "cartPrice:"+ cartPrice, "EvraFenAPIRequestProcess");
 
@@ -633,7 +633,7 @@ namespace WebService.Controllers
             package.RequestedPackages[packagePosition] = insertPackage;
         }
 
-        private static string GenerateTraceId()
+        internal static string GenerateTraceId()
         {
             Random random = new Random();
             const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";

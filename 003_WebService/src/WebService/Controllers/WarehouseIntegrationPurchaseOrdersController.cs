@@ -650,7 +650,7 @@ namespace WebService.Controllers
                 stateData.StateOptionCode = "DELIVERED";
                 stateData.Message = "";
 
-                new OrderItemStatesController().EnterOrderItemState(orderItemId, 13, stateData);
+                _orderItemStatesServices.enterOrderItemState(orderItemId, 13, stateData);
 
 
                 var product = _productService.getProduct(ppItem.OrderItem.IspProductId, true, "en", false, true, true, null, null, null, false, false, false, null, null, false, null, false);
@@ -670,7 +670,7 @@ namespace WebService.Controllers
                     StockBalance = (product.StockBalance ?? 0) + ppItem.ReceivedQuantity,
                     ProductFutureStock = product.ProductFutureStock
                 };
-                ((BaseClass)stockData).Action = ActionOptions.Update;
+                ((Models.BaseClass)stockData).Action = ActionOptions.Update;
                 productsForUpdate.Add(stockData);
 
                 try

@@ -227,7 +227,7 @@ namespace WebService.Controllers
                     // dispatch the order
                     try
                     {
-                        itemDispatcher.EnterSubOrderStateAction(subOrderId, subOrderOrderItemsForDispatch, withChangeStateBack: false, skipCheckIsWarehouseActionNeeded: true);
+                        itemDispatcher.EnterSubOrderStateAction(subOrderId, subOrderOrderItemsForDispatch, sendEmail: true, isShipmentInvoice: false);
                     }
                     catch (Exception ex)
                     {

@@ -26,7 +26,7 @@ namespace WebService.Controllers
     {
         //formating Mail body content method
 
-        public string FormatedMailBodyContent(string subject, int orderID, string languagecode, int subOrderId, string CustomerDomainName, string RevisedComments, bool isOrderConfirmationAttached, bool isProformaAttached, int? orderItemID = null, int? attachmentTextCase = null, string subdomainName = null, bool isAfterAccept = false, bool isUpdatedOrderConfirmation = false, bool isOrderWithoutTransportation = false, bool isOrderNotification = false, string orderNotificationMessage = null)
+        public string FormatedMailBodyContent(string subject, int orderID, string languagecode, int subOrderId, string CustomerDomainName, string RevisedComments = null, bool isOrderConfirmationAttached = false, bool isProformaAttached = false, int? orderItemID = null, int? attachmentTextCase = null, string subdomainName = null, bool isAfterAccept = false, bool isUpdatedOrderConfirmation = false, bool isOrderWithoutTransportation = false, bool isOrderNotification = false, string orderNotificationMessage = null)
         {
 
             CommonUtils.Log4NetWriteRequestLog("POST", "FormatedMailBodyContent Start : " + orderID, "", subOrderId, "EvraFenAPIRequestProcess");

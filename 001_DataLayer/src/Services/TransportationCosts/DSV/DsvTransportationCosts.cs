@@ -1,5 +1,4 @@
 using System;
-using Models.Enums;
 
 namespace DataLayer.Services.TransportationCosts.DSV
 {

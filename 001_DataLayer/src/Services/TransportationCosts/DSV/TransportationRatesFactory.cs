@@ -1,4 +1,3 @@
-using Models.Enums;
 
 namespace DataLayer.Services.TransportationCosts.DSV
 {

@@ -2,7 +2,6 @@ using DataLayer;
 using ExcelDataReader;
 using Microsoft.Win32;
 using Models;
-using Models.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.IO;

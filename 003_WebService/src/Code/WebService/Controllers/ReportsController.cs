@@ -1,6 +1,5 @@
 using DataLayer;
 using Models;
-using Models.Reporting;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -8,7 +8,6 @@ using System.Web.Http.Cors;
 using System.Net.Http;
 using Models;
 using log4net;
-using static Models.Languages;
 using DataLayer;
 using AltaPayApi;
 using Newtonsoft.Json;

@@ -33,6 +33,8 @@ namespace WebService.Controllers
     private string SalesConxionEmail = System.Configuration.ConfigurationManager.AppSettings["SalesConxionEmail"].ToString();
     private string SupportConxionEmail = System.Configuration.ConfigurationManager.AppSettings["SupportConxionEmail"].ToString();
     private string SalesLinkEmail = System.Configuration.ConfigurationManager.AppSettings["SalesLinkEmail"].ToString();
+    private string SalesQuareliaEmail = System.Configuration.ConfigurationManager.AppSettings["SalesQuareliaEmail"].ToString();
+    private string SupportQuareliaEmail = System.Configuration.ConfigurationManager.AppSettings["SupportQuareliaEmail"].ToString();
 
     private string baseUrl = System.Configuration.ConfigurationManager.AppSettings["baseApiUrl"].ToString();
     private string callbackFormUrl = System.Configuration.ConfigurationManager.AppSettings["CallbackFormUrl"].ToString();
@@ -252,7 +254,7 @@ namespace WebService.Controllers
       var request = new RefundRequest
       {
         PaymentId = transactionID,
-        Amount = Amount.Get(amount, Currency.FromString(currencyCode))
+        Amount = Amount.Get(amount, AltaPay.Service.Currency.FromString(currencyCode))
       };
       var result = _api.Refund(request);
       var resultMessage = result.ResultMessage;

@@ -154,7 +154,7 @@ namespace WebService.Controllers
                 CaptureRequest capture = new CaptureRequest
                 {
                     PaymentId = objOrder.ePayTxnID,
-                    Amount = Amount.Get(TotalCapturedAmount, Currency.FromString(CurrencyCode))
+                    Amount = Amount.Get(TotalCapturedAmount, AltaPay.Service.Currency.FromString(CurrencyCode))
                 };
 
                 CommonUtils.Log4NetWriteRequestLog("POST", "PaymentRequest", "PaymentRequest", capture, "EvraFenAPIRequestProcess");

@@ -149,7 +149,7 @@ namespace WebService.Controllers
                                                     strprint = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(objOrder);
                                                    
                                                     string TraceId1 = string.Empty;
-                                                    TraceId1 = generateTraceId();
+                                                    TraceId1 = ShoppingCartPricesController.GenerateTraceId();
                                                     TraceId = TraceId1;
                                                     string BindingFolderName = "ShipmentImage";
                                                     string strgraphicimage = string.Empty;
@@ -307,7 +307,7 @@ namespace WebService.Controllers
 
                 if (sendEmail)
                 {
-                    (new OrdersController()).SendDispatchedMail(objOrder, "INVOICE", invoice, 0, isShipmentInvoice);
+                    (new InvoicesController()).SendDispatchedMail(objOrder, "INVOICE", invoice, 0, isShipmentInvoice);
                 }
                
                 

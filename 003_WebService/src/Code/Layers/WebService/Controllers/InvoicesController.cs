@@ -7,7 +7,6 @@ using DataLayer;
 using System.Net.Mail;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Models.Arguments;
 using WebService;
 
 using System.Security.Cryptography.X509Certificates;

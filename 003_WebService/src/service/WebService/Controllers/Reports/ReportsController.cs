@@ -1,7 +1,5 @@
 using DataLayer;
 using Models;
-using Models.Attributes;
-using Models.ViewModels;
 using System;
 using System.IO.Compression;
 using System.Linq;

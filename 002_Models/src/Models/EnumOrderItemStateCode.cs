@@ -1,0 +1,7 @@
+namespace Models
+{
+    public enum EnumOrderItemStateCode
+    {
+        USER_PAID
+    }
+}

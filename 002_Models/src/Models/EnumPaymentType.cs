@@ -1,0 +1,8 @@
+namespace Models
+{
+    public enum EnumPaymentType
+    {
+        PayByInvoice = 3,
+        PayInAdvance = 4
+    }
+}

@@ -1,0 +1,32 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="PaymentFailurePage.aspx.cs" Inherits="WebService.PaymentForms.PaymentFailurePage" %>
+
+<!DOCTYPE html>
+<html xmlns="http://www.w3.org/1999/xhtml">
+<head runat="server">
+    <meta charset="utf-8" />
+    <meta name="viewport" content="width=device-width, initial-scale=1" />
+    <title>Payment failed</title>
+</head>
+<body>
+    <form id="PensioPaymentForm" runat="server">
+        <div class="payment-result payment-failed">
+            <h1><asp:Label ID="lblError" runat="server" /></h1>
+            <table>
+                <tr>
+                    <td><asp:Label ID="lblOrderID" runat="server" /></td>
+                    <td><asp:Label ID="lblOrder" runat="server" /></td>
+                </tr>
+                <tr>
+                    <td><asp:Label ID="lblTransText" runat="server" /></td>
+                    <td><asp:Label ID="lblTransaction" runat="server" /></td>
+                </tr>
+                <tr>
+                    <td><asp:Label ID="lblAmtText" runat="server" /></td>
+                    <td><asp:Label ID="lblAmount" runat="server" /></td>
+                </tr>
+            </table>
+            <asp:Button ID="btnBack" runat="server" Text="Back" OnClick="btnBack_Click" />
+        </div>
+    </form>
+</body>
+</html>
