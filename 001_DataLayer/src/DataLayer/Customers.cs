@@ -71,7 +71,7 @@ namespace DataLayer
 
         }
 
-        public Customer getCustomer(Int32? CustomerID, String languageCode, Boolean deleted, Boolean translations, String domainName, String userLanguageCode = null, Int32? userID = null)
+        public Customer getCustomer(Int32? CustomerID, String languageCode, Boolean deleted = false, Boolean translations = false, String domainName = null, String userLanguageCode = null, Int32? userID = null)
         {
             Customer cus = null;
 

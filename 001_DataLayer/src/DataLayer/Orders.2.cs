@@ -696,6 +696,22 @@ namespace DataLayer
         #endregion
 
         #region authorizeOrder
+        public enum AuthorizeOrderStatus
+        {
+            OK = 1,
+            ACTIVEBUDGETBEFORECARDPAYMENTTYPE = 2
+        }
+
+        public enum eOrderStatus
+        {
+            PROFORMAINVOICE = 1
+        }
+
+        public enum eOrderPaymentTypeID
+        {
+            ACTIVEBUDGET = 5
+        }
+
         public int authorizeOrder(int orderID, Models.ePay ePay, Int32? PaymentTypeID = null)
         {
             if (ePay == null)

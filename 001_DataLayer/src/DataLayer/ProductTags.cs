@@ -12,6 +12,18 @@ namespace DataLayer
 {
     public class ProductTags : BaseClass
     {
+        public enum ProductTagsGroupCreateUpdateResult
+        {
+            ExistingKeys = 2,
+            NoKeys = 3
+        }
+
+        public enum ProductTagCreateUpdateResult
+        {
+            ExistingKeys = 2,
+            NoKeys = 3
+        }
+
         public ProductTags() { }
 
         public List<ProductTagsGroup> GetProductTagsGroups(string languageCode, int? customerID, int? productTagsGroupID, string productIdManual)

@@ -70,7 +70,7 @@ namespace DataLayer
         /// <param name="alertType"></param>
         /// <param name="includeChildCustomers"></param>
         /// <returns></returns>
-        public List<StockAlert> GetStockAlerts(string languageCode, int pageSize, int pageIndex, int? customerID, int? webshopID, int? alertType, bool? includeChildCustomers)
+        public List<StockAlert> GetStockAlerts(string languageCode, int pageSize, int pageIndex, int? customerID, int? webshopID, int? alertType = null, bool? includeChildCustomers = null)
         {
             List < StockAlert > alerts = new List < StockAlert >();
             DataSet ds = new DataSet(); 

@@ -1256,6 +1256,38 @@ namespace DataLayer
             return RoleCode;
         }
 
+        public string importUsers(int defaultCustomerID, int defaultRoleID, int defaultLanguageID, int defaultCurrencyID, int numOfUsers, bool testData, bool onlySendEmails)
+        {
+            string result = string.Empty;
+            SqlConnection conn = OpenConnection();
+            try
+            {
+                SqlCommand cmd = conn.CreateCommand();
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.CommandText = "[dbo].[ImportUsers]";
+                cmd.Parameters.Add(new SqlParameter("DefaultCustomerID", defaultCustomerID));
+                cmd.Parameters.Add(new SqlParameter("DefaultRoleID", defaultRoleID));
+                cmd.Parameters.Add(new SqlParameter("DefaultLanguageID", defaultLanguageID));
+                cmd.Parameters.Add(new SqlParameter("DefaultCurrencyID", defaultCurrencyID));
+                cmd.Parameters.Add(new SqlParameter("NumOfUsers", numOfUsers));
+                cmd.Parameters.Add(new SqlParameter("TestData", testData));
+                cmd.Parameters.Add(new SqlParameter("OnlySendEmails", onlySendEmails));
+
+                object value = cmd.ExecuteScalar();
+                result = (value == null || value == DBNull.Value) ? string.Empty : value.ToString();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+            finally
+            {
+                CloseConnection(conn);
+            }
+
+            return result;
+        }
+
         public int loginUser(string username, string password, int? customerID, string RoleCode, string domain = null)
         {
             int id = 0;

@@ -1363,7 +1363,7 @@ namespace DataLayer
 
 
 
-        public List<ShoppingCartItem> DeleteShoppingCartItems(String languageCode, Models.ShoppingCart cart, Boolean includeVAT, Boolean isSoftDelete)
+        public List<ShoppingCartItem> DeleteShoppingCartItems(String languageCode, Models.ShoppingCart cart, Boolean includeVAT, Boolean isSoftDelete = false)
         {
             List<ShoppingCartItem> shoppingCartItems = new List<ShoppingCartItem>();
             DataSet ds = new DataSet();

@@ -75,7 +75,7 @@ namespace WebService.Controllers
                                     try
                                     {
                                         /* Read Order */
-                                        o = new Orders().getOrder(orderID, languageCode: languageCode, getTracking: false, getDetails: true);
+                                        o = new Orders().getOrder(orderID, languageCode);
 
                                         /* Filter suborder to match with the subordernumber */
                                         o.Suborders.RemoveAll(x => x.SuborderID != subOrderID);
@@ -210,7 +210,7 @@ namespace WebService.Controllers
                     Order o = null;
                     try
                     {
-                        o = new Orders().getOrder(orderID, languageCode: languageCode, getTracking: false, getDetails: true);
+                        o = new Orders().getOrder(orderID, languageCode);
                         o.Suborders.RemoveAll(x => x.SuborderID != subOrderID);
                     }
                     catch (Exception ex)

@@ -13,6 +13,7 @@ namespace WebService.Controllers
         /// <summary>
         /// Body of the mail sent when a payment transaction failed, with the webshop's details and theme
         /// </summary>
+        [NonAction]
         public string TransactionFailedBodyTemplate(string languageCode, int? customerID)
         {
             string Body = string.Empty;
@@ -66,6 +67,7 @@ namespace WebService.Controllers
         /// <summary>
         /// Body of the mail asking the logistics for the shipping price of the requested items
         /// </summary>
+        [NonAction]
         public string SendShippingRequestMail(ShippingPriceRequest shippingPriceRequest, string languageCode)
         {
             if (string.IsNullOrEmpty(languageCode))

@@ -1,4 +1,3 @@
-using DataLayer.Objects;
 using log4net;
 using MimeKit;
 using Models;

@@ -43,7 +43,7 @@ namespace WebService.Controllers
         {
             bool isStateChanged = new DataLayer.Orders().updateOrderIsIsPaymentReceived(orderID, isPaymentReceived);
             if(isStateChanged && isPaymentReceived) {
-                Order order = new DataLayer.Orders().getOrder(orderID);
+                Order order = new DataLayer.Orders().getOrder(orderID, "en");
                 if (order != null && order.OrderItems != null && order.OrderItems.Count > 0) {
                     var orderItemStateID = new DataLayer.OrderItemStates().getOrderItemStateIDByStateCode("USER_PAID");
                     if (orderItemStateID != null) {
@@ -215,7 +215,7 @@ namespace WebService.Controllers
                 if (order.PaymentTypeID == null) ms.AddModelError("order.PaymentTypeID", "The PaymentTypeID field is required.");
             }
 
-            oldOrder = new DataLayer.Orders().getOrder(orderID, includeOrderLogos: true);
+            oldOrder = new DataLayer.Orders().getOrder(orderID, "en");
             AddOrderDeliveredAndDispatchedQuantities(oldOrder);
 
             if (oldOrder != null)

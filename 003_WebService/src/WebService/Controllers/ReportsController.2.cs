@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using DataLayer.Repositories;
 using Models;
 using ExcelDataReader;
 using System.Web.UI;

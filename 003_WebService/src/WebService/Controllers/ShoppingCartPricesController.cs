@@ -15,7 +15,7 @@ using System.Text.RegularExpressions;
 
 namespace WebService.Controllers
 {
-    public class ShoppingCartPricesController : ApiController
+    public partial class ShoppingCartPricesController : ApiController
     {
         private TransportationHandlingCosts thc = null;
         private TransportationHandlingCostPrice thcp = null;

@@ -305,7 +305,7 @@ namespace WebService.Controllers
         /// <returns></returns>
         private DocumentIdNumberPairDTO CheckAndCreateCI(int orderID, dynamic subOrders)
         {
-            Order order = _ordersService.getOrder(orderID);
+            Order order = _ordersService.getOrder(orderID, "en");
             if (order == null)
             {
                 throw new Exception($"Order {orderID} not found");

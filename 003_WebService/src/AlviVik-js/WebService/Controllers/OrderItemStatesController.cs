@@ -1,5 +1,4 @@
 using DataLayer;
-using DataLayer.Classes;
 using log4net;
 using Models;
 using Newtonsoft.Json;

@@ -156,11 +156,11 @@ namespace WebService.Controllers
             {
                 try
                 {
-                    var order = new DataLayer.Orders().getOrder(order_id, language_id, validate_customer: false, validateOrder_customer: false);
+                    var order = new DataLayer.Orders().getOrder(order_id, language_id);
 
                     if (order is null)
                     {
-                        order = new DataLayer.Orders().getOrder(order_id, language_id, validate_customer: false, validateOrder_customer: true);
+                        order = new DataLayer.Orders().getOrder(order_id, language_id);
                         if (order is null || order.OrderStatusID == (int)DataLayer.Orders.eOrderStatus.PROFORMAINVOICE)
                         {
                             throw new Exception("Order not Exist.");
@@ -169,7 +169,7 @@ namespace WebService.Controllers
 
                     if (order.PaymentTypeID == (int)DataLayer.Orders.eOrderPaymentTypeID.ACTIVEBUDGET && order.UserActiveBudgetID is { })
                     {
-                        var ord = new DataLayer.Orders().getOrder(order_id, "en", validate_customer: true);
+                        var ord = new DataLayer.Orders().getOrder(order_id, "en");
                         new DataLayer.UserBudgets().ReduceUserBudget(order_id, ord.OrderCurrentAmountWithVAT.Value);
                     }
                     try

@@ -14,7 +14,7 @@ namespace DataLayer
 
         #region Language
 
-        public List<Language> getLanguages(bool deleted, Nullable<int> customerID, bool isOrderbyname)
+        public List<Language> getLanguages(bool deleted = false, Nullable<int> customerID = null, bool isOrderbyname = false)
         {
             List<Language> languages = new List<Language>();
 

@@ -5,7 +5,6 @@ using System.Web.Http;
 using Models;
 using DataLayer;
 using WebService.Utils;
-using DataLayer.Models;
 using System.Net.Mail;
 using MimeKit;
 using System.Configuration;
