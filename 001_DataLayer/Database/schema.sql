@@ -57,6 +57,12 @@ CREATE TABLE Translations (
   PropertyValue LONGTEXT NULL
 );
 
+CREATE TABLE TranslationProperties (
+  ObjectType VARCHAR(50) NOT NULL,
+  PropertyName VARCHAR(50) NOT NULL,
+  PRIMARY KEY (ObjectType, PropertyName)
+);
+
 CREATE TABLE Currencies (
   CurrencyID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(3) NOT NULL
@@ -143,7 +149,7 @@ CREATE TABLE SupplierPrintPrices (
 CREATE TABLE SupplierProfits (
   SupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
   SupplierID INT NOT NULL,
-  CustomerID INT NULL,
+  CustomerID INT NOT NULL,
   ValidFrom DATETIME NOT NULL,
   ValidTo DATETIME NOT NULL
 );
@@ -157,7 +163,7 @@ CREATE TABLE SupplierProfitRates (
 
 CREATE TABLE EvraFenCommissions (
   EvraFenCommissionID INT AUTO_INCREMENT PRIMARY KEY,
-  CustomerID INT NULL,
+  CustomerID INT NOT NULL,
   ValidFrom DATETIME NOT NULL,
   ValidTo DATETIME NOT NULL
 );

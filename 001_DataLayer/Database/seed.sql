@@ -13,3 +13,7 @@ INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
 
 INSERT IGNORE INTO Currencies (CurrencyID, Code) VALUES
   (1, 'DKK'), (2, 'EUR');
+
+INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
+  ('ProductAdditionalCosts', 'AdditionalCostName'), ('ProductGovernmentalCosts', 'GovernmentalCostName'),
+  ('LogoTypes', 'LogoTypeName'), ('LogoTypes', 'LogoTypeDescription'), ('LogoPositions', 'LogoPositionDescription');

@@ -35,15 +35,18 @@ namespace BackEnd.Tests
             Assert.AreEqual(12.5m, (decimal)read.Json["Price"]);
             Assert.AreEqual("Gift box", (string)read.Json["ProductAdditionalCostOptions"][0]["Name"]);
 
+            int option = (int)read.Json["ProductAdditionalCostOptions"][0]["ProductAdditionalCostOptionID"];
             var updated = Api.Post("api/en/productadditionalcosts/" + id, new
             {
                 Price = 14m, DefaultCurrencyID = 1, DefaultProductAdditionalCostTypeID = 1, DefaultIsOptionalForBuyer = true,
-                Translations = new[] { En("AdditionalCostName", name + " new", 2) }
+                Translations = new[] { En("AdditionalCostName", name + " new", 2) },
+                ProductAdditionalCostOptions = new object[] { new { ProductAdditionalCostOptionID = option, Action = 3 }, new { Price = 3m, Action = 1, Translations = new[] { En("AdditionalCostOptionName", "Wrapping") } } }
             });
             Assert.AreEqual("Additional Cost successfully updated.", (string)updated.Json, updated.Text);
             read = Api.Get("api/en/productadditionalcosts/" + id);
             Assert.AreEqual(14m, (decimal)read.Json["Price"]);
             Assert.AreEqual(name + " new", (string)read.Json["Name"]);
+            Assert.AreEqual("Wrapping", (string)read.Json["ProductAdditionalCostOptions"].Single()["Name"]);
 
             Api.Post("api/en/productadditionalcosts", new { SupplierID = supplier, Price = 1m, Translations = new[] { En("AdditionalCostName", NewName("Cost")) } });
             var page = Api.Get("api/en/ProductAdditionalCostsWithPagination?supplierID=" + supplier + "&pageSize=1&pageIndex=2");
