@@ -11,7 +11,7 @@ bash scripts/stop.sh
 FRESH=1 bash scripts/start.sh || { bash scripts/stop.sh; exit 1; }
 
 CONSOLE=$(ls ~/.nuget/packages/nunit.consolerunner/3.16.3/tools/nunit3-console.exe)
-mono "$CONSOLE" tests/BackEnd.Tests/bin/Debug/net48/BackEnd.Tests.dll --noheader \
+mono "$CONSOLE" tests/BackEnd.Tests/bin/Debug/net48/BackEnd.Tests.dll --noheader --inprocess \
   --result="$ROOT/var/TestResult.xml" --work="$ROOT/var"
 bash scripts/stop.sh
 
