@@ -22,7 +22,10 @@ CREATE TABLE PaymentTypeTranslations (
 );
 
 CREATE TABLE Customers (
-  CustomerID INT AUTO_INCREMENT PRIMARY KEY
+  CustomerID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NULL,
+  CompanyName VARCHAR(255) NULL,
+  ContactEmail VARCHAR(255) NULL
 );
 
 CREATE TABLE Customers_PaymentTypes (
@@ -41,5 +44,191 @@ CREATE TABLE Customers_Languages (
 
 CREATE TABLE Users (
   UserID INT AUTO_INCREMENT PRIMARY KEY,
-  CustomerID INT NULL
+  CustomerID INT NULL,
+  Username VARCHAR(255) NULL
+);
+
+-- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims (issue 13).
+
+CREATE TABLE Suppliers (
+  SupplierID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  ContactName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  MobileNumber VARCHAR(100) NULL,
+  CurrencyID INT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(2) NULL,
+  QualityLevel INT NULL,
+  WebsiteURL VARCHAR(100) NULL,
+  ParentSupplierID INT NULL,
+  CreatedByCustomerID INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Customers_Suppliers (
+  CustomerID INT NOT NULL,
+  SupplierID INT NOT NULL,
+  PRIMARY KEY (CustomerID, SupplierID)
+);
+
+CREATE TABLE Undersuppliers (
+  UndersupplierID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NULL,
+  SupplierID INT NULL,
+  Name VARCHAR(150) NULL,
+  ContactName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  MobileNumber VARCHAR(100) NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(2) NULL,
+  WebsiteURL VARCHAR(100) NULL,
+  QualityLevel INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SupplierReviews (
+  SupplierReviewID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  UserID INT NOT NULL,
+  `Rank` INT NULL,
+  Title VARCHAR(100) NULL,
+  Comment LONGTEXT NULL,
+  ReviewDate DATETIME NOT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE LogisticsVendors (
+  LogisticsVendorID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(100) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  CustomerID INT NULL,
+  HandlingPricePerOrderItem DECIMAL(18,4) NULL,
+  MinimumHandlingPricePerSuborder DECIMAL(18,4) NULL,
+  HandlingCurrencyID INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Warehouses (
+  WarehouseID INT AUTO_INCREMENT PRIMARY KEY,
+  LogisticsVendorID INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(100) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  HandlingPricePerOrderItem DECIMAL(18,4) NULL,
+  MinimumHandlingPricePerSuborder DECIMAL(18,4) NULL,
+  HandlingCurrencyID INT NULL,
+  WarehousePackingCost DECIMAL(18,4) NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE InquiryStatuses (
+  InquiryStatusID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE Inquiries (
+  InquiryID INT AUTO_INCREMENT PRIMARY KEY,
+  InquiryStatusID INT NOT NULL DEFAULT 1,
+  UserID INT NULL,
+  ProductID INT NULL,
+  ProductIdManual VARCHAR(100) NULL,
+  ProductName VARCHAR(255) NULL,
+  CustomerID INT NULL,
+  CompanyName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  ProductDescription LONGTEXT NULL,
+  Quantity INT NULL,
+  Color VARCHAR(255) NULL,
+  Logo VARCHAR(255) NULL,
+  DeliveryDate DATETIME NULL,
+  TargetPrice VARCHAR(100) NULL,
+  Comment LONGTEXT NULL,
+  isImportant BOOLEAN NOT NULL DEFAULT 0,
+  InquiryDate DATETIME NOT NULL,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE InquiryFiles (
+  InquiryFileID INT AUTO_INCREMENT PRIMARY KEY,
+  InquiryID INT NOT NULL,
+  FileName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE ClaimTypes (
+  ClaimTypeID INT AUTO_INCREMENT PRIMARY KEY
+);
+
+CREATE TABLE ClaimTypeTranslations (
+  ClaimTypeID INT NOT NULL,
+  LanguageID INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  PRIMARY KEY (ClaimTypeID, LanguageID)
+);
+
+CREATE TABLE Claims (
+  ClaimID INT AUTO_INCREMENT PRIMARY KEY,
+  SenderID INT NOT NULL,
+  ReceiverID INT NOT NULL,
+  CustomerID INT NULL,
+  SenderType VARCHAR(50) NULL,
+  ReceiverType VARCHAR(50) NULL,
+  SendingTime DATETIME NULL,
+  ImportantForSender BOOLEAN NOT NULL DEFAULT 0,
+  ImportantForReceiver BOOLEAN NOT NULL DEFAULT 0,
+  Drafts BOOLEAN NOT NULL DEFAULT 0,
+  TrashForSender BOOLEAN NOT NULL DEFAULT 0,
+  TrashForReceiver BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  Locked BOOLEAN NOT NULL DEFAULT 0,
+  LockedByAdminID INT NULL,
+  OrderNo VARCHAR(50) NULL,
+  DeliveryDate DATETIME NULL,
+  QuantityOfWholeShipment DOUBLE NULL,
+  QuantityOfDefectGoods DOUBLE NULL,
+  Compensation VARCHAR(50) NULL,
+  Complainment VARCHAR(500) NULL,
+  ApprovarPictureName VARCHAR(100) NULL,
+  RelatedToClaimID INT NULL,
+  Status VARCHAR(50) NOT NULL DEFAULT 'NEW',
+  ClaimTypeID INT NULL,
+  DiscountPercentage DOUBLE NULL,
+  ClaimDescription VARCHAR(500) NULL,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE ClaimFiles (
+  ClaimFileID INT AUTO_INCREMENT PRIMARY KEY,
+  ClaimID INT NOT NULL,
+  FileName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE Currencies (
+  CurrencyID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(10) NOT NULL
+);
+
+CREATE TABLE Products (
+  ProductID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL
 );
