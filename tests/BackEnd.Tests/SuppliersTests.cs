@@ -39,7 +39,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(name, (string)read.Json["Name"]);
             Assert.AreEqual("Aarhus", (string)read.Json["City"]);
 
-            var updated = Api.Put("api/en/suppliers/" + id, new { Name = name, City = "Odense", Country = "DK" });
+            var updated = Api.Post("api/en/suppliers/" + id, new { Name = name, City = "Odense", Country = "DK" });
             Assert.AreEqual("true", updated.Text, updated.Text);
             Assert.AreEqual("Odense", (string)Api.Get("api/en/suppliers/" + id).Json["City"]);
 
@@ -51,7 +51,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("true", Api.Delete("api/en/suppliers/" + id).Text);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/suppliers/" + id).Status);
             Assert.AreEqual("false", Api.Delete("api/en/suppliers/" + id).Text);
-            Assert.AreEqual("false", Api.Put("api/en/suppliers/" + id, new { Name = name }).Text);
+            Assert.AreEqual("false", Api.Post("api/en/suppliers/" + id, new { Name = name }).Text);
         }
 
         [Test]
@@ -139,7 +139,7 @@ namespace BackEnd.Tests
 
             Assert.AreEqual("Kolding", (string)Api.Get("api/en/undersuppliers/" + id).Json["City"]);
 
-            var updated = Api.Put("api/en/undersuppliers/" + id, new { Name = "Under A2", CustomerID = customerID, SupplierID = supplierID, QualityLevel = 4 });
+            var updated = Api.Post("api/en/undersuppliers/" + id, new { Name = "Under A2", CustomerID = customerID, SupplierID = supplierID, QualityLevel = 4 });
             Assert.AreEqual("true", updated.Text, updated.Text);
             Assert.AreEqual(4, (int)Api.Get("api/en/undersuppliers/" + id).Json["QualityLevel"]);
 
@@ -318,7 +318,10 @@ namespace BackEnd.Tests
             Assert.AreEqual(id, (int)Api.Get(folder("trash")).Json["ItemsCollection"].Single()["ClaimID"]);
             Assert.AreEqual(0, (int)Api.Get(folder("send")).Json["TotalItemsCount"]);
 
-            Assert.AreEqual("true", Api.Put("api/en/claims", new { ClaimID = id, TrashForSender = false, Status = "resolved" }).Text);
+            Assert.AreEqual("true", Api.Put("api/en/claims", new { ClaimID = id, TrashForSender = false, Drafts = true }).Text);
+            Assert.AreEqual(id, (int)Api.Get(folder("drafts")).Json["ItemsCollection"].Single()["ClaimID"]);
+
+            Assert.AreEqual("true", Api.Put("api/en/claims", new { ClaimID = id, Drafts = false, Status = "resolved" }).Text);
             Assert.AreEqual("RESOLVED", (string)Api.Get("api/en/claims?claim_id=" + id).Json.Single()["Status"]);
 
             var twoFolders = Api.Put("api/en/claims", new { ClaimID = id, Drafts = true, TrashForReceiver = true });
