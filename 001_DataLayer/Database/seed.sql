@@ -10,3 +10,62 @@ INSERT INTO PaymentTypes (PaymentTypeID, Code) VALUES
 INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
   (1, 1, 'Credit card'), (2, 1, 'PayPal'), (3, 1, 'Invoice'),
   (1, 2, 'Betalingskort'), (2, 2, 'PayPal'), (3, 2, 'Faktura');
+
+-- Reference data and site content (issue 6).
+
+INSERT INTO Currencies (CurrencyID, Name, Code, Symbol, Position, ParentCurrencyID, IsDefault) VALUES
+  (1, 'Danish krone', 'DKK', 'kr', 1, NULL, 1),
+  (2, 'Euro', 'EUR', '€', 2, NULL, 0),
+  (3, 'US dollar', 'USD', '$', 3, NULL, 0),
+  (4, 'Swedish krona', 'SEK', 'kr', 4, NULL, 0),
+  (5, 'Pound sterling', 'GBP', '£', 5, 2, 0);
+
+INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, CurrencyID, isVATNumberMandatory, isCountry, isTransportationOriginCountry, PostalRegex, PostalCodeFormat, VaildPostalcode) VALUES
+  (1, 'Denmark', 'DK', 'DNK', 1, 1, 1, 1, '^[0-9]{4}$', 'NNNN', '2100'),
+  (2, 'Germany', 'DE', 'DEU', 2, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '10115'),
+  (3, 'Sweden', 'SE', 'SWE', 4, 1, 1, 0, '^[0-9]{3} ?[0-9]{2}$', 'NNN NN', '114 55'),
+  (4, 'United Kingdom', 'GB', 'GBR', 5, 0, 1, 0, '^[A-Z]{1,2}[0-9][A-Z0-9]? ?[0-9][A-Z]{2}$', 'A9 9AA', 'SW1A 1AA'),
+  (5, 'United States', 'US', 'USA', 3, 0, 1, 0, '^[0-9]{5}(-[0-9]{4})?$', 'NNNNN', '10001'),
+  (6, 'France', 'FR', 'FRA', 2, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '75001'),
+  (7, 'Norway', 'NO', 'NOR', NULL, 0, 1, 0, '^[0-9]{4}$', 'NNNN', '0150'),
+  (8, 'Poland', 'PL', 'POL', NULL, 1, 1, 0, NULL, NULL, NULL),
+  (9, 'China', 'CN', 'CHN', NULL, 0, 1, 1, NULL, NULL, NULL),
+  (10, 'China transport', 'X1', 'XX1', NULL, 0, 0, 1, NULL, NULL, NULL),
+  (11, 'Switzerland transport', 'X2', 'XX2', NULL, 0, 0, 1, NULL, NULL, NULL);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1, 'Countries', 'CountryName', 'Denmark'), (2, 1, 'Countries', 'CountryName', 'Danmark'),
+  (1, 2, 'Countries', 'CountryName', 'Germany'), (2, 2, 'Countries', 'CountryName', 'Tyskland'),
+  (1, 3, 'Countries', 'CountryName', 'Sweden'), (2, 3, 'Countries', 'CountryName', 'Sverige'),
+  (1, 1, 'Currencies', 'CurrencyName', 'Danish krone'), (2, 1, 'Currencies', 'CurrencyName', 'Danske kroner'),
+  (1, 2, 'Currencies', 'CurrencyName', 'Euro'), (2, 2, 'Currencies', 'CurrencyName', 'Euro'),
+  (1, 1, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Setup cost'),
+  (2, 1, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Opstartsomkostning'),
+  (1, 2, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Handling'),
+  (2, 2, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Håndtering'),
+  (1, 3, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Freight per kg'),
+  (2, 3, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Fragt pr. kg');
+
+INSERT INTO VATRates (CountryAlpha2Code, Percentage, ValidFrom, ValidTo) VALUES
+  ('DK', 25, '2000-01-01', '9999-12-31'),
+  ('DE', 16, '2000-01-01', '2007-01-01'),
+  ('DE', 19, '2007-01-01', '9999-12-31'),
+  ('SE', 25, '2000-01-01', '9999-12-31');
+
+INSERT INTO CurrencyExchangeRateLists (CurrencyExchangeRateListID, CustomerID, ValidFrom, ValidTo) VALUES
+  (1, 1, '2020-01-01', '2024-01-01'),
+  (2, 1, '2024-01-01', '9999-12-31');
+
+INSERT INTO CurrencyExchangeRates (CurrencyExchangeRateListID, CurrencyID, ExchangeRate) VALUES
+  (1, 1, 1), (1, 2, 7.4500), (1, 3, 6.5000),
+  (2, 1, 1), (2, 2, 7.4600), (2, 3, 6.9000), (2, 4, 0.6500);
+
+INSERT INTO Themes (ThemeID, Name, Main, Lable, Alert, ButtonHover) VALUES
+  (1, 'Blue', '#1f4e8c', '#ffffff', '#d9534f', '#163a69'),
+  (2, 'Green', '#2e7d32', '#ffffff', '#d9534f', '#1b5e20');
+
+INSERT INTO SocialMedias (SocialMediaID, Name, ShortCode, isDeleted) VALUES
+  (1, 'Facebook', 'fb', 0), (2, 'LinkedIn', 'in', 0), (3, 'Instagram', 'ig', 0), (4, 'Google+', 'gp', 1);
+
+INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES
+  (1, 'setup'), (2, 'handling'), (3, 'kg');
