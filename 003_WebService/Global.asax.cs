@@ -10,6 +10,7 @@ namespace WebService
             GlobalConfiguration.Configure(config =>
             {
                 config.MapHttpAttributeRoutes();
+                config.Filters.Add(new Filters.ObjectChangeHistoryAttribute());
 
                 config.Routes.MapHttpRoute(
                     name: "DefaultApi",

@@ -40,7 +40,7 @@ namespace DataLayer
                 Params.Add(new SqlParameter("@MethodType", och.MethodCalled));
 
             if (och.UserID.HasValue)
-                Params.Add(new SqlParameter("@UserID ", och.UserID));
+                Params.Add(new SqlParameter("@UserID", och.UserID));
 
             Params.Add(new SqlParameter("@PageSize", pagesize));
             Params.Add(new SqlParameter("@PageIndex", pageindex));

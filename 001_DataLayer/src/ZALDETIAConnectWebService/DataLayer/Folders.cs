@@ -221,7 +221,7 @@ namespace DataLayer
                     folderProductsTableParameter.SqlDbType = SqlDbType.Structured;
                 }
 
-                SqlParameter returnValue = cmd.Parameters.Add(new SqlParameter("FolderID ", SqlDbType.Int));
+                SqlParameter returnValue = cmd.Parameters.Add(new SqlParameter("FolderID", SqlDbType.Int));
                 returnValue.Direction = ParameterDirection.Output;
 
                 cmd.ExecuteNonQuery();
