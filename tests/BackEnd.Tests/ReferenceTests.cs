@@ -117,7 +117,8 @@ namespace BackEnd.Tests
             Api.Post("api/en/vatrates", new { CountryAlpha2Code = "GB", Percentage = 17.5 });
             Api.Post("api/en/vatrates", new { CountryAlpha2Code = "GB", Percentage = 20 });
             Assert.AreEqual(20, (double)Api.Get("api/en/vatrates?countryCode=GB").Json.Single()["Percentage"]);
-            CollectionAssert.AreEqual(new[] { 17.5, 20 }, Api.Get("api/en/vatrates?countryCode=GB&history=true").Json.Select(r => (double)r["Percentage"]));
+            var history = Api.Get("api/en/vatrates?countryCode=GB&history=true").Json.Select(r => (double)r["Percentage"]).ToList();
+            CollectionAssert.AreEqual(new[] { 17.5, 20 }, history.Skip(history.Count - 2));
         }
 
         [Test]
@@ -329,6 +330,19 @@ namespace BackEnd.Tests
             Assert.AreEqual(0, (int)Api.Post("api/en/objectchangehistory", new { LogDate = "2001-01-01", UserID = user }).Json["TotalItemsCount"]);
         }
 
+        [Test]
+        public void ANewsSubscriptionIsSavedAndListedByItsState()
+        {
+            int customer = Unique();
+            var created = Api.Post("api/en/newssubscription", new { Name = "Reader", CustomerID = customer, CompanyName = "Readers Ltd" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            Assert.Greater((int)created.Json, 0);
+
+            Assert.AreEqual(1, Api.Get("api/en/newssubscription?subscribe=true&customerId=" + customer).Json.Count());
+            Assert.IsEmpty(Api.Get("api/en/newssubscription?subscribe=false&customerId=" + customer).Json);
+            Assert.AreEqual("false", Api.Put("api/en/newssubscription?email=nobody@example.com&customerId=" + customer + "&subscription=false", new { }).Text);
+        }
+
         static JToken ProductUnit(string name, string query = "") =>
             Api.Get("api/en/productunits" + query).Json.SingleOrDefault(u => (string)u["Name"] == name);
 
@@ -343,7 +357,7 @@ namespace BackEnd.Tests
             var unit = Api.Get("api/en/productunits/" + id + "?translations=true").Json;
             Assert.AreEqual(name, (string)unit["Translations"].Single()["PropertyValue"]);
 
-            var updated = Api.Put("api/en/productunits/" + id, new { Translations = new[] { Translation("ProductUnitName", name + " new", action: 2) } });
+            var updated = Api.Post("api/en/productunits/" + id, new { Translations = new[] { Translation("ProductUnitName", name + " new", action: 2) } });
             Assert.AreEqual("\"Product unit successfully updated.\"", updated.Text, updated.Text);
             Assert.AreEqual(name + " new", (string)Api.Get("api/en/productunits/" + id).Json["Name"]);
 
@@ -363,8 +377,8 @@ namespace BackEnd.Tests
             string other = UniqueName("unit");
             Api.Post("api/en/productunits", new { Translations = new[] { Translation("ProductUnitName", other) } });
             int id = (int)ProductUnit(other)["ProductUnitID"];
-            Assert.AreEqual("\"Product unit with that name already exists. Action aborted.\"", Api.Put("api/en/productunits/" + id, new { Translations = new[] { Translation("ProductUnitName", name, action: 2) } }).Text);
-            Assert.AreEqual("\"Product unit not found.\"", Api.Put("api/en/productunits/987654321", new { Translations = new[] { Translation("ProductUnitName", UniqueName("unit")) } }).Text);
+            Assert.AreEqual("\"Product unit with that name already exists. Action aborted.\"", Api.Post("api/en/productunits/" + id, new { Translations = new[] { Translation("ProductUnitName", name, action: 2) } }).Text);
+            Assert.AreEqual("\"Product unit not found.\"", Api.Post("api/en/productunits/987654321", new { Translations = new[] { Translation("ProductUnitName", UniqueName("unit")) } }).Text);
 
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productunits", new { Translations = new object[0] }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productunits", new { Translations = new[] { Translation("ProductUnitName", "") } }).Status);

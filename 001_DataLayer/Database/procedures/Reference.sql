@@ -152,7 +152,7 @@ BEGIN
   LEFT JOIN Translations t ON t.ObjectType = 'Countries' AND t.ObjectID = co.CountryID AND t.LanguageID = l.LanguageID AND t.PropertyName = 'CountryName'
   WHERE (CountryAlpha2Code IS NULL OR v.CountryAlpha2Code = CountryAlpha2Code)
     AND (IFNULL(History, 0) = 1 OR (IFNULL(Date, NOW()) >= v.ValidFrom AND IFNULL(Date, NOW()) < v.ValidTo))
-  ORDER BY v.CountryAlpha2Code, v.ValidFrom;
+  ORDER BY v.CountryAlpha2Code, v.ValidFrom, v.VATRateID;
 END //
 
 CREATE PROCEDURE CreateVATRate(IN CountryAlpha2Code VARCHAR(2), IN Percentage DOUBLE, OUT VATRateID INT, OUT RETURN_VALUE INT)
