@@ -115,8 +115,7 @@ CREATE TABLE Translations (
   ObjectID INT NOT NULL,
   ObjectType VARCHAR(50) NOT NULL,
   PropertyName VARCHAR(50) NOT NULL,
-  PropertyValue LONGTEXT NULL,
-  UNIQUE KEY (ObjectType, ObjectID, LanguageID, PropertyName)
+  PropertyValue LONGTEXT NULL
 );
 
 CREATE TABLE Themes (

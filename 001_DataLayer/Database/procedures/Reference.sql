@@ -165,19 +165,17 @@ END //
 
 CREATE PROCEDURE SaveObjectTranslations(IN ObjectType VARCHAR(50), IN ObjectID INT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
-  DELETE t FROM Translations t
-  JOIN JSON_TABLE(TranslationsTableParameter, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
-       PropertyName VARCHAR(50) PATH '$.PropertyName', Action VARCHAR(20) PATH '$.Action')) j
-  LEFT JOIN Languages l ON l.Code = j.LanguageCode
-  WHERE j.Action = 'delete' AND t.ObjectType = ObjectType AND t.ObjectID = ObjectID
-    AND t.LanguageID = IFNULL(j.LanguageID, l.LanguageID) AND t.PropertyName = j.PropertyName;
-  INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
-  SELECT IFNULL(j.LanguageID, l.LanguageID), ObjectID, ObjectType, j.PropertyName, j.PropertyValue
+  DROP TEMPORARY TABLE IF EXISTS NewTranslations;
+  CREATE TEMPORARY TABLE NewTranslations AS
+  SELECT IFNULL(j.LanguageID, l.LanguageID) AS LanguageID, j.PropertyName, j.PropertyValue, IFNULL(j.Action, '') AS Action
   FROM JSON_TABLE(TranslationsTableParameter, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
        PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue', Action VARCHAR(20) PATH '$.Action')) j
-  LEFT JOIN Languages l ON l.Code = j.LanguageCode
-  WHERE IFNULL(j.Action, '') <> 'delete'
-  ON DUPLICATE KEY UPDATE PropertyValue = VALUES(PropertyValue);
+  LEFT JOIN Languages l ON l.Code = j.LanguageCode;
+  DELETE t FROM Translations t JOIN NewTranslations n ON n.LanguageID = t.LanguageID AND n.PropertyName = t.PropertyName
+  WHERE t.ObjectType = ObjectType AND t.ObjectID = ObjectID;
+  INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
+  SELECT n.LanguageID, ObjectID, ObjectType, n.PropertyName, n.PropertyValue FROM NewTranslations n WHERE n.Action <> 'delete';
+  DROP TEMPORARY TABLE NewTranslations;
 END //
 
 CREATE PROCEDURE GetDefaultTranslations(IN ObjectType VARCHAR(50), OUT RETURN_VALUE INT)
