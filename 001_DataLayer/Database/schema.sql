@@ -123,6 +123,12 @@ CREATE TABLE Translations (
   PropertyValue LONGTEXT NULL
 );
 
+CREATE TABLE TranslationProperties (
+  ObjectType VARCHAR(50) NOT NULL,
+  PropertyName VARCHAR(50) NOT NULL,
+  PRIMARY KEY (ObjectType, PropertyName)
+);
+
 CREATE TABLE Products (
   ProductID INT AUTO_INCREMENT PRIMARY KEY,
   ProductIdManual VARCHAR(50) NULL,

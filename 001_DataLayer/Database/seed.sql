@@ -13,3 +13,6 @@ INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
 
 INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
+
+INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
+  ('Categories', 'CategoryName');

@@ -58,8 +58,6 @@ END //
 -- the web shops holding the listed categories, then the categories' translations
 CREATE PROCEDURE SelectCategoriesWebshopsAndTranslations(IN LanguageCode VARCHAR(10), OUT RETURN_VALUE INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpCategoryIDs;
-  CREATE TEMPORARY TABLE tmpCategoryIDs AS SELECT t.CategoryID FROM tmpCategories t;
   SELECT w.CategoryID, w.CustomerID, cu.Name, CategoryTranslatedName(w.ParentID, LanguageCode) AS ParentCategoryName
   FROM Customers_Categories w
   JOIN tmpCategories t ON t.CategoryID = w.CategoryID
@@ -68,7 +66,7 @@ BEGIN
   SELECT tr.TranslationID, tr.LanguageID, l.Code AS LanguageCode, tr.ObjectID, tr.ObjectType, tr.PropertyName, tr.PropertyValue
   FROM Translations tr
   JOIN Languages l ON l.LanguageID = tr.LanguageID
-  JOIN tmpCategoryIDs t ON t.CategoryID = tr.ObjectID
+  JOIN tmpCategories t ON t.CategoryID = tr.ObjectID
   WHERE tr.ObjectType = 'Categories'
   ORDER BY tr.ObjectID, tr.LanguageID, tr.PropertyName;
   SET RETURN_VALUE = 0;
