@@ -91,3 +91,9 @@ INSERT INTO SocialMedias (SocialMediaID, Name, ShortCode, isDeleted) VALUES
 
 INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES
   (1, 'setup'), (2, 'handling'), (3, 'kg');
+
+INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
+  (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
+
+INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
+  ('Categories', 'CategoryName');
