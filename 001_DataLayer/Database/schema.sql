@@ -27,7 +27,8 @@ CREATE TABLE Customers (
   Country VARCHAR(10) NULL,
   CompanyName VARCHAR(255) NULL,
   ContactEmail VARCHAR(255) NULL,
-  ParentCustomerID INT NULL
+  ParentCustomerID INT NULL,
+  ImageName VARCHAR(255) NULL
 );
 
 CREATE TABLE Customers_PaymentTypes (
@@ -47,7 +48,10 @@ CREATE TABLE Customers_Languages (
 CREATE TABLE Users (
   UserID INT AUTO_INCREMENT PRIMARY KEY,
   CustomerID INT NULL,
-  Username VARCHAR(255) NULL
+  Username VARCHAR(255) NULL,
+  Name VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  ImageName VARCHAR(255) NULL
 );
 
 -- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims (issue 13).
@@ -648,4 +652,34 @@ CREATE TABLE Products_ProductTags (
   ProductID INT NOT NULL,
   ProductTagID INT NOT NULL,
   PRIMARY KEY (ProductID, ProductTagID)
+);
+
+-- E-mails: the message centre and the log of auto-generated mails (issue 17).
+
+CREATE TABLE EmailTypes (
+  EmailTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE Emails (
+  EmailID INT AUTO_INCREMENT PRIMARY KEY,
+  SenderID INT NOT NULL DEFAULT 0,
+  ReceiverID INT NOT NULL DEFAULT 0,
+  CustomerID INT NULL,
+  EmailTypeID INT NOT NULL,
+  Subject VARCHAR(255) NULL,
+  Body LONGTEXT NULL,
+  SendingTime DATETIME NULL,
+  SenderType VARCHAR(50) NULL,
+  ReceiverType VARCHAR(50) NULL,
+  RelatedToEmailID INT NULL,
+  OriginalEmailID INT NULL,
+  Status VARCHAR(50) NOT NULL DEFAULT 'NEW',
+  isImportant BOOLEAN NOT NULL DEFAULT 0,
+  isDraft BOOLEAN NOT NULL DEFAULT 0,
+  isTrash BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadByUser BOOLEAN NOT NULL DEFAULT 1
 );

@@ -97,3 +97,30 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('Categories', 'CategoryName');
+
+-- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
+-- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES
+  (1701, 'Mail shop A', 'a@mailshop.example', 'a.png', NULL), (1703, 'Mail shop B', 'b@mailshop.example', NULL, NULL),
+  (1704, 'Mail shop C', 'c@mailshop.example', NULL, NULL), (1705, 'Mail shop D', 'd@mailshop.example', NULL, NULL),
+  (1706, 'Mail shop D child', 'dc@mailshop.example', NULL, 1705);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email, ImageName) VALUES
+  (1701, 1701, 'ulla@mailshop.example', 'Ulla User', 'ulla@mailshop.example', 'ulla.png'),
+  (1703, 1703, 'bo@mailshop.example', 'Bo User', 'bo@mailshop.example', NULL),
+  (1704, 1704, 'cai@mailshop.example', 'Cai User', 'cai@mailshop.example', NULL);
+
+INSERT INTO EmailTypes (EmailTypeID, Code) VALUES (1, 'Message');
+
+INSERT INTO Emails (EmailID, SenderID, ReceiverID, CustomerID, EmailTypeID, Subject, Body, SendingTime, SenderType, ReceiverType,
+  RelatedToEmailID, OriginalEmailID, isDraft, isUnreadWebshop, isUnreadLink) VALUES
+  (1701, 1701, 1701, 1701, 1, 'Mugs in blue?', 'Can the mugs be blue?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1702, 1701, 1701, 1701, 1, 'Re: Mugs in blue?', 'Yes, they can.', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', 1701, 1701, 0, 0, 1),
+  (1703, 1701, 1701, 1701, 1, 'Pens', 'Not sent yet', '2026-01-07 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 1, 1, 1),
+  (1711, 1703, 1703, 1703, 1, 'Delivery date', 'When do the bags come?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1712, 1703, 1703, 1703, 1, 'Invoice copy', 'Please send a copy.', '2026-01-06 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1721, 1704, 1704, 1704, 1, 'First', 'One', '2026-01-05 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1722, 1704, 1704, 1704, 1, 'Second', 'Two', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1723, 1704, 1704, 1704, 1, 'Third', 'Three', '2026-01-07 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1731, 0, 1705, 1705, 1, 'To the parent shop', 'P', '2026-01-05 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0),
+  (1732, 0, 1706, 1706, 1, 'To the child shop', 'C', '2026-01-06 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0);
