@@ -24,7 +24,7 @@ namespace WebService.Utils
             //This is to prevent from error - Hosting environment not initialized
             try
             {
-                path = HttpContext.Current.Server.MapPath("~") + @"Utils\TextResource_" + languageCode.ToUpper() + ".xml";
+                path = HttpContext.Current.Server.MapPath("~") + @"Utils/TextResource_" + languageCode.ToUpper() + ".xml";
             }
             catch
             {
