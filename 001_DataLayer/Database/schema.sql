@@ -28,7 +28,13 @@ CREATE TABLE Customers (
   CompanyName VARCHAR(255) NULL,
   ContactEmail VARCHAR(255) NULL,
   ParentCustomerID INT NULL,
-  ImageName VARCHAR(255) NULL
+  ImageName VARCHAR(255) NULL,
+  ContactNumber VARCHAR(50) NULL,
+  SupportEmail VARCHAR(255) NULL,
+  Website VARCHAR(255) NULL,
+  DomainName VARCHAR(255) NULL,
+  isSocialMediaSharingEnabled BOOLEAN NOT NULL DEFAULT 1,
+  ChangeDeliveryDateText BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE Customers_PaymentTypes (
@@ -251,6 +257,8 @@ CREATE TABLE Products (
   DeliveryWeeksFrom INT NULL,
   DeliveryWeeksTo INT NULL,
   MinimumOrder INT NULL,
+  MinimumProductionOrder INT NOT NULL DEFAULT 1,
+  ProductUnitID INT NOT NULL DEFAULT 0,
   StockBalance INT NULL,
   isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
   isMarketingProduct BOOLEAN NOT NULL DEFAULT 0
@@ -682,4 +690,48 @@ CREATE TABLE Emails (
   isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
   isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
   isUnreadByUser BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE Orders (
+  OrderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderIdManual VARCHAR(50) NULL,
+  CustomerID INT NOT NULL,
+  UserID INT NULL,
+  LanguageCode VARCHAR(10) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderItems (
+  OrderItemID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderID INT NULL,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NOT NULL,
+  Quantity INT NOT NULL,
+  ProductColorID INT NULL,
+  isExpressOrder BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  ShippingCompany VARCHAR(100) NULL,
+  TrackingNumber VARCHAR(100) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductionLines (
+  ProductionLineID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  ProductionDate DATETIME NOT NULL,
+  DeliveryDate DATETIME NOT NULL
+);
+
+CREATE TABLE CustomerThemes (
+  ThemeID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  Main VARCHAR(50) NULL
+);
+
+CREATE TABLE Customers_SocialMedias (
+  CustomerID INT NOT NULL,
+  SocialMediaID INT NOT NULL,
+  PRIMARY KEY (CustomerID, SocialMediaID)
 );

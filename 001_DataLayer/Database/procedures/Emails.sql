@@ -151,4 +151,76 @@ BEGIN
   SET RETURN_VALUE = ROW_COUNT() > 0;
 END //
 
+-- Auto-generated mails: the order, its customer and its items the order and dispatch mails are written from.
+
+CREATE VIEW OrderedEmailItems AS
+  SELECT oi.OrderItemID, oi.OrderID, oi.SuborderID, o.OrderIdManual, oi.ProductID, p.ProductBatchID, oi.ProductColorID, p.ProductIdManual,
+    p.SupplierID, p.ImageName AS ProductImageName, oi.isSampleWithLogo, oi.isSampleWithoutLogo, oi.Quantity AS OrderedQuantity,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
+    p.MinimumProductionOrder, oi.TrackingNumber, oi.ShippingCompany, oi.isExpressOrder
+  FROM OrderItems oi
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN Products p ON p.ProductID = oi.ProductID
+  WHERE oi.isDeleted = 0 //
+
+CREATE PROCEDURE GetOrderedEmailContent(IN OrderID INT, IN LanguageCode VARCHAR(10), IN SuborderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT o.OrderID, o.OrderIdManual, o.CustomerID, o.UserID, u.Name AS UserName, c.ImageName AS CustomerImageName, c.ContactEmail AS CustomerEmail,
+    c.ContactNumber AS CustomerContactNumber, c.Website AS CustomerWebsite, c.DomainName, c.isSocialMediaSharingEnabled,
+    (SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = o.CustomerID ORDER BY t.ThemeID LIMIT 1) AS CustomerThemeColor
+  FROM Orders o
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  WHERE o.OrderID = OrderID;
+
+  SELECT i.*, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription
+  FROM OrderedEmailItems i
+  LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = i.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = l.LanguageID
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = i.ProductID AND pd.PropertyName = 'ProductDescription' AND pd.LanguageID = l.LanguageID
+  WHERE i.OrderID = OrderID
+  ORDER BY i.OrderItemID;
+
+  SELECT i.*, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription
+  FROM OrderedEmailItems i
+  LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = i.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = l.LanguageID
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = i.ProductID AND pd.PropertyName = 'ProductDescription' AND pd.LanguageID = l.LanguageID
+  WHERE i.OrderID = OrderID AND i.SuborderID = SuborderID
+  ORDER BY i.OrderItemID;
+END //
+
+CREATE PROCEDURE GetSocialMedia(IN OrderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT sm.SocialMediaID, sm.Name AS SocialMedia, sm.ShortCode
+  FROM Orders o
+  JOIN Customers_SocialMedias csm ON csm.CustomerID = o.CustomerID
+  JOIN SocialMedias sm ON sm.SocialMediaID = csm.SocialMediaID AND sm.isDeleted = 0
+  WHERE o.OrderID = OrderID
+  ORDER BY sm.SocialMediaID;
+END //
+
+CREATE PROCEDURE GetOrderItemsForMPQNotification(IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, o.CustomerID, o.LanguageCode, oi.ProductID, p.ProductBatchID, oi.ProductColorID,
+    p.ProductIdManual, p.SupplierID, p.ImageName AS ProductImageName, p.MinimumProductionOrder, pn.PropertyValue AS ProductName,
+    pd.PropertyValue AS ProductDescription, un.PropertyValue AS ProductUnitName, pl.ProductionDate, pl.DeliveryDate,
+    CAST((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0) AS SIGNED) AS TotalOrderedQuantity,
+    u.Name AS UserName, u.Email AS UserEmail, c.ImageName AS CustomerImageName, c.ContactEmail AS CustomerEmail, c.ContactNumber AS CustomerPhone,
+    c.SupportEmail AS CustomerSupportEmail, c.Website AS CustomerWebsite, c.DomainName, c.isSocialMediaSharingEnabled, c.ChangeDeliveryDateText
+  FROM OrderItems mpq
+  JOIN OrderItems oi ON oi.ProductionLineID = mpq.ProductionLineID AND oi.isDeleted = 0
+  JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Languages l ON l.Code = o.LanguageCode
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = l.LanguageID
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = oi.ProductID AND pd.PropertyName = 'ProductDescription' AND pd.LanguageID = l.LanguageID
+  LEFT JOIN Translations un ON un.ObjectType = 'ProductUnits' AND un.ObjectID = p.ProductUnitID AND un.LanguageID = l.LanguageID
+  WHERE mpq.OrderItemID = OrderItemID
+  ORDER BY oi.OrderID, oi.OrderItemID;
+END //
+
 DELIMITER ;
