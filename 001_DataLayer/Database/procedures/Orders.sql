@@ -1,0 +1,272 @@
+-- Procedures of the orders: orders, suborders, order items, their notes, files, notifications and payments.
+DELIMITER //
+
+CREATE PROCEDURE GetOrders(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN SupplierID INT, IN CustomerID INT, IN UserID INT,
+  IN OrderIdManual VARCHAR(50), IN OrderItemStateID INT, IN OrderItemStateOptionID INT, IN OrderItemStateOptionMessage VARCHAR(255),
+  IN OrderItemStateOptionDate VARCHAR(20), IN UserName VARCHAR(255), IN OrderRecipient VARCHAR(255), IN ProductIdManual VARCHAR(50),
+  IN DeliveryDate DATETIME, IN PaymentTypeID INT, IN ProductionLineID INT, IN OrderPlacedFromDate DATETIME, IN OrderPlacedToDate DATETIME,
+  IN DocumentNumber VARCHAR(50), IN IsOrdersSearch BOOLEAN, IN UserSupplierID INT, IN UserUndersupplierID INT, IN UndersupplierID INT,
+  IN DistributorUserID INT, IN TrackingNumber VARCHAR(100), IN Carrier VARCHAR(100), IN LoggedInCustomerID INT, IN InvoiceCountryCode VARCHAR(10),
+  IN DeliveryCountryCode VARCHAR(10), IN Ongoing BOOLEAN, IN History BOOLEAN, IN SampleOrders BOOLEAN, IN UnfinishedOrders BOOLEAN,
+  IN FinishedOrders BOOLEAN, IN OnlyUnauthorisedOrders BOOLEAN, IN OnlyISPs BOOLEAN, IN OnlySampleOrders BOOLEAN, IN OnlyDeletedOrders BOOLEAN,
+  IN OnlyExpressOrders BOOLEAN, IN OnlyOrdersWithoutTransportation BOOLEAN, IN OnlyInternalOrders BOOLEAN, IN IncludChildShopOrders BOOLEAN,
+  IN IncludeBatchProductionLines BOOLEAN, IN ProductName VARCHAR(255), IN StatesCriteriaTableParameter LONGTEXT, IN OrderID INT, IN OrderItemID INT,
+  IN UnauthorizedOrders BOOLEAN, IN IsHistory BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE total INT;
+  DECLARE skipped INT;
+  SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrders;
+  CREATE TEMPORARY TABLE SelectedOrders (OrderID INT PRIMARY KEY);
+  INSERT INTO SelectedOrders
+  SELECT o.OrderID FROM Orders o
+  WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
+    AND (OrderID IS NULL OR o.OrderID = OrderID)
+    AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
+    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (UserID IS NULL OR o.UserID = UserID)
+    AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
+    AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
+    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
+    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
+  ORDER BY o.OrderID DESC
+  LIMIT skipped, PageSize;
+  SELECT COUNT(*) INTO total FROM Orders o
+  WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
+    AND (OrderID IS NULL OR o.OrderID = OrderID)
+    AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
+    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (UserID IS NULL OR o.UserID = UserID)
+    AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
+    AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
+    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
+    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate);
+
+  SELECT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.OrderStatusID, os.Code AS OrderStatusCode, o.OrderStatusDate,
+    o.PaymentAuthorizationStatusID, pas.Code AS PaymentAuthorizationStatusCode, pas.Name AS PaymentAuthorizationStatusName,
+    o.CustomerID, c.Name AS CustomerName, c.CompanyName AS CustomerCompanyName, c.Address AS CustomerAddress, c.City AS CustomerCity,
+    c.ZipCode AS CustomerPostalCode, c.Country AS CustomerCountry, c.ImageName AS CustomerImageName, c.ContactNumber AS CustomerContactNumber,
+    c.ContactEmail AS CustomerContactEmail, c.DomainName AS CustomerDomainName, cc.Name AS CustomerCountryName, c.VAT AS CustomerVAT,
+    c.BankName AS CustomerBankName, c.AccountNumber AS CustomerAccountNumber, c.IbanNumber AS CustomerIbanNumber, c.SwiftNumber AS CustomerSwiftNumber,
+    c.OrderConfirmationOnlyForISPs, c.SupplierID AS CustomerSupplierID, c.isSocialMediaSharingEnabled, c.ContactPerson AS CustomerContactPerson,
+    c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail, c.SalesLinkEmail AS CustomerSalesLinkEmail, c.Website AS CustomerWebsite,
+    NULL AS CustomerTheme,
+    o.UserID, u.Name AS UserName, u.Email AS UserEmail, u.PhoneNumber AS UserPhoneNumber, u.DiscountPercentage AS UserDiscountPercentage,
+    u.EmailForInvoices, o.UserCompanyName AS CompanyName, o.Purchaseorderno, c.Name AS ShopDetailsName, o.UserDepartment,
+    o.InvoiceRecipient, o.InvoiceAddress, o.InvoiceAddress2, o.InvoiceAddress3, o.InvoiceCity, o.InvoicePostalCode, o.InvoiceCountry,
+    ic.Name AS InvoiceCountryName, o.InvoicePhoneNumber, o.UserCompanyName, o.PhoneNumber, o.Email, o.InvoiceRecipientEmail,
+    o.DeliveryRecipient, o.DeliveryAddress, o.DeliveryAddress2, o.DeliveryAddress3, o.DeliveryCity, o.DeliveryPostalCode, o.DeliveryCountry,
+    dc.Name AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
+    o.VAT, o.EANNumber, o.Comment, o.PackingType,
+    o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, NULL AS PaymentTermName,
+    o.OrderAmount, o.AdjustedAmount, o.RemainingCapturableAmount, o.CurrencyID, cu.Code AS CurrencyCode, o.VATPercentage, o.LanguageCode,
+    o.InternalNote, o.AuthorisationErrorMessage, o.OrderFileName,
+    o.ePayTxnID, o.ePayOrderID, o.ePayAmmount, o.ePayCurrency, o.ePayDate, o.ePayTime, o.ePayTxnFee, o.ePayPaymentType, o.ePayCardNo,
+    o.ePayFraud, o.ePayPayerCountry, o.ePayIssuerCountry, o.ePayHash,
+    o.LN31ID, o.LastUpdateDate, o.LastUpdatedByUserID, lu.Name AS LastUpdatedByUserName, o.isDeleted, o.isInternalOrder,
+    c.ParentCustomerID, pc.Address AS ParentCustomerAddress, pc.City AS ParentCustomerCity, pc.VAT AS ParentCustomerVAT,
+    pc.ContactNumber AS ParentCustomerContactNumber, pc.ContactEmail AS ParentCustomerContactEmail, pc.ImageName AS ParentCustomerImageName,
+    pc.BankName AS ParentCustomerBankName, pc.AccountNumber AS ParentCustomerAccountNumber, pc.IbanNumber AS ParentCustomerIbanNumber,
+    pc.SwiftNumber AS ParentCustomerSwiftNumber, pc.SalesEmail AS ParentCustomerSalesEmail, pc.SupportEmail AS ParentCustomerSupportEmail,
+    pc.SalesLinkEmail AS ParentCustomerSalesLinkEmail, pc.Website AS ParentCustomerWebsite,
+    o.UserBudgetID, o.UserBudgetAmount,
+    (SELECT ub.UserBudgetID FROM UserBudgets ub WHERE ub.UserID = o.UserID AND ub.isEnabled = 1 AND NOW() BETWEEN ub.ValidFrom AND ub.ValidTo LIMIT 1) AS UserActiveBudgetID,
+    total AS TotalItemsCount
+  FROM SelectedOrders s
+  JOIN Orders o ON o.OrderID = s.OrderID
+  JOIN OrderStatuses os ON os.OrderStatusID = o.OrderStatusID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Customers pc ON pc.CustomerID = c.ParentCustomerID
+  LEFT JOIN Countries cc ON cc.Alpha2Code = c.Country
+  LEFT JOIN Countries ic ON ic.Alpha2Code = o.InvoiceCountry
+  LEFT JOIN Countries dc ON dc.Alpha2Code = o.DeliveryCountry
+  LEFT JOIN PaymentAuthorizationStatuses pas ON pas.PaymentAuthorizationStatusID = o.PaymentAuthorizationStatusID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Users lu ON lu.UserID = o.LastUpdatedByUserID
+  LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
+  LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID AND ptt.LanguageID = l.LanguageID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
+  ORDER BY o.OrderID DESC;
+
+  SELECT so.SuborderID, so.OrderID, so.SuborderNumber, so.DeliveryDate, so.SupplierID, sp.Name AS SupplierName,
+    so.TransportationCost, so.TransportationBasicCost, so.TransportationHandlingCost, so.TransportationOriginalHandlingCost,
+    so.TransportationOrganisation, so.WarehouseID, NULL AS WarehouseCountry, so.IsPickupatWarehouse, NULL AS TransportationOriginCountryCode,
+    (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID
+  FROM SelectedOrders s
+  JOIN Suborders so ON so.OrderID = s.OrderID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID;
+
+  SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
+    so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
+    p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
+    oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
+    oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, NULL AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
+    oi.InternalNote, oi.isExpressOrder, oi.isTransportationFree, oi.isTransportationHandlingCostFree, oi.isTransportationCalculated,
+    oi.UserResponse, oi.LogoGUID, oi.isPlacedBelowMPQ, oi.MPQNotificationSent, oi.TransportationServiceType, oi.TransportationOrganisation,
+    NULL AS TransportationOriginAddress, NULL AS TransportationOriginCity, NULL AS TransportationOriginPostalCode, NULL AS TransportationOriginCountry,
+    NULL AS TransportationOriginPhoneNumber, NULL AS TransportationOriginPersonName, NULL AS TransportationOriginCompanyName,
+    oi.AdjustedProductPrice, oi.OrderitemUpdateDate, oi.ShippingCompany, oi.TrackingNumber, oi.IsPickupatWarehouse, oi.IsShipmentInvoice,
+    oi.UpdatedTransportationCost, oi.AdditionalTransporationCost, oi.ShippingFee, oi.OrderitemCustomFee, oi.ShippingMethod,
+    oi.EstimatedArrivalDate, oi.AdjustedCostPrice
+  FROM SelectedOrders s
+  JOIN Orders o ON o.OrderID = s.OrderID
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
+  LEFT JOIN Suborders so ON so.SuborderID = oi.SuborderID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  ORDER BY oi.OrderItemID;
+
+  IF IFNULL(IsOrdersSearch, 0) = 0 THEN
+    -- ProductProperties, ProductOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts: none are held for order items here
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    -- OrderLogos, OrderLogoColors
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    -- OrderItemFiles
+    SELECT oi.OrderID, f.OrderItemID, f.OrderItemFileID AS FileID, f.FileTypeID, ft.Name AS FileTypeName, f.FileTitle, f.FileName
+    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+    JOIN OrderItemFiles f ON f.OrderItemID = oi.OrderItemID
+    LEFT JOIN FileTypes ft ON ft.FileTypeID = f.FileTypeID
+    ORDER BY f.OrderItemFileID;
+    -- OrderItemStates, OrderItemStateOptions
+    SELECT oi.OrderID, ois.OrderItemID, ois.OrderItemStateID, st.isAutomatic, ois.isDeleted, st.Name AS StateName, st.Code AS StateCode,
+      ois.Properties, ois.StartTime, ois.UpdateTime, ois.EndTime
+    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+    JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+    JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
+    ORDER BY ois.StartTime, st.OrderItemStateID;
+    SELECT oi.OrderID, oi.OrderItemID, oi.ProductionLineID AS OrderItemStateID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    -- ProductionLines
+    SELECT oi.OrderID, oi.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
+    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+    JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
+    -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
+    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    -- UPSShipment
+    SELECT o.OrderID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  END IF;
+  DROP TEMPORARY TABLE SelectedOrders;
+END //
+
+CREATE PROCEDURE UpdateOrderInternalNote(IN OrderID INT, IN InternalNote LONGTEXT, IN RemainingCapturableAmount DECIMAL(18,4), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o SET o.InternalNote = InternalNote, o.RemainingCapturableAmount = IFNULL(RemainingCapturableAmount, o.RemainingCapturableAmount)
+  WHERE o.OrderID = OrderID;
+  SELECT o.InternalNote FROM Orders o WHERE o.OrderID = OrderID;
+END //
+
+CREATE PROCEDURE UpdateOrderAuthorisationErrorMessage(IN OrderID INT, IN AuthorisationErrorMessage LONGTEXT, IN ePayTxnId VARCHAR(100),
+  IN ePayAmount INT, IN ePayCurrency INT, IN RestoreShoppingCartItems BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o SET o.AuthorisationErrorMessage = AuthorisationErrorMessage, o.ePayTxnID = IFNULL(ePayTxnId, o.ePayTxnID),
+    o.ePayAmmount = IFNULL(ePayAmount, o.ePayAmmount), o.ePayCurrency = IFNULL(ePayCurrency, o.ePayCurrency)
+  WHERE o.OrderID = OrderID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateOrderItemInternalNote(IN OrderItemID INT, IN InternalNote LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.InternalNote = InternalNote WHERE oi.OrderItemID = OrderItemID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateOrderItemsDeliveryDate(IN OrderItemIDs LONGTEXT, IN ChangeArrivalDateForCustomerIDs LONGTEXT, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS ChangedProductionLines;
+  CREATE TEMPORARY TABLE ChangedProductionLines AS
+  SELECT DISTINCT oi.OrderID, pl.ProductionLineID, pl.DeliveryDate AS PreviousDeliveryDate
+  FROM JSON_TABLE(OrderItemIDs, '$[*]' COLUMNS(ID INT PATH '$.ID')) ids
+  JOIN OrderItems oi ON oi.OrderItemID = ids.ID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
+  UPDATE ProductionLines pl JOIN ChangedProductionLines c ON c.ProductionLineID = pl.ProductionLineID SET pl.DeliveryDate = DeliveryDate;
+  SELECT c.OrderID, c.ProductionLineID, c.PreviousDeliveryDate FROM ChangedProductionLines c;
+  DROP TEMPORARY TABLE ChangedProductionLines;
+END //
+
+CREATE PROCEDURE UpdateOrderItemUserResponse(IN OrderItemID INT, IN UserResponse BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.UserResponse = UserResponse WHERE oi.OrderItemID = OrderItemID;
+  SET RETURN_VALUE = IF(ROW_COUNT() = 1, 0, -1);
+END //
+
+CREATE PROCEDURE DeleteOrder(IN OrderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o SET o.isDeleted = 1 WHERE o.OrderID = OrderID AND o.isDeleted = 0;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateOrderSetIsPaymentReceived(IN OrderID INT, IN IsPaymentReceived BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o SET o.isPaymentReceived = IsPaymentReceived WHERE o.OrderID = OrderID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateOrderPaymentAuthorizationStatus(IN OrderID INT, IN StatusCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o JOIN PaymentAuthorizationStatuses pas ON pas.Code = StatusCode
+  SET o.PaymentAuthorizationStatusID = pas.PaymentAuthorizationStatusID
+  WHERE o.OrderID = OrderID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateTransportationCostByAmount(IN OrderID INT, IN SuborderID INT, IN Amount DECIMAL(18,4), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Suborders so SET so.TransportationCost = Amount
+  WHERE (SuborderID IS NOT NULL AND so.SuborderID = SuborderID) OR (SuborderID IS NULL AND so.OrderID = OrderID);
+  SET RETURN_VALUE = IF(ROW_COUNT() > 0, 1, 0);
+END //
+
+CREATE PROCEDURE GetOrderItemStateIDByStateCode(IN StateCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  SELECT IFNULL(MAX(s.OrderItemStateID), 0) INTO RETURN_VALUE FROM OrderItemStates s WHERE s.Code = StateCode;
+END //
+
+CREATE PROCEDURE enterOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES (OrderItemID, OrderItemStateID, Properties)
+  ON DUPLICATE KEY UPDATE Properties = VALUES(Properties), UpdateTime = NOW();
+  SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID;
+END //
+
+CREATE PROCEDURE CreateOrderItemFiles(IN OrderItemID INT, IN OrderItemFilesTableParameter LONGTEXT, OUT NumberOfOrderItemFilesCreated INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderItemFiles (OrderItemID, FileTypeID, FileTitle, FileName)
+  SELECT OrderItemID, f.FileTypeID, f.FileTitle, f.FileName
+  FROM JSON_TABLE(OrderItemFilesTableParameter, '$[*]' COLUMNS(FileTypeID INT PATH '$.FileTypeID', FileTitle VARCHAR(255) PATH '$.FileTitle',
+    FileName VARCHAR(255) PATH '$.FileName')) f
+  WHERE EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID);
+  SET NumberOfOrderItemFilesCreated = ROW_COUNT();
+END //
+
+CREATE PROCEDURE DeleteOrderItemFile(IN OrderItemFileID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE f FROM OrderItemFiles f WHERE f.OrderItemFileID = OrderItemFileID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+DELIMITER ;
