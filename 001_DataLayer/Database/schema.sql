@@ -221,6 +221,39 @@ CREATE TABLE UserBudgets (
 CREATE TABLE OrderNotifications (
   OrderNotificationID INT AUTO_INCREMENT PRIMARY KEY,
   SuborderID INT NOT NULL,
-  Message LONGTEXT NULL,
+  NotificationMessage LONGTEXT NULL,
+  NotificationSentUTC DATETIME NOT NULL DEFAULT UTC_TIMESTAMP
+);
+
+CREATE TABLE OrderDesigns (
+  OrderDesignID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NULL,
+  CustomerID INT NULL,
+  CompanyName VARCHAR(255) NULL,
+  UserName VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  ProductName VARCHAR(255) NULL,
+  ArtNo VARCHAR(100) NULL,
+  ProductDescription LONGTEXT NULL,
+  LogoPosition VARCHAR(255) NULL
+);
+
+CREATE TABLE OrderDesignFiles (
+  OrderDesignFileID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderDesignID INT NOT NULL,
+  FileName VARCHAR(255) NOT NULL
+);
+
+CREATE TABLE Invoices (
+  InvoiceID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SubOrderID INT NULL,
+  OrderItemID INT NULL,
+  InvoiceType VARCHAR(50) NOT NULL,
+  InvoiceNumber VARCHAR(100) NULL,
+  InvoiceData LONGTEXT NULL,
+  CurrentINVDetails LONGTEXT NULL,
+  isShipmentInvoice BOOLEAN NULL,
+  DispatchDate DATETIME NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );

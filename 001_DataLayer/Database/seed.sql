@@ -11,7 +11,7 @@ INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
   (1, 1, 'Credit card'), (2, 1, 'PayPal'), (3, 1, 'Invoice'),
   (1, 2, 'Betalingskort'), (2, 2, 'PayPal'), (3, 2, 'Faktura');
 
--- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here,
+-- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here (S1405, S1406 and S1409 not yet authorised),
 -- with the customer, user, supplier, product and production line they belong to.
 INSERT INTO OrderStatuses (OrderStatusID, Code) VALUES (1, 'PROFORMA_INVOICE'), (2, 'ORDER_PLACED'), (3, 'ORDER_COMPLETED');
 
@@ -47,19 +47,22 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
   (1405, 'S1405', 1, 1401, 1401, 'Olga Orderer', 'Street 5', 'Aarhus', 'DK', 'Street 5', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
   (1406, 'S1406', 1, 1401, 1401, 'Olga Orderer', 'Street 6', 'Aarhus', 'DK', 'Street 6', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
   (1407, 'S1407', 2, 1401, 1401, 'Olga Orderer', 'Street 7', 'Aarhus', 'DK', 'Street 7', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1);
+  (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1401, 1401, 'S1401-1', 1401, '2026-01-20', 0, 0), (1402, 1402, 'S1402-1', 1401, '2026-01-20', 0, 0),
   (1404, 1404, 'S1404-1', 1401, '2026-01-20', 0, 0),
   (1405, 1405, 'S1405-1', 1401, '2026-01-20', 0, 0), (1406, 1406, 'S1406-1', 1401, '2026-01-20', 0, 0),
-  (1407, 1407, 'S1407-1', 1401, '2026-01-20', 0, 0), (1408, 1408, 'S1408-1', 1401, '2026-01-20', 0, 0);
+  (1407, 1407, 'S1407-1', 1401, '2026-01-20', 0, 0), (1408, 1408, 'S1408-1', 1401, '2026-01-20', 0, 0),
+  (1409, 1409, 'S1409-1', 1401, '2026-01-20', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (1401, 1401, 1401, 'S1401-1-1', 1401, 1401, 100, 100), (1402, 1402, 1402, 'S1402-1-1', 1401, 1401, 100, 100),
   (1403, 1403, NULL, 'S1403-1-1', 1401, 1401, 100, 100), (1404, 1404, 1404, 'S1404-1-1', 1401, 1401, 100, 100),
   (1405, 1405, 1405, 'S1405-1-1', 1401, 1401, 100, 100), (1406, 1406, 1406, 'S1406-1-1', 1401, 1401, 100, 100),
-  (1407, 1407, 1407, 'S1407-1-1', 1401, 1401, 100, 100), (1408, 1408, 1408, 'S1408-1-1', 1401, 1401, 100, 100);
+  (1407, 1407, 1407, 'S1407-1-1', 1401, 1401, 100, 100), (1408, 1408, 1408, 'S1408-1-1', 1401, 1401, 100, 100),
+  (1409, 1409, 1409, 'S1409-1-1', 1401, 1401, 100, 100);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');

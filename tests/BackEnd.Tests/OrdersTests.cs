@@ -5,7 +5,7 @@ using NUnit.Framework;
 
 namespace BackEnd.Tests
 {
-    // No route places an order: the orders S1401..S1408 are seeded (seed.sql), one for each test that changes one.
+    // No route places an order: the orders S1401..S1409 are seeded (seed.sql), one for each test that changes one.
     public class OrdersTests
     {
         static JToken Order(string orderIdManual, bool suborders = false)
@@ -35,8 +35,8 @@ namespace BackEnd.Tests
         [Test]
         public void UnauthorisedOrdersAreListedOnlyWhenAskedFor()
         {
-            Assert.IsFalse(Api.Get("api/en/orders?customerID=1401").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1406"));
-            Assert.IsTrue(Api.Get("api/en/orders?customerID=1401&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1406"));
+            Assert.IsFalse(Api.Get("api/en/orders?customerID=1401").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1409"));
+            Assert.IsTrue(Api.Get("api/en/orders?customerID=1401&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1409"));
         }
 
         [Test]
@@ -93,6 +93,83 @@ namespace BackEnd.Tests
             Assert.IsTrue((bool)answer.Json);
             Assert.AreEqual(new System.DateTime(2026, 3, 2), (System.DateTime)Order("S1402")["OrderItems"].Single()["DeliveryDate"]);
             Assert.IsFalse((bool)Api.Put("api/en/orderitems/DeliveryDate/2026-03-02", new { ListOfID = new[] { 987654 } }).Json);
+        }
+
+
+        [Test]
+        public void AnOrderIsAuthorisedOnceAndCanThenBeDeleted()
+        {
+            var ePay = new { ePayTxnID = "TXN1405", ePayAmmount = 12500, ePayCurrency = 208 };
+            var authorised = Api.Put("api/en/orders/1405/1", ePay);
+            Assert.AreEqual(HttpStatusCode.OK, authorised.Status, authorised.Text);
+            Assert.IsTrue((bool)authorised.Json);
+            Assert.IsFalse((bool)Api.Put("api/en/orders/1405/1", ePay).Json);
+            var order = Order("S1405");
+            Assert.AreEqual("TXN1405", (string)order["ePayTxnID"]);
+            Assert.AreEqual("ORDER_PLACED", (string)order["OrderStatusCode"]);
+
+            var deleted = Api.Delete("api/en/orders/1405");
+            Assert.AreEqual(HttpStatusCode.OK, deleted.Status, deleted.Text);
+            Assert.AreEqual("Order Deleted Successfully", (string)deleted.Json);
+            Assert.IsEmpty(Api.Get("api/en/orders?orderIdManual=S1405").Json["ItemsCollection"]);
+            Assert.IsTrue(Api.Get("api/en/orders?customerID=1401&onlyDeletedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1405"));
+        }
+
+        [Test]
+        public void AnOrderWithoutAProformaInvoiceIsNotDeleted()
+        {
+            var answer = Api.Delete("api/en/orders/1407");
+            Assert.AreEqual(HttpStatusCode.NotFound, answer.Status, answer.Text);
+            Assert.AreEqual(1, Api.Get("api/en/orders?orderIdManual=S1407").Json["ItemsCollection"].Count());
+        }
+
+        [Test]
+        public void AnUnauthorisedOrderIsDeletedOnce()
+        {
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Put("api/en/orders/unauthorized/1406", null).Json);
+            Assert.AreEqual("Failed To Delete Order.", (string)Api.Put("api/en/orders/unauthorized/1406", null).Json);
+            Assert.IsFalse(Api.Get("api/en/orders?customerID=1401&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1406"));
+        }
+
+        [Test]
+        public void NotificationsOfASuborderAreListedAndRaiseTheAlarmWidget()
+        {
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ordernotificationsalarmwidget").Status);
+            var alarms = Api.Get("api/en/ordernotificationsalarmwidget?LoggedInCustomerID=1401&customerID=1401&pageSize=50");
+            Assert.AreEqual(HttpStatusCode.OK, alarms.Status, alarms.Text);
+            var alarm = alarms.Json["ItemsCollection"].Single(a => (int)a["SuborderID"] == 1401);
+            Assert.AreEqual("S1401-1", (string)alarm["SuborderNumber"]);
+            Assert.IsEmpty(Api.Get("api/en/orders/notifications/1401").Json);
+        }
+
+        [Test]
+        public void OrderDesignsAreCreatedListedAndDeleted()
+        {
+            var created = Api.Post("api/en/orderdesigns", new { CustomerID = 1401, UserID = 1401, CompanyName = "Design Co", ProductName = "Mug", OrderDesignFiles = new[] { new { FileName = "mug.png" } } });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int id = (int)created.Json;
+
+            var design = Api.Get("api/en/orderdesigns/" + id).Json;
+            Assert.AreEqual("Design Co", (string)design["CompanyName"]);
+            Assert.AreEqual("mug.png", (string)design["OrderDesignFiles"].Single()["FileName"]);
+            Assert.IsTrue(Api.Get("api/en/orderdesigns?customerID=1401&userID=1401&pageSize=100").Json["ItemsCollection"].Any(d => (int)d["OrderDesignID"] == id));
+
+            Assert.IsTrue((bool)Api.Delete("api/en/orderdesigns/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.InternalServerError, Api.Get("api/en/orderdesigns/" + id).Status);
+            Assert.IsFalse((bool)Api.Delete("api/en/orderdesigns/" + id).Json);
+        }
+
+        [Test]
+        public void OrdersAreCountedByMonthWithEmptyMonthsFilledIn()
+        {
+            var answer = Api.Get("api/en/ordersbymonths/3?customerID=1401");
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.AreEqual(3, answer.Json.Count());
+            var now = System.DateTime.UtcNow;
+            var thisMonth = answer.Json.Last();
+            Assert.AreEqual(now.Month, (int)thisMonth["Month"]);
+            Assert.GreaterOrEqual((int)thisMonth["NumberOfOrders"], 1);
+            Assert.IsEmpty(Api.Get("api/en/ordersbymonths/3?customerID=987654").Json);
         }
     }
 }

@@ -24,7 +24,7 @@ BEGIN
   WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
     AND (OrderID IS NULL OR o.OrderID = OrderID)
     AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
-    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
+    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
     AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
     AND (UserID IS NULL OR o.UserID = UserID)
     AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
@@ -37,7 +37,7 @@ BEGIN
   WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
     AND (OrderID IS NULL OR o.OrderID = OrderID)
     AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
-    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
+    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
     AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
     AND (UserID IS NULL OR o.UserID = UserID)
     AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
@@ -267,6 +267,153 @@ CREATE PROCEDURE DeleteOrderItemFile(IN OrderItemFileID INT, OUT RETURN_VALUE IN
 BEGIN
   DELETE f FROM OrderItemFiles f WHERE f.OrderItemFileID = OrderItemFileID;
   SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE AuthorizeOrder(IN OrderID INT, IN PaymentTypeID INT, IN ePayTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Orders o
+  JOIN JSON_TABLE(ePayTableParameter, '$[*]' COLUMNS(ePayTxnID VARCHAR(100) PATH '$.ePayTxnID', ePayOrderID VARCHAR(100) PATH '$.ePayOrderID',
+    ePayAmmount INT PATH '$.ePayAmmount', ePayCurrency INT PATH '$.ePayCurrency', ePayDate VARCHAR(20) PATH '$.ePayDate',
+    ePayTime VARCHAR(20) PATH '$.ePayTime', ePayTxnFee INT PATH '$.ePayTxnFee', ePayPaymentType INT PATH '$.ePayPaymentType',
+    ePayCardNo VARCHAR(50) PATH '$.ePayCardNo', ePayFraud INT PATH '$.ePayFraud', ePayPayerCountry VARCHAR(10) PATH '$.ePayPayerCountry',
+    ePayIssuerCountry VARCHAR(10) PATH '$.ePayIssuerCountry', ePayHash VARCHAR(100) PATH '$.ePayHash',
+    changePaymentToInvoice VARCHAR(5) PATH '$.changePaymentToInvoice')) e
+  SET o.isAuthorized = 1, o.OrderStatusID = 2, o.OrderStatusDate = NOW(),
+    o.PaymentTypeID = IF(e.changePaymentToInvoice = 'True', 3, IFNULL(PaymentTypeID, o.PaymentTypeID)),
+    o.ePayTxnID = e.ePayTxnID, o.ePayOrderID = e.ePayOrderID, o.ePayAmmount = e.ePayAmmount, o.ePayCurrency = e.ePayCurrency,
+    o.ePayDate = e.ePayDate, o.ePayTime = e.ePayTime, o.ePayTxnFee = e.ePayTxnFee, o.ePayPaymentType = e.ePayPaymentType,
+    o.ePayCardNo = e.ePayCardNo, o.ePayFraud = e.ePayFraud, o.ePayPayerCountry = e.ePayPayerCountry,
+    o.ePayIssuerCountry = e.ePayIssuerCountry, o.ePayHash = e.ePayHash
+  WHERE o.OrderID = OrderID AND o.isAuthorized = 0 AND o.isDeleted = 0;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE DeleteOrderItemSimple(IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.isDeleted = 1 WHERE oi.OrderItemID = OrderItemID AND oi.isDeleted = 0;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE GetOrderNotificationsBySuborderID(IN SuborderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT n.OrderNotificationID, n.NotificationMessage, n.NotificationSentUTC
+  FROM OrderNotifications n WHERE n.SuborderID = SuborderID
+  ORDER BY n.OrderNotificationID;
+END //
+
+CREATE PROCEDURE CreateOrderNotification(IN SuborderID INT, IN NotificationMessage LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderNotifications (SuborderID, NotificationMessage)
+  SELECT so.SuborderID, NotificationMessage FROM Suborders so WHERE so.SuborderID = SuborderID;
+  SELECT so.OrderID INTO RETURN_VALUE FROM Suborders so WHERE so.SuborderID = SuborderID AND ROW_COUNT() = 1;
+END //
+
+CREATE PROCEDURE GetOrderNotificationsAlarms(IN PageSize INT, IN PageIndex INT, IN LoggedInCustomerID INT, IN CustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE total INT;
+  DECLARE skipped INT;
+  SET skipped = (PageIndex - 1) * PageSize;
+  SELECT COUNT(*) INTO total
+  FROM Suborders so JOIN Orders o ON o.OrderID = so.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+  WHERE o.isDeleted = 0 AND o.isAuthorized = 1 AND c.OrderNotificationAlarmWeeks IS NOT NULL AND so.DeliveryDate IS NOT NULL
+    AND (c.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)
+    AND (CustomerID IS NULL OR c.CustomerID = CustomerID);
+  SELECT so.SuborderID, o.OrderID, so.SuborderNumber, so.DeliveryDate, u.Name AS UserName, o.UserCompanyName AS CompanyName,
+    ic.Name AS InvoiceCountryName, dc.Name AS DeliveryCountryName, c.CustomerID, c.Name AS CustomerName,
+    CAST(DATEDIFF(so.DeliveryDate - INTERVAL c.OrderNotificationAlarmWeeks WEEK, CURDATE()) AS SIGNED) AS DaysToNotificationAlarm,
+    (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID,
+    total AS TotalItemsCount
+  FROM Suborders so JOIN Orders o ON o.OrderID = so.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Countries ic ON ic.Alpha2Code = o.InvoiceCountry
+  LEFT JOIN Countries dc ON dc.Alpha2Code = o.DeliveryCountry
+  WHERE o.isDeleted = 0 AND o.isAuthorized = 1 AND c.OrderNotificationAlarmWeeks IS NOT NULL AND so.DeliveryDate IS NOT NULL
+    AND (c.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)
+    AND (CustomerID IS NULL OR c.CustomerID = CustomerID)
+  ORDER BY so.DeliveryDate, so.SuborderID
+  LIMIT skipped, PageSize;
+END //
+
+CREATE PROCEDURE getOrderDesigns(IN PageSize INT, IN PageIndex INT, IN CustomerID INT, IN UserID INT, IN OrderDesignID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE total INT;
+  DECLARE skipped INT;
+  SET PageSize = IFNULL(PageSize, 1), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1);
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrderDesigns;
+  CREATE TEMPORARY TABLE SelectedOrderDesigns (OrderDesignID INT PRIMARY KEY);
+  INSERT INTO SelectedOrderDesigns
+  SELECT d.OrderDesignID FROM OrderDesigns d
+  WHERE (OrderDesignID IS NULL OR d.OrderDesignID = OrderDesignID)
+    AND (OrderDesignID IS NOT NULL OR IFNULL(CustomerID, 0) = 0 OR d.CustomerID = CustomerID)
+    AND (UserID IS NULL OR d.UserID = UserID)
+  ORDER BY d.OrderDesignID DESC
+  LIMIT skipped, PageSize;
+  SELECT COUNT(*) INTO total FROM OrderDesigns d
+  WHERE (OrderDesignID IS NULL OR d.OrderDesignID = OrderDesignID)
+    AND (OrderDesignID IS NOT NULL OR IFNULL(CustomerID, 0) = 0 OR d.CustomerID = CustomerID)
+    AND (UserID IS NULL OR d.UserID = UserID);
+  SELECT d.OrderDesignID, d.UserID, d.CustomerID, d.CompanyName, d.UserName, d.Email, d.ProductName, d.ArtNo, d.ProductDescription,
+    d.LogoPosition, total AS TotalItemsCount
+  FROM SelectedOrderDesigns s JOIN OrderDesigns d ON d.OrderDesignID = s.OrderDesignID
+  ORDER BY d.OrderDesignID DESC;
+  SELECT f.OrderDesignFileID, f.OrderDesignID, f.FileName
+  FROM SelectedOrderDesigns s JOIN OrderDesignFiles f ON f.OrderDesignID = s.OrderDesignID
+  ORDER BY f.OrderDesignFileID;
+  DROP TEMPORARY TABLE SelectedOrderDesigns;
+END //
+
+CREATE PROCEDURE CreateOrderDesign(IN UserID INT, IN CustomerID INT, IN CompanyName VARCHAR(255), IN UserName VARCHAR(255), IN Email VARCHAR(255),
+  IN ProductName VARCHAR(255), IN ArtNo VARCHAR(100), IN ProductDescription LONGTEXT, IN LogoPosition VARCHAR(255),
+  IN OrderDesignFilesTableParameter LONGTEXT, OUT OrderDesignID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderDesigns (UserID, CustomerID, CompanyName, UserName, Email, ProductName, ArtNo, ProductDescription, LogoPosition)
+  VALUES (UserID, CustomerID, CompanyName, UserName, Email, ProductName, ArtNo, ProductDescription, LogoPosition);
+  SET OrderDesignID = LAST_INSERT_ID();
+  INSERT INTO OrderDesignFiles (OrderDesignID, FileName)
+  SELECT OrderDesignID, f.FileName
+  FROM JSON_TABLE(IFNULL(OrderDesignFilesTableParameter, '[]'), '$[*]' COLUMNS(FileName VARCHAR(255) PATH '$.FileName')) f;
+END //
+
+CREATE PROCEDURE DeleteOrderDesign(IN OrderDesignID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE f FROM OrderDesignFiles f WHERE f.OrderDesignID = OrderDesignID;
+  DELETE d FROM OrderDesigns d WHERE d.OrderDesignID = OrderDesignID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE GetOrdersByMonths(IN NumberOfMonths INT, IN SupplierID INT, IN CustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT CAST(YEAR(o.OrderCreationDate) AS SIGNED) AS OrdersYear, CAST(MONTH(o.OrderCreationDate) AS SIGNED) AS OrdersMonth,
+    CAST(COUNT(*) AS SIGNED) AS NumberOfOrders
+  FROM Orders o
+  WHERE o.isDeleted = 0 AND o.isAuthorized = 1
+    AND o.OrderCreationDate >= DATE_FORMAT(UTC_DATE(), '%Y-%m-01') - INTERVAL (NumberOfMonths - 1) MONTH
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (SupplierID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN Products p ON p.ProductID = oi.ProductID
+                                       WHERE oi.OrderID = o.OrderID AND p.SupplierID = SupplierID))
+  GROUP BY YEAR(o.OrderCreationDate), MONTH(o.OrderCreationDate)
+  ORDER BY OrdersYear, OrdersMonth;
+END //
+
+CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(10),
+  IN CurrentINVDetails LONGTEXT, IN SubOrderID INT, IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, IN DispatchDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
+  VALUES (OrderID, SubOrderID, OrderItemID, InvoiceType, OrderNumber, InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate);
+  SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
+END //
+
+CREATE PROCEDURE GetDeleteOrderAmountStatus(IN OrderID INT, IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT o.OrderIdManual, oi.OrderItemID, c.DomainName,
+    JSON_VALUE(ois.Properties, '$.StateOptionCode') AS StateOptionCode,
+    (SELECT i.InvoiceData FROM Invoices i WHERE i.OrderID = o.OrderID AND i.InvoiceType = 'PROFORMA_INVOICE' ORDER BY i.InvoiceID DESC LIMIT 1) AS InvoiceData
+  FROM Orders o
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN OrderItemStates st ON st.Code = 'USER_PAID'
+  LEFT JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID AND ois.OrderItemStateID = st.OrderItemStateID
+  WHERE o.OrderID = OrderID AND (OrderItemID IS NULL OR oi.OrderItemID = OrderItemID);
 END //
 
 DELIMITER ;
