@@ -171,5 +171,67 @@ namespace BackEnd.Tests
             Assert.GreaterOrEqual((int)thisMonth["NumberOfOrders"], 1);
             Assert.IsEmpty(Api.Get("api/en/ordersbymonths/3?customerID=987654").Json);
         }
+
+
+        [Test]
+        public void ACardPaymentIsCapturedThroughTheGatewayWhichAnswersUnpaid()
+        {
+            var transaction = new { OrderID = 1404, SubOrderID = 1404, PaymentTypeID = 1, TXNID = "TXN1404", Email = "olga@orders.example.com" };
+            Assert.AreEqual("Amount to be Captured: 125.00 DKK", (string)Api.Post("api/en/orders/getCaptureAmount/1404", transaction).Json);
+            var uncaptured = Api.Post("api/en/orders/getUnCapturedItems/1404", transaction);
+            Assert.AreEqual(HttpStatusCode.OK, uncaptured.Status, uncaptured.Text);
+            Assert.AreEqual(125m, (decimal)uncaptured.Json["SuborderAmountWithTransportationCostAndVAT"]);
+            Assert.AreEqual(125m, (decimal)Api.Post("api/en/orders/getMultipleSubOrderUnCapturedAmount", new[] { transaction }).Json.Single()["SuborderAmountWithTransportationCostAndVAT"]);
+
+            foreach (var capture in new[] { Api.Post("api/en/orders/capture/1404", transaction), Api.Post("api/en/orders/captureSubOrder/1404", transaction),
+                                            Api.Post("api/en/orders/captureMultipleSubOrderAmount", new[] { transaction }) })
+            {
+                Assert.AreEqual(HttpStatusCode.InternalServerError, capture.Status, capture.Text);
+                StringAssert.Contains("declined", (string)capture.Json["ExceptionMessage"]);
+            }
+            var paid = Order("S1404")["OrderItems"].Single()["OrderItemStates"].Single(s => (string)s["StateCode"] == "USER_PAID");
+            Assert.AreEqual("NOT_PAID", (string)paid["Properties"]["StateOptionCode"]);
+
+            var byInvoice = Api.Post("api/en/orders/getCaptureAmount/1401", new { OrderID = 1401, PaymentTypeID = 3 });
+            Assert.AreEqual(HttpStatusCode.InternalServerError, byInvoice.Status);
+            StringAssert.Contains("paid by Invoice", (string)byInvoice.Json["ExceptionMessage"]);
+        }
+
+        [Test]
+        public void TheOrderProcessListsOrdersOfACustomerWithItemsInTheGivenStates()
+        {
+            var states = new[] { new { OrderItemStateID = 2 } };
+            var answer = Api.Post("api/en/orderprocess?customerID=1401&pageSize=50", states);
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.IsTrue(answer.Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1404 - B2C order"));
+            Assert.IsFalse(answer.Json["ItemsCollection"].Any(o => ((string)o["OrderIdManual"]).StartsWith("S1401")));
+            Assert.AreEqual(0, (int)Api.Post("api/en/orderprocess", states).Json["TotalItemsCount"]);
+        }
+
+        [Test]
+        public void TransportationIsRecalculatedAndSetByAmount()
+        {
+            Assert.IsTrue((bool)Api.Put("api/en/orders/recalculateordertransportation/1408", null).Json);
+            var suborder = Order("S1408", suborders: true)["Suborders"].Single();
+            Assert.AreEqual(100m, (decimal)suborder["SuborderTransportationCost"]);
+            Assert.IsTrue((bool)suborder["OrderItems"].Single()["isTransportationCalculated"]);
+            Assert.IsFalse((bool)Api.Put("api/en/orders/recalculateordertransportation/987654", null).Json);
+
+            Assert.IsTrue((bool)Api.Put("api/en/orders/UpdateTransportationCostByAmount?suborderID=1408", new { Amount = 42.5 }).Json);
+            Assert.AreEqual(42.5m, (decimal)Order("S1408", suborders: true)["Suborders"].Single()["SuborderTransportationCost"]);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/orders/UpdateTransportationCostByAmount", new { Amount = 1 }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/orders/UpdateTransportationCostByAmount?orderID=1408&suborderID=1408", new { Amount = 1 }).Status);
+        }
+
+        [Test]
+        public void AnOrderItemGetsANoteAndIsDeletedOnce()
+        {
+            Assert.IsTrue((bool)Api.Put("api/en/orderitems/internalnote/1410", new { InternalNote = "Second colour" }).Json);
+            Assert.AreEqual("Second colour", (string)Order("S1408", suborders: true)["OrderItems"].Single(i => (int)i["OrderItemID"] == 1410)["InternalNote"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
+            Assert.IsFalse((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
+            Assert.IsEmpty(Order("S1408", suborders: true)["OrderItems"]);
+        }
     }
 }

@@ -31,6 +31,11 @@ BEGIN
     AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
     AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
     AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
+    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+                                             WHERE oi.OrderID = o.OrderID AND ois.OrderItemStateID = OrderItemStateID))
+    AND (StatesCriteriaTableParameter IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+      JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
+      WHERE oi.OrderID = o.OrderID))
   ORDER BY o.OrderID DESC
   LIMIT skipped, PageSize;
   SELECT COUNT(*) INTO total FROM Orders o
@@ -43,7 +48,12 @@ BEGIN
     AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
     AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
     AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
-    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate);
+    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
+    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+                                             WHERE oi.OrderID = o.OrderID AND ois.OrderItemStateID = OrderItemStateID))
+    AND (StatesCriteriaTableParameter IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+      JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
+      WHERE oi.OrderID = o.OrderID));
 
   SELECT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.OrderStatusID, os.Code AS OrderStatusCode, o.OrderStatusDate,
     o.PaymentAuthorizationStatusID, pas.Code AS PaymentAuthorizationStatusCode, pas.Name AS PaymentAuthorizationStatusName,
@@ -102,7 +112,7 @@ BEGIN
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
@@ -124,6 +134,8 @@ BEGIN
   JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
   LEFT JOIN Suborders so ON so.SuborderID = oi.SuborderID
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
   ORDER BY oi.OrderItemID;
 
   IF IFNULL(IsOrdersSearch, 0) = 0 THEN
@@ -414,6 +426,18 @@ BEGIN
   LEFT JOIN OrderItemStates st ON st.Code = 'USER_PAID'
   LEFT JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID AND ois.OrderItemStateID = st.OrderItemStateID
   WHERE o.OrderID = OrderID AND (OrderItemID IS NULL OR oi.OrderItemID = OrderItemID);
+END //
+
+CREATE PROCEDURE UpdateOrder(IN OrderID INT, IN OnlyRecalculateTransportationCosts BOOLEAN, IN OrderTableParameter LONGTEXT,
+  IN OrderItemsTableParameter LONGTEXT, IN OrderItemsProductPropertiesTableParameter LONGTEXT, IN OrderLogosTableParameter LONGTEXT,
+  IN OrderLogoColorsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.isTransportationCalculated = 1 WHERE oi.OrderID = OrderID AND oi.isDeleted = 0;
+  UPDATE Suborders so
+  SET so.TransportationCost = (SELECT IFNULL(SUM(IFNULL(oi.UpdatedTransportationCost, oi.TransportationCost)), 0) FROM OrderItems oi
+                               WHERE oi.SuborderID = so.SuborderID AND oi.isDeleted = 0)
+  WHERE so.OrderID = OrderID;
+  SELECT COUNT(*) INTO RETURN_VALUE FROM Orders o WHERE o.OrderID = OrderID AND o.isDeleted = 0;
 END //
 
 DELIMITER ;
