@@ -11,12 +11,12 @@ INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
   (1, 1, 'Credit card'), (2, 1, 'PayPal'), (3, 1, 'Invoice'),
   (1, 2, 'Betalingskort'), (2, 2, 'PayPal'), (3, 2, 'Faktura');
 
--- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here (S1405, S1406 and S1409 not yet authorised),
+-- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here (S1405, S1406, S1409 and S1411..S1413 not yet authorised),
 -- with the customer, user, supplier, product and production line they belong to.
 INSERT INTO OrderStatuses (OrderStatusID, Code) VALUES (1, 'PROFORMA_INVOICE'), (2, 'ORDER_PLACED'), (3, 'ORDER_COMPLETED');
 
 INSERT INTO PaymentAuthorizationStatuses (PaymentAuthorizationStatusID, Code, Name) VALUES
-  (1, 'AUTHORIZED', 'Authorized'), (2, 'NOT_AUTHORIZED', 'Not authorized'), (3, 'CANCELLED', 'Cancelled');
+  (1, 'AUTHORIZED', 'Authorized'), (2, 'NOT_AUTHORIZED', 'Not authorized'), (3, 'CANCELLED', 'Cancelled'), (4, 'PENDING', 'Pending');
 
 INSERT INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
   (1, 'ORDER_ACCEPTED', 'Order accepted', 0), (2, 'USER_PAID', 'User paid', 0);
@@ -50,21 +50,27 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
   (1406, 'S1406', 1, 1401, 1401, 'Olga Orderer', 'Street 6', 'Aarhus', 'DK', 'Street 6', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
   (1407, 'S1407', 2, 1401, 1401, 'Olga Orderer', 'Street 7', 'Aarhus', 'DK', 'Street 7', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
   (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
+  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1411, 'S1411', 1, 1401, 1401, 'Olga Orderer', 'Street 11', 'Aarhus', 'DK', 'Street 11', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1412, 'S1412', 1, 1401, 1401, 'Olga Orderer', 'Street 12', 'Aarhus', 'DK', 'Street 12', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1413, 'S1413', 1, 1401, 1401, 'Olga Orderer', 'Street 13', 'Aarhus', 'DK', 'Street 13', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1401, 1401, 'S1401-1', 1401, '2026-01-20', 0, 0), (1402, 1402, 'S1402-1', 1401, '2026-01-20', 0, 0),
   (1404, 1404, 'S1404-1', 1401, '2026-01-20', 0, 0),
   (1405, 1405, 'S1405-1', 1401, '2026-01-20', 0, 0), (1406, 1406, 'S1406-1', 1401, '2026-01-20', 0, 0),
   (1407, 1407, 'S1407-1', 1401, '2026-01-20', 0, 0), (1408, 1408, 'S1408-1', 1401, '2026-01-20', 0, 0),
-  (1409, 1409, 'S1409-1', 1401, '2026-01-20', 0, 0);
+  (1409, 1409, 'S1409-1', 1401, '2026-01-20', 0, 0), (1411, 1411, 'S1411-1', 1401, '2026-01-20', 0, 0),
+  (1412, 1412, 'S1412-1', 1401, '2026-01-20', 0, 0), (1413, 1413, 'S1413-1', 1401, '2026-01-20', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (1401, 1401, 1401, 'S1401-1-1', 1401, 1401, 100, 100), (1402, 1402, 1402, 'S1402-1-1', 1401, 1401, 100, 100),
   (1403, 1403, NULL, 'S1403-1-1', 1401, 1401, 100, 100), (1404, 1404, 1404, 'S1404-1-1', 1401, 1401, 100, 100),
   (1405, 1405, 1405, 'S1405-1-1', 1401, 1401, 100, 100), (1406, 1406, 1406, 'S1406-1-1', 1401, 1401, 100, 100),
   (1407, 1407, 1407, 'S1407-1-1', 1401, 1401, 100, 100), (1408, 1408, 1408, 'S1408-1-1', 1401, 1401, 100, 100),
-  (1409, 1409, 1409, 'S1409-1-1', 1401, 1401, 100, 100), (1410, 1408, NULL, 'S1408-2', 1401, 1401, 10, 10);
+  (1409, 1409, 1409, 'S1409-1-1', 1401, 1401, 100, 100), (1410, 1408, NULL, 'S1408-2', 1401, 1401, 10, 10),
+  (1411, 1411, 1411, 'S1411-1-1', 1401, 1401, 100, 100), (1412, 1412, 1412, 'S1412-1-1', 1401, 1401, 100, 100),
+  (1413, 1413, 1413, 'S1413-1-1', 1401, 1401, 100, 100);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');

@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 
@@ -8,6 +11,14 @@ namespace BackEnd.Tests
     // No route places an order: the orders S1401..S1409 are seeded (seed.sql), one for each test that changes one.
     public class OrdersTests
     {
+        static readonly HttpClient pages = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+
+        // Posts a form to a page as the payment gateway and the browser do.
+        static HttpResponseMessage PostForm(string path, Dictionary<string, string> form)
+        {
+            return pages.PostAsync(Api.Root + path, new FormUrlEncodedContent(form)).Result;
+        }
+
         static JToken Order(string orderIdManual, bool suborders = false)
         {
             var answer = Api.Get("api/en/orders?orderIdManual=" + orderIdManual + (suborders ? "&suborders=true" : ""));
@@ -232,6 +243,90 @@ namespace BackEnd.Tests
             Assert.IsTrue((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
             Assert.IsFalse((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
             Assert.IsEmpty(Order("S1408", suborders: true)["OrderItems"]);
+        }
+
+
+        [Test]
+        public void AnOrderIsExportedForSapWithItsSuborders()
+        {
+            var answer = Api.Get("api/en/orderssapexport/1401");
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.AreEqual("NEW", (string)answer.Json["OrderStatus"]);
+            Assert.AreEqual("S1401", (string)answer.Json["OrderIdManual"]);
+            Assert.AreEqual("S1401-1", (string)answer.Json["Suborders"].Single()["SuborderNumber"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/orderssapexport/987654").Status);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/orderssapexport/0").Status);
+        }
+
+        [Test]
+        public void AnUploadedFileIsStoredUnderANewName()
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new StringContent("Orders"), "filePath");
+            form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "proof.png");
+            var answer = pages.PostAsync(Api.Root + "api/en/uploadfile", form).Result;
+            var names = JArray.Parse(answer.Content.ReadAsStringAsync().Result);
+            Assert.AreEqual(HttpStatusCode.OK, answer.StatusCode);
+            Assert.AreEqual("proof.png", (string)names[0]);
+            StringAssert.EndsWith(".png", (string)names[1]);
+            Assert.AreNotEqual("proof.png", (string)names[1]);
+
+            var exe = new MultipartFormDataContent();
+            exe.Add(new StringContent("Orders"), "filePath");
+            exe.Add(new ByteArrayContent(new byte[] { 1 }), "file", "tool.exe");
+            Assert.AreEqual(HttpStatusCode.BadRequest, pages.PostAsync(Api.Root + "api/en/uploadfile", exe).Result.StatusCode);
+            var noPath = new MultipartFormDataContent();
+            noPath.Add(new ByteArrayContent(new byte[] { 1 }), "file", "proof.png");
+            Assert.AreEqual(HttpStatusCode.BadRequest, pages.PostAsync(Api.Root + "api/en/uploadfile", noPath).Result.StatusCode);
+        }
+
+        [Test]
+        public void ThePaymentFormPageOpens()
+        {
+            var page = pages.GetAsync(Api.Root + "PaymentForms/PaymentForm.aspx").Result;
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("PensioPaymentForm", page.Content.ReadAsStringAsync().Result);
+        }
+
+        [Test]
+        public void ThePaymentSuccessPageAuthorisesTheOrder()
+        {
+            var page = PostForm("Payments/PaymentSuccessPage.aspx?orderID=1411&lang=en&email=olga@orders.example.com&domain=shop",
+                new Dictionary<string, string> { { "shop_orderid", "S1411" }, { "amount", "125" }, { "transaction_id", "TXN1411" }, { "currency", "208" } });
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("TXN1411", page.Content.ReadAsStringAsync().Result);
+            var order = Order("S1411");
+            Assert.AreEqual("TXN1411", (string)order["ePayTxnID"]);
+            Assert.AreEqual(125m, (decimal)order["ePayAmmount"]);
+        }
+
+        [Test]
+        public void ThePaymentFailurePageKeepsTheGatewaysMessage()
+        {
+            var page = PostForm("PaymentForms/PaymentFailurePage.aspx?orderID=1412&lang=en&domain=shop",
+                new Dictionary<string, string> { { "shop_orderid", "S1412" }, { "amount", "125" }, { "transaction_id", "TXN1412" }, { "currency", "208" }, { "error_message", "Card expired" } });
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("S1412", page.Content.ReadAsStringAsync().Result);
+            var order = Api.Get("api/en/orders?orderIdManual=S1412&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Single();
+            Assert.AreEqual("Card expired", (string)order["AuthorisationErrorMessage"]);
+            Assert.AreEqual("TXN1412", (string)order["ePayTxnID"]);
+        }
+
+        [Test]
+        public void ThePaymentOpenPageMarksThePaymentPendingWhenLeft()
+        {
+            string path = "Payments/PaymentOpenPage.aspx?orderID=1413&lang=en&email=olga@orders.example.com&domain=shop";
+            var page = PostForm(path, new Dictionary<string, string> { { "shop_orderid", "S1413" }, { "amount", "125" }, { "transaction_id", "TXN1413" } });
+            string html = page.Content.ReadAsStringAsync().Result;
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("TXN1413", html);
+
+            var back = PostForm(path, new Dictionary<string, string> {
+                { "__VIEWSTATE", Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value },
+                { "__EVENTVALIDATION", Regex.Match(html, "id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value },
+                { "btnBack", "Back" } });
+            Assert.AreEqual(HttpStatusCode.Found, back.StatusCode);
+            Assert.AreEqual("PENDING", (string)Api.Get("api/en/orders?orderIdManual=S1413&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Single()["PaymentAuthorizationStatusCode"]);
         }
     }
 }
