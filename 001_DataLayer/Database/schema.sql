@@ -266,3 +266,17 @@ CREATE TABLE Translations (
   PropertyName VARCHAR(50) NOT NULL,
   PropertyValue LONGTEXT NULL
 );
+
+CREATE TABLE CurrencyExchangeRateLists (
+  CurrencyExchangeRateListID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE CurrencyExchangeRates (
+  CurrencyExchangeRateID INT AUTO_INCREMENT PRIMARY KEY,
+  CurrencyExchangeRateListID INT NOT NULL,
+  CurrencyID INT NOT NULL,
+  ExchangeRate DECIMAL(18,4) NOT NULL
+);

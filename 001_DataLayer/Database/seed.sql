@@ -26,7 +26,10 @@ INSERT INTO FileTypes (FileTypeID, Name) VALUES (1, 'Logo'), (2, 'Proof');
 INSERT IGNORE INTO Currencies (CurrencyID, Code) VALUES (1, 'DKK'), (2, 'EUR');
 
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, OrderNotificationAlarmWeeks) VALUES
-  (1401, 'Order test shop', 'Order Test ApS', 'orders.example.com', 'shop@orders.example.com', 2);
+  (1401, 'Order test shop', 'Order Test ApS', 'orders.example.com', 'shop@orders.example.com', 2),
+  (1402, 'Profit test shop', 'Profit Test ApS', 'profit.example.com', 'shop@profit.example.com', NULL);
+
+INSERT INTO Customers (CustomerID, Name, ParentCustomerID) VALUES (1403, 'Profit child shop', 1402);
 
 INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES (1401, 1401, 'Olga Orderer', 'olga@orders.example.com', '12345678');
 
@@ -53,6 +56,8 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
   (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
   (1411, 'S1411', 1, 1401, 1401, 'Olga Orderer', 'Street 11', 'Aarhus', 'DK', 'Street 11', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
   (1412, 'S1412', 1, 1401, 1401, 'Olga Orderer', 'Street 12', 'Aarhus', 'DK', 'Street 12', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1414, 'S1414', 2, 1402, NULL, 'Paula Profit', 'Street 14', 'Odense', 'DK', 'Street 14', 'Odense', 'DK', 'paula@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
+  (1415, 'S1415', 2, 1403, NULL, 'Carl Child', 'Street 15', 'Odense', 'DK', 'Street 15', 'Odense', 'DK', 'carl@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
   (1413, 'S1413', 1, 1401, 1401, 'Olga Orderer', 'Street 13', 'Aarhus', 'DK', 'Street 13', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
@@ -61,7 +66,8 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
   (1405, 1405, 'S1405-1', 1401, '2026-01-20', 0, 0), (1406, 1406, 'S1406-1', 1401, '2026-01-20', 0, 0),
   (1407, 1407, 'S1407-1', 1401, '2026-01-20', 0, 0), (1408, 1408, 'S1408-1', 1401, '2026-01-20', 0, 0),
   (1409, 1409, 'S1409-1', 1401, '2026-01-20', 0, 0), (1411, 1411, 'S1411-1', 1401, '2026-01-20', 0, 0),
-  (1412, 1412, 'S1412-1', 1401, '2026-01-20', 0, 0), (1413, 1413, 'S1413-1', 1401, '2026-01-20', 0, 0);
+  (1412, 1412, 'S1412-1', 1401, '2026-01-20', 0, 0), (1413, 1413, 'S1413-1', 1401, '2026-01-20', 0, 0),
+  (1414, 1414, 'S1414-1', 1401, '2026-01-20', 0, 0), (1415, 1415, 'S1415-1', 1401, '2026-01-20', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (1401, 1401, 1401, 'S1401-1-1', 1401, 1401, 100, 100), (1402, 1402, 1402, 'S1402-1-1', 1401, 1401, 100, 100),
@@ -70,7 +76,8 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (1407, 1407, 1407, 'S1407-1-1', 1401, 1401, 100, 100), (1408, 1408, 1408, 'S1408-1-1', 1401, 1401, 100, 100),
   (1409, 1409, 1409, 'S1409-1-1', 1401, 1401, 100, 100), (1410, 1408, NULL, 'S1408-2', 1401, 1401, 10, 10),
   (1411, 1411, 1411, 'S1411-1-1', 1401, 1401, 100, 100), (1412, 1412, 1412, 'S1412-1-1', 1401, 1401, 100, 100),
-  (1413, 1413, 1413, 'S1413-1-1', 1401, 1401, 100, 100);
+  (1413, 1413, 1413, 'S1413-1-1', 1401, 1401, 100, 100), (1414, 1414, 1414, 'S1414-1-1', 1401, 1401, 100, 100),
+  (1415, 1415, 1415, 'S1415-1-1', 1401, 1401, 100, 100);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');

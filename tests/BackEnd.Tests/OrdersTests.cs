@@ -328,5 +328,24 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.Found, back.StatusCode);
             Assert.AreEqual("PENDING", (string)Api.Get("api/en/orders?orderIdManual=S1413&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Single()["PaymentAuthorizationStatusCode"]);
         }
+
+
+        [Test]
+        public void ProfitsCountTheOrdersOfAShopAndItsChildShops()
+        {
+            var profit = Api.Get("api/en/ordersprofit?customerID=1402");
+            Assert.AreEqual(HttpStatusCode.OK, profit.Status, profit.Text);
+            Assert.AreEqual(2, (int)profit.Json["NumberOfOrders"]);
+            Assert.AreEqual(1, (int)profit.Json["NumberOfOrdersOnWebShop"]);
+            Assert.AreEqual(1, (int)profit.Json["NumberOfOrdersOnChildShops"]);
+            StringAssert.Contains("OrdersProfit_", (string)profit.Json["ReportURL"]);
+
+            var extra = Api.Get("api/en/wsaordersextraprofit_temp?customerID=1402");
+            Assert.AreEqual(HttpStatusCode.OK, extra.Status, extra.Text);
+            Assert.AreEqual(2, (int)extra.Json["NumberOfOrders"]);
+
+            Assert.IsNull(Api.Get("api/en/ordersprofit").Json["NumberOfOrders"].Value<int?>());
+            Assert.AreEqual(0, (int)Api.Get("api/en/ordersprofit?customerID=987654").Json["NumberOfOrders"]);
+        }
     }
 }

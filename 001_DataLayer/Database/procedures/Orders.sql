@@ -1,6 +1,94 @@
 -- Procedures of the orders: orders, suborders, order items, their notes, files, notifications and payments.
 DELIMITER //
 
+-- The orders, suborders and order items of the orders listed in the temporary table SelectedOrders (GetOrders, GetOrdersProfit).
+CREATE PROCEDURE GetOrdersSelected(IN LanguageCode VARCHAR(10), IN TotalItemsCount INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.OrderStatusID, os.Code AS OrderStatusCode, o.OrderStatusDate,
+    o.PaymentAuthorizationStatusID, pas.Code AS PaymentAuthorizationStatusCode, pas.Name AS PaymentAuthorizationStatusName,
+    o.CustomerID, c.Name AS CustomerName, c.CompanyName AS CustomerCompanyName, c.Address AS CustomerAddress, c.City AS CustomerCity,
+    c.ZipCode AS CustomerPostalCode, c.Country AS CustomerCountry, c.ImageName AS CustomerImageName, c.ContactNumber AS CustomerContactNumber,
+    c.ContactEmail AS CustomerContactEmail, c.DomainName AS CustomerDomainName, cc.Name AS CustomerCountryName, c.VAT AS CustomerVAT,
+    c.BankName AS CustomerBankName, c.AccountNumber AS CustomerAccountNumber, c.IbanNumber AS CustomerIbanNumber, c.SwiftNumber AS CustomerSwiftNumber,
+    c.OrderConfirmationOnlyForISPs, c.SupplierID AS CustomerSupplierID, c.isSocialMediaSharingEnabled, c.ContactPerson AS CustomerContactPerson,
+    c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail, c.SalesLinkEmail AS CustomerSalesLinkEmail, c.Website AS CustomerWebsite,
+    NULL AS CustomerTheme,
+    o.UserID, u.Name AS UserName, u.Email AS UserEmail, u.PhoneNumber AS UserPhoneNumber, u.DiscountPercentage AS UserDiscountPercentage,
+    u.EmailForInvoices, o.UserCompanyName AS CompanyName, o.Purchaseorderno, c.Name AS ShopDetailsName, o.UserDepartment,
+    o.InvoiceRecipient, o.InvoiceAddress, o.InvoiceAddress2, o.InvoiceAddress3, o.InvoiceCity, o.InvoicePostalCode, o.InvoiceCountry,
+    ic.Name AS InvoiceCountryName, o.InvoicePhoneNumber, o.UserCompanyName, o.PhoneNumber, o.Email, o.InvoiceRecipientEmail,
+    o.DeliveryRecipient, o.DeliveryAddress, o.DeliveryAddress2, o.DeliveryAddress3, o.DeliveryCity, o.DeliveryPostalCode, o.DeliveryCountry,
+    dc.Name AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
+    o.VAT, o.EANNumber, o.Comment, o.PackingType,
+    o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, NULL AS PaymentTermName,
+    o.OrderAmount, o.AdjustedAmount, o.RemainingCapturableAmount, o.CurrencyID, cu.Code AS CurrencyCode, o.VATPercentage, o.LanguageCode,
+    o.InternalNote, o.AuthorisationErrorMessage, o.OrderFileName,
+    o.ePayTxnID, o.ePayOrderID, o.ePayAmmount, o.ePayCurrency, o.ePayDate, o.ePayTime, o.ePayTxnFee, o.ePayPaymentType, o.ePayCardNo,
+    o.ePayFraud, o.ePayPayerCountry, o.ePayIssuerCountry, o.ePayHash,
+    o.LN31ID, o.LastUpdateDate, o.LastUpdatedByUserID, lu.Name AS LastUpdatedByUserName, o.isDeleted, o.isInternalOrder,
+    c.ParentCustomerID, pc.Address AS ParentCustomerAddress, pc.City AS ParentCustomerCity, pc.VAT AS ParentCustomerVAT,
+    pc.ContactNumber AS ParentCustomerContactNumber, pc.ContactEmail AS ParentCustomerContactEmail, pc.ImageName AS ParentCustomerImageName,
+    pc.BankName AS ParentCustomerBankName, pc.AccountNumber AS ParentCustomerAccountNumber, pc.IbanNumber AS ParentCustomerIbanNumber,
+    pc.SwiftNumber AS ParentCustomerSwiftNumber, pc.SalesEmail AS ParentCustomerSalesEmail, pc.SupportEmail AS ParentCustomerSupportEmail,
+    pc.SalesLinkEmail AS ParentCustomerSalesLinkEmail, pc.Website AS ParentCustomerWebsite,
+    o.UserBudgetID, o.UserBudgetAmount,
+    (SELECT ub.UserBudgetID FROM UserBudgets ub WHERE ub.UserID = o.UserID AND ub.isEnabled = 1 AND NOW() BETWEEN ub.ValidFrom AND ub.ValidTo LIMIT 1) AS UserActiveBudgetID,
+    TotalItemsCount
+  FROM SelectedOrders s
+  JOIN Orders o ON o.OrderID = s.OrderID
+  JOIN OrderStatuses os ON os.OrderStatusID = o.OrderStatusID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Customers pc ON pc.CustomerID = c.ParentCustomerID
+  LEFT JOIN Countries cc ON cc.Alpha2Code = c.Country
+  LEFT JOIN Countries ic ON ic.Alpha2Code = o.InvoiceCountry
+  LEFT JOIN Countries dc ON dc.Alpha2Code = o.DeliveryCountry
+  LEFT JOIN PaymentAuthorizationStatuses pas ON pas.PaymentAuthorizationStatusID = o.PaymentAuthorizationStatusID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Users lu ON lu.UserID = o.LastUpdatedByUserID
+  LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
+  LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID AND ptt.LanguageID = l.LanguageID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
+  ORDER BY o.OrderID DESC;
+
+  SELECT so.SuborderID, so.OrderID, so.SuborderNumber, so.DeliveryDate, so.SupplierID, sp.Name AS SupplierName,
+    so.TransportationCost, so.TransportationBasicCost, so.TransportationHandlingCost, so.TransportationOriginalHandlingCost,
+    so.TransportationOrganisation, so.WarehouseID, NULL AS WarehouseCountry, so.IsPickupatWarehouse, NULL AS TransportationOriginCountryCode,
+    (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID
+  FROM SelectedOrders s
+  JOIN Suborders so ON so.OrderID = s.OrderID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID;
+
+  SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
+    so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
+    p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
+    oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
+    oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, NULL AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
+    oi.InternalNote, oi.isExpressOrder, oi.isTransportationFree, oi.isTransportationHandlingCostFree, oi.isTransportationCalculated,
+    oi.UserResponse, oi.LogoGUID, oi.isPlacedBelowMPQ, oi.MPQNotificationSent, oi.TransportationServiceType, oi.TransportationOrganisation,
+    NULL AS TransportationOriginAddress, NULL AS TransportationOriginCity, NULL AS TransportationOriginPostalCode, NULL AS TransportationOriginCountry,
+    NULL AS TransportationOriginPhoneNumber, NULL AS TransportationOriginPersonName, NULL AS TransportationOriginCompanyName,
+    oi.AdjustedProductPrice, oi.OrderitemUpdateDate, oi.ShippingCompany, oi.TrackingNumber, oi.IsPickupatWarehouse, oi.IsShipmentInvoice,
+    oi.UpdatedTransportationCost, oi.AdditionalTransporationCost, oi.ShippingFee, oi.OrderitemCustomFee, oi.ShippingMethod,
+    oi.EstimatedArrivalDate, oi.AdjustedCostPrice
+  FROM SelectedOrders s
+  JOIN Orders o ON o.OrderID = s.OrderID
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
+  LEFT JOIN Suborders so ON so.SuborderID = oi.SuborderID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  ORDER BY oi.OrderItemID;
+
+END //
+
 CREATE PROCEDURE GetOrders(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN SupplierID INT, IN CustomerID INT, IN UserID INT,
   IN OrderIdManual VARCHAR(50), IN OrderItemStateID INT, IN OrderItemStateOptionID INT, IN OrderItemStateOptionMessage VARCHAR(255),
   IN OrderItemStateOptionDate VARCHAR(20), IN UserName VARCHAR(255), IN OrderRecipient VARCHAR(255), IN ProductIdManual VARCHAR(50),
@@ -55,88 +143,7 @@ BEGIN
       JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
       WHERE oi.OrderID = o.OrderID));
 
-  SELECT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.OrderStatusID, os.Code AS OrderStatusCode, o.OrderStatusDate,
-    o.PaymentAuthorizationStatusID, pas.Code AS PaymentAuthorizationStatusCode, pas.Name AS PaymentAuthorizationStatusName,
-    o.CustomerID, c.Name AS CustomerName, c.CompanyName AS CustomerCompanyName, c.Address AS CustomerAddress, c.City AS CustomerCity,
-    c.ZipCode AS CustomerPostalCode, c.Country AS CustomerCountry, c.ImageName AS CustomerImageName, c.ContactNumber AS CustomerContactNumber,
-    c.ContactEmail AS CustomerContactEmail, c.DomainName AS CustomerDomainName, cc.Name AS CustomerCountryName, c.VAT AS CustomerVAT,
-    c.BankName AS CustomerBankName, c.AccountNumber AS CustomerAccountNumber, c.IbanNumber AS CustomerIbanNumber, c.SwiftNumber AS CustomerSwiftNumber,
-    c.OrderConfirmationOnlyForISPs, c.SupplierID AS CustomerSupplierID, c.isSocialMediaSharingEnabled, c.ContactPerson AS CustomerContactPerson,
-    c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail, c.SalesLinkEmail AS CustomerSalesLinkEmail, c.Website AS CustomerWebsite,
-    NULL AS CustomerTheme,
-    o.UserID, u.Name AS UserName, u.Email AS UserEmail, u.PhoneNumber AS UserPhoneNumber, u.DiscountPercentage AS UserDiscountPercentage,
-    u.EmailForInvoices, o.UserCompanyName AS CompanyName, o.Purchaseorderno, c.Name AS ShopDetailsName, o.UserDepartment,
-    o.InvoiceRecipient, o.InvoiceAddress, o.InvoiceAddress2, o.InvoiceAddress3, o.InvoiceCity, o.InvoicePostalCode, o.InvoiceCountry,
-    ic.Name AS InvoiceCountryName, o.InvoicePhoneNumber, o.UserCompanyName, o.PhoneNumber, o.Email, o.InvoiceRecipientEmail,
-    o.DeliveryRecipient, o.DeliveryAddress, o.DeliveryAddress2, o.DeliveryAddress3, o.DeliveryCity, o.DeliveryPostalCode, o.DeliveryCountry,
-    dc.Name AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
-    o.VAT, o.EANNumber, o.Comment, o.PackingType,
-    o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, NULL AS PaymentTermName,
-    o.OrderAmount, o.AdjustedAmount, o.RemainingCapturableAmount, o.CurrencyID, cu.Code AS CurrencyCode, o.VATPercentage, o.LanguageCode,
-    o.InternalNote, o.AuthorisationErrorMessage, o.OrderFileName,
-    o.ePayTxnID, o.ePayOrderID, o.ePayAmmount, o.ePayCurrency, o.ePayDate, o.ePayTime, o.ePayTxnFee, o.ePayPaymentType, o.ePayCardNo,
-    o.ePayFraud, o.ePayPayerCountry, o.ePayIssuerCountry, o.ePayHash,
-    o.LN31ID, o.LastUpdateDate, o.LastUpdatedByUserID, lu.Name AS LastUpdatedByUserName, o.isDeleted, o.isInternalOrder,
-    c.ParentCustomerID, pc.Address AS ParentCustomerAddress, pc.City AS ParentCustomerCity, pc.VAT AS ParentCustomerVAT,
-    pc.ContactNumber AS ParentCustomerContactNumber, pc.ContactEmail AS ParentCustomerContactEmail, pc.ImageName AS ParentCustomerImageName,
-    pc.BankName AS ParentCustomerBankName, pc.AccountNumber AS ParentCustomerAccountNumber, pc.IbanNumber AS ParentCustomerIbanNumber,
-    pc.SwiftNumber AS ParentCustomerSwiftNumber, pc.SalesEmail AS ParentCustomerSalesEmail, pc.SupportEmail AS ParentCustomerSupportEmail,
-    pc.SalesLinkEmail AS ParentCustomerSalesLinkEmail, pc.Website AS ParentCustomerWebsite,
-    o.UserBudgetID, o.UserBudgetAmount,
-    (SELECT ub.UserBudgetID FROM UserBudgets ub WHERE ub.UserID = o.UserID AND ub.isEnabled = 1 AND NOW() BETWEEN ub.ValidFrom AND ub.ValidTo LIMIT 1) AS UserActiveBudgetID,
-    total AS TotalItemsCount
-  FROM SelectedOrders s
-  JOIN Orders o ON o.OrderID = s.OrderID
-  JOIN OrderStatuses os ON os.OrderStatusID = o.OrderStatusID
-  JOIN Customers c ON c.CustomerID = o.CustomerID
-  LEFT JOIN Customers pc ON pc.CustomerID = c.ParentCustomerID
-  LEFT JOIN Countries cc ON cc.Alpha2Code = c.Country
-  LEFT JOIN Countries ic ON ic.Alpha2Code = o.InvoiceCountry
-  LEFT JOIN Countries dc ON dc.Alpha2Code = o.DeliveryCountry
-  LEFT JOIN PaymentAuthorizationStatuses pas ON pas.PaymentAuthorizationStatusID = o.PaymentAuthorizationStatusID
-  LEFT JOIN Users u ON u.UserID = o.UserID
-  LEFT JOIN Users lu ON lu.UserID = o.LastUpdatedByUserID
-  LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
-  LEFT JOIN Languages l ON l.Code = LanguageCode
-  LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID AND ptt.LanguageID = l.LanguageID
-  LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
-  ORDER BY o.OrderID DESC;
-
-  SELECT so.SuborderID, so.OrderID, so.SuborderNumber, so.DeliveryDate, so.SupplierID, sp.Name AS SupplierName,
-    so.TransportationCost, so.TransportationBasicCost, so.TransportationHandlingCost, so.TransportationOriginalHandlingCost,
-    so.TransportationOrganisation, so.WarehouseID, NULL AS WarehouseCountry, so.IsPickupatWarehouse, NULL AS TransportationOriginCountryCode,
-    (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID
-  FROM SelectedOrders s
-  JOIN Suborders so ON so.OrderID = s.OrderID
-  LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID;
-
-  SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
-    so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
-    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
-    p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
-    oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
-    oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, NULL AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
-    oi.InternalNote, oi.isExpressOrder, oi.isTransportationFree, oi.isTransportationHandlingCostFree, oi.isTransportationCalculated,
-    oi.UserResponse, oi.LogoGUID, oi.isPlacedBelowMPQ, oi.MPQNotificationSent, oi.TransportationServiceType, oi.TransportationOrganisation,
-    NULL AS TransportationOriginAddress, NULL AS TransportationOriginCity, NULL AS TransportationOriginPostalCode, NULL AS TransportationOriginCountry,
-    NULL AS TransportationOriginPhoneNumber, NULL AS TransportationOriginPersonName, NULL AS TransportationOriginCompanyName,
-    oi.AdjustedProductPrice, oi.OrderitemUpdateDate, oi.ShippingCompany, oi.TrackingNumber, oi.IsPickupatWarehouse, oi.IsShipmentInvoice,
-    oi.UpdatedTransportationCost, oi.AdditionalTransporationCost, oi.ShippingFee, oi.OrderitemCustomFee, oi.ShippingMethod,
-    oi.EstimatedArrivalDate, oi.AdjustedCostPrice
-  FROM SelectedOrders s
-  JOIN Orders o ON o.OrderID = s.OrderID
-  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
-  JOIN Products p ON p.ProductID = oi.ProductID
-  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
-  LEFT JOIN Suborders so ON so.SuborderID = oi.SuborderID
-  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
-  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
-    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
-  ORDER BY oi.OrderItemID;
+  CALL GetOrdersSelected(LanguageCode, total, RETURN_VALUE);
 
   IF IFNULL(IsOrdersSearch, 0) = 0 THEN
     -- ProductProperties, ProductOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts: none are held for order items here
@@ -438,6 +445,47 @@ BEGIN
                                WHERE oi.SuborderID = so.SuborderID AND oi.isDeleted = 0)
   WHERE so.OrderID = OrderID;
   SELECT COUNT(*) INTO RETURN_VALUE FROM Orders o WHERE o.OrderID = OrderID AND o.isDeleted = 0;
+END //
+
+CREATE PROCEDURE GetOrdersProfit(IN CustomerID INT, IN OrderPlacedFromDate DATETIME, IN OrderPlacedToDate DATETIME, IN DistributorUserID INT,
+  IN ExcludeISPs BOOLEAN, IN ExcludeInternalOrders BOOLEAN, IN excludePPs BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrders;
+  CREATE TEMPORARY TABLE SelectedOrders (OrderID INT PRIMARY KEY);
+  INSERT INTO SelectedOrders
+  SELECT o.OrderID FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID
+  WHERE o.isDeleted = 0 AND o.isAuthorized = 1
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR c.ParentCustomerID = CustomerID)
+    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
+    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
+    AND (IFNULL(ExcludeInternalOrders, 0) = 0 OR o.isInternalOrder = 0);
+  CALL GetOrdersSelected(NULL, NULL, RETURN_VALUE);
+  -- ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors: none are held for order items here
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
+  FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
+  -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
+  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  SELECT l.CurrencyExchangeRateListID, l.ValidFrom, l.ValidTo, l.CustomerID FROM CurrencyExchangeRateLists l ORDER BY l.ValidFrom;
+  SELECT r.CurrencyExchangeRateID, r.CurrencyExchangeRateListID, r.CurrencyID, cu.Code AS CurrencyCode, r.ExchangeRate
+  FROM CurrencyExchangeRates r LEFT JOIN Currencies cu ON cu.CurrencyID = r.CurrencyID;
+  DROP TEMPORARY TABLE SelectedOrders;
 END //
 
 DELIMITER ;
