@@ -10,3 +10,8 @@ INSERT INTO PaymentTypes (PaymentTypeID, Code) VALUES
 INSERT INTO PaymentTypeTranslations (PaymentTypeID, LanguageID, Name) VALUES
   (1, 1, 'Credit card'), (2, 1, 'PayPal'), (3, 1, 'Invoice'),
   (1, 2, 'Betalingskort'), (2, 2, 'PayPal'), (3, 2, 'Faktura');
+
+INSERT INTO TranslationProperties (ObjectType, PropertyName) VALUES
+  ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'), ('ProductProperties', 'PropertyName'),
+  ('ProductOptions', 'OptionName'), ('ProductTagsGroups', 'ProductTagsGroupName'), ('ProductTags', 'ProductTagName'),
+  ('ProductBlocks', 'ProductBlockName');
