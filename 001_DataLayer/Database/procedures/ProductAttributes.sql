@@ -394,4 +394,669 @@ BEGIN
   SET RETURN_VALUE = ROW_COUNT();
 END //
 
+-- ---------------------------------------------------------------- tags and their groups
+
+-- True when another group of the customer (or another tag of the group) already has one of the given names.
+CREATE FUNCTION ProductTagNameTaken(pObjectType VARCHAR(50), pPropertyName VARCHAR(50), pObjectID INT, pOwnerID INT, pTranslations LONGTEXT) RETURNS BOOLEAN
+BEGIN
+  DECLARE vTaken BOOLEAN DEFAULT 0;
+  SELECT EXISTS (
+    SELECT 1
+    FROM JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
+         PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue VARCHAR(4000) PATH '$.PropertyValue', Act VARCHAR(20) PATH '$.Action')) j
+    LEFT JOIN Languages l ON l.Code = j.LanguageCode
+    JOIN Translations t ON t.ObjectType = pObjectType AND t.PropertyName = pPropertyName
+      AND t.LanguageID = IFNULL(j.LanguageID, l.LanguageID) AND t.PropertyValue = j.PropertyValue AND t.ObjectID <> IFNULL(pObjectID, 0)
+    LEFT JOIN ProductTagsGroups g ON pObjectType = 'ProductTagsGroups' AND g.ProductTagsGroupID = t.ObjectID
+    LEFT JOIN ProductTags pt ON pObjectType = 'ProductTags' AND pt.ProductTagID = t.ObjectID
+    WHERE j.PropertyName = pPropertyName AND j.Act IN ('insert', 'update') AND IFNULL(g.CustomerID, pt.ProductTagsGroupID) = pOwnerID) INTO vTaken;
+  RETURN vTaken;
+END //
+
+CREATE PROCEDURE GetProductTagsGroups(IN CustomerID INT, IN ProductTagsGroupID INT, IN ProductIdManual VARCHAR(50), IN LanguageCode VARCHAR(10), OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS tmpGroups;
+  CREATE TEMPORARY TABLE tmpGroups AS
+  SELECT g.ProductTagsGroupID, g.CustomerID, g.SortOrder, c.Name AS CustomerName
+  FROM ProductTagsGroups g LEFT JOIN Customers c ON c.CustomerID = g.CustomerID
+  WHERE (CustomerID IS NULL OR g.CustomerID = CustomerID) AND (ProductTagsGroupID IS NULL OR g.ProductTagsGroupID = ProductTagsGroupID)
+  ORDER BY g.SortOrder, g.ProductTagsGroupID;
+  SELECT x.ProductTagsGroupID, x.CustomerID, x.SortOrder, x.CustomerName FROM tmpGroups x;
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'ProductTagsGroups' AND t.ObjectID IN (SELECT x.ProductTagsGroupID FROM tmpGroups x);
+  SELECT pt.ProductTagID, pt.ProductTagsGroupID, pt.SortOrder
+  FROM ProductTags pt WHERE pt.ProductTagsGroupID IN (SELECT x.ProductTagsGroupID FROM tmpGroups x)
+  ORDER BY pt.SortOrder, pt.ProductTagID;
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue, pt.ProductTagsGroupID
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID JOIN ProductTags pt ON pt.ProductTagID = t.ObjectID
+  WHERE t.ObjectType = 'ProductTags' AND pt.ProductTagsGroupID IN (SELECT x.ProductTagsGroupID FROM tmpGroups x);
+  SELECT pt.ProductTagsGroupID, ppt.ProductTagID, p.ProductID, p.ProductIdManual, ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode) AS ProductName
+  FROM Products_ProductTags ppt JOIN ProductTags pt ON pt.ProductTagID = ppt.ProductTagID JOIN Products p ON p.ProductID = ppt.ProductID
+  WHERE pt.ProductTagsGroupID IN (SELECT x.ProductTagsGroupID FROM tmpGroups x) AND (ProductIdManual IS NULL OR p.ProductIdManual = ProductIdManual);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE GetWebshopProductTagsGroups(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT g.ProductTagsGroupID, ProductAttributeName('ProductTagsGroups', g.ProductTagsGroupID, 'ProductTagsGroupName', LanguageCode) AS Name
+  FROM ProductTagsGroups g WHERE g.CustomerID = CustomerID
+  ORDER BY g.SortOrder, g.ProductTagsGroupID;
+  SELECT pt.ProductTagID, pt.ProductTagsGroupID, ProductAttributeName('ProductTags', pt.ProductTagID, 'ProductTagName', LanguageCode) AS Name
+  FROM ProductTags pt JOIN ProductTagsGroups g ON g.ProductTagsGroupID = pt.ProductTagsGroupID
+  WHERE g.CustomerID = CustomerID
+  ORDER BY pt.SortOrder, pt.ProductTagID;
+  SELECT pt.ProductTagsGroupID, ppt.ProductTagID, ppt.ProductID
+  FROM Products_ProductTags ppt JOIN ProductTags pt ON pt.ProductTagID = ppt.ProductTagID JOIN ProductTagsGroups g ON g.ProductTagsGroupID = pt.ProductTagsGroupID
+  WHERE g.CustomerID = CustomerID;
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductTagsGroup(IN CustomerID INT, IN TranslationsTableParameter LONGTEXT, OUT ProductTagsGroupID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF ProductTagNameTaken('ProductTagsGroups', 'ProductTagsGroupName', NULL, CustomerID, TranslationsTableParameter) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    INSERT INTO ProductTagsGroups (CustomerID, SortOrder)
+    SELECT CustomerID, IFNULL(MAX(g.SortOrder), 0) + 1 FROM ProductTagsGroups g WHERE g.CustomerID = CustomerID;
+    SET ProductTagsGroupID = LAST_INSERT_ID();
+    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL);
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE UpdateProductTagsGroup(IN ProductTagsGroupID INT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vCustomerID INT DEFAULT (SELECT g.CustomerID FROM ProductTagsGroups g WHERE g.ProductTagsGroupID = ProductTagsGroupID);
+  IF vCustomerID IS NULL THEN
+    SET RETURN_VALUE = 0;
+  ELSEIF ProductTagNameTaken('ProductTagsGroups', 'ProductTagsGroupName', ProductTagsGroupID, vCustomerID, TranslationsTableParameter) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL);
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE DeleteProductTagsGroup(IN ProductTagsGroupID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE ppt FROM Products_ProductTags ppt JOIN ProductTags pt ON pt.ProductTagID = ppt.ProductTagID WHERE pt.ProductTagsGroupID = ProductTagsGroupID;
+  DELETE t FROM Translations t JOIN ProductTags pt ON pt.ProductTagID = t.ObjectID WHERE t.ObjectType = 'ProductTags' AND pt.ProductTagsGroupID = ProductTagsGroupID;
+  DELETE pt FROM ProductTags pt WHERE pt.ProductTagsGroupID = ProductTagsGroupID;
+  DELETE t FROM Translations t WHERE t.ObjectType = 'ProductTagsGroups' AND t.ObjectID = ProductTagsGroupID;
+  DELETE g FROM ProductTagsGroups g WHERE g.ProductTagsGroupID = ProductTagsGroupID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE CreateProductTag(IN ProductTagsGroupID INT, IN TranslationsTableParameter LONGTEXT, OUT ProductTagID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF ProductTagNameTaken('ProductTags', 'ProductTagName', NULL, ProductTagsGroupID, TranslationsTableParameter) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    INSERT INTO ProductTags (ProductTagsGroupID, SortOrder)
+    SELECT ProductTagsGroupID, IFNULL(MAX(pt.SortOrder), 0) + 1 FROM ProductTags pt WHERE pt.ProductTagsGroupID = ProductTagsGroupID;
+    SET ProductTagID = LAST_INSERT_ID();
+    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL);
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE UpdateProductTag(IN ProductTagID INT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vGroupID INT DEFAULT (SELECT pt.ProductTagsGroupID FROM ProductTags pt WHERE pt.ProductTagID = ProductTagID);
+  IF vGroupID IS NULL THEN
+    SET RETURN_VALUE = 0;
+  ELSEIF ProductTagNameTaken('ProductTags', 'ProductTagName', ProductTagID, vGroupID, TranslationsTableParameter) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL);
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE DeleteProductTag(IN ProductTagID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE ppt FROM Products_ProductTags ppt WHERE ppt.ProductTagID = ProductTagID;
+  DELETE t FROM Translations t WHERE t.ObjectType = 'ProductTags' AND t.ObjectID = ProductTagID;
+  DELETE pt FROM ProductTags pt WHERE pt.ProductTagID = ProductTagID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- a product of a batch brings the other products of its batch along when asked
+CREATE PROCEDURE AddProductTagToProduct(IN ProductTagID INT, IN ProductID INT, IN AddBatchProducts BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO Products_ProductTags (ProductTagID, ProductID)
+  SELECT ProductTagID, p.ProductID FROM Products p WHERE p.ProductID = ProductID AND EXISTS (SELECT 1 FROM ProductTags pt WHERE pt.ProductTagID = ProductTagID);
+  SET RETURN_VALUE = ROW_COUNT();
+  IF RETURN_VALUE > 0 AND IFNULL(AddBatchProducts, 0) = 1 THEN
+    INSERT IGNORE INTO Products_ProductTags (ProductTagID, ProductID)
+    SELECT ProductTagID, s.ProductID FROM Products p JOIN Products s ON s.ProductBatchID = p.ProductBatchID WHERE p.ProductID = ProductID;
+  END IF;
+END //
+
+CREATE PROCEDURE RemoveProductTagFromProduct(IN ProductTagID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE ppt FROM Products_ProductTags ppt WHERE ppt.ProductTagID = ProductTagID AND ppt.ProductID = ProductID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- ---------------------------------------------------------------- roles
+
+CREATE PROCEDURE GetProductRoles(IN CustomerID INT, IN ProductRoleID INT, IN ProductIdManual VARCHAR(50), IN DistributorUserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS tmpRoles;
+  CREATE TEMPORARY TABLE tmpRoles AS
+  SELECT r.ProductRoleID, r.CustomerID, r.Name, c.Name AS CustomerName
+  FROM ProductRoles r LEFT JOIN Customers c ON c.CustomerID = r.CustomerID
+  WHERE (CustomerID IS NULL OR r.CustomerID = CustomerID) AND (ProductRoleID IS NULL OR r.ProductRoleID = ProductRoleID)
+    AND (DistributorUserID IS NULL OR EXISTS (SELECT 1 FROM Users_ProductRoles ur WHERE ur.ProductRoleID = r.ProductRoleID AND ur.UserID = DistributorUserID))
+  ORDER BY r.Name;
+  SELECT x.ProductRoleID, x.CustomerID, x.Name, x.CustomerName FROM tmpRoles x;
+  SELECT pr.ProductRoleID, p.ProductID, p.ProductIdManual, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS ProductName
+  FROM Products_ProductRoles pr JOIN Products p ON p.ProductID = pr.ProductID
+  WHERE pr.ProductRoleID IN (SELECT x.ProductRoleID FROM tmpRoles x) AND (ProductIdManual IS NULL OR p.ProductIdManual = ProductIdManual);
+  SELECT ur.ProductRoleID, u.UserID, u.Username, u.Name AS NameOfUser
+  FROM Users_ProductRoles ur JOIN Users u ON u.UserID = ur.UserID
+  WHERE ur.ProductRoleID IN (SELECT x.ProductRoleID FROM tmpRoles x);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductRole(IN CustomerID INT, IN Name VARCHAR(100), OUT ProductRoleID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductRoles (CustomerID, Name) VALUES (CustomerID, Name);
+  SET ProductRoleID = LAST_INSERT_ID();
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE UpdateProductRole(IN ProductRoleID INT, IN Name VARCHAR(100), OUT RETURN_VALUE INT)
+BEGIN
+  SET RETURN_VALUE = 0;
+  IF EXISTS (SELECT 1 FROM ProductRoles r WHERE r.ProductRoleID = ProductRoleID) THEN
+    UPDATE ProductRoles r SET r.Name = Name WHERE r.ProductRoleID = ProductRoleID;
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE DeleteProductRole(IN ProductRoleID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE pr FROM Products_ProductRoles pr WHERE pr.ProductRoleID = ProductRoleID;
+  DELETE ur FROM Users_ProductRoles ur WHERE ur.ProductRoleID = ProductRoleID;
+  DELETE br FROM BillboardAds_ProductRoles br WHERE br.ProductRoleID = ProductRoleID;
+  DELETE r FROM ProductRoles r WHERE r.ProductRoleID = ProductRoleID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE AddProductRoleToProduct(IN ProductRoleID INT, IN ProductID INT, IN AddBatchProducts BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO Products_ProductRoles (ProductRoleID, ProductID)
+  SELECT ProductRoleID, p.ProductID FROM Products p WHERE p.ProductID = ProductID AND EXISTS (SELECT 1 FROM ProductRoles r WHERE r.ProductRoleID = ProductRoleID);
+  SET RETURN_VALUE = ROW_COUNT();
+  IF RETURN_VALUE > 0 AND IFNULL(AddBatchProducts, 0) = 1 THEN
+    INSERT IGNORE INTO Products_ProductRoles (ProductRoleID, ProductID)
+    SELECT ProductRoleID, s.ProductID FROM Products p JOIN Products s ON s.ProductBatchID = p.ProductBatchID WHERE p.ProductID = ProductID;
+  END IF;
+END //
+
+CREATE PROCEDURE RemoveProductRoleFromProduct(IN ProductRoleID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE pr FROM Products_ProductRoles pr WHERE pr.ProductRoleID = ProductRoleID AND pr.ProductID = ProductID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- answers 0 when the user got the role (as SQL Server's default return value), 1 when the role or the user is unknown
+CREATE PROCEDURE AddProductRoleToUser(IN ProductRoleID INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO Users_ProductRoles (ProductRoleID, UserID)
+  SELECT ProductRoleID, u.UserID FROM Users u WHERE u.UserID = UserID AND EXISTS (SELECT 1 FROM ProductRoles r WHERE r.ProductRoleID = ProductRoleID);
+  SET RETURN_VALUE = IF(ROW_COUNT() > 0, 0, 1);
+END //
+
+CREATE PROCEDURE RemoveProductRoleFromUser(IN ProductRoleID INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE ur FROM Users_ProductRoles ur WHERE ur.ProductRoleID = ProductRoleID AND ur.UserID = UserID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE AddProductRoleToBillboardAd(IN ProductRoleID INT, IN BillboardAdID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO BillboardAds_ProductRoles (ProductRoleID, BillboardAdID)
+  SELECT r.ProductRoleID, BillboardAdID FROM ProductRoles r WHERE r.ProductRoleID = ProductRoleID;
+  SET RETURN_VALUE = IF(ROW_COUNT() > 0, 0, 1);
+END //
+
+CREATE PROCEDURE RemoveProductRoleFromBillboardAd(IN ProductRoleID INT, IN BillboardAdID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE br FROM BillboardAds_ProductRoles br WHERE br.ProductRoleID = ProductRoleID AND br.BillboardAdID = BillboardAdID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- ---------------------------------------------------------------- groups
+
+CREATE PROCEDURE GetProductGroups(IN PageSize INT, IN PageIndex INT, IN SupplierID INT, IN ProductID INT, IN ProductGroupID INT, IN ProductGroupName VARCHAR(100),
+  IN ProductIdManual VARCHAR(50), IN ProductName VARCHAR(255), IN CustomerID INT, IN IncludChildShopGroups BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DROP TEMPORARY TABLE IF EXISTS tmpGroups;
+  CREATE TEMPORARY TABLE tmpGroups AS
+  SELECT g.ProductGroupID, g.Name, g.SupplierID,
+         (SELECT COUNT(*) FROM Products p WHERE p.ProductGroupID = g.ProductGroupID) AS NumberOfProducts, COUNT(*) OVER () AS TotalItemsCount
+  FROM ProductGroups g
+  WHERE (ProductGroupID IS NULL OR g.ProductGroupID = ProductGroupID)
+    AND (SupplierID IS NULL OR g.SupplierID = SupplierID)
+    AND (ProductGroupName IS NULL OR g.Name LIKE CONCAT('%', ProductGroupName, '%'))
+    AND (ProductID IS NULL OR EXISTS (SELECT 1 FROM Products p WHERE p.ProductGroupID = g.ProductGroupID AND p.ProductID = ProductID))
+    AND (ProductIdManual IS NULL OR EXISTS (SELECT 1 FROM Products p WHERE p.ProductGroupID = g.ProductGroupID AND p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%')))
+    AND (ProductName IS NULL OR EXISTS (SELECT 1 FROM Products p JOIN Translations t ON t.ObjectType = 'Products' AND t.ObjectID = p.ProductID AND t.PropertyName = 'ProductName'
+                                        WHERE p.ProductGroupID = g.ProductGroupID AND t.PropertyValue LIKE CONCAT('%', ProductName, '%')))
+  ORDER BY g.Name, g.ProductGroupID
+  LIMIT vOffset, vLimit;
+  SELECT x.ProductGroupID, x.Name, x.SupplierID, x.NumberOfProducts, x.TotalItemsCount FROM tmpGroups x;
+  SELECT p.ProductGroupID, p.ProductID, p.ProductIdManual, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS ProductName,
+         IFNULL(p.ImageName, '') AS ImageName, p.SupplierID, ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', 'en') AS ImageAlternativeText,
+         p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder,
+         CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS DeliveryDate, 0 AS OrderedQuantity, 0 AS TotalOrderedQuantity
+  FROM Products p
+  WHERE p.ProductGroupID IN (SELECT x.ProductGroupID FROM tmpGroups x);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductGroup(IN Name VARCHAR(100), IN SupplierID INT, OUT ProductGroupID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductGroups (Name, SupplierID) VALUES (Name, SupplierID);
+  SET ProductGroupID = LAST_INSERT_ID();
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE UpdateProductGroup(IN ProductGroupID INT, IN Name VARCHAR(100), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductGroups g SET g.Name = Name WHERE g.ProductGroupID = ProductGroupID;
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE DeleteProductGroup(IN ProductGroupID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM Products p WHERE p.ProductGroupID = ProductGroupID) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    DELETE g FROM ProductGroups g WHERE g.ProductGroupID = ProductGroupID;
+    SET RETURN_VALUE = ROW_COUNT();
+  END IF;
+END //
+
+CREATE PROCEDURE CheckIsProductInGroup(IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SET RETURN_VALUE = (SELECT COUNT(*) FROM Products p WHERE p.ProductID = ProductID AND p.ProductGroupID IS NOT NULL);
+END //
+
+CREATE PROCEDURE AddProductToGroup(IN ProductGroupID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Products p SET p.ProductGroupID = ProductGroupID
+  WHERE p.ProductID = ProductID AND EXISTS (SELECT 1 FROM ProductGroups g WHERE g.ProductGroupID = ProductGroupID);
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE RemoveProductFromGroup(IN ProductGroupID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM ProductGroups g WHERE g.ProductGroupID = ProductGroupID) THEN
+    SET RETURN_VALUE = 10;
+  ELSEIF NOT EXISTS (SELECT 1 FROM Products p WHERE p.ProductID = ProductID) THEN
+    SET RETURN_VALUE = 11;
+  ELSEIF NOT EXISTS (SELECT 1 FROM Products p WHERE p.ProductID = ProductID AND p.ProductGroupID = ProductGroupID) THEN
+    SET RETURN_VALUE = 12;
+  ELSE
+    UPDATE Products p SET p.ProductGroupID = NULL WHERE p.ProductID = ProductID;
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+-- ---------------------------------------------------------------- batches
+
+CREATE PROCEDURE GetProductBatches(IN PageSize INT, IN PageIndex INT, IN SupplierID INT, IN ProductBatchID INT, IN ProductIdManual VARCHAR(50),
+  IN BatchCode VARCHAR(50), IN CustomerID INT, IN IncludeDeleted BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DROP TEMPORARY TABLE IF EXISTS tmpBatches;
+  CREATE TEMPORARY TABLE tmpBatches AS
+  SELECT b.ProductBatchID, b.BatchCode, b.SupplierID, b.CustomerID, b.Name, c.Name AS CompanyName, COUNT(*) OVER () AS TotalItemsCount
+  FROM ProductBatches b LEFT JOIN Customers c ON c.CustomerID = b.CustomerID
+  WHERE (ProductBatchID IS NULL OR b.ProductBatchID = ProductBatchID)
+    AND (SupplierID IS NULL OR b.SupplierID = SupplierID)
+    AND (CustomerID IS NULL OR b.CustomerID = CustomerID)
+    AND (BatchCode IS NULL OR b.BatchCode LIKE CONCAT('%', BatchCode, '%'))
+    AND (ProductIdManual IS NULL OR EXISTS (SELECT 1 FROM Products p WHERE p.ProductBatchID = b.ProductBatchID AND p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%')))
+    AND (IFNULL(IncludeDeleted, 0) = 1 OR b.isDeleted = 0)
+  ORDER BY b.BatchCode, b.ProductBatchID
+  LIMIT vOffset, vLimit;
+  SELECT x.ProductBatchID, x.BatchCode, x.SupplierID, x.CustomerID, x.Name, x.CompanyName, x.TotalItemsCount FROM tmpBatches x;
+  SELECT p.ProductBatchID, p.ProductID, p.ProductIdManual, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS ProductName,
+         IFNULL(p.ImageName, '') AS ImageName, p.SupplierID, ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', 'en') AS ImageAlternativeText
+  FROM Products p
+  WHERE p.ProductBatchID IN (SELECT x.ProductBatchID FROM tmpBatches x);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductBatch(IN BatchCode VARCHAR(50), IN SupplierID INT, IN CustomerID INT, IN Name VARCHAR(255), OUT ProductBatchID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM ProductBatches b WHERE b.BatchCode = BatchCode AND b.isDeleted = 0) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    INSERT INTO ProductBatches (BatchCode, SupplierID, CustomerID, Name) VALUES (BatchCode, SupplierID, CustomerID, Name);
+    SET ProductBatchID = LAST_INSERT_ID();
+    SET RETURN_VALUE = 0;
+  END IF;
+END //
+
+CREATE PROCEDURE UpdateProductBatch(IN ProductBatchID INT, IN BatchCode VARCHAR(50), IN SupplierID INT, IN CustomerID INT, IN Name VARCHAR(255), OUT RETURN_VALUE INT)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM ProductBatches b WHERE b.ProductBatchID = ProductBatchID AND b.isDeleted = 0) THEN
+    SET RETURN_VALUE = 0;
+  ELSEIF EXISTS (SELECT 1 FROM ProductBatches b WHERE b.BatchCode = BatchCode AND b.isDeleted = 0 AND b.ProductBatchID <> ProductBatchID) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    UPDATE ProductBatches b SET b.BatchCode = BatchCode, b.SupplierID = SupplierID, b.CustomerID = CustomerID, b.Name = Name
+    WHERE b.ProductBatchID = ProductBatchID;
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE DeleteProductBatch(IN ProductBatchID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductBatches b SET b.isDeleted = 1 WHERE b.ProductBatchID = ProductBatchID AND b.isDeleted = 0;
+  SET RETURN_VALUE = ROW_COUNT();
+  UPDATE Products p SET p.ProductBatchID = NULL WHERE p.ProductBatchID = ProductBatchID;
+END //
+
+-- 1 added; 2 the product is already in a batch; 3 it has more than one colour; 4 more than one size; 0 no such batch or product
+CREATE PROCEDURE AddProductToProductBatch(IN ProductBatchID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM Products p WHERE p.ProductID = ProductID AND p.ProductBatchID IS NOT NULL) THEN
+    SET RETURN_VALUE = 2;
+  ELSEIF (SELECT COUNT(*) FROM Products_ProductColors pc WHERE pc.ProductID = ProductID) > 1 THEN
+    SET RETURN_VALUE = 3;
+  ELSEIF (SELECT COUNT(*) FROM Products_ProductSizes ps WHERE ps.ProductID = ProductID) > 1 THEN
+    SET RETURN_VALUE = 4;
+  ELSE
+    UPDATE Products p SET p.ProductBatchID = ProductBatchID
+    WHERE p.ProductID = ProductID AND EXISTS (SELECT 1 FROM ProductBatches b WHERE b.ProductBatchID = ProductBatchID AND b.isDeleted = 0);
+    SET RETURN_VALUE = ROW_COUNT();
+  END IF;
+END //
+
+CREATE PROCEDURE RemoveProductFromProductBatch(IN ProductBatchID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM ProductBatches b WHERE b.ProductBatchID = ProductBatchID AND b.isDeleted = 0) THEN
+    SET RETURN_VALUE = 10;
+  ELSEIF NOT EXISTS (SELECT 1 FROM Products p WHERE p.ProductID = ProductID) THEN
+    SET RETURN_VALUE = 11;
+  ELSEIF NOT EXISTS (SELECT 1 FROM Products p WHERE p.ProductID = ProductID AND p.ProductBatchID = ProductBatchID) THEN
+    SET RETURN_VALUE = 12;
+  ELSE
+    UPDATE Products p SET p.ProductBatchID = NULL WHERE p.ProductID = ProductID;
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+-- ---------------------------------------------------------------- reviews
+
+CREATE PROCEDURE GetProductReviews(IN ProductID INT, IN UserID INT, IN ProductReviewID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT r.ProductReviewID, r.ProductID, r.UserID, u.Name AS UserName, r.`Rank`, r.Title, r.Comment, r.ReviewDate
+  FROM ProductReviews r LEFT JOIN Users u ON u.UserID = r.UserID
+  WHERE (ProductID IS NULL OR r.ProductID = ProductID) AND (UserID IS NULL OR r.UserID = UserID)
+    AND (ProductReviewID IS NULL OR r.ProductReviewID = ProductReviewID)
+  ORDER BY r.ReviewDate DESC, r.ProductReviewID DESC;
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductReview(IN ProductID INT, IN UserID INT, IN `Rank` INT, IN Title VARCHAR(100), IN Comment LONGTEXT, OUT ProductReviewID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductReviews (ProductID, UserID, `Rank`, Title, Comment, ReviewDate) VALUES (ProductID, UserID, `Rank`, Title, Comment, NOW());
+  SET ProductReviewID = LAST_INSERT_ID();
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE DeleteProductReview(IN ProductReviewID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE r FROM ProductReviews r WHERE r.ProductReviewID = ProductReviewID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- ---------------------------------------------------------------- blocks
+-- Prices, print prices, fixed logos and downloads belong to the price and product areas: their sets come back empty here, with the columns the caller filters on.
+
+CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT)
+BEGIN
+  DECLARE vFalse BOOLEAN DEFAULT 0;
+  DROP TEMPORARY TABLE IF EXISTS tmpBlocks;
+  CREATE TEMPORARY TABLE tmpBlocks AS
+  SELECT b.ProductBlockID, b.CustomerID, b.ImageName, b.VisibleFrom, b.IsVisible, b.VisibleTo, b.BlockColor, b.TextColor, b.SortOrder,
+         (SELECT COUNT(*) FROM ProductBlocks_Products bp WHERE bp.ProductBlockID = b.ProductBlockID) AS NumberOfProducts, COUNT(*) OVER () AS TotalItemsCount
+  FROM ProductBlocks b
+  WHERE (pCustomerID IS NULL OR b.CustomerID = pCustomerID) AND (pProductBlockID IS NULL OR b.ProductBlockID = pProductBlockID)
+    AND (IFNULL(pAdmin, 0) = 1 OR (b.IsVisible = 1 AND (b.VisibleFrom IS NULL OR b.VisibleFrom <= NOW()) AND (b.VisibleTo IS NULL OR b.VisibleTo >= NOW())));
+  DROP TEMPORARY TABLE IF EXISTS tmpBlockProducts;
+  CREATE TEMPORARY TABLE tmpBlockProducts AS
+  SELECT n.ProductBlockID, n.ProductID FROM (
+    SELECT bp.ProductBlockID, bp.ProductID, ROW_NUMBER() OVER (PARTITION BY bp.ProductBlockID ORDER BY bp.ProductID) AS RowNumber
+    FROM ProductBlocks_Products bp WHERE bp.ProductBlockID IN (SELECT x.ProductBlockID FROM tmpBlocks x)) n
+  WHERE n.RowNumber > IFNULL(pOffset, 0) AND n.RowNumber <= IFNULL(pOffset, 0) + IFNULL(pPerBlock, 2147483647);
+
+  SELECT x.ProductBlockID, x.CustomerID, x.ImageName, x.VisibleFrom, x.IsVisible, x.VisibleTo, x.BlockColor, x.TextColor, x.NumberOfProducts, x.TotalItemsCount
+  FROM tmpBlocks x ORDER BY x.SortOrder, x.ProductBlockID;
+  SELECT bp.ProductBlockID, p.ProductID, p.ProductIdManual, CAST(NULL AS INT) AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
+         CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode) AS ProductName,
+         p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', pLanguageCode) AS ProductCardLabel,
+         CAST(NULL AS CHAR) AS ProductUnitName, CAST(NULL AS CHAR) AS CurrencyCode, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder,
+         p.isInternalStockProduct, p.StockBalance, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
+         CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
+         CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
+         p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
+         vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
+         CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
+  FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID);
+  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS INT) AS MinimumQuantity,
+         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS LogoTypeID, CAST(NULL AS INT) AS NumberOfColors,
+         CAST(NULL AS INT) AS LogoPositionID, CAST(NULL AS INT) AS LogoMaxAreaID FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedLogo FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS INT) AS MinimumQuantity,
+         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'ProductBlocks' AND t.ObjectID IN (SELECT x.ProductBlockID FROM tmpBlocks x);
+  SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', pLanguageCode) AS ProductColorName
+  FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID
+  WHERE pc.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', pLanguageCode) AS FutureStockName
+  FROM ProductFutureStocks fs WHERE fs.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', pLanguageCode) AS FutureStockName
+  FROM ProductFutureStocks fs JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
+  WHERE p.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
+  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+END //
+
+CREATE PROCEDURE GetProductBlocks(IN ProductBlockID INT, IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT,
+  IN isAdmin BOOLEAN, IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, ProductBlockID, IFNULL(PageSize, NumOfProductsPerBlock), (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0));
+  SET RETURN_VALUE = 0;
+END //
+
+-- the blocks of a child webshop: those of the customer
+CREATE PROCEDURE GetChildProductBlocks(IN CampaignId INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT, IN isAdmin BOOLEAN,
+  IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, NULL, NumOfProductsPerBlock, 0);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductBlock(IN CustomerID INT, IN ImageName VARCHAR(100), IN VisibleFrom DATETIME, IN IsVisible BOOLEAN, IN VisibleTo DATETIME,
+  IN BlockColor VARCHAR(50), IN TextColor VARCHAR(50), IN TranslationsTableParameter LONGTEXT, OUT ProductBlockID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductBlocks (CustomerID, ImageName, VisibleFrom, IsVisible, VisibleTo, BlockColor, TextColor, SortOrder)
+  SELECT CustomerID, ImageName, VisibleFrom, IsVisible, VisibleTo, BlockColor, TextColor, IFNULL(MAX(b.SortOrder), 0) + 1
+  FROM ProductBlocks b WHERE b.CustomerID = CustomerID;
+  SET ProductBlockID = LAST_INSERT_ID();
+  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE UpdateProductBlock(IN ProductBlockID INT, IN ImageName VARCHAR(100), IN VisibleFrom DATETIME, IN IsVisible BOOLEAN, IN VisibleTo DATETIME,
+  IN BlockColor VARCHAR(50), IN TextColor VARCHAR(50), IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductBlocks b SET b.ImageName = ImageName, b.VisibleFrom = VisibleFrom, b.IsVisible = IsVisible, b.VisibleTo = VisibleTo,
+         b.BlockColor = BlockColor, b.TextColor = TextColor
+  WHERE b.ProductBlockID = ProductBlockID;
+  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL);
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE DeleteProductBlock(IN ProductBlockID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE bp FROM ProductBlocks_Products bp WHERE bp.ProductBlockID = ProductBlockID;
+  DELETE t FROM Translations t WHERE t.ObjectType = 'ProductBlocks' AND t.ObjectID = ProductBlockID;
+  DELETE b FROM ProductBlocks b WHERE b.ProductBlockID = ProductBlockID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE AddProductToBlock(IN ProductBlockID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductBlocks_Products (ProductBlockID, ProductID)
+  SELECT b.ProductBlockID, p.ProductID FROM ProductBlocks b JOIN Products p ON p.ProductID = ProductID WHERE b.ProductBlockID = ProductBlockID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE RemoveProductFromBlock(IN ProductBlockID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE bp FROM ProductBlocks_Products bp WHERE bp.ProductBlockID = ProductBlockID AND bp.ProductID = ProductID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- a product already in the block stops the whole list, with SQL Server's words for it
+CREATE PROCEDURE AddBulkProductToBlock(IN ProductBlockID INT, IN ProductIDTableParam LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM JSON_TABLE(ProductIDTableParam, '$[*]' COLUMNS(Ids INT PATH '$.Ids')) j
+             JOIN ProductBlocks_Products bp ON bp.ProductBlockID = ProductBlockID AND bp.ProductID = j.Ids) THEN
+    SIGNAL SQLSTATE '23000' SET MESSAGE_TEXT = 'Cannot insert duplicate key in object ProductBlocks_Products.';
+  END IF;
+  INSERT INTO ProductBlocks_Products (ProductBlockID, ProductID)
+  SELECT DISTINCT b.ProductBlockID, p.ProductID
+  FROM JSON_TABLE(ProductIDTableParam, '$[*]' COLUMNS(Ids INT PATH '$.Ids')) j
+  JOIN Products p ON p.ProductID = j.Ids JOIN ProductBlocks b ON b.ProductBlockID = ProductBlockID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE RemoveBulkProductFromBlock(IN ProductBlockID INT, IN ProductIDTableParam LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE bp FROM ProductBlocks_Products bp
+  JOIN JSON_TABLE(ProductIDTableParam, '$[*]' COLUMNS(Ids INT PATH '$.Ids')) j ON j.Ids = bp.ProductID
+  WHERE bp.ProductBlockID = ProductBlockID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- moves the customer's block at CurrentSortOrder to DesiredSortOrder and the blocks between by one; answers the rows moved
+CREATE PROCEDURE ChangeBlockSortOrder(IN CurrentSortOrder INT, IN CustomerID INT, IN DesiredSortOrder INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vBlockID INT DEFAULT (SELECT MIN(b.ProductBlockID) FROM ProductBlocks b WHERE b.CustomerID = CustomerID AND b.SortOrder = CurrentSortOrder);
+  IF CurrentSortOrder = DesiredSortOrder THEN
+    SET RETURN_VALUE = -1;
+  ELSEIF vBlockID IS NULL THEN
+    SET RETURN_VALUE = 0;
+  ELSE
+    UPDATE ProductBlocks b
+    SET b.SortOrder = CASE WHEN b.ProductBlockID = vBlockID THEN DesiredSortOrder
+                           WHEN CurrentSortOrder < DesiredSortOrder THEN b.SortOrder - 1 ELSE b.SortOrder + 1 END
+    WHERE b.CustomerID = CustomerID
+      AND b.SortOrder BETWEEN LEAST(CurrentSortOrder, DesiredSortOrder) AND GREATEST(CurrentSortOrder, DesiredSortOrder);
+    SET RETURN_VALUE = ROW_COUNT();
+  END IF;
+END //
+
+-- ---------------------------------------------------------------- likes
+
+CREATE PROCEDURE GetProductLikes(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN FilterBatchProducts BOOLEAN, IN ProductID INT, IN UserID INT,
+  IN CurrencyID INT, IN CustomerID INT, IN ProductLikeID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vFalse BOOLEAN DEFAULT 0;
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DROP TEMPORARY TABLE IF EXISTS tmpLikes;
+  CREATE TEMPORARY TABLE tmpLikes AS
+  SELECT pl.ProductLikeID, pl.ProductID, pl.UserID, pl.Quantity, pl.LikeDate, COUNT(*) OVER () AS TotalItemsCount
+  FROM ProductLikes pl LEFT JOIN Users u ON u.UserID = pl.UserID
+  WHERE (ProductLikeID IS NULL OR pl.ProductLikeID = ProductLikeID) AND (ProductID IS NULL OR pl.ProductID = ProductID)
+    AND (UserID IS NULL OR pl.UserID = UserID) AND (CustomerID IS NULL OR u.CustomerID = CustomerID)
+  ORDER BY pl.LikeDate DESC, pl.ProductLikeID DESC
+  LIMIT vOffset, vLimit;
+  SELECT x.ProductLikeID, p.SupplierID, su.Name AS SupplierName, CAST(NULL AS INT) AS SupplierQualityLevel, x.UserID, u.Name AS UserName, x.Quantity, x.LikeDate,
+         CAST((SELECT SUM(a.Quantity) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS INT) AS TotalQuantity,
+         (SELECT COUNT(*) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS NumberOfLikes,
+         p.ProductID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID, CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate,
+         ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode) AS ProductName, IFNULL(p.ImageName, '') AS ImageName,
+         ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', LanguageCode) AS ImageAlternativeText,
+         ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', LanguageCode) AS ProductCardLabel, CAST(NULL AS CHAR) AS ProductUnitName,
+         IFNULL(cur.CurrencyID, 0) AS CurrencyID, cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol,
+         p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct, p.StockBalance,
+         CAST(NULL AS DATETIME) AS OnStockFromDate, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
+         CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity, CAST(NULL AS DOUBLE) AS VATPercentage,
+         CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
+         pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate, vFalse AS TreatDeliveryWeeksAsDaysForISPs,
+         CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate, CAST(NULL AS INT) AS ProductDiscountPercentage
+  FROM tmpLikes x
+  JOIN Products p ON p.ProductID = x.ProductID
+  LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
+  LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  LEFT JOIN Users u ON u.UserID = x.UserID
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c))
+  ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;
+  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS INT) AS MinimumQuantity, CAST(NULL AS INT) AS MaximumQuantity,
+         CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedPrice FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductLikeID, CAST(NULL AS INT) AS LogoTypeID, CAST(NULL AS INT) AS NumberOfColors, CAST(NULL AS INT) AS LogoPositionID,
+         CAST(NULL AS INT) AS LogoMaxAreaID FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedLogo FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS INT) AS MinimumQuantity, CAST(NULL AS INT) AS MaximumQuantity,
+         CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedPrice FROM DUAL WHERE FALSE;
+  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', LanguageCode) AS ProductColorName
+  FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID
+  WHERE pc.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', LanguageCode) AS FutureStockName
+  FROM ProductFutureStocks fs WHERE fs.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', LanguageCode) AS FutureStockName
+  FROM ProductFutureStocks fs JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
+  WHERE p.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
+  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE CreateProductLike(IN ProductID INT, IN UserID INT, IN Quantity INT, OUT ProductLikeID INT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO ProductLikes (ProductID, UserID, Quantity, LikeDate) VALUES (ProductID, UserID, IFNULL(Quantity, 0), NOW());
+  SET ProductLikeID = LAST_INSERT_ID();
+  SET RETURN_VALUE = 0;
+END //
+
+CREATE PROCEDURE DeleteProductLike(IN ProductLikeID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE pl FROM ProductLikes pl WHERE pl.ProductLikeID = ProductLikeID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- the liked products of the period, most liked first
+CREATE PROCEDURE GetProductLikeStats(IN `Start` DATETIME, IN `End` DATETIME, IN LanguageCode VARCHAR(10), OUT RETURN_VALUE INT)
+BEGIN
+  SELECT p.ProductID, CAST(SUM(pl.Quantity) AS INT) AS Quantity, COUNT(*) AS NumberOfLikes,
+         ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode) AS ProductName,
+         ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', LanguageCode) AS ImageAlternativeText,
+         IFNULL(p.ImageName, '') AS ImageName, p.ProductIdManual, su.Name AS SupplierName, p.SupplierID
+  FROM ProductLikes pl JOIN Products p ON p.ProductID = pl.ProductID LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  WHERE pl.LikeDate >= `Start` AND pl.LikeDate <= `End`
+  GROUP BY p.ProductID, p.ImageName, p.ProductIdManual, su.Name, p.SupplierID
+  ORDER BY NumberOfLikes DESC, Quantity DESC, p.ProductID;
+  SET RETURN_VALUE = 0;
+END //
+
 DELIMITER ;
