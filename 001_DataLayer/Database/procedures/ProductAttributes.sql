@@ -1059,4 +1059,23 @@ BEGIN
   SET RETURN_VALUE = 0;
 END //
 
+-- the products that the customer's users liked, with their likes summed up
+CREATE PROCEDURE LikedProductOverview(IN CustomerId INT, IN ImageLocation VARCHAR(255), IN MainDomain VARCHAR(255), IN PageSize INT, IN PageIndex INT,
+  IN ProductIdManual VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  SELECT p.ProductID, p.ProductIdManual, p.SupplierID, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS Name, p.ImageName,
+         CONCAT(IFNULL(ImageLocation, ''), 'ProductImages/', p.SupplierID, '/', p.ProductIdManual, '/', IFNULL(p.ImageName, '')) AS ImageURL,
+         COUNT(*) AS NumberOfLikes, CAST(SUM(pl.Quantity) AS INT) AS TotalQuantity, MAX(pl.LikeDate) AS LikeDate, COUNT(*) OVER () AS TotalItemsCount
+  FROM ProductLikes pl
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Users u ON u.UserID = pl.UserID
+  WHERE (CustomerId IS NULL OR u.CustomerID = CustomerId) AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
+  GROUP BY p.ProductID, p.ProductIdManual, p.SupplierID, p.ImageName
+  ORDER BY NumberOfLikes DESC, p.ProductID
+  LIMIT vOffset, vLimit;
+  SET RETURN_VALUE = 0;
+END //
+
 DELIMITER ;

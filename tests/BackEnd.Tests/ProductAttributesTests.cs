@@ -1,0 +1,342 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+
+namespace BackEnd.Tests
+{
+    public class ProductAttributesTests
+    {
+        static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+        // a translations list with the English value of one property (Action 1 = insert, 2 = update)
+        static object[] English(string property, string value, int action = 1) =>
+            new object[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = property, PropertyValue = value, Action = action } };
+
+        // the ID in an answer such as "Size successfully created (ProductSizeID = 12)"
+        static int CreatedID(Api.Answer answer)
+        {
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            return int.Parse(Regex.Match((string)answer.Json, @"= (\d+)\)").Groups[1].Value);
+        }
+
+        static int NewCustomerID() => 100000 + new Random().Next(800000000);
+
+        [Test]
+        public void ASizeIsCreatedReadUpdatedPagedAndDeleted()
+        {
+            string prefix = Unique("Size");
+            int id = CreatedID(Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", prefix + " M") }));
+            CreatedID(Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", prefix + " L") }));
+
+            var size = Api.Get("api/en/productsizes/" + id + "?translations=true").Json;
+            Assert.AreEqual(prefix + " M", (string)size["Name"]);
+            Assert.AreEqual("ProductSizeName", (string)size["Translations"][0]["PropertyName"]);
+
+            var updated = Api.Post("api/en/productsizes/" + id, new { Translations = English("ProductSizeName", prefix + " S", 2) });
+            Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
+            Assert.AreEqual(prefix + " S", (string)Api.Get("api/en/productsizes/" + id).Json["Name"]);
+
+            var page = Api.Get("api/en/ProductSizesWithPagination?search=" + Uri.EscapeDataString(prefix) + "&pageSize=1&pageIndex=2").Json;
+            Assert.AreEqual(2, (int)page["TotalItemsCount"]);
+            Assert.AreEqual(prefix + " S", (string)page["ItemsCollection"].Single()["Name"]);
+            Assert.AreEqual(2, Api.Get("api/en/AutoCompleteSizes?name=" + Uri.EscapeDataString(prefix)).Json.Count());
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productsizes/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productsizes/" + id).Status);
+            Assert.IsTrue(Api.Get("api/en/productsizes?includeDeleted=true").Json.Any(s => (int)s["ProductSizeID"] == id));
+            Assert.IsFalse(Api.Get("api/en/productsizes").Json.Any(s => (int)s["ProductSizeID"] == id));
+        }
+
+        [Test]
+        public void SizesNeedAnEnglishNameThatNoOtherSizeHas()
+        {
+            string name = Unique("Size");
+            int id = CreatedID(Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", name) }));
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", name) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", " ") }).Status);
+            int other = CreatedID(Api.Post("api/en/productsizes", new { Translations = English("ProductSizeName", Unique("Size")) }));
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productsizes/" + other, new { Translations = English("ProductSizeName", name, 2) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productsizes/987654321", new { Translations = English("ProductSizeName", Unique("Size"), 2) }).Status);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/productsizes/" + id).Status);
+        }
+
+        [Test]
+        public void AColourWithAChildIsCreatedReadUpdatedPagedAndDeleted()
+        {
+            string prefix = Unique("Colour");
+            string code = "#" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int parent = CreatedID(Api.Post("api/en/productcolors", new { ColorCode = code, Translations = English("ProductColorName", prefix + " red") }));
+            int child = CreatedID(Api.Post("api/en/productcolors", new { ColorCode = code + ",#000", ParentColorID = parent, Translations = English("ProductColorName", prefix + " dark red") }));
+
+            var read = Api.Get("api/en/productcolors/" + child).Json;
+            Assert.AreEqual(prefix + " dark red", (string)read["Name"]);
+            Assert.AreEqual(parent, (int)read["ParentColorID"]);
+            Assert.AreEqual(2, read["ColorCodes"].Count());
+            Assert.AreEqual(child, (int)Api.Get("api/en/childcolors/" + parent).Json.Single()["ProductColorID"]);
+
+            var updated = Api.Post("api/en/productcolors/" + child, new { ColorCode = code + ",#111", ParentColorID = parent, Translations = English("ProductColorName", prefix + " wine", 2) });
+            Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
+            Assert.AreEqual(prefix + " wine", (string)Api.Get("api/en/productcolors/" + child).Json["Name"]);
+
+            var page = Api.Get("api/en/ProductColorsWithPagination?Name=" + Uri.EscapeDataString(prefix) + "&pageSize=1&pageIndex=1").Json;
+            Assert.AreEqual(2, (int)page["TotalItemsCount"]);
+            Assert.AreEqual(1, page["ItemsCollection"].Count());
+
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Delete("api/en/productcolors/" + parent).Status);
+            Assert.IsTrue((bool)Api.Delete("api/en/productcolors/" + child).Json);
+            Assert.IsTrue((bool)Api.Delete("api/en/productcolors/" + parent).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productcolors/" + parent).Status);
+        }
+
+        [Test]
+        public void ColoursRefuseATakenNameOrColourCode()
+        {
+            string name = Unique("Colour");
+            string code = "#" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            CreatedID(Api.Post("api/en/productcolors", new { ColorCode = code, Translations = English("ProductColorName", name) }));
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors", new { ColorCode = code + "1", Translations = English("ProductColorName", name) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors", new { ColorCode = code, Translations = English("ProductColorName", Unique("Colour")) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors/987654321", new { ColorCode = code + "2", Translations = English("ProductColorName", Unique("Colour"), 2) }).Status);
+        }
+
+        static object Option(string name, int action = 1, int? id = null) =>
+            new { ProductOptionID = id, Action = action, Translations = English("OptionName", name, action) };
+
+        [Test]
+        public void APropertyWithOptionsIsCreatedReadUpdatedPagedAndDeleted()
+        {
+            string name = Unique("Finish");
+            int id = CreatedID(Api.Post("api/en/productproperties", new { Translations = English("PropertyName", name), ProductOptions = new[] { Option("Matte"), Option("Gloss") } }));
+
+            var read = Api.Get("api/en/productproperties/" + id).Json;
+            Assert.AreEqual(name, (string)read["Name"]);
+            CollectionAssert.AreEquivalent(new[] { "Matte", "Gloss" }, read["ProductOptions"].Select(o => (string)o["Name"]));
+
+            int matte = (int)read["ProductOptions"].Single(o => (string)o["Name"] == "Matte")["ProductOptionID"];
+            int gloss = (int)read["ProductOptions"].Single(o => (string)o["Name"] == "Gloss")["ProductOptionID"];
+            var updated = Api.Post("api/en/productproperties/" + id, new
+            {
+                Translations = English("PropertyName", name + " 2", 2),
+                ProductOptions = new[] { Option("Satin", 2, matte), Option("Gloss", 3, gloss), Option("Metallic") }
+            });
+            Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
+            read = Api.Get("api/en/productproperties/" + id).Json;
+            Assert.AreEqual(name + " 2", (string)read["Name"]);
+            CollectionAssert.AreEquivalent(new[] { "Satin", "Metallic" }, read["ProductOptions"].Select(o => (string)o["Name"]));
+
+            var page = Api.Get("api/en/ProductPropertiesWithPagination?Name=" + Uri.EscapeDataString(name) + "&pageSize=5").Json;
+            Assert.AreEqual(1, (int)page["TotalItemsCount"]);
+            Assert.AreEqual(id, (int)page["ItemsCollection"].Single()["ProductPropertyID"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productproperties/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productproperties/" + id).Status);
+        }
+
+        [Test]
+        public void PropertiesNeedAnOptionAndAFreeName()
+        {
+            string name = Unique("Finish");
+            CreatedID(Api.Post("api/en/productproperties", new { Translations = English("PropertyName", name), ProductOptions = new[] { Option("Matte") } }));
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productproperties", new { Translations = English("PropertyName", name), ProductOptions = new[] { Option("Matte") } }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productproperties", new { Translations = English("PropertyName", Unique("Finish")), ProductOptions = new object[0] }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productproperties/987654321", new { ProductOptions = new[] { Option("Matte") } }).Status);
+        }
+
+        [Test]
+        public void ATagsGroupWithATagIsCreatedListedUpdatedAndDeleted()
+        {
+            int customerID = NewCustomerID();
+            string name = Unique("Material");
+            var created = Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", name) });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int groupID = (int)created.Json;
+            var tag = Api.Post("api/en/producttags", new { ProductTagsGroupID = groupID, Translations = English("ProductTagName", "Cotton") });
+            Assert.AreEqual(HttpStatusCode.OK, tag.Status, tag.Text);
+            int tagID = (int)tag.Json;
+
+            var groups = Api.Get("api/en/producttagsgroups?customerID=" + customerID).Json;
+            Assert.AreEqual(name, (string)groups.Single()["Name"]);
+            Assert.AreEqual(tagID, (int)groups.Single()["ProductTags"].Single()["ProductTagID"]);
+            Assert.AreEqual("Cotton", (string)groups.Single()["ProductTags"].Single()["Name"]);
+
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/producttagsgroups/" + groupID, new { Translations = English("ProductTagsGroupName", name + " 2", 2) }).Status);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/producttags/" + tagID, new { Translations = English("ProductTagName", "Linen", 2) }).Status);
+            var group = Api.Get("api/en/producttagsgroups/" + groupID).Json;
+            Assert.AreEqual(name + " 2", (string)group["Name"]);
+            Assert.AreEqual("Linen", (string)group["ProductTags"].Single()["Name"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/producttags/" + tagID).Json);
+            Assert.IsTrue((bool)Api.Delete("api/en/producttagsgroups/" + groupID).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/producttagsgroups/" + groupID).Status);
+        }
+
+        [Test]
+        public void TagsGroupsNeedACustomerAndANameFreeInTheWebshop()
+        {
+            int customerID = NewCustomerID();
+            string name = Unique("Material");
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/producttagsgroups").Status);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", name) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", name) }).Status);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/producttagsgroups", new { CustomerID = customerID + 1, Translations = English("ProductTagsGroupName", name) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/producttags/987654321", new { Translations = English("ProductTagName", "Wool", 2) }).Status);
+        }
+
+        [Test]
+        public void ARoleIsCreatedListedUpdatedLinkedAndDeleted()
+        {
+            int customerID = NewCustomerID();
+            var created = Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int id = (int)created.Json;
+            Assert.AreEqual("Buyers", (string)Api.Get("api/en/productroles?customerID=" + customerID).Json.Single()["Name"]);
+
+            Assert.IsTrue((bool)Api.Post("api/en/productroles/" + id, new { Name = "Sellers" }).Json);
+            Assert.AreEqual("Sellers", (string)Api.Get("api/en/productroles/" + id).Json["Name"]);
+
+            Assert.IsTrue((bool)Api.Post("api/en/productroles/billboardad/" + id + "/77", null).Json);
+            Assert.IsFalse((bool)Api.Post("api/en/productroles/billboardad/" + id + "/77", null).Json);
+            Assert.IsTrue((bool)Api.Delete("api/en/productroles/billboardad/" + id + "/77").Json);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productroles/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productroles/" + id).Status);
+        }
+
+        [Test]
+        public void RolesNeedACustomerAndANameFreeInTheWebshop()
+        {
+            int customerID = NewCustomerID();
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/productroles").Status);
+            int id = (int)Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Json;
+            Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Sellers" });
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productroles/" + id, new { Name = "Sellers" }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productroles/987654321", new { Name = "Other" }).Status);
+            Assert.IsFalse((bool)Api.Post("api/en/productroles/user/" + id + "/987654321", null).Json);
+        }
+
+        [Test]
+        public void AGroupIsCreatedReadUpdatedPagedAndDeleted()
+        {
+            string prefix = Unique("Group");
+            var created = Api.Post("api/en/productgroups", new { Name = prefix + " pens" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int id = (int)created.Json;
+            Api.Post("api/en/productgroups", new { Name = prefix + " mugs" });
+
+            Assert.AreEqual(prefix + " pens", (string)Api.Get("api/en/productgroups/" + id).Json["Name"]);
+            Assert.IsTrue((bool)Api.Post("api/en/productgroups/" + id, new { Name = prefix + " caps" }).Json);
+            Assert.AreEqual(prefix + " caps", (string)Api.Get("api/en/productgroups/" + id).Json["Name"]);
+
+            var page = Api.Get("api/en/productgroups?productGroupName=" + Uri.EscapeDataString(prefix) + "&pageSize=1&pageIndex=1").Json;
+            Assert.AreEqual(2, (int)page["TotalItemsCount"]);
+            Assert.AreEqual(prefix + " caps", (string)page["ItemsCollection"].Single()["Name"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productgroups/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productgroups/" + id).Status);
+            Assert.IsFalse((bool)Api.Delete("api/en/productgroups/" + id).Json);
+            Assert.AreEqual("Group does not exist.", (string)Api.Delete("api/en/productgroups/" + id + "/1").Json);
+        }
+
+        [Test]
+        public void ABatchIsCreatedListedUpdatedAndDeleted()
+        {
+            string code = Unique("B");
+            var created = Api.Post("api/en/productbatches", new { BatchCode = code, Name = "Pens" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int id = int.Parse(Regex.Match((string)created.Json, @"= (\d+)\)").Groups[1].Value);
+
+            var page = Api.Get("api/en/productbatches?batchCode=" + Uri.EscapeDataString(code)).Json;
+            Assert.AreEqual(1, (int)page["TotalItemsCount"]);
+            Assert.AreEqual("Pens", (string)page["ItemsCollection"].Single()["Name"]);
+
+            var updated = Api.Put("api/en/productbatches", new { ProductBatchID = id, BatchCode = code, Name = "Mugs" });
+            Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
+            Assert.AreEqual("Mugs", (string)Api.Get("api/en/productbatches?ID=" + id).Json["ItemsCollection"].Single()["Name"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productbatches/" + id).Json);
+            Assert.AreEqual(0, (int)Api.Get("api/en/productbatches?ID=" + id).Json["TotalItemsCount"]);
+        }
+
+        [Test]
+        public void BatchesRefuseATakenCodeAnUnknownBatchAndAProductOutsideThem()
+        {
+            string code = Unique("B");
+            Api.Post("api/en/productbatches", new { BatchCode = code });
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productbatches", new { BatchCode = code }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/productbatches", new { ProductBatchID = 987654321, BatchCode = Unique("B") }).Status);
+            var removed = Api.Delete("api/en/productBatches/987654321/1");
+            Assert.AreEqual(HttpStatusCode.BadRequest, removed.Status);
+            StringAssert.Contains("Batch does not exist.", removed.Text);
+        }
+
+        [Test]
+        public void ABlockIsCreatedReadUpdatedReorderedAndDeleted()
+        {
+            int customerID = NewCustomerID();
+            var created = Api.Post("api/en/productblocks", new { CustomerID = customerID, BlockColor = "#000", TextColor = "#fff", IsVisible = true, Translations = English("ProductBlockName", "Summer") });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int first = (int)created.Json;
+            int second = (int)Api.Post("api/en/productblocks", new { CustomerID = customerID, BlockColor = "#111", TextColor = "#eee", IsVisible = true }).Json;
+
+            var block = Api.Get("api/en/productblocks/" + first + "?admin=true").Json;
+            Assert.AreEqual("Summer", (string)block["Name"]);
+            Assert.AreEqual(0, (int)block["TotalItemsCount"]);
+
+            Assert.IsTrue((bool)Api.Post("api/en/productblocks/" + first, new { CustomerID = customerID, BlockColor = "#222", TextColor = "#fff", IsVisible = true, Translations = English("ProductBlockName", "Winter", 2) }).Json);
+            block = Api.Get("api/en/productblocks/" + first + "?admin=true").Json;
+            Assert.AreEqual("Winter", (string)block["Name"]);
+            Assert.AreEqual("#222", (string)block["BlockColor"]);
+
+            var moved = Api.Put("api/en/productblocks/changeSortOrder", new { CustomerID = customerID, CurrentSortOrder = 2, DesiredSortOrder = 1 });
+            Assert.AreEqual(HttpStatusCode.OK, moved.Status, moved.Text);
+            var blocks = Api.Get("api/en/productblocks?admin=true&customerID=" + customerID).Json;
+            CollectionAssert.AreEqual(new[] { second, first }, blocks.Select(b => (int)b["ProductBlockID"]));
+            Assert.IsEmpty(Api.Get("api/en/productblocks?customerID=" + customerID).Json);
+
+            Assert.AreEqual("Product Block deleted successfully.", (string)Api.Delete("api/en/productblocks/" + first).Json);
+            Assert.AreEqual("Product Block not found.", (string)Api.Delete("api/en/productblocks/" + first).Json);
+        }
+
+        [Test]
+        public void BlockPositionsMustChangeAndExist()
+        {
+            int customerID = NewCustomerID();
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/productblocks/changeSortOrder", new { CustomerID = customerID, CurrentSortOrder = 1, DesiredSortOrder = 1 }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/productblocks/changeSortOrder", new { CustomerID = customerID, CurrentSortOrder = 1, DesiredSortOrder = 2 }).Status);
+        }
+
+        [Test]
+        public void AReviewIsCreatedListedReadAndDeleted()
+        {
+            int productID = NewCustomerID();
+            var created = Api.Post("api/en/productreviews", new { ProductID = productID, UserID = 5, Rank = 4, Title = "Good", Comment = "Nice print" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            Assert.IsTrue((bool)created.Json);
+
+            var review = Api.Get("api/en/productreviews?productID=" + productID).Json.Single();
+            Assert.AreEqual("Nice print", (string)review["Comment"]);
+            int id = (int)review["ProductReviewID"];
+            Assert.AreEqual(4, (int)Api.Get("api/en/productreviews/" + id).Json["Rank"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productreviews/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productreviews/" + id).Status);
+            Assert.IsFalse((bool)Api.Delete("api/en/productreviews/" + id).Json);
+        }
+
+        [Test]
+        public void LikesNeedAQuantityAndAreCountedInTheirPeriod()
+        {
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productlikes", new { ProductID = 1, UserID = 1, Quantity = 0 }).Status);
+            var page = Api.Get("api/en/productlikes?userID=987654321").Json;
+            Assert.AreEqual(0, (int)page["TotalItemsCount"]);
+            Assert.IsFalse((bool)Api.Delete("api/en/productlikes/987654321").Json);
+            var stats = Api.Post("api/en/productlikes/stats", new { Start = "1990-01-01", End = "1990-12-31", Count = 5 });
+            Assert.AreEqual(HttpStatusCode.OK, stats.Status, stats.Text);
+            Assert.IsEmpty(stats.Json);
+        }
+    }
+}
