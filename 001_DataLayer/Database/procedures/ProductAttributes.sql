@@ -46,16 +46,6 @@ BEGIN
           ORDER BY l.Code = IFNULL(pLanguageCode, 'en') DESC LIMIT 1);
 END //
 
-CREATE PROCEDURE GetDefaultTranslations(IN ObjectType VARCHAR(50), OUT RETURN_VALUE INT)
-BEGIN
-  SELECT l.LanguageID, l.Code AS LanguageCode, 0 AS ObjectID, tp.ObjectType, tp.PropertyName, '' AS PropertyValue
-  FROM TranslationProperties tp
-  JOIN Languages l ON l.isDeleted = 0
-  WHERE tp.ObjectType = ObjectType
-  ORDER BY l.LanguageID, tp.PropertyName;
-  SET RETURN_VALUE = 0;
-END //
-
 -- ---------------------------------------------------------------- sizes
 
 CREATE PROCEDURE GetProductSizes(IN LanguageCode VARCHAR(10), IN SupplierID INT, IN IncludeDeleted BOOLEAN, IN ProductSizeID INT, IN Name VARCHAR(255), OUT RETURN_VALUE INT)
@@ -469,7 +459,7 @@ CREATE PROCEDURE UpdateProductTagsGroup(IN ProductTagsGroupID INT, IN Translatio
 BEGIN
   DECLARE vCustomerID INT DEFAULT (SELECT g.CustomerID FROM ProductTagsGroups g WHERE g.ProductTagsGroupID = ProductTagsGroupID);
   IF vCustomerID IS NULL THEN
-    SET RETURN_VALUE = 0;
+    SET RETURN_VALUE = 3;
   ELSEIF ProductTagNameTaken('ProductTagsGroups', 'ProductTagsGroupName', ProductTagsGroupID, vCustomerID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
@@ -505,7 +495,7 @@ CREATE PROCEDURE UpdateProductTag(IN ProductTagID INT, IN TranslationsTableParam
 BEGIN
   DECLARE vGroupID INT DEFAULT (SELECT pt.ProductTagsGroupID FROM ProductTags pt WHERE pt.ProductTagID = ProductTagID);
   IF vGroupID IS NULL THEN
-    SET RETURN_VALUE = 0;
+    SET RETURN_VALUE = 3;
   ELSEIF ProductTagNameTaken('ProductTags', 'ProductTagName', ProductTagID, vGroupID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
@@ -852,7 +842,7 @@ BEGIN
          p.isInternalStockProduct, p.StockBalance, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
          CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
          CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
-         p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
+         IFNULL(p.BrandId, 0) AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
          vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
          CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
   FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID);
