@@ -92,13 +92,14 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void ColoursRefuseATakenNameOrColourCode()
+        public void ColoursNeedAnEnglishNameAndRefuseATakenNameOrColourCode()
         {
             string name = Unique("Colour");
             string code = "#" + Guid.NewGuid().ToString("N").Substring(0, 6);
             CreatedID(Api.Post("api/en/productcolors", new { ColorCode = code, Translations = English("ProductColorName", name) }));
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors", new { ColorCode = code + "1", Translations = English("ProductColorName", name) }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors", new { ColorCode = code, Translations = English("ProductColorName", Unique("Colour")) }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors", new { ColorCode = code + "3", Translations = English("ProductColorName", "") }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productcolors/987654321", new { ColorCode = code + "2", Translations = English("ProductColorName", Unique("Colour"), 2) }).Status);
         }
 

@@ -19,9 +19,9 @@ namespace WebService.Controllers
             }
             else
             {
-                if (productColor.Translations.Count(x => x.PropertyName == "ColorName" && x.LanguageCode == "en"
+                if (productColor.Translations.Count(x => x.PropertyName == "ProductColorName" && x.LanguageCode == "en"
                 && string.IsNullOrWhiteSpace(x.PropertyValue) == true) > 0)
-                    ms.AddModelError("productColor.Translations.ColorName", "The ColorName field is required for English language.");
+                    ms.AddModelError("productColor.Translations.ProductColorName", "The ProductColorName field is required for English language.");
             }
 
             if (ms.Count > 0)
