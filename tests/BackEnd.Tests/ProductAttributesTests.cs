@@ -220,6 +220,21 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void TagsRolesAndGroupsRefuseAnUnknownProduct()
+        {
+            int customerID = NewCustomerID();
+            int groupID = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Kind")) }).Json;
+            int tagID = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = groupID, Translations = English("ProductTagName", "Pens") }).Json;
+            int roleID = (int)Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Json;
+            int productGroupID = (int)Api.Post("api/en/productgroups", new { Name = Unique("Group") }).Json;
+
+            Assert.IsFalse((bool)Api.Post("api/en/producttags/product/" + tagID + "/987654321", null).Json);
+            Assert.IsFalse((bool)Api.Post("api/en/productroles/product/" + roleID + "/987654321", null).Json);
+            Assert.IsFalse((bool)Api.Post("api/en/productgroups/" + productGroupID + "/987654321", null).Json);
+            Assert.AreEqual("Product does not exist.", (string)Api.Delete("api/en/productgroups/" + productGroupID + "/987654321").Json);
+        }
+
+        [Test]
         public void AGroupIsCreatedReadUpdatedPagedAndDeleted()
         {
             string prefix = Unique("Group");

@@ -3,7 +3,7 @@
 DELIMITER //
 
 -- Writes the translation rows of one object: insert/update replace the value, delete removes it; rows of another ParentUID are left out.
-CREATE PROCEDURE SaveProductAttributeTranslations(IN pObjectType VARCHAR(50), IN pObjectID INT, IN pTranslations LONGTEXT, IN pParentUID VARCHAR(50))
+CREATE PROCEDURE SaveProductAttributeTranslations(IN pObjectType VARCHAR(50), IN pObjectID INT, IN pTranslations LONGTEXT, IN pParentUID VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
   DELETE t FROM Translations t
   JOIN JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
@@ -21,6 +21,7 @@ BEGIN
   LEFT JOIN Languages l ON l.Code = j.LanguageCode
   WHERE j.Act IN ('insert', 'update') AND j.PropertyValue IS NOT NULL AND IFNULL(j.LanguageID, l.LanguageID) IS NOT NULL
     AND (pParentUID IS NULL OR j.ParentUID = pParentUID);
+  SET RETURN_VALUE = 0;
 END //
 
 -- True when another object of the type already has one of the given names in the same language.
@@ -96,7 +97,7 @@ BEGIN
   ELSE
     INSERT INTO ProductSizes (SupplierID) VALUES (SupplierID);
     SET ProductSizeID = LAST_INSERT_ID();
-    CALL SaveProductAttributeTranslations('ProductSizes', ProductSizeID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductSizes', ProductSizeID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 0;
   END IF;
 END //
@@ -108,7 +109,7 @@ BEGIN
   ELSEIF ProductAttributeNameTaken('ProductSizes', 'ProductSizeName', ProductSizeID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
-    CALL SaveProductAttributeTranslations('ProductSizes', ProductSizeID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductSizes', ProductSizeID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -199,7 +200,7 @@ BEGIN
   ELSE
     INSERT INTO ProductColors (ColorCode, SupplierID, ParentColorID) VALUES (ColorCode, SupplierID, ParentColorID);
     SET ProductColorID = LAST_INSERT_ID();
-    CALL SaveProductAttributeTranslations('ProductColors', ProductColorID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductColors', ProductColorID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 0;
   END IF;
 END //
@@ -215,7 +216,7 @@ BEGIN
     SET RETURN_VALUE = 3;
   ELSE
     UPDATE ProductColors c SET c.ColorCode = ColorCode, c.ParentColorID = ParentColorID WHERE c.ProductColorID = ProductColorID;
-    CALL SaveProductAttributeTranslations('ProductColors', ProductColorID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductColors', ProductColorID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -324,7 +325,7 @@ BEGIN
 END //
 
 -- Writes the property's options: insert makes the option with the translations of its UID, update rewrites them, delete marks the option deleted.
-CREATE PROCEDURE SaveProductPropertyOptions(IN pProductPropertyID INT, IN pOptions LONGTEXT, IN pOptionsTranslations LONGTEXT)
+CREATE PROCEDURE SaveProductPropertyOptions(IN pProductPropertyID INT, IN pOptions LONGTEXT, IN pOptionsTranslations LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vDone BOOLEAN DEFAULT 0;
   DECLARE vOptionID INT;
@@ -340,14 +341,15 @@ BEGIN
     IF vDone THEN LEAVE optionLoop; END IF;
     IF vAction = 'insert' THEN
       INSERT INTO ProductOptions (ProductPropertyID) VALUES (pProductPropertyID);
-      CALL SaveProductAttributeTranslations('ProductOptions', LAST_INSERT_ID(), pOptionsTranslations, vUID);
+      CALL SaveProductAttributeTranslations('ProductOptions', LAST_INSERT_ID(), pOptionsTranslations, vUID, @rv);
     ELSEIF vAction = 'update' THEN
-      CALL SaveProductAttributeTranslations('ProductOptions', vOptionID, pOptionsTranslations, vUID);
+      CALL SaveProductAttributeTranslations('ProductOptions', vOptionID, pOptionsTranslations, vUID, @rv);
     ELSEIF vAction = 'delete' THEN
       UPDATE ProductOptions o SET o.isDeleted = 1 WHERE o.ProductOptionID = vOptionID AND o.ProductPropertyID = pProductPropertyID;
     END IF;
   END LOOP;
   CLOSE cur;
+  SET RETURN_VALUE = 0;
 END //
 
 CREATE PROCEDURE CreateProductProperty(IN SupplierID INT, IN ProductOptionsTableParameter LONGTEXT, IN ProductOptionsTranslationsTableParameter LONGTEXT,
@@ -358,8 +360,8 @@ BEGIN
   ELSE
     INSERT INTO ProductProperties (SupplierID) VALUES (SupplierID);
     SET ProductPropertyID = LAST_INSERT_ID();
-    CALL SaveProductAttributeTranslations('ProductProperties', ProductPropertyID, TranslationsTableParameter, NULL);
-    CALL SaveProductPropertyOptions(ProductPropertyID, ProductOptionsTableParameter, ProductOptionsTranslationsTableParameter);
+    CALL SaveProductAttributeTranslations('ProductProperties', ProductPropertyID, TranslationsTableParameter, NULL, @rv);
+    CALL SaveProductPropertyOptions(ProductPropertyID, ProductOptionsTableParameter, ProductOptionsTranslationsTableParameter, @rv);
     SET RETURN_VALUE = 0;
   END IF;
 END //
@@ -372,8 +374,8 @@ BEGIN
   ELSEIF ProductAttributeNameTaken('ProductProperties', 'PropertyName', ProductPropertyID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
-    CALL SaveProductAttributeTranslations('ProductProperties', ProductPropertyID, TranslationsTableParameter, NULL);
-    CALL SaveProductPropertyOptions(ProductPropertyID, ProductOptionsTableParameter, ProductOptionsTranslationsTableParameter);
+    CALL SaveProductAttributeTranslations('ProductProperties', ProductPropertyID, TranslationsTableParameter, NULL, @rv);
+    CALL SaveProductPropertyOptions(ProductPropertyID, ProductOptionsTableParameter, ProductOptionsTranslationsTableParameter, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -450,7 +452,7 @@ BEGIN
     INSERT INTO ProductTagsGroups (CustomerID, SortOrder)
     SELECT CustomerID, IFNULL(MAX(g.SortOrder), 0) + 1 FROM ProductTagsGroups g WHERE g.CustomerID = CustomerID;
     SET ProductTagsGroupID = LAST_INSERT_ID();
-    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -463,7 +465,7 @@ BEGIN
   ELSEIF ProductTagNameTaken('ProductTagsGroups', 'ProductTagsGroupName', ProductTagsGroupID, vCustomerID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
-    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductTagsGroups', ProductTagsGroupID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -486,7 +488,7 @@ BEGIN
     INSERT INTO ProductTags (ProductTagsGroupID, SortOrder)
     SELECT ProductTagsGroupID, IFNULL(MAX(pt.SortOrder), 0) + 1 FROM ProductTags pt WHERE pt.ProductTagsGroupID = ProductTagsGroupID;
     SET ProductTagID = LAST_INSERT_ID();
-    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -499,7 +501,7 @@ BEGIN
   ELSEIF ProductTagNameTaken('ProductTags', 'ProductTagName', ProductTagID, vGroupID, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
   ELSE
-    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL);
+    CALL SaveProductAttributeTranslations('ProductTags', ProductTagID, TranslationsTableParameter, NULL, @rv);
     SET RETURN_VALUE = 1;
   END IF;
 END //
@@ -816,7 +818,7 @@ END //
 -- ---------------------------------------------------------------- blocks
 -- Prices, print prices, fixed logos and downloads belong to the price and product areas: their sets come back empty here, with the columns the caller filters on.
 
-CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT)
+CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vFalse BOOLEAN DEFAULT 0;
   DROP TEMPORARY TABLE IF EXISTS tmpBlocks;
@@ -866,12 +868,13 @@ BEGIN
   FROM ProductFutureStocks fs JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
   WHERE p.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+  SET RETURN_VALUE = 0;
 END //
 
 CREATE PROCEDURE GetProductBlocks(IN ProductBlockID INT, IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT,
   IN isAdmin BOOLEAN, IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, ProductBlockID, IFNULL(PageSize, NumOfProductsPerBlock), (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0));
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, ProductBlockID, IFNULL(PageSize, NumOfProductsPerBlock), (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0), RETURN_VALUE);
   SET RETURN_VALUE = 0;
 END //
 
@@ -879,7 +882,7 @@ END //
 CREATE PROCEDURE GetChildProductBlocks(IN CampaignId INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT, IN isAdmin BOOLEAN,
   IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, NULL, NumOfProductsPerBlock, 0);
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, NULL, NumOfProductsPerBlock, 0, RETURN_VALUE);
   SET RETURN_VALUE = 0;
 END //
 
@@ -890,7 +893,7 @@ BEGIN
   SELECT CustomerID, ImageName, VisibleFrom, IsVisible, VisibleTo, BlockColor, TextColor, IFNULL(MAX(b.SortOrder), 0) + 1
   FROM ProductBlocks b WHERE b.CustomerID = CustomerID;
   SET ProductBlockID = LAST_INSERT_ID();
-  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL);
+  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL, @rv);
   SET RETURN_VALUE = 0;
 END //
 
@@ -900,7 +903,7 @@ BEGIN
   UPDATE ProductBlocks b SET b.ImageName = ImageName, b.VisibleFrom = VisibleFrom, b.IsVisible = IsVisible, b.VisibleTo = VisibleTo,
          b.BlockColor = BlockColor, b.TextColor = TextColor
   WHERE b.ProductBlockID = ProductBlockID;
-  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL);
+  CALL SaveProductAttributeTranslations('ProductBlocks', ProductBlockID, TranslationsTableParameter, NULL, @rv);
   SET RETURN_VALUE = 0;
 END //
 
