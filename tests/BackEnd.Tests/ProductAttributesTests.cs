@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using NUnit.Framework;
 
 namespace BackEnd.Tests
