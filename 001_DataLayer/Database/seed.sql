@@ -96,4 +96,5 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
-  ('Categories', 'CategoryName');
+  ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
+  ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');

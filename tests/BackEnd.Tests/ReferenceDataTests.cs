@@ -47,5 +47,6 @@ namespace BackEnd.Tests
             Assert.IsTrue(Api.Get("api/en/languages?deleted=true").Json.Any(l => (int)l["LanguageID"] == id));
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/languages/" + id).Status);
         }
+
     }
 }

@@ -145,17 +145,12 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void DefaultTranslationsAreTheDefaultLanguagesOnesOfAnObjectType()
+        public void DefaultTranslationsAreAnEmptyOnePerLanguageAndPropertyOfAnObjectType()
         {
-            string name = UniqueName("unit");
-            Api.Post("api/en/productunits", new { Translations = new[] { Translation("ProductUnitName", name), Translation("ProductUnitName", name + " da", "da") } });
-
             var translations = Api.Get("api/en/translations?objectType=ProductUnits");
             Assert.AreEqual(HttpStatusCode.OK, translations.Status, translations.Text);
-            var translation = translations.Json.Single(t => (string)t["PropertyValue"] == name);
-            Assert.AreEqual("en", (string)translation["LanguageCode"]);
-            Assert.IsNull((int?)translation["TranslationID"]);
-            Assert.IsFalse(translations.Json.Any(t => (string)t["PropertyValue"] == name + " da"));
+            CollectionAssert.IsSubsetOf(new[] { "en", "da" }, translations.Json.Select(t => (string)t["LanguageCode"]).ToArray());
+            Assert.IsTrue(translations.Json.All(t => (string)t["PropertyName"] == "ProductUnitName" && (string)t["PropertyValue"] == "" && t["TranslationID"].Type == JTokenType.Null));
 
             Assert.AreEqual("null", Api.Get("api/en/translations").Text);
         }

@@ -180,10 +180,10 @@ END //
 
 CREATE PROCEDURE GetDefaultTranslations(IN ObjectType VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
-  SELECT t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
-  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
-  WHERE t.ObjectType = ObjectType AND l.IsDefault = 1
-  ORDER BY t.ObjectID, t.PropertyName;
+  SELECT l.LanguageID, l.Code AS LanguageCode, 0 AS ObjectID, tp.ObjectType, tp.PropertyName, '' AS PropertyValue
+  FROM TranslationProperties tp CROSS JOIN Languages l
+  WHERE tp.ObjectType = ObjectType AND l.isDeleted = 0
+  ORDER BY l.LanguageID, tp.PropertyName;
 END //
 
 CREATE PROCEDURE GetThemes(OUT RETURN_VALUE INT)
