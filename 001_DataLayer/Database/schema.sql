@@ -23,12 +23,30 @@ CREATE TABLE PaymentTypeTranslations (
 
 CREATE TABLE Customers (
   CustomerID INT AUTO_INCREMENT PRIMARY KEY,
-  Name VARCHAR(255) NULL, CompanyName VARCHAR(255) NULL, ParentCustomerID INT NULL, SupplierID INT NULL,
-  Address VARCHAR(255) NULL, City VARCHAR(100) NULL, ZipCode VARCHAR(20) NULL, Country VARCHAR(10) NULL, VAT VARCHAR(50) NULL,
-  ImageName VARCHAR(255) NULL, ContactPerson VARCHAR(255) NULL, ContactNumber VARCHAR(50) NULL, ContactEmail VARCHAR(255) NULL,
-  BankName VARCHAR(255) NULL, AccountNumber VARCHAR(50) NULL, SwiftNumber VARCHAR(50) NULL, IbanNumber VARCHAR(50) NULL, DomainName VARCHAR(255) NULL,
-  isSocialMediaSharingEnabled BOOLEAN NOT NULL DEFAULT 1, OrderConfirmationOnlyForISPs BOOLEAN NOT NULL DEFAULT 0,
-  SalesEmail VARCHAR(255) NULL, SupportEmail VARCHAR(255) NULL, SalesLinkEmail VARCHAR(255) NULL, Website VARCHAR(255) NULL,
+  Name VARCHAR(255) NULL,
+  Country VARCHAR(10) NULL,
+  CompanyName VARCHAR(255) NULL,
+  ContactEmail VARCHAR(255) NULL,
+  ParentCustomerID INT NULL,
+  SupplierID INT NULL,
+  Address VARCHAR(255) NULL,
+  City VARCHAR(100) NULL,
+  ZipCode VARCHAR(20) NULL,
+  VAT VARCHAR(50) NULL,
+  ImageName VARCHAR(255) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  ContactNumber VARCHAR(50) NULL,
+  BankName VARCHAR(255) NULL,
+  AccountNumber VARCHAR(50) NULL,
+  SwiftNumber VARCHAR(50) NULL,
+  IbanNumber VARCHAR(50) NULL,
+  DomainName VARCHAR(255) NULL,
+  isSocialMediaSharingEnabled BOOLEAN NOT NULL DEFAULT 1,
+  OrderConfirmationOnlyForISPs BOOLEAN NOT NULL DEFAULT 0,
+  SalesEmail VARCHAR(255) NULL,
+  SupportEmail VARCHAR(255) NULL,
+  SalesLinkEmail VARCHAR(255) NULL,
+  Website VARCHAR(255) NULL,
   OrderNotificationAlarmWeeks INT NULL
 );
 
@@ -49,8 +67,740 @@ CREATE TABLE Customers_Languages (
 CREATE TABLE Users (
   UserID INT AUTO_INCREMENT PRIMARY KEY,
   CustomerID INT NULL,
-  Name VARCHAR(255) NULL, PhoneNumber VARCHAR(50) NULL, Email VARCHAR(255) NULL, EmailForInvoices VARCHAR(255) NULL,
+  Username VARCHAR(255) NULL,
+  Name VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(50) NULL,
+  Email VARCHAR(255) NULL,
+  EmailForInvoices VARCHAR(255) NULL,
   DiscountPercentage DOUBLE NULL
+);
+
+-- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims (issue 13).
+
+CREATE TABLE Suppliers (
+  SupplierID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  ContactName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  MobileNumber VARCHAR(100) NULL,
+  CurrencyID INT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(2) NULL,
+  QualityLevel INT NULL,
+  WebsiteURL VARCHAR(100) NULL,
+  ParentSupplierID INT NULL,
+  CreatedByCustomerID INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Customers_Suppliers (
+  CustomerID INT NOT NULL,
+  SupplierID INT NOT NULL,
+  PRIMARY KEY (CustomerID, SupplierID)
+);
+
+CREATE TABLE Undersuppliers (
+  UndersupplierID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NULL,
+  SupplierID INT NULL,
+  Name VARCHAR(150) NULL,
+  ContactName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  MobileNumber VARCHAR(100) NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(2) NULL,
+  WebsiteURL VARCHAR(100) NULL,
+  QualityLevel INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SupplierReviews (
+  SupplierReviewID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  UserID INT NOT NULL,
+  `Rank` INT NULL,
+  Title VARCHAR(100) NULL,
+  Comment LONGTEXT NULL,
+  ReviewDate DATETIME NOT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE LogisticsVendors (
+  LogisticsVendorID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(100) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  CustomerID INT NULL,
+  HandlingPricePerOrderItem DECIMAL(18,4) NULL,
+  MinimumHandlingPricePerSuborder DECIMAL(18,4) NULL,
+  HandlingCurrencyID INT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Warehouses (
+  WarehouseID INT AUTO_INCREMENT PRIMARY KEY,
+  LogisticsVendorID INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  Address VARCHAR(500) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(100) NULL,
+  Country VARCHAR(100) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(100) NULL,
+  HandlingPricePerOrderItem DECIMAL(18,4) NULL,
+  MinimumHandlingPricePerSuborder DECIMAL(18,4) NULL,
+  HandlingCurrencyID INT NULL,
+  WarehousePackingCost DECIMAL(18,4) NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE InquiryStatuses (
+  InquiryStatusID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE Inquiries (
+  InquiryID INT AUTO_INCREMENT PRIMARY KEY,
+  InquiryStatusID INT NOT NULL DEFAULT 1,
+  UserID INT NULL,
+  ProductID INT NULL,
+  ProductIdManual VARCHAR(100) NULL,
+  ProductName VARCHAR(255) NULL,
+  CustomerID INT NULL,
+  CompanyName VARCHAR(100) NULL,
+  Email VARCHAR(100) NULL,
+  ProductDescription LONGTEXT NULL,
+  Quantity INT NULL,
+  Color VARCHAR(255) NULL,
+  Logo VARCHAR(255) NULL,
+  DeliveryDate DATETIME NULL,
+  TargetPrice VARCHAR(100) NULL,
+  Comment LONGTEXT NULL,
+  isImportant BOOLEAN NOT NULL DEFAULT 0,
+  InquiryDate DATETIME NOT NULL,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE InquiryFiles (
+  InquiryFileID INT AUTO_INCREMENT PRIMARY KEY,
+  InquiryID INT NOT NULL,
+  FileName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE ClaimTypes (
+  ClaimTypeID INT AUTO_INCREMENT PRIMARY KEY
+);
+
+CREATE TABLE ClaimTypeTranslations (
+  ClaimTypeID INT NOT NULL,
+  LanguageID INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  PRIMARY KEY (ClaimTypeID, LanguageID)
+);
+
+CREATE TABLE Claims (
+  ClaimID INT AUTO_INCREMENT PRIMARY KEY,
+  SenderID INT NOT NULL,
+  ReceiverID INT NOT NULL,
+  CustomerID INT NULL,
+  SenderType VARCHAR(50) NULL,
+  ReceiverType VARCHAR(50) NULL,
+  SendingTime DATETIME NULL,
+  ImportantForSender BOOLEAN NOT NULL DEFAULT 0,
+  ImportantForReceiver BOOLEAN NOT NULL DEFAULT 0,
+  Drafts BOOLEAN NOT NULL DEFAULT 0,
+  TrashForSender BOOLEAN NOT NULL DEFAULT 0,
+  TrashForReceiver BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  Locked BOOLEAN NOT NULL DEFAULT 0,
+  LockedByAdminID INT NULL,
+  OrderNo VARCHAR(50) NULL,
+  DeliveryDate DATETIME NULL,
+  QuantityOfWholeShipment DOUBLE NULL,
+  QuantityOfDefectGoods DOUBLE NULL,
+  Compensation VARCHAR(50) NULL,
+  Complainment VARCHAR(500) NULL,
+  ApprovarPictureName VARCHAR(100) NULL,
+  RelatedToClaimID INT NULL,
+  Status VARCHAR(50) NOT NULL DEFAULT 'NEW',
+  ClaimTypeID INT NULL,
+  DiscountPercentage DOUBLE NULL,
+  ClaimDescription VARCHAR(500) NULL,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE ClaimFiles (
+  ClaimFileID INT AUTO_INCREMENT PRIMARY KEY,
+  ClaimID INT NOT NULL,
+  FileName VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE Currencies (
+  CurrencyID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(10) NOT NULL,
+  Name VARCHAR(20) NOT NULL,
+  Symbol VARCHAR(3) NOT NULL,
+  Position INT NOT NULL DEFAULT 0,
+  ParentCurrencyID INT NULL,
+  IsDefault BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Products (
+  ProductID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  BrandId INT NULL,
+  ProductIdManual VARCHAR(50) NULL,
+  ImageName VARCHAR(255) NULL,
+  ProductBatchID INT NULL,
+  ProductGroupID INT NULL,
+  ParentProductID INT NULL,
+  StockParentProductID INT NULL,
+  DeliveryWeeksFrom INT NULL,
+  DeliveryWeeksTo INT NULL,
+  MinimumOrder INT NULL,
+  MinimumProductionOrder INT NULL,
+  StockBalance INT NULL,
+  isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
+  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
+  PiecesPerUnit INT NOT NULL DEFAULT 1,
+  UnitWeight DOUBLE NOT NULL DEFAULT 0,
+  UnitsPerCarton INT NULL,
+  FixedUnits BOOLEAN NOT NULL DEFAULT 0,
+  AllowOrderSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  SampleWithoutLogoPrice DECIMAL(18,4) NULL,
+  AllowOrderSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  SampleWithLogoPrice DECIMAL(18,4) NULL,
+  FixedLogoTypeID INT NULL,
+  FixedNumberOfColors INT NULL
+);
+
+-- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
+
+CREATE TABLE Translations (
+  TranslationID INT AUTO_INCREMENT PRIMARY KEY,
+  LanguageID INT NOT NULL,
+  ObjectID INT NOT NULL,
+  ObjectType VARCHAR(50) NOT NULL,
+  PropertyName VARCHAR(50) NOT NULL,
+  PropertyValue LONGTEXT NULL
+);
+
+CREATE TABLE TranslationProperties (
+  ObjectType VARCHAR(50) NOT NULL,
+  PropertyName VARCHAR(50) NOT NULL,
+  PRIMARY KEY (ObjectType, PropertyName)
+);
+
+CREATE TABLE VATRates (
+  VATRateID INT AUTO_INCREMENT PRIMARY KEY,
+  CountryAlpha2Code VARCHAR(2) NOT NULL,
+  Percentage DOUBLE NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE ProductAdditionalCosts (
+  ProductAdditionalCostID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  DefaultPrice DECIMAL(18,4) NULL,
+  DefaultCurrencyID INT NULL,
+  DefaultProductAdditionalCostTypeID INT NULL,
+  DefaultIsOptional BOOLEAN NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductAdditionalCostOptions (
+  ProductAdditionalCostOptionID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductAdditionalCostID INT NOT NULL,
+  DefaultPrice DECIMAL(18,4) NULL
+);
+
+CREATE TABLE ProductGovernmentalCosts (
+  ProductGovernmentalCostID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  Country VARCHAR(10) NULL,
+  DefaultPrice DECIMAL(18,4) NULL,
+  DefaultCurrencyID INT NULL,
+  DefaultProductAdditionalCostTypeID INT NULL,
+  DefaultIsOptional BOOLEAN NULL
+);
+
+CREATE TABLE LogoTypes (
+  LogoTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  Code VARCHAR(50) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE LogoPositions (
+  LogoPositionID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE LogoMaxAreas (
+  LogoMaxAreaID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  Width DOUBLE NULL,
+  Height DOUBLE NULL,
+  Diameter DOUBLE NULL,
+  Surface DOUBLE NULL,
+  Description VARCHAR(255) NULL
+);
+
+CREATE TABLE SupplierPrintPrices (
+  SupplierPrintPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  CurrencyID INT NOT NULL,
+  LogoTypeID INT NOT NULL,
+  NumberOfColors INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  ScreenChargesCost DECIMAL(18,4) NULL,
+  SetupCost DECIMAL(18,4) NULL,
+  HandlingCost DECIMAL(18,4) NULL,
+  HandlingCostTypeID INT NULL,
+  ToolCost DECIMAL(18,4) NULL,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL
+);
+
+CREATE TABLE SupplierProfits (
+  SupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE SupplierProfitRates (
+  SupplierProfitRateID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierProfitID INT NOT NULL,
+  Percentage DOUBLE NOT NULL,
+  ProductPricePosition INT NOT NULL
+);
+
+CREATE TABLE EvraFenCommissions (
+  EvraFenCommissionID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE EvraFenCommissionRates (
+  EvraFenCommissionRateID INT AUTO_INCREMENT PRIMARY KEY,
+  EvraFenCommissionID INT NOT NULL,
+  Percentage DOUBLE NOT NULL,
+  ProductPricePosition INT NOT NULL
+);
+
+CREATE TABLE CustomerFee (
+  CustomerFeeID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ChildCustomerID INT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE CustomerFeeRates (
+  CustomerFeeRateID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerFeeID INT NOT NULL,
+  Percentage DOUBLE NOT NULL,
+  ProductPricePosition INT NOT NULL
+);
+
+CREATE TABLE TransportationHandlingCostPrices (
+  TransportationHandlingCostPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  PricePerOrderItem DECIMAL(18,4) NOT NULL,
+  MinimumPricePerSuborder DECIMAL(18,4) NOT NULL,
+  CurrencyID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+-- end of issue 10's tables
+
+-- Reference data and site content (issue 6): currencies, exchange rates, countries, VAT, translations,
+-- themes, social medias, footer links, billboard ads, folders, object change history, news subscriptions,
+-- product units, brands, additional cost types, supplier print techniques.
+
+CREATE TABLE Customers_Currencies (
+  CustomerID INT NOT NULL,
+  CurrencyID INT NOT NULL,
+  Position INT NOT NULL,
+  PRIMARY KEY (CustomerID, CurrencyID)
+);
+
+CREATE TABLE CurrencyExchangeRateLists (
+  CurrencyExchangeRateListID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE CurrencyExchangeRates (
+  CurrencyExchangeRateID INT AUTO_INCREMENT PRIMARY KEY,
+  CurrencyExchangeRateListID INT NOT NULL,
+  CurrencyID INT NOT NULL,
+  ExchangeRate DECIMAL(18,4) NOT NULL
+);
+
+CREATE TABLE Countries (
+  CountryID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(250) NOT NULL,
+  Alpha2Code VARCHAR(2) NOT NULL,
+  Alpha3Code VARCHAR(3) NULL,
+  CurrencyID INT NULL,
+  isVATNumberMandatory BOOLEAN NOT NULL DEFAULT 0,
+  isCountry BOOLEAN NOT NULL DEFAULT 1,
+  isTransportationOriginCountry BOOLEAN NOT NULL DEFAULT 0,
+  PostalRegex VARCHAR(255) NULL,
+  PostalCodeFormat VARCHAR(100) NULL,
+  VaildPostalcode VARCHAR(50) NULL
+);
+
+CREATE TABLE Customers_Countries (
+  CustomerID INT NOT NULL,
+  CountryID INT NOT NULL,
+  PRIMARY KEY (CustomerID, CountryID)
+);
+
+CREATE TABLE Themes (
+  ThemeID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  Main VARCHAR(20) NULL,
+  Lable VARCHAR(20) NULL,
+  Alert VARCHAR(20) NULL,
+  ButtonHover VARCHAR(20) NULL
+);
+
+CREATE TABLE SocialMedias (
+  SocialMediaID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  ShortCode VARCHAR(20) NOT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE FooterLinks (
+  FooterLinkID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NULL,
+  Position INT NOT NULL
+);
+
+CREATE TABLE BillboardAds (
+  BillboardAdID INT AUTO_INCREMENT PRIMARY KEY,
+  ImageName VARCHAR(100) NULL,
+  AdURL VARCHAR(500) NULL,
+  CustomerID INT NULL,
+  SupplierID INT NULL,
+  VisibleOnEvraFen BOOLEAN NOT NULL DEFAULT 0,
+  LanguageID INT NULL,
+  Position INT NOT NULL
+);
+
+CREATE TABLE ProductRoles (
+  ProductRoleID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  Name VARCHAR(100) NOT NULL,
+  UNIQUE KEY (CustomerID, Name)
+);
+
+CREATE TABLE BillboardAds_ProductRoles (
+  BillboardAdID INT NOT NULL,
+  ProductRoleID INT NOT NULL,
+  PRIMARY KEY (BillboardAdID, ProductRoleID)
+);
+
+CREATE TABLE Folders (
+  FolderID INT AUTO_INCREMENT PRIMARY KEY,
+  ParentFolderID INT NULL,
+  UserID INT NOT NULL,
+  FolderTitle VARCHAR(400) NULL,
+  Type VARCHAR(50) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE FolderProducts (
+  FolderID INT NOT NULL,
+  ProductID INT NOT NULL,
+  CreationDate DATETIME NOT NULL,
+  PRIMARY KEY (FolderID, ProductID)
+);
+
+CREATE TABLE ObjectChangeHistory (
+  HistoryID CHAR(36) PRIMARY KEY,
+  LogDate DATETIME NOT NULL,
+  UserID INT NULL,
+  MethodCalled VARCHAR(10) NULL,
+  WSPath VARCHAR(500) NULL,
+  WSRawURL VARCHAR(1000) NULL,
+  WSQueryString VARCHAR(1000) NULL,
+  ColumnIDTitle VARCHAR(100) NULL,
+  ColumnIDValue VARCHAR(100) NULL,
+  Object VARCHAR(100) NULL,
+  SerializedJSONRequest LONGTEXT NULL,
+  ActionType VARCHAR(20) NULL
+);
+
+CREATE TABLE NewsLetterSubscriptions (
+  NewsLetterID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(50) NULL,
+  CustomerID INT NULL,
+  CompanyName VARCHAR(255) NULL,
+  Subscription BOOLEAN NOT NULL DEFAULT 1,
+  CreationDate DATETIME NOT NULL,
+  UNIQUE KEY (CustomerID, Email)
+);
+
+CREATE TABLE ProductUnits (
+  ProductUnitID INT AUTO_INCREMENT PRIMARY KEY,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Brands (
+  BrandId INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL,
+  Description LONGTEXT NULL,
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
+  ImageName VARCHAR(255) NULL
+);
+
+CREATE TABLE ProductAdditionalCostTypes (
+  ProductAdditionalCostTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE SupplierPrintTechniques (
+  ID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  TechniqueId VARCHAR(100) NOT NULL,
+  TechniqueDescription VARCHAR(500) NULL,
+  LogoTypeID INT NOT NULL,
+  LogoTypeName VARCHAR(100) NULL
+);
+
+-- Categories, bulk category operations and campaigns (issue 9)
+
+CREATE TABLE Categories (
+  CategoryID INT AUTO_INCREMENT PRIMARY KEY,
+  ParentID INT NULL,
+  CustomerID INT NULL,
+  ImageName VARCHAR(100) NULL,
+  IconName VARCHAR(100) NULL,
+  SupplierID INT NULL,
+  SupplierCategoryID VARCHAR(100) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- the categories of a web shop, each under the web shop's own parent category
+CREATE TABLE Customers_Categories (
+  CustomerID INT NOT NULL,
+  CategoryID INT NOT NULL,
+  ParentID INT NULL,
+  PRIMARY KEY (CustomerID, CategoryID)
+);
+
+-- products in categories: CustomerID 0 on Link Platform, else on that web shop
+CREATE TABLE Products_Categories (
+  ProductID INT NOT NULL,
+  CategoryID INT NOT NULL,
+  CustomerID INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, CategoryID, CustomerID)
+);
+
+CREATE TABLE PackingTypes (
+  PackingTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  PackingType VARCHAR(20) NOT NULL,
+  Name VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE Campaigns (
+  CampaignId INT AUTO_INCREMENT PRIMARY KEY,
+  CampaignName VARCHAR(255) NOT NULL,
+  CampaignDesc VARCHAR(1000) NULL,
+  ValidFrom DATETIME NULL,
+  ValidTo DATETIME NULL,
+  IsActive BOOLEAN NOT NULL DEFAULT 0,
+  CreatedBy INT NULL,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE CampaignProducts (
+  CampaignId INT NOT NULL,
+  ProductId INT NOT NULL,
+  UserId INT NULL,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (CampaignId, ProductId)
+);
+
+-- reward points credited to users under a campaign
+CREATE TABLE Rewards (
+  RewardId INT AUTO_INCREMENT PRIMARY KEY,
+  UserId INT NOT NULL,
+  CampaignId INT NOT NULL,
+  RewardPoints DECIMAL(18,4) NOT NULL DEFAULT 0,
+  ExpiryDate DATETIME NULL,
+  IsActive BOOLEAN NOT NULL DEFAULT 1,
+  Description VARCHAR(1000) NULL,
+  Action VARCHAR(50) NULL,
+  IsPointAdd BOOLEAN NOT NULL DEFAULT 1,
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ProductFutureStocks (
+  FutureStockID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  Value INT NULL,
+  Date DATETIME NULL
+);
+
+CREATE TABLE ProductColors (
+  ProductColorID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  ParentColorID INT NULL,
+  ColorCode VARCHAR(255) NULL,
+  SupplierColorID VARCHAR(50) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Products_ProductColors (
+  ProductID INT NOT NULL,
+  ProductColorID INT NOT NULL,
+  MOQ INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, ProductColorID)
+);
+
+CREATE TABLE Products_ProductTags (
+  ProductID INT NOT NULL,
+  ProductTagID INT NOT NULL,
+  PRIMARY KEY (ProductID, ProductTagID)
+);
+
+-- Product attributes (issue 8): sizes, colours, properties, tags, roles, groups, batches, blocks, likes, reviews.
+
+CREATE TABLE ProductSizes (
+  ProductSizeID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Products_ProductSizes (
+  ProductID INT NOT NULL,
+  ProductSizeID INT NOT NULL,
+  MOQ INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, ProductSizeID)
+);
+
+CREATE TABLE ProductProperties (
+  ProductPropertyID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductOptions (
+  ProductOptionID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPropertyID INT NOT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Products_ProductOptions (
+  ProductID INT NOT NULL,
+  ProductOptionID INT NOT NULL,
+  MOQ INT NOT NULL DEFAULT 0,
+  isDefault BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductID, ProductOptionID)
+);
+
+CREATE TABLE ProductTagsGroups (
+  ProductTagsGroupID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  SortOrder INT NOT NULL DEFAULT 0
+) AUTO_INCREMENT = 3;
+
+CREATE TABLE ProductTags (
+  ProductTagID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductTagsGroupID INT NOT NULL,
+  SortOrder INT NOT NULL DEFAULT 0
+) AUTO_INCREMENT = 3;
+
+CREATE TABLE Products_ProductRoles (
+  ProductRoleID INT NOT NULL,
+  ProductID INT NOT NULL,
+  PRIMARY KEY (ProductRoleID, ProductID)
+);
+
+CREATE TABLE Users_ProductRoles (
+  ProductRoleID INT NOT NULL,
+  UserID INT NOT NULL,
+  PRIMARY KEY (ProductRoleID, UserID)
+);
+
+CREATE TABLE ProductGroups (
+  ProductGroupID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  SupplierID INT NULL
+);
+
+CREATE TABLE ProductBatches (
+  ProductBatchID INT AUTO_INCREMENT PRIMARY KEY,
+  BatchCode VARCHAR(50) NOT NULL,
+  SupplierID INT NULL,
+  CustomerID INT NULL,
+  Name VARCHAR(255) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductBlocks (
+  ProductBlockID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ImageName VARCHAR(100) NULL,
+  VisibleFrom DATETIME NULL,
+  IsVisible BOOLEAN NULL,
+  VisibleTo DATETIME NULL,
+  BlockColor VARCHAR(50) NULL,
+  TextColor VARCHAR(50) NULL,
+  SortOrder INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductBlocks_Products (
+  ProductBlockID INT NOT NULL,
+  ProductID INT NOT NULL,
+  PRIMARY KEY (ProductBlockID, ProductID)
+);
+
+CREATE TABLE ProductLikes (
+  ProductLikeID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  UserID INT NOT NULL,
+  Quantity INT NOT NULL DEFAULT 0,
+  LikeDate DATETIME NOT NULL
+);
+
+CREATE TABLE ProductReviews (
+  ProductReviewID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  UserID INT NOT NULL,
+  `Rank` INT NULL,
+  Title VARCHAR(100) NULL,
+  Comment LONGTEXT NULL,
+  ReviewDate DATETIME NOT NULL
 );
 
 -- Orders and the payment pages (issue 14): orders, suborders, order items and what hangs on them.
@@ -141,38 +891,6 @@ CREATE TABLE ProductionLines (
   DiscountPercentage DOUBLE NULL
 );
 
-CREATE TABLE Products (
-  ProductID INT AUTO_INCREMENT PRIMARY KEY,
-  ProductIdManual VARCHAR(50) NULL,
-  SupplierID INT NULL,
-  ImageName VARCHAR(255) NULL,
-  ProductBatchID INT NULL,
-  ParentProductID INT NULL,
-  MinimumOrder INT NULL,
-  MinimumProductionOrder INT NULL,
-  PiecesPerUnit INT NOT NULL DEFAULT 1,
-  UnitWeight DOUBLE NOT NULL DEFAULT 0,
-  UnitsPerCarton INT NULL,
-  FixedUnits BOOLEAN NOT NULL DEFAULT 0,
-  AllowOrderSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
-  SampleWithoutLogoPrice DECIMAL(18,4) NULL,
-  AllowOrderSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
-  SampleWithLogoPrice DECIMAL(18,4) NULL,
-  FixedLogoTypeID INT NULL,
-  FixedNumberOfColors INT NULL,
-  isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0
-);
-
-CREATE TABLE Suppliers (
-  SupplierID INT AUTO_INCREMENT PRIMARY KEY,
-  Name VARCHAR(100) NOT NULL
-);
-
-CREATE TABLE Currencies (
-  CurrencyID INT AUTO_INCREMENT PRIMARY KEY,
-  Code VARCHAR(3) NOT NULL
-);
-
 CREATE TABLE OrderItemFiles (
   OrderItemFileID INT AUTO_INCREMENT PRIMARY KEY,
   OrderItemID INT NOT NULL,
@@ -202,12 +920,6 @@ CREATE TABLE OrderItems_OrderItemStates (
   EndTime DATETIME NULL,
   isDeleted BOOLEAN NOT NULL DEFAULT 0,
   PRIMARY KEY (OrderItemID, OrderItemStateID)
-);
-
-CREATE TABLE Countries (
-  CountryID INT AUTO_INCREMENT PRIMARY KEY,
-  Name VARCHAR(250) NOT NULL,
-  Alpha2Code VARCHAR(2) NOT NULL
 );
 
 CREATE TABLE UserBudgets (
@@ -256,27 +968,4 @@ CREATE TABLE Invoices (
   isShipmentInvoice BOOLEAN NULL,
   DispatchDate DATETIME NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
-
-CREATE TABLE Translations (
-  TranslationID INT AUTO_INCREMENT PRIMARY KEY,
-  LanguageID INT NOT NULL,
-  ObjectID INT NOT NULL,
-  ObjectType VARCHAR(50) NOT NULL,
-  PropertyName VARCHAR(50) NOT NULL,
-  PropertyValue LONGTEXT NULL
-);
-
-CREATE TABLE CurrencyExchangeRateLists (
-  CurrencyExchangeRateListID INT AUTO_INCREMENT PRIMARY KEY,
-  CustomerID INT NOT NULL,
-  ValidFrom DATETIME NOT NULL,
-  ValidTo DATETIME NOT NULL
-);
-
-CREATE TABLE CurrencyExchangeRates (
-  CurrencyExchangeRateID INT AUTO_INCREMENT PRIMARY KEY,
-  CurrencyExchangeRateListID INT NOT NULL,
-  CurrencyID INT NOT NULL,
-  ExchangeRate DECIMAL(18,4) NOT NULL
 );
