@@ -157,7 +157,7 @@ CREATE VIEW OrderedEmailItems AS
   SELECT oi.OrderItemID, oi.OrderID, oi.SuborderID, o.OrderIdManual, oi.ProductID, p.ProductBatchID, oi.ProductColorID, p.ProductIdManual,
     p.SupplierID, p.ImageName AS ProductImageName, oi.isSampleWithLogo, oi.isSampleWithoutLogo, oi.Quantity AS OrderedQuantity,
     CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
-    p.MinimumProductionOrder, oi.TrackingNumber, oi.ShippingCompany, oi.isExpressOrder
+    IFNULL(p.MinimumProductionOrder, 0) AS MinimumProductionOrder, oi.TrackingNumber, oi.ShippingCompany, oi.isExpressOrder
   FROM OrderItems oi
   JOIN Orders o ON o.OrderID = oi.OrderID
   JOIN Products p ON p.ProductID = oi.ProductID
@@ -203,7 +203,7 @@ END //
 CREATE PROCEDURE GetOrderItemsForMPQNotification(IN OrderItemID INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, o.CustomerID, o.LanguageCode, oi.ProductID, p.ProductBatchID, oi.ProductColorID,
-    p.ProductIdManual, p.SupplierID, p.ImageName AS ProductImageName, p.MinimumProductionOrder, pn.PropertyValue AS ProductName,
+    p.ProductIdManual, p.SupplierID, p.ImageName AS ProductImageName, IFNULL(p.MinimumProductionOrder, 0) AS MinimumProductionOrder, pn.PropertyValue AS ProductName,
     pd.PropertyValue AS ProductDescription, un.PropertyValue AS ProductUnitName, pl.ProductionDate, pl.DeliveryDate,
     CAST((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0) AS SIGNED) AS TotalOrderedQuantity,
     u.Name AS UserName, u.Email AS UserEmail, c.ImageName AS CustomerImageName, c.ContactEmail AS CustomerEmail, c.ContactNumber AS CustomerPhone,
