@@ -194,3 +194,36 @@ INSERT INTO Emails (EmailID, SenderID, ReceiverID, CustomerID, EmailTypeID, Subj
   (1723, 1704, 1704, 1704, 1, 'Third', 'Three', '2026-01-07 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
   (1731, 0, 1705, 1705, 1, 'To the parent shop', 'P', '2026-01-05 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0),
   (1732, 0, 1706, 1706, 1, 'To the child shop', 'C', '2026-01-06 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0);
+
+-- E-mails (issue 17): orders the order notification and MPQ mails are written from (no route places an order);
+-- production line 1707 is short of its minimum production quantity, line 1708 has reached it.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ContactNumber, SupportEmail, DomainName, isSocialMediaSharingEnabled) VALUES
+  (1707, 'Mail order shop', 'shop@mailorders.example', '11223344', 'support@mailorders.example', 'mailorders', 1);
+
+INSERT INTO CustomerThemes (CustomerID, Main) VALUES (1707, '#336699');
+
+INSERT INTO Customers_SocialMedias (CustomerID, SocialMediaID) VALUES (1707, 1);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email) VALUES
+  (1707, 1707, 'mona@mailorders.example', 'Mona Mailer', 'mona@mailorders.example'),
+  (1708, 1707, 'nils@mailorders.example', 'Nils Mailer', 'nils@mailorders.example');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, MinimumProductionOrder) VALUES (1707, 'MO-1707', 1401, 500), (1708, 'MO-1708', 1401, 100);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1707, 'Products', 'ProductName', 'Mail mug'), (1, 1708, 'Products', 'ProductName', 'Mail pen');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1707, 1707, '2026-03-05', '2026-03-20'), (1708, 1708, '2026-03-05', '2026-03-20');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, Email, PaymentTypeID, CurrencyID, VATPercentage,
+  LanguageCode, OrderAmount, isAuthorized) VALUES
+  (1707, 'S1707', 2, 1707, 1707, 'Mona Mailer', 'mona@mailorders.example', 3, 1, 25, 'en', 125, 1),
+  (1708, 'S1708', 2, 1707, 1708, 'Nils Mailer', 'nils@mailorders.example', 3, 1, 25, 'en', 125, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1707, 1707, 'S1707-1', 1401, '2026-03-20', 0, 0), (1708, 1708, 'S1708-1', 1401, '2026-03-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity) VALUES
+  (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
+  (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
