@@ -34,7 +34,10 @@ if [ "${FRESH:-0}" = 1 ] || ! sql -e 'use evrafen' > /dev/null 2>&1; then
   sql evrafen < "$DB/schema.sql"
   for f in "$DB"/procedures/*.sql; do sql evrafen < "$f"; done
   sql evrafen < "$DB/seed.sql"
+  rm -f "$SITE/Subdomain.xml"
 fi
+# The customers' subdomains (CustomersController keeps them in the site root).
+[ -f "$SITE/Subdomain.xml" ] || echo '<Customers />' > "$SITE/Subdomain.xml"
 
 if [ ! -f "$VAR/fastcgi.pid" ] || ! kill -0 "$(cat "$VAR/fastcgi.pid")" 2> /dev/null; then
   (cd "$SITE" && exec fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
@@ -54,6 +57,7 @@ http {
   server {
     listen 127.0.0.1:$HTTP_PORT;
     root $SITE;
+    include $ROOT/stubs/SmsGateway/nginx.conf;
     location / {
       fastcgi_pass 127.0.0.1:$FCGI_PORT;
       include /etc/nginx/fastcgi_params;

@@ -187,6 +187,19 @@ CREATE TABLE CustomerTranslations (
   PropertyName VARCHAR(100) NOT NULL,
   PropertyValue LONGTEXT NULL
 );
+CREATE TABLE RewardCredits (
+  RewardCreditID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NOT NULL,
+  CampaignID INT NULL,
+  OrderID INT NULL,
+  RewardPoints DECIMAL(18,4) NULL,
+  ExpiryDate VARCHAR(50) NULL,
+  Status VARCHAR(20) NULL,
+  Description VARCHAR(1000) NULL,
+  Action VARCHAR(50) NULL,
+  IsPointAdd BOOLEAN NOT NULL DEFAULT 1,
+  CreatedOn DATETIME NOT NULL
+);
 -- end of issue 12's tables
 
 -- Minimal copies of other areas' tables (the integrator joins their columns)

@@ -567,9 +567,9 @@ BEGIN
 END //
 
 -- The admin's new password for the user; answers the number of users changed.
-CREATE PROCEDURE UpdatePasswordByAdmin(IN UserId INT, IN AdminId INT, IN Password VARCHAR(255), OUT RETURN_VALUE INT)
+CREATE PROCEDURE UpdatePasswordByAdmin(IN UserId INT, IN AdminId INT, IN Password VARCHAR(255), IN UserGuid CHAR(36), OUT RETURN_VALUE INT)
 BEGIN
-  UPDATE Users u SET u.Password = Password WHERE u.UserID = UserId;
+  UPDATE Users u SET u.Password = Password, u.UserGuid = UserGuid WHERE u.UserID = UserId;
   SELECT ROW_COUNT();
 END //
 
@@ -894,6 +894,58 @@ END //
 CREATE PROCEDURE GetBankDetails(IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT c.BankName, c.AccountNumber, c.SwiftNumber, c.IbanNumber AS IBANNumber FROM Customers c WHERE c.CustomerID = CustomerID;
+END //
+
+-- ---- Reward points ----
+
+-- 2: credited; 1: that campaign was already credited to the user; 0: no such user.
+CREATE PROCEDURE CreditRewards(IN UserId INT, IN RewardPoints DECIMAL(18,4), IN CampaignId INT, IN ExpairyDate VARCHAR(50), IN Active BOOLEAN,
+  IN `Desc` VARCHAR(1000), IN Action VARCHAR(50), IN IsPointAdd BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  IF NOT EXISTS (SELECT 1 FROM Users u WHERE u.UserID = UserId) THEN
+    SELECT 0;
+  ELSEIF IFNULL(CampaignId, 0) <> 0 AND EXISTS (SELECT 1 FROM RewardCredits rc WHERE rc.UserID = UserId AND rc.CampaignID = CampaignId) THEN
+    SELECT 1;
+  ELSE
+    INSERT INTO RewardCredits (UserID, CampaignID, RewardPoints, ExpiryDate, Status, Description, Action, IsPointAdd, CreatedOn)
+    VALUES (UserId, CampaignId, RewardPoints, ExpairyDate, IF(IFNULL(Active, 0) = 1, 'Active', 'Inactive'), `Desc`, Action, IFNULL(IsPointAdd, 1), NOW());
+    UPDATE Users u SET u.RewardPoints = IFNULL(u.RewardPoints, 0) + IF(IFNULL(IsPointAdd, 1) = 1, 1, -1) * IFNULL(RewardPoints, 0) WHERE u.UserID = UserId;
+    SELECT 2;
+  END IF;
+END //
+
+CREATE PROCEDURE GetRewardCreditHistory(IN UserId INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT rc.CreatedOn, rc.RewardPoints, rc.Status FROM RewardCredits rc WHERE rc.UserID = UserId AND rc.IsPointAdd = 1 ORDER BY rc.RewardCreditID;
+END //
+
+CREATE PROCEDURE GetRewardPointUsage(IN UserId INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT rc.RewardPoints AS UsedPoint, o.OrderIdManual, rc.Description AS PropertyValue, CAST(NULL AS SIGNED) AS Quantity, u.Username, u.CompanyName, rc.OrderID
+  FROM RewardCredits rc JOIN Users u ON u.UserID = rc.UserID LEFT JOIN Orders o ON o.OrderID = rc.OrderID
+  WHERE rc.UserID = UserId AND rc.IsPointAdd = 0
+  ORDER BY rc.RewardCreditID;
+END //
+
+CREATE PROCEDURE GetRewardStatement(IN UserId INT, IN PageSize INT, IN PageIndex INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE skip INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1);
+  DECLARE take INT DEFAULT IFNULL(PageSize, 1);
+  SELECT rc.CreatedOn, rc.Description, IF(rc.IsPointAdd = 1, rc.RewardPoints, NULL) AS Credit, IF(rc.IsPointAdd = 0, rc.RewardPoints, NULL) AS Debit,
+         COUNT(*) OVER () AS TotalItemsCount
+  FROM RewardCredits rc WHERE rc.UserID = UserId
+  ORDER BY rc.RewardCreditID
+  LIMIT skip, take;
+END //
+
+CREATE PROCEDURE GetCampaign(OUT RETURN_VALUE INT)
+BEGIN
+  SELECT cmp.CampaignID, cmp.Name FROM Campaigns cmp ORDER BY cmp.CampaignID;
+END //
+
+CREATE PROCEDURE GetRewardPoints(IN UserId INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT u.UserID, IFNULL(u.RewardPoints, 0) AS RewardPoints FROM Users u WHERE u.UserID = UserId;
 END //
 
 DELIMITER ;

@@ -1903,6 +1903,7 @@ namespace DataLayer
                 command.Parameters.Add(new SqlParameter("UserId", UserId));
                 command.Parameters.Add(new SqlParameter("AdminId", AdminId));
                 command.Parameters.Add(new SqlParameter("Password", hashedPassword));
+                command.Parameters.Add(new SqlParameter("UserGuid", guid));
                 Result = Convert.ToInt32(await command.ExecuteScalarAsync()) > 0;
             }
             catch (Exception ex)
