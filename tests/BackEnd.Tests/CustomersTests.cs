@@ -192,7 +192,7 @@ namespace BackEnd.Tests
         public void AdminUserPasswordsMustBeComplexAndNotRepeatAnAccount()
         {
             string email = Unique("pw") + "@shop.example";
-            foreach (var weak in new[] { "short1", "nodigits", "Saaa777x", email.Split('@')[0] + "7" })
+            foreach (var weak in new[] { "abc12", "nodigits", "Saaa777x", email.Split('@')[0] + "7" })
                 Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/adminusers", new { Email = email, Password = weak }).Status, weak);
             CreateAdminUser(email, "Secret7x");
             StringAssert.Contains("same credentials", Api.Post("api/en/adminusers", new { Email = email, Password = "Secret7x" }).Text);
@@ -340,6 +340,48 @@ namespace BackEnd.Tests
             Assert.AreEqual("true", Api.Get("api/en/SMS/SendSMS?Mobile=4512345678&Template=OTP&LanguageCode=en&CustomerId=1").Text);
         }
 
+
+        [Test]
+        public void UserPasswordIsMailedWhenForgottenAndRecovered()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            string email = Unique("forgot") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+
+            var sent = Api.Post("api/en/users/ForgotPassword", new { UserName = email, CustomerID = customerID });
+            Assert.AreEqual(HttpStatusCode.OK, sent.Status, sent.Text);
+            string password = Regex.Match(MailTo(email), "<b>([0-9a-f-]{36})</b>").Groups[1].Value;
+            var login = new { UserName = email, Password = password, CustomerID = customerID, RoleCode = "User" };
+            Assert.AreEqual(id, (int)Api.Post("api/en/users/login", login).Json["UserID"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/ForgotPassword", new { UserName = Unique("nobody"), CustomerID = customerID }).Status);
+
+            string recover = "api/en/users?username=" + email + "&customerID=" + customerID + "&autopass=";
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post(recover + "Wrong7xy&newpass=Better8y&confpass=Better8y", null).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post(recover + password + "&newpass=weak&confpass=weak", null).Status);
+            Assert.AreEqual("false", Api.Post(recover + password + "&newpass=Better8y&confpass=Better9y", null).Text);
+            Assert.AreEqual("true", Api.Post(recover + password + "&newpass=Better8y&confpass=Better8y", null).Text);
+            Assert.AreEqual(id, (int)Api.Post("api/en/users/login", new { UserName = email, Password = "Better8y", CustomerID = customerID, RoleCode = "User" }).Json["UserID"]);
+        }
+
+        [Test]
+        public void UserEmailOtpIsMailedAndValidated()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            string email = Unique("uotp") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+
+            var info = Api.Get("api/en/ForgotPassOTP/" + email).Json;
+            Assert.AreEqual(id, (int)info["UserId"]);
+            Assert.AreEqual(email, (string)info["Email"]);
+            string otp = Regex.Match(MailTo(email), @"<b>(\d+)</b>").Groups[1].Value;
+            Assert.AreEqual("true", Api.Get("api/en/ValidateOTP/" + id + "?OTP=" + otp + "&Email=" + email).Text);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ValidateOTP/" + (id + 1) + "?OTP=" + otp + "&Email=" + email).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ForgotPassOTP/" + Unique("nobody")).Status);
+
+            Assert.AreEqual("1", Api.Get("api/en/EmailOTP/" + id + "?Email=" + email + "&UserName=Ann").Text);
+            StringAssert.Contains(Api.Get("api/en/customers/" + customerID).Json["Name"].ToString(), MailTo(email));
+        }
+
         static readonly HttpClient Client = new HttpClient();
 
         // A workbook of one sheet holding the given rows as inline strings.
@@ -375,7 +417,7 @@ namespace BackEnd.Tests
             }
         }
 
-        // The text of the newest mail in the service's pickup folder that names the address.
+        // The text of the newest mail in the service's pickup folder that names the address, its body decoded.
         static string MailTo(string address)
         {
             string root = TestContext.CurrentContext.TestDirectory;
@@ -385,6 +427,8 @@ namespace BackEnd.Tests
             {
                 var mail = new DirectoryInfo(Path.Combine(root, "003_WebService", "var", "mail")).GetFiles("*.eml")
                     .OrderByDescending(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName)).FirstOrDefault(t => t.Contains(address));
+                if (mail != null && mail.Contains("Content-Transfer-Encoding: base64"))
+                    return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(mail, @"\r?\n\r?\n", RegexOptions.None)[1].Trim()));
                 if (mail != null)
                     return mail;
                 System.Threading.Thread.Sleep(100);

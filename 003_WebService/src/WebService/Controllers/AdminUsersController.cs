@@ -53,7 +53,7 @@ namespace WebService.Controllers
             }
 
            ModelStateDictionary modelState;
-            if (!isPasswordValid(password, username, out modelState))
+            if (!isPasswordValid(password, username, out modelState, false))
             {
                 Log.Error("Error ocurred. (Method:GetLogin;username:" + username + ");" + modelState.ElementAt(modelState.Keys.Count - 1).Value.Errors[0].ErrorMessage , modelState.ElementAt(modelState.Keys.Count - 1).Value.Errors[modelState.ElementAt(modelState.Keys.Count - 1).Value.Errors.Count - 1].Exception);
 
@@ -186,7 +186,7 @@ namespace WebService.Controllers
             }
         }
 
-        private bool isPasswordValid(string password, string username, out ModelStateDictionary ms)
+        private bool isPasswordValid(string password, string username, out ModelStateDictionary ms, bool checkUnique = true)
         {
             bool result = true;
             ms = new ModelStateDictionary();
@@ -195,7 +195,7 @@ namespace WebService.Controllers
             {
                 ms.AddModelError("adminUser.PasswordComplexity", isValid);
             }
-            var isUnique = new AdminUsers().isPasswordEmailPairUnique(password, username);
+            var isUnique = !checkUnique || new AdminUsers().isPasswordEmailPairUnique(password, username);
 
             if (!isUnique)
             {

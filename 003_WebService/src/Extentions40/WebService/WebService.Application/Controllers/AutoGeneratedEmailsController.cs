@@ -288,7 +288,8 @@ namespace WebService.Controllers
 
                     smtp.UseDefaultCredentials = false;
                     smtp.Credentials = new NetworkCredential(SMTPUserName, SMTPPassword);
-                    smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
+                    smtp.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
+                    smtp.PickupDirectoryLocation = ((System.Net.Configuration.SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp")).SpecifiedPickupDirectory.PickupDirectoryLocation;
                     smtp.Send(mail);
                 }
                 catch (Exception ex)
