@@ -200,6 +200,11 @@ CREATE TABLE RewardCredits (
   IsPointAdd BOOLEAN NOT NULL DEFAULT 1,
   CreatedOn DATETIME NOT NULL
 );
+CREATE TABLE WebshopMenus (
+  Code VARCHAR(50) PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  URL VARCHAR(255) NOT NULL
+);
 -- end of issue 12's tables
 
 -- Minimal copies of other areas' tables (the integrator joins their columns)

@@ -382,6 +382,87 @@ namespace BackEnd.Tests
             StringAssert.Contains(Api.Get("api/en/customers/" + customerID).Json["Name"].ToString(), MailTo(email));
         }
 
+
+        [Test]
+        public void UserJoinsAndLeavesARole()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            int id = CreateUser(customerID, Unique("role") + "@shop.example", "Secret7x");
+            string roleName = Unique("Buyer");
+            int roleID = (int)Api.Post("api/en/roles", new { RoleName = roleName, Code = roleName }).Json;
+
+            Assert.AreEqual("true", Api.Post("api/en/roles?userID=" + id + "&roleID=" + roleID, null).Text);
+            Assert.AreEqual("false", Api.Post("api/en/roles?userID=" + id + "&roleID=" + roleID, null).Text);
+            CollectionAssert.AreEquivalent(new[] { "User", roleName }, Api.Get("api/en/roles?userID=" + id).Json.Select(r => (string)r["Code"]));
+            Assert.AreEqual(id, (int)Api.Get("api/en/users?roleName=" + roleName).Json.Single()["UserID"]);
+            Assert.AreEqual("true", Api.Get("api/en/roles?rolename=" + roleName + "&userID=" + id).Text);
+
+            Assert.AreEqual("true", Api.Delete("api/en/roles?rolename=" + roleName + "&userID=" + id).Text);
+            Assert.AreEqual("false", Api.Get("api/en/roles?rolename=" + roleName + "&userID=" + id).Text);
+            Assert.AreEqual("false", Api.Delete("api/en/roles?rolename=" + roleName + "&userID=" + id).Text);
+        }
+
+        [Test]
+        public void UserSettingsTokensSearchAndImportAreKept()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            int id = CreateUser(customerID, Unique("set") + "@shop.example", "Secret7x");
+
+            Assert.AreEqual("true", Api.Put("api/en/updateuserlanguageandcurrency/" + id, new { LanguageID = 2, CurrencyID = 7 }).Text);
+            var user = Api.Get("api/en/users/" + id).Json;
+            Assert.AreEqual("da", (string)user["UserLanguageCode"]);
+            Assert.AreEqual(7, (int)user["CurrencyID"]);
+            Assert.AreEqual("false", Api.Put("api/en/updateuserlanguageandcurrency/987654", new { LanguageID = 2, CurrencyID = 7 }).Text);
+
+            string token = Api.Post("api/en/users/Token", new { UserID = id, ParentCustomerID = customerID, ChildCustomerID = customerID }).Json.Value<string>();
+            Assert.IsNotEmpty(token);
+            Assert.AreEqual(token, (string)Api.Get("api/en/users/" + id).Json["Tokens"].Single());
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/users/Token", new { UserID = 987654, ParentCustomerID = customerID, ChildCustomerID = customerID }).Status);
+
+            Assert.AreEqual(id, (int)Api.Get("api/en/users?name=Ann&customerID=" + customerID).Json.Single()["UserID"]);
+            Assert.AreEqual("false", Api.Get("api/en/users?username=" + user["UserName"] + "&customerID=" + customerID + "&userID=0").Text);
+
+            Assert.AreEqual("2 users imported", Api.Post("api/en/users/import/2?defaultCustomerID=" + customerID + "&defaultRoleID=1&testData=true", null).Json.Value<string>());
+            Assert.AreEqual(3, (int)Api.Get("api/en/users/list/" + customerID).Json["TotalItemsCount"]);
+            Assert.AreEqual("true", Api.Delete("api/en/users/deleteuserpermanently/" + id).Text);
+            Assert.AreEqual(2, (int)Api.Get("api/en/users/list/" + customerID).Json["TotalItemsCount"]);
+        }
+
+        [Test]
+        public void RewardPointsAreCreditedOnceACampaignAndListed()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            string email = Unique("reward") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+
+            var reward = new { UserId = id, RewardPoints = 50m, CampaignId = 3, IsActive = true, IsPointAdd = true, Email = email, Desc = "Welcome" };
+            Assert.AreEqual("2", Api.Post("api/en/customer/AddReward", reward).Text);
+            StringAssert.Contains("already Added", Api.Post("api/en/customer/AddReward", reward).Text);
+            StringAssert.Contains("try after sometime", Api.Post("api/en/customer/AddReward", new { UserId = 987654, RewardPoints = 5m, CampaignId = 4 }).Text);
+
+            Assert.AreEqual(50m, (decimal)Api.Get("api/en/customer/RewardCredit/" + id).Json.Single()["InitialRewardPoints"]);
+            Assert.AreEqual(150m, (decimal)Api.Get("api/en/customer/GetRewardPoints/" + id).Json.Single()["RewardPoints"]);
+            var statement = Api.Get("api/en/customer/RewardUsed/" + id + "?pageSize=5&pageIndex=1").Json;
+            Assert.AreEqual("Welcome", (string)statement["Summary"].Single()["Description"]);
+            Assert.IsEmpty(Api.Get("api/en/customer/RewardUsedss/" + id).Json);
+        }
+
+        [Test]
+        public void WebshopSetUpMenuShowsWhatIsFilledIn()
+        {
+            int id = CreateCustomer(Unique("Shop"));
+            Assert.AreEqual("true", Api.Put("api/en/customer_supplier", new { CustomerID = id, SupplierID = 5 }).Text);
+            Assert.AreEqual(5, (int)Api.Get("api/en/customers/" + id).Json["SupplierID"]);
+
+            var menu = Api.Get("api/en/customers/GetWebshopSideMenuDetails?CustomerID=" + id).Json;
+            Assert.AreEqual(9, menu.Count());
+            var shop = menu.Single(m => (string)m["URL"] == "shop-details");
+            Assert.AreEqual(0, (int)shop["IsCompleted"]);
+            Assert.IsFalse((bool)shop["Fields"].Single(f => (string)f["FieldName"] == "Logo")["IsValidated"]);
+            Assert.AreEqual(1, (int)menu.Single(m => (string)m["URL"] == "languages")["IsCompleted"]);
+            Assert.AreEqual(1, (int)menu.Single(m => (string)m["URL"] == "payment")["IsCompleted"]);
+        }
+
         static readonly HttpClient Client = new HttpClient();
 
         // A workbook of one sheet holding the given rows as inline strings.

@@ -948,4 +948,69 @@ BEGIN
   SELECT u.UserID, IFNULL(u.RewardPoints, 0) AS RewardPoints FROM Users u WHERE u.UserID = UserId;
 END //
 
+-- Imports NumOfUsers new users into the default customer, role, language and currency (their user names made up, TestData marking them
+-- as test users); with OnlySendEmails imports nothing and lists the customer's users who have not signed in yet, as
+-- "user name[separator2]mail text" joined by "[separator1]". Answers the outcome as text.
+CREATE PROCEDURE ImportUsers(IN DefaultCustomerID INT, IN DefaultRoleID INT, IN DefaultLanguageID INT, IN DefaultCurrencyID INT, IN NumOfUsers INT,
+  IN TestData BOOLEAN, IN OnlySendEmails BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE n INT DEFAULT 0;
+  IF IFNULL(OnlySendEmails, 0) = 1 THEN
+    SELECT IFNULL(GROUP_CONCAT(CONCAT(u.Username, '[separator2]', 'Your user name for the webshop: ', u.Username) SEPARATOR '[separator1]'), '')
+    FROM Users u WHERE u.CustomerID = DefaultCustomerID AND u.FirstLogin = 1 AND u.isDeleted = 0;
+  ELSE
+    WHILE n < IFNULL(NumOfUsers, 0) DO
+      INSERT INTO Users (CustomerID, Username, Name, UserGuid, LanguageID, CurrencyID, FirstLogin, UserType, Comment, UserCreatedDate)
+      VALUES (DefaultCustomerID, CONCAT(IF(IFNULL(TestData, 0) = 1, 'testuser-', 'user-'), UUID()), 'Imported user', UUID(), DefaultLanguageID, DefaultCurrencyID, 1, 'U',
+              IF(IFNULL(TestData, 0) = 1, 'Test data', NULL), NOW());
+      INSERT INTO UsersInRoles (UserID, RoleID) SELECT LAST_INSERT_ID(), r.RoleID FROM Roles r WHERE r.RoleID = DefaultRoleID;
+      SET n = n + 1;
+    END WHILE;
+    SELECT CONCAT(n, ' users imported');
+  END IF;
+END //
+
+-- The webshop set-up menu: for each part of the shop, which of its fields are filled in (a row of 0/1 columns), then the menu item
+-- (WebshopMenus) with IsCompleted when all are; the footer's fields are the customer's texts, one row each.
+CREATE PROCEDURE GetWebshopMenuDetails(IN CustomerID INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE shop, users, payments, currencies, colors, categories, products, languages, footer INT;
+  SELECT IFNULL(c.Name, '') > '' AS Name, IFNULL(c.CompanyName, '') > '' AS CompanyName, IFNULL(c.DomainName, '') > '' AS DomainName, IFNULL(c.ImageName, '') > '' AS Logo, IFNULL(c.ContactEmail, '') > '' AS ContactEmail
+  FROM Customers c WHERE c.CustomerID = CustomerID;
+  SELECT (IFNULL(c.Name, '') > '' AND IFNULL(c.CompanyName, '') > '' AND IFNULL(c.DomainName, '') > '' AND IFNULL(c.ImageName, '') > '' AND IFNULL(c.ContactEmail, '') > '') INTO shop FROM Customers c WHERE c.CustomerID = CustomerID;
+  SELECT m.Name, m.URL, IFNULL(shop, 0) AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Shop';
+
+  SET users = EXISTS (SELECT 1 FROM Users u WHERE u.CustomerID = CustomerID AND u.isDeleted = 0);
+  SELECT users AS Users;
+  SELECT m.Name, m.URL, users AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Users';
+
+  SET payments = EXISTS (SELECT 1 FROM Customers_PaymentTypes cpt WHERE cpt.CustomerID = CustomerID);
+  SELECT payments AS PaymentTypes;
+  SELECT m.Name, m.URL, payments AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Payment';
+
+  SET currencies = EXISTS (SELECT 1 FROM Customers_Currencies cc WHERE cc.CustomerID = CustomerID AND cc.IsDefault = 1);
+  SELECT currencies AS Currencies;
+  SELECT m.Name, m.URL, currencies AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Currency';
+
+  SET colors = EXISTS (SELECT 1 FROM CustomerThemes t WHERE t.CustomerID = CustomerID);
+  SELECT colors AS Themes;
+  SELECT m.Name, m.URL, colors AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'WebshopColor';
+
+  SET categories = EXISTS (SELECT 1 FROM Customers c WHERE c.CustomerID = CustomerID AND c.HomePageCategoryID IS NOT NULL);
+  SELECT categories AS HomePageCategory;
+  SELECT m.Name, m.URL, categories AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Categories';
+
+  SET products = EXISTS (SELECT 1 FROM Orders o WHERE o.CustomerID = CustomerID);
+  SELECT products AS Orders;
+  SELECT m.Name, m.URL, products AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Products';
+
+  SET languages = EXISTS (SELECT 1 FROM Customers_Languages cl WHERE cl.CustomerID = CustomerID AND cl.IsDefault = 1);
+  SELECT languages AS Languages;
+  SELECT m.Name, m.URL, languages AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Languages';
+
+  SELECT tr.PropertyName AS Name, IFNULL(tr.PropertyValue, '') > '' AS IsValid FROM CustomerTranslations tr WHERE tr.ObjectID = CustomerID;
+  SET footer = EXISTS (SELECT 1 FROM CustomerTranslations tr WHERE tr.ObjectID = CustomerID AND IFNULL(tr.PropertyValue, '') > '');
+  SELECT m.Name, m.URL, footer AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Footer';
+END //
+
 DELIMITER ;
