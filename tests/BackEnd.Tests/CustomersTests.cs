@@ -16,50 +16,6 @@ namespace BackEnd.Tests
     {
         static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10);
 
-        static int CreateCustomer(string name)
-        {
-            var created = Api.Post("api/en/customers", new
-            {
-                Name = name, CompanyName = name + " Ltd", DomainName = name.ToLower(), DefaultLanguageID = 1, ContactEmail = name + "@shop.example",
-                Languages = new[] { new { LanguageID = 1, Position = 1 }, new { LanguageID = 2, Position = 2 } },
-                PaymentTypes = new[] { new { PaymentTypeID = 3 } },
-                Themes = new[] { new { Name = "default", Main = "#123456" } }
-            });
-            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
-            return (int)created.Json;
-        }
-
-        static int CreateAdminUser(string email, string password)
-        {
-            var created = Api.Post("api/en/adminusers", new { Email = email, Password = password, Name = "Admin " + email, JobPosition = "Buyer" });
-            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
-            return (int)created.Json;
-        }
-
-        // A user made as the shop's bulk creation makes them (an .xlsx upload), then given a password by an admin.
-        static int CreateUser(int customerID, string email, string password)
-        {
-            if (!Api.Get("api/en/roles?rolename=User").Json.Value<bool>())
-                Api.Post("api/en/roles", new { RoleName = "User", Code = "User", Description = "Webshop user" });
-
-            var cells = new string[33];
-            cells[0] = "Ann"; cells[1] = "Berg"; cells[2] = email; cells[3] = "12345678"; cells[4] = "100"; cells[5] = "Berg ApS";
-            cells[9] = "Aarhus"; cells[14] = "Main street 1"; cells[17] = "8000"; cells[18] = "Y";
-            using (var form = new MultipartFormDataContent())
-            {
-                form.Add(new StringContent(customerID.ToString()), "CustomerId");
-                form.Add(new StringContent("shop"), "domain");
-                form.Add(new ByteArrayContent(Xlsx(new string[33], cells)), "file", "users.xlsx");
-                var answer = Client.PostAsync(Api.Root + "api/en/BulkCreation/BulkUserCreationV1", form).Result;
-                Assert.AreEqual(HttpStatusCode.OK, answer.StatusCode, answer.Content.ReadAsStringAsync().Result);
-            }
-            var user = Api.Get("api/en/users/list/" + customerID + "?email=" + email).Json["ItemsCollection"].Single();
-            int userID = (int)user["UserID"];
-            var changed = Api.Get("api/en/users/PasswordChangeByAdmin/" + userID + "/1?Password=" + password + "&Email=" + email);
-            Assert.AreEqual("true", changed.Text, changed.Text);
-            return userID;
-        }
-
         [Test]
         public void CustomerIsCreatedReadUpdatedListedAndDeleted()
         {
@@ -73,6 +29,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("Invoice", (string)customer["PaymentTypes"].Single()["Name"]);
             Assert.AreEqual("#123456", (string)customer["Themes"].Single()["Main"]);
             Assert.AreEqual(id, (int)Api.Get("api/en/customers?name=" + name.ToLower()).Json["CustomerID"]);
+            Assert.AreEqual(name.ToLower(), (string)Api.Get("api/en/customers/subdomain?customerName=" + name).Json["Subdomain"]);
 
             var updated = Api.Post("api/en/customers/" + id, new
             {
@@ -243,6 +200,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(id, (int)login.Json["UserID"]);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", new { UserName = email, Password = "Wrong7xy", CustomerID = customerID, RoleCode = "User" }).Status);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "Webshop_Manager" }).Status);
+            Assert.AreEqual(HttpStatusCode.OK, GetWithBasicAuth("api/en/authenticationtest", email + ":Secret7x"));
 
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/users/" + id, new { UserName = email, DeliveryCountry = "DK" }).Status);
             var put = Api.Put("api/en/users/" + id, new { UserName = email, Name = "Ann Hansen", Email = email, Country = "DK", DeliveryCountry = "DK", CustomerID = customerID, RoleCode = "User", PreviousRoleCode = "User" });
@@ -337,7 +295,9 @@ namespace BackEnd.Tests
         [Test]
         public void SmsIsHandedToTheGateway()
         {
-            Assert.AreEqual("true", Api.Get("api/en/SMS/SendSMS?Mobile=4512345678&Template=OTP&LanguageCode=en&CustomerId=1").Text);
+            string mobile = new Random().Next(10000000, 99999999).ToString();
+            Assert.AreEqual("true", Api.Get("api/en/SMS/SendSMS?Mobile=" + mobile + "&Template=OTP&LanguageCode=en&CustomerId=1").Text);
+            StringAssert.Contains("/stub/sms?key=&route=1&sender=&number=" + mobile, File.ReadAllText(Path.Combine(RepositoryRoot(), "var", "log", "nginx-access.log")));
         }
 
 
@@ -463,6 +423,24 @@ namespace BackEnd.Tests
             Assert.AreEqual(1, (int)menu.Single(m => (string)m["URL"] == "payment")["IsCompleted"]);
         }
 
+
+        [Test]
+        public void SuperAdminSignsInUnderTheirOwnAdminRole()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            string email = Unique("super") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+            if (!Api.Get("api/en/roles?rolename=EvraFen_Manager").Json.Value<bool>())
+                Api.Post("api/en/roles", new { RoleName = "EvraFen_Manager", Code = "EvraFen_Manager" });
+            int roleID = (int)Api.Get("api/en/roles").Json.Single(r => (string)r["Code"] == "EvraFen_Manager")["RoleID"];
+
+            var login = new { UserName = email, Password = "Secret7x", RoleCode = "EvraFen_SuperAdmin" };
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", login).Status);
+            Api.Post("api/en/roles?userID=" + id + "&roleID=" + roleID, null);
+            Assert.AreEqual(id, (int)Api.Post("api/en/users/login", login).Json["UserID"]);
+            Assert.AreEqual(id, (int)Api.Get("api/en/users?username=" + email + "&password=Secret7x&RoleCode=EvraFen_SuperAdmin").Json["UserID"]);
+        }
+
         static readonly HttpClient Client = new HttpClient();
 
         // A workbook of one sheet holding the given rows as inline strings.
@@ -501,9 +479,7 @@ namespace BackEnd.Tests
         // The text of the newest mail in the service's pickup folder that names the address, its body decoded.
         static string MailTo(string address)
         {
-            string root = TestContext.CurrentContext.TestDirectory;
-            while (!Directory.Exists(Path.Combine(root, "003_WebService")))
-                root = Path.GetDirectoryName(root);
+            string root = RepositoryRoot();
             for (int i = 0; i < 50; i++)
             {
                 var mail = new DirectoryInfo(Path.Combine(root, "003_WebService", "var", "mail")).GetFiles("*.eml")
@@ -518,12 +494,64 @@ namespace BackEnd.Tests
             return null;
         }
 
+        static string RepositoryRoot()
+        {
+            string root = TestContext.CurrentContext.TestDirectory;
+            while (!Directory.Exists(Path.Combine(root, "003_WebService")))
+                root = Path.GetDirectoryName(root);
+            return root;
+        }
+
         static HttpStatusCode GetWithBasicAuth(string path, string credentials)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, Api.Root + path);
             if (credentials != null)
                 request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials)));
             return Client.SendAsync(request).Result.StatusCode;
+        }
+
+        static int CreateCustomer(string name)
+        {
+            var created = Api.Post("api/en/customers", new
+            {
+                Name = name, CompanyName = name + " Ltd", DomainName = name.ToLower(), DefaultLanguageID = 1, ContactEmail = name + "@shop.example",
+                Languages = new[] { new { LanguageID = 1, Position = 1 }, new { LanguageID = 2, Position = 2 } },
+                PaymentTypes = new[] { new { PaymentTypeID = 3 } },
+                Themes = new[] { new { Name = "default", Main = "#123456" } }
+            });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            return (int)created.Json;
+        }
+
+        static int CreateAdminUser(string email, string password)
+        {
+            var created = Api.Post("api/en/adminusers", new { Email = email, Password = password, Name = "Admin " + email, JobPosition = "Buyer" });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            return (int)created.Json;
+        }
+
+        // A user made as the shop's bulk creation makes them (an .xlsx upload), then given a password by an admin.
+        static int CreateUser(int customerID, string email, string password)
+        {
+            if (!Api.Get("api/en/roles?rolename=User").Json.Value<bool>())
+                Api.Post("api/en/roles", new { RoleName = "User", Code = "User", Description = "Webshop user" });
+
+            var cells = new string[33];
+            cells[0] = "Ann"; cells[1] = "Berg"; cells[2] = email; cells[3] = "12345678"; cells[4] = "100"; cells[5] = "Berg ApS";
+            cells[9] = "Aarhus"; cells[14] = "Main street 1"; cells[17] = "8000"; cells[18] = "Y";
+            using (var form = new MultipartFormDataContent())
+            {
+                form.Add(new StringContent(customerID.ToString()), "CustomerId");
+                form.Add(new StringContent("shop"), "domain");
+                form.Add(new ByteArrayContent(Xlsx(new string[33], cells)), "file", "users.xlsx");
+                var answer = Client.PostAsync(Api.Root + "api/en/BulkCreation/BulkUserCreationV1", form).Result;
+                Assert.AreEqual(HttpStatusCode.OK, answer.StatusCode, answer.Content.ReadAsStringAsync().Result);
+            }
+            var user = Api.Get("api/en/users/list/" + customerID + "?email=" + email).Json["ItemsCollection"].Single();
+            int userID = (int)user["UserID"];
+            var changed = Api.Get("api/en/users/PasswordChangeByAdmin/" + userID + "/1?Password=" + password + "&Email=" + email);
+            Assert.AreEqual("true", changed.Text, changed.Text);
+            return userID;
         }
     }
 }
