@@ -292,21 +292,23 @@ END //
 -- A user with what GetUser and GetUsers read beside the Users columns.
 CREATE VIEW UserDetails AS
 SELECT u.*, c.Name AS CustomerName, l.Code AS UserLanguageCode, cur.Code AS UserCurrencyCode,
-       CAST(NULL AS CHAR(255)) AS CountryName, CAST(NULL AS CHAR(255)) AS DeliveryCountryName,
+       co.Name AS CountryName, dco.Name AS DeliveryCountryName,
        (SELECT b.UserBudgetID FROM UserBudgets b WHERE b.UserID = u.UserID AND b.isEnabled = 1 AND NOW() BETWEEN b.ValidFrom AND b.ValidTo LIMIT 1) AS UserActiveBudgetID,
        c.RequireUsersApproval, c.LayoutColor AS CustomerTheme, c.ImageName AS CustomerImage, c.DomainName, c.ContactNumber, c.ContactEmail,
        c.Website AS CustomerWebsite, c.IsWebshopEnableStatus AS IsWebshopDropdownEnableStatus, c.IsOpenBook AS IsOpenBookEnableStatus, c.ParentCustomerID
 FROM Users u
 JOIN Customers c ON c.CustomerID = u.CustomerID
 LEFT JOIN Languages l ON l.LanguageID = u.LanguageID
-LEFT JOIN Currencies cur ON cur.CurrencyID = u.CurrencyID //
+LEFT JOIN Currencies cur ON cur.CurrencyID = u.CurrencyID
+LEFT JOIN Countries co ON co.Alpha2Code = u.Country
+LEFT JOIN Countries dco ON dco.Alpha2Code = u.DeliveryCountry //
 
 CREATE PROCEDURE GetUser(IN UserID INT, IN DistributorUserID INT, IN Deleted BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   SELECT d.* FROM UserDetails d WHERE d.UserID = UserID AND (d.isDeleted = 0 OR IFNULL(Deleted, 0) = 1);
   SELECT ur.UserID, r.RoleID, r.Code, r.RoleName FROM UsersInRoles ur JOIN Roles r ON r.RoleID = ur.RoleID WHERE ur.UserID = UserID;
   SELECT t.UserID, t.Token FROM UserTokens t WHERE t.UserID = UserID;
-  SELECT a.*, CAST(NULL AS CHAR(255)) AS DeliveryCountryName, TRUE AS isAdditionalAddress FROM UsersDeliveryAddresses a WHERE a.UserID = UserID;
+  SELECT a.*, co.Name AS DeliveryCountryName FROM UsersDeliveryAddresses a LEFT JOIN Countries co ON co.Alpha2Code = a.DeliveryCountry WHERE a.UserID = UserID;
   SELECT pu.UserID, p.ProductRoleID, p.Name AS ProductRoleName FROM ProductRoles_Users pu JOIN ProductRoles p ON p.ProductRoleID = pu.ProductRoleID WHERE pu.UserID = UserID;
 END //
 
@@ -580,8 +582,8 @@ END //
 
 CREATE PROCEDURE GetUserRewardDetails(IN UserID INT, IN RewardId INT, IN TemplateName VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
-  SELECT u.Name AS NAME, cmp.Name AS CampaignName, u.RewardPoints AS BalancePoints, u.CompanyName
-  FROM Users u LEFT JOIN Campaigns cmp ON cmp.CampaignID = RewardId
+  SELECT u.Name AS NAME, cmp.CampaignName, UserRewardPoints(u.UserID) AS BalancePoints, u.CompanyName
+  FROM Users u LEFT JOIN Campaigns cmp ON cmp.CampaignId = RewardId
   WHERE u.UserID = UserID;
 END //
 
@@ -590,18 +592,22 @@ END //
 -- A customer with what GetCustomer and GetCustomers read beside the Customers columns.
 CREATE VIEW CustomerDetails AS
 SELECT c.*, p.DomainName AS ParentCustomerDomainName, p.Name AS ParentCustomerName, p.Address AS ParentCustomerAddress,
-       p.City AS ParentCustomerCity, p.ZipCode AS ParentCustomerPostalCode, CAST(NULL AS CHAR(255)) AS ParentCustomerCountryName,
+       p.City AS ParentCustomerCity, p.ZipCode AS ParentCustomerPostalCode, pco.Name AS ParentCustomerCountryName,
        p.ContactNumber AS ParentCustomerContactNumber, p.ContactEmail AS ParentCustomerContactEmail, p.VAT AS ParentCustomerVAT,
        p.RegistrationNumber AS ParentCustomerRegistrationNumber, p.BankName AS ParentCustomerBankName, p.AccountNumber AS ParentCustomerAccountNumber,
        p.IbanNumber AS ParentCustomerIbanNumber, p.SwiftNumber AS ParentCustomerSwiftNumber, p.SalesEmail AS ParentCustomerSalesEmail,
        p.SupportEmail AS ParentCustomerSupportEmail, p.SalesLinkEmail AS ParentCustomerSalesLinkEmail, p.Website AS ParentCustomerWebsite,
-       s.Name AS SupplierName, CAST(NULL AS CHAR(255)) AS CustomerCountryName, l.Code AS DefaultLanguageCode, cur.Code AS DefaultCurrencyCode,
-       CAST(NULL AS CHAR(255)) AS HomePageCategoryName
+       s.Name AS SupplierName, co.Name AS CustomerCountryName, l.Code AS DefaultLanguageCode, cur.Code AS DefaultCurrencyCode,
+       hc.PropertyValue AS HomePageCategoryName
 FROM Customers c
 LEFT JOIN Customers p ON p.CustomerID = c.ParentCustomerID
+LEFT JOIN Countries co ON co.Alpha2Code = c.Country
+LEFT JOIN Countries pco ON pco.Alpha2Code = p.Country
 LEFT JOIN Suppliers s ON s.SupplierID = c.SupplierID
 LEFT JOIN Languages l ON l.LanguageID = c.DefaultLanguageID
-LEFT JOIN Currencies cur ON cur.CurrencyID = c.DefaultCurrencyID //
+LEFT JOIN Currencies cur ON cur.CurrencyID = c.DefaultCurrencyID
+LEFT JOIN Translations hc ON hc.ObjectType = 'Categories' AND hc.PropertyName = 'CategoryName' AND hc.ObjectID = c.HomePageCategoryID
+  AND hc.LanguageID = c.DefaultLanguageID //
 
 -- Saves the one row of a CustomerTableParameter: a new customer when its CustomerID is empty, else the changes of that customer.
 CREATE PROCEDURE SaveCustomerRow(IN CustomerTableParameter LONGTEXT)
@@ -698,9 +704,9 @@ BEGIN
   FROM Customers_Languages cl WHERE cl.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x) ORDER BY cl.Position;
   SELECT cc.CustomerID, cc.CurrencyID, cc.Position, cc.IsDefault
   FROM Customers_Currencies cc WHERE cc.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x) ORDER BY cc.Position;
-  SELECT tr.TranslationID, tr.LanguageID, l.Code AS LanguageCode, tr.ObjectID, 'Customers' AS ObjectType, tr.PropertyName, tr.PropertyValue
-  FROM CustomerTranslations tr JOIN Languages l ON l.LanguageID = tr.LanguageID
-  WHERE tr.ObjectID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
+  SELECT tr.TranslationID, tr.LanguageID, l.Code AS LanguageCode, tr.ObjectID, tr.ObjectType, tr.PropertyName, tr.PropertyValue
+  FROM Translations tr JOIN Languages l ON l.LanguageID = tr.LanguageID
+  WHERE tr.ObjectType = 'Customers' AND tr.ObjectID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
   SELECT s.SupplierID, s.Name FROM Suppliers s
   WHERE s.SupplierID IN (SELECT c.SupplierID FROM Customers c WHERE c.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x));
   SELECT cpt.CustomerID, cpt.PaymentTypeID, t.Name AS PaymentTypeName
@@ -719,10 +725,12 @@ BEGIN
     FROM ProductTags t JOIN ProductTagsGroups g ON g.ProductTagsGroupID = t.ProductTagsGroupID
     WHERE g.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
     SELECT t.ProductTagsGroupID, pt.ProductTagID, pt.ProductID
-    FROM ProductTags_Products pt JOIN ProductTags t ON t.ProductTagID = pt.ProductTagID JOIN ProductTagsGroups g ON g.ProductTagsGroupID = t.ProductTagsGroupID
+    FROM Products_ProductTags pt JOIN ProductTags t ON t.ProductTagID = pt.ProductTagID JOIN ProductTagsGroups g ON g.ProductTagsGroupID = t.ProductTagsGroupID
     WHERE g.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
   END IF;
-  SELECT sm.CustomerID, sm.SocialMediaID FROM Customers_SocialMedias sm WHERE sm.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
+  SELECT csm.CustomerID, csm.SocialMediaID, sm.Name, sm.ShortCode
+  FROM Customers_SocialMedias csm LEFT JOIN SocialMedias sm ON sm.SocialMediaID = csm.SocialMediaID
+  WHERE csm.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
   SELECT ug.CustomerID, ug.LanguageID, l.Code AS LangageCode, ug.FileName
   FROM CustomerUserGuides ug LEFT JOIN Languages l ON l.LanguageID = ug.LanguageID
   WHERE ug.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
@@ -814,11 +822,11 @@ BEGIN
     ON DUPLICATE KEY UPDATE FileName = VALUES(FileName);
   END IF;
   IF Translations IS NOT NULL THEN
-    DELETE tr FROM CustomerTranslations tr JOIN JSON_TABLE(Translations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID',
+    DELETE tr FROM Translations tr JOIN JSON_TABLE(Translations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID',
       PropertyName VARCHAR(100) PATH '$.PropertyName')) j
-      ON j.LanguageID = tr.LanguageID AND j.PropertyName = tr.PropertyName WHERE tr.ObjectID = cid;
-    INSERT INTO CustomerTranslations (ObjectID, LanguageID, PropertyName, PropertyValue)
-    SELECT cid, IFNULL(j.LanguageID, l.LanguageID), j.PropertyName, j.PropertyValue
+      ON j.LanguageID = tr.LanguageID AND j.PropertyName = tr.PropertyName WHERE tr.ObjectType = 'Customers' AND tr.ObjectID = cid;
+    INSERT INTO Translations (ObjectID, ObjectType, LanguageID, PropertyName, PropertyValue)
+    SELECT cid, 'Customers', IFNULL(j.LanguageID, l.LanguageID), j.PropertyName, j.PropertyValue
     FROM JSON_TABLE(Translations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
       PropertyName VARCHAR(100) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue', Action VARCHAR(20) PATH '$.Action')) j
     LEFT JOIN Languages l ON l.Code = j.LanguageCode
@@ -898,54 +906,62 @@ END //
 
 -- ---- Reward points ----
 
+-- A user's points: the initial ones plus those credited, less those spent (Rewards).
+CREATE FUNCTION UserRewardPoints(pUserID INT) RETURNS DECIMAL(18,4) READS SQL DATA
+BEGIN
+  RETURN (SELECT IFNULL(u.RewardPoints, 0) FROM Users u WHERE u.UserID = pUserID)
+       + (SELECT IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) FROM Rewards r WHERE r.UserId = pUserID AND r.IsActive = 1);
+END //
+
 -- 2: credited; 1: that campaign was already credited to the user; 0: no such user.
 CREATE PROCEDURE CreditRewards(IN UserId INT, IN RewardPoints DECIMAL(18,4), IN CampaignId INT, IN ExpairyDate VARCHAR(50), IN Active BOOLEAN,
   IN `Desc` VARCHAR(1000), IN Action VARCHAR(50), IN IsPointAdd BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   IF NOT EXISTS (SELECT 1 FROM Users u WHERE u.UserID = UserId) THEN
     SELECT 0;
-  ELSEIF IFNULL(CampaignId, 0) <> 0 AND EXISTS (SELECT 1 FROM RewardCredits rc WHERE rc.UserID = UserId AND rc.CampaignID = CampaignId) THEN
+  ELSEIF IFNULL(CampaignId, 0) <> 0 AND EXISTS (SELECT 1 FROM Rewards r WHERE r.UserId = UserId AND r.CampaignId = CampaignId) THEN
     SELECT 1;
   ELSE
-    INSERT INTO RewardCredits (UserID, CampaignID, RewardPoints, ExpiryDate, Status, Description, Action, IsPointAdd, CreatedOn)
-    VALUES (UserId, CampaignId, RewardPoints, ExpairyDate, IF(IFNULL(Active, 0) = 1, 'Active', 'Inactive'), `Desc`, Action, IFNULL(IsPointAdd, 1), NOW());
-    UPDATE Users u SET u.RewardPoints = IFNULL(u.RewardPoints, 0) + IF(IFNULL(IsPointAdd, 1) = 1, 1, -1) * IFNULL(RewardPoints, 0) WHERE u.UserID = UserId;
+    INSERT INTO Rewards (UserId, CampaignId, RewardPoints, ExpiryDate, IsActive, Description, Action, IsPointAdd)
+    VALUES (UserId, IFNULL(CampaignId, 0), IFNULL(RewardPoints, 0), NULLIF(ExpairyDate, ''), IFNULL(Active, 1), `Desc`, Action, IFNULL(IsPointAdd, 1));
     SELECT 2;
   END IF;
 END //
 
 CREATE PROCEDURE GetRewardCreditHistory(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT rc.CreatedOn, rc.RewardPoints, rc.Status FROM RewardCredits rc WHERE rc.UserID = UserId AND rc.IsPointAdd = 1 ORDER BY rc.RewardCreditID;
+  SELECT r.CreatedDate AS CreatedOn, r.RewardPoints, IF(r.IsActive, 'Active', 'Inactive') AS Status
+  FROM Rewards r WHERE r.UserId = UserId AND r.IsPointAdd = 1 ORDER BY r.RewardId;
 END //
 
 CREATE PROCEDURE GetRewardPointUsage(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT rc.RewardPoints AS UsedPoint, o.OrderIdManual, rc.Description AS PropertyValue, CAST(NULL AS SIGNED) AS Quantity, u.Username, u.CompanyName, rc.OrderID
-  FROM RewardCredits rc JOIN Users u ON u.UserID = rc.UserID LEFT JOIN Orders o ON o.OrderID = rc.OrderID
-  WHERE rc.UserID = UserId AND rc.IsPointAdd = 0
-  ORDER BY rc.RewardCreditID;
+  SELECT r.RewardPoints AS UsedPoint, CAST(NULL AS CHAR(50)) AS OrderIdManual, r.Description AS PropertyValue, CAST(NULL AS SIGNED) AS Quantity,
+         u.Username, u.CompanyName, CAST(NULL AS SIGNED) AS OrderID
+  FROM Rewards r JOIN Users u ON u.UserID = r.UserId
+  WHERE r.UserId = UserId AND r.IsPointAdd = 0
+  ORDER BY r.RewardId;
 END //
 
 CREATE PROCEDURE GetRewardStatement(IN UserId INT, IN PageSize INT, IN PageIndex INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE skip INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1);
   DECLARE take INT DEFAULT IFNULL(PageSize, 1);
-  SELECT rc.CreatedOn, rc.Description, IF(rc.IsPointAdd = 1, rc.RewardPoints, NULL) AS Credit, IF(rc.IsPointAdd = 0, rc.RewardPoints, NULL) AS Debit,
+  SELECT r.CreatedDate AS CreatedOn, r.Description, IF(r.IsPointAdd = 1, r.RewardPoints, NULL) AS Credit, IF(r.IsPointAdd = 0, r.RewardPoints, NULL) AS Debit,
          COUNT(*) OVER () AS TotalItemsCount
-  FROM RewardCredits rc WHERE rc.UserID = UserId
-  ORDER BY rc.RewardCreditID
+  FROM Rewards r WHERE r.UserId = UserId
+  ORDER BY r.RewardId
   LIMIT skip, take;
 END //
 
 CREATE PROCEDURE GetCampaign(OUT RETURN_VALUE INT)
 BEGIN
-  SELECT cmp.CampaignID, cmp.Name FROM Campaigns cmp ORDER BY cmp.CampaignID;
+  SELECT cmp.CampaignId, cmp.CampaignName FROM Campaigns cmp ORDER BY cmp.CampaignId;
 END //
 
 CREATE PROCEDURE GetRewardPoints(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT u.UserID, IFNULL(u.RewardPoints, 0) AS RewardPoints FROM Users u WHERE u.UserID = UserId;
+  SELECT u.UserID, UserRewardPoints(u.UserID) AS RewardPoints FROM Users u WHERE u.UserID = UserId;
 END //
 
 -- Imports NumOfUsers new users into the default customer, role, language and currency (their user names made up, TestData marking them
@@ -1008,8 +1024,8 @@ BEGIN
   SELECT languages AS Languages;
   SELECT m.Name, m.URL, languages AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Languages';
 
-  SELECT tr.PropertyName AS Name, IFNULL(tr.PropertyValue, '') > '' AS IsValid FROM CustomerTranslations tr WHERE tr.ObjectID = CustomerID;
-  SET footer = EXISTS (SELECT 1 FROM CustomerTranslations tr WHERE tr.ObjectID = CustomerID AND IFNULL(tr.PropertyValue, '') > '');
+  SELECT tr.PropertyName AS Name, IFNULL(tr.PropertyValue, '') > '' AS IsValid FROM Translations tr WHERE tr.ObjectType = 'Customers' AND tr.ObjectID = CustomerID;
+  SET footer = EXISTS (SELECT 1 FROM Translations tr WHERE tr.ObjectType = 'Customers' AND tr.ObjectID = CustomerID AND IFNULL(tr.PropertyValue, '') > '');
   SELECT m.Name, m.URL, footer AS IsCompleted FROM WebshopMenus m WHERE m.Code = 'Footer';
 END //
 
