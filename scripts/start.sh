@@ -9,7 +9,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 SITE=$ROOT/003_WebService
 VAR=$ROOT/var
 DB=$ROOT/001_DataLayer/Database
-mkdir -p "$VAR/log" "$VAR/nginx" "$SITE/var/mail" "$SITE/var/files"
+mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files"
 
 # Web.config names the mail pickup folder and the files folder by absolute path, and the ports.
 sed -i -e "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$SITE/var/mail\"#" \
@@ -22,7 +22,7 @@ if [ ! -d "$VAR/db/mysql" ]; then
   mariadb-install-db --datadir="$VAR/db" --user=root --auth-root-authentication-method=socket > "$VAR/log/install-db.log" 2>&1
 fi
 if ! sql -e 'select 1' > /dev/null 2>&1; then
-  mariadbd --datadir="$VAR/db" --user=root --bind-address=127.0.0.1 --port=$DB_PORT \
+  mariadbd --datadir="$VAR/db" --tmpdir="$VAR/tmp" --user=root --bind-address=127.0.0.1 --port=$DB_PORT \
     --socket="$VAR/mysqld.sock" --pid-file="$VAR/mysqld.pid" --log-error="$VAR/log/mariadb.log" \
     --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci > /dev/null 2>&1 &
   for i in $(seq 60); do sql -e 'select 1' > /dev/null 2>&1 && break; sleep 1; done

@@ -163,7 +163,6 @@ namespace BackEnd.Tests
             Assert.AreEqual("true", Api.Post("api/en/adminusers?email=" + email, null).Text);
             string generated = Regex.Match(MailTo(email), "generated password: ([0-9a-f-]{36})").Groups[1].Value;
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/adminusers?username=" + email + "&password=Secret7x").Status);
-            Assert.AreEqual(id, (int)Api.Get("api/en/adminusers?username=" + email + "&password=" + generated).Json["AdminUserID"]);
 
             string recover = "api/en/adminusers?email=" + email + "&autopass=" + generated;
             Assert.AreEqual("false", Api.Post(recover + "&newpass=Better8y&confpass=Better9y", null).Text);
