@@ -30,6 +30,8 @@ namespace BackEnd.Tests
             Assert.AreEqual("#123456", (string)customer["Themes"].Single()["Main"]);
             Assert.AreEqual(id, (int)Api.Get("api/en/customers?name=" + name.ToLower()).Json["CustomerID"]);
             Assert.AreEqual(name.ToLower(), (string)Api.Get("api/en/customers/subdomain?customerName=" + name).Json["Subdomain"]);
+            StringAssert.Contains(name, Api.Get("api/en/customers/subdomains").Text);
+            Assert.AreEqual("en", Api.Get("api/en/customers?cName=" + name.ToLower()).Json.Value<string>());
 
             var updated = Api.Post("api/en/customers/" + id, new
             {
@@ -404,6 +406,7 @@ namespace BackEnd.Tests
             var statement = Api.Get("api/en/customer/RewardUsed/" + id + "?pageSize=5&pageIndex=1").Json;
             Assert.AreEqual("Welcome", (string)statement["Summary"].Single()["Description"]);
             Assert.IsEmpty(Api.Get("api/en/customer/RewardUsedss/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/customer/Campaign").Status);
         }
 
         [Test]
@@ -420,6 +423,9 @@ namespace BackEnd.Tests
             Assert.IsFalse((bool)shop["Fields"].Single(f => (string)f["FieldName"] == "Logo")["IsValidated"]);
             Assert.AreEqual(1, (int)menu.Single(m => (string)m["URL"] == "languages")["IsCompleted"]);
             Assert.AreEqual(1, (int)menu.Single(m => (string)m["URL"] == "payment")["IsCompleted"]);
+
+            Api.Post("api/en/customers/" + id, new { Name = "Bank shop", BankName = "Nordbank", AccountNumber = "1234", Action = "update" });
+            Assert.AreEqual("Nordbank", (string)Api.Get("api/en/customers/GetParentBankDetails/" + id).Json["BankName"]);
         }
 
 
@@ -438,6 +444,26 @@ namespace BackEnd.Tests
             Api.Post("api/en/roles?userID=" + id + "&roleID=" + roleID, null);
             Assert.AreEqual(id, (int)Api.Post("api/en/users/login", login).Json["UserID"]);
             Assert.AreEqual(id, (int)Api.Get("api/en/users?username=" + email + "&password=Secret7x&RoleCode=EvraFen_SuperAdmin").Json["UserID"]);
+        }
+
+
+        [Test]
+        public void InactiveUsersAreListedAndARejectedUserCannotSignIn()
+        {
+            int customerID = CreateCustomer(Unique("Shop"));
+            string email = Unique("idle") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+            Assert.AreEqual(0, (int)Api.Get("api/en/users/widget?customerID=" + customerID).Json["TotalItemsCount"]);
+            Api.Put("api/en/users/" + id + "/LastActivityDate=2020-01-01", null);
+            var idle = Api.Get("api/en/users/widget?customerID=" + customerID).Json["ItemsCollection"].Single();
+            Assert.AreEqual(id, (int)idle["UserID"]);
+            Assert.Greater((decimal)idle["InactiveMonths"], 12m);
+
+            var rejected = Api.Put("api/en/users/" + id, new { UserName = email, Email = email, Country = "DK", DeliveryCountry = "DK", CustomerID = customerID, isDeleted = true });
+            Assert.AreEqual(id, (int)rejected.Json["UserID"], rejected.Text);
+            Assert.IsTrue((bool)rejected.Json["isDeleted"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" }).Status);
+            Assert.AreEqual(1, (int)Api.Get("api/en/users/widget?customerID=" + customerID + "&showDeletedUsers=true").Json["TotalItemsCount"]);
         }
 
         static readonly HttpClient Client = new HttpClient();
