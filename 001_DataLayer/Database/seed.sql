@@ -96,7 +96,8 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
-  ('Categories', 'CategoryName');
+  ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
+  ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');
 
 -- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
 INSERT INTO WebshopMenus (Code, Name, URL) VALUES

@@ -309,7 +309,7 @@ BEGIN
   SELECT ur.UserID, r.RoleID, r.Code, r.RoleName FROM UsersInRoles ur JOIN Roles r ON r.RoleID = ur.RoleID WHERE ur.UserID = UserID;
   SELECT t.UserID, t.Token FROM UserTokens t WHERE t.UserID = UserID;
   SELECT a.*, co.Name AS DeliveryCountryName FROM UsersDeliveryAddresses a LEFT JOIN Countries co ON co.Alpha2Code = a.DeliveryCountry WHERE a.UserID = UserID;
-  SELECT pu.UserID, p.ProductRoleID, p.Name AS ProductRoleName FROM ProductRoles_Users pu JOIN ProductRoles p ON p.ProductRoleID = pu.ProductRoleID WHERE pu.UserID = UserID;
+  SELECT pu.UserID, p.ProductRoleID, p.Name AS ProductRoleName FROM Users_ProductRoles pu JOIN ProductRoles p ON p.ProductRoleID = pu.ProductRoleID WHERE pu.UserID = UserID;
 END //
 
 CREATE PROCEDURE GetUsers(IN PageSize INT, IN PageIndex INT, IN Deleted BOOLEAN, IN CustomerID INT, IN RoleID INT, IN IsRequireUsersApproved BOOLEAN,
@@ -335,7 +335,7 @@ BEGIN
   FROM UsersInRoles ur JOIN Roles r ON r.RoleID = ur.RoleID JOIN UserDetails d ON d.UserID = ur.UserID
   WHERE d.CustomerID = CustomerID OR (IFNULL(IncludChildShopUsers, 0) = 1 AND d.ParentCustomerID = CustomerID);
   SELECT pu.UserID, p.ProductRoleID, p.Name AS ProductRoleName
-  FROM ProductRoles_Users pu JOIN ProductRoles p ON p.ProductRoleID = pu.ProductRoleID JOIN Users u ON u.UserID = pu.UserID
+  FROM Users_ProductRoles pu JOIN ProductRoles p ON p.ProductRoleID = pu.ProductRoleID JOIN Users u ON u.UserID = pu.UserID
   WHERE u.CustomerID = CustomerID;
 END //
 
@@ -719,9 +719,9 @@ BEGIN
   IF WithUsersAndTags THEN
     SELECT u.* FROM Users u JOIN UsersInRoles ur ON ur.UserID = u.UserID JOIN Roles r ON r.RoleID = ur.RoleID
     WHERE r.Code = 'Webshop_Manager' AND u.isDeleted = 0 AND u.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
-    SELECT g.CustomerID, g.ProductTagsGroupID, g.Name AS ProductTagsGroupName
+    SELECT g.CustomerID, g.ProductTagsGroupID, ProductAttributeName('ProductTagsGroups', g.ProductTagsGroupID, 'ProductTagsGroupName', LanguageCode) AS ProductTagsGroupName
     FROM ProductTagsGroups g WHERE g.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
-    SELECT t.ProductTagsGroupID, t.ProductTagID, t.Name AS ProductTagName
+    SELECT t.ProductTagsGroupID, t.ProductTagID, ProductAttributeName('ProductTags', t.ProductTagID, 'ProductTagName', LanguageCode) AS ProductTagName
     FROM ProductTags t JOIN ProductTagsGroups g ON g.ProductTagsGroupID = t.ProductTagsGroupID
     WHERE g.CustomerID IN (SELECT x.CustomerID FROM tmpCustomerIDs x);
     SELECT t.ProductTagsGroupID, pt.ProductTagID, pt.ProductID
