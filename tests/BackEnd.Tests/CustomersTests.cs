@@ -35,7 +35,7 @@ namespace BackEnd.Tests
 
             var updated = Api.Post("api/en/customers/" + id, new
             {
-                Name = name, CompanyName = "Renamed Ltd", DomainName = name.ToLower(), DefaultLanguageID = 2, Action = "update",
+                Name = name, CompanyName = "Renamed Ltd", DomainName = name.ToLower(), DefaultLanguageID = 2, ContactEmail = name + "@shop.example", Action = "update",
                 Languages = new[] { new { LanguageID = 1, Position = 1, Action = "delete" } }
             });
             Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
@@ -43,6 +43,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("Renamed Ltd", (string)customer["CompanyName"]);
             Assert.AreEqual(2, (int)customer["Languages"].Single()["LanguageID"]);
             Assert.IsTrue((bool)customer["Languages"].Single()["IsDefault"]);
+            Assert.AreEqual("Renamed Ltd", FromMailTo(name + "@shop.example", "The webshop (.*) is ready"));
 
             var page = Api.Get("api/en/customers?CustomerID=" + id).Json;
             Assert.AreEqual(1, (int)page["TotalItemsCount"]);
@@ -163,7 +164,7 @@ namespace BackEnd.Tests
             string email = Unique("reset") + "@shop.example";
             int id = CreateAdminUser(email, "Secret7x");
             Assert.AreEqual("true", Api.Post("api/en/adminusers?email=" + email, null).Text);
-            string generated = Regex.Match(MailTo(email), "generated password: ([0-9a-f-]{36})").Groups[1].Value;
+            string generated = FromMailTo(email, "generated password: ([0-9a-f-]{36})");
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/adminusers?username=" + email + "&password=Secret7x").Status);
 
             string recover = "api/en/adminusers?email=" + email + "&autopass=" + generated;
@@ -194,6 +195,7 @@ namespace BackEnd.Tests
 
             var user = Api.Get("api/en/users/" + id).Json;
             Assert.AreEqual("Ann Berg", (string)user["Name"]);
+            StringAssert.StartsWith("Your password was changed", FromMailTo(email, "<p>(Your password.*)</p>"));
             Assert.AreEqual("User", (string)user["Roles"].Single()["Code"]);
 
             var login = Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" });
@@ -286,7 +288,7 @@ namespace BackEnd.Tests
         {
             string email = Unique("otp") + "@shop.example", name = Unique("name");
             Assert.AreEqual("1", Api.Get("api/en/SignUpEmailOTP?Email=" + email + "&UserName=" + name).Text);
-            string otp = Regex.Match(MailTo(email), @"<b>(\d+)</b>").Groups[1].Value;
+            string otp = FromMailTo(email, @"<b>(\d{6})</b>");
 
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/SignUpValidateOTP?OTP=" + (int.Parse(otp) + 1) + "&Email=" + email + "&UserName=" + name).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/SignUpValidateOTP?OTP=x&Email=" + email + "&UserName=" + name).Status);
@@ -311,7 +313,7 @@ namespace BackEnd.Tests
 
             var sent = Api.Post("api/en/users/ForgotPassword", new { UserName = email, CustomerID = customerID });
             Assert.AreEqual(HttpStatusCode.OK, sent.Status, sent.Text);
-            string password = Regex.Match(MailTo(email), "<b>([0-9a-f-]{36})</b>").Groups[1].Value;
+            string password = FromMailTo(email, "<b>([0-9a-f-]{36})</b>");
             var login = new { UserName = email, Password = password, CustomerID = customerID, RoleCode = "User" };
             Assert.AreEqual(id, (int)Api.Post("api/en/users/login", login).Json["UserID"]);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/ForgotPassword", new { UserName = Unique("nobody"), CustomerID = customerID }).Status);
@@ -334,13 +336,14 @@ namespace BackEnd.Tests
             var info = Api.Get("api/en/ForgotPassOTP/" + email).Json;
             Assert.AreEqual(id, (int)info["UserId"]);
             Assert.AreEqual(email, (string)info["Email"]);
-            string otp = Regex.Match(MailTo(email), @"<b>(\d+)</b>").Groups[1].Value;
+            string otp = FromMailTo(email, @"<b>(\d{6})</b>");
             Assert.AreEqual("true", Api.Get("api/en/ValidateOTP/" + id + "?OTP=" + otp + "&Email=" + email).Text);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ValidateOTP/" + (id + 1) + "?OTP=" + otp + "&Email=" + email).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ForgotPassOTP/" + Unique("nobody")).Status);
 
             Assert.AreEqual("1", Api.Get("api/en/EmailOTP/" + id + "?Email=" + email + "&UserName=Ann").Text);
-            StringAssert.Contains(Api.Get("api/en/customers/" + customerID).Json["Name"].ToString(), MailTo(email));
+            string shop = (string)Api.Get("api/en/customers/" + customerID).Json["Name"];
+            Assert.AreEqual(shop, FromMailTo(email, "<p>(" + shop + ")</p>"));
         }
 
 
@@ -398,6 +401,7 @@ namespace BackEnd.Tests
 
             var reward = new { UserId = id, RewardPoints = 50m, CampaignId = 3, IsActive = true, IsPointAdd = true, Email = email, Desc = "Welcome" };
             Assert.AreEqual("2", Api.Post("api/en/customer/AddReward", reward).Text);
+            Assert.AreEqual("Ann Berg", FromMailTo(email, @"<p>([^<]*), <b>[\d.]+</b> points"));
             StringAssert.Contains("already Added", Api.Post("api/en/customer/AddReward", reward).Text);
             StringAssert.Contains("try after sometime", Api.Post("api/en/customer/AddReward", new { UserId = 987654, RewardPoints = 5m, CampaignId = 4 }).Text);
 
@@ -501,21 +505,21 @@ namespace BackEnd.Tests
             }
         }
 
-        // The text of the newest mail in the service's pickup folder that names the address, its body decoded.
-        static string MailTo(string address)
+        // The first group of the pattern in the newest mail to the address that holds it (the service's pickup folder, bodies decoded).
+        static string FromMailTo(string address, string pattern)
         {
-            string root = RepositoryRoot();
+            var folder = new DirectoryInfo(Path.Combine(RepositoryRoot(), "003_WebService", "var", "mail"));
             for (int i = 0; i < 50; i++)
             {
-                var mail = new DirectoryInfo(Path.Combine(root, "003_WebService", "var", "mail")).GetFiles("*.eml")
-                    .OrderByDescending(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName)).FirstOrDefault(t => t.Contains(address));
-                if (mail != null && mail.Contains("Content-Transfer-Encoding: base64"))
-                    return Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(mail, @"\r?\n\r?\n", RegexOptions.None)[1].Trim()));
-                if (mail != null)
-                    return mail;
+                var match = folder.GetFiles("*.eml").OrderByDescending(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName))
+                    .Where(t => t.Contains("To: " + address))
+                    .Select(t => t.Contains("Content-Transfer-Encoding: base64") ? Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(t, @"\r?\n\r?\n")[1])) : t)
+                    .Select(t => Regex.Match(t, pattern)).FirstOrDefault(m => m.Success);
+                if (match != null)
+                    return match.Groups[1].Value;
                 System.Threading.Thread.Sleep(100);
             }
-            Assert.Fail("No mail to " + address);
+            Assert.Fail("No mail to " + address + " holding " + pattern);
             return null;
         }
 
