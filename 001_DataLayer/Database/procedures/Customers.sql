@@ -444,26 +444,6 @@ BEGIN
   SET RETURN_VALUE = IF(ROW_COUNT() > 0, 1, -1);
 END //
 
--- The user's answer: the user's own id, or -1 when there is no such user.
-CREATE PROCEDURE CreateUserDeliveryAddress(IN UserID INT, IN DeliveryCompanyName VARCHAR(255), IN DeliveryContactPerson VARCHAR(255),
-  IN DeliveryAddress VARCHAR(255), IN DeliveryAddress2 VARCHAR(255), IN DeliveryAddress3 VARCHAR(255), IN DeliveryCity VARCHAR(100),
-  IN DeliveryPostalCode VARCHAR(20), IN DeliveryCountry VARCHAR(10), IN DeliveryCountryID INT, IN DeliveryPhoneNumber VARCHAR(50),
-  IN DeliveryEmail VARCHAR(255), IN DeliveryInstructions VARCHAR(1000), IN isDefaultAddress BOOLEAN, OUT RETURN_VALUE INT)
-BEGIN
-  IF NOT EXISTS (SELECT 1 FROM Users u WHERE u.UserID = UserID) THEN
-    SET RETURN_VALUE = -1;
-  ELSE
-    IF IFNULL(isDefaultAddress, 0) = 1 THEN
-      UPDATE UsersDeliveryAddresses a SET a.isDefaultAddress = 0 WHERE a.UserID = UserID;
-    END IF;
-    INSERT INTO UsersDeliveryAddresses (UserID, DeliveryCompanyName, DeliveryContactPerson, DeliveryAddress, DeliveryAddress2, DeliveryAddress3,
-      DeliveryCity, DeliveryPostalCode, DeliveryCountry, DeliveryCountryID, DeliveryPhoneNumber, DeliveryEmail, DeliveryInstructions, isDefaultAddress)
-    VALUES (UserID, DeliveryCompanyName, DeliveryContactPerson, DeliveryAddress, DeliveryAddress2, DeliveryAddress3,
-      DeliveryCity, DeliveryPostalCode, DeliveryCountry, DeliveryCountryID, DeliveryPhoneNumber, DeliveryEmail, DeliveryInstructions, IFNULL(isDefaultAddress, 0));
-    SET RETURN_VALUE = UserID;
-  END IF;
-END //
-
 -- The address's user, or 0 when there is no such address.
 CREATE PROCEDURE UpdateUserDeliveryAddressDefaultStatus(IN UsersDeliveryAddressID INT, IN isDefaultAddress BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
@@ -501,12 +481,6 @@ CREATE PROCEDURE UsernameExists(IN paramUsername VARCHAR(255), IN paramCustomerI
 BEGIN
   SELECT u.UserID FROM Users u
   WHERE u.Username = paramUsername AND u.CustomerID = paramCustomerId AND u.UserID <> IFNULL(paramUserId, 0) AND u.isDeleted = 0;
-END //
-
-CREATE PROCEDURE CheckUserExistByRoles(IN RoleCode VARCHAR(256), IN CustomerID INT, OUT RETURN_VALUE INT)
-BEGIN
-  SELECT u.UserID FROM Users u JOIN UsersInRoles ur ON ur.UserID = u.UserID JOIN Roles r ON r.RoleID = ur.RoleID
-  WHERE u.CustomerID = CustomerID AND r.Code = RoleCode AND u.isDeleted = 0;
 END //
 
 -- Sign-in: the user of that name (within the customer, role and domain when given), else the admin user of that e-mail.
@@ -550,11 +524,6 @@ BEGIN
   SELECT u.* FROM Users u JOIN UsersInRoles ur ON ur.UserID = u.UserID JOIN Roles r ON r.RoleID = ur.RoleID
   WHERE r.LoweredRoleName = LOWER(RoleName)
   ORDER BY u.UserID;
-END //
-
-CREATE PROCEDURE GetRoleCodeByRoleID(IN RoleID INT, OUT RoleCode VARCHAR(256), OUT RETURN_VALUE INT)
-BEGIN
-  SELECT r.Code INTO RoleCode FROM Roles r WHERE r.RoleID = RoleID;
 END //
 
 -- 1: the token is kept for the user; 0: no such user.
