@@ -370,7 +370,10 @@ namespace BackEnd.Tests
         public void UserSettingsTokensSearchAndImportAreKept()
         {
             int customerID = CreateCustomer(Unique("Shop"));
-            int id = CreateUser(customerID, Unique("set") + "@shop.example", "Secret7x");
+            string email = Unique("set") + "@shop.example";
+            int id = CreateUser(customerID, email, "Secret7x");
+            Assert.AreEqual(HttpStatusCode.NoContent, Api.Get("api/en/users/KYCStatus/" + id).Status);
+            Assert.AreEqual("your documents", FromMailTo(email, "(your documents)"));
 
             Assert.AreEqual("true", Api.Put("api/en/updateuserlanguageandcurrency/" + id, new { LanguageID = 2, CurrencyID = 7 }).Text);
             var user = Api.Get("api/en/users/" + id).Json;
