@@ -27,7 +27,9 @@ CREATE TABLE Customers (
   Country VARCHAR(10) NULL,
   CompanyName VARCHAR(255) NULL,
   ContactEmail VARCHAR(255) NULL,
-  ParentCustomerID INT NULL
+  ParentCustomerID INT NULL,
+  DomainName VARCHAR(255) NULL,
+  TreatDeliveryWeeksAsDaysForISPs BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE Customers_PaymentTypes (
@@ -249,7 +251,28 @@ CREATE TABLE Products (
   MinimumOrder INT NULL,
   StockBalance INT NULL,
   isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
-  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0
+  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
+  CurrencyID INT NOT NULL DEFAULT 0,
+  PiecesPerUnit INT NOT NULL DEFAULT 1,
+  FixedUnits BOOLEAN NOT NULL DEFAULT 0,
+  UnitWeight DOUBLE NULL,
+  UnitsPerCarton INT NULL,
+  TransportationOriginCountryCode VARCHAR(10) NULL,
+  SampleWithoutLogoDeliveryDays INT NULL,
+  SampleWithLogoDeliveryDays INT NULL,
+  SampleWithoutLogoPrice DECIMAL(18,4) NULL,
+  SampleWithLogoPrice DECIMAL(18,4) NULL,
+  isTransportationFree BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationHandlingCostFree BOOLEAN NOT NULL DEFAULT 0,
+  DisableTransportationCostCalculation BOOLEAN NOT NULL DEFAULT 0,
+  isVolumeItem BOOLEAN NOT NULL DEFAULT 0,
+  ProductUnitID INT NOT NULL DEFAULT 0,
+  ProductGroupID INT NULL,
+  UnitHeight DOUBLE NULL, UnitWidth DOUBLE NULL, UnitDepth DOUBLE NULL,
+  CartonWeight DOUBLE NULL, CartonHeight DOUBLE NULL, CartonWidth DOUBLE NULL, CartonDepth DOUBLE NULL,
+  UnitsOnPallet INT NULL,
+  WarehouseID INT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
 -- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
@@ -532,6 +555,7 @@ CREATE TABLE NewsLetterSubscriptions (
 
 CREATE TABLE ProductUnits (
   ProductUnitID INT AUTO_INCREMENT PRIMARY KEY,
+  isPalette BOOLEAN NOT NULL DEFAULT 0,
   isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
@@ -648,4 +672,196 @@ CREATE TABLE Products_ProductTags (
   ProductID INT NOT NULL,
   ProductTagID INT NOT NULL,
   PRIMARY KEY (ProductID, ProductTagID)
+);
+
+-- Shopping cart, cart prices and transport costs (issue 11)
+
+CREATE TABLE TransportationOrganisations (
+  TransportationOrganisationID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE TransportationPriceLists (
+  PriceListID INT AUTO_INCREMENT PRIMARY KEY,
+  TransportationOrganisationID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidThru DATETIME NOT NULL
+);
+
+CREATE TABLE TransportationShipmentTypes (
+  ShipmentTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE TransportationShipmentServiceTypes (
+  ShipmentServiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+-- prices in DKK from one country or region to another: by interval (up to Mass kg) or per kilo
+CREATE TABLE TransportationPriceDetails (
+  PriceMatrixDetailID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  SendingFrom INT NOT NULL,
+  SendingTo INT NOT NULL,
+  ShipmentServiceTypeID INT NOT NULL,
+  ShipmentTypeID INT NOT NULL DEFAULT 0,
+  CalculationType VARCHAR(20) NOT NULL,
+  Mass DECIMAL(18,4) NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  ExtendedAreaSurcharge BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- DSV zones: type 1 X trade, 2 export/import, 3 parcel
+CREATE TABLE TransportationZones (
+  TransportationZoneID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  TransportationZoneTypeID INT NOT NULL,
+  CountryRegionID INT NOT NULL,
+  ExportZone INT NULL,
+  ImportZone INT NULL
+);
+
+CREATE TABLE TransportationRates (
+  TransportationRateID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  ShipmentServiceTypeID INT NOT NULL,
+  Zone INT NOT NULL,
+  Mass DECIMAL(18,4) NOT NULL,
+  Rate DECIMAL(18,4) NOT NULL,
+  CurrencyID INT NOT NULL
+);
+
+CREATE TABLE TransportationHubs (
+  CustomerID INT PRIMARY KEY,
+  TransportationHubAddress VARCHAR(255) NULL,
+  TransportationHubCity VARCHAR(100) NULL,
+  TransportationHubPostalCode VARCHAR(50) NULL,
+  TransportationHubCountry VARCHAR(10) NULL,
+  TransportationHubContactPerson VARCHAR(255) NULL,
+  TransportationHubEmail VARCHAR(255) NULL,
+  TransportationHubPhoneNumber VARCHAR(100) NULL,
+  TransportationHubCompanyName VARCHAR(255) NULL,
+  TransportationHubAverageCustomFeePercentage DOUBLE NULL
+);
+
+CREATE TABLE TransportationHubCountries (
+  CustomerID INT NOT NULL,
+  CountryID INT NOT NULL,
+  isOrigin BOOLEAN NOT NULL,
+  PRIMARY KEY (CustomerID, CountryID, isOrigin)
+);
+
+CREATE TABLE TransportationHandlingCosts (
+  TransportationHandlingCostID INT AUTO_INCREMENT PRIMARY KEY,
+  CostPerCartonDKK DECIMAL(18,4) NOT NULL,
+  CostPerUnitDKK DECIMAL(18,4) NOT NULL,
+  MinimumCostDKK DECIMAL(18,4) NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE ShippingMethods (
+  ShippingID INT AUTO_INCREMENT PRIMARY KEY,
+  ShippingName VARCHAR(100) NOT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductPrices (
+  ProductPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  MinimumQuantity INT NOT NULL,
+  MaximumQuantity INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  ProductPricePosition INT NULL
+);
+
+CREATE TABLE Customers_Products (
+  CustomerID INT NOT NULL,
+  ProductID INT NOT NULL,
+  ImageName VARCHAR(255) NULL,
+  isApproved BOOLEAN NOT NULL DEFAULT 1,
+  IsPublished BOOLEAN NOT NULL DEFAULT 1,
+  PRIMARY KEY (CustomerID, ProductID)
+);
+
+-- a cart of a user (or of a browser before sign-in) on a web shop
+CREATE TABLE ShoppingCarts (
+  ShoppingCartID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  UserID INT NULL,
+  UserBrowserID VARCHAR(100) NULL
+);
+
+CREATE TABLE ShoppingCartItems (
+  ShoppingCartItemID INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingCartID INT NOT NULL,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NULL,
+  DeliveryDate DATETIME NOT NULL,
+  OrderedQuantity INT NOT NULL,
+  ProductColorID INT NULL,
+  isExpressOrder BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  isProceedWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  Comment LONGTEXT NULL,
+  isChecked BOOLEAN NOT NULL DEFAULT 1,
+  isInitialStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isDeliveryTimeCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isColorStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isSizesStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isAdditionalCostsStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isProductPropertiesStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isLogosStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isDeliveryDateCorrected BOOLEAN NOT NULL DEFAULT 0,
+  isJoinOrder BOOLEAN NOT NULL DEFAULT 0,
+  isDisabled BOOLEAN NOT NULL DEFAULT 0,
+  RelatedItemID INT NULL,
+  ItemGUID VARCHAR(100) NULL,
+  isVisible BOOLEAN NOT NULL DEFAULT 1,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  LastUID VARCHAR(36) NULL,
+  LastUpdateDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ShoppingCartItemLogos (
+  ShoppingCartItemLogoID INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingCartItemID INT NOT NULL,
+  PrintPriceID INT NOT NULL,
+  LogoTypeID INT NULL,
+  NumberOfColors INT NULL,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL,
+  FileName VARCHAR(255) NULL,
+  LogoPositionComment LONGTEXT NULL,
+  Comment LONGTEXT NULL,
+  isEmailLogoLater BOOLEAN NOT NULL DEFAULT 0,
+  LastUID VARCHAR(36) NULL
+);
+
+CREATE TABLE ShoppingCartItemLogoColors (
+  ShoppingCartItemLogoID INT NOT NULL,
+  Color VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE ShoppingCartItemAdditionalCosts (
+  ShoppingCartItemID INT NOT NULL,
+  ProductAdditionalCostID INT NOT NULL,
+  ProductAdditionalCostOptionID INT NULL
+);
+
+CREATE TABLE ShoppingCartItemProductProperties (
+  ShoppingCartItemID INT NOT NULL,
+  ProductPropertyID INT NOT NULL,
+  ProductOptionID INT NOT NULL
+);
+
+CREATE TABLE ShoppingCartItemProductSizes (
+  ShoppingCartItemID INT NOT NULL,
+  ProductSizeID INT NOT NULL,
+  ProductID INT NOT NULL,
+  OrderedQuantity INT NOT NULL,
+  SelectedDeliveryDate DATETIME NULL
 );

@@ -97,3 +97,48 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('Categories', 'CategoryName');
+
+-- Shopping cart, cart prices and transport costs (issue 11): transport organisations, price lists (the IDs the price-list
+-- imports name), shipment (service) types, handling costs, shipping methods, regions of the China price lists;
+-- and a product on two web shops for the cart (the product catalogue's routes are not in this part yet).
+INSERT INTO TransportationOrganisations (TransportationOrganisationID, Title) VALUES
+  (1, 'TNT'), (2, 'UPS'), (3, 'DHL'), (4, 'BWS'), (5, 'GLD'), (6, 'DSV');
+
+INSERT INTO TransportationPriceLists (PriceListID, TransportationOrganisationID, ValidFrom, ValidThru) VALUES
+  (1, 2, '2015-01-01', '2018-12-31'),
+  (7, 1, '2019-01-01', '9999-12-31'), (9, 2, '2019-01-01', '9999-12-31'), (10, 3, '2020-01-01', '9999-12-31'),
+  (11, 4, '2020-01-01', '9999-12-31'), (12, 5, '2021-01-01', '9999-12-31'), (13, 6, '2022-01-01', '9999-12-31'),
+  (14, 4, '2022-01-01', '9999-12-31');
+
+INSERT INTO TransportationShipmentTypes (ShipmentTypeID, Title) VALUES (1, 'Parcel'), (2, 'Pallet');
+
+INSERT INTO TransportationShipmentServiceTypes (ShipmentServiceTypeID, Title) VALUES
+  (1, 'UPS Expedited'), (4, 'UPS Express Saver'), (6, 'TNT Standard'), (9, 'DHL Express'), (10, 'BWS'), (12, 'GLD 6 pallets'),
+  (13, 'DSV Parcel'), (14, 'DSV Export eco'), (15, 'DSV Export'), (16, 'DSV X trade'), (17, 'DSV Import eco'),
+  (18, 'BWS Eco'), (19, 'BWS Eco WW');
+
+INSERT INTO TransportationHandlingCosts (CostPerCartonDKK, CostPerUnitDKK, MinimumCostDKK, ValidFrom, ValidTo) VALUES
+  (8, 2, 25, '2020-01-01', '9999-12-31');
+
+INSERT INTO ShippingMethods (ShippingID, ShippingName, IsDeleted) VALUES
+  (1, 'Courier', 0), (2, 'Xpress', 0), (3, 'Air', 0), (4, 'Rail', 0), (5, 'Sea', 0), (6, 'Truck', 1);
+
+INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, isCountry, isTransportationOriginCountry) VALUES
+  (1101, 'China region 1', 'C1', 'XC1', 0, 1), (1102, 'China region 2', 'C2', 'XC2', 0, 1), (1103, 'China region 3', 'C3', 'XC3', 0, 1),
+  (1104, 'China region 4', 'C4', 'XC4', 0, 1), (1105, 'China region 5', 'C5', 'XC5', 0, 1);
+
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK');
+
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier', 'PL');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (11001, 11001, 'CART-MUG', 1, 10, 1.5, 'PL', 1, 2, 50);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 11001, 'Products', 'ProductName', 'Cart mug'), (2, 11001, 'Products', 'ProductName', 'Kurv krus');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES
+  (11001, 1, 99, 12), (11001, 100, 999, 10);
+
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001);

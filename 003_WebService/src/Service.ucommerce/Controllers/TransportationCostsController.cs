@@ -2574,8 +2574,8 @@ namespace WebService.Controllers
             bool isVolumeItem = HttpContext.Current.Request.QueryString["isVolumeItem"] != null && HttpContext.Current.Request.QueryString["isVolumeItem"].ToString().ToLower() == "true";
 
             return new DataLayer.TransportationCosts().GetTransportationPrice(
-                originCountryCodeId, 
                 destinationCountryCodeId,
+                originCountryCodeId, 
                 weight,
                 momentOfPayment.Value, 
                 numberOfPackages, 

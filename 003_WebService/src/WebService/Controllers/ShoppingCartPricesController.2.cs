@@ -79,7 +79,7 @@ namespace WebService.Controllers
             cart.ProductAmount = validItems.Sum(x => x.TotalWithoutTransportationCost ?? 0);
             cart.OrderTotalTransportationCost = validItems.Sum(x => x.SuborderTransportationCost ?? 0);
             cart.OrderTotalHandlingCost = validItems.Sum(x => x.SuborderTransportationHandlingCost ?? 0);
-            cart.TotalWithoutVAT = cart.ProductAmount + cart.OrderTotalTransportationCost + cart.OrderTotalHandlingCost;
+            cart.TotalWithoutVAT = cart.ProductAmount + cart.OrderTotalTransportationCost;
             cart.isTransportationCalculated = cart.DeliveryCountry != null && validItems.All(x => x.isTransportationCalculated != false);
 
             cart.VATPercentage = 0;

@@ -1,0 +1,255 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Security;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+
+namespace BackEnd.Tests
+{
+    public class ShoppingCartTests
+    {
+        // the seeded product (ProductID 11001, 10 pieces a unit of 1.5 kg, sent from PL) on the web shops 11001 and 11002:
+        // 12.00 a piece up to 99 pieces, 10.00 from 100
+        const int Product = 11001, Shop = 11001, PriceShop = 11002;
+
+        static string Browser() => "browser-" + Guid.NewGuid().ToString("N");
+
+        static object Item(string browser, int quantity, int? id = null) => new
+        {
+            ShoppingCartItemID = id, UserBrowserID = browser, ProductID = Product, OrderedQuantity = quantity,
+            DeliveryDate = DateTime.Today.AddDays(60), isSampleWithoutLogo = false, isSampleWithLogo = false, isChecked = true
+        };
+
+        static JToken Cart(object body)
+        {
+            var answer = Api.Post("api/en/GetShoppingCart", body);
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            return answer.Json;
+        }
+
+        [Test]
+        public void ACartItemIsAddedReadUpdatedAndDeleted()
+        {
+            string browser = Browser();
+            var added = Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, UserBrowserID = browser, Items = new[] { Item(browser, 60) } });
+            Assert.AreEqual(HttpStatusCode.OK, added.Status, added.Text);
+            int id = (int)added.Json["Items"].Single()["ShoppingCartItemID"];
+
+            var item = Cart(new { CustomerID = Shop, UserBrowserID = browser })["Items"].Single();
+            Assert.AreEqual(id, (int)item["ShoppingCartItemID"]);
+            Assert.AreEqual(60, (int)item["OrderedQuantity"]);
+            Assert.AreEqual("Cart mug", (string)item["ProductName"]);
+            // without a delivery country the prices shown hold the VAT of the shop's country (DK, 25%)
+            Assert.AreEqual(new[] { 15m, 12.5m }, item["ProductPrices"].Select(p => (decimal)p["Price"]).ToArray());
+
+            var updated = Api.Post("api/en/AddUpdateShoppingCartItem", new { CustomerID = Shop, UserBrowserID = browser, Item = Item(browser, 80, id) });
+            Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
+            Assert.AreEqual(80, (int)updated.Json["Item"]["OrderedQuantity"]);
+            Assert.AreEqual(80, (int)Cart(new { CustomerID = Shop, UserBrowserID = browser })["Items"].Single()["OrderedQuantity"]);
+
+            var deleted = Api.Post("api/en/DeleteShoppingCartItems", new { CustomerID = Shop, UserBrowserID = browser, DeleteShoppingCartItemIDs = new[] { id } });
+            Assert.AreEqual(HttpStatusCode.OK, deleted.Status, deleted.Text);
+            Assert.IsEmpty(Cart(new { CustomerID = Shop, UserBrowserID = browser })["Items"]);
+
+            Assert.IsTrue(Api.Get("api/en/GetShippingMethod").Json.Any(m => (string)m["ShippingName"] == "Air" && !(bool)m["IsDeleted"]));
+            var drafts = Api.Get("api/en/DeleteExpiredDraftShoppingCartItems");
+            Assert.AreEqual(HttpStatusCode.OK, drafts.Status, drafts.Text);
+            Assert.AreEqual(0, (int)drafts.Json);
+        }
+
+        [Test]
+        public void CartRequestsMissingWhatTheyNeedAreRefused()
+        {
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/GetShoppingCart", new { CustomerID = Shop }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/GetShoppingCart", new { UserBrowserID = Browser() }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, Items = new object[0] }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, Items = new[] { Item(null, 5) } }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/AddUpdateShoppingCartItem", new { CustomerID = Shop }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/DeleteShoppingCartItems", new { CustomerID = Shop, UserBrowserID = Browser() }).Status);
+        }
+
+        [Test]
+        public void TheCartIsPricedWithTransportAndHandling()
+        {
+            Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = PriceShop, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 1 }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 9, SendingFromCountryRegionCode2 = "PL", SendingToCountryRegionCode2 = "NO", ShipmentServiceTypeID = 4, CalculationType = "Interval", Mass = 20m, Price = 300m }).Text);
+            string browser = Browser();
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = PriceShop, UserBrowserID = browser, Items = new[] { Item(browser, 100) } });
+
+            var query = new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO" };
+            var cart = Cart(query);
+            // 100 pieces at 10.00; 10 units of 1.5 kg = 15 kg at the 20 kg rate 300.00; handling 5.50 an item, at least 20.00 a suborder
+            Assert.AreEqual(1000m, (decimal)cart["ProductAmount"]);
+            Assert.AreEqual(320m, (decimal)cart["OrderTotalTransportationCost"]);
+            Assert.AreEqual(20m, (decimal)cart["OrderTotalHandlingCost"]);
+            Assert.AreEqual(1320m, (decimal)cart["TotalWithoutVAT"]);
+            Assert.IsTrue((bool)cart["isTransportationCalculated"]);
+            Assert.AreEqual(Math.Round(1320m * (decimal)(double)cart["VATPercentage"] / 100, 2), (decimal)cart["VATAmount"]);
+            Assert.AreEqual(1320m + (decimal)cart["VATAmount"], (decimal)cart["GrandTotal"]);
+            var price = cart["Items"].Single()["Price"];
+            Assert.AreEqual(300m, (decimal)price["TransportationCost"]);
+            Assert.AreEqual(15.0, (double)price["CartonWeight"]);
+
+            var bySuborders = Api.Post("api/en/GetShopingCartItemTransportationCost", new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO", OrderItemShippingMethods = new object[0] });
+            Assert.AreEqual(HttpStatusCode.OK, bySuborders.Status, bySuborders.Text);
+            Assert.AreEqual(1320m, (decimal)bySuborders.Json["TotalWithoutVAT"]);
+        }
+
+        [Test]
+        public void PricesFollowTheQuantityTierTheShopAndTheRatesThereAre()
+        {
+            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = Shop, PricePerOrderItem = 1m, MinimumPricePerSuborder = 1m, CurrencyID = 1 });
+            string browser = Browser();
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, UserBrowserID = browser, Items = new[] { Item(browser, 50) } });
+            // no rate from PL to France: the products are priced, the transport is not
+            var cart = Cart(new { CustomerID = Shop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
+            Assert.AreEqual(600m, (decimal)cart["ProductAmount"]);
+            Assert.IsFalse((bool)cart["isTransportationCalculated"]);
+
+            // a web shop that doesn't carry the product: its item is left out of the price
+            string other = Browser();
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = 11999, UserBrowserID = other, Items = new[] { Item(other, 50) } });
+            var notCarried = Cart(new { CustomerID = 11999, UserBrowserID = other, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
+            Assert.AreEqual(0m, (decimal)notCarried["ProductAmount"]);
+            Assert.IsFalse((bool)notCarried["Items"].Single()["Price"]["isItemValid"]);
+        }
+
+        [Test]
+        public void APriceDetailIsCreatedReadUpdatedAndDeleted()
+        {
+            Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 7, SendingFromCountryRegionCode2 = "CN", SendingToCountryRegionCode2 = "SE", ShipmentServiceTypeID = 6, CalculationType = "Interval", Mass = 10m, Price = 150m }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 7, SendingFromCountryRegionId = 9, SendingToCountryRegionId = 3, ShipmentServiceTypeID = 6, CalculationType = "PerKilo", Mass = 1m, Price = 12m }).Text);
+            var details = Api.Get("api/en/transportationcosts/pricedetails?priceListID=7&sendingFrom=9&sendingTo=3").Json;
+            Assert.AreEqual(2, details.Count());
+            var interval = details.Single(d => (string)d["CalculationType"] == "Interval");
+            Assert.AreEqual("TNT Standard", (string)interval["ShipmentServiceType"]);
+            Assert.AreEqual("Sweden", (string)interval["SendingToCountryName"]);
+            int id = (int)interval["PriceMatrixDetailID"];
+
+            // within the interval its price, beyond it the price per kilo
+            Assert.AreEqual(150.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=8&momentOfPayment=2026-06-01").Json);
+            Assert.AreEqual(180.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=15&momentOfPayment=2026-06-01").Json);
+
+            Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails/" + id, new { Price = 175m }).Text);
+            Assert.AreEqual(175m, (decimal)Api.Get("api/en/transportationcosts/pricedetails?priceListID=7&sendingFrom=9&sendingTo=3").Json.Single(d => (int)d["PriceMatrixDetailID"] == id)["Price"]);
+
+            Assert.AreEqual("true", Api.Delete("api/en/transportationcosts/pricedetails/" + id).Text);
+            Assert.AreEqual("false", Api.Delete("api/en/transportationcosts/pricedetails/" + id).Text);
+            Assert.AreEqual(1, Api.Get("api/en/transportationcosts/pricedetails?priceListID=7&sendingFrom=9&sendingTo=3").Json.Count());
+
+            Assert.IsTrue(Api.Get("api/en/transportationcosts/organisations").Json.Any(o => (string)o["Title"] == "DSV"));
+            Assert.IsFalse(Api.Get("api/en/transportationcosts/pricelists").Json.Any(p => (int)p["PriceListID"] == 1));
+            Assert.IsTrue(Api.Get("api/en/transportationcosts/pricelists?history=true").Json.Any(p => (int)p["PriceListID"] == 1));
+            Assert.IsTrue(Api.Get("api/en/transportationcosts/regions").Json.Any(r => (string)r["CountryRegionCode2"] == "C1"));
+            Assert.IsTrue(Api.Get("api/en/transportationcosts/shipmenttypes").Json.Any(t => (string)t["Title"] == "Pallet"));
+            Assert.IsTrue(Api.Get("api/en/transportationcosts/shipmentservicetypes").Json.Any(t => (int)t["ShipmentServiceTypeID"] == 13));
+        }
+
+        [Test]
+        public void PriceDetailsNeedTheirFieldsAndTheirList()
+        {
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/transportationcosts/pricedetails", new { SendingFromCountryRegionCode2 = "CN", SendingToCountryRegionCode2 = "SE", ShipmentServiceTypeID = 6, CalculationType = "Interval", Mass = 1m }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 7, SendingFromCountryRegionCode2 = "CN", SendingToCountryRegionCode2 = "SE", ShipmentServiceTypeID = 6, CalculationType = "Flat", Mass = 1m }).Status);
+            Assert.AreEqual("false", Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 7, SendingFromCountryRegionCode2 = "ZZ", SendingToCountryRegionCode2 = "SE", ShipmentServiceTypeID = 6, CalculationType = "Interval", Mass = 1m }).Text);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/transportationcosts/pricedetails?sendingFrom=9&sendingTo=3").Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=8").Status);
+        }
+
+        [Test]
+        public void HubCountriesAreSavedAndReadBack()
+        {
+            int customer = new Random().Next(200000, 900000);
+            var hub = new
+            {
+                TransportationHubCountry = "DK", TransportationHubCity = "Aarhus", TransportationHubAverageCustomFeePercentage = 2.5,
+                TransportationOriginCountries = new[] { new { CountryID = 9, isSelected = true } },
+                DestinationCountries = new[] { new { CountryID = 2, isSelected = true }, new { CountryID = 3, isSelected = false } }
+            };
+            Assert.AreEqual("true", Api.Post("api/en/transportationhubcountries?customerID=" + customer, hub).Text);
+            var read = Api.Get("api/en/transportationhubcountries?customerID=" + customer).Json;
+            Assert.AreEqual("Aarhus", (string)read["TransportationHubCity"]);
+            Assert.AreEqual(2.5, (double)read["TransportationHubAverageCustomFeePercentage"]);
+            Assert.AreEqual(new[] { "CN" }, read["TransportationOriginCountries"].Where(c => (bool)c["isSelected"]).Select(c => (string)c["Alpha2Code"]).ToArray());
+            Assert.AreEqual(new[] { "DE" }, read["DestinationCountries"].Where(c => (bool)c["isSelected"]).Select(c => (string)c["Alpha2Code"]).ToArray());
+
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/transportationhubcountries").Status);
+            Assert.AreEqual("false", Api.Post("api/en/transportationhubcountries?customerID=" + customer, new { hub.TransportationOriginCountries, hub.DestinationCountries }).Text);
+        }
+
+        [Test]
+        public void HandlingCostsOfAProductCountItsUnits()
+        {
+            var costs = Api.Get("api/en/transportationhandlingcosts?productID=" + Product + "&quantity=95&currencyID=1");
+            Assert.AreEqual(HttpStatusCode.OK, costs.Status, costs.Text);
+            Assert.AreEqual(8m, (decimal)costs.Json["CostPerCarton"]);
+            Assert.AreEqual(10, (int)costs.Json["NumberOfUnits"]);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/transportationhandlingcosts?productID=" + Product + "&quantity=95").Status);
+        }
+
+        // a workbook where the price-list imports look for it: the path they name, as a file name in the site's folder
+        static string Workbook(string path, params (string Sheet, string[][] Rows)[] sheets)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "workbook-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "_rels"));
+            Directory.CreateDirectory(Path.Combine(folder, "xl", "_rels"));
+            Directory.CreateDirectory(Path.Combine(folder, "xl", "worksheets"));
+            string ns = "xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"";
+            string rels = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            File.WriteAllText(Path.Combine(folder, "[Content_Types].xml"), "<Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>"
+                + string.Concat(sheets.Select((s, i) => "<Override PartName=\"/xl/worksheets/sheet" + (i + 1) + ".xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/>")) + "</Types>");
+            File.WriteAllText(Path.Combine(folder, "_rels", ".rels"), "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"" + rels + "/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+            File.WriteAllText(Path.Combine(folder, "xl", "workbook.xml"), "<workbook " + ns + " xmlns:r=\"" + rels + "\"><sheets>"
+                + string.Concat(sheets.Select((s, i) => "<sheet name=\"" + s.Sheet + "\" sheetId=\"" + (i + 1) + "\" r:id=\"rId" + (i + 1) + "\"/>")) + "</sheets></workbook>");
+            File.WriteAllText(Path.Combine(folder, "xl", "_rels", "workbook.xml.rels"), "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
+                + string.Concat(sheets.Select((s, i) => "<Relationship Id=\"rId" + (i + 1) + "\" Type=\"" + rels + "/worksheet\" Target=\"worksheets/sheet" + (i + 1) + ".xml\"/>")) + "</Relationships>");
+            for (int i = 0; i < sheets.Length; i++)
+                File.WriteAllText(Path.Combine(folder, "xl", "worksheets", "sheet" + (i + 1) + ".xml"), "<worksheet " + ns + "><sheetData>"
+                    + string.Concat(sheets[i].Rows.Select(row => "<row>" + string.Concat(row.Select(v => "<c t=\"inlineStr\"><is><t>" + SecurityElement.Escape(v) + "</t></is></c>")) + "</row>")) + "</sheetData></worksheet>");
+
+            string file = Path.Combine(TestContext.CurrentContext.TestDirectory, "..", "..", "..", "..", "..", "003_WebService", path);
+            File.Delete(file);
+            ZipFile.CreateFromDirectory(folder, file);
+            Directory.Delete(folder, true);
+            return file;
+        }
+
+        [Test]
+        public void UPSPricesAreImportedFromTheirWorkbook()
+        {
+            string workbook = Workbook(@"C:\Data\Work\EvraFen\UPS Prices Update 2019\2019_UPS_Import.xlsx",
+                ("Zones", new[] { new[] { "Code", "express saver", "expedited" }, new[] { "FR", "4", "2" }, new[] { "Norway", "4", "2" } }),
+                ("ExpressSaver", new[] { new[] { "Weight", "1", "2", "3", "4", "41", "42", "5", "6", "61", "7", "8", "9", "10" },
+                    new[] { "0.5", "1", "2", "3", "100", "0", "0", "0", "0", "0", "0", "0", "0", "0" }, new[] { "0", "1", "2", "3", "20", "0", "0", "0", "0", "0", "0", "0", "0", "0" } }),
+                ("Expedited", new[] { new[] { "Weight", "2", "3", "4", "5", "6" }, new[] { "1", "80", "0", "0", "0", "0" } }));
+            var imported = Api.Post("api/en/transportationcosts/import_ups_prices", new { });
+            File.Delete(workbook);
+            Assert.AreEqual(HttpStatusCode.OK, imported.Status, imported.Text);
+            Assert.AreEqual(3, (int)imported.Json);
+
+            var details = Api.Get("api/en/transportationcosts/pricedetails?priceListID=9&sendingFrom=1&sendingTo=6").Json;
+            Assert.AreEqual(new[] { "Interval 0.5 100", "PerKilo 1 20", "Interval 1 80" },
+                details.OrderBy(d => (int)d["PriceMatrixDetailID"]).Select(d => (string)d["CalculationType"] + " " + (decimal)d["Mass"] / 1.0000m + " " + (decimal)d["Price"] / 1.0000m).ToArray());
+        }
+
+        [Test]
+        public void DSVParcelZonesAndRatesAreImportedAndPriceAShipment()
+        {
+            string workbook = Workbook(@"C:\Data\Work\EvraFen\Misc\DSV transportation prices 2021\DSV_ImportPrices.xlsx",
+                ("Parcel", new[] { new[] { "Code", "Export Zone", "2 KG", "5 KG", "10 KG", "15 KG", "20 KG", "25 KG", "30 KG" },
+                    new[] { "DE", "1", "60", "70", "80", "90", "100", "110", "120" } }));
+            Assert.AreEqual(1, (int)Api.Post("api/en/transportationcosts/dsv_parcel_zones", new { }).Json);
+            Assert.AreEqual(7, (int)Api.Post("api/en/transportationcosts/dsv_parcel_rates", new { }).Json);
+            File.Delete(workbook);
+
+            Assert.AreEqual(13, (int)Api.Get("api/en/servicetype_dsv?originCountryCode=DK&destinationCountryCode=DE&mass=3").Json);
+            Assert.AreEqual(70.0, (double)Api.Get("api/en/transportationcosts_dsv?originCountryCode=DK&destinationCountryCode=DE&mass=3").Json);
+            // no weight, and countries DSV doesn't serve, answer with their error codes
+            Assert.AreEqual(-1.0, (double)Api.Get("api/en/transportationcosts_dsv?originCountryCode=DK&destinationCountryCode=DE&mass=0").Json);
+            Assert.AreEqual(-2.0, (double)Api.Get("api/en/transportationcosts_dsv?originCountryCode=US&destinationCountryCode=DE&mass=3").Json);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/transportationcosts_dsv?destinationCountryCode=DE&mass=3").Status);
+        }
+    }
+}
