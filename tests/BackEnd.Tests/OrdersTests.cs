@@ -1,0 +1,351 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+
+namespace BackEnd.Tests
+{
+    // No route places an order: the orders S1401..S1409 are seeded (seed.sql), one for each test that changes one.
+    public class OrdersTests
+    {
+        static readonly HttpClient pages = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+
+        // Posts a form to a page as the payment gateway and the browser do.
+        static HttpResponseMessage PostForm(string path, Dictionary<string, string> form)
+        {
+            return pages.PostAsync(Api.Root + path, new FormUrlEncodedContent(form)).Result;
+        }
+
+        static JToken Order(string orderIdManual, bool suborders = false)
+        {
+            var answer = Api.Get("api/en/orders?orderIdManual=" + orderIdManual + (suborders ? "&suborders=true" : ""));
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            return answer.Json["ItemsCollection"].Single();
+        }
+
+        [Test]
+        public void OrdersAreListedPagedAndReadWithTheirItems()
+        {
+            var page = Api.Get("api/en/orders?customerID=1401&pageSize=2&pageIndex=2");
+            Assert.AreEqual(HttpStatusCode.OK, page.Status, page.Text);
+            Assert.AreEqual(2, page.Json["ItemsCollection"].Count());
+            Assert.GreaterOrEqual((int)page.Json["TotalItemsCount"], 5);
+
+            var order = Order("S1401", suborders: true);
+            Assert.AreEqual("Order test shop", (string)order["CustomerName"]);
+            Assert.AreEqual("DKK", (string)order["CurrencyCode"]);
+            var item = order["Suborders"].Single()["OrderItems"].Single();
+            Assert.AreEqual(100, (int)item["OrderedQuantity"]);
+            Assert.AreEqual(125m, (decimal)item["OrderItemAmountWithVAT"]);
+            Assert.AreEqual(125m, (decimal)Order("S1401")["OrderCurrentAmountWithVAT"]);
+        }
+
+        [Test]
+        public void UnauthorisedOrdersAreListedOnlyWhenAskedFor()
+        {
+            Assert.IsFalse(Api.Get("api/en/orders?customerID=1401").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1409"));
+            Assert.IsTrue(Api.Get("api/en/orders?customerID=1401&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1409"));
+        }
+
+        [Test]
+        public void NotesStatusesAndUserResponsesAreSaved()
+        {
+            var note = Api.Put("api/en/orders/internalnote/1402", new { InternalNote = "Call before delivery", RemainingCapturableAmount = 50 });
+            Assert.AreEqual(HttpStatusCode.OK, note.Status, note.Text);
+            Assert.AreEqual("Call before delivery", (string)note.Json);
+            Assert.IsTrue((bool)Api.Put("api/en/orders/paymentauthorizationstatus/1402/AUTHORIZED", null).Json);
+            Assert.IsFalse((bool)Api.Put("api/en/orders/paymentauthorizationstatus/1402/NO_SUCH_STATUS", null).Json);
+            Assert.IsTrue((bool)Api.Put("api/en/orderitems/userresponse/1402/true", null).Json);
+
+            var order = Order("S1402");
+            Assert.AreEqual("Call before delivery", (string)order["InternalNote"]);
+            Assert.AreEqual(50m, (decimal)order["RemainingCapturableAmount"]);
+            Assert.AreEqual("AUTHORIZED", (string)order["PaymentAuthorizationStatusCode"]);
+            Assert.IsTrue((bool)order["OrderItems"].Single()["UserResponse"]);
+        }
+
+        [Test]
+        public void AReceivedPaymentMarksTheItemsPaidByInvoice()
+        {
+            var answer = Api.Put("api/en/orders/updateOrderIsPaymentReceived/1403/true", null);
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.IsTrue((bool)answer.Json);
+
+            var order = Order("S1403");
+            Assert.IsTrue((bool)order["isPaymentReceived"]);
+            var paid = order["OrderItems"].Single()["OrderItemStates"].Single(s => (string)s["StateCode"] == "USER_PAID");
+            Assert.AreEqual("PAY_BY_INVOICE", (string)paid["Properties"]["StateOptionCode"]);
+        }
+
+        [Test]
+        public void OrderItemFilesAreAddedAndDeleted()
+        {
+            var added = Api.Post("api/en/orderitemfiles/1402", new[] { new { FileTypeID = 2, FileTitle = "Proof", FileName = "proof-1402.pdf" } });
+            Assert.AreEqual(HttpStatusCode.OK, added.Status, added.Text);
+            Assert.IsTrue((bool)added.Json);
+            var file = Order("S1402", suborders: true)["Suborders"].Single()["OrderItems"].Single()["OrderItemFiles"].Single(f => (string)f["FileName"] == "proof-1402.pdf");
+            Assert.AreEqual("Proof", (string)file["FileTypeName"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/orderitemfiles/" + (int)file["FileID"]).Json);
+            Assert.IsFalse(Order("S1402", suborders: true)["Suborders"].Single()["OrderItems"].Single()["OrderItemFiles"].Any(f => (string)f["FileName"] == "proof-1402.pdf"));
+            Assert.IsFalse((bool)Api.Delete("api/en/orderitemfiles/" + (int)file["FileID"]).Json);
+
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/orderitemfiles/1402", new object[0]).Status);
+        }
+
+        [Test]
+        public void ADeliveryDateIsMovedForTheItemsProductionLine()
+        {
+            var answer = Api.Put("api/en/orderitems/DeliveryDate/2026-03-02", new { ListOfID = new[] { 1402 } });
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.IsTrue((bool)answer.Json);
+            Assert.AreEqual(new System.DateTime(2026, 3, 2), (System.DateTime)Order("S1402")["OrderItems"].Single()["DeliveryDate"]);
+            Assert.IsFalse((bool)Api.Put("api/en/orderitems/DeliveryDate/2026-03-02", new { ListOfID = new[] { 987654 } }).Json);
+        }
+
+
+        [Test]
+        public void AnOrderIsAuthorisedOnceAndCanThenBeDeleted()
+        {
+            var ePay = new { ePayTxnID = "TXN1405", ePayAmmount = 12500, ePayCurrency = 208 };
+            var authorised = Api.Put("api/en/orders/1405/1", ePay);
+            Assert.AreEqual(HttpStatusCode.OK, authorised.Status, authorised.Text);
+            Assert.IsTrue((bool)authorised.Json);
+            Assert.IsFalse((bool)Api.Put("api/en/orders/1405/1", ePay).Json);
+            var order = Order("S1405");
+            Assert.AreEqual("TXN1405", (string)order["ePayTxnID"]);
+            Assert.AreEqual("ORDER_PLACED", (string)order["OrderStatusCode"]);
+
+            var deleted = Api.Delete("api/en/orders/1405");
+            Assert.AreEqual(HttpStatusCode.OK, deleted.Status, deleted.Text);
+            Assert.AreEqual("Order Deleted Successfully", (string)deleted.Json);
+            Assert.IsEmpty(Api.Get("api/en/orders?orderIdManual=S1405").Json["ItemsCollection"]);
+            Assert.IsTrue(Api.Get("api/en/orders?customerID=1401&onlyDeletedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1405"));
+        }
+
+        [Test]
+        public void AnOrderWithoutAProformaInvoiceIsNotDeleted()
+        {
+            var answer = Api.Delete("api/en/orders/1407");
+            Assert.AreEqual(HttpStatusCode.NotFound, answer.Status, answer.Text);
+            Assert.AreEqual(1, Api.Get("api/en/orders?orderIdManual=S1407").Json["ItemsCollection"].Count());
+        }
+
+        [Test]
+        public void AnUnauthorisedOrderIsDeletedOnce()
+        {
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Put("api/en/orders/unauthorized/1406", null).Json);
+            Assert.AreEqual("Failed To Delete Order.", (string)Api.Put("api/en/orders/unauthorized/1406", null).Json);
+            Assert.IsFalse(Api.Get("api/en/orders?customerID=1401&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1406"));
+        }
+
+        [Test]
+        public void NotificationsOfASuborderAreListedAndRaiseTheAlarmWidget()
+        {
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ordernotificationsalarmwidget").Status);
+            var alarms = Api.Get("api/en/ordernotificationsalarmwidget?LoggedInCustomerID=1401&customerID=1401&pageSize=50");
+            Assert.AreEqual(HttpStatusCode.OK, alarms.Status, alarms.Text);
+            var alarm = alarms.Json["ItemsCollection"].Single(a => (int)a["SuborderID"] == 1401);
+            Assert.AreEqual("S1401-1", (string)alarm["SuborderNumber"]);
+            Assert.IsEmpty(Api.Get("api/en/orders/notifications/1401").Json);
+        }
+
+        [Test]
+        public void OrderDesignsAreCreatedListedAndDeleted()
+        {
+            var created = Api.Post("api/en/orderdesigns", new { CustomerID = 1401, UserID = 1401, CompanyName = "Design Co", ProductName = "Mug", OrderDesignFiles = new[] { new { FileName = "mug.png" } } });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int id = (int)created.Json;
+
+            var design = Api.Get("api/en/orderdesigns/" + id).Json;
+            Assert.AreEqual("Design Co", (string)design["CompanyName"]);
+            Assert.AreEqual("mug.png", (string)design["OrderDesignFiles"].Single()["FileName"]);
+            Assert.IsTrue(Api.Get("api/en/orderdesigns?customerID=1401&userID=1401&pageSize=100").Json["ItemsCollection"].Any(d => (int)d["OrderDesignID"] == id));
+
+            Assert.IsTrue((bool)Api.Delete("api/en/orderdesigns/" + id).Json);
+            Assert.AreEqual(HttpStatusCode.InternalServerError, Api.Get("api/en/orderdesigns/" + id).Status);
+            Assert.IsFalse((bool)Api.Delete("api/en/orderdesigns/" + id).Json);
+        }
+
+        [Test]
+        public void OrdersAreCountedByMonthWithEmptyMonthsFilledIn()
+        {
+            var answer = Api.Get("api/en/ordersbymonths/3?customerID=1401");
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.AreEqual(3, answer.Json.Count());
+            var now = System.DateTime.UtcNow;
+            var thisMonth = answer.Json.Last();
+            Assert.AreEqual(now.Month, (int)thisMonth["Month"]);
+            Assert.GreaterOrEqual((int)thisMonth["NumberOfOrders"], 1);
+            Assert.IsEmpty(Api.Get("api/en/ordersbymonths/3?customerID=987654").Json);
+        }
+
+
+        [Test]
+        public void ACardPaymentIsCapturedThroughTheGatewayWhichAnswersUnpaid()
+        {
+            var transaction = new { OrderID = 1404, SubOrderID = 1404, PaymentTypeID = 1, TXNID = "TXN1404", Email = "olga@orders.example.com" };
+            Assert.AreEqual("Amount to be Captured: 125.00 DKK", (string)Api.Post("api/en/orders/getCaptureAmount/1404", transaction).Json);
+            var uncaptured = Api.Post("api/en/orders/getUnCapturedItems/1404", transaction);
+            Assert.AreEqual(HttpStatusCode.OK, uncaptured.Status, uncaptured.Text);
+            Assert.AreEqual(125m, (decimal)uncaptured.Json["SuborderAmountWithTransportationCostAndVAT"]);
+            Assert.AreEqual(125m, (decimal)Api.Post("api/en/orders/getMultipleSubOrderUnCapturedAmount", new[] { transaction }).Json.Single()["SuborderAmountWithTransportationCostAndVAT"]);
+
+            foreach (var capture in new[] { Api.Post("api/en/orders/capture/1404", transaction), Api.Post("api/en/orders/captureSubOrder/1404", transaction),
+                                            Api.Post("api/en/orders/captureMultipleSubOrderAmount", new[] { transaction }) })
+            {
+                Assert.AreEqual(HttpStatusCode.InternalServerError, capture.Status, capture.Text);
+                StringAssert.Contains("declined", (string)capture.Json["ExceptionMessage"]);
+            }
+            var paid = Order("S1404")["OrderItems"].Single()["OrderItemStates"].Single(s => (string)s["StateCode"] == "USER_PAID");
+            Assert.AreEqual("NOT_PAID", (string)paid["Properties"]["StateOptionCode"]);
+
+            var byInvoice = Api.Post("api/en/orders/getCaptureAmount/1401", new { OrderID = 1401, PaymentTypeID = 3 });
+            Assert.AreEqual(HttpStatusCode.InternalServerError, byInvoice.Status);
+            StringAssert.Contains("paid by Invoice", (string)byInvoice.Json["ExceptionMessage"]);
+        }
+
+        [Test]
+        public void TheOrderProcessListsOrdersOfACustomerWithItemsInTheGivenStates()
+        {
+            var states = new[] { new { OrderItemStateID = 2 } };
+            var answer = Api.Post("api/en/orderprocess?customerID=1401&pageSize=50", states);
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.IsTrue(answer.Json["ItemsCollection"].Any(o => (string)o["OrderIdManual"] == "S1404 - B2C order"));
+            Assert.IsFalse(answer.Json["ItemsCollection"].Any(o => ((string)o["OrderIdManual"]).StartsWith("S1401")));
+            Assert.AreEqual(0, (int)Api.Post("api/en/orderprocess", states).Json["TotalItemsCount"]);
+        }
+
+        [Test]
+        public void TransportationIsRecalculatedAndSetByAmount()
+        {
+            Assert.IsTrue((bool)Api.Put("api/en/orders/recalculateordertransportation/1408", null).Json);
+            var suborder = Order("S1408", suborders: true)["Suborders"].Single();
+            Assert.AreEqual(100m, (decimal)suborder["SuborderTransportationCost"]);
+            Assert.IsTrue((bool)suborder["OrderItems"].Single()["isTransportationCalculated"]);
+            Assert.IsFalse((bool)Api.Put("api/en/orders/recalculateordertransportation/987654", null).Json);
+
+            Assert.IsTrue((bool)Api.Put("api/en/orders/UpdateTransportationCostByAmount?suborderID=1408", new { Amount = 42.5 }).Json);
+            Assert.AreEqual(42.5m, (decimal)Order("S1408", suborders: true)["Suborders"].Single()["SuborderTransportationCost"]);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/orders/UpdateTransportationCostByAmount", new { Amount = 1 }).Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/orders/UpdateTransportationCostByAmount?orderID=1408&suborderID=1408", new { Amount = 1 }).Status);
+        }
+
+        [Test]
+        public void AnOrderItemGetsANoteAndIsDeletedOnce()
+        {
+            Assert.IsTrue((bool)Api.Put("api/en/orderitems/internalnote/1410", new { InternalNote = "Second colour" }).Json);
+            Assert.AreEqual("Second colour", (string)Order("S1408", suborders: true)["OrderItems"].Single(i => (int)i["OrderItemID"] == 1410)["InternalNote"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
+            Assert.IsFalse((bool)Api.Delete("api/en/orderitems/simpledelete/1410").Json);
+            Assert.IsEmpty(Order("S1408", suborders: true)["OrderItems"]);
+        }
+
+
+        [Test]
+        public void AnOrderIsExportedForSapWithItsSuborders()
+        {
+            var answer = Api.Get("api/en/orderssapexport/1401");
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.AreEqual("NEW", (string)answer.Json["OrderStatus"]);
+            Assert.AreEqual("S1401", (string)answer.Json["OrderIdManual"]);
+            Assert.AreEqual("S1401-1", (string)answer.Json["Suborders"].Single()["SuborderNumber"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/orderssapexport/987654").Status);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/orderssapexport/0").Status);
+        }
+
+        [Test]
+        public void AnUploadedFileIsStoredUnderANewName()
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new StringContent("Orders"), "filePath");
+            form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "proof.png");
+            var answer = pages.PostAsync(Api.Root + "api/en/uploadfile", form).Result;
+            var names = JArray.Parse(answer.Content.ReadAsStringAsync().Result);
+            Assert.AreEqual(HttpStatusCode.OK, answer.StatusCode);
+            Assert.AreEqual("proof.png", (string)names[0]);
+            StringAssert.EndsWith(".png", (string)names[1]);
+            Assert.AreNotEqual("proof.png", (string)names[1]);
+
+            var exe = new MultipartFormDataContent();
+            exe.Add(new StringContent("Orders"), "filePath");
+            exe.Add(new ByteArrayContent(new byte[] { 1 }), "file", "tool.exe");
+            Assert.AreEqual(HttpStatusCode.BadRequest, pages.PostAsync(Api.Root + "api/en/uploadfile", exe).Result.StatusCode);
+            var noPath = new MultipartFormDataContent();
+            noPath.Add(new ByteArrayContent(new byte[] { 1 }), "file", "proof.png");
+            Assert.AreEqual(HttpStatusCode.BadRequest, pages.PostAsync(Api.Root + "api/en/uploadfile", noPath).Result.StatusCode);
+        }
+
+        [Test]
+        public void ThePaymentFormPageOpens()
+        {
+            var page = pages.GetAsync(Api.Root + "PaymentForms/PaymentForm.aspx").Result;
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("PensioPaymentForm", page.Content.ReadAsStringAsync().Result);
+        }
+
+        [Test]
+        public void ThePaymentSuccessPageAuthorisesTheOrder()
+        {
+            var page = PostForm("Payments/PaymentSuccessPage.aspx?orderID=1411&lang=en&email=olga@orders.example.com&domain=shop",
+                new Dictionary<string, string> { { "shop_orderid", "S1411" }, { "amount", "125" }, { "transaction_id", "TXN1411" }, { "currency", "208" } });
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("TXN1411", page.Content.ReadAsStringAsync().Result);
+            var order = Order("S1411");
+            Assert.AreEqual("TXN1411", (string)order["ePayTxnID"]);
+            Assert.AreEqual(125m, (decimal)order["ePayAmmount"]);
+        }
+
+        [Test]
+        public void ThePaymentFailurePageKeepsTheGatewaysMessage()
+        {
+            var page = PostForm("PaymentForms/PaymentFailurePage.aspx?orderID=1412&lang=en&domain=shop",
+                new Dictionary<string, string> { { "shop_orderid", "S1412" }, { "amount", "125" }, { "transaction_id", "TXN1412" }, { "currency", "208" }, { "error_message", "Card expired" } });
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("S1412", page.Content.ReadAsStringAsync().Result);
+            var order = Api.Get("api/en/orders?orderIdManual=S1412&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Single();
+            Assert.AreEqual("Card expired", (string)order["AuthorisationErrorMessage"]);
+            Assert.AreEqual("TXN1412", (string)order["ePayTxnID"]);
+        }
+
+        [Test]
+        public void ThePaymentOpenPageMarksThePaymentPendingWhenLeft()
+        {
+            string path = "Payments/PaymentOpenPage.aspx?orderID=1413&lang=en&email=olga@orders.example.com&domain=shop";
+            var page = PostForm(path, new Dictionary<string, string> { { "shop_orderid", "S1413" }, { "amount", "125" }, { "transaction_id", "TXN1413" } });
+            string html = page.Content.ReadAsStringAsync().Result;
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            StringAssert.Contains("TXN1413", html);
+
+            var back = PostForm(path, new Dictionary<string, string> {
+                { "__VIEWSTATE", Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value },
+                { "__EVENTVALIDATION", Regex.Match(html, "id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value },
+                { "btnBack", "Back" } });
+            Assert.AreEqual(HttpStatusCode.Found, back.StatusCode);
+            Assert.AreEqual("PENDING", (string)Api.Get("api/en/orders?orderIdManual=S1413&onlyUnauthorisedOrders=true").Json["ItemsCollection"].Single()["PaymentAuthorizationStatusCode"]);
+        }
+
+
+        [Test]
+        public void ProfitsCountTheOrdersOfAShopAndItsChildShops()
+        {
+            var profit = Api.Get("api/en/ordersprofit?customerID=1402");
+            Assert.AreEqual(HttpStatusCode.OK, profit.Status, profit.Text);
+            Assert.AreEqual(2, (int)profit.Json["NumberOfOrders"]);
+            Assert.AreEqual(1, (int)profit.Json["NumberOfOrdersOnWebShop"]);
+            Assert.AreEqual(1, (int)profit.Json["NumberOfOrdersOnChildShops"]);
+            StringAssert.Contains("OrdersProfit_", (string)profit.Json["ReportURL"]);
+
+            var extra = Api.Get("api/en/wsaordersextraprofit_temp?customerID=1402");
+            Assert.AreEqual(HttpStatusCode.OK, extra.Status, extra.Text);
+            Assert.AreEqual(2, (int)extra.Json["NumberOfOrders"]);
+
+            Assert.IsNull(Api.Get("api/en/ordersprofit").Json["NumberOfOrders"].Value<int?>());
+            Assert.AreEqual(0, (int)Api.Get("api/en/ordersprofit?customerID=987654").Json["NumberOfOrders"]);
+        }
+    }
+}
