@@ -984,6 +984,7 @@ CREATE TABLE Invoices (
   isShipmentInvoice BOOLEAN NULL,
   DispatchDate DATETIME NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
 
 -- Shopping cart, cart prices and transport costs (issue 11)
 
