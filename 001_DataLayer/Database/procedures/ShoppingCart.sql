@@ -307,7 +307,7 @@ RETURN (SELECT sc.ShoppingCartID FROM ShoppingCarts sc WHERE sc.CustomerID = pCu
 -- the items of a cart with what the cart shows of their products, in the result sets GetShoppingCartItems, UpdateShoppingCartItems
 -- and DeleteShoppingCartItems hand back
 CREATE PROCEDURE ShoppingCart_SelectItems(IN pShoppingCartID INT, IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pCurrencyID INT,
-  IN pShoppingCartItemID INT, IN pShoppingCartItemIDs LONGTEXT, IN pOnlyValidCheckedVisible BOOLEAN, IN pOnlyVisible BOOLEAN)
+  IN pShoppingCartItemID INT, IN pShoppingCartItemIDs LONGTEXT, IN pOnlyValidCheckedVisible BOOLEAN, IN pOnlyVisible BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Selected;
   CREATE TEMPORARY TABLE ShoppingCart_Selected (ShoppingCartItemID INT PRIMARY KEY, ProductID INT);
@@ -324,7 +324,7 @@ BEGIN
          i.Comment, i.isChecked, i.isJoinOrder, i.isInitialStepCompleted, i.isDeliveryTimeCompleted, i.isColorStepCompleted, i.isSizesStepCompleted,
          i.isAdditionalCostsStepCompleted, i.isProductPropertiesStepCompleted, i.isLogosStepCompleted,
          p.ProductIdManual, ShoppingCart_Text(p.ProductID, 'Products', pLanguageCode, 'ProductName') AS ProductName,
-         ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', pLanguageCode, 'Name') AS ProductUnitName, IFNULL(p.ImageName, '') AS ImageName,
+         ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', pLanguageCode, 'ProductUnitName') AS ProductUnitName, IFNULL(p.ImageName, '') AS ImageName,
          p.StockBalance, pc.ColorCode AS ProductColorCode, ShoppingCart_Text(i.ProductColorID, 'ProductColors', pLanguageCode, 'ColorName') AS ProductColorName,
          p.isInternalStockProduct, IFNULL(p.MinimumOrder, 1) AS MinimumOrder, IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom,
          IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo, p.PiecesPerUnit, p.FixedUnits, p.UnitsPerCarton, p.SampleWithoutLogoDeliveryDays,
@@ -391,7 +391,7 @@ BEGIN
   SET ShoppingCartID = ShoppingCart_CartID(CustomerID, UserID, UserBrowserID);
   IF ShoppingCartID IS NOT NULL THEN
     CALL ShoppingCart_SelectItems(ShoppingCartID, LanguageCode, CustomerID, CurrencyID, ShoppingCartItemID, ShoppingCartItemIDs,
-      ReturnOnlyValidCheckedVisibleCompleteItems, ReturnOnlyVisibleItems);
+      ReturnOnlyValidCheckedVisibleCompleteItems, ReturnOnlyVisibleItems, RETURN_VALUE);
   END IF;
   SET RETURN_VALUE = 0;
 END //
@@ -509,7 +509,7 @@ BEGIN
       OrderedQuantity INT PATH '$.OrderedQuantity', SelectedDeliveryDate VARCHAR(50) PATH '$.SelectedDeliveryDate', ParentUID VARCHAR(36) PATH '$.ParentUID')) j
     JOIN ShoppingCart_Touched t ON t.LastUID = j.ParentUID;
 
-    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0);
+    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0, RETURN_VALUE);
   END IF;
   SET RETURN_VALUE = 0;
 END //
@@ -540,7 +540,7 @@ BEGIN
     DELETE i FROM ShoppingCartItems i JOIN ShoppingCart_Deleted d ON d.ShoppingCartItemID = i.ShoppingCartItemID;
   END IF;
   IF ShoppingCartIDForGet IS NOT NULL THEN
-    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0);
+    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0, RETURN_VALUE);
   END IF;
   SET RETURN_VALUE = 0;
 END //
@@ -566,7 +566,7 @@ BEGIN
          ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, p.SampleWithoutLogoPrice) AS SampleWithoutLogoPrice,
          ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, p.SampleWithLogoPrice) AS SampleWithLogoPrice, p.isInternalStockProduct,
          ShoppingCart_Text(p.ProductID, 'Products', LanguageCode, 'ProductName') AS ProductName,
-         ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', LanguageCode, 'Name') AS ProductUnitName,
+         ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName') AS ProductUnitName,
          p.isTransportationFree, p.DisableTransportationCostCalculation, p.isTransportationHandlingCostFree, c.ParentCustomerID,
          s.Address AS TransportationOriginAddress, s.City AS TransportationOriginCity, s.PostalCode AS TransportationOriginPostalCode,
          s.Country AS SupplierUndersupplierCountry, p.TransportationOriginCountryCode, s.PhoneNumber AS TransportationOriginPhoneNumber,
