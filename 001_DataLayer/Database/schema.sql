@@ -649,3 +649,93 @@ CREATE TABLE Products_ProductTags (
   ProductTagID INT NOT NULL,
   PRIMARY KEY (ProductID, ProductTagID)
 );
+
+-- Warehouse integration (issue 18): products, purchase orders and sales orders sent to the logistics vendors' warehouses.
+
+CREATE TABLE ProductsToWarehouseDeliveryStatus (
+  ProductToWarehouseId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  ProductDeliveryStatus INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE WarehouseIntegrationPurchaseOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  SupplierOrderNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  PurchaseOrderItemResultQuanties LONGTEXT NULL,
+  ProductsProductionToIspMap LONGTEXT NULL
+);
+
+CREATE TABLE WarehouseIntegrationSalesOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  DispatchDate DATETIME NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  ProformaInvoiceId INT NULL,
+  ProformaInvoiceNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  MasterTrackingInfo LONGTEXT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  SalesOrderItemResultQuanties LONGTEXT NULL
+);
+
+CREATE TABLE GeoAreas_Countries (
+  AreaId INT NOT NULL,
+  CountryID INT NOT NULL,
+  PRIMARY KEY (AreaId, CountryID)
+);
+
+CREATE TABLE Orders (
+  OrderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderIdManual VARCHAR(50) NULL,
+  CustomerID INT NOT NULL,
+  DeliveryCountry VARCHAR(10) NULL
+);
+
+CREATE TABLE OrderItems (
+  OrderItemID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderID INT NULL,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NOT NULL,
+  Quantity INT NOT NULL
+);
+
+CREATE TABLE OrderItemStates (
+  OrderItemStateID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  Name VARCHAR(255) NULL,
+  isAutomatic BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderItems_OrderItemStates (
+  OrderItemID INT NOT NULL,
+  OrderItemStateID INT NOT NULL,
+  Properties LONGTEXT NULL,
+  StartTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  UpdateTime DATETIME NULL,
+  EndTime DATETIME NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (OrderItemID, OrderItemStateID)
+);
+
+CREATE TABLE Invoices (
+  InvoiceID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  InvoiceType VARCHAR(50) NOT NULL,
+  InvoiceTypeID INT NULL,
+  InvoiceNumber VARCHAR(100) NULL,
+  InvoiceData LONGTEXT NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
