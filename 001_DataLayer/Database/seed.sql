@@ -130,16 +130,19 @@ INSERT INTO Invoices (InvoiceID, OrderID, InvoiceType, InvoiceTypeID, InvoiceNum
   (1802, 1802, 'DeliveryNote', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00');
 
 INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, State, FaultResults, PurchaseOrderItemResultQuanties) VALUES
-  (1801, 1801, 'DN1801', 1801, 1801, 1, '[]', '[]'),
-  (1802, 1802, 'DN1802', 1801, 1801, 2, '[]', '[]'),
+  (1801, 9801, 'PO1801', 1801, 1801, 1, '[]', '[]'),
+  (1802, 9802, 'PO1802', 1801, 1801, 2, '[]', '[]'),
   (1803, 9803, 'PO1803', 1801, 1801, 8, '[]', '[]'),
   (1804, 9804, 'PO1804', 1802, 1801, 2, '[]', '[]'),
-  (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]');
+  (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]'),
+  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]');
 
 INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
-  (1801, 1801, 'DN1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]',
-    '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
-  (1802, 1802, 'DN1802', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
-    '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]'),
+  (1801, 9801, 'SO1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]', '[]'),
+  (1802, 9802, 'SO1802', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
   (1803, 9803, 'SO1803', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
-  (1804, 9804, 'SO1804', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[{"Result":1027,"NumberOfRetry":1}]', '[]');
+  (1804, 9804, 'SO1804', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[{"Result":1027,"NumberOfRetry":1}]', '[]'),
+  (1805, 1801, 'DN1801', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
+  (1806, 1802, 'DN1802', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]');
