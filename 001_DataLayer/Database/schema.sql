@@ -249,7 +249,11 @@ CREATE TABLE Products (
   MinimumOrder INT NULL,
   StockBalance INT NULL,
   isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
-  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0
+  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
+  WarehouseID INT NULL,
+  BarCode VARCHAR(50) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
 -- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.

@@ -109,25 +109,28 @@ INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES 
 
 INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (1801, 1801, 'Integrated North', 'Kolding');
 
-INSERT INTO Products (ProductID, ProductIdManual, StockBalance, isInternalStockProduct) VALUES
-  (1801, 'WHI-1801', 5, 1), (1802, 'WHI-1802', 5, 1), (1803, 'WHI-1803', 5, 1);
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1801, 1801, 'WHI-1801', 1, 2, 5, 1, 1801, 'WH-1801'), (1802, 1801, 'WHI-1802', 1, 2, 5, 1, 1801, 'WH-1802'), (1803, 1801, 'WHI-1803', 1, 2, 5, 1, 1801, 'WH-1803');
 
 INSERT INTO ProductsToWarehouseDeliveryStatus (ProductToWarehouseId, ProductId, CustomerId, WarehouseId, ProductDeliveryStatus) VALUES
   (1801, 1801, 1801, 1801, 1), (1802, 1802, 1801, 1801, 13), (1803, 1803, 1802, 1801, 1);
 
 INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, DeliveryCountry) VALUES
-  (1801, 'S1801', 1801, 'DK'), (1802, 'S1802', 1801, 'US');
+  (1801, 'S1801', 1801, 'DK'), (1802, 'S1802', 1801, 'US'), (1803, 'S1803', 1803, 'DE');
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity) VALUES
-  (1801, 1801, 1801, 1801, 1801, 10), (1802, 1801, 1801, 1802, 1802, 20), (1803, 1802, 1802, 1803, 1803, 30);
+  (1801, 1801, 1801, 1801, 1801, 10), (1802, 1801, 1801, 1802, 1802, 20), (1803, 1802, 1802, 1803, 1803, 30),
+  (1804, 1803, 1803, 1801, 1804, 7);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1801, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
-  (1803, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}');
+  (1803, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1804, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}');
 
 INSERT INTO Invoices (InvoiceID, OrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
   (1801, 1801, 'DeliveryNote', 3, 'DN1801', '{"OrderID":1801,"CustomerID":1801,"DeliveryRecipient":"Dora Dock","DeliveryCity":"Vejle","DeliveryCountry":"DK","OrderItems":[{"OrderItemID":1801,"OrderID":1801,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":10,"Barcode":"5701801"},{"OrderItemID":1802,"OrderID":1801,"ProductID":1802,"ProductIdManual":"WHI-1802","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":20,"Barcode":"5701802"}]}', '2026-01-05 09:00:00'),
-  (1802, 1802, 'DeliveryNote', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00');
+  (1802, 1802, 'DeliveryNote', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00'),
+  (1803, 1803, 'DeliveryNote', 3, 'DN1803', '{"OrderID":1803,"CustomerID":1803,"DeliveryCountry":"DE","OrderItems":[{"OrderItemID":1804,"OrderID":1803,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1803,"SuborderNumber":"S1803-1","OrderedQuantity":7,"Barcode":"5701801"}]}', '2026-01-07 09:00:00');
 
 INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, State, FaultResults, PurchaseOrderItemResultQuanties) VALUES
   (1801, 9801, 'PO1801', 1801, 1801, 1, '[]', '[]'),
@@ -135,7 +138,9 @@ INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, Delivery
   (1803, 9803, 'PO1803', 1801, 1801, 8, '[]', '[]'),
   (1804, 9804, 'PO1804', 1802, 1801, 2, '[]', '[]'),
   (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]'),
-  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]');
+  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]'),
+  (1807, 1802, 'DN1802', 1803, 1801, 2, '[]', '[]'),
+  (1808, 1803, 'DN1803', 1803, 1801, 2, '[]', '[]');
 
 INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
   (1801, 9801, 'SO1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]', '[]'),
@@ -146,3 +151,6 @@ INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNot
     '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
   (1806, 1802, 'DN1802', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
     '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');

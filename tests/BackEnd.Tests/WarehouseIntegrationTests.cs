@@ -27,9 +27,12 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, products.Status, products.Text);
             CollectionAssert.AreEqual(new[] { 1801, 1802 }, products.Json.Select(p => (int)p));
 
-            var queued = Api.Get(Products + "getlogisticvendorqueuedproducts/1801?customerid=1899");
+            var queued = Api.Get(Products + "getlogisticvendorqueuedproducts/1801?customerid=1801");
             Assert.AreEqual(HttpStatusCode.OK, queued.Status, queued.Text);
-            Assert.IsEmpty(queued.Json);
+            var product = queued.Json.Single();
+            Assert.AreEqual(1801, (int)product["WarehouseProductDocument"]["ProductToWarehouseId"]);
+            Assert.AreEqual("WH-1801", (string)product["Product"]["BarCode"]);
+            Assert.IsEmpty(Api.Get(Products + "getlogisticvendorqueuedproducts/1801?customerid=1899").Json);
         }
 
         [Test]
@@ -38,6 +41,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("4", Api.Get(Products + "productwarhousestatus/1802").Text);
             Assert.AreEqual("5", Api.Get(Products + "productwarhousestatus/1899").Text);
             Assert.AreEqual("902", Api.Post(Products + "updatewarehousenewproductstatus/", new { ProductToWarehouseId = 1899, ProductId = 1899, ProductDeliveryStatus = 15 }).Text);
+            Assert.AreEqual(HttpStatusCode.NoContent, Api.Get(Products + "product/test/").Status);
         }
 
         [Test]
@@ -115,6 +119,40 @@ namespace BackEnd.Tests
             var missing = status["ReceivedQuantities"].Single(q => (string)q["OrderItem"]["ProductionProductIdManual"] == "WHI-1801");
             Assert.AreEqual("Product with WHI-1801 not found in received document.", (string)missing["Comment"]);
             Assert.AreEqual(1801, (int)missing["OrderItem"]["OrderItemId"]);
+        }
+
+        [Test]
+        public void AReceivedDeliveryAddsToTheStockOnceAndIsThenRefused()
+        {
+            var delivery = new
+            {
+                DeliveryNoteNumber = "DN1803", State = 3, FaultResults = NoFaults,
+                PurchaseOrderItemResultQuanties = new[] { new { OrderItem = new { ProductionProductIdManual = "WHI-1801", IspProductId = 1801 }, OrderedQuantity = 7, ReceivedQuantity = 7, ReceivedUtcDate = "2026-02-01T10:00:00Z" } }
+            };
+            var received = Api.Post(PurchaseOrders + "deliveryreceived/", delivery);
+            Assert.AreEqual(HttpStatusCode.OK, received.Status, received.Text);
+            var status = Api.Post(PurchaseOrders + "getdeliverynotestatus/", new { DeliveryNoteNumber = "DN1803" }).Json;
+            Assert.AreEqual("Order received in warehouse.", (string)status["StateMessage"]);
+            Assert.AreEqual(1804, (int)status["ReceivedQuantities"].Single()["OrderItem"]["OrderItemId"]);
+            var product = Api.Get(Products + "getlogisticvendorqueuedproducts/1801?customerid=1801").Json.Single()["Product"];
+            Assert.AreEqual(12, (int)product["StockBalance"]);
+
+            var again = Api.Post(PurchaseOrders + "partialdeliveryreceived/", delivery);
+            Assert.AreEqual(HttpStatusCode.BadRequest, again.Status);
+            StringAssert.Contains("ProductId 1801 is already delivered", again.Text);
+        }
+
+        [Test]
+        public void ADeflectedDeliveryIsSavedAsDifferentFromTheOrder()
+        {
+            var deflected = Api.Post(PurchaseOrders + "deliverydeflected/", new
+            {
+                DeliveryNoteNumber = "DN1802", State = 6, FaultResults = NoFaults,
+                PurchaseOrderItemResultQuanties = new[] { new { OrderItem = new { ProductionProductIdManual = "WHI-1803", IspProductId = 1803 }, OrderedQuantity = 30, ReceivedQuantity = 25 } }
+            });
+            Assert.AreEqual(HttpStatusCode.OK, deflected.Status, deflected.Text);
+            var status = Api.Post(PurchaseOrders + "getdeliverynotestatus/", new { DeliveryNoteNumber = "DN1802" }).Json;
+            Assert.AreEqual("Number of items received is different then ordered.", (string)status["StateMessage"]);
         }
 
         [Test]

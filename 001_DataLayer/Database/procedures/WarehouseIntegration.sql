@@ -140,4 +140,104 @@ BEGIN
   SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID;
 END //
 
+CREATE PROCEDURE IF NOT EXISTS GetProducts(IN ProductID INT, IN Admin BOOLEAN, IN Deleted BOOLEAN, IN Invisible BOOLEAN, IN LanguageCode VARCHAR(10),
+  IN CurrencyID INT, IN CustomerID INT, IN UserID INT, IN FilterBatchProducts BOOLEAN, IN IsWebshop BOOLEAN, IN OrderByName BOOLEAN,
+  IN SalesPrices BOOLEAN, IN LoggedInCustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE yes BOOLEAN DEFAULT TRUE;
+  DECLARE no BOOLEAN DEFAULT FALSE;
+  SELECT p.ProductID, p.SupplierID, s.Name AS SupplierName, NULL AS SupplierQualityLevel, NULL AS ProductGroupID, NULL AS ProductGroupName,
+    p.ProductIdManual, NULL AS OriginalProductID, p.ParentProductID, pp.ProductIdManual AS ParentProductIdManual, p.StockParentProductID,
+    sp.ProductIdManual AS StockParentProductIdManual, NULL AS StockParentProductDiscontinuedDate, NULL AS ProductionProductID,
+    NULL AS ProductionProductIdManual, p.ProductBatchID, NULL AS UndersupplierID, NULL AS UndersupplierProductID, yes AS VisibleOnEvraFen,
+    p.MinimumOrder, NULL AS MinimumProductionOrder, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, IFNULL(p.ImageName, '') AS ImageName,
+    NULL AS LinkToVideo, NULL AS PiecesPerUnit, no AS FixedUnits, CAST(NULL AS DOUBLE) AS UnitWeight, CAST(NULL AS DOUBLE) AS UnitHeight,
+    CAST(NULL AS DOUBLE) AS UnitWidth, CAST(NULL AS DOUBLE) AS UnitDepth, CAST(NULL AS DOUBLE) AS UnitDiameter, NULL AS UnitsPerCarton,
+    CAST(NULL AS DOUBLE) AS CartonWeight, CAST(NULL AS DOUBLE) AS CartonHeight, CAST(NULL AS DOUBLE) AS CartonWidth,
+    CAST(NULL AS DOUBLE) AS CartonDepth, NULL AS UnitsOnPallet, cu.CurrencyID AS RequestedCurrencyID,
+    cu.CurrencyID AS RequestedPrintPricesCurrencyID, cu.Code AS CurrencyCode, cu.Symbol AS CurrencySymbol, NULL AS VisibleDate,
+    NULL AS DiscontinuedDate, NULL AS UpdateReminderDate, no AS AllowOrderSketch, NULL AS SketchPrice, 0 AS isLogoDisabled,
+    0 AS isSampleWithoutLogoDisabled, 0 AS isSampleWithLogoDisabled, no AS AllowOrderSampleWithoutLogo, NULL AS SampleWithoutLogoPrice,
+    NULL AS SampleWithoutLogoDeliveryDays, no AS AllowOrderSampleWithLogo, NULL AS SampleWithLogoPrice, NULL AS SampleWithLogoDeliveryDays,
+    NULL AS InspectionFee, p.isInternalStockProduct, p.StockBalance, NULL AS StockBalanceAlert, NULL AS OnStockFromDate,
+    NULL AS NextShipmentDate, NULL AS NextShipmentStockBalance, NULL AS ProductNewEndDate, NULL AS ProductFeaturedEndDate,
+    NULL AS ProductHotDealEndDate, NULL AS ProductDiscountEndDate, NULL AS ProductDiscountPercentage, NULL AS ChristmasGiftEndDate,
+    NULL AS ExpressDeliveryEndDate, NULL AS NewsEndDate, NULL AS SpecialOffersEndDate, no AS isIndexedBySearchEngines,
+    0 AS ProductUnitID, '' AS ProductUnitName, p.CreationDate, NULL AS CreatedByUserID, NULL AS CreatedByUserName,
+    NULL AS CreatedByCustomerID, NULL AS LastUpdateDate, NULL AS LastUpdatedByUserID, NULL AS LastUpdatedByUserName,
+    0 AS TotalLikedQuantity, 0 AS TotalNumberOfLikes, CAST(NULL AS DOUBLE) AS AverageProductReviewRank,
+    CAST(NULL AS DOUBLE) AS AverageSupplierReviewRank, p.isDeleted, no AS DisablePrices, no AS isExpressOrderEnabled,
+    no AS isTransportationFree, no AS DisableTransportationCostCalculation, no AS isTransportationHandlingCostFree,
+    '' AS TransportationOriginCountryCode, '' AS TransportationOriginCountryName, no AS isVolumeItem,
+    NULL AS PriorityProductProductionLineID, NULL AS PriorityProductProductionDate, NULL AS PriorityProductDeliveryDate,
+    NULL AS LockedProductProductionLineID, NULL AS LockedProductProductionDate, NULL AS LockedProductDeliveryDate,
+    CAST(NULL AS DOUBLE) AS VATPercentage, NULL AS DefaultLogoTypeID, NULL AS DefaultLogoPositionID, NULL AS DefaultLogoMaxAreaID,
+    p.isMarketingProduct, NULL AS HSCode, p.WarehouseID, NULL AS SupplierFamilyCode, NULL AS SupplierProductBrand, NULL AS SupplierIntraCode,
+    NULL AS CountryOfOrigin, no AS DisablePriceDropNotification, pp.StockBalance AS ParentStockBalance, NULL AS ParentOnStockFromDate,
+    sp.StockBalance AS StockParentStockBalance, NULL AS StockParentOnStockFromDate, NULL AS TreatDeliveryWeeksAsDaysForISPs,
+    yes AS IsEditable, p.BarCode, NULL AS ISPCount, NULL AS ISPProductID, 0 AS OpenbookBasedSupplierID, 0 AS MRP
+  FROM Products p
+  LEFT JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Products pp ON pp.ProductID = p.ParentProductID
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = IFNULL(CurrencyID, (SELECT d.CurrencyID FROM Currencies d WHERE d.IsDefault = 1 LIMIT 1))
+  WHERE p.ProductID = ProductID AND (IFNULL(Deleted, 0) = 1 OR p.isDeleted = 0);
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT t.ObjectID AS ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID;
+  SELECT t.ObjectID AS ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+  SELECT p.ProductID FROM Products p WHERE FALSE;
+END //
+
+CREATE PROCEDURE IF NOT EXISTS UpdateSupplierProducts(IN ProductTableParameter LONGTEXT, IN FutureStockTableParameter LONGTEXT,
+  IN FutureStockTranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE Products p
+  JOIN JSON_TABLE(ProductTableParameter, '$[*]' COLUMNS(ProductID INT PATH '$.ProductID', StockBalance INT PATH '$.StockBalance',
+    Action VARCHAR(20) PATH '$.Action')) t ON t.ProductID = p.ProductID
+  SET p.StockBalance = t.StockBalance
+  WHERE t.Action = 'update';
+  SET RETURN_VALUE = 0;
+END //
+
 DELIMITER ;
