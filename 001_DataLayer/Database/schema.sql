@@ -409,7 +409,9 @@ CREATE TABLE Products (
   CartonDepth DOUBLE NULL,
   UnitsOnPallet INT NULL,
   WarehouseID INT NULL,
-  isDeleted BOOLEAN NOT NULL DEFAULT 0
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  BarCode VARCHAR(50) NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
 -- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
@@ -1160,7 +1162,8 @@ CREATE TABLE Invoices (
   CurrentINVDetails LONGTEXT NULL,
   isShipmentInvoice BOOLEAN NULL,
   DispatchDate DATETIME NULL,
-  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  InvoiceTypeID INT NULL
 );
 
 -- Customers, users, admin users, roles and sign-in (issue 12)
@@ -1477,4 +1480,50 @@ CREATE TABLE ShoppingCartItemProductSizes (
   ProductID INT NOT NULL,
   OrderedQuantity INT NOT NULL,
   SelectedDeliveryDate DATETIME NULL
+);
+
+-- Warehouse integration (issue 18): products, purchase orders and sales orders sent to the logistics vendors' warehouses.
+
+CREATE TABLE ProductsToWarehouseDeliveryStatus (
+  ProductToWarehouseId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  ProductDeliveryStatus INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE WarehouseIntegrationPurchaseOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  SupplierOrderNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  PurchaseOrderItemResultQuanties LONGTEXT NULL,
+  ProductsProductionToIspMap LONGTEXT NULL
+);
+
+CREATE TABLE WarehouseIntegrationSalesOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  DispatchDate DATETIME NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  ProformaInvoiceId INT NULL,
+  ProformaInvoiceNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  MasterTrackingInfo LONGTEXT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  SalesOrderItemResultQuanties LONGTEXT NULL
+);
+
+CREATE TABLE GeoAreas_Countries (
+  AreaId INT NOT NULL,
+  CountryID INT NOT NULL,
+  PRIMARY KEY (AreaId, CountryID)
 );
