@@ -168,6 +168,115 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');
 
+-- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
+INSERT INTO WebshopMenus (Code, Name, URL) VALUES
+  ('Shop', 'Shop details', 'shop-details'), ('Users', 'Users', 'users'), ('Payment', 'Payment', 'payment'),
+  ('Currency', 'Currencies', 'currencies'), ('WebshopColor', 'Webshop colours', 'webshop-colors'), ('Categories', 'Categories', 'categories'),
+  ('Products', 'Products', 'products'), ('Languages', 'Languages', 'languages'), ('Footer', 'Footer', 'footer');
+
+-- Shopping cart, cart prices and transport costs (issue 11): transport organisations, price lists (the IDs the price-list
+-- imports name), shipment (service) types, handling costs, shipping methods, regions of the China price lists;
+
+-- and a product on two web shops for the cart (the product catalogue's routes are not in this part yet).
+INSERT INTO TransportationOrganisations (TransportationOrganisationID, Title) VALUES
+  (1, 'TNT'), (2, 'UPS'), (3, 'DHL'), (4, 'BWS'), (5, 'GLD'), (6, 'DSV');
+
+INSERT INTO TransportationPriceLists (PriceListID, TransportationOrganisationID, ValidFrom, ValidThru) VALUES
+  (1, 2, '2015-01-01', '2018-12-31'),
+  (7, 1, '2019-01-01', '9999-12-31'), (9, 2, '2019-01-01', '9999-12-31'), (10, 3, '2020-01-01', '9999-12-31'),
+  (11, 4, '2020-01-01', '9999-12-31'), (12, 5, '2021-01-01', '9999-12-31'), (13, 6, '2022-01-01', '9999-12-31'),
+  (14, 4, '2022-01-01', '9999-12-31');
+
+INSERT INTO TransportationShipmentTypes (ShipmentTypeID, Title) VALUES (1, 'Parcel'), (2, 'Pallet');
+
+INSERT INTO TransportationShipmentServiceTypes (ShipmentServiceTypeID, Title) VALUES
+  (1, 'UPS Expedited'), (4, 'UPS Express Saver'), (6, 'TNT Standard'), (9, 'DHL Express'), (10, 'BWS'), (12, 'GLD 6 pallets'),
+  (13, 'DSV Parcel'), (14, 'DSV Export eco'), (15, 'DSV Export'), (16, 'DSV X trade'), (17, 'DSV Import eco'),
+  (18, 'BWS Eco'), (19, 'BWS Eco WW');
+
+INSERT INTO TransportationHandlingCosts (CostPerCartonDKK, CostPerUnitDKK, MinimumCostDKK, ValidFrom, ValidTo) VALUES
+  (8, 2, 25, '2020-01-01', '9999-12-31');
+
+INSERT INTO ShippingMethods (ShippingID, ShippingName, IsDeleted) VALUES
+  (1, 'Courier', 0), (2, 'Xpress', 0), (3, 'Air', 0), (4, 'Rail', 0), (5, 'Sea', 0), (6, 'Truck', 1);
+
+INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, isCountry, isTransportationOriginCountry) VALUES
+  (1101, 'China region 1', 'C1', 'XC1', 0, 1), (1102, 'China region 2', 'C2', 'XC2', 0, 1), (1103, 'China region 3', 'C3', 'XC3', 0, 1),
+  (1104, 'China region 4', 'C4', 'XC4', 0, 1), (1105, 'China region 5', 'C5', 'XC5', 0, 1);
+
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK');
+
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier', 'PL');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (11001, 11001, 'CART-MUG', 1, 10, 1.5, 'PL', 1, 2, 50);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 11001, 'Products', 'ProductName', 'Cart mug'), (2, 11001, 'Products', 'ProductName', 'Kurv krus');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES
+  (11001, 1, 99, 12), (11001, 100, 999, 10);
+
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001);
+
+-- Warehouse integration (issue 18): the EU area of the logistics API, order item states, and the queues of products,
+-- purchase orders and sales orders with the delivery notes they name (no route fills the queues).
+INSERT IGNORE INTO GeoAreas_Countries (AreaId, CountryID) VALUES (1, 1), (1, 2), (1, 3), (1, 6), (1, 8);
+
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
+
+INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES (1801, 'Integrated Logistics', 'Kolding', 1801);
+
+INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (1801, 1801, 'Integrated North', 'Kolding');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1801, 1801, 'WHI-1801', 1, 2, 5, 1, 1801, 'WH-1801'), (1802, 1801, 'WHI-1802', 1, 2, 5, 1, 1801, 'WH-1802'), (1803, 1801, 'WHI-1803', 1, 2, 5, 1, 1801, 'WH-1803');
+
+INSERT INTO ProductsToWarehouseDeliveryStatus (ProductToWarehouseId, ProductId, CustomerId, WarehouseId, ProductDeliveryStatus) VALUES
+  (1801, 1801, 1801, 1801, 1), (1802, 1802, 1801, 1801, 13), (1803, 1803, 1802, 1801, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, DeliveryCountry) VALUES
+  (1801, 'S1801', 1801, 'DK'), (1802, 'S1802', 1801, 'US'), (1803, 'S1803', 1803, 'DE');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity) VALUES
+  (1801, 1801, 1801, 1801, 1801, 10), (1802, 1801, 1801, 1802, 1802, 20), (1803, 1802, 1802, 1803, 1803, 30),
+  (1804, 1803, 1803, 1801, 1804, 7);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (1801, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1803, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1804, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}');
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (1801, 1801, 1801, 'DELIVERY_NOTE', 3, 'DN1801', '{"OrderID":1801,"CustomerID":1801,"DeliveryRecipient":"Dora Dock","DeliveryCity":"Vejle","DeliveryCountry":"DK","OrderItems":[{"OrderItemID":1801,"OrderID":1801,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":10,"Barcode":"5701801"},{"OrderItemID":1802,"OrderID":1801,"ProductID":1802,"ProductIdManual":"WHI-1802","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":20,"Barcode":"5701802"}]}', '2026-01-05 09:00:00'),
+  (1802, 1802, 1802, 'DELIVERY_NOTE', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00'),
+  (1803, 1803, 1803, 'DELIVERY_NOTE', 3, 'DN1803', '{"OrderID":1803,"CustomerID":1803,"DeliveryCountry":"DE","OrderItems":[{"OrderItemID":1804,"OrderID":1803,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1803,"SuborderNumber":"S1803-1","OrderedQuantity":7,"Barcode":"5701801"}]}', '2026-01-07 09:00:00');
+
+INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, State, FaultResults, PurchaseOrderItemResultQuanties) VALUES
+  (1801, 9801, 'PO1801', 1801, 1801, 1, '[]', '[]'),
+  (1802, 9802, 'PO1802', 1801, 1801, 2, '[]', '[]'),
+  (1803, 9803, 'PO1803', 1801, 1801, 8, '[]', '[]'),
+  (1804, 9804, 'PO1804', 1802, 1801, 2, '[]', '[]'),
+  (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]'),
+  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]'),
+  (1807, 1802, 'DN1802', 1803, 1801, 2, '[]', '[]'),
+  (1808, 1803, 'DN1803', 1803, 1801, 2, '[]', '[]');
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (1801, 9801, 'SO1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]', '[]'),
+  (1802, 9802, 'SO1802', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1803, 9803, 'SO1803', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1804, 9804, 'SO1804', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[{"Result":1027,"NumberOfRetry":1}]', '[]'),
+  (1805, 1801, 'DN1801', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
+  (1806, 1802, 'DN1802', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
+
 -- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
 -- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
 INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES
