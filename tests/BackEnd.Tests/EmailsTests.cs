@@ -107,6 +107,45 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void AMailIsPrintedAsAPdfWithTheShopsDetails()
+        {
+            var printed = Api.Post("api/en/printemail/1711", null);
+            Assert.AreEqual(HttpStatusCode.OK, printed.Status, printed.Text);
+            string pdf = Encoding.ASCII.GetString(Convert.FromBase64String((string)printed.Json));
+            StringAssert.StartsWith("%PDF", pdf);
+            StringAssert.Contains("Message centre", pdf);
+            StringAssert.Contains("Subject: Delivery date", pdf);
+            StringAssert.Contains("From: Bo User", pdf);
+            StringAssert.Contains("When do the bags come?", pdf);
+
+            Assert.AreEqual("\"\"", Api.Post("api/en/printemail/0", null).Text);
+        }
+
+        [Test]
+        public void ANewsSubscriptionIsMailedToTheSubscriberAndToTheShop()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            string name = "News" + Guid.NewGuid().ToString("N").Substring(0, 8), support = UniqueAddress("support"), reader = UniqueAddress("reader");
+            var shop = Api.Post("api/en/customers", new { Name = name, DomainName = name.ToLower(), DefaultLanguageID = 1, ContactEmail = name + "@shop.example",
+                SupportEmail = support, Themes = new[] { new { Name = "default", Main = "#654321" } } });
+            Assert.AreEqual(HttpStatusCode.OK, shop.Status, shop.Text);
+
+            var subscribed = Api.Post("api/en/newssubscription", new { Name = "Rita Reader", CustomerID = (int)shop.Json, CompanyName = "Readers Ltd", Email = reader });
+            Assert.AreEqual(HttpStatusCode.OK, subscribed.Status, subscribed.Text);
+
+            string mail = MailTo(since, "To: " + reader);
+            StringAssert.Contains("Subject: News subscription", mail);
+            StringAssert.Contains("Hi Rita Reader,", mail);
+            StringAssert.Contains("Thank you for subscribing to our news.", mail);
+            StringAssert.Contains("color: #654321", mail);
+            StringAssert.Contains(name + "@shop.example", mail);
+
+            mail = MailTo(since, "To: " + support);
+            StringAssert.Contains("Hi Webshop Admin,", mail);
+            StringAssert.Contains("E-mail: " + reader, mail);
+        }
+
+        [Test]
         public void AStockAlertIsMailedToTheShopsSupportAndToItsOwner()
         {
             var since = DateTime.UtcNow.AddSeconds(-1);
