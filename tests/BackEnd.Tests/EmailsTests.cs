@@ -39,6 +39,10 @@ namespace BackEnd.Tests
             var mail = Api.Get("api/en/emails?email_id=1702&setAsReadByUser=true").Json;
             Assert.AreEqual("Mail shop A", (string)mail["SenderName"]);
             Assert.AreEqual(0, (int)Api.Get(user + "&inbox=true").Json["NumberOfUnreadEmails"]);
+            Assert.AreEqual("true", Api.Put("api/en/emails_setasreadbyuser/1702?isUnread=true", null).Text);
+            var counts = Api.Get(user + "&isUnreadEmailCount=true").Json;
+            Assert.AreEqual(1, (int)counts["NumberOfUnreadEmails"]);
+            Assert.AreEqual(JTokenType.Null, counts["ItemsCollection"].Type);
 
             var updated = Api.Put("api/en/emails", new { EmailID = 1701, Subject = "Mugs in red?", Body = "Or red?", Status = "OLD" });
             Assert.AreEqual("true", updated.Text, updated.Text);
@@ -143,6 +147,18 @@ namespace BackEnd.Tests
             mail = MailTo(since, "To: " + support);
             StringAssert.Contains("Hi Webshop Admin,", mail);
             StringAssert.Contains("E-mail: " + reader, mail);
+        }
+
+        [Test]
+        public void TheMessageCentreSendsAnHtmlMailThroughTheMailService()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            string to = UniqueAddress("buyer");
+            var sent = Api.Post("api/en/emails?senderAddress=shop@mail.example&receiverAddress=" + to + "&subject=Your%20mugs&body=%3Cp%3EThey%20are%20blue%3C%2Fp%3E", null);
+            Assert.AreEqual(HttpStatusCode.NoContent, sent.Status, sent.Text);
+            string mail = MailTo(since, "To: " + to);
+            StringAssert.Contains("Subject: Your mugs", mail);
+            StringAssert.Contains("<p>They are blue</p>", mail);
         }
 
         [Test]
