@@ -36,19 +36,19 @@ INSERT INTO InquiryFiles (InquiryID, FileName) VALUES (1, 'mug-sketch.png'), (1,
 -- Reference data and site content (issue 6).
 
 INSERT INTO Currencies (CurrencyID, Name, Code, Symbol, Position, ParentCurrencyID, IsDefault) VALUES
-  (1, 'Danish krone', 'DKK', 'kr', 1, NULL, 1),
-  (2, 'Euro', 'EUR', '€', 2, NULL, 0),
+  (2, 'Danish krone', 'DKK', 'kr', 1, NULL, 1),
+  (1, 'Euro', 'EUR', '€', 2, NULL, 0),
   (3, 'US dollar', 'USD', '$', 3, NULL, 0),
   (4, 'Swedish krona', 'SEK', 'kr', 4, NULL, 0),
-  (5, 'Pound sterling', 'GBP', '£', 5, 2, 0);
+  (5, 'Pound sterling', 'GBP', '£', 5, 1, 0);
 
 INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, CurrencyID, isVATNumberMandatory, isCountry, isTransportationOriginCountry, PostalRegex, PostalCodeFormat, VaildPostalcode) VALUES
-  (1, 'Denmark', 'DK', 'DNK', 1, 1, 1, 1, '^[0-9]{4}$', 'NNNN', '2100'),
-  (2, 'Germany', 'DE', 'DEU', 2, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '10115'),
+  (1, 'Denmark', 'DK', 'DNK', 2, 1, 1, 1, '^[0-9]{4}$', 'NNNN', '2100'),
+  (2, 'Germany', 'DE', 'DEU', 1, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '10115'),
   (3, 'Sweden', 'SE', 'SWE', 4, 1, 1, 0, '^[0-9]{3} ?[0-9]{2}$', 'NNN NN', '114 55'),
   (4, 'United Kingdom', 'GB', 'GBR', 5, 0, 1, 0, '^[A-Z]{1,2}[0-9][A-Z0-9]? ?[0-9][A-Z]{2}$', 'A9 9AA', 'SW1A 1AA'),
   (5, 'United States', 'US', 'USA', 3, 0, 1, 0, '^[0-9]{5}(-[0-9]{4})?$', 'NNNNN', '10001'),
-  (6, 'France', 'FR', 'FRA', 2, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '75001'),
+  (6, 'France', 'FR', 'FRA', 1, 1, 1, 0, '^[0-9]{5}$', 'NNNNN', '75001'),
   (7, 'Norway', 'NO', 'NOR', NULL, 0, 1, 0, '^[0-9]{4}$', 'NNNN', '0150'),
   (8, 'Poland', 'PL', 'POL', NULL, 1, 1, 0, NULL, NULL, NULL),
   (9, 'China', 'CN', 'CHN', NULL, 0, 1, 1, NULL, NULL, NULL),
@@ -59,8 +59,8 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 1, 'Countries', 'CountryName', 'Denmark'), (2, 1, 'Countries', 'CountryName', 'Danmark'),
   (1, 2, 'Countries', 'CountryName', 'Germany'), (2, 2, 'Countries', 'CountryName', 'Tyskland'),
   (1, 3, 'Countries', 'CountryName', 'Sweden'), (2, 3, 'Countries', 'CountryName', 'Sverige'),
-  (1, 1, 'Currencies', 'CurrencyName', 'Danish krone'), (2, 1, 'Currencies', 'CurrencyName', 'Danske kroner'),
-  (1, 2, 'Currencies', 'CurrencyName', 'Euro'), (2, 2, 'Currencies', 'CurrencyName', 'Euro'),
+  (1, 2, 'Currencies', 'CurrencyName', 'Danish krone'), (2, 2, 'Currencies', 'CurrencyName', 'Danske kroner'),
+  (1, 1, 'Currencies', 'CurrencyName', 'Euro'), (2, 1, 'Currencies', 'CurrencyName', 'Euro'),
   (1, 1, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Setup cost'),
   (2, 1, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Opstartsomkostning'),
   (1, 2, 'ProductAdditionalCostTypes', 'ProductAdditionalCostTypeName', 'Handling'),
@@ -79,8 +79,8 @@ INSERT INTO CurrencyExchangeRateLists (CurrencyExchangeRateListID, CustomerID, V
   (2, 1, '2024-01-01', '9999-12-31');
 
 INSERT INTO CurrencyExchangeRates (CurrencyExchangeRateListID, CurrencyID, ExchangeRate) VALUES
-  (1, 1, 1), (1, 2, 7.4500), (1, 3, 6.5000),
-  (2, 1, 1), (2, 2, 7.4600), (2, 3, 6.9000), (2, 4, 0.6500);
+  (1, 2, 1), (1, 1, 7.4500), (1, 3, 6.5000),
+  (2, 2, 1), (2, 1, 7.4600), (2, 3, 6.9000), (2, 4, 0.6500);
 
 INSERT INTO Themes (ThemeID, Name, Main, Lable, Alert, ButtonHover) VALUES
   (1, 'Blue', '#1f4e8c', '#ffffff', '#d9534f', '#163a69'),
@@ -131,20 +131,20 @@ INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, Delive
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
   DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, OrderAmount,
   ePayTxnID, isAuthorized) VALUES
-  (1401, 'S1401', 2, 1401, 1401, 'Olga Orderer', 'Street 1', 'Aarhus', 'DK', 'Street 1', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1402, 'S1402', 2, 1401, 1401, 'Olga Orderer', 'Street 2', 'Aarhus', 'DK', 'Street 2', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1403, 'S1403', 2, 1401, 1401, 'Olga Orderer', 'Street 3', 'Aarhus', 'DK', 'Street 3', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1404, 'S1404', 2, 1401, 1401, 'Olga Orderer', 'Street 4', 'Aarhus', 'DK', 'Street 4', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, 'TXN1404', 1),
-  (1405, 'S1405', 1, 1401, 1401, 'Olga Orderer', 'Street 5', 'Aarhus', 'DK', 'Street 5', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
-  (1406, 'S1406', 1, 1401, 1401, 'Olga Orderer', 'Street 6', 'Aarhus', 'DK', 'Street 6', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
-  (1407, 'S1407', 2, 1401, 1401, 'Olga Orderer', 'Street 7', 'Aarhus', 'DK', 'Street 7', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
-  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
-  (1411, 'S1411', 1, 1401, 1401, 'Olga Orderer', 'Street 11', 'Aarhus', 'DK', 'Street 11', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
-  (1412, 'S1412', 1, 1401, 1401, 'Olga Orderer', 'Street 12', 'Aarhus', 'DK', 'Street 12', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
-  (1414, 'S1414', 2, 1402, NULL, 'Paula Profit', 'Street 14', 'Odense', 'DK', 'Street 14', 'Odense', 'DK', 'paula@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
-  (1415, 'S1415', 2, 1403, NULL, 'Carl Child', 'Street 15', 'Odense', 'DK', 'Street 15', 'Odense', 'DK', 'carl@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
-  (1413, 'S1413', 1, 1401, 1401, 'Olga Orderer', 'Street 13', 'Aarhus', 'DK', 'Street 13', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
+  (1401, 'S1401', 2, 1401, 1401, 'Olga Orderer', 'Street 1', 'Aarhus', 'DK', 'Street 1', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 2, 25, 'en', 125, NULL, 1),
+  (1402, 'S1402', 2, 1401, 1401, 'Olga Orderer', 'Street 2', 'Aarhus', 'DK', 'Street 2', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 2, 25, 'en', 125, NULL, 1),
+  (1403, 'S1403', 2, 1401, 1401, 'Olga Orderer', 'Street 3', 'Aarhus', 'DK', 'Street 3', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 2, 25, 'en', 125, NULL, 1),
+  (1404, 'S1404', 2, 1401, 1401, 'Olga Orderer', 'Street 4', 'Aarhus', 'DK', 'Street 4', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, 'TXN1404', 1),
+  (1405, 'S1405', 1, 1401, 1401, 'Olga Orderer', 'Street 5', 'Aarhus', 'DK', 'Street 5', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0),
+  (1406, 'S1406', 1, 1401, 1401, 'Olga Orderer', 'Street 6', 'Aarhus', 'DK', 'Street 6', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0),
+  (1407, 'S1407', 2, 1401, 1401, 'Olga Orderer', 'Street 7', 'Aarhus', 'DK', 'Street 7', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 2, 25, 'en', 125, NULL, 1),
+  (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 2, 25, 'en', 125, NULL, 1),
+  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0),
+  (1411, 'S1411', 1, 1401, 1401, 'Olga Orderer', 'Street 11', 'Aarhus', 'DK', 'Street 11', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0),
+  (1412, 'S1412', 1, 1401, 1401, 'Olga Orderer', 'Street 12', 'Aarhus', 'DK', 'Street 12', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0),
+  (1414, 'S1414', 2, 1402, NULL, 'Paula Profit', 'Street 14', 'Odense', 'DK', 'Street 14', 'Odense', 'DK', 'paula@profit.example.com', '87654321', 3, 1, 25, 'en', 125, NULL, 1),
+  (1415, 'S1415', 2, 1403, NULL, 'Carl Child', 'Street 15', 'Odense', 'DK', 'Street 15', 'Odense', 'DK', 'carl@profit.example.com', '87654321', 3, 1, 25, 'en', 125, NULL, 1),
+  (1413, 'S1413', 1, 1401, 1401, 'Olga Orderer', 'Street 13', 'Aarhus', 'DK', 'Street 13', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 2, 25, 'en', 125, NULL, 0);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1401, 1401, 'S1401-1', 1401, '2026-01-20', 0, 0), (1402, 1402, 'S1402-1', 1401, '2026-01-20', 0, 0),
@@ -210,7 +210,7 @@ INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier'
 
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
   DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
-  (11001, 11001, 'CART-MUG', 1, 10, 1.5, 'PL', 1, 2, 50);
+  (11001, 11001, 'CART-MUG', 2, 10, 1.5, 'PL', 1, 2, 50);
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 11001, 'Products', 'ProductName', 'Cart mug'), (2, 11001, 'Products', 'ProductName', 'Kurv krus');
@@ -327,8 +327,8 @@ INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, Delive
 
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, Email, PaymentTypeID, CurrencyID, VATPercentage,
   LanguageCode, OrderAmount, isAuthorized) VALUES
-  (1707, 'S1707', 2, 1707, 1707, 'Mona Mailer', 'mona@mailorders.example', 3, 1, 25, 'en', 125, 1),
-  (1708, 'S1708', 2, 1707, 1708, 'Nils Mailer', 'nils@mailorders.example', 3, 1, 25, 'en', 125, 1);
+  (1707, 'S1707', 2, 1707, 1707, 'Mona Mailer', 'mona@mailorders.example', 3, 2, 25, 'en', 125, 1),
+  (1708, 'S1708', 2, 1707, 1708, 'Nils Mailer', 'nils@mailorders.example', 3, 2, 25, 'en', 125, 1);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1707, 1707, 'S1707-1', 1401, '2026-03-20', 0, 0), (1708, 1708, 'S1708-1', 1401, '2026-03-20', 0, 0);

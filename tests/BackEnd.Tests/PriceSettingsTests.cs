@@ -331,7 +331,7 @@ namespace BackEnd.Tests
         public void TransportationHandlingCostPricesAreCreatedAndReadWithTheirHistory()
         {
             int customer = NewID();
-            Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 1 }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 2 }).Text);
             var read = Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer);
             Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);
             var price = read.Json.Single();
@@ -339,8 +339,8 @@ namespace BackEnd.Tests
             Assert.AreEqual("DKK", (string)price["CurrencyCode"]);
 
             Thread.Sleep(1100);
-            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 6m, MinimumPricePerSuborder = 20m, CurrencyID = 1 });
-            Assert.AreEqual(6m, (decimal)Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer + "&currencyID=1").Json.Single()["PricePerOrderItem"]);
+            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 6m, MinimumPricePerSuborder = 20m, CurrencyID = 2 });
+            Assert.AreEqual(6m, (decimal)Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer + "&currencyID=2").Json.Single()["PricePerOrderItem"]);
             var history = Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer + "&history=true").Json;
             Assert.AreEqual(2, history.Count());
             Assert.IsTrue(history.All(h => h["ValidTo"].Type == Newtonsoft.Json.Linq.JTokenType.Date));

@@ -22,12 +22,12 @@ namespace BackEnd.Tests
             var danish = Api.Get("api/da/currencies");
             Assert.AreEqual(HttpStatusCode.OK, danish.Status, danish.Text);
             Assert.AreEqual("Danske kroner", (string)danish.Json.Single(c => (string)c["Code"] == "DKK")["Name"]);
-            Assert.AreEqual("EUR", (string)Api.Get("api/en/currencies/2").Json["Code"]);
+            Assert.AreEqual("EUR", (string)Api.Get("api/en/currencies/1").Json["Code"]);
 
             int customer = Unique();
             var saved = Api.Post("api/en/currencies/customer/" + customer, new object[] {
-                new { CurrencyID = 1, CurrencyName = "Danish krone", isAllowedOnWebshop = true },
-                new { CurrencyID = 2, CurrencyName = "Euro", isAllowedOnWebshop = true, IsDefault = true },
+                new { CurrencyID = 2, CurrencyName = "Danish krone", isAllowedOnWebshop = true },
+                new { CurrencyID = 1, CurrencyName = "Euro", isAllowedOnWebshop = true, IsDefault = true },
                 new { CurrencyID = 3, CurrencyName = "US dollar", isAllowedOnWebshop = false } });
             Assert.AreEqual("true", saved.Text, saved.Text);
 

@@ -74,12 +74,12 @@ namespace BackEnd.Tests
         [Test]
         public void TheCartIsPricedWithTransportAndHandling()
         {
-            Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = PriceShop, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 1 }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = PriceShop, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 2 }).Text);
             Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails", new { PriceListID = 9, SendingFromCountryRegionCode2 = "PL", SendingToCountryRegionCode2 = "NO", ShipmentServiceTypeID = 4, CalculationType = "Interval", Mass = 20m, Price = 300m }).Text);
             string browser = Browser();
             Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = PriceShop, UserBrowserID = browser, Items = new[] { Item(browser, 100) } });
 
-            var query = new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO" };
+            var query = new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO" };
             var cart = Cart(query);
             // 100 pieces at 10.00; 10 units of 1.5 kg = 15 kg at the 20 kg rate 300.00; handling 5.50 an item, at least 20.00 a suborder
             Assert.AreEqual(1000m, (decimal)cart["ProductAmount"]);
@@ -93,7 +93,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(300m, (decimal)price["TransportationCost"]);
             Assert.AreEqual(15.0, (double)price["CartonWeight"]);
 
-            var bySuborders = Api.Post("api/en/GetShopingCartItemTransportationCost", new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO", OrderItemShippingMethods = new object[0] });
+            var bySuborders = Api.Post("api/en/GetShopingCartItemTransportationCost", new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO", OrderItemShippingMethods = new object[0] });
             Assert.AreEqual(HttpStatusCode.OK, bySuborders.Status, bySuborders.Text);
             Assert.AreEqual(1320m, (decimal)bySuborders.Json["TotalWithoutVAT"]);
         }
@@ -101,18 +101,18 @@ namespace BackEnd.Tests
         [Test]
         public void PricesFollowTheQuantityTierTheShopAndTheRatesThereAre()
         {
-            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = Shop, PricePerOrderItem = 1m, MinimumPricePerSuborder = 1m, CurrencyID = 1 });
+            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = Shop, PricePerOrderItem = 1m, MinimumPricePerSuborder = 1m, CurrencyID = 2 });
             string browser = Browser();
             Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, UserBrowserID = browser, Items = new[] { Item(browser, 50) } });
             // no rate from PL to France: the products are priced, the transport is not
-            var cart = Cart(new { CustomerID = Shop, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
+            var cart = Cart(new { CustomerID = Shop, UserBrowserID = browser, CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
             Assert.AreEqual(600m, (decimal)cart["ProductAmount"]);
             Assert.IsFalse((bool)cart["isTransportationCalculated"]);
 
             // a web shop that doesn't carry the product: its item is left out of the price
             string other = Browser();
             Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = 11999, UserBrowserID = other, Items = new[] { Item(other, 50) } });
-            var notCarried = Cart(new { CustomerID = 11999, UserBrowserID = other, CurrencyID = 1, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
+            var notCarried = Cart(new { CustomerID = 11999, UserBrowserID = other, CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" });
             Assert.AreEqual(0m, (decimal)notCarried["ProductAmount"]);
             Assert.IsFalse((bool)notCarried["Items"].Single()["Price"]["isItemValid"]);
         }
@@ -182,7 +182,7 @@ namespace BackEnd.Tests
         [Test]
         public void HandlingCostsOfAProductCountItsUnits()
         {
-            var costs = Api.Get("api/en/transportationhandlingcosts?productID=" + Product + "&quantity=95&currencyID=1");
+            var costs = Api.Get("api/en/transportationhandlingcosts?productID=" + Product + "&quantity=95&currencyID=2");
             Assert.AreEqual(HttpStatusCode.OK, costs.Status, costs.Text);
             Assert.AreEqual(8m, (decimal)costs.Json["CostPerCarton"]);
             Assert.AreEqual(10, (int)costs.Json["NumberOfUnits"]);
