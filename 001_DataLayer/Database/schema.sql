@@ -249,7 +249,13 @@ CREATE TABLE Products (
   MinimumOrder INT NULL,
   StockBalance INT NULL,
   isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
-  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0
+  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
+  MinimumProductionOrder INT NULL,
+  PiecesPerUnit INT NOT NULL DEFAULT 1,
+  UnitWeight DOUBLE NOT NULL DEFAULT 0,
+  UnitsPerCarton INT NULL,
+  isLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
 -- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
@@ -648,4 +654,123 @@ CREATE TABLE Products_ProductTags (
   ProductID INT NOT NULL,
   ProductTagID INT NOT NULL,
   PRIMARY KEY (ProductID, ProductTagID)
+);
+
+-- Order item states, dispatch, delivery notes and production lines (issue 15)
+
+CREATE TABLE ProductionLines (
+  ProductionLineID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  ProductionDate DATETIME NOT NULL,
+  DeliveryDate DATETIME NOT NULL,
+  ProductionLineCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  DiscountPercentage DOUBLE NULL,
+  isLocked BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isProductionStarted BOOLEAN NOT NULL DEFAULT 0,
+  ProductionStartedDate DATETIME NULL,
+  ProductionStartedNote LONGTEXT NULL,
+  isProductionCompleted BOOLEAN NOT NULL DEFAULT 0,
+  ProductionCompletedDate DATETIME NULL,
+  ProductionCompletedNote LONGTEXT NULL,
+  InternalNote LONGTEXT NULL,
+  DeliveryNotificationMessage LONGTEXT NULL,
+  DonotAllowJoinOrders BOOLEAN NULL,
+  LastUpdateDate DATETIME NULL,
+  LastUpdatedByUserID INT NULL
+);
+
+CREATE TABLE ProductionLinePrices (
+  ProductionLinePriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLineID INT NOT NULL,
+  MinimumQuantity INT NOT NULL,
+  MaximumQuantity INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  ProductPricePosition INT NULL
+);
+
+-- production line states: 1 waiting for production, 2 production started, 3 production completed, 4 dispatched
+CREATE TABLE ProductionLineStates (
+  ProductionLineStateID INT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE OrderItemStates (
+  OrderItemStateID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  isAutomatic BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderItemStateOptions (
+  OrderItemStateOptionID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderItemStateID INT NOT NULL,
+  Code VARCHAR(50) NOT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderItems_OrderItemStates (
+  OrderItemID INT NOT NULL,
+  OrderItemStateID INT NOT NULL,
+  Properties LONGTEXT NULL,
+  StartTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  UpdateTime DATETIME NULL,
+  EndTime DATETIME NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (OrderItemID, OrderItemStateID)
+);
+
+CREATE TABLE PaymentAuthorizationStatuses (
+  PaymentAuthorizationStatusID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE Orders (
+  OrderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  OrderIdManual VARCHAR(50) NULL,
+  CustomerID INT NOT NULL,
+  UserID INT NULL,
+  UserCompanyName VARCHAR(255) NULL,
+  InvoiceRecipient VARCHAR(255) NULL,
+  InvoiceCountry VARCHAR(10) NULL,
+  DeliveryRecipient VARCHAR(255) NULL,
+  DeliveryCompanyName VARCHAR(255) NULL,
+  DeliveryCountry VARCHAR(10) NULL,
+  DeliveryEmail VARCHAR(255) NULL,
+  InvoiceRecipientEmail VARCHAR(255) NULL,
+  PaymentTypeID INT NULL,
+  isPaymentReceived BOOLEAN NULL,
+  PaymentAuthorizationStatusID INT NULL,
+  LanguageCode VARCHAR(10) NULL,
+  UserBudgetID INT NULL,
+  isAuthorized BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isInternalOrder BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Suborders (
+  SuborderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderNumber VARCHAR(50) NULL
+);
+
+CREATE TABLE OrderItems (
+  OrderItemID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderID INT NULL,
+  OrderItemCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NOT NULL,
+  Quantity INT NOT NULL,
+  ProductColorID INT NULL,
+  ProductSizeID INT NULL,
+  ShippingCompany VARCHAR(100) NULL,
+  TrackingNumber VARCHAR(100) NULL,
+  IsShipmentInvoice BOOLEAN NULL,
+  OrderitemCustomFee DECIMAL(18,4) NULL,
+  ShippingFee DECIMAL(18,4) NULL,
+  EstimatedArrivalDate DATETIME NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
 );

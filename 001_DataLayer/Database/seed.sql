@@ -97,3 +97,83 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('Categories', 'CategoryName');
+
+-- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
+-- production line states, payment authorisation statuses; and, as no route places an order, the orders on
+-- production lines that the production line routes work on, with their customer, supplier and products.
+INSERT INTO OrderItemStates (OrderItemStateID, Code, isAutomatic) VALUES
+  (1, 'ORDER_ACCEPTED', 1), (2, 'USER_PAID', 0), (3, 'LOGO_SKETCH_APPROVED', 0), (4, 'LOGO_SAMPLE_APPROVED', 0),
+  (5, 'MINIMUM_QUANTITY_REACHED', 1), (6, 'PRODUCTION_STARTED', 0), (7, 'PRODUCTION_COMPLETED', 0),
+  (8, 'DELIVERY_NOTE_GENERATED', 1), (9, 'DISPATCHED', 0), (10, 'DELIVERED', 0);
+
+INSERT INTO OrderItemStateOptions (OrderItemStateOptionID, OrderItemStateID, Code) VALUES
+  (1, 2, 'NOT_PAID'), (2, 2, 'PAID'), (3, 3, 'COMPLETED'), (4, 3, 'ENABLE_LOGO_SAMPLE'), (5, 4, 'COMPLETED'),
+  (6, 5, 'MINIMUM_QUANTITY_REACHED'), (7, 9, 'NOT_DISPATCHED'), (8, 9, 'DISPATCHED'), (9, 10, 'DELIVERED');
+
+INSERT INTO ProductionLineStates (ProductionLineStateID, Code) VALUES
+  (1, 'WAITING_FOR_PRODUCTION'), (2, 'PRODUCTION_STARTED'), (3, 'PRODUCTION_COMPLETED'), (4, 'DISPATCHED');
+
+INSERT INTO PaymentAuthorizationStatuses (PaymentAuthorizationStatusID, Code) VALUES
+  (1, 'AUTHORIZED'), (2, 'NOT_AUTHORIZED'), (3, 'CANCELLED');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1, 'OrderItemStates', 'OrderItemStateName', 'Order accepted'), (1, 2, 'OrderItemStates', 'OrderItemStateName', 'User paid'),
+  (1, 3, 'OrderItemStates', 'OrderItemStateName', 'Logo sketch approved'), (1, 4, 'OrderItemStates', 'OrderItemStateName', 'Logo sample approved'),
+  (1, 5, 'OrderItemStates', 'OrderItemStateName', 'Minimum quantity reached'), (1, 6, 'OrderItemStates', 'OrderItemStateName', 'Production started'),
+  (1, 7, 'OrderItemStates', 'OrderItemStateName', 'Production completed'), (1, 8, 'OrderItemStates', 'OrderItemStateName', 'Delivery note generated'),
+  (1, 9, 'OrderItemStates', 'OrderItemStateName', 'Dispatched'), (1, 10, 'OrderItemStates', 'OrderItemStateName', 'Delivered'),
+  (2, 9, 'OrderItemStates', 'OrderItemStateName', 'Afsendt'),
+  (1, 1, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Not paid'), (1, 2, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Paid'),
+  (1, 3, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 4, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Logo sample enabled'),
+  (1, 5, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 6, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Minimum quantity reached'),
+  (1, 7, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Not dispatched'), (1, 8, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Dispatched'),
+  (1, 9, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Delivered'),
+  (1, 1, 'ProductionLineStates', 'ProductionLineStateName', 'Waiting for production'),
+  (1, 2, 'ProductionLineStates', 'ProductionLineStateName', 'Production started'),
+  (1, 3, 'ProductionLineStates', 'ProductionLineStateName', 'Production completed'),
+  (1, 4, 'ProductionLineStates', 'ProductionLineStateName', 'Dispatched'),
+  (1, 1, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Authorized'),
+  (1, 2, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Not authorized'),
+  (1, 3, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Cancelled');
+
+INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Production line shop', 'Production Line ApS', 'DK');
+
+INSERT INTO Users (UserID, CustomerID, Username) VALUES (1501, 1501, 'pia.production');
+
+INSERT INTO Suppliers (SupplierID, Name, CurrencyID) VALUES (1501, 'Production line supplier', 1);
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder, MinimumProductionOrder,
+  PiecesPerUnit, UnitWeight, isInternalStockProduct) VALUES
+  (1501, 1501, 'PL-1501', 'mug.jpg', 2, 3, 10, 100, 1, 0.4, 0), (1502, 1501, 'PL-1502', 'pen.jpg', 1, 2, 50, 500, 1, 0.02, 0),
+  (1503, 1501, 'PL-1503', 'cap.jpg', 2, 4, 20, 200, 1, 0.1, 0), (1504, 1501, 'PL-1504', 'bag.jpg', 3, 4, 10, 100, 1, 0.3, 0),
+  (1505, 1501, 'PL-1505', 'box.jpg', 1, 1, 1, 1, 1, 1, 1);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1501, 'Products', 'ProductName', 'Production line mug'), (1, 1502, 'Products', 'ProductName', 'Production line pen'),
+  (1, 1503, 'Products', 'ProductName', 'Production line cap'), (1, 1504, 'Products', 'ProductName', 'Production line bag'),
+  (1, 1505, 'Products', 'ProductName', 'Production line box');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate, ProductionLineCreationDate) VALUES
+  (1501, 1501, '2030-03-01', '2030-03-20', '2026-01-02'), (1502, 1503, '2030-04-01', '2030-04-20', '2026-01-02'),
+  (1503, 1504, '2030-05-01', '2030-05-20', '2026-01-02');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (1501, 10, 99, 5.5, 0, 1), (1501, 100, 2147483647, 4.25, 0, 2);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry,
+  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate) VALUES
+  (1501, 'PL1501', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-05'),
+  (1502, 'PL1502', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 1, 0, 'en', 1, '2026-01-06'),
+  (1503, 'PL1503', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-07'),
+  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08');
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber) VALUES
+  (1501, 1501, 'PL1501-1'), (1502, 1502, 'PL1502-1'), (1503, 1503, 'PL1503-1'), (1504, 1504, 'PL1504-1');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate) VALUES
+  (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05'), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06'),
+  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07'), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08');
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime) VALUES
+  (1501, 1, '{"date":"2026-01-05 10:00:00"}', '2026-01-05 10:00:00'),
+  (1502, 2, '{"date":"2026-01-06 10:00:00","StateOptionCode":"NOT_PAID"}', '2026-01-06 10:00:00');

@@ -1,0 +1,659 @@
+-- Procedures of the order item states, dispatch and tracking, production line states, production lines
+-- and their overview, details and widget.
+DELIMITER //
+
+-- 1 waiting for production, 2 production started, 3 production completed, 4 dispatched (every order item of the line dispatched)
+CREATE FUNCTION GetProductionLineStateID(PLID INT) RETURNS INT READS SQL DATA
+BEGIN
+  DECLARE items INT;
+  DECLARE dispatched INT;
+  DECLARE started BOOLEAN;
+  DECLARE completed BOOLEAN;
+  SELECT pl.isProductionStarted, pl.isProductionCompleted INTO started, completed FROM ProductionLines pl WHERE pl.ProductionLineID = PLID;
+  SELECT COUNT(*), SUM(EXISTS (SELECT 1 FROM OrderItems_OrderItemStates x JOIN OrderItemStates s ON s.OrderItemStateID = x.OrderItemStateID
+      WHERE x.OrderItemID = oi.OrderItemID AND s.Code = 'DISPATCHED' AND x.isDeleted = 0
+        AND JSON_VALUE(x.Properties, '$.StateOptionCode') = 'DISPATCHED'))
+  INTO items, dispatched
+  FROM OrderItems oi WHERE oi.ProductionLineID = PLID AND oi.isDeleted = 0;
+  RETURN CASE WHEN items > 0 AND items = dispatched THEN 4 WHEN completed THEN 3 WHEN started THEN 2 ELSE 1 END;
+END //
+
+CREATE FUNCTION GetNumberOfOrdersByProductionLineIDAndCustomerID(PLID INT, CID INT) RETURNS INT READS SQL DATA
+BEGIN
+  RETURN (SELECT COUNT(DISTINCT o.OrderID) FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+    WHERE oi.ProductionLineID = PLID AND oi.isDeleted = 0 AND o.isDeleted = 0 AND o.CustomerID <> CID);
+END //
+
+-- Order item states
+
+CREATE PROCEDURE getAllOrderItemStates(IN LanguageCode VARCHAR(10), IN RoleCode VARCHAR(50), IN CustomerID INT, IN UserSupplierID INT,
+  IN UserUndersupplierID INT, IN DistributorUserID INT, IN IsFrontOrderbyname BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS StateOrders;
+  CREATE TEMPORARY TABLE StateOrders AS
+  SELECT x.OrderItemStateID, JSON_VALUE(x.Properties, '$.StateOptionCode') AS StateOptionCode, o.OrderID, o.PaymentAuthorizationStatusID
+  FROM Orders o
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
+  LEFT JOIN OrderItems_OrderItemStates x ON x.OrderItemID = oi.OrderItemID AND x.isDeleted = 0
+  WHERE o.isDeleted = 0
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID);
+
+  SELECT s.OrderItemStateID, s.isAutomatic, s.isDeleted, s.Code AS StateCode,
+    (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE so.OrderItemStateID = s.OrderItemStateID) AS NumOfOrders
+  FROM OrderItemStates s
+  LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStates' AND t.ObjectID = s.OrderItemStateID AND t.PropertyName = 'OrderItemStateName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
+  WHERE s.isDeleted = 0
+  ORDER BY CASE WHEN IFNULL(IsFrontOrderbyname, 0) = 1 THEN t.PropertyValue END, s.OrderItemStateID;
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'OrderItemStates' AND (LanguageCode IS NULL OR l.Code = LanguageCode);
+
+  SELECT op.OrderItemStateID, op.OrderItemStateOptionID, op.isDeleted, op.Code AS StateOptionCode, IFNULL(t.PropertyValue, op.Code) AS StateOptionName,
+    (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE so.OrderItemStateID = op.OrderItemStateID AND so.StateOptionCode = op.Code) AS NumOfOrders
+  FROM OrderItemStateOptions op
+  LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStateOptions' AND t.ObjectID = op.OrderItemStateOptionID AND t.PropertyName = 'OrderItemStateOptionName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
+  WHERE op.isDeleted = 0
+  ORDER BY op.OrderItemStateOptionID;
+
+  SELECT pas.PaymentAuthorizationStatusID, pas.Code,
+    (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE so.PaymentAuthorizationStatusID = pas.PaymentAuthorizationStatusID) AS NumOfOrders
+  FROM PaymentAuthorizationStatuses pas ORDER BY pas.PaymentAuthorizationStatusID;
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'PaymentAuthorizationStatuses' AND (LanguageCode IS NULL OR l.Code = LanguageCode);
+
+  SELECT s.OrderItemStateID, REPLACE(REPLACE(s.Code, '_STARTED', '_NOT_STARTED'), '_COMPLETED', '_NOT_COMPLETED') AS StateCode,
+    CONCAT('Not ', LOWER(IFNULL(t.PropertyValue, s.Code))) AS StateName,
+    (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE NOT EXISTS (SELECT 1 FROM StateOrders x
+      WHERE x.OrderID = so.OrderID AND x.OrderItemStateID = s.OrderItemStateID)) AS NumOfOrders
+  FROM OrderItemStates s
+  LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStates' AND t.ObjectID = s.OrderItemStateID AND t.PropertyName = 'OrderItemStateName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
+  WHERE s.Code IN ('PRODUCTION_STARTED', 'PRODUCTION_COMPLETED')
+  UNION ALL
+  SELECT s.OrderItemStateID, 'DELIVERY_NOTE_NOT_GENERATED', CONCAT('Not ', LOWER(IFNULL(t.PropertyValue, s.Code))),
+    (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE NOT EXISTS (SELECT 1 FROM StateOrders x
+      WHERE x.OrderID = so.OrderID AND x.OrderItemStateID = s.OrderItemStateID))
+  FROM OrderItemStates s
+  LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStates' AND t.ObjectID = s.OrderItemStateID AND t.PropertyName = 'OrderItemStateName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
+  WHERE s.Code = 'DELIVERY_NOTE_GENERATED';
+
+  DROP TEMPORARY TABLE StateOrders;
+END //
+
+CREATE PROCEDURE getOrderItemStates(IN LanguageCode VARCHAR(10), IN OrderItemId INT, IN RoleCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  SELECT x.OrderItemID, x.OrderItemStateID, s.isAutomatic, x.isDeleted, s.Code AS StateCode, x.Properties, x.StartTime, x.UpdateTime, x.EndTime
+  FROM OrderItems_OrderItemStates x JOIN OrderItemStates s ON s.OrderItemStateID = x.OrderItemStateID
+  WHERE x.OrderItemID = OrderItemId AND x.isDeleted = 0
+  ORDER BY x.StartTime, x.OrderItemStateID;
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'OrderItemStates' AND (LanguageCode IS NULL OR l.Code = LanguageCode);
+
+  SELECT op.OrderItemStateID, op.OrderItemStateOptionID, op.isDeleted, op.Code AS StateOptionCode, IFNULL(t.PropertyValue, op.Code) AS StateOptionName
+  FROM OrderItemStateOptions op
+  LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStateOptions' AND t.ObjectID = op.OrderItemStateOptionID AND t.PropertyName = 'OrderItemStateOptionName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
+  WHERE op.isDeleted = 0;
+END //
+
+CREATE PROCEDURE CreateOrderItemStates(IN isAutomatic BOOLEAN, IN StateCode VARCHAR(50), IN TranslationsTableParameter LONGTEXT,
+  OUT OrderItemStateID INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF EXISTS (SELECT 1 FROM OrderItemStates s WHERE s.Code = StateCode) THEN
+    SET RETURN_VALUE = 2;
+  ELSE
+    INSERT INTO OrderItemStates (Code, isAutomatic) VALUES (StateCode, IFNULL(isAutomatic, 0));
+    SET OrderItemStateID = LAST_INSERT_ID(), RETURN_VALUE = 0;
+    IF TranslationsTableParameter IS NOT NULL THEN
+      CALL SaveObjectTranslations('OrderItemStates', OrderItemStateID, TranslationsTableParameter, @rv);
+    END IF;
+  END IF;
+END //
+
+CREATE PROCEDURE GetOrderItemStateIDByStateCode(IN StateCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  SET RETURN_VALUE = IFNULL((SELECT s.OrderItemStateID FROM OrderItemStates s WHERE s.Code = StateCode AND s.isDeleted = 0 LIMIT 1), 0);
+END //
+
+CREATE PROCEDURE enterOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime)
+  VALUES (OrderItemID, OrderItemStateID, Properties, NOW())
+  ON DUPLICATE KEY UPDATE Properties = VALUES(Properties), UpdateTime = NOW(), EndTime = NULL, isDeleted = 0;
+  SELECT o.OrderID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID WHERE oi.OrderItemID = OrderItemID AND o.UserBudgetID IS NOT NULL;
+END //
+
+CREATE PROCEDURE exitOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems_OrderItemStates x SET x.EndTime = NOW(), x.UpdateTime = NOW(),
+    x.Properties = IF(Properties IS NULL OR Properties = 'null', x.Properties, Properties)
+  WHERE x.OrderItemID = OrderItemID AND x.OrderItemStateID = OrderItemStateID AND x.isDeleted = 0;
+END //
+
+CREATE PROCEDURE DeleteOrderItemState(IN OrderItemID INT, IN StateCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  DELETE x FROM OrderItems_OrderItemStates x JOIN OrderItemStates s ON s.OrderItemStateID = x.OrderItemStateID
+  WHERE x.OrderItemID = OrderItemID AND s.Code = StateCode;
+END //
+
+CREATE PROCEDURE UpdateTrackingNumberandCompany(IN OrderItemID INT, IN ShippingCompany VARCHAR(100), IN TrackingNumber VARCHAR(100), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.ShippingCompany = ShippingCompany, oi.TrackingNumber = TrackingNumber WHERE oi.OrderItemID = OrderItemID;
+END //
+
+CREATE PROCEDURE UpdateShipmentInvoice(IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.IsShipmentInvoice = IsShipmentInvoice WHERE oi.OrderItemID = OrderItemID;
+END //
+
+CREATE PROCEDURE UpdateOrderItemCustomFee(IN OrderItemID INT, IN OrderitemCustomFee DECIMAL(18,4), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.OrderitemCustomFee = OrderitemCustomFee WHERE oi.OrderItemID = OrderItemID;
+END //
+
+CREATE PROCEDURE UpdateOrderItemShippingFee(IN OrderItemID INT, IN OrderitemShippingFee DECIMAL(18,4), OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.ShippingFee = OrderitemShippingFee WHERE oi.OrderItemID = OrderItemID;
+END //
+
+CREATE PROCEDURE UpdateOrderItemArrivalDate(IN OrderItemID INT, IN EstimatedArrivalDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE OrderItems oi SET oi.EstimatedArrivalDate = EstimatedArrivalDate WHERE oi.OrderItemID = OrderItemID;
+END //
+
+-- Production line states
+
+CREATE PROCEDURE GetProductionLineStates(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN UserSupplierID INT, IN UserUndersupplierID INT,
+  IN includChildShopOrders BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT st.ProductionLineStateID, st.Code AS StateCode, t.PropertyValue AS StateName,
+    (SELECT COUNT(*) FROM ProductionLines pl JOIN Products p ON p.ProductID = pl.ProductID
+     WHERE pl.isDeleted = 0 AND GetProductionLineStateID(pl.ProductionLineID) = st.ProductionLineStateID
+       AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+       AND EXISTS (SELECT 1 FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+         WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0 AND o.isDeleted = 0
+           AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR (IFNULL(includChildShopOrders, 0) = 1 AND c.ParentCustomerID = CustomerID)))) AS NumOfPLs
+  FROM ProductionLineStates st
+  LEFT JOIN Translations t ON t.ObjectType = 'ProductionLineStates' AND t.ObjectID = st.ProductionLineStateID AND t.PropertyName = 'ProductionLineStateName'
+    AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  ORDER BY st.ProductionLineStateID;
+END //
+
+CREATE PROCEDURE EnterProductionLineOrderItemState(IN ProductionLineID INT, IN OrderItemStateID INT, IN Properties LONGTEXT,
+  IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime)
+  SELECT oi.OrderItemID, OrderItemStateID, Properties, NOW() FROM OrderItems oi
+  WHERE oi.ProductionLineID = ProductionLineID AND oi.isDeleted = 0
+  ON DUPLICATE KEY UPDATE Properties = VALUES(Properties), UpdateTime = NOW(), EndTime = NULL, isDeleted = 0;
+  SELECT DISTINCT o.OrderID, o.LanguageCode, oi.SuborderID AS SubOrderID
+  FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+  WHERE oi.ProductionLineID = ProductionLineID AND oi.isDeleted = 0 AND o.isDeleted = 0
+  ORDER BY o.OrderID;
+END //
+
+-- Production lines
+
+-- the lines in the temporary table SelectedProductionLines, a page of them, with their prices
+CREATE PROCEDURE SelectProductionLinesPage(IN CurrencyID INT, IN CustomerID INT, IN SortByPrice BOOLEAN, IN PageSize INT, IN PageIndex INT, IN Admin BOOLEAN)
+BEGIN
+  DECLARE total INT;
+  DECLARE skipped INT;
+  SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+  SELECT COUNT(*) INTO total FROM SelectedProductionLines;
+
+  DROP TEMPORARY TABLE IF EXISTS PageProductionLines;
+  CREATE TEMPORARY TABLE PageProductionLines (ProductionLineID INT PRIMARY KEY, Position INT);
+  INSERT INTO PageProductionLines
+  SELECT pl.ProductionLineID, ROW_NUMBER() OVER (ORDER BY
+      CASE WHEN IFNULL(SortByPrice, 0) = 1 THEN (SELECT MIN(plp.Price) FROM ProductionLinePrices plp WHERE plp.ProductionLineID = pl.ProductionLineID) END,
+      pl.DeliveryDate, pl.ProductionLineID)
+  FROM SelectedProductionLines s JOIN ProductionLines pl ON pl.ProductionLineID = s.ProductionLineID
+  ORDER BY 2
+  LIMIT skipped, PageSize;
+
+  SELECT pl.ProductionLineID, pl.ProductID, pl.ProductionDate, pl.DeliveryDate,
+    IFNULL(CurrencyID, IFNULL(sp.CurrencyID, (SELECT c.CurrencyID FROM Currencies c WHERE c.IsDefault = 1 LIMIT 1))) AS CurrencyID,
+    IFNULL(sp.CurrencyID, (SELECT c.CurrencyID FROM Currencies c WHERE c.IsDefault = 1 LIMIT 1)) AS PrintPricesCurrencyID,
+    cu.Code AS CurrencyCode, cu.Symbol AS CurrencySymbol, p.PiecesPerUnit, p.UnitWeight, p.UnitsPerCarton,
+    CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0), 0) AS SIGNED) AS Quantity,
+    CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0), 0) AS SIGNED) AS QuantityForFixedLogoProducts,
+    CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0), 0) AS SIGNED) AS QuantityForFixedLogoProducts2,
+    pl.ProductionLineCreationDate, pl.DiscountPercentage, CAST(p.isLogoDisabled AS SIGNED) AS isLogoDisabled,
+    (SELECT v.Percentage FROM VATRates v JOIN Customers c ON c.Country = v.CountryAlpha2Code
+     WHERE c.CustomerID = CustomerID AND NOW() >= v.ValidFrom AND NOW() < v.ValidTo LIMIT 1) AS VATPercentage,
+    pl.LastUpdateDate, pl.LastUpdatedByUserID, u.Username AS LastUpdatedByUserName, pl.isLocked, pl.isDeleted,
+    pl.InternalNote, pl.ProductionStartedNote, pl.ProductionCompletedNote, IFNULL(p.MinimumOrder, 0) AS MinimumOrder,
+    total AS TotalItemsCount
+  FROM PageProductionLines pg
+  JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = IFNULL(CurrencyID, IFNULL(sp.CurrencyID, (SELECT c.CurrencyID FROM Currencies c WHERE c.IsDefault = 1 LIMIT 1)))
+  LEFT JOIN Users u ON u.UserID = pl.LastUpdatedByUserID
+  ORDER BY pg.Position;
+
+  SELECT plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price, plp.isFixedPrice, plp.ProductPricePosition
+  FROM PageProductionLines pg JOIN ProductionLinePrices plp ON plp.ProductionLineID = pg.ProductionLineID
+  ORDER BY plp.ProductionLineID, plp.MinimumQuantity;
+
+  -- print prices and fixed logos of the lines: none are held per production line here
+  SELECT plp.ProductionLineID, plp.ProductionLinePriceID, 0 AS LogoTypeID, 0 AS NumberOfColors, NULL AS LogoPositionID, NULL AS LogoMaxAreaID,
+    FALSE AS isFixedLogo FROM PageProductionLines pg JOIN ProductionLinePrices plp ON plp.ProductionLineID = pg.ProductionLineID WHERE FALSE;
+  SELECT pg.ProductionLineID, 0 AS LogoTypeID, 0 AS NumberOfColors, NULL AS LogoPositionID, NULL AS LogoMaxAreaID
+  FROM PageProductionLines pg WHERE FALSE;
+
+  IF IFNULL(Admin, 0) = 0 THEN
+    -- additional costs of the lines, their prices, options and option prices: none are held per production line here
+    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
+    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
+    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
+    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
+  END IF;
+
+  DROP TEMPORARY TABLE PageProductionLines;
+END //
+
+CREATE PROCEDURE SelectProductionLines(IN ProductID INT, IN ProductionLineID INT, IN DeletedProducts BOOLEAN, IN DeletedProductionLines BOOLEAN,
+  IN Inactive BOOLEAN, IN ProductionLineIDs LONGTEXT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS SelectedProductionLines;
+  CREATE TEMPORARY TABLE SelectedProductionLines (ProductionLineID INT PRIMARY KEY);
+  INSERT INTO SelectedProductionLines
+  SELECT pl.ProductionLineID FROM ProductionLines pl JOIN Products p ON p.ProductID = pl.ProductID
+  WHERE (ProductID IS NULL OR pl.ProductID = ProductID)
+    AND (ProductionLineID IS NULL OR pl.ProductionLineID = ProductionLineID)
+    AND (ProductionLineIDs IS NULL OR pl.ProductionLineID IN
+      (SELECT j.ProductionLineID FROM JSON_TABLE(ProductionLineIDs, '$[*]' COLUMNS(ProductionLineID INT PATH '$.ProductionLineID')) j))
+    AND (IFNULL(DeletedProducts, 0) = 1 OR p.isDeleted = 0)
+    AND (IFNULL(DeletedProductionLines, 0) = 1 OR pl.isDeleted = 0)
+    AND (IFNULL(Inactive, 0) = 1 OR (pl.ProductionDate > NOW() AND pl.isProductionStarted = 0));
+END //
+
+CREATE PROCEDURE GetProductionLines(IN LanguageCode VARCHAR(10), IN ProductID INT, IN ProductionLineID INT, IN CurrencyID INT, IN CustomerID INT,
+  IN DeletedProducts BOOLEAN, IN DeletedProductionLines BOOLEAN, IN Inactive BOOLEAN, IN SortByPrice BOOLEAN, IN UserID INT,
+  IN ProductionLineIDs LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLines(ProductID, ProductionLineID, DeletedProducts, DeletedProductionLines, Inactive, ProductionLineIDs);
+  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, NULL, NULL, FALSE);
+  DROP TEMPORARY TABLE SelectedProductionLines;
+END //
+
+CREATE PROCEDURE GetAdminProductionLines(IN PageSize INT, IN PageIndex INT, IN ProductID INT, IN CurrencyID INT, IN CustomerID INT,
+  IN DeletedProducts BOOLEAN, IN DeletedProductionLines BOOLEAN, IN Inactive BOOLEAN, IN SortByPrice BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLines(ProductID, NULL, DeletedProducts, DeletedProductionLines, Inactive, NULL);
+  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, PageSize, PageIndex, TRUE);
+  DROP TEMPORARY TABLE SelectedProductionLines;
+END //
+
+-- order budgets hang on the orders of the line: the orders with a budget are handed back for their budgets to be fixed
+CREATE PROCEDURE UpdateProductionLine(IN ProductionLineID INT, IN DeliveryDate DATETIME, IN DiscountPercentage DOUBLE, IN LastUpdatedByUserID INT,
+  IN DeliveryNotificationMessage LONGTEXT, IN DonotAllowJoinOrders BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE ID INT DEFAULT ProductionLineID;
+  DECLARE oldDate DATETIME;
+  DECLARE oldDiscount DOUBLE;
+  DECLARE product INT;
+  DECLARE other INT;
+  SELECT pl.DeliveryDate, pl.DiscountPercentage, pl.ProductID INTO oldDate, oldDiscount, product
+  FROM ProductionLines pl WHERE pl.ProductionLineID = ID AND pl.isDeleted = 0;
+  IF product IS NULL THEN
+    SET RETURN_VALUE = -1;
+  ELSEIF DeliveryDate <=> oldDate AND DiscountPercentage <=> oldDiscount THEN
+    SET RETURN_VALUE = 0;
+  ELSE
+    SET other = (SELECT pl.ProductionLineID FROM ProductionLines pl WHERE pl.ProductID = product AND pl.ProductionLineID <> ID
+      AND pl.isDeleted = 0 AND pl.DeliveryDate = DeliveryDate LIMIT 1);
+    UPDATE ProductionLines pl SET
+      pl.ProductionDate = IF(DeliveryDate IS NULL, pl.ProductionDate, DATE_ADD(pl.ProductionDate, INTERVAL DATEDIFF(DeliveryDate, pl.DeliveryDate) DAY)),
+      pl.DeliveryDate = IFNULL(DeliveryDate, pl.DeliveryDate), pl.DiscountPercentage = DiscountPercentage,
+      pl.DeliveryNotificationMessage = IFNULL(DeliveryNotificationMessage, pl.DeliveryNotificationMessage),
+      pl.DonotAllowJoinOrders = IFNULL(DonotAllowJoinOrders, pl.DonotAllowJoinOrders),
+      pl.LastUpdateDate = NOW(), pl.LastUpdatedByUserID = LastUpdatedByUserID
+    WHERE pl.ProductionLineID = ID;
+    SET RETURN_VALUE = 1;
+    IF other IS NOT NULL THEN
+      UPDATE OrderItems oi SET oi.ProductionLineID = ID WHERE oi.ProductionLineID = other;
+      UPDATE ProductionLines pl SET pl.isDeleted = 1 WHERE pl.ProductionLineID = other;
+      SET RETURN_VALUE = 2;
+    END IF;
+  END IF;
+  SELECT DISTINCT o.OrderID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+  WHERE oi.ProductionLineID = ID AND oi.isDeleted = 0 AND o.UserBudgetID IS NOT NULL AND RETURN_VALUE > 0;
+END //
+
+CREATE PROCEDURE UpdateJoinOrdersStatus(IN ProductionLineID INT, IN DeliveryNotificationMessage LONGTEXT, IN DonotAllowJoinOrders BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.DeliveryNotificationMessage = DeliveryNotificationMessage, pl.DonotAllowJoinOrders = DonotAllowJoinOrders
+  WHERE pl.ProductionLineID = ProductionLineID
+    AND NOT (pl.DeliveryNotificationMessage <=> DeliveryNotificationMessage AND pl.DonotAllowJoinOrders <=> DonotAllowJoinOrders);
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- 1 when another line of the product has that delivery date and the line would be merged with it; the orders of both lines and the product
+CREATE PROCEDURE CheckProductionLineMerge(IN ProductionLineID INT, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE other INT;
+  SET other = (SELECT o.ProductionLineID FROM ProductionLines pl JOIN ProductionLines o ON o.ProductID = pl.ProductID
+    WHERE pl.ProductionLineID = ProductionLineID AND o.ProductionLineID <> pl.ProductionLineID AND o.isDeleted = 0 AND o.DeliveryDate = DeliveryDate LIMIT 1);
+  SET RETURN_VALUE = IF(other IS NULL, 0, 1);
+  SELECT oi.OrderItemID, o.OrderID, o.CustomerID, o.OrderCreationDate, oi.Quantity AS LastQuantity
+  FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+  WHERE oi.ProductionLineID IN (ProductionLineID, other) AND oi.isDeleted = 0 AND other IS NOT NULL;
+  SELECT p.ProductID, p.ProductIdManual FROM ProductionLines pl JOIN Products p ON p.ProductID = pl.ProductID
+  WHERE pl.ProductionLineID = ProductionLineID AND other IS NOT NULL;
+END //
+
+-- the orders on a line with what the delivery date mails need
+CREATE PROCEDURE SelectProductionLineOrders(IN PLID INT)
+BEGIN
+  SELECT o.OrderID AS Orderid, o.OrderIdManual, u.Username AS UserName, u.Username AS BuyerName, NULL AS UserEmail, o.PaymentTypeID, o.LanguageCode,
+    NULL AS DomainName, c.ContactEmail AS CustomerEmail, NULL AS CustomerContactNumber, NULL AS CustomerImageName, p.ProductID, p.ProductIdManual,
+    p.SupplierID, pl.DeliveryDate, NULL AS CustomerTheme, pn.PropertyValue AS ProductName, p.ImageName AS ProductImageName, NULL AS ProductDescription,
+    o.CustomerID, NULL AS CustomerWebsite, NULL AS CustomerSalesEmail, NULL AS CustomerSupportEmail, pl.DeliveryNotificationMessage,
+    pl.DonotAllowJoinOrders, TRUE AS ChangeDeliveryDateText, NULL AS EmailForInvoices, pl.ProductionLineCreationDate,
+    o.InvoiceRecipientEmail, o.DeliveryEmail
+  FROM ProductionLines pl
+  JOIN OrderItems oi ON oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0
+  JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
+  WHERE pl.ProductionLineID = PLID
+  ORDER BY o.OrderID;
+END //
+
+CREATE PROCEDURE GetUpdatedByProductionLine(IN ProductionLineID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLineOrders(ProductionLineID);
+END //
+
+CREATE PROCEDURE GetUpdatedDeliveryDateProductionLine(IN ProductionLineID INT, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLineOrders(IFNULL((SELECT o.ProductionLineID FROM ProductionLines pl JOIN ProductionLines o ON o.ProductID = pl.ProductID
+    WHERE pl.ProductionLineID = ProductionLineID AND o.isDeleted = 0 AND o.DeliveryDate = DeliveryDate LIMIT 1), ProductionLineID));
+END //
+
+CREATE PROCEDURE UpdateProductionLineSetIsProductionStarted(IN ProductionLineID INT, IN IsProductionStarted BOOLEAN, IN ProductionStartDate DATETIME,
+  IN Note LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.isProductionStarted = IsProductionStarted, pl.ProductionStartedDate = ProductionStartDate, pl.ProductionStartedNote = Note
+  WHERE pl.ProductionLineID = ProductionLineID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateProductionLineSetIsProductionCompleted(IN ProductionLineID INT, IN IsProductionCompleted BOOLEAN, IN ProductionCompleteDate DATETIME,
+  IN Note LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.isProductionCompleted = IsProductionCompleted, pl.ProductionCompletedDate = ProductionCompleteDate,
+    pl.ProductionCompletedNote = Note
+  WHERE pl.ProductionLineID = ProductionLineID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateProductionLineInternalNote(IN ProductionLineID INT, IN InternalNote LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.InternalNote = InternalNote WHERE pl.ProductionLineID = ProductionLineID;
+  SET RETURN_VALUE = IF(EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductionLineID = ProductionLineID), 1, 0);
+END //
+
+-- a line that order items are placed on is not deleted
+CREATE PROCEDURE DeleteProductionLine(IN ProductionLineID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.isDeleted = 1
+  WHERE pl.ProductionLineID = ProductionLineID AND pl.isDeleted = 0
+    AND NOT EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0);
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- the missing date comes from the product's delivery time (its longest, in weeks)
+CREATE PROCEDURE CreateLockedProductionLine(IN ProductID INT, IN ProductionDate DATETIME, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE weeks INT;
+  DECLARE internalStock BOOLEAN;
+  SELECT IFNULL(p.DeliveryWeeksTo, 0), p.isInternalStockProduct INTO weeks, internalStock FROM Products p WHERE p.ProductID = ProductID;
+  SET ProductionDate = IFNULL(ProductionDate, DATE_SUB(DeliveryDate, INTERVAL weeks WEEK)),
+      DeliveryDate = IFNULL(DeliveryDate, DATE_ADD(ProductionDate, INTERVAL weeks WEEK));
+  IF internalStock THEN
+    SET RETURN_VALUE = -2;
+  ELSEIF ProductionDate <= CURDATE() THEN
+    SET RETURN_VALUE = -1;
+  ELSEIF EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductID = ProductID AND pl.isDeleted = 0 AND pl.DeliveryDate = DeliveryDate) THEN
+    SET RETURN_VALUE = 0;
+  ELSE
+    INSERT INTO ProductionLines (ProductID, ProductionDate, DeliveryDate, isLocked) VALUES (ProductID, ProductionDate, DeliveryDate, 1);
+    SET RETURN_VALUE = 1;
+  END IF;
+END //
+
+CREATE PROCEDURE DeleteLockedProductionLines(IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  UPDATE ProductionLines pl SET pl.isDeleted = 1
+  WHERE pl.ProductID = ProductID AND pl.isLocked = 1 AND pl.isDeleted = 0
+    AND NOT EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0);
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+-- Production lines overview, details and widget
+
+-- the lines that the orders of a web shop (and, when asked, of its child shops) are placed on, with the shop's quantity on each
+CREATE PROCEDURE SelectShopProductionLines(IN CustomerID INT, IN IncludChildShopOrders BOOLEAN, IN OnlyInternalOrders BOOLEAN)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS ShopProductionLines;
+  CREATE TEMPORARY TABLE ShopProductionLines (ProductionLineID INT PRIMARY KEY, Quantity INT, NumberOfOrders INT);
+  INSERT INTO ShopProductionLines
+  SELECT oi.ProductionLineID, CAST(SUM(oi.Quantity) AS SIGNED), COUNT(DISTINCT o.OrderID)
+  FROM OrderItems oi
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID AND pl.isDeleted = 0
+  WHERE oi.isDeleted = 0 AND o.isDeleted = 0
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR (IFNULL(IncludChildShopOrders, 0) = 1 AND c.ParentCustomerID = CustomerID))
+    AND (IFNULL(OnlyInternalOrders, 0) = 0 OR o.isInternalOrder = 1)
+  GROUP BY oi.ProductionLineID;
+END //
+
+CREATE PROCEDURE SelectProductionLinesOverview(IN Finished BOOLEAN, IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN ProductionLineID INT,
+  IN SupplierID INT, IN ProductIdManual VARCHAR(50), IN CustomerID INT, IN ProductionLineStateCode VARCHAR(50), IN OrderItemStateID INT,
+  IN OrderItemStateOptionID INT, IN ProductName VARCHAR(255), IN SortBy INT, IN OnlyInternalOrders BOOLEAN, IN UserSupplierID INT,
+  IN UserUndersupplierID INT, IN IncludChildShopOrders BOOLEAN, IN LoggedInCustomerID INT)
+BEGIN
+  DECLARE total INT;
+  DECLARE skipped INT;
+  SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+  CALL SelectShopProductionLines(CustomerID, IncludChildShopOrders, OnlyInternalOrders);
+
+  DROP TEMPORARY TABLE IF EXISTS OverviewProducts;
+  CREATE TEMPORARY TABLE OverviewProducts AS
+  SELECT p.ProductID, pn.PropertyValue AS ProductName, p.ProductIdManual, p.SupplierID, sp.Name AS SupplierName, p.ImageName,
+    IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom, IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo,
+    IFNULL(p.MinimumOrder, 0) AS MinimumOrder, IFNULL(p.MinimumProductionOrder, 0) AS MinimumProductionOrder,
+    COUNT(*) AS NumberOfProductionLines, SUM(s.Quantity) AS TotalOrderedQuantity,
+    MIN(pl.ProductionDate) AS NearestProductionDate, MAX(pl.ProductionDate) AS LastProductionDate,
+    MIN(pl.DeliveryDate) AS NearestDeliveryDate, MAX(pl.DeliveryDate) AS LastDeliveryDate, p.isDeleted
+  FROM ShopProductionLines s
+  JOIN ProductionLines pl ON pl.ProductionLineID = s.ProductionLineID
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  LEFT JOIN ProductionLineStates st ON st.ProductionLineStateID = GetProductionLineStateID(pl.ProductionLineID)
+  LEFT JOIN OrderItemStateOptions op ON op.OrderItemStateOptionID = OrderItemStateOptionID
+  WHERE pl.isProductionCompleted = IFNULL(Finished, 0)
+    AND (ProductionLineID IS NULL OR pl.ProductionLineID = ProductionLineID)
+    AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
+    AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+    AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
+    AND (ProductName IS NULL OR pn.PropertyValue LIKE CONCAT('%', ProductName, '%'))
+    AND (ProductionLineStateCode IS NULL OR st.Code = ProductionLineStateCode)
+    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates x ON x.OrderItemID = oi.OrderItemID
+      WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0 AND x.isDeleted = 0 AND x.OrderItemStateID = OrderItemStateID))
+    AND (OrderItemStateOptionID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates x ON x.OrderItemID = oi.OrderItemID
+      WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0 AND x.isDeleted = 0 AND x.OrderItemStateID = op.OrderItemStateID
+        AND JSON_VALUE(x.Properties, '$.StateOptionCode') = op.Code))
+  GROUP BY p.ProductID;
+  SELECT COUNT(*) INTO total FROM OverviewProducts;
+
+  SELECT o.ProductID, o.ProductName, o.ProductIdManual, o.SupplierID, o.SupplierName, o.ImageName, o.DeliveryWeeksFrom, o.DeliveryWeeksTo,
+    o.MinimumOrder, o.MinimumProductionOrder, CAST(o.NumberOfProductionLines AS SIGNED) AS NumberOfProductionLines,
+    CAST(o.TotalOrderedQuantity AS SIGNED) AS TotalOrderedQuantity, o.NearestProductionDate, o.LastProductionDate,
+    o.NearestDeliveryDate, o.LastDeliveryDate, o.isDeleted, total AS TotalItemsCount
+  FROM OverviewProducts o
+  ORDER BY CASE WHEN SortBy = 1 THEN o.ProductName END, o.NearestDeliveryDate, o.ProductID
+  LIMIT skipped, PageSize;
+
+  DROP TEMPORARY TABLE OverviewProducts;
+  DROP TEMPORARY TABLE ShopProductionLines;
+END //
+
+CREATE PROCEDURE GetProductionLinesOverview(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN ProductionLineID INT,
+  IN SupplierID INT, IN ProductIdManual VARCHAR(50), IN CustomerID INT, IN ProductionLineStateCode VARCHAR(50), IN OrderItemStateID INT,
+  IN OrderItemStateOptionID INT, IN ProductName VARCHAR(255), IN SortBy INT, IN OnlyInternalOrders BOOLEAN, IN UserSupplierID INT,
+  IN UserUndersupplierID INT, IN IncludChildShopOrders BOOLEAN, IN LoggedInCustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLinesOverview(FALSE, PageSize, PageIndex, LanguageCode, ProductionLineID, SupplierID, ProductIdManual, CustomerID,
+    ProductionLineStateCode, OrderItemStateID, OrderItemStateOptionID, ProductName, SortBy, OnlyInternalOrders, UserSupplierID,
+    UserUndersupplierID, IncludChildShopOrders, LoggedInCustomerID);
+END //
+
+CREATE PROCEDURE GetFinishedProductionLinesOverview(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN ProductionLineID INT,
+  IN SupplierID INT, IN ProductIdManual VARCHAR(50), IN CustomerID INT, IN ProductionLineStateCode VARCHAR(50), IN OrderItemStateID INT,
+  IN OrderItemStateOptionID INT, IN ProductName VARCHAR(255), IN SortBy INT, IN OnlyInternalOrders BOOLEAN, IN UserSupplierID INT,
+  IN UserUndersupplierID INT, IN IncludChildShopOrders BOOLEAN, IN LoggedInCustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectProductionLinesOverview(TRUE, PageSize, PageIndex, LanguageCode, ProductionLineID, SupplierID, ProductIdManual, CustomerID,
+    ProductionLineStateCode, OrderItemStateID, OrderItemStateOptionID, ProductName, SortBy, OnlyInternalOrders, UserSupplierID,
+    UserUndersupplierID, IncludChildShopOrders, LoggedInCustomerID);
+END //
+
+CREATE PROCEDURE GetProductionLinesDetails(IN LanguageCode VARCHAR(10), IN ProductID INT, IN CustomerID INT, IN FinishedPLs BOOLEAN,
+  IN LoggedInCustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  CALL SelectShopProductionLines(CustomerID, FALSE, FALSE);
+  DELETE s FROM ShopProductionLines s JOIN ProductionLines pl ON pl.ProductionLineID = s.ProductionLineID
+  WHERE pl.ProductID <> ProductID OR pl.isProductionCompleted <> IFNULL(FinishedPLs, 0);
+
+  DROP TEMPORARY TABLE IF EXISTS ItemStates;
+  CREATE TEMPORARY TABLE ItemStates AS
+  SELECT oi.OrderItemID, oi.ProductionLineID, s.Code AS StateCode, JSON_VALUE(x.Properties, '$.StateOptionCode') AS StateOptionCode,
+    IFNULL(x.UpdateTime, x.StartTime) AS StateDate
+  FROM ShopProductionLines sp
+  JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
+  JOIN OrderItems_OrderItemStates x ON x.OrderItemID = oi.OrderItemID AND x.isDeleted = 0
+  JOIN OrderItemStates s ON s.OrderItemStateID = x.OrderItemStateID;
+
+  SELECT p.ProductID, pn.PropertyValue AS ProductName, p.ProductIdManual, p.SupplierID, su.Name AS SupplierName, p.ImageName,
+    IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom, IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo,
+    IFNULL(p.MinimumOrder, 0) AS MinimumOrder, IFNULL(p.MinimumProductionOrder, 0) AS MinimumProductionOrder,
+    pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.ProductionLineCreationDate, sp.Quantity AS OrderedQuantity,
+    CAST((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0) AS SIGNED) AS TotalOrderedQuantity,
+    pl.isProductionStarted, pl.ProductionStartedDate, pl.isProductionCompleted, pl.ProductionCompletedDate,
+    CAST((SELECT COUNT(*) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0) AS SIGNED) AS TotalNumberOfOrderItems,
+    CAST((SELECT COUNT(*) FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0
+      AND (o.isPaymentReceived = 1 OR EXISTS (SELECT 1 FROM ItemStates i WHERE i.OrderItemID = oi.OrderItemID AND i.StateCode = 'USER_PAID' AND i.StateOptionCode = 'PAID')))
+      AS SIGNED) AS NumberOfPaidOrderItems,
+    (SELECT MAX(i.StateDate) FROM ItemStates i WHERE i.ProductionLineID = pl.ProductionLineID AND i.StateCode = 'USER_PAID' AND i.StateOptionCode = 'PAID') AS LastOrderItemPaidDate,
+    CAST((SELECT COUNT(DISTINCT i.OrderItemID) FROM ItemStates i WHERE i.ProductionLineID = pl.ProductionLineID AND i.StateCode = 'DISPATCHED'
+      AND i.StateOptionCode = 'DISPATCHED') AS SIGNED) AS NumberOfDispatchedOrderItems,
+    (SELECT MAX(i.StateDate) FROM ItemStates i WHERE i.ProductionLineID = pl.ProductionLineID AND i.StateCode = 'DISPATCHED' AND i.StateOptionCode = 'DISPATCHED') AS LastOrderItemDispatchedDate,
+    pl.DiscountPercentage, pl.isLocked, pl.DeliveryNotificationMessage, pl.DonotAllowJoinOrders, pl.InternalNote,
+    pl.ProductionStartedNote, pl.ProductionCompletedNote
+  FROM ShopProductionLines sp
+  JOIN ProductionLines pl ON pl.ProductionLineID = sp.ProductionLineID
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  ORDER BY pl.DeliveryDate;
+
+  SELECT DISTINCT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.CustomerID, o.UserID, u.Username AS UserName, c.Name AS Webshop,
+    o.InvoiceRecipient, o.DeliveryRecipient, IFNULL(o.PaymentTypeID, 0) AS PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentMode,
+    o.isPaymentReceived, o.isInternalOrder, o.UserCompanyName AS CompanyName, o.InvoiceCountry, dc.Name AS DeliveryCountryName
+  FROM ShopProductionLines sp
+  JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
+  JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Countries dc ON dc.Alpha2Code = o.DeliveryCountry
+  LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
+  LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID
+    AND ptt.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  WHERE CustomerID IS NULL OR o.CustomerID = CustomerID;
+
+  SELECT oi.OrderItemID, oi.OrderID, oi.ProductionLineID, oi.Quantity, pl.DeliveryDate, oi.OrderItemCreationDate, oi.ProductColorID, oi.ProductSizeID,
+    cn.PropertyValue AS ColorName, NULL AS SizeName, pc.ColorCode
+  FROM ShopProductionLines sp
+  JOIN ProductionLines pl ON pl.ProductionLineID = sp.ProductionLineID
+  JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
+  JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  LEFT JOIN ProductColors pc ON pc.ProductColorID = oi.ProductColorID
+  LEFT JOIN Translations cn ON cn.ObjectType = 'ProductColors' AND cn.ObjectID = oi.ProductColorID AND cn.PropertyName = 'ColorName'
+    AND cn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  WHERE CustomerID IS NULL OR o.CustomerID = CustomerID
+  ORDER BY oi.OrderItemCreationDate;
+
+  SELECT pl.DeliveryDate, oi.OrderItemCreationDate, oi.Quantity
+  FROM ShopProductionLines sp
+  JOIN ProductionLines pl ON pl.ProductionLineID = sp.ProductionLineID
+  JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
+  ORDER BY oi.OrderItemCreationDate;
+
+  -- properties and options of the order items: none are held for order items here
+  SELECT oi.OrderItemID, NULL AS PropertyName, NULL AS OptionName, NULL AS ProductOptionID
+  FROM ShopProductionLines sp JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID WHERE FALSE;
+
+  DROP TEMPORARY TABLE ItemStates;
+  DROP TEMPORARY TABLE ShopProductionLines;
+END //
+
+CREATE PROCEDURE GetProductionLinesWidget(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN CustomerID INT,
+  IN ProductionLineStatusID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE skipped INT;
+  SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+  CALL SelectShopProductionLines(CustomerID, FALSE, FALSE);
+  DROP TEMPORARY TABLE IF EXISTS WidgetLines;
+  CREATE TEMPORARY TABLE WidgetLines AS
+  SELECT sp.ProductionLineID, sp.Quantity, sp.NumberOfOrders, GetProductionLineStateID(sp.ProductionLineID) AS StatusID FROM ShopProductionLines sp;
+
+  SELECT p.ProductID, pn.PropertyValue AS ProductName, p.ProductIdManual, p.SupplierID, su.Name AS SupplierName, p.ImageName,
+    IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom, IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo,
+    IFNULL(p.MinimumOrder, 0) AS MinimumOrder, IFNULL(p.MinimumProductionOrder, 0) AS MinimumProductionOrder,
+    pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.ProductionLineCreationDate, w.Quantity AS OrderedQuantity,
+    CAST((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0) AS SIGNED) AS TotalOrderedQuantity,
+    pl.isProductionStarted, pl.ProductionStartedDate, pl.isProductionCompleted, pl.ProductionCompletedDate,
+    w.NumberOfOrders, st.PropertyValue AS ProductionLineStatus, w.StatusID AS ProductionLineStatusID
+  FROM WidgetLines w
+  JOIN ProductionLines pl ON pl.ProductionLineID = w.ProductionLineID
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  LEFT JOIN Translations st ON st.ObjectType = 'ProductionLineStates' AND st.ObjectID = w.StatusID AND st.PropertyName = 'ProductionLineStateName'
+    AND st.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  WHERE ProductionLineStatusID IS NULL OR w.StatusID = ProductionLineStatusID
+  ORDER BY pl.DeliveryDate, pl.ProductionLineID
+  LIMIT skipped, PageSize;
+
+  SELECT CAST(IFNULL(SUM(ProductionLineStatusID IS NULL OR w.StatusID = ProductionLineStatusID), 0) AS SIGNED) AS TotalItemsCount,
+    CAST(COUNT(*) AS SIGNED) AS TotalItemsCountAllStatuses,
+    CAST(IFNULL(SUM(w.StatusID = 1), 0) AS SIGNED) AS Status1Count, CAST(IFNULL(SUM(w.StatusID = 2), 0) AS SIGNED) AS Status2Count,
+    CAST(IFNULL(SUM(w.StatusID = 3), 0) AS SIGNED) AS Status3Count, CAST(IFNULL(SUM(w.StatusID = 4), 0) AS SIGNED) AS Status4Count
+  FROM WidgetLines w;
+
+  DROP TEMPORARY TABLE WidgetLines;
+  DROP TEMPORARY TABLE ShopProductionLines;
+END //
