@@ -24,6 +24,11 @@ BEGIN
     WHERE oi.ProductionLineID = PLID AND oi.isDeleted = 0 AND o.isDeleted = 0 AND o.CustomerID <> CID);
 END //
 
+CREATE FUNCTION IsProductionLineUpdated(PLID INT) RETURNS BOOLEAN READS SQL DATA
+BEGIN
+  RETURN EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductionLineID = PLID AND pl.LastUpdateDate IS NOT NULL);
+END //
+
 -- Order item states
 
 CREATE PROCEDURE getAllOrderItemStates(IN LanguageCode VARCHAR(10), IN RoleCode VARCHAR(50), IN CustomerID INT, IN UserSupplierID INT,
@@ -362,7 +367,7 @@ BEGIN
     NULL AS DomainName, c.ContactEmail AS CustomerEmail, NULL AS CustomerContactNumber, NULL AS CustomerImageName, p.ProductID, p.ProductIdManual,
     p.SupplierID, pl.DeliveryDate, NULL AS CustomerTheme, pn.PropertyValue AS ProductName, p.ImageName AS ProductImageName, NULL AS ProductDescription,
     o.CustomerID, NULL AS CustomerWebsite, NULL AS CustomerSalesEmail, NULL AS CustomerSupportEmail, pl.DeliveryNotificationMessage,
-    pl.DonotAllowJoinOrders, TRUE AS ChangeDeliveryDateText, NULL AS EmailForInvoices, pl.ProductionLineCreationDate,
+    pl.DonotAllowJoinOrders, IsProductionLineUpdated(pl.ProductionLineID) AS ChangeDeliveryDateText, NULL AS EmailForInvoices, pl.ProductionLineCreationDate,
     o.InvoiceRecipientEmail, o.DeliveryEmail
   FROM ProductionLines pl
   JOIN OrderItems oi ON oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0
