@@ -136,7 +136,8 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 2, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Not authorized'),
   (1, 3, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Cancelled');
 
-INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Production line shop', 'Production Line ApS', 'DK');
+INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Production line shop', 'Production Line ApS', 'DK'),
+  (1502, 'Other line shop', 'Other Line ApS', 'DK'), (1503, 'Widget line shop', 'Widget Line ApS', 'DK');
 
 INSERT INTO Users (UserID, CustomerID, Username) VALUES (1501, 1501, 'pia.production');
 
@@ -146,16 +147,20 @@ INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, Deliver
   PiecesPerUnit, UnitWeight, isInternalStockProduct) VALUES
   (1501, 1501, 'PL-1501', 'mug.jpg', 2, 3, 10, 100, 1, 0.4, 0), (1502, 1501, 'PL-1502', 'pen.jpg', 1, 2, 50, 500, 1, 0.02, 0),
   (1503, 1501, 'PL-1503', 'cap.jpg', 2, 4, 20, 200, 1, 0.1, 0), (1504, 1501, 'PL-1504', 'bag.jpg', 3, 4, 10, 100, 1, 0.3, 0),
-  (1505, 1501, 'PL-1505', 'box.jpg', 1, 1, 1, 1, 1, 1, 1);
+  (1505, 1501, 'PL-1505', 'box.jpg', 1, 1, 1, 1, 1, 1, 1), (1506, 1501, 'PL-1506', 'cup.jpg', 2, 3, 10, 100, 1, 0.3, 0),
+  (1507, 1501, 'PL-1507', 'hat.jpg', 2, 3, 10, 100, 1, 0.2, 0), (1508, 1501, 'PL-1508', 'tee.jpg', 2, 3, 10, 100, 1, 0.2, 0);
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1501, 'Products', 'ProductName', 'Production line mug'), (1, 1502, 'Products', 'ProductName', 'Production line pen'),
   (1, 1503, 'Products', 'ProductName', 'Production line cap'), (1, 1504, 'Products', 'ProductName', 'Production line bag'),
-  (1, 1505, 'Products', 'ProductName', 'Production line box');
+  (1, 1505, 'Products', 'ProductName', 'Production line box'), (1, 1506, 'Products', 'ProductName', 'Production line cup'),
+  (1, 1507, 'Products', 'ProductName', 'Production line hat'), (1, 1508, 'Products', 'ProductName', 'Production line tee');
 
 INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate, ProductionLineCreationDate) VALUES
   (1501, 1501, '2030-03-01', '2030-03-20', '2026-01-02'), (1502, 1503, '2030-04-01', '2030-04-20', '2026-01-02'),
-  (1503, 1504, '2030-05-01', '2030-05-20', '2026-01-02');
+  (1503, 1504, '2030-05-01', '2030-05-20', '2026-01-02'), (1504, 1506, '2030-06-01', '2030-06-20', '2026-01-02'),
+  (1505, 1507, '2030-06-01', '2030-06-20', '2026-01-02'), (1506, 1508, '2030-07-01', '2030-07-20', '2026-01-02'),
+  (1507, 1508, '2030-08-01', '2030-08-20', '2026-01-02');
 
 INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
   (1501, 10, 99, 5.5, 0, 1), (1501, 100, 2147483647, 4.25, 0, 2);
@@ -165,14 +170,21 @@ INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserID, UserCompanyName,
   (1501, 'PL1501', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-05'),
   (1502, 'PL1502', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 1, 0, 'en', 1, '2026-01-06'),
   (1503, 'PL1503', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-07'),
-  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08');
+  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08'),
+  (1505, 'PL1505', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-09'),
+  (1506, 'PL1506', 1502, NULL, 'Other ApS', 'Otto Other', 'DK', 'Otto Other', 'DK', 3, 1, 'en', 1, '2026-01-10'),
+  (1507, 'PL1507', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-11'),
+  (1508, 'PL1508', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-12');
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber) VALUES
-  (1501, 1501, 'PL1501-1'), (1502, 1502, 'PL1502-1'), (1503, 1503, 'PL1503-1'), (1504, 1504, 'PL1504-1');
+  (1501, 1501, 'PL1501-1'), (1502, 1502, 'PL1502-1'), (1503, 1503, 'PL1503-1'), (1504, 1504, 'PL1504-1'),
+  (1505, 1505, 'PL1505-1'), (1506, 1506, 'PL1506-1'), (1507, 1507, 'PL1507-1'), (1508, 1508, 'PL1508-1');
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate) VALUES
   (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05'), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06'),
-  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07'), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08');
+  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07'), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08'),
+  (1505, 1505, 1505, 1506, 1504, 20, '2026-01-09'), (1506, 1506, 1506, 1507, 1505, 25, '2026-01-10'),
+  (1507, 1507, 1507, 1508, 1506, 70, '2026-01-11'), (1508, 1508, 1508, 1508, 1507, 80, '2026-01-12');
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime) VALUES
   (1501, 1, '{"date":"2026-01-05 10:00:00"}', '2026-01-05 10:00:00'),

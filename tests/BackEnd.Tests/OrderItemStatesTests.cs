@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using System.Net;
+using NUnit.Framework;
+
+namespace BackEnd.Tests
+{
+    // Seeded orders on production lines (seed.sql, issue 15): order items 1501-1502 on line 1501, 1503 on 1502, 1504 on 1503,
+    // 1505 on 1504 (shop 1501), 1506 on 1505 (shop 1502), 1507-1508 on 1506-1507 (shop 1503); product 1502 has no line, 1505 is internal stock.
+    public class OrderItemStatesTests
+    {
+        [Test]
+        public void AnOrderItemStateIsCreatedAndListedOnceByItsCode()
+        {
+            string code = "CHECKED_" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+            var created = Api.Post("api/en/orderitemstates", new
+            {
+                StateCode = code, isAutomatic = false,
+                Translations = new[] { new { LanguageCode = "en", PropertyName = "OrderItemStateName", PropertyValue = "Quality checked" } }
+            });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            StringAssert.StartsWith("OrderItemState successfully created", (string)created.Json);
+
+            var state = Api.Get("api/en/orderitemstates").Json.Single(s => (string)s["StateCode"] == code);
+            Assert.AreEqual("Quality checked", (string)state["StateName"]);
+
+            var again = Api.Post("api/en/orderitemstates", new { StateCode = code, isAutomatic = false });
+            Assert.AreEqual(HttpStatusCode.BadRequest, again.Status, again.Text);
+        }
+
+        [Test]
+        public void ExitingAnOrderItemStateEndsItWithItsNewProperties()
+        {
+            var paid = Api.Get("api/en/orderitemstates/1502").Json.Single(s => (string)s["StateCode"] == "USER_PAID");
+            Assert.AreEqual("NOT_PAID", (string)paid["Properties"]["StateOptionCode"]);
+            Assert.AreEqual(JTokenNull, paid["EndTime"].Type);
+
+            var exit = Api.Post("api/en/orderitemstates/1502/exit/" + (int)paid["OrderItemStateID"], new { date = "2026-02-01 10:00:00", StateOptionCode = "PAID" });
+            Assert.AreEqual(HttpStatusCode.NoContent, exit.Status, exit.Text);
+
+            paid = Api.Get("api/en/orderitemstates/1502").Json.Single(s => (string)s["StateCode"] == "USER_PAID");
+            Assert.AreEqual("PAID", (string)paid["Properties"]["StateOptionCode"]);
+            Assert.AreNotEqual(JTokenNull, paid["EndTime"].Type);
+        }
+
+        [Test]
+        public void StatesCountTheOrdersOfAShopAndOfferTheStatesNotReached()
+        {
+            var states = Api.Get("api/en/orderitemstates?altaPayStates=true&customerID=1503").Json;
+            var started = states.Single(s => (string)s["StateCode"] == "PRODUCTION_STARTED");
+            Assert.AreEqual("Production started", (string)started["StateName"]);
+            Assert.AreEqual("Not production started (2)", (string)started["Options"][0]["StateOptionName"]);
+            Assert.IsTrue(states.Any(s => (string)s["StateCode"] == "AUTHORIZED" && ((string)s["StateName"]).StartsWith("AltaPay Authorized")));
+        }
+
+        [Test]
+        public void TrackingNumbersAreSetOnlyOnExistingOrderItems()
+        {
+            var set = Api.Put("api/en/UpdateTrackingNumberandCompany", new[] { new { OrderItemID = 1503, ShippingCompany = "DHL", TrackingNumber = "JD014600003" } });
+            Assert.AreEqual(HttpStatusCode.OK, set.Status, set.Text);
+            Assert.IsTrue((bool)set.Json);
+
+            var unknown = Api.Put("api/en/UpdateTrackingNumberandCompany", new[] { new { OrderItemID = 987654, ShippingCompany = "DHL", TrackingNumber = "JD014600004" } });
+            Assert.IsFalse((bool)unknown.Json);
+        }
+
+        [Test]
+        public void AStateEnteredOnAProductionLineIsEnteredForItsOrderItems()
+        {
+            var before = Api.Get("api/en/ProductionLineStates?showCounts=true&customerID=1501").Json;
+            Assert.AreEqual("Dispatched (0)", (string)before.Single(s => (string)s["StateCode"] == "DISPATCHED")["StateName"]);
+
+            var entered = Api.Post("api/en/ProductionLineStates/1503/9", new { date = "2026-02-01 10:00:00", StateOptionCode = "DISPATCHED" });
+            Assert.AreEqual(HttpStatusCode.NoContent, entered.Status, entered.Text);
+
+            var dispatched = Api.Get("api/en/orderitemstates/1504").Json.Single(s => (string)s["StateCode"] == "DISPATCHED");
+            Assert.AreEqual("DISPATCHED", (string)dispatched["Properties"]["StateOptionCode"]);
+            var after = Api.Get("api/en/ProductionLineStates?showCounts=true&customerID=1501").Json;
+            Assert.AreEqual("Dispatched (1)", (string)after.Single(s => (string)s["StateCode"] == "DISPATCHED")["StateName"]);
+        }
+
+        [Test]
+        public void ALockedProductionLineIsCreatedNotedStartedAndDeleted()
+        {
+            var created = Api.Post("api/en/createlockedproductionline", new { ProductID = 1502, DeliveryDate = "2031-06-02" });
+            Assert.AreEqual("Locked delivery date successfully set for this product.", (string)created.Json["Message"], created.Text);
+
+            var line = Api.Get("api/en/productionlines?productID=1502").Json.Single(l => (DateTime)l["DeliveryDate"] == new DateTime(2031, 6, 2));
+            int id = (int)line["ProductionLineID"];
+            Assert.IsTrue((bool)line["isLocked"]);
+            Assert.AreEqual(new DateTime(2031, 5, 19), (DateTime)line["ProductionDate"]);
+
+            Assert.IsTrue((bool)Api.Put("api/en/productionlines/internalnote/" + id, new { InternalNote = "Check the colours" }).Json);
+            Assert.IsTrue((bool)Api.Put("api/en/productionlines_isproductionstarted/" + id, new { Status = true, Date = "2031-05-19", Note = "Started early" }).Json);
+            var read = Api.Get("api/en/productionlines/" + id).Json;
+            Assert.AreEqual("Check the colours", (string)read["InternalNote"]);
+            Assert.AreEqual("Started early", (string)read["ProductionStartedNote"]);
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productionlines/" + id).Json);
+            var left = Api.Get("api/en/productionlines?productID=1502&inactive=true");
+            Assert.IsTrue(left.Status == HttpStatusCode.NotFound || !left.Json.Any(l => (int)l["ProductionLineID"] == id), left.Text);
+        }
+
+        [Test]
+        public void LockedProductionLinesFollowTheirDateRules()
+        {
+            string Message(object request) => (string)Api.Post("api/en/createlockedproductionline", request).Json["Message"];
+
+            Assert.AreEqual("Either Production Date or Delivery Date is required.", Message(new { ProductID = 1502 }));
+            Assert.AreEqual("Either Production Date or Delivery Date can be set. It is not allowed to set both dates.",
+                Message(new { ProductID = 1502, ProductionDate = "2032-01-01", DeliveryDate = "2032-02-01" }));
+            Assert.AreEqual("Production Date is not valid. It must be a date in the future.", Message(new { ProductID = 1502, ProductionDate = "2020-01-01" }));
+            Assert.AreEqual("Automatically calculated Production Date is not valid. It must be a date in the future.",
+                Message(new { ProductID = 1502, DeliveryDate = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd") }));
+            Assert.AreEqual("Locked delivery date cannot be set for internal stock products.", Message(new { ProductID = 1505, DeliveryDate = "2032-03-01" }));
+
+            Assert.AreEqual("Locked delivery date successfully set for this product.", Message(new { ProductID = 1502, ProductionDate = "2032-04-01" }));
+            Assert.AreEqual("Locked delivery date was not set because product already has production line with that delivery date.",
+                Message(new { ProductID = 1502, DeliveryDate = "2032-04-15" }));
+
+            Assert.IsTrue((bool)Api.Delete("api/en/deletelockedproductionlines/1502").Json);
+            Assert.IsFalse((bool)Api.Delete("api/en/deletelockedproductionlines/1502").Json);
+        }
+
+        [Test]
+        public void StartingOrCompletingProductionNeedsADateAndALineWithOrdersIsNotDeleted()
+        {
+            var started = Api.Put("api/en/productionlines_isproductionstarted/1501", new { Status = true });
+            Assert.AreEqual(HttpStatusCode.BadRequest, started.Status, started.Text);
+            var completed = Api.Put("api/en/multipleproductionlines_isproductioncompleted", new[] { new { ProductionLineID = 1501, Status = true } });
+            Assert.AreEqual(HttpStatusCode.BadRequest, completed.Status, completed.Text);
+
+            Assert.IsFalse((bool)Api.Delete("api/en/productionlines/1501").Json);
+            Assert.AreEqual(1501, (int)Api.Get("api/en/productionlines?productID=1501").Json.Single()["ProductionLineID"]);
+        }
+
+        [Test]
+        public void AProductionLineIsUpdatedByAnAdministratorOnly()
+        {
+            var line = new { DeliveryDate = "2030-06-20", DiscountPercentage = 7.5, LastUpdatedByUserID = 1501 };
+            Assert.AreEqual("Access denied. User not allowed to update production line.", (string)Api.Post("api/en/productionlines/1504", line).Json);
+            Assert.AreEqual("customerID parameter is required for web shop admin.", (string)Api.Post("api/en/productionlines/1504?roleCode=webshop_admin", line).Json);
+            StringAssert.StartsWith("Production line contains orders which are not placed on your web shop",
+                (string)Api.Post("api/en/productionlines/1505?roleCode=webshop_admin&customerID=1501", line).Json);
+
+            Assert.AreEqual("Production line successfully updated.", (string)Api.Post("api/en/productionlines/1504?roleCode=evrafen_superadmin", line).Json);
+            var read = Api.Get("api/en/productionlines/1504").Json;
+            Assert.AreEqual(7.5, (double)read["DiscountPercentage"]);
+            Assert.AreEqual(1501, (int)read["LastUpdatedByUserID"]);
+            Assert.AreEqual("No changes were made.", (string)Api.Post("api/en/productionlines/1504?roleCode=evrafen_superadmin", line).Json);
+
+            var message = new { line.DeliveryDate, line.DiscountPercentage, line.LastUpdatedByUserID, DeliveryNotificationMessage = "{\"Message\":\"Delayed by the supplier\"}" };
+            Assert.AreEqual("Allow more users to join the order status updated",
+                (string)Api.Post("api/en/productionlines/1504?roleCode=webshop_admin&customerID=1501", message).Json);
+            Assert.AreEqual("Delayed by the supplier", (string)Api.Get("api/en/deliveryNotificationMessages/1504").Json.Single()["Message"]);
+        }
+
+        [Test]
+        public void AdminProductionLinesArePaged()
+        {
+            var first = Api.Get("api/en/productionlines/admin?inactive=true&pageSize=2&pageIndex=1").Json;
+            var second = Api.Get("api/en/productionlines/admin?inactive=true&pageSize=2&pageIndex=2").Json;
+            Assert.GreaterOrEqual((int)first["TotalItemsCount"], 7);
+            Assert.AreEqual(2, first["ItemsCollection"].Count());
+            Assert.AreEqual(2, second["ItemsCollection"].Count());
+            CollectionAssert.IsEmpty(first["ItemsCollection"].Select(l => (int)l["ProductionLineID"])
+                .Intersect(second["ItemsCollection"].Select(l => (int)l["ProductionLineID"])));
+        }
+
+        [Test]
+        public void TheWidgetCountsAShopsLinesByStatus()
+        {
+            var all = Api.Get("api/en/productionlineswidget?customerID=1503&pageSize=1&pageIndex=1").Json;
+            Assert.AreEqual(2, (int)all["TotalItemsCount"]);
+            Assert.AreEqual(1, all["ItemsCollection"].Count());
+            Assert.AreEqual(1506, (int)all["ItemsCollection"][0]["ProductionLineID"]);
+            Assert.AreEqual(2, (int)all["Status1Count"]);
+
+            Assert.IsTrue((bool)Api.Put("api/en/productionlines_isproductionstarted/1507", new { Status = true, Date = "2030-07-15" }).Json);
+            var started = Api.Get("api/en/productionlineswidget?customerID=1503&productionLineStatusID=2").Json;
+            Assert.AreEqual(1, (int)started["TotalItemsCount"]);
+            Assert.AreEqual(2, (int)started["TotalItemsCountAllStatuses"]);
+            Assert.AreEqual(1, (int)started["Status2Count"]);
+            Assert.AreEqual("Production started", (string)started["ItemsCollection"].Single()["ProductionLineStatus"]);
+        }
+
+        [Test]
+        public void TheOverviewListsAShopsProductsOnProductionLines()
+        {
+            var overview = Api.Post("api/en/productionlinesoverview", new { CustomerID = 1501, ProductIdManual = "PL-1501" }).Json;
+            var mug = overview["ItemsCollection"].Single();
+            Assert.AreEqual("Production line mug", (string)mug["ProductName"]);
+            Assert.AreEqual(110, (int)mug["TotalOrderedQuantity"]);
+            Assert.AreEqual(1, (int)mug["NumberOfProductionLines"]);
+
+            Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { ProductIdManual = "PL-1501" }).Json["TotalItemsCount"]);
+            Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { CustomerID = 1501, ProductIdManual = "PL-1501", FinishedPLs = true }).Json["TotalItemsCount"]);
+        }
+
+        [Test]
+        public void ProductionLineDetailsAreEmptyForAProductWithoutTheShopsLines()
+        {
+            var details = Api.Get("api/en/productionlinesdetails/1502?customerID=1501");
+            Assert.AreEqual(HttpStatusCode.OK, details.Status, details.Text);
+            CollectionAssert.IsEmpty(details.Json);
+        }
+
+        static readonly Newtonsoft.Json.Linq.JTokenType JTokenNull = Newtonsoft.Json.Linq.JTokenType.Null;
+    }
+}
