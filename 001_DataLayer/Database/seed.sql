@@ -96,7 +96,8 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
-  ('Categories', 'CategoryName');
+  ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
+  ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');
 
 -- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
 -- production line states, payment authorisation statuses; and, as no route places an order, the orders on
