@@ -890,5 +890,31 @@ CREATE TABLE OrderItems (
   OrderitemCustomFee DECIMAL(18,4) NULL,
   ShippingFee DECIMAL(18,4) NULL,
   EstimatedArrivalDate DATETIME NULL,
+  TransportationServiceType VARCHAR(100) NULL,
+  TransportationOrganisation VARCHAR(255) NULL,
   isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Invoices (
+  InvoiceID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SubOrderID INT NULL,
+  OrderItemID INT NULL,
+  InvoiceType VARCHAR(50) NOT NULL,
+  InvoiceNumber VARCHAR(100) NULL,
+  InvoiceData LONGTEXT NULL,
+  CurrentINVDetails LONGTEXT NULL,
+  isShipmentInvoice BOOLEAN NULL,
+  DispatchDate DATETIME NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE UPSExceptions (
+  UPSExceptionID INT AUTO_INCREMENT PRIMARY KEY,
+  UpsRateORShipping VARCHAR(100) NULL,
+  OrderRequest LONGTEXT NULL,
+  UPSAPIRequest LONGTEXT NULL,
+  UPSAPIResponse LONGTEXT NULL,
+  ExceptionMessage LONGTEXT NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );

@@ -662,3 +662,67 @@ BEGIN
   DROP TEMPORARY TABLE WidgetLines;
   DROP TEMPORARY TABLE ShopProductionLines;
 END //
+
+-- Delivery notes, dispatch and shipments
+
+-- InvoiceType may name several types, separated by |
+CREATE PROCEDURE GetInvoicesByOrder(IN OrderID INT, IN OrderIDs LONGTEXT, IN InvoiceType VARCHAR(255), OUT RETURN_VALUE INT)
+BEGIN
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
+    i.isShipmentInvoice, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.CustomerID
+  FROM Invoices i JOIN Orders o ON o.OrderID = i.OrderID
+  WHERE (i.OrderID = OrderID OR i.OrderID IN (SELECT j.OrderID FROM JSON_TABLE(IFNULL(OrderIDs, '[]'), '$[*]' COLUMNS(OrderID INT PATH '$.OrderID')) j))
+    AND (InvoiceType IS NULL OR FIND_IN_SET(i.InvoiceType, REPLACE(InvoiceType, '|', ',')) > 0)
+  ORDER BY i.InvoiceID;
+END //
+
+CREATE PROCEDURE GetInvoiceByID(IN InvoiceID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
+    i.isShipmentInvoice, i.DispatchDate, i.CreationDate AS InvoiceCreationDate
+  FROM Invoices i WHERE i.InvoiceID = InvoiceID;
+END //
+
+CREATE PROCEDURE GetInvoiceIDbysuborder(IN SubOrderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT i.InvoiceID FROM Invoices i WHERE i.SubOrderID = SubOrderID AND i.InvoiceType = 'DELIVERY_NOTE' ORDER BY i.InvoiceID DESC LIMIT 1;
+END //
+
+CREATE PROCEDURE DeleteInvoice(IN InvoiceID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE i FROM Invoices i WHERE i.InvoiceID = InvoiceID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE GetSupplierIDsByProductIDs(IN ProductIDs LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT p.ProductID, p.SupplierID FROM Products p
+  WHERE p.ProductID IN (SELECT j.ProductID FROM JSON_TABLE(ProductIDs, '$[*]' COLUMNS(ProductID INT PATH '$.ProductID')) j);
+END //
+
+-- the order of a suborder, whether it has been invoiced yet, and its earlier invoices
+CREATE PROCEDURE GetOrderItemsBySuborderID(IN SubOrderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vOrderID INT;
+  SELECT so.OrderID INTO vOrderID FROM Suborders so WHERE so.SuborderID = SubOrderID;
+  SELECT o.OrderID, o.LanguageCode, NOT EXISTS (SELECT 1 FROM Invoices i WHERE i.OrderID = o.OrderID AND i.InvoiceType = 'INVOICE') AS FirstInvoice
+  FROM Orders o WHERE o.OrderID = vOrderID;
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails
+  FROM Invoices i WHERE i.OrderID = vOrderID AND i.InvoiceType = 'INVOICE' ORDER BY i.InvoiceID;
+END //
+
+-- the DHL service of an order item's transportation, and the address it is sent from (its supplier's)
+CREATE PROCEDURE GetTransportationServiceType(IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT oi.TransportationServiceType AS DHLContentType, sp.Address AS OriginAddress, sp.City AS OriginCity, sp.PostalCode AS OriginPostalCode,
+    sp.Country AS OriginCountry, sp.PhoneNumber AS OriginPhoneNumber, sp.ContactName AS OriginPersonName, sp.Name AS OriginCompanyName
+  FROM OrderItems oi JOIN Products p ON p.ProductID = oi.ProductID LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  WHERE oi.OrderItemID = OrderItemID AND oi.TransportationOrganisation = 'DHL';
+END //
+
+CREATE PROCEDURE InsertUPSException(IN UpsRateORShipping VARCHAR(100), IN OrderRequest LONGTEXT, IN UPSAPIRequest LONGTEXT, IN UPSAPIResponse LONGTEXT,
+  IN ExceptionMessage LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO UPSExceptions (UpsRateORShipping, OrderRequest, UPSAPIRequest, UPSAPIResponse, ExceptionMessage)
+  VALUES (UpsRateORShipping, OrderRequest, UPSAPIRequest, UPSAPIResponse, ExceptionMessage);
+END //
