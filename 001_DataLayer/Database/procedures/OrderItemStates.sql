@@ -125,19 +125,6 @@ BEGIN
   END IF;
 END //
 
-CREATE PROCEDURE GetOrderItemStateIDByStateCode(IN StateCode VARCHAR(50), OUT RETURN_VALUE INT)
-BEGIN
-  SET RETURN_VALUE = IFNULL((SELECT s.OrderItemStateID FROM OrderItemStates s WHERE s.Code = StateCode AND s.isDeleted = 0 LIMIT 1), 0);
-END //
-
-CREATE PROCEDURE enterOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
-BEGIN
-  INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime)
-  VALUES (OrderItemID, OrderItemStateID, Properties, NOW())
-  ON DUPLICATE KEY UPDATE Properties = VALUES(Properties), UpdateTime = NOW(), EndTime = NULL, isDeleted = 0;
-  SELECT o.OrderID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID WHERE oi.OrderItemID = OrderItemID AND o.UserBudgetID IS NOT NULL;
-END //
-
 CREATE PROCEDURE exitOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
   UPDATE OrderItems_OrderItemStates x SET x.EndTime = NOW(), x.UpdateTime = NOW(),
