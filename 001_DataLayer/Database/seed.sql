@@ -206,7 +206,8 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 4, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Pending');
 
 INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Production line shop', 'Production Line ApS', 'DK'),
-  (1502, 'Other line shop', 'Other Line ApS', 'DK'), (1503, 'Widget line shop', 'Widget Line ApS', 'DK');
+  (1502, 'Other line shop', 'Other Line ApS', 'DK'), (1503, 'Widget line shop', 'Widget Line ApS', 'DK'),
+  (1504, 'Dispatch line shop', 'Dispatch Line ApS', 'DK');
 
 INSERT INTO Users (UserID, CustomerID, Username) VALUES (1501, 1501, 'pia.production');
 
@@ -217,44 +218,65 @@ INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, Deliver
   (1501, 1501, 'PL-1501', 'mug.jpg', 2, 3, 10, 100, 1, 0.4, 0), (1502, 1501, 'PL-1502', 'pen.jpg', 1, 2, 50, 500, 1, 0.02, 0),
   (1503, 1501, 'PL-1503', 'cap.jpg', 2, 4, 20, 200, 1, 0.1, 0), (1504, 1501, 'PL-1504', 'bag.jpg', 3, 4, 10, 100, 1, 0.3, 0),
   (1505, 1501, 'PL-1505', 'box.jpg', 1, 1, 1, 1, 1, 1, 1), (1506, 1501, 'PL-1506', 'cup.jpg', 2, 3, 10, 100, 1, 0.3, 0),
-  (1507, 1501, 'PL-1507', 'hat.jpg', 2, 3, 10, 100, 1, 0.2, 0), (1508, 1501, 'PL-1508', 'tee.jpg', 2, 3, 10, 100, 1, 0.2, 0);
+  (1507, 1501, 'PL-1507', 'hat.jpg', 2, 3, 10, 100, 1, 0.2, 0), (1508, 1501, 'PL-1508', 'tee.jpg', 2, 3, 10, 100, 1, 0.2, 0),
+  (1509, 1501, 'PL-1509', 'pad.jpg', 2, 3, 10, 100, 1, 0.1, 0), (1510, 1501, 'PL-1510', 'jar.jpg', 2, 3, 10, 100, 1, 0.5, 0),
+  (1511, 1501, 'PL-1511', 'mat.jpg', 2, 3, 10, 100, 1, 0.5, 0);
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1501, 'Products', 'ProductName', 'Production line mug'), (1, 1502, 'Products', 'ProductName', 'Production line pen'),
   (1, 1503, 'Products', 'ProductName', 'Production line cap'), (1, 1504, 'Products', 'ProductName', 'Production line bag'),
   (1, 1505, 'Products', 'ProductName', 'Production line box'), (1, 1506, 'Products', 'ProductName', 'Production line cup'),
-  (1, 1507, 'Products', 'ProductName', 'Production line hat'), (1, 1508, 'Products', 'ProductName', 'Production line tee');
+  (1, 1507, 'Products', 'ProductName', 'Production line hat'), (1, 1508, 'Products', 'ProductName', 'Production line tee'),
+  (1, 1509, 'Products', 'ProductName', 'Production line pad'), (1, 1510, 'Products', 'ProductName', 'Production line jar'),
+  (1, 1511, 'Products', 'ProductName', 'Production line mat');
 
 INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate, ProductionLineCreationDate) VALUES
   (1501, 1501, '2030-03-01', '2030-03-20', '2026-01-02'), (1502, 1503, '2030-04-01', '2030-04-20', '2026-01-02'),
   (1503, 1504, '2030-05-01', '2030-05-20', '2026-01-02'), (1504, 1506, '2030-06-01', '2030-06-20', '2026-01-02'),
   (1505, 1507, '2030-06-01', '2030-06-20', '2026-01-02'), (1506, 1508, '2030-07-01', '2030-07-20', '2026-01-02'),
-  (1507, 1508, '2030-08-01', '2030-08-20', '2026-01-02');
+  (1507, 1508, '2030-08-01', '2030-08-20', '2026-01-02'), (1508, 1509, '2030-09-01', '2030-09-20', '2026-01-02'),
+  (1509, 1509, '2030-10-01', '2030-10-20', '2026-01-02'), (1510, 1510, '2030-11-01', '2030-11-20', '2026-01-02'),
+  (1511, 1511, '2030-12-01', '2030-12-20', '2026-01-02');
 
 INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
-  (1501, 10, 99, 5.5, 0, 1), (1501, 100, 2147483647, 4.25, 0, 2);
+  (1501, 10, 99, 5.5, 0, 1), (1501, 100, 2147483647, 4.25, 0, 2), (1502, 10, 99, 8, 0, 1), (1502, 100, 2147483647, 7, 0, 2),
+  (1510, 10, 2147483647, 12, 0, 1), (1511, 10, 2147483647, 9, 0, 1);
 
 INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry,
-  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate) VALUES
-  (1501, 'PL1501', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-05'),
-  (1502, 'PL1502', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 1, 0, 'en', 1, '2026-01-06'),
-  (1503, 'PL1503', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-07'),
-  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08'),
-  (1505, 'PL1505', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-09'),
-  (1506, 'PL1506', 1502, NULL, 'Other ApS', 'Otto Other', 'DK', 'Otto Other', 'DK', 3, 1, 'en', 1, '2026-01-10'),
-  (1507, 'PL1507', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-11'),
-  (1508, 'PL1508', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-12');
+  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email) VALUES
+  (1501, 'PL1501', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-05', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1502, 'PL1502', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 1, 0, 'en', 1, '2026-01-06', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1503, 'PL1503', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-07', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1505, 'PL1505', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-09', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1506, 'PL1506', 1502, NULL, 'Other ApS', 'Otto Other', 'DK', 'Otto Other', 'DK', 3, 1, 'en', 1, '2026-01-10', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1507, 'PL1507', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-11', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1508, 'PL1508', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-12', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1509, 'PL1509', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-13', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1510, 'PL1510', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-14', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1511, 'PL1511', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-15', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1512, 'PL1512', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-16', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1513, 'PL1513', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-17', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1514, 'PL1514', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-18', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1515, 'PL1515', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-19', 2, 1, 25, 125, 'buyer@lines.example.com');
 
-INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber) VALUES
-  (1501, 1501, 'PL1501-1'), (1502, 1502, 'PL1502-1'), (1503, 1503, 'PL1503-1'), (1504, 1504, 'PL1504-1'),
-  (1505, 1505, 'PL1505-1'), (1506, 1506, 'PL1506-1'), (1507, 1507, 'PL1507-1'), (1508, 1508, 'PL1508-1');
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES
+  (1501, 1501, 'PL1501-1', 1501, 0, 0, '2030-03-20'), (1502, 1502, 'PL1502-1', 1501, 0, 0, '2030-03-20'), (1503, 1503, 'PL1503-1', 1501, 0, 0, '2030-04-20'), (1504, 1504, 'PL1504-1', 1501, 0, 0, '2030-05-20'),
+  (1505, 1505, 'PL1505-1', 1501, 0, 0, '2030-06-20'), (1506, 1506, 'PL1506-1', 1501, 0, 0, '2030-06-20'), (1507, 1507, 'PL1507-1', 1501, 0, 0, '2030-07-20'), (1508, 1508, 'PL1508-1', 1501, 0, 0, '2030-08-20'),
+  (1509, 1509, 'PL1509-1', 1501, 0, 0, '2030-09-20'), (1510, 1510, 'PL1510-1', 1501, 0, 0, '2030-10-20'), (1511, 1511, 'PL1511-1', 1501, 0, 0, '2030-04-20'),
+  (1512, 1512, 'PL1512-1', 1501, 0, 0, '2030-11-20'), (1513, 1513, 'PL1513-1', 1501, 0, 0, '2030-04-20'),
+  (1514, 1514, 'PL1514-1', 1501, 0, 0, '2030-04-20'), (1515, 1515, 'PL1515-1', 1501, 0, 0, '2030-12-20');
 
-INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate) VALUES
-  (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05'), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06'),
-  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07'), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08'),
-  (1505, 1505, 1505, 1506, 1504, 20, '2026-01-09'), (1506, 1506, 1506, 1507, 1505, 25, '2026-01-10'),
-  (1507, 1507, 1507, 1508, 1506, 70, '2026-01-11'), (1508, 1508, 1508, 1508, 1507, 80, '2026-01-12');
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost) VALUES
+  (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05', 'PL1501-1-1', 0), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06', 'PL1502-1-1', 0),
+  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07', 'PL1503-1-1', 0), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08', 'PL1504-1-1', 0),
+  (1505, 1505, 1505, 1506, 1504, 20, '2026-01-09', 'PL1505-1-1', 0), (1506, 1506, 1506, 1507, 1505, 25, '2026-01-10', 'PL1506-1-1', 0),
+  (1507, 1507, 1507, 1508, 1506, 70, '2026-01-11', 'PL1507-1-1', 0), (1508, 1508, 1508, 1508, 1507, 80, '2026-01-12', 'PL1508-1-1', 0),
+  (1509, 1509, 1509, 1509, 1508, 30, '2026-01-13', 'PL1509-1-1', 0), (1510, 1510, 1510, 1509, 1509, 40, '2026-01-14', 'PL1510-1-1', 0),
+  (1511, 1511, 1511, 1503, 1502, 40, '2026-01-15', 'PL1511-1-1', 0), (1512, 1512, 1512, 1510, 1510, 20, '2026-01-16', 'PL1512-1-1', 0),
+  (1513, 1513, 1513, 1503, 1502, 30, '2026-01-17', 'PL1513-1-1', 0), (1514, 1514, 1514, 1503, 1502, 35, '2026-01-18', 'PL1514-1-1', 0),
+  (1515, 1515, 1515, 1511, 1511, 45, '2026-01-19', 'PL1515-1-1', 0);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime) VALUES
-  (1501, 1, '{"date":"2026-01-05 10:00:00"}', '2026-01-05 10:00:00'),
+  (1501, 1, '{"date":"2026-01-05 10:00:00","StateOptionCode":"ORDER_ACCEPTED"}', '2026-01-05 10:00:00'),
   (1502, 2, '{"date":"2026-01-06 10:00:00","StateOptionCode":"NOT_PAID"}', '2026-01-06 10:00:00');

@@ -5,8 +5,9 @@ using NUnit.Framework;
 
 namespace BackEnd.Tests
 {
-    // Seeded orders on production lines (seed.sql, issue 15): order items 1501-1502 on line 1501, 1503 on 1502, 1504 on 1503,
-    // 1505 on 1504 (shop 1501), 1506 on 1505 (shop 1502), 1507-1508 on 1506-1507 (shop 1503); product 1502 has no line, 1505 is internal stock.
+    // Seeded orders on production lines (seed.sql, issue 15), one order item an order: items 1501-1502 on line 1501, 1503, 1511, 1513
+    // and 1514 on 1502, 1504 on 1503, 1505 on 1504, 1509 on 1508 and 1510 on 1509 (shop 1501); 1506 on 1505 (shop 1502); 1507-1508 on
+    // 1506-1507 (shop 1503); 1512 on 1510 and 1515 on 1511 (shop 1504). Product 1502 has no line, 1505 is internal stock.
     public class OrderItemStatesTests
     {
         [Test]
@@ -198,11 +199,115 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void ProductionLineDetailsAreEmptyForAProductWithoutTheShopsLines()
+        public void ProductionLineDetailsShowTheShopsOrdersOnEachLine()
         {
-            var details = Api.Get("api/en/productionlinesdetails/1502?customerID=1501");
-            Assert.AreEqual(HttpStatusCode.OK, details.Status, details.Text);
-            CollectionAssert.IsEmpty(details.Json);
+            var line = Api.Get("api/en/productionlinesdetails/1501?customerID=1501").Json.Single();
+            Assert.AreEqual(1501, (int)line["ProductionLineID"]);
+            Assert.AreEqual(110, (int)line["TotalOrderedQuantity"]);
+            Assert.IsTrue((bool)line["isProductionQuantityReached"]);
+            Assert.AreEqual(new DateTime(2026, 1, 6), (DateTime)line["ProductionQuantityReachedDate"]);
+            CollectionAssert.AreEquivalent(new[] { 1501, 1502 }, line["Orders"].Select(o => (int)o["OrderItemID"]));
+            Assert.IsTrue((bool)line["isReadyToDispatch"]);
+
+            CollectionAssert.IsEmpty(Api.Get("api/en/productionlinesdetails/1501?customerID=1502").Json);
+            CollectionAssert.IsEmpty(Api.Get("api/en/productionlinesdetails/1501?customerID=1501&finishedPLs=true").Json);
+        }
+
+        [Test]
+        public void AChangedDeliveryDateMovesTheProductionDateAndALineWithTheSameDateIsMerged()
+        {
+            var moved = Api.Post("api/en/productionlines/1504?roleCode=evrafen_superadmin", new { DeliveryDate = "2030-06-27", DiscountPercentage = 7.5, LastUpdatedByUserID = 1501 });
+            Assert.AreEqual("Production line successfully updated.", (string)moved.Json, moved.Text);
+            var read = Api.Get("api/en/productionlines/1504").Json;
+            Assert.AreEqual(new DateTime(2030, 6, 27), (DateTime)read["DeliveryDate"]);
+            Assert.AreEqual(new DateTime(2030, 6, 8), (DateTime)read["ProductionDate"]);
+
+            var merged = Api.Post("api/en/productionlines/1508?roleCode=evrafen_superadmin", new { DeliveryDate = "2030-10-20", LastUpdatedByUserID = 1501 });
+            StringAssert.StartsWith("Production line successfully updated. Another production line for this product", (string)merged.Json, merged.Text);
+            var lines = Api.Get("api/en/productionlines?productID=1509").Json;
+            Assert.AreEqual(1508, (int)lines.Single()["ProductionLineID"]);
+            Assert.AreEqual(70, (int)lines.Single()["Quantity"]);
+        }
+
+        [Test]
+        public void ADeliveryNoteIsCreatedListedAndDeletedWithItsState()
+        {
+            Assert.AreEqual(35, (int)Api.Get("api/en/deliverynote/availableorderitems/1514").Json.Single()["OrderedQuantity"]);
+            var created = Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 1514, Quantity = 15 } });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            int invoiceID = (int)created.Json;
+
+            var note = Api.Get("api/en/deliverynote/list/1514").Json.Single();
+            Assert.AreEqual(invoiceID, (int)note["InvoiceID"]);
+            Assert.AreEqual(15, (int)note["OrderItems"].Single()["OrderedQuantity"]);
+            Assert.AreEqual(20, (int)Api.Get("api/en/deliverynote/availableorderitems/1514").Json.Single()["OrderedQuantity"]);
+            Assert.IsTrue(Api.Get("api/en/orderitemstates/1514").Json.Any(s => (string)s["StateCode"] == "DELIVERY_NOTE_GENERATED"));
+
+            Assert.IsTrue((bool)Api.Delete("api/en/deliverynote/" + invoiceID).Json);
+            CollectionAssert.IsEmpty(Api.Get("api/en/deliverynote/list/1514").Json);
+            Assert.IsFalse(Api.Get("api/en/orderitemstates/1514").Json.Any(s => (string)s["StateCode"] == "DELIVERY_NOTE_GENERATED"));
+            Assert.IsFalse((bool)Api.Delete("api/en/deliverynote/" + invoiceID).Json);
+        }
+
+        [Test]
+        public void ADeliveryNoteNeedsOrderItems()
+        {
+            var empty = Api.Post("api/en/deliverynote", new object[0]);
+            Assert.AreEqual(HttpStatusCode.InternalServerError, empty.Status);
+            StringAssert.Contains("List of OrderItems not supplied.", empty.Text);
+        }
+
+        [Test]
+        public void ASuborderIsDispatchedWithItsTrackingNumberAndInvoice()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 1511, Quantity = 40 } });
+            var dispatched = Api.Post("api/en/dispatchItems/1511/enter", new[] { new { OrderItemID = 1511, ShippingCompany = "GLS", TrackingNumber = "GLS-1511", DispatchDate = "2026-02-02 09:00:00" } });
+            Assert.AreEqual(HttpStatusCode.NoContent, dispatched.Status, dispatched.Text);
+
+            var state = Api.Get("api/en/orderitemstates/1511").Json.Single(s => (string)s["StateCode"] == "DISPATCHED");
+            Assert.AreEqual("2026-02-02 09:00:00", (string)state["Properties"]["date"]);
+            var item = Api.Get("api/en/getProductionLineOrders/1502").Json.Single(o => (int)o["OrderId"] == 1511)["SubOrders"].Single()["OrderItems"].Single();
+            Assert.AreEqual("Already Dispatched", (string)item["Comment"]);
+        }
+
+        [Test]
+        public void AnOrderIsDispatchedOnlyForWhatItsDeliveryNotesHold()
+        {
+            var order = new[] { new { SuborderID = 1512, OrderItems = new[] { new { OrderItemID = 1512, ShippingCompany = "DAO", TrackingNumber = "DAO-1512", DispatchDate = "2026-02-03 08:00:00" } } } };
+            Api.Post("api/en/dispatchOrder/1512/enter", order);
+            Assert.IsFalse(Api.Get("api/en/orderitemstates/1512").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
+
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 1512, Quantity = 20 } });
+            var dispatched = Api.Post("api/en/dispatchOrder/1512/enter", order);
+            Assert.AreEqual(HttpStatusCode.OK, dispatched.Status, dispatched.Text);
+            Assert.IsTrue(Api.Get("api/en/orderitemstates/1512").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
+        }
+
+        [Test]
+        public void SuborderDispatchDetailsSetTheTrackingNumbersWithoutDispatching()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 1513, Quantity = 30 } });
+            var details = Api.Post("api/en/suborderDispatchDetails/1513/enter", new[] { new { OrderItemID = 1513, ShippingCompany = "PostNord", TrackingNumber = "PN-1513" } });
+            Assert.AreEqual(HttpStatusCode.NoContent, details.Status, details.Text);
+            Assert.IsFalse(Api.Get("api/en/orderitemstates/1513").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
+        }
+
+        [Test]
+        public void AProductionLineIsDispatchedWithTheItemsReadyForIt()
+        {
+            bool LineDispatched() => Api.Get("api/en/productionlineswidget?customerID=1504&productionLineStatusID=4").Json["ItemsCollection"]
+                .Any(l => (int)l["ProductionLineID"] == 1511);
+            Assert.IsFalse(LineDispatched());
+            var before = Api.Get("api/en/ordersDispatch/getDispatchOrderItems/1515").Json.Single()["SubOrders"].Single()["OrderItems"].Single();
+            Assert.AreEqual("No", (string)before["isDispatched"]);
+            Assert.AreEqual("Yes", (string)before["isReadyToDispatch"]);
+
+            var dispatched = Api.Post("api/en/ProductionLineDispatch/1511/enter", new { });
+            Assert.AreEqual(HttpStatusCode.OK, dispatched.Status, dispatched.Text);
+
+            var after = Api.Get("api/en/ordersDispatch/getDispatchOrderItems/1515").Json.Single()["SubOrders"].Single()["OrderItems"].Single();
+            Assert.AreEqual("Yes", (string)after["isDispatched"]);
+            Assert.IsTrue(LineDispatched());
         }
 
         static readonly Newtonsoft.Json.Linq.JTokenType JTokenNull = Newtonsoft.Json.Linq.JTokenType.Null;

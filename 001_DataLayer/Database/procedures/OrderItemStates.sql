@@ -333,18 +333,52 @@ BEGIN
   SET RETURN_VALUE = ROW_COUNT();
 END //
 
--- 1 when another line of the product has that delivery date and the line would be merged with it; the orders of both lines and the product
+-- 1 when another line of the product has that delivery date and the line would be merged with it: the order items of both lines
+-- with their price now and once the quantities of both lines are joined, and the product
 CREATE PROCEDURE CheckProductionLineMerge(IN ProductionLineID INT, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE other INT;
+  DECLARE joined INT;
   SET other = (SELECT o.ProductionLineID FROM ProductionLines pl JOIN ProductionLines o ON o.ProductID = pl.ProductID
     WHERE pl.ProductionLineID = ProductionLineID AND o.ProductionLineID <> pl.ProductionLineID AND o.isDeleted = 0 AND o.DeliveryDate = DeliveryDate LIMIT 1);
   SET RETURN_VALUE = IF(other IS NULL, 0, 1);
-  SELECT oi.OrderItemID, o.OrderID, o.CustomerID, o.OrderCreationDate, oi.Quantity AS LastQuantity
-  FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+  SET joined = (SELECT IFNULL(SUM(oi.Quantity), 0) FROM OrderItems oi WHERE oi.ProductionLineID IN (ProductionLineID, other) AND oi.isDeleted = 0);
+  SELECT oi.OrderItemID, o.OrderID, o.OrderIdManual, o.OrderCreationDate, o.CustomerID, c.Name AS CustomerName, c.ContactEmail AS CustomerEmail,
+    o.UserID, u.Name AS UserName, u.Email AS UserEmail, o.LanguageCode, o.LanguageCode AS UserLanguage, cu.Code AS Currency,
+    oi.ProductID, pn.PropertyValue AS ProductName, oi.Quantity, oi.Quantity AS LastQuantity, joined AS TotalOrderedQuantity,
+    ProductionLineUnitPrice(oi.ProductionLineID,
+      (SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0)) AS OldPrice,
+    ProductionLineUnitPrice(ProductionLineID, joined) AS NewPrice
+  FROM OrderItems oi
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
   WHERE oi.ProductionLineID IN (ProductionLineID, other) AND oi.isDeleted = 0 AND other IS NOT NULL;
-  SELECT p.ProductID, p.ProductIdManual FROM ProductionLines pl JOIN Products p ON p.ProductID = pl.ProductID
+  SELECT p.ProductID, sp.Name, pl.ProductionDate, pl.DeliveryDate, o.CustomerID, p.SupplierID, p.ProductIdManual, p.ImageName AS ProductImageName
+  FROM ProductionLines pl
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  JOIN (SELECT DISTINCT x.CustomerID FROM OrderItems oi JOIN Orders x ON x.OrderID = oi.OrderID
+        WHERE oi.ProductionLineID IN (ProductionLineID, other) AND oi.isDeleted = 0) o
   WHERE pl.ProductionLineID = ProductionLineID AND other IS NOT NULL;
+END //
+
+-- the price of a piece on a line when that many pieces are ordered on it
+CREATE FUNCTION ProductionLineUnitPrice(PLID INT, Qty INT) RETURNS DECIMAL(18,4) READS SQL DATA
+BEGIN
+  RETURN (SELECT plp.Price FROM ProductionLinePrices plp WHERE plp.ProductionLineID = PLID AND plp.MinimumQuantity <= IFNULL(Qty, 0)
+    ORDER BY plp.MinimumQuantity DESC LIMIT 1);
+END //
+
+CREATE PROCEDURE GetOrderItemsProductPrices(IN OrderItemIDs LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT oi.OrderItemID, ProductionLineUnitPrice(oi.ProductionLineID,
+      (SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0)) AS Price
+  FROM OrderItems oi
+  WHERE oi.OrderItemID IN (SELECT j.OrderItemID FROM JSON_TABLE(OrderItemIDs, '$[*]' COLUMNS(OrderItemID INT PATH '$.OrderItemID')) j);
 END //
 
 -- the orders on a line with what the delivery date mails need
@@ -692,10 +726,25 @@ CREATE PROCEDURE GetOrderItemsBySuborderID(IN SubOrderID INT, OUT RETURN_VALUE I
 BEGIN
   DECLARE vOrderID INT;
   SELECT so.OrderID INTO vOrderID FROM Suborders so WHERE so.SuborderID = SubOrderID;
-  SELECT o.OrderID, o.LanguageCode, NOT EXISTS (SELECT 1 FROM Invoices i WHERE i.OrderID = o.OrderID AND i.InvoiceType = 'INVOICE') AS FirstInvoice
+  SELECT o.OrderID, o.LanguageCode, IsFirstInvoice(o.OrderID, 'INVOICE') AS FirstInvoice
   FROM Orders o WHERE o.OrderID = vOrderID;
   SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails
   FROM Invoices i WHERE i.OrderID = vOrderID AND i.InvoiceType = 'INVOICE' ORDER BY i.InvoiceID;
+END //
+
+CREATE FUNCTION IsFirstInvoice(OID INT, Type VARCHAR(50)) RETURNS BOOLEAN READS SQL DATA
+BEGIN
+  RETURN NOT EXISTS (SELECT 1 FROM Invoices i WHERE i.OrderID = OID AND i.InvoiceType = Type);
+END //
+
+-- the order, whether it has been invoiced yet, and its earlier invoices (of the type asked for, else invoices)
+CREATE PROCEDURE GetOrderDetailsforInvoice(IN OrderID INT, IN InvoiceType VARCHAR(50), OUT RETURN_VALUE INT)
+BEGIN
+  SELECT o.OrderID, o.LanguageCode,
+    IsFirstInvoice(o.OrderID, IFNULL(InvoiceType, 'INVOICE')) AS FirstInvoice
+  FROM Orders o WHERE o.OrderID = OrderID;
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails
+  FROM Invoices i WHERE i.OrderID = OrderID AND i.InvoiceType = IFNULL(InvoiceType, 'INVOICE') ORDER BY i.InvoiceID;
 END //
 
 -- the DHL service of an order item's transportation, and the address it is sent from (its supplier's)

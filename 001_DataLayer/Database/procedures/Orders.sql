@@ -117,6 +117,7 @@ BEGIN
     AND (UserID IS NULL OR o.UserID = UserID)
     AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
     AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
+    AND (ProductionLineID IS NULL OR EXISTS (SELECT 1 FROM OrderItems pli WHERE pli.OrderID = o.OrderID AND pli.ProductionLineID = ProductionLineID AND pli.isDeleted = 0))
     AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
     AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
     AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
@@ -135,6 +136,7 @@ BEGIN
     AND (UserID IS NULL OR o.UserID = UserID)
     AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
     AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
+    AND (ProductionLineID IS NULL OR EXISTS (SELECT 1 FROM OrderItems pli WHERE pli.OrderID = o.OrderID AND pli.ProductionLineID = ProductionLineID AND pli.isDeleted = 0))
     AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
     AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
     AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
@@ -174,7 +176,9 @@ BEGIN
     FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
     JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
     -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
+      plp.isFixedPrice, plp.ProductPricePosition
+    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
