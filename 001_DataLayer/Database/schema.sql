@@ -1021,3 +1021,21 @@ CREATE TABLE UPSExceptions (
   ExceptionMessage LONGTEXT NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
+
+-- shipments booked with UPS and DHL, with their labels
+CREATE TABLE UPSShipmentTrackings (
+  UPSShipmentTrackingID INT AUTO_INCREMENT PRIMARY KEY,
+  TransactionIdentifier VARCHAR(100) NULL,
+  OrderID INT NULL,
+  TransStatus VARCHAR(50) NULL,
+  TransportationCharge DECIMAL(18,4) NULL,
+  CurrencyIdFromUPS INT NULL,
+  UserCurrencyId INT NULL,
+  RatedPackageWeight VARCHAR(50) NULL,
+  JsonShipmentsResponse LONGTEXT NULL,
+  LabelImageFormat VARCHAR(50) NULL,
+  GraphicImage VARCHAR(1000) NULL,
+  OrderNumber VARCHAR(50) NULL,
+  SuborderNumber VARCHAR(50) NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);

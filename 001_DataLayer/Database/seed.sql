@@ -211,7 +211,8 @@ INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Pr
 
 INSERT INTO Users (UserID, CustomerID, Username) VALUES (1501, 1501, 'pia.production');
 
-INSERT INTO Suppliers (SupplierID, Name, CurrencyID) VALUES (1501, 'Production line supplier', 1);
+INSERT INTO Suppliers (SupplierID, Name, CurrencyID, ContactName, PhoneNumber, Address, City, PostalCode, Country) VALUES
+  (1501, 'Production line supplier', 1, 'Sune Supplier', '70707070', 'Fabriksvej 1', 'Vejle', '7100', 'DK');
 
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder, MinimumProductionOrder,
   PiecesPerUnit, UnitWeight, isInternalStockProduct) VALUES
@@ -258,14 +259,18 @@ INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserID, UserCompanyName,
   (1512, 'PL1512', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-16', 2, 1, 25, 125, 'buyer@lines.example.com'),
   (1513, 'PL1513', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-17', 2, 1, 25, 125, 'buyer@lines.example.com'),
   (1514, 'PL1514', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-18', 2, 1, 25, 125, 'buyer@lines.example.com'),
-  (1515, 'PL1515', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-19', 2, 1, 25, 125, 'buyer@lines.example.com');
+  (1515, 'PL1515', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-19', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1516, 'PL1516', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-20', 2, 1, 25, 125, 'buyer@lines.example.com');
+
+UPDATE Orders o SET o.DeliveryAddress = 'Havnegade 2', o.DeliveryCity = 'Odense', o.DeliveryPostalCode = '5000' WHERE o.OrderID = 1516;
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES
   (1501, 1501, 'PL1501-1', 1501, 0, 0, '2030-03-20'), (1502, 1502, 'PL1502-1', 1501, 0, 0, '2030-03-20'), (1503, 1503, 'PL1503-1', 1501, 0, 0, '2030-04-20'), (1504, 1504, 'PL1504-1', 1501, 0, 0, '2030-05-20'),
   (1505, 1505, 'PL1505-1', 1501, 0, 0, '2030-06-20'), (1506, 1506, 'PL1506-1', 1501, 0, 0, '2030-06-20'), (1507, 1507, 'PL1507-1', 1501, 0, 0, '2030-07-20'), (1508, 1508, 'PL1508-1', 1501, 0, 0, '2030-08-20'),
   (1509, 1509, 'PL1509-1', 1501, 0, 0, '2030-09-20'), (1510, 1510, 'PL1510-1', 1501, 0, 0, '2030-10-20'), (1511, 1511, 'PL1511-1', 1501, 0, 0, '2030-04-20'),
   (1512, 1512, 'PL1512-1', 1501, 0, 0, '2030-11-20'), (1513, 1513, 'PL1513-1', 1501, 0, 0, '2030-04-20'),
-  (1514, 1514, 'PL1514-1', 1501, 0, 0, '2030-04-20'), (1515, 1515, 'PL1515-1', 1501, 0, 0, '2030-12-20');
+  (1514, 1514, 'PL1514-1', 1501, 0, 0, '2030-04-20'), (1515, 1515, 'PL1515-1', 1501, 0, 0, '2030-12-20'),
+  (1516, 1516, 'PL1516-1', 1501, 0, 0, '2030-04-20');
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost) VALUES
   (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05', 'PL1501-1-1', 0), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06', 'PL1502-1-1', 0),
@@ -275,7 +280,9 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionL
   (1509, 1509, 1509, 1509, 1508, 30, '2026-01-13', 'PL1509-1-1', 0), (1510, 1510, 1510, 1509, 1509, 40, '2026-01-14', 'PL1510-1-1', 0),
   (1511, 1511, 1511, 1503, 1502, 40, '2026-01-15', 'PL1511-1-1', 0), (1512, 1512, 1512, 1510, 1510, 20, '2026-01-16', 'PL1512-1-1', 0),
   (1513, 1513, 1513, 1503, 1502, 30, '2026-01-17', 'PL1513-1-1', 0), (1514, 1514, 1514, 1503, 1502, 35, '2026-01-18', 'PL1514-1-1', 0),
-  (1515, 1515, 1515, 1511, 1511, 45, '2026-01-19', 'PL1515-1-1', 0);
+  (1515, 1515, 1515, 1511, 1511, 45, '2026-01-19', 'PL1515-1-1', 0), (1516, 1516, 1516, 1503, 1502, 50, '2026-01-20', 'PL1516-1-1', 0);
+
+UPDATE OrderItems oi SET oi.TransportationOrganisation = 'DHL', oi.TransportationServiceType = 'P', oi.IsPickupatWarehouse = 0 WHERE oi.OrderItemID = 1516;
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime) VALUES
   (1501, 1, '{"date":"2026-01-05 10:00:00","StateOptionCode":"ORDER_ACCEPTED"}', '2026-01-05 10:00:00'),

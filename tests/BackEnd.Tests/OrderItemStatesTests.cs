@@ -7,7 +7,7 @@ namespace BackEnd.Tests
 {
     // Seeded orders on production lines (seed.sql, issue 15), one order item an order: items 1501-1502 on line 1501, 1503, 1511, 1513
     // and 1514 on 1502, 1504 on 1503, 1505 on 1504, 1509 on 1508 and 1510 on 1509 (shop 1501); 1506 on 1505 (shop 1502); 1507-1508 on
-    // 1506-1507 (shop 1503); 1512 on 1510 and 1515 on 1511 (shop 1504). Product 1502 has no line, 1505 is internal stock.
+    // 1506-1507 (shop 1503); 1512 on 1510, 1515 on 1511 and 1516 (sent by DHL) on 1502 (shop 1504). Product 1502 has no line, 1505 is internal stock.
     public class OrderItemStatesTests
     {
         [Test]
@@ -268,6 +268,20 @@ namespace BackEnd.Tests
             Assert.AreEqual("2026-02-02 09:00:00", (string)state["Properties"]["date"]);
             var item = Api.Get("api/en/getProductionLineOrders/1502").Json.Single(o => (int)o["OrderId"] == 1511)["SubOrders"].Single()["OrderItems"].Single();
             Assert.AreEqual("Already Dispatched", (string)item["Comment"]);
+        }
+
+        [Test]
+        public void ADhlSuborderIsDispatchedWithTheShipmentAndLabelDhlAnswers()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 1516, Quantity = 50 } });
+            var dispatched = Api.Post("api/en/dispatchItems/1516/enter", new[] { new { OrderItemID = 1516, ShippingCompany = "DHL", TrackingNumber = "", DispatchDate = "2026-02-04 10:00:00" } });
+            Assert.AreEqual(HttpStatusCode.NoContent, dispatched.Status, dispatched.Text);
+
+            var order = Api.Get("api/en/orders?orderIdManual=PL1516&suborders=true").Json["ItemsCollection"].Single();
+            var shipment = order["UPSShipment"].Single();
+            Assert.AreEqual("PL1516-1", (string)shipment["SuborderNumber"]);
+            StringAssert.EndsWith("PDF.pdf", (string)shipment["GraphicImage"]);
+            Assert.IsTrue(Api.Get("api/en/orderitemstates/1516").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
         }
 
         [Test]

@@ -762,3 +762,16 @@ BEGIN
   INSERT INTO UPSExceptions (UpsRateORShipping, OrderRequest, UPSAPIRequest, UPSAPIResponse, ExceptionMessage)
   VALUES (UpsRateORShipping, OrderRequest, UPSAPIRequest, UPSAPIResponse, ExceptionMessage);
 END //
+
+CREATE PROCEDURE DHLshipmentTrackings(IN DHLshipmentTrackingTableType LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  INSERT INTO UPSShipmentTrackings (TransactionIdentifier, OrderID, TransStatus, TransportationCharge, CurrencyIdFromUPS, UserCurrencyId,
+    RatedPackageWeight, JsonShipmentsResponse, LabelImageFormat, GraphicImage, OrderNumber, SuborderNumber)
+  SELECT j.TransactionIdentifier, j.OrderID, j.TransStatus, j.TransportationCharge, j.CurrencyIdFromUPS, j.UserCurrencyId,
+    j.RatedPackageWeight, j.JsonShipmentsResponse, j.LabelImageFormat, j.GraphicImage, j.OrderNumber, j.SuborderNumber
+  FROM JSON_TABLE(DHLshipmentTrackingTableType, '$[*]' COLUMNS(TransactionIdentifier VARCHAR(100) PATH '$.TransactionIdentifier',
+    OrderID INT PATH '$.OrderID', TransStatus VARCHAR(50) PATH '$.TransStatus', TransportationCharge DECIMAL(18,4) PATH '$.TransportationCharge',
+    CurrencyIdFromUPS INT PATH '$.CurrencyIdFromUPS', UserCurrencyId INT PATH '$.UserCurrencyId', RatedPackageWeight VARCHAR(50) PATH '$.RatedPackageWeight',
+    JsonShipmentsResponse LONGTEXT PATH '$.JsonShipmentsResponse', LabelImageFormat VARCHAR(50) PATH '$.LabelImageFormat',
+    GraphicImage VARCHAR(1000) PATH '$.GraphicImage', OrderNumber VARCHAR(50) PATH '$.OrderNumber', SuborderNumber VARCHAR(50) PATH '$.SuborderNumber')) j;
+END //

@@ -191,7 +191,8 @@ BEGIN
     SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
     SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
     -- UPSShipment
-    SELECT o.OrderID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    SELECT t.OrderID, t.UPSShipmentTrackingID, t.GraphicImage, t.OrderNumber, t.SuborderNumber
+    FROM SelectedOrders s JOIN UPSShipmentTrackings t ON t.OrderID = s.OrderID ORDER BY t.UPSShipmentTrackingID;
   END IF;
   DROP TEMPORARY TABLE SelectedOrders;
 END //
