@@ -194,6 +194,10 @@ namespace BackEnd.Tests
             Assert.AreEqual(110, (int)mug["TotalOrderedQuantity"]);
             Assert.AreEqual(1, (int)mug["NumberOfProductionLines"]);
 
+            int Count(object search) => (int)Api.Post("api/en/productionlinesoverview", search).Json["TotalItemsCount"];
+            Assert.AreEqual(1, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", ProductionLineStateCode = "WAITING_FOR_PRODUCTION", OrderItemStateID = 1 }));
+            Assert.AreEqual(0, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", ProductionLineStateCode = "DISPATCHED" }));
+            Assert.AreEqual(0, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", OrderItemStateID = 9 }));
             Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { ProductIdManual = "PL-1501" }).Json["TotalItemsCount"]);
             Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { CustomerID = 1501, ProductIdManual = "PL-1501", FinishedPLs = true }).Json["TotalItemsCount"]);
         }
