@@ -168,18 +168,187 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');
 
+-- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
+INSERT INTO WebshopMenus (Code, Name, URL) VALUES
+  ('Shop', 'Shop details', 'shop-details'), ('Users', 'Users', 'users'), ('Payment', 'Payment', 'payment'),
+  ('Currency', 'Currencies', 'currencies'), ('WebshopColor', 'Webshop colours', 'webshop-colors'), ('Categories', 'Categories', 'categories'),
+  ('Products', 'Products', 'products'), ('Languages', 'Languages', 'languages'), ('Footer', 'Footer', 'footer');
+
+-- Shopping cart, cart prices and transport costs (issue 11): transport organisations, price lists (the IDs the price-list
+-- imports name), shipment (service) types, handling costs, shipping methods, regions of the China price lists;
+
+-- and a product on two web shops for the cart (the product catalogue's routes are not in this part yet).
+INSERT INTO TransportationOrganisations (TransportationOrganisationID, Title) VALUES
+  (1, 'TNT'), (2, 'UPS'), (3, 'DHL'), (4, 'BWS'), (5, 'GLD'), (6, 'DSV');
+
+INSERT INTO TransportationPriceLists (PriceListID, TransportationOrganisationID, ValidFrom, ValidThru) VALUES
+  (1, 2, '2015-01-01', '2018-12-31'),
+  (7, 1, '2019-01-01', '9999-12-31'), (9, 2, '2019-01-01', '9999-12-31'), (10, 3, '2020-01-01', '9999-12-31'),
+  (11, 4, '2020-01-01', '9999-12-31'), (12, 5, '2021-01-01', '9999-12-31'), (13, 6, '2022-01-01', '9999-12-31'),
+  (14, 4, '2022-01-01', '9999-12-31');
+
+INSERT INTO TransportationShipmentTypes (ShipmentTypeID, Title) VALUES (1, 'Parcel'), (2, 'Pallet');
+
+INSERT INTO TransportationShipmentServiceTypes (ShipmentServiceTypeID, Title) VALUES
+  (1, 'UPS Expedited'), (4, 'UPS Express Saver'), (6, 'TNT Standard'), (9, 'DHL Express'), (10, 'BWS'), (12, 'GLD 6 pallets'),
+  (13, 'DSV Parcel'), (14, 'DSV Export eco'), (15, 'DSV Export'), (16, 'DSV X trade'), (17, 'DSV Import eco'),
+  (18, 'BWS Eco'), (19, 'BWS Eco WW');
+
+INSERT INTO TransportationHandlingCosts (CostPerCartonDKK, CostPerUnitDKK, MinimumCostDKK, ValidFrom, ValidTo) VALUES
+  (8, 2, 25, '2020-01-01', '9999-12-31');
+
+INSERT INTO ShippingMethods (ShippingID, ShippingName, IsDeleted) VALUES
+  (1, 'Courier', 0), (2, 'Xpress', 0), (3, 'Air', 0), (4, 'Rail', 0), (5, 'Sea', 0), (6, 'Truck', 1);
+
+INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, isCountry, isTransportationOriginCountry) VALUES
+  (1101, 'China region 1', 'C1', 'XC1', 0, 1), (1102, 'China region 2', 'C2', 'XC2', 0, 1), (1103, 'China region 3', 'C3', 'XC3', 0, 1),
+  (1104, 'China region 4', 'C4', 'XC4', 0, 1), (1105, 'China region 5', 'C5', 'XC5', 0, 1);
+
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK');
+
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier', 'PL');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (11001, 11001, 'CART-MUG', 1, 10, 1.5, 'PL', 1, 2, 50);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 11001, 'Products', 'ProductName', 'Cart mug'), (2, 11001, 'Products', 'ProductName', 'Kurv krus');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES
+  (11001, 1, 99, 12), (11001, 100, 999, 10);
+
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001);
+
+-- Warehouse integration (issue 18): the EU area of the logistics API, order item states, and the queues of products,
+-- purchase orders and sales orders with the delivery notes they name (no route fills the queues).
+INSERT IGNORE INTO GeoAreas_Countries (AreaId, CountryID) VALUES (1, 1), (1, 2), (1, 3), (1, 6), (1, 8);
+
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
+
+INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES (1801, 'Integrated Logistics', 'Kolding', 1801);
+
+INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (1801, 1801, 'Integrated North', 'Kolding');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1801, 1801, 'WHI-1801', 1, 2, 5, 1, 1801, 'WH-1801'), (1802, 1801, 'WHI-1802', 1, 2, 5, 1, 1801, 'WH-1802'), (1803, 1801, 'WHI-1803', 1, 2, 5, 1, 1801, 'WH-1803');
+
+INSERT INTO ProductsToWarehouseDeliveryStatus (ProductToWarehouseId, ProductId, CustomerId, WarehouseId, ProductDeliveryStatus) VALUES
+  (1801, 1801, 1801, 1801, 1), (1802, 1802, 1801, 1801, 13), (1803, 1803, 1802, 1801, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, DeliveryCountry) VALUES
+  (1801, 'S1801', 1801, 'DK'), (1802, 'S1802', 1801, 'US'), (1803, 'S1803', 1803, 'DE');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity) VALUES
+  (1801, 1801, 1801, 1801, 1801, 10), (1802, 1801, 1801, 1802, 1802, 20), (1803, 1802, 1802, 1803, 1803, 30),
+  (1804, 1803, 1803, 1801, 1804, 7);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (1801, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1803, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1804, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}');
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (1801, 1801, 1801, 'DELIVERY_NOTE', 3, 'DN1801', '{"OrderID":1801,"CustomerID":1801,"DeliveryRecipient":"Dora Dock","DeliveryCity":"Vejle","DeliveryCountry":"DK","OrderItems":[{"OrderItemID":1801,"OrderID":1801,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":10,"Barcode":"5701801"},{"OrderItemID":1802,"OrderID":1801,"ProductID":1802,"ProductIdManual":"WHI-1802","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":20,"Barcode":"5701802"}]}', '2026-01-05 09:00:00'),
+  (1802, 1802, 1802, 'DELIVERY_NOTE', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00'),
+  (1803, 1803, 1803, 'DELIVERY_NOTE', 3, 'DN1803', '{"OrderID":1803,"CustomerID":1803,"DeliveryCountry":"DE","OrderItems":[{"OrderItemID":1804,"OrderID":1803,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1803,"SuborderNumber":"S1803-1","OrderedQuantity":7,"Barcode":"5701801"}]}', '2026-01-07 09:00:00');
+
+INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, State, FaultResults, PurchaseOrderItemResultQuanties) VALUES
+  (1801, 9801, 'PO1801', 1801, 1801, 1, '[]', '[]'),
+  (1802, 9802, 'PO1802', 1801, 1801, 2, '[]', '[]'),
+  (1803, 9803, 'PO1803', 1801, 1801, 8, '[]', '[]'),
+  (1804, 9804, 'PO1804', 1802, 1801, 2, '[]', '[]'),
+  (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]'),
+  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]'),
+  (1807, 1802, 'DN1802', 1803, 1801, 2, '[]', '[]'),
+  (1808, 1803, 'DN1803', 1803, 1801, 2, '[]', '[]');
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (1801, 9801, 'SO1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]', '[]'),
+  (1802, 9802, 'SO1802', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1803, 9803, 'SO1803', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1804, 9804, 'SO1804', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[{"Result":1027,"NumberOfRetry":1}]', '[]'),
+  (1805, 1801, 'DN1801', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
+  (1806, 1802, 'DN1802', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
+
+-- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
+-- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES
+  (1701, 'Mail shop A', 'a@mailshop.example', 'a.png', NULL), (1703, 'Mail shop B', 'b@mailshop.example', NULL, NULL),
+  (1704, 'Mail shop C', 'c@mailshop.example', NULL, NULL), (1705, 'Mail shop D', 'd@mailshop.example', NULL, NULL),
+  (1706, 'Mail shop D child', 'dc@mailshop.example', NULL, 1705);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email, ImageName) VALUES
+  (1701, 1701, 'ulla@mailshop.example', 'Ulla User', 'ulla@mailshop.example', 'ulla.png'),
+  (1703, 1703, 'bo@mailshop.example', 'Bo User', 'bo@mailshop.example', NULL),
+  (1704, 1704, 'cai@mailshop.example', 'Cai User', 'cai@mailshop.example', NULL);
+
+INSERT INTO EmailTypes (EmailTypeID, Code) VALUES (1, 'Message');
+
+INSERT INTO Emails (EmailID, SenderID, ReceiverID, CustomerID, EmailTypeID, Subject, Body, SendingTime, SenderType, ReceiverType,
+  RelatedToEmailID, OriginalEmailID, isDraft, isUnreadWebshop, isUnreadLink) VALUES
+  (1701, 1701, 1701, 1701, 1, 'Mugs in blue?', 'Can the mugs be blue?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1702, 1701, 1701, 1701, 1, 'Re: Mugs in blue?', 'Yes, they can.', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', 1701, 1701, 0, 0, 1),
+  (1703, 1701, 1701, 1701, 1, 'Pens', 'Not sent yet', '2026-01-07 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 1, 1, 1),
+  (1711, 1703, 1703, 1703, 1, 'Delivery date', 'When do the bags come?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1712, 1703, 1703, 1703, 1, 'Invoice copy', 'Please send a copy.', '2026-01-06 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1721, 1704, 1704, 1704, 1, 'First', 'One', '2026-01-05 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1722, 1704, 1704, 1704, 1, 'Second', 'Two', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1723, 1704, 1704, 1704, 1, 'Third', 'Three', '2026-01-07 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1731, 0, 1705, 1705, 1, 'To the parent shop', 'P', '2026-01-05 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0),
+  (1732, 0, 1706, 1706, 1, 'To the child shop', 'C', '2026-01-06 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0);
+
+-- E-mails (issue 17): orders the order notification and MPQ mails are written from (no route places an order);
+-- production line 1707 is short of its minimum production quantity, line 1708 has reached it.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ContactNumber, SupportEmail, DomainName, isSocialMediaSharingEnabled) VALUES
+  (1707, 'Mail order shop', 'shop@mailorders.example', '11223344', 'support@mailorders.example', 'mailorders', 1);
+
+INSERT INTO CustomerThemes (CustomerID, Main) VALUES (1707, '#336699');
+
+INSERT INTO Customers_SocialMedias (CustomerID, SocialMediaID) VALUES (1707, 1);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email) VALUES
+  (1707, 1707, 'mona@mailorders.example', 'Mona Mailer', 'mona@mailorders.example'),
+  (1708, 1707, 'nils@mailorders.example', 'Nils Mailer', 'nils@mailorders.example');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, MinimumProductionOrder) VALUES (1707, 'MO-1707', 1401, 500), (1708, 'MO-1708', 1401, 100);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1707, 'Products', 'ProductName', 'Mail mug'), (1, 1708, 'Products', 'ProductName', 'Mail pen');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1707, 1707, '2026-03-05', '2026-03-20'), (1708, 1708, '2026-03-05', '2026-03-20');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, Email, PaymentTypeID, CurrencyID, VATPercentage,
+  LanguageCode, OrderAmount, isAuthorized) VALUES
+  (1707, 'S1707', 2, 1707, 1707, 'Mona Mailer', 'mona@mailorders.example', 3, 1, 25, 'en', 125, 1),
+  (1708, 'S1708', 2, 1707, 1708, 'Nils Mailer', 'nils@mailorders.example', 3, 1, 25, 'en', 125, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1707, 1707, 'S1707-1', 1401, '2026-03-20', 0, 0), (1708, 1708, 'S1708-1', 1401, '2026-03-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity) VALUES
+  (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
+  (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
+
 -- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
 -- production line states, names of the payment authorisation statuses; and, as no route places an order, the orders on
 -- production lines that the production line routes work on, with their customer, supplier and products.
-INSERT INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
   (3, 'LOGO_SKETCH_APPROVED', 'Logo sketch approved', 0), (4, 'LOGO_SAMPLE_APPROVED', 'Logo sample approved', 0),
   (5, 'MINIMUM_QUANTITY_REACHED', 'Minimum quantity reached', 1), (6, 'PRODUCTION_STARTED', 'Production started', 0),
   (7, 'PRODUCTION_COMPLETED', 'Production completed', 0), (8, 'DELIVERY_NOTE_GENERATED', 'Delivery note generated', 1),
-  (9, 'DISPATCHED', 'Dispatched', 0), (10, 'DELIVERED', 'Delivered', 0);
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
 
 INSERT INTO OrderItemStateOptions (OrderItemStateOptionID, OrderItemStateID, Code) VALUES
   (1, 2, 'NOT_PAID'), (2, 2, 'PAID'), (3, 3, 'COMPLETED'), (4, 3, 'ENABLE_LOGO_SAMPLE'), (5, 4, 'COMPLETED'),
-  (6, 5, 'MINIMUM_QUANTITY_REACHED'), (7, 9, 'NOT_DISPATCHED'), (8, 9, 'DISPATCHED'), (9, 10, 'DELIVERED');
+  (6, 5, 'MINIMUM_QUANTITY_REACHED'), (7, 12, 'NOT_DISPATCHED'), (8, 12, 'DISPATCHED'), (9, 13, 'DELIVERED');
 
 INSERT INTO ProductionLineStates (ProductionLineStateID, Code) VALUES
   (1, 'WAITING_FOR_PRODUCTION'), (2, 'PRODUCTION_STARTED'), (3, 'PRODUCTION_COMPLETED'), (4, 'DISPATCHED');
@@ -189,8 +358,8 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 3, 'OrderItemStates', 'OrderItemStateName', 'Logo sketch approved'), (1, 4, 'OrderItemStates', 'OrderItemStateName', 'Logo sample approved'),
   (1, 5, 'OrderItemStates', 'OrderItemStateName', 'Minimum quantity reached'), (1, 6, 'OrderItemStates', 'OrderItemStateName', 'Production started'),
   (1, 7, 'OrderItemStates', 'OrderItemStateName', 'Production completed'), (1, 8, 'OrderItemStates', 'OrderItemStateName', 'Delivery note generated'),
-  (1, 9, 'OrderItemStates', 'OrderItemStateName', 'Dispatched'), (1, 10, 'OrderItemStates', 'OrderItemStateName', 'Delivered'),
-  (2, 9, 'OrderItemStates', 'OrderItemStateName', 'Afsendt'),
+  (1, 12, 'OrderItemStates', 'OrderItemStateName', 'Dispatched'), (1, 13, 'OrderItemStates', 'OrderItemStateName', 'Delivered'),
+  (2, 12, 'OrderItemStates', 'OrderItemStateName', 'Afsendt'),
   (1, 1, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Not paid'), (1, 2, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Paid'),
   (1, 3, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 4, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Logo sample enabled'),
   (1, 5, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 6, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Minimum quantity reached'),

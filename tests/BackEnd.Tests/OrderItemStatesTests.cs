@@ -71,7 +71,7 @@ namespace BackEnd.Tests
             var before = Api.Get("api/en/ProductionLineStates?showCounts=true&customerID=1501").Json;
             Assert.AreEqual("Dispatched (0)", (string)before.Single(s => (string)s["StateCode"] == "DISPATCHED")["StateName"]);
 
-            var entered = Api.Post("api/en/ProductionLineStates/1503/9", new { date = "2026-02-01 10:00:00", StateOptionCode = "DISPATCHED" });
+            var entered = Api.Post("api/en/ProductionLineStates/1503/12", new { date = "2026-02-01 10:00:00", StateOptionCode = "DISPATCHED" });
             Assert.AreEqual(HttpStatusCode.NoContent, entered.Status, entered.Text);
 
             var dispatched = Api.Get("api/en/orderitemstates/1504").Json.Single(s => (string)s["StateCode"] == "DISPATCHED");
@@ -197,7 +197,7 @@ namespace BackEnd.Tests
             int Count(object search) => (int)Api.Post("api/en/productionlinesoverview", search).Json["TotalItemsCount"];
             Assert.AreEqual(1, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", ProductionLineStateCode = "WAITING_FOR_PRODUCTION", OrderItemStateID = 1 }));
             Assert.AreEqual(0, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", ProductionLineStateCode = "DISPATCHED" }));
-            Assert.AreEqual(0, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", OrderItemStateID = 9 }));
+            Assert.AreEqual(0, Count(new { CustomerID = 1501, ProductIdManual = "PL-1501", OrderItemStateID = 12 }));
             Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { ProductIdManual = "PL-1501" }).Json["TotalItemsCount"]);
             Assert.AreEqual(0, (int)Api.Post("api/en/productionlinesoverview", new { CustomerID = 1501, ProductIdManual = "PL-1501", FinishedPLs = true }).Json["TotalItemsCount"]);
         }
