@@ -391,6 +391,7 @@ CREATE TABLE Products (
   SampleWithLogoPrice DECIMAL(18,4) NULL,
   FixedLogoTypeID INT NULL,
   FixedNumberOfColors INT NULL,
+  isLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
   CurrencyID INT NOT NULL DEFAULT 0,
   TransportationOriginCountryCode VARCHAR(10) NULL,
   SampleWithoutLogoDeliveryDays INT NULL,
@@ -1082,7 +1083,21 @@ CREATE TABLE ProductionLines (
   ProductID INT NOT NULL,
   ProductionDate DATETIME NOT NULL,
   DeliveryDate DATETIME NOT NULL,
-  DiscountPercentage DOUBLE NULL
+  ProductionLineCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  DiscountPercentage DOUBLE NULL,
+  isLocked BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isProductionStarted BOOLEAN NOT NULL DEFAULT 0,
+  ProductionStartedDate DATETIME NULL,
+  ProductionStartedNote LONGTEXT NULL,
+  isProductionCompleted BOOLEAN NOT NULL DEFAULT 0,
+  ProductionCompletedDate DATETIME NULL,
+  ProductionCompletedNote LONGTEXT NULL,
+  InternalNote LONGTEXT NULL,
+  DeliveryNotificationMessage LONGTEXT NULL,
+  DonotAllowJoinOrders BOOLEAN NULL,
+  LastUpdateDate DATETIME NULL,
+  LastUpdatedByUserID INT NULL
 );
 
 CREATE TABLE OrderItemFiles (
@@ -1102,7 +1117,8 @@ CREATE TABLE OrderItemStates (
   OrderItemStateID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(50) NOT NULL,
   Name VARCHAR(255) NULL,
-  isAutomatic BOOLEAN NOT NULL DEFAULT 0
+  isAutomatic BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE OrderItems_OrderItemStates (
@@ -1558,4 +1574,57 @@ CREATE TABLE Emails (
   isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
   isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
   isUnreadByUser BOOLEAN NOT NULL DEFAULT 1
+);
+
+-- Order item states, dispatch, delivery notes and production lines (issue 15)
+
+CREATE TABLE ProductionLinePrices (
+  ProductionLinePriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLineID INT NOT NULL,
+  MinimumQuantity INT NOT NULL,
+  MaximumQuantity INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  ProductPricePosition INT NULL
+);
+
+-- production line states: 1 waiting for production, 2 production started, 3 production completed, 4 dispatched
+CREATE TABLE ProductionLineStates (
+  ProductionLineStateID INT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE OrderItemStateOptions (
+  OrderItemStateOptionID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderItemStateID INT NOT NULL,
+  Code VARCHAR(50) NOT NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE UPSExceptions (
+  UPSExceptionID INT AUTO_INCREMENT PRIMARY KEY,
+  UpsRateORShipping VARCHAR(100) NULL,
+  OrderRequest LONGTEXT NULL,
+  UPSAPIRequest LONGTEXT NULL,
+  UPSAPIResponse LONGTEXT NULL,
+  ExceptionMessage LONGTEXT NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- shipments booked with UPS and DHL, with their labels
+CREATE TABLE UPSShipmentTrackings (
+  UPSShipmentTrackingID INT AUTO_INCREMENT PRIMARY KEY,
+  TransactionIdentifier VARCHAR(100) NULL,
+  OrderID INT NULL,
+  TransStatus VARCHAR(50) NULL,
+  TransportationCharge DECIMAL(18,4) NULL,
+  CurrencyIdFromUPS INT NULL,
+  UserCurrencyId INT NULL,
+  RatedPackageWeight VARCHAR(50) NULL,
+  JsonShipmentsResponse LONGTEXT NULL,
+  LabelImageFormat VARCHAR(50) NULL,
+  GraphicImage VARCHAR(1000) NULL,
+  OrderNumber VARCHAR(50) NULL,
+  SuborderNumber VARCHAR(50) NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );

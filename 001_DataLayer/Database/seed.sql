@@ -336,3 +336,123 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity) VALUES
   (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
   (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
+
+-- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
+-- production line states, names of the payment authorisation statuses; and, as no route places an order, the orders on
+-- production lines that the production line routes work on, with their customer, supplier and products.
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (3, 'LOGO_SKETCH_APPROVED', 'Logo sketch approved', 0), (4, 'LOGO_SAMPLE_APPROVED', 'Logo sample approved', 0),
+  (5, 'MINIMUM_QUANTITY_REACHED', 'Minimum quantity reached', 1), (6, 'PRODUCTION_STARTED', 'Production started', 0),
+  (7, 'PRODUCTION_COMPLETED', 'Production completed', 0), (8, 'DELIVERY_NOTE_GENERATED', 'Delivery note generated', 1),
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
+
+INSERT INTO OrderItemStateOptions (OrderItemStateOptionID, OrderItemStateID, Code) VALUES
+  (1, 2, 'NOT_PAID'), (2, 2, 'PAID'), (3, 3, 'COMPLETED'), (4, 3, 'ENABLE_LOGO_SAMPLE'), (5, 4, 'COMPLETED'),
+  (6, 5, 'MINIMUM_QUANTITY_REACHED'), (7, 12, 'NOT_DISPATCHED'), (8, 12, 'DISPATCHED'), (9, 13, 'DELIVERED');
+
+INSERT INTO ProductionLineStates (ProductionLineStateID, Code) VALUES
+  (1, 'WAITING_FOR_PRODUCTION'), (2, 'PRODUCTION_STARTED'), (3, 'PRODUCTION_COMPLETED'), (4, 'DISPATCHED');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1, 'OrderItemStates', 'OrderItemStateName', 'Order accepted'), (1, 2, 'OrderItemStates', 'OrderItemStateName', 'User paid'),
+  (1, 3, 'OrderItemStates', 'OrderItemStateName', 'Logo sketch approved'), (1, 4, 'OrderItemStates', 'OrderItemStateName', 'Logo sample approved'),
+  (1, 5, 'OrderItemStates', 'OrderItemStateName', 'Minimum quantity reached'), (1, 6, 'OrderItemStates', 'OrderItemStateName', 'Production started'),
+  (1, 7, 'OrderItemStates', 'OrderItemStateName', 'Production completed'), (1, 8, 'OrderItemStates', 'OrderItemStateName', 'Delivery note generated'),
+  (1, 12, 'OrderItemStates', 'OrderItemStateName', 'Dispatched'), (1, 13, 'OrderItemStates', 'OrderItemStateName', 'Delivered'),
+  (2, 12, 'OrderItemStates', 'OrderItemStateName', 'Afsendt'),
+  (1, 1, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Not paid'), (1, 2, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Paid'),
+  (1, 3, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 4, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Logo sample enabled'),
+  (1, 5, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Completed'), (1, 6, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Minimum quantity reached'),
+  (1, 7, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Not dispatched'), (1, 8, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Dispatched'),
+  (1, 9, 'OrderItemStateOptions', 'OrderItemStateOptionName', 'Delivered'),
+  (1, 1, 'ProductionLineStates', 'ProductionLineStateName', 'Waiting for production'),
+  (1, 2, 'ProductionLineStates', 'ProductionLineStateName', 'Production started'),
+  (1, 3, 'ProductionLineStates', 'ProductionLineStateName', 'Production completed'),
+  (1, 4, 'ProductionLineStates', 'ProductionLineStateName', 'Dispatched'),
+  (1, 1, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Authorized'),
+  (1, 2, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Not authorized'),
+  (1, 3, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Cancelled'),
+  (1, 4, 'PaymentAuthorizationStatuses', 'PaymentAuthorizationStatusName', 'Pending');
+
+INSERT INTO Customers (CustomerID, Name, CompanyName, Country) VALUES (1501, 'Production line shop', 'Production Line ApS', 'DK'),
+  (1502, 'Other line shop', 'Other Line ApS', 'DK'), (1503, 'Widget line shop', 'Widget Line ApS', 'DK'),
+  (1504, 'Dispatch line shop', 'Dispatch Line ApS', 'DK');
+
+INSERT INTO Users (UserID, CustomerID, Username) VALUES (1501, 1501, 'pia.production');
+
+INSERT INTO Suppliers (SupplierID, Name, CurrencyID, ContactName, PhoneNumber, Address, City, PostalCode, Country) VALUES
+  (1501, 'Production line supplier', 1, 'Sune Supplier', '70707070', 'Fabriksvej 1', 'Vejle', '7100', 'DK');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder, MinimumProductionOrder,
+  PiecesPerUnit, UnitWeight, isInternalStockProduct) VALUES
+  (1501, 1501, 'PL-1501', 'mug.jpg', 2, 3, 10, 100, 1, 0.4, 0), (1502, 1501, 'PL-1502', 'pen.jpg', 1, 2, 50, 500, 1, 0.02, 0),
+  (1503, 1501, 'PL-1503', 'cap.jpg', 2, 4, 20, 200, 1, 0.1, 0), (1504, 1501, 'PL-1504', 'bag.jpg', 3, 4, 10, 100, 1, 0.3, 0),
+  (1505, 1501, 'PL-1505', 'box.jpg', 1, 1, 1, 1, 1, 1, 1), (1506, 1501, 'PL-1506', 'cup.jpg', 2, 3, 10, 100, 1, 0.3, 0),
+  (1507, 1501, 'PL-1507', 'hat.jpg', 2, 3, 10, 100, 1, 0.2, 0), (1508, 1501, 'PL-1508', 'tee.jpg', 2, 3, 10, 100, 1, 0.2, 0),
+  (1509, 1501, 'PL-1509', 'pad.jpg', 2, 3, 10, 100, 1, 0.1, 0), (1510, 1501, 'PL-1510', 'jar.jpg', 2, 3, 10, 100, 1, 0.5, 0),
+  (1511, 1501, 'PL-1511', 'mat.jpg', 2, 3, 10, 100, 1, 0.5, 0);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1501, 'Products', 'ProductName', 'Production line mug'), (1, 1502, 'Products', 'ProductName', 'Production line pen'),
+  (1, 1503, 'Products', 'ProductName', 'Production line cap'), (1, 1504, 'Products', 'ProductName', 'Production line bag'),
+  (1, 1505, 'Products', 'ProductName', 'Production line box'), (1, 1506, 'Products', 'ProductName', 'Production line cup'),
+  (1, 1507, 'Products', 'ProductName', 'Production line hat'), (1, 1508, 'Products', 'ProductName', 'Production line tee'),
+  (1, 1509, 'Products', 'ProductName', 'Production line pad'), (1, 1510, 'Products', 'ProductName', 'Production line jar'),
+  (1, 1511, 'Products', 'ProductName', 'Production line mat');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate, ProductionLineCreationDate) VALUES
+  (1501, 1501, '2030-03-01', '2030-03-20', '2026-01-02'), (1502, 1503, '2030-04-01', '2030-04-20', '2026-01-02'),
+  (1503, 1504, '2030-05-01', '2030-05-20', '2026-01-02'), (1504, 1506, '2030-06-01', '2030-06-20', '2026-01-02'),
+  (1505, 1507, '2030-06-01', '2030-06-20', '2026-01-02'), (1506, 1508, '2030-07-01', '2030-07-20', '2026-01-02'),
+  (1507, 1508, '2030-08-01', '2030-08-20', '2026-01-02'), (1508, 1509, '2030-09-01', '2030-09-20', '2026-01-02'),
+  (1509, 1509, '2030-10-01', '2030-10-20', '2026-01-02'), (1510, 1510, '2030-11-01', '2030-11-20', '2026-01-02'),
+  (1511, 1511, '2030-12-01', '2030-12-20', '2026-01-02');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (1501, 10, 99, 5.5, 0, 1), (1501, 100, 2147483647, 4.25, 0, 2), (1502, 10, 99, 8, 0, 1), (1502, 100, 2147483647, 7, 0, 2),
+  (1510, 10, 2147483647, 12, 0, 1), (1511, 10, 2147483647, 9, 0, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry,
+  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email) VALUES
+  (1501, 'PL1501', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-05', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1502, 'PL1502', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 1, 0, 'en', 1, '2026-01-06', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1503, 'PL1503', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-07', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1504, 'PL1504', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-08', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1505, 'PL1505', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-09', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1506, 'PL1506', 1502, NULL, 'Other ApS', 'Otto Other', 'DK', 'Otto Other', 'DK', 3, 1, 'en', 1, '2026-01-10', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1507, 'PL1507', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-11', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1508, 'PL1508', 1503, NULL, 'Widget ApS', 'Wanda Widget', 'DK', 'Wanda Widget', 'DK', 3, 1, 'en', 1, '2026-01-12', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1509, 'PL1509', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-13', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1510, 'PL1510', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-14', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1511, 'PL1511', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-15', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1512, 'PL1512', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-16', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1513, 'PL1513', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-17', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1514, 'PL1514', 1501, 1501, 'Buyer ApS', 'Pia Production', 'DK', 'Pia Production', 'DK', 3, 1, 'en', 1, '2026-01-18', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1515, 'PL1515', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-19', 2, 1, 25, 125, 'buyer@lines.example.com'),
+  (1516, 'PL1516', 1504, NULL, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 3, 1, 'en', 1, '2026-01-20', 2, 1, 25, 125, 'buyer@lines.example.com');
+
+UPDATE Orders o SET o.DeliveryAddress = 'Havnegade 2', o.DeliveryCity = 'Odense', o.DeliveryPostalCode = '5000' WHERE o.OrderID = 1516;
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES
+  (1501, 1501, 'PL1501-1', 1501, 0, 0, '2030-03-20'), (1502, 1502, 'PL1502-1', 1501, 0, 0, '2030-03-20'), (1503, 1503, 'PL1503-1', 1501, 0, 0, '2030-04-20'), (1504, 1504, 'PL1504-1', 1501, 0, 0, '2030-05-20'),
+  (1505, 1505, 'PL1505-1', 1501, 0, 0, '2030-06-20'), (1506, 1506, 'PL1506-1', 1501, 0, 0, '2030-06-20'), (1507, 1507, 'PL1507-1', 1501, 0, 0, '2030-07-20'), (1508, 1508, 'PL1508-1', 1501, 0, 0, '2030-08-20'),
+  (1509, 1509, 'PL1509-1', 1501, 0, 0, '2030-09-20'), (1510, 1510, 'PL1510-1', 1501, 0, 0, '2030-10-20'), (1511, 1511, 'PL1511-1', 1501, 0, 0, '2030-04-20'),
+  (1512, 1512, 'PL1512-1', 1501, 0, 0, '2030-11-20'), (1513, 1513, 'PL1513-1', 1501, 0, 0, '2030-04-20'),
+  (1514, 1514, 'PL1514-1', 1501, 0, 0, '2030-04-20'), (1515, 1515, 'PL1515-1', 1501, 0, 0, '2030-12-20'),
+  (1516, 1516, 'PL1516-1', 1501, 0, 0, '2030-04-20');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost) VALUES
+  (1501, 1501, 1501, 1501, 1501, 60, '2026-01-05', 'PL1501-1-1', 0), (1502, 1502, 1502, 1501, 1501, 50, '2026-01-06', 'PL1502-1-1', 0),
+  (1503, 1503, 1503, 1503, 1502, 40, '2026-01-07', 'PL1503-1-1', 0), (1504, 1504, 1504, 1504, 1503, 30, '2026-01-08', 'PL1504-1-1', 0),
+  (1505, 1505, 1505, 1506, 1504, 20, '2026-01-09', 'PL1505-1-1', 0), (1506, 1506, 1506, 1507, 1505, 25, '2026-01-10', 'PL1506-1-1', 0),
+  (1507, 1507, 1507, 1508, 1506, 70, '2026-01-11', 'PL1507-1-1', 0), (1508, 1508, 1508, 1508, 1507, 80, '2026-01-12', 'PL1508-1-1', 0),
+  (1509, 1509, 1509, 1509, 1508, 30, '2026-01-13', 'PL1509-1-1', 0), (1510, 1510, 1510, 1509, 1509, 40, '2026-01-14', 'PL1510-1-1', 0),
+  (1511, 1511, 1511, 1503, 1502, 40, '2026-01-15', 'PL1511-1-1', 0), (1512, 1512, 1512, 1510, 1510, 20, '2026-01-16', 'PL1512-1-1', 0),
+  (1513, 1513, 1513, 1503, 1502, 30, '2026-01-17', 'PL1513-1-1', 0), (1514, 1514, 1514, 1503, 1502, 35, '2026-01-18', 'PL1514-1-1', 0),
+  (1515, 1515, 1515, 1511, 1511, 45, '2026-01-19', 'PL1515-1-1', 0), (1516, 1516, 1516, 1503, 1502, 50, '2026-01-20', 'PL1516-1-1', 0);
+
+UPDATE OrderItems oi SET oi.TransportationOrganisation = 'DHL', oi.TransportationServiceType = 'P', oi.IsPickupatWarehouse = 0 WHERE oi.OrderItemID = 1516;
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime) VALUES
+  (1501, 1, '{"date":"2026-01-05 10:00:00","StateOptionCode":"ORDER_ACCEPTED"}', '2026-01-05 10:00:00'),
+  (1502, 2, '{"date":"2026-01-06 10:00:00","StateOptionCode":"NOT_PAID"}', '2026-01-06 10:00:00');
