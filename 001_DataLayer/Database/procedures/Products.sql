@@ -1,0 +1,265 @@
+-- Procedures of the product catalogue: previews, search, admin search, stock alerts, sitemap, export, customer products.
+DELIMITER //
+
+CREATE FUNCTION ProductText(ObjectID INT, ObjectType VARCHAR(50), LanguageCode VARCHAR(10), PropertyName VARCHAR(50), CustomerID INT) RETURNS LONGTEXT
+READS SQL DATA
+BEGIN
+  RETURN COALESCE(
+    (SELECT ct.PropertyValue FROM CustomerProductTranslations ct JOIN Languages l ON l.LanguageID = ct.LanguageID
+     WHERE ct.CustomerID = CustomerID AND ct.ObjectID = ObjectID AND ct.ObjectType = ObjectType AND ct.PropertyName = PropertyName AND l.Code = LanguageCode
+       AND ct.PropertyValue IS NOT NULL LIMIT 1),
+    (SELECT t.PropertyValue FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+     WHERE t.ObjectID = ObjectID AND t.ObjectType = ObjectType AND t.PropertyName = PropertyName AND l.Code = LanguageCode LIMIT 1));
+END //
+
+CREATE PROCEDURE GetProductsPreview(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10),
+  IN ActiveLinkOrders BOOLEAN, IN Featured BOOLEAN, IN Christmas BOOLEAN, IN Express BOOLEAN, IN News BOOLEAN, IN Special BOOLEAN,
+  IN HotDeals BOOLEAN, IN `New` BOOLEAN, IN StockBalance BOOLEAN, IN Deleted BOOLEAN, IN NotDeleted BOOLEAN, IN Visible BOOLEAN, IN Invisible BOOLEAN,
+  IN FilterBatchProducts BOOLEAN, IN CategoryID INT, IN SupplierID INT, IN CurrencyID INT, IN CustomerID INT, IN ChildCustomerID INT,
+  IN isAdmin BOOLEAN, IN OnlyWithoutWebshop BOOLEAN, IN OnlyWithoutWebshopCustomerID INT, IN OnlyISPs BOOLEAN, IN SortBy INT, IN SortByColorID INT,
+  IN FirstSubcategoryRule BOOLEAN, IN ReturnHomePageCategoryProducts BOOLEAN, IN UserID INT, IN IsWebshop BOOLEAN, IN BrandId INT,
+  IN ProductName VARCHAR(255), IN ProductMaterial VARCHAR(255), IN ProductID INT, IN Quantity INT, IN PriceFrom DECIMAL(18,4), IN PriceTo DECIMAL(18,4),
+  IN DeliveryDate DATETIME, IN ColorID INT, IN ProductBlockID INT, IN ProductManualID VARCHAR(50), IN OnlyInCategoriesOfSupplierID INT,
+  IN MaxDeliveryWeeks INT, IN ReturnBatchProducts BOOLEAN, IN MinimumSupplierQualityLevel INT, IN ShowPricesIncludingLogoType INT, IN SizeId INT,
+  IN ProductTagIDs LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
+  DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
+
+  DROP TEMPORARY TABLE IF EXISTS PreviewPage;
+  CREATE TEMPORARY TABLE PreviewPage AS
+  SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
+    SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
+      COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
+    FROM Products p
+    WHERE (ProductID IS NULL OR p.ProductID = ProductID)
+      AND ((p.isDeleted = 0 AND IFNULL(NotDeleted, 1) = 1) OR (p.isDeleted = 1 AND IFNULL(Deleted, 0) = 1))
+      AND ((p.VisibleDate <= NOW() AND IFNULL(Visible, 1) = 1) OR (IFNULL(p.VisibleDate > NOW(), 1) AND IFNULL(Invisible, 0) = 1))
+      AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
+      AND (BrandId IS NULL OR p.BrandID = BrandId)
+      AND (ProductManualID IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductManualID, '%'))
+      AND (IFNULL(`New`, 0) = 0 OR p.ProductNewEndDate > NOW())
+      AND (IFNULL(StockBalance, 0) = 0 OR p.StockBalance > 0)
+      AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
+      AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
+      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.ProductID = p.ProductID AND pc.CategoryID = CategoryID))
+      AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
+      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID) AND cp.IsPublished = 1))
+      AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
+      AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
+      AND (ProductMaterial IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) LIKE CONCAT('%', ProductMaterial, '%'))
+  ) x
+  ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END, CASE WHEN SortBy = 1 THEN x.ProductName END,
+    CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID
+  LIMIT vLimit OFFSET vOffset;
+
+  SELECT p.ProductID, p.SupplierID, p.ProductBatchID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductIdManual,
+    p.ParentProductID, p.StockParentProductID, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
+    pg.ProductName, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductDescription', CustomerID) AS ProductDescription,
+    p.ImageName, (SELECT MIN(pi.ProductImageID) FROM ProductImages pi WHERE pi.ProductID = p.ProductID AND pi.ImageName = p.ImageName) AS ProductImageID,
+    ProductText(p.ProductID, 'Products', LanguageCode, 'ImageAlternativeText', CustomerID) AS ImageAlternativeText,
+    ProductText(p.ProductID, 'Products', LanguageCode, 'ProductCardLabel', CustomerID) AS ProductCardLabel,
+    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'Name', NULL) AS ProductUnitName,
+    c.CurrencyID, c.Code AS CurrencyCode, c.Symbol AS CurrencySymbol,
+    p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct,
+    p.StockBalance, p.OnStockFromDate, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
+    (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID,
+    CAST(NULL AS DATETIME) AS ProductionDate, CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate,
+    CAST(0 AS SIGNED) AS OrderedQuantity, CAST(NULL AS DOUBLE) AS VATPercentage,
+    p.TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName,
+    p.isMarketingProduct, p.CreationDate, pg.TotalItemsCount,
+    (SELECT GROUP_CONCAT(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.ProductID <> p.ProductID) AS ParentProductIDs,
+    p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName,
+    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, vTreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
+  FROM PreviewPage pg
+  JOIN Products p ON p.ProductID = pg.ProductID
+  JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
+  LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID;
+
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
+  FROM ProductPrices pr
+  WHERE pr.ProductID IN (SELECT pg.ProductID FROM PreviewPage pg)
+     OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
+  ORDER BY pr.ProductID, pr.MinimumQuantity;
+
+  SELECT f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN PreviewPage pg ON pg.ProductID = f.ProductID
+  WHERE f.CustomerID = CustomerID;
+
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo, ppp.Price, lt.Code AS LogoTypeCode
+  FROM ProductPrintPrices ppp
+  JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN PreviewPage pg ON pg.ProductID = pr.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
+
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
+  FROM ProductionLinePrices lp
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN PreviewPage pg ON pg.ProductID = pl.ProductID;
+
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo, lpp.Price, lt.Code AS LogoTypeCode
+  FROM ProductionLinePrintPrices lpp
+  JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID;
+
+  SELECT ppc.ProductID, pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'Name', NULL) AS ProductColorName, pc.ParentColorID
+  FROM Products_ProductColors ppc
+  JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID
+  JOIN PreviewPage pg ON pg.ProductID = ppc.ProductID;
+
+  SELECT cp.ProductID, cu.CustomerID, cu.Name AS CustomerName, cu.ImageName, cu.DomainName
+  FROM Customers_Products cp
+  JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+  JOIN PreviewPage pg ON pg.ProductID = cp.ProductID;
+
+  SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ProductText(fs.FutureStockID, 'ProductFutureStocks', LanguageCode, 'FutureStockName', NULL) AS FutureStockName
+  FROM ProductFutureStocks fs JOIN PreviewPage pg ON pg.ProductID = fs.ProductID
+  ORDER BY fs.Date;
+
+  SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ProductText(fs.FutureStockID, 'ProductFutureStocks', LanguageCode, 'FutureStockName', NULL) AS FutureStockName
+  FROM ProductFutureStocks fs
+  WHERE fs.ProductID IN (SELECT IFNULL(p.ParentProductID, p.StockParentProductID) FROM Products p JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
+     OR fs.ProductID IN (SELECT b.ProductID FROM Products b JOIN Products p ON p.ProductBatchID = b.ProductBatchID JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
+  ORDER BY fs.Date;
+
+  SELECT d.ProductID, d.ProductDownloadID, d.URL, ProductText(d.ProductDownloadID, 'ProductDownloads', LanguageCode, 'ProductDownloadName', NULL) AS ProductDownloadName
+  FROM ProductDownloads d JOIN PreviewPage pg ON pg.ProductID = d.ProductID;
+
+  DROP TEMPORARY TABLE PreviewPage;
+END //
+
+CREATE PROCEDURE GetProductName(IN SearchName VARCHAR(255), IN LanguageCode VARCHAR(10), IN CustomerID INT, IN UserID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT DISTINCT x.ProductName FROM (
+    SELECT ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName
+    FROM Products p
+    WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+      AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+  ) x
+  WHERE x.ProductName LIKE CONCAT('%', SearchName, '%')
+  ORDER BY x.ProductName;
+END //
+
+CREATE PROCEDURE GetProductMaterials(IN SearchMaterial VARCHAR(255), IN LanguageCode VARCHAR(10), IN CustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT DISTINCT x.ProductMaterial FROM (
+    SELECT ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) AS ProductMaterial
+    FROM Products p
+    WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+      AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+  ) x
+  WHERE x.ProductMaterial LIKE CONCAT('%', SearchMaterial, '%')
+  ORDER BY x.ProductMaterial;
+END //
+
+CREATE PROCEDURE GetProductsAdminSearch(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN SupplierID INT, IN UndersupplierID INT,
+  IN CustomerID INT, IN ProductIdManual VARCHAR(50), IN ProductIdManualExact VARCHAR(50), IN OnlyInactive BOOLEAN, IN OnlyActive BOOLEAN,
+  IN OnlyWithoutWebshop BOOLEAN, IN PendingUpdate BOOLEAN, IN OnlyWithStockAlarm BOOLEAN, IN DontShowDeleted BOOLEAN, IN OnlyProductionProducts BOOLEAN,
+  IN UndersupplierProductID VARCHAR(50), IN IncludeChildCustomers BOOLEAN, IN LoggedInCustomerID INT, IN ShowMappedCustomers BOOLEAN,
+  IN InternalstockProducts BOOLEAN, IN ProductName VARCHAR(255), OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vOffset INT DEFAULT (PageIndex - 1) * PageSize;
+  SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) AS ProductName, p.SupplierID, s.Name AS SupplierName,
+    p.ProductIdManual, p.ParentProductID, p.StockParentProductID, p.ProductBatchID, p.OriginalProductID, p.ImageName,
+    p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct, p.StockBalance,
+    p.VisibleDate, p.DiscontinuedDate, p.isDeleted, p.isMarketingProduct, p.isImported, p.ProductionProductID, p.UndersupplierProductID,
+    COUNT(*) OVER () AS TotalItemsCount, cu.Name AS CustomerName,
+    CASE WHEN p.CustomerID IS NULL THEN 'Platform' WHEN p.CustomerID = LoggedInCustomerID THEN 'Editable' ELSE 'Customer' END AS EditableType,
+    p.CustomerID
+  FROM Products p
+  JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Customers cu ON cu.CustomerID = p.CustomerID
+  WHERE (SupplierID IS NULL OR p.SupplierID = SupplierID)
+    AND (UndersupplierID IS NULL OR p.UndersupplierID = UndersupplierID)
+    AND (CustomerID IS NULL OR p.CustomerID = CustomerID
+         OR EXISTS (SELECT 1 FROM Customers_Products cp LEFT JOIN Customers cc ON cc.CustomerID = cp.CustomerID
+                    WHERE cp.ProductID = p.ProductID AND (cp.CustomerID = CustomerID OR (IFNULL(IncludeChildCustomers, 0) = 1 AND cc.ParentCustomerID = CustomerID))))
+    AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
+    AND (ProductIdManualExact IS NULL OR p.ProductIdManual = ProductIdManualExact)
+    AND (IFNULL(OnlyInactive, 0) = 0 OR p.isDeleted = 1)
+    AND (IFNULL(OnlyActive, 0) = 0 OR p.isDeleted = 0)
+    AND (IFNULL(DontShowDeleted, 0) = 0 OR p.isDeleted = 0)
+    AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID))
+    AND (IFNULL(OnlyWithStockAlarm, 0) = 0 OR p.StockBalance <= p.StockBalanceAlert)
+    AND (IFNULL(OnlyProductionProducts, 0) = 0 OR p.ProductionProductID IS NOT NULL)
+    AND (IFNULL(InternalstockProducts, 0) = 0 OR p.isInternalStockProduct = 1)
+    AND (UndersupplierProductID IS NULL OR p.UndersupplierProductID = UndersupplierProductID)
+    AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) LIKE CONCAT('%', ProductName, '%'))
+  ORDER BY p.ProductID
+  LIMIT PageSize OFFSET vOffset;
+END //
+
+CREATE FUNCTION ProductIsPublished(ProductID INT, CustomerID INT) RETURNS BOOLEAN
+READS SQL DATA
+BEGIN
+  RETURN NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = ProductID AND cp.IsPublished = 0 AND (CustomerID IS NULL OR cp.CustomerID = CustomerID));
+END //
+
+CREATE PROCEDURE GetStockAlerts(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN CustomerID INT, IN WebshopID INT,
+  IN AlertType INT, IN IncludeChildCustomers BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vOffset INT DEFAULT (PageIndex - 1) * PageSize;
+  DROP TEMPORARY TABLE IF EXISTS StockAlertRows;
+  CREATE TEMPORARY TABLE StockAlertRows AS
+  SELECT a.* FROM (
+    SELECT p.ProductID, p.SupplierID, p.ProductIdManual, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) AS ProductName,
+      IFNULL(p.ImageName, '') AS ImageName, IFNULL(p.StockBalance, 0) AS StockValue, p.StockBalanceAlert,
+      CASE WHEN p.DiscontinuedDate IS NOT NULL THEN DATEDIFF(p.DiscontinuedDate, NOW()) END AS ExpiresInDays,
+      CASE WHEN p.StockBalance <= p.StockBalanceAlert THEN 1 ELSE 2 END AS AlertType
+    FROM Products p
+    WHERE p.isDeleted = 0
+      AND (p.StockBalance <= p.StockBalanceAlert OR p.DiscontinuedDate > NOW())
+      AND (IFNULL(WebshopID, CustomerID) IS NULL OR p.CustomerID = IFNULL(WebshopID, CustomerID)
+           OR EXISTS (SELECT 1 FROM Customers_Products cp LEFT JOIN Customers cc ON cc.CustomerID = cp.CustomerID
+                      WHERE cp.ProductID = p.ProductID AND (cp.CustomerID = IFNULL(WebshopID, CustomerID)
+                        OR (IFNULL(IncludeChildCustomers, 0) = 1 AND cc.ParentCustomerID = IFNULL(WebshopID, CustomerID)))))
+  ) a;
+
+  SELECT r.ProductID, r.SupplierID, r.ProductIdManual, r.ProductName, r.ImageName, r.StockValue, r.StockBalanceAlert,
+    ProductIsPublished(r.ProductID, IFNULL(WebshopID, CustomerID)) AS IsPublished,
+    r.ExpiresInDays, r.AlertType
+  FROM StockAlertRows r
+  WHERE AlertType IS NULL OR r.AlertType = AlertType
+  ORDER BY r.ProductID
+  LIMIT PageSize OFFSET vOffset;
+
+  SELECT cp.ProductID, cu.CustomerID, cu.Name AS CustomerName, cp.isApproved, cp.IsPublished AS IsOriginalProductPublished, cu.ImageName, cu.DomainName
+  FROM Customers_Products cp
+  JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+  JOIN StockAlertRows r ON r.ProductID = cp.ProductID;
+
+  SELECT CAST(SUM(AlertType IS NULL OR r.AlertType = AlertType) AS SIGNED) AS TotalItemsCount, CAST(COUNT(*) AS SIGNED) AS TotalItemsCountAllStatuses,
+    CAST(SUM(r.AlertType = 1) AS SIGNED) AS Status1Count, CAST(SUM(r.AlertType = 2) AS SIGNED) AS Status2Count
+  FROM StockAlertRows r;
+
+  DROP TEMPORARY TABLE StockAlertRows;
+END //
+
+CREATE PROCEDURE GetProductsforSitemap(IN CustomerID INT, IN LanguageCode VARCHAR(10), IN DateFrom DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT p.ProductID, p.SupplierID, p.ProductIdManual, IFNULL(p.ImageName, '') AS ImageName,
+    ProductText(p.ProductID, 'Products', LanguageCode, 'ImageAlternativeText', CustomerID) AS ImageAlternativeText,
+    ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName, cu.DomainName AS SubDomain
+  FROM Customers_Products cp
+  JOIN Products p ON p.ProductID = cp.ProductID
+  JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+  WHERE cp.CustomerID = CustomerID AND cp.IsPublished = 1 AND p.isDeleted = 0 AND p.VisibleDate <= NOW()
+    AND (DateFrom IS NULL OR p.LastUpdateDate >= DateFrom)
+  ORDER BY p.ProductID;
+
+  SELECT pc.ProductID, c.CategoryID, ProductText(c.CategoryID, 'Categories', LanguageCode, 'Name', NULL) AS CategoryName,
+    ProductText(c.ParentID, 'Categories', LanguageCode, 'Name', NULL) AS SubCategoryName, c.CustomerID, cu.Name AS CustomerName
+  FROM Products_Categories pc
+  JOIN Categories c ON c.CategoryID = pc.CategoryID
+  JOIN Customers_Products cp ON cp.ProductID = pc.ProductID AND cp.CustomerID = CustomerID
+  LEFT JOIN Customers cu ON cu.CustomerID = c.CustomerID
+  WHERE pc.CustomerID IN (0, CustomerID);
+END //
+
+DELIMITER ;
