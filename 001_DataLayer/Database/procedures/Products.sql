@@ -262,4 +262,108 @@ BEGIN
   WHERE pc.CustomerID IN (0, CustomerID);
 END //
 
+CREATE PROCEDURE GetExportProductsId(IN SupplierId INT, IN UpdatedAfterDate DATETIME, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT p.ProductID AS ProductId FROM Products p
+  WHERE p.SupplierID = SupplierId AND p.isDeleted = 0 AND p.LastUpdateDate >= UpdatedAfterDate
+  ORDER BY p.ProductID;
+END //
+
+CREATE PROCEDURE GetExportSelectedProductsData(IN selectedProductIds LONGTEXT, IN selectedCustomers LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS ExportProducts;
+  CREATE TEMPORARY TABLE ExportProducts AS
+  SELECT DISTINCT j.ProductId AS ProductID FROM JSON_TABLE(selectedProductIds, '$[*]' COLUMNS(ProductId INT PATH '$.ProductId')) j;
+  DROP TEMPORARY TABLE IF EXISTS ExportCustomers;
+  CREATE TEMPORARY TABLE ExportCustomers AS
+  SELECT DISTINCT j.ID AS CustomerID FROM JSON_TABLE(IFNULL(selectedCustomers, '[]'), '$[*]' COLUMNS(ID INT PATH '$.ID')) j;
+
+  SELECT p.ProductID, p.SupplierID, p.ProductIdManual, p.MinimumOrder, p.MinimumProductionOrder, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.ImageName,
+    p.PiecesPerUnit, p.FixedUnits, p.UnitWeight, p.UnitHeight, p.UnitWidth, p.UnitDepth, p.UnitDiameter, p.UnitsPerCarton,
+    p.CartonWeight, p.CartonHeight, p.CartonWidth, p.CartonDepth, p.UnitsOnPallet, p.SupplierFamilyCode, p.CurrencyID, p.PrintPricesCurrencyID,
+    p.AllowOrderSketch, p.SketchPrice, p.SupplierProductBrand, p.SupplierIntraCode, p.CountryOfOrigin, p.isInternalStockProduct AS IsInternalStockProduct,
+    p.StockBalance, p.ProductUnitID, p.CreationDate, p.TransportationOriginCountryCode, p.AllowOrderSampleWithoutLogo, p.AllowOrderSampleWithLogo,
+    p.SampleWithoutLogoDeliveryDays, p.SampleWithLogoDeliveryDays, p.SampleWithoutLogoPrice, p.SampleWithLogoPrice,
+    p.UndersupplierID, p.UndersupplierProductID, p.ProductBatchID, p.isImported AS IsImported, p.DiscontinuedDate
+  FROM Products p JOIN ExportProducts e ON e.ProductID = p.ProductID
+  ORDER BY p.ProductID;
+
+  SELECT t.TranslationID, t.LanguageID, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN ExportProducts e ON e.ProductID = t.ObjectID
+  WHERE t.ObjectType = 'Products';
+
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, ec.CustomerID,
+    CAST(NULL AS DOUBLE) AS GlobalFeePercentage, f.CustomerFeePercentage
+  FROM ProductPrices pr
+  JOIN ExportProducts e ON e.ProductID = pr.ProductID
+  CROSS JOIN ExportCustomers ec
+  LEFT JOIN ProductPriceCustomerFees f ON f.ProductPriceID = pr.ProductPriceID AND f.CustomerID = ec.CustomerID
+  ORDER BY pr.ProductID, ec.CustomerID, pr.MinimumQuantity;
+
+  SELECT fs.FutureStockID, fs.ProductID AS ProductId, fs.Value AS Quantity, fs.Date
+  FROM ProductFutureStocks fs JOIN ExportProducts e ON e.ProductID = fs.ProductID;
+
+  SELECT ppc.ProductID, ppc.ProductColorID, ppc.MOQ
+  FROM Products_ProductColors ppc JOIN ExportProducts e ON e.ProductID = ppc.ProductID;
+
+  SELECT pi.ProductImageID, pi.ProductID AS ProductId, pi.ImageName, pi.LogoPositionID, pi.ProductColorID
+  FROM ProductImages pi JOIN ExportProducts e ON e.ProductID = pi.ProductID;
+
+  SELECT ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.LogoPositionID, ppp.NumberOfColors, ppp.IsFullColourPrint, ppp.LogoMaxAreaID,
+    ppp.isFixedLogo AS IsFixedLogo, ppp.IsDefault, ppp.Price, ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ppp.HandlingCostType, ppp.ToolCost,
+    ppp.SupplierPrintTechniqueID
+  FROM ProductPrintPrices ppp
+  JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN ExportProducts e ON e.ProductID = pr.ProductID;
+
+  SELECT t.TranslationID, t.LanguageID, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductPrintPrices ppp ON ppp.ProductPrintPriceID = t.ObjectID
+  JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN ExportProducts e ON e.ProductID = pr.ProductID
+  WHERE t.ObjectType = 'ProductPrintPrices';
+
+  SELECT ps.ProductID, ps.ProductSizeID
+  FROM Products_ProductSizes ps JOIN ExportProducts e ON e.ProductID = ps.ProductID;
+
+  SELECT DISTINCT po.ProductID, o.ProductPropertyID
+  FROM Products_ProductOptions po JOIN ProductOptions o ON o.ProductOptionID = po.ProductOptionID JOIN ExportProducts e ON e.ProductID = po.ProductID;
+
+  SELECT po.ProductID, po.ProductOptionID
+  FROM Products_ProductOptions po JOIN ExportProducts e ON e.ProductID = po.ProductID;
+
+  SELECT ac.ProductAdditionalCostID, ac.ProductID, ac.Price, ac.CurrencyID, ac.ProductAdditionalCostTypeID, ac.isOptional
+  FROM ProductAdditionalCosts ac JOIN ExportProducts e ON e.ProductID = ac.ProductID;
+
+  SELECT aco.ProductAdditionalCostOptionID, aco.ProductAdditionalCostID, ac.ProductID, aco.Price
+  FROM ProductAdditionalCostOptions aco
+  JOIN ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = aco.ProductAdditionalCostID
+  JOIN ExportProducts e ON e.ProductID = ac.ProductID;
+
+  SELECT CAST(ROW_NUMBER() OVER (ORDER BY pc.ProductID, pc.CategoryID) AS SIGNED) AS ID, pc.ProductID, pc.CategoryID
+  FROM Products_Categories pc JOIN ExportProducts e ON e.ProductID = pc.ProductID
+  WHERE pc.CustomerID = 0 OR pc.CustomerID IN (SELECT ec.CustomerID FROM ExportCustomers ec);
+
+  DROP TEMPORARY TABLE ExportProducts;
+  DROP TEMPORARY TABLE ExportCustomers;
+END //
+
+CREATE PROCEDURE GetExportFullStocksProducts(OUT RETURN_VALUE INT)
+BEGIN
+  SELECT CAST(p.ProductID AS CHAR) AS ProductId, p.ProductIdManual, p.StockBalance, fs.Value AS FutureStockQuantity, fs.Date
+  FROM Products p
+  LEFT JOIN ProductFutureStocks fs ON fs.ProductID = p.ProductID
+  WHERE p.isDeleted = 0
+  ORDER BY p.ProductID, fs.Date;
+END //
+
+CREATE PROCEDURE CategoriesExport(OUT RETURN_VALUE INT)
+BEGIN
+  SELECT c.CategoryID, c.ParentID, c.CustomerID, c.SupplierCategoryID FROM Categories c WHERE c.isDeleted = 0 AND c.CustomerID IS NULL ORDER BY c.CategoryID;
+  SELECT c.CategoryID, c.ParentID, c.CustomerID, c.SupplierCategoryID FROM Categories c WHERE c.isDeleted = 0 AND c.CustomerID IS NOT NULL ORDER BY c.CategoryID;
+  SELECT t.TranslationID, t.LanguageID, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Categories c ON c.CategoryID = t.ObjectID
+  WHERE t.ObjectType = 'Categories' AND c.isDeleted = 0;
+END //
+
 DELIMITER ;
