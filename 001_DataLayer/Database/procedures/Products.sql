@@ -366,4 +366,235 @@ BEGIN
   WHERE t.ObjectType = 'Categories' AND c.isDeleted = 0;
 END //
 
+CREATE PROCEDURE GetCustomerProduct(IN CustomerID INT, IN ProductID INT, IN IncludeChildCustomers BOOLEAN, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS ProductCustomerSet;
+  CREATE TEMPORARY TABLE ProductCustomerSet AS
+  SELECT c.CustomerID FROM Customers_Products c
+  WHERE c.ProductID = ProductID
+    AND (c.CustomerID = CustomerID OR (IFNULL(IncludeChildCustomers, 0) = 1 AND c.CustomerID IN (SELECT cu.CustomerID FROM Customers cu WHERE cu.ParentCustomerID = CustomerID)));
+
+  SELECT cp.CustomerID, p.SupplierID, p.ProductIdManual, cp.ImageName AS CustomerImageName, IFNULL(p.ImageName, '') AS OriginalImageName,
+    CAST(IFNULL(cp.IsLogoDisabled, 0) AS SIGNED) AS IsLogoDisabled, CAST(IFNULL(cp.IsSampleWithoutLogoDisabled, 0) AS SIGNED) AS IsSampleWithoutLogoDisabled,
+    CAST(IFNULL(cp.IsSampleWithLogoDisabled, 0) AS SIGNED) AS IsSampleWithLogoDisabled, cp.UnitHeight, cp.UnitWidth, cp.UnitDepth, cp.HSCode,
+    cu.Name AS CustomerName, cp.ProductDiscountEndDate, cp.ProductDiscountPercentage
+  FROM Products p
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s)
+  LEFT JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+  WHERE p.ProductID = ProductID
+  ORDER BY cp.CustomerID;
+
+  SELECT f.CustomerID, f.LogoTypeID, lt.Code AS LogoTypeName, f.NumberOfColors, f.LogoPositionID, CAST(NULL AS CHAR) AS LogoPositionDescription,
+    f.LogoMaxAreaID, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  FROM CustomerProductFixedLogos f LEFT JOIN LogoTypes lt ON lt.LogoTypeID = f.LogoTypeID
+  WHERE f.ProductID = ProductID AND f.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s);
+
+  SELECT DISTINCT ppp.LogoTypeID, lt.Code AS LogoTypeName, ppp.NumberOfColors, ppp.isFixedLogo, ppp.LogoPositionID, CAST(NULL AS CHAR) AS LogoPositionDescription,
+    ppp.LogoMaxAreaID, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  WHERE pr.ProductID = ProductID;
+
+  SELECT i.CustomerID, i.ProductImageID, i.ProductID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID, i.ShowInProductDetails
+  FROM CustomerProductImages i
+  WHERE i.ProductID = ProductID AND i.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s)
+  ORDER BY i.Position;
+
+  SELECT t.CustomerID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM CustomerProductTranslations t
+  JOIN CustomerProductImages i ON i.ProductImageID = t.ObjectID AND i.CustomerID = t.CustomerID
+  JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'ProductImages' AND i.ProductID = ProductID AND i.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s);
+
+  SELECT i.ProductImageID, i.ProductID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID, i.ShowInProductDetails
+  FROM ProductImages i WHERE i.ProductID = ProductID ORDER BY i.Position;
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductImages i ON i.ProductImageID = t.ObjectID
+  JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'ProductImages' AND i.ProductID = ProductID;
+
+  SELECT t.CustomerID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM CustomerProductTranslations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID AND t.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s);
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID;
+
+  SELECT DISTINCT ppp.LogoPositionID, CAST(NULL AS DOUBLE) AS LogoWidth, CAST(NULL AS DOUBLE) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
+    CAST(NULL AS CHAR) AS LogoPositionDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  WHERE pr.ProductID = ProductID AND ppp.LogoPositionID IS NOT NULL
+  GROUP BY ppp.LogoPositionID;
+
+  SELECT ppp.LogoMaxAreaID, CAST(NULL AS DOUBLE) AS Width, CAST(NULL AS DOUBLE) AS Height, CAST(NULL AS DOUBLE) AS Surface, CAST(NULL AS DOUBLE) AS Diameter,
+    CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  WHERE pr.ProductID = ProductID AND ppp.LogoMaxAreaID IS NOT NULL
+  GROUP BY ppp.LogoMaxAreaID;
+
+  SELECT ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName, CAST(NULL AS CHAR) AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  WHERE pr.ProductID = ProductID
+  GROUP BY ppp.LogoTypeID;
+
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice, pr.ProductPricePosition
+  FROM ProductPrices pr WHERE pr.ProductID = ProductID ORDER BY pr.MinimumQuantity;
+
+  SELECT pr.ProductID, f.ProductPriceID, f.ProductPriceCustomerFeeID, f.CustomerID, cu.Name AS CustomerName, f.CustomerFeePercentage
+  FROM ProductPriceCustomerFees f
+  JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID
+  LEFT JOIN Customers cu ON cu.CustomerID = f.CustomerID
+  WHERE pr.ProductID = ProductID AND f.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s);
+
+  DROP TEMPORARY TABLE ProductCustomerSet;
+END //
+
+CREATE PROCEDURE UpdateCustomerProduct(IN CustomerID INT, IN ProductID INT, IN ImageName VARCHAR(255), IN IsLogoDisabled BOOLEAN,
+  IN IsSampleWithoutLogoDisabled BOOLEAN, IN IsSampleWithLogoDisabled BOOLEAN, IN UnitHeight DOUBLE, IN UnitWidth DOUBLE, IN UnitDepth DOUBLE,
+  IN ProductDiscountPercentage INT, IN ProductDiscountEndDate DATETIME, IN HSCode VARCHAR(50),
+  IN CustomerProductFixedLogosTableParameter LONGTEXT, IN CustomerProductImagesTableParameter LONGTEXT, IN CustomerProductImagesTranslationsTableParameter LONGTEXT,
+  IN CustomerProductTranslationsTableParameter LONGTEXT, IN ProductPricesTableParameter LONGTEXT, IN ProductPriceCustomerFeesTableParameter LONGTEXT,
+  OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE i INT DEFAULT 0;
+  DECLARE vUID VARCHAR(50);
+  DECLARE vImageID INT;
+
+  INSERT INTO Customers_Products (CustomerID, ProductID, ImageName, IsLogoDisabled, IsSampleWithoutLogoDisabled, IsSampleWithLogoDisabled,
+    UnitHeight, UnitWidth, UnitDepth, HSCode, ProductDiscountPercentage, ProductDiscountEndDate)
+  VALUES (CustomerID, ProductID, ImageName, IFNULL(IsLogoDisabled, 0), IFNULL(IsSampleWithoutLogoDisabled, 0), IFNULL(IsSampleWithLogoDisabled, 0),
+    UnitHeight, UnitWidth, UnitDepth, HSCode, ProductDiscountPercentage, ProductDiscountEndDate)
+  ON DUPLICATE KEY UPDATE ImageName = IFNULL(VALUES(ImageName), Customers_Products.ImageName), IsLogoDisabled = VALUES(IsLogoDisabled),
+    IsSampleWithoutLogoDisabled = VALUES(IsSampleWithoutLogoDisabled), IsSampleWithLogoDisabled = VALUES(IsSampleWithLogoDisabled),
+    UnitHeight = VALUES(UnitHeight), UnitWidth = VALUES(UnitWidth), UnitDepth = VALUES(UnitDepth), HSCode = VALUES(HSCode),
+    ProductDiscountPercentage = VALUES(ProductDiscountPercentage), ProductDiscountEndDate = VALUES(ProductDiscountEndDate);
+
+  IF CustomerProductFixedLogosTableParameter IS NOT NULL THEN
+    DELETE f FROM CustomerProductFixedLogos f WHERE f.CustomerID = CustomerID AND f.ProductID = ProductID;
+    INSERT INTO CustomerProductFixedLogos (CustomerID, ProductID, LogoTypeID, NumberOfColors, LogoPositionID, LogoMaxAreaID)
+    SELECT CustomerID, ProductID, j.LogoTypeID, IFNULL(j.NumberOfColors, 0), j.LogoPositionID, j.LogoMaxAreaID
+    FROM JSON_TABLE(CustomerProductFixedLogosTableParameter, '$[*]' COLUMNS(LogoTypeID INT PATH '$.LogoTypeID', NumberOfColors INT PATH '$.NumberOfColors',
+      LogoPositionID INT PATH '$.LogoPositionID', LogoMaxAreaID INT PATH '$.LogoMaxAreaID')) j;
+  END IF;
+
+  IF CustomerProductImagesTableParameter IS NOT NULL THEN
+    DELETE t FROM CustomerProductTranslations t JOIN CustomerProductImages ci ON ci.ProductImageID = t.ObjectID
+    WHERE t.ObjectType = 'ProductImages' AND ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+    DELETE ci FROM CustomerProductImages ci WHERE ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+    WHILE i < JSON_LENGTH(CustomerProductImagesTableParameter) DO
+      IF IFNULL(JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].Action')), '') <> 'delete' THEN
+        INSERT INTO CustomerProductImages (CustomerID, ProductID, ImageName, LargeImageName, Position, LogoPositionID, ProductColorID, ShowInProductDetails)
+        VALUES (CustomerID, ProductID, JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].ImageName')),
+          JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].LargeImageName')),
+          JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].Position')),
+          JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].LogoPositionID')),
+          JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].ProductColorID')),
+          IFNULL(JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].ShowInProductDetails')), 'True') IN ('True', 'true', '1'));
+        SET vImageID = LAST_INSERT_ID();
+        SET vUID = JSON_VALUE(CustomerProductImagesTableParameter, CONCAT('$[', i, '].UID'));
+        INSERT INTO CustomerProductTranslations (CustomerID, LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
+        SELECT CustomerID, IFNULL(j.LanguageID, l.LanguageID), vImageID, 'ProductImages', j.PropertyName, j.PropertyValue
+        FROM JSON_TABLE(IFNULL(CustomerProductImagesTranslationsTableParameter, '[]'), '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID',
+          LanguageCode VARCHAR(10) PATH '$.LanguageCode', PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue',
+          ParentUID VARCHAR(50) PATH '$.ParentUID', Action VARCHAR(20) PATH '$.Action')) j
+        LEFT JOIN Languages l ON l.Code = j.LanguageCode
+        WHERE j.ParentUID = vUID AND IFNULL(j.Action, '') <> 'delete';
+      END IF;
+      SET i = i + 1;
+    END WHILE;
+  END IF;
+
+  IF CustomerProductTranslationsTableParameter IS NOT NULL THEN
+    DELETE t FROM CustomerProductTranslations t WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID AND t.CustomerID = CustomerID;
+    INSERT INTO CustomerProductTranslations (CustomerID, LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
+    SELECT CustomerID, IFNULL(j.LanguageID, l.LanguageID), ProductID, 'Products', j.PropertyName, j.PropertyValue
+    FROM JSON_TABLE(CustomerProductTranslationsTableParameter, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
+      PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue')) j
+    LEFT JOIN Languages l ON l.Code = j.LanguageCode
+    WHERE j.PropertyValue IS NOT NULL;
+  END IF;
+
+  IF ProductPriceCustomerFeesTableParameter IS NOT NULL THEN
+    DELETE f FROM ProductPriceCustomerFees f JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID
+    WHERE pr.ProductID = ProductID AND f.CustomerID = CustomerID;
+    INSERT INTO ProductPriceCustomerFees (ProductPriceID, CustomerID, CustomerFeePercentage)
+    SELECT j.ProductPriceID, CustomerID, j.CustomerFeePercentage
+    FROM JSON_TABLE(ProductPriceCustomerFeesTableParameter, '$[*]' COLUMNS(ProductPriceID INT PATH '$.ProductPriceID',
+      CustomerFeePercentage DOUBLE PATH '$.CustomerFeePercentage', Action VARCHAR(20) PATH '$.Action')) j
+    JOIN ProductPrices pr ON pr.ProductPriceID = j.ProductPriceID AND pr.ProductID = ProductID
+    WHERE IFNULL(j.Action, '') <> 'delete';
+  END IF;
+
+  SET RETURN_VALUE = 1;
+END //
+
+CREATE PROCEDURE DeleteCustomerProduct(IN CustomerID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE t FROM CustomerProductTranslations t JOIN CustomerProductImages ci ON ci.ProductImageID = t.ObjectID
+  WHERE t.ObjectType = 'ProductImages' AND ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+  DELETE ci FROM CustomerProductImages ci WHERE ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+  DELETE t FROM CustomerProductTranslations t WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID AND t.CustomerID = CustomerID;
+  DELETE f FROM CustomerProductFixedLogos f WHERE f.CustomerID = CustomerID AND f.ProductID = ProductID;
+  DELETE f FROM ProductPriceCustomerFees f JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID WHERE pr.ProductID = ProductID AND f.CustomerID = CustomerID;
+  UPDATE Customers_Products cp SET cp.ImageName = NULL, cp.IsLogoDisabled = 0, cp.IsSampleWithoutLogoDisabled = 0, cp.IsSampleWithLogoDisabled = 0,
+    cp.UnitHeight = NULL, cp.UnitWidth = NULL, cp.UnitDepth = NULL, cp.HSCode = NULL, cp.ProductDiscountPercentage = NULL, cp.ProductDiscountEndDate = NULL
+  WHERE cp.CustomerID = CustomerID AND cp.ProductID = ProductID;
+  SET RETURN_VALUE = (SELECT COUNT(*) FROM Customers_Products cp WHERE cp.CustomerID = CustomerID AND cp.ProductID = ProductID);
+END //
+
+CREATE PROCEDURE DeleteCustomerFromProduct(IN CustomerID INT, IN ProductID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DELETE t FROM CustomerProductTranslations t JOIN CustomerProductImages ci ON ci.ProductImageID = t.ObjectID
+  WHERE t.ObjectType = 'ProductImages' AND ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+  DELETE ci FROM CustomerProductImages ci WHERE ci.CustomerID = CustomerID AND ci.ProductID = ProductID;
+  DELETE t FROM CustomerProductTranslations t WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID AND t.CustomerID = CustomerID;
+  DELETE f FROM CustomerProductFixedLogos f WHERE f.CustomerID = CustomerID AND f.ProductID = ProductID;
+  DELETE cp FROM Customers_Products cp WHERE cp.CustomerID = CustomerID AND cp.ProductID = ProductID;
+  SET RETURN_VALUE = ROW_COUNT();
+END //
+
+CREATE PROCEDURE UpdateCustomersProductInfo(IN BasicProductInfoTableParameter LONGTEXT, IN CustomerProductTranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS BasicProductInfo;
+  CREATE TEMPORARY TABLE BasicProductInfo AS
+  SELECT j.CustomerID, j.ProductID, j.UnitHeight, j.UnitWidth, j.UnitDepth, j.HSCode, j.Action, j.ProductDiscountPercentage,
+    COALESCE(STR_TO_DATE(j.ProductDiscountEndDate, '%m/%d/%Y %H:%i:%s'), STR_TO_DATE(j.ProductDiscountEndDate, '%Y-%m-%dT%H:%i:%s')) AS ProductDiscountEndDate
+  FROM JSON_TABLE(IFNULL(BasicProductInfoTableParameter, '[]'), '$[*]' COLUMNS(CustomerID INT PATH '$.CustomerID', ProductID INT PATH '$.ProductID',
+    UnitHeight DOUBLE PATH '$.UnitHeight', UnitWidth DOUBLE PATH '$.UnitWidth', UnitDepth DOUBLE PATH '$.UnitDepth', HSCode VARCHAR(50) PATH '$.HSCode',
+    Action VARCHAR(20) PATH '$.Action', ProductDiscountPercentage INT PATH '$.ProductDiscountPercentage',
+    ProductDiscountEndDate VARCHAR(50) PATH '$.ProductDiscountEndDate')) j;
+
+  INSERT INTO Customers_Products (CustomerID, ProductID, UnitHeight, UnitWidth, UnitDepth, HSCode, ProductDiscountPercentage, ProductDiscountEndDate)
+  SELECT b.CustomerID, b.ProductID, b.UnitHeight, b.UnitWidth, b.UnitDepth, b.HSCode, b.ProductDiscountPercentage, b.ProductDiscountEndDate
+  FROM BasicProductInfo b WHERE IFNULL(b.Action, '') <> 'delete'
+  ON DUPLICATE KEY UPDATE UnitHeight = VALUES(UnitHeight), UnitWidth = VALUES(UnitWidth), UnitDepth = VALUES(UnitDepth), HSCode = VALUES(HSCode),
+    ProductDiscountPercentage = VALUES(ProductDiscountPercentage), ProductDiscountEndDate = VALUES(ProductDiscountEndDate);
+
+  DROP TEMPORARY TABLE IF EXISTS ProductInfoTranslations;
+  CREATE TEMPORARY TABLE ProductInfoTranslations AS
+  SELECT j.TranslationID, IFNULL(j.LanguageID, l.LanguageID) AS LanguageID, j.PropertyName, j.PropertyValue, j.Action
+  FROM JSON_TABLE(IFNULL(CustomerProductTranslationsTableParameter, '[]'), '$[*]' COLUMNS(TranslationID INT PATH '$.TranslationID', LanguageID INT PATH '$.LanguageID',
+    LanguageCode VARCHAR(10) PATH '$.LanguageCode', PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue',
+    Action VARCHAR(20) PATH '$.Action')) j
+  LEFT JOIN Languages l ON l.Code = j.LanguageCode;
+
+  DELETE t FROM CustomerProductTranslations t JOIN ProductInfoTranslations x ON x.TranslationID = t.TranslationID WHERE x.Action = 'delete';
+  UPDATE CustomerProductTranslations t JOIN ProductInfoTranslations x ON x.TranslationID = t.TranslationID
+  SET t.PropertyValue = x.PropertyValue WHERE x.Action <> 'delete';
+  DELETE t FROM CustomerProductTranslations t
+  JOIN BasicProductInfo b ON b.CustomerID = t.CustomerID AND b.ProductID = t.ObjectID
+  JOIN ProductInfoTranslations x ON x.TranslationID IS NULL AND x.LanguageID = t.LanguageID AND x.PropertyName = t.PropertyName
+  WHERE t.ObjectType = 'Products' AND IFNULL(b.Action, '') <> 'delete';
+  INSERT INTO CustomerProductTranslations (CustomerID, LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
+  SELECT b.CustomerID, x.LanguageID, b.ProductID, 'Products', x.PropertyName, x.PropertyValue
+  FROM ProductInfoTranslations x CROSS JOIN BasicProductInfo b
+  WHERE x.TranslationID IS NULL AND IFNULL(x.Action, '') <> 'delete' AND x.PropertyValue IS NOT NULL AND IFNULL(b.Action, '') <> 'delete';
+
+  DROP TEMPORARY TABLE BasicProductInfo;
+  DROP TEMPORARY TABLE ProductInfoTranslations;
+  SET RETURN_VALUE = 1;
+END //
+
 DELIMITER ;
