@@ -248,7 +248,7 @@ BEGIN
     ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName, cu.DomainName AS SubDomain
   FROM Customers_Products cp
   JOIN Products p ON p.ProductID = cp.ProductID
-  JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+  LEFT JOIN Customers cu ON cu.CustomerID = cp.CustomerID
   WHERE cp.CustomerID = CustomerID AND cp.IsPublished = 1 AND p.isDeleted = 0 AND p.VisibleDate <= NOW()
     AND (DateFrom IS NULL OR p.LastUpdateDate >= DateFrom)
   ORDER BY p.ProductID;

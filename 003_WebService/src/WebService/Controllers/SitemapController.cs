@@ -63,7 +63,7 @@ namespace WebService.Controllers
             {
                 string folderName = "SitemapFiles";
                 string SaveLocation = ConfigurationManager.AppSettings["FilesPhysicalPath40"] +
-                                      folderName + "\\" + reqParams.customerID.ToString();
+                                      folderName + "/" + reqParams.customerID.ToString();
 
                 string BrowseLocation = ConfigurationManager.AppSettings["FilesURL40"] +
                                         folderName + "/" + reqParams.customerID.ToString();
@@ -91,7 +91,7 @@ namespace WebService.Controllers
                             new XElement(ns + "changefreq", "weekly"),
                             new XElement(ns + "priority", "0.5"))));
 
-                doc.Save(SaveLocation + "\\Customer_" + reqParams.customerID + "_sitemap_" + reqParams.LanguageCode + ".xml");
+                doc.Save(SaveLocation + "/Customer_" + reqParams.customerID + "_sitemap_" + reqParams.LanguageCode + ".xml");
 
                 XDocument siteMaps = new XDocument(new XDeclaration("1.0", "UTF-8", ""),
                                 new XElement(ns + "sitemapindex",
@@ -108,7 +108,7 @@ namespace WebService.Controllers
                     e.Name = e.Parent.Name.Namespace + e.Name.LocalName;
                 }
                 //save site indexes
-                siteMaps.Save(SaveLocation + "\\Customer_" + reqParams.customerID + "_sitemapindex_" + reqParams.LanguageCode + ".xml");
+                siteMaps.Save(SaveLocation + "/Customer_" + reqParams.customerID + "_sitemapindex_" + reqParams.LanguageCode + ".xml");
             }
             catch (Exception e)
             {

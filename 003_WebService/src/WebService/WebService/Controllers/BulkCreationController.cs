@@ -440,6 +440,7 @@ namespace WebService.Controllers
             }
             return objBulkCreation;
         }
+        [NonAction]
         public UserResponse PostUser(User user, out CreationError ObjCreationError)
         {
 
@@ -493,6 +494,7 @@ namespace WebService.Controllers
             }
             return response;
         }
+        [NonAction]
         public int ValidateRequest(User user, out CreationError ObjCreationError)
         {
             ObjCreationError = new CreationError();
