@@ -234,8 +234,8 @@ BEGIN
   JOIN Customers cu ON cu.CustomerID = cp.CustomerID
   JOIN StockAlertRows r ON r.ProductID = cp.ProductID;
 
-  SELECT CAST(SUM(AlertType IS NULL OR r.AlertType = AlertType) AS SIGNED) AS TotalItemsCount, CAST(COUNT(*) AS SIGNED) AS TotalItemsCountAllStatuses,
-    CAST(SUM(r.AlertType = 1) AS SIGNED) AS Status1Count, CAST(SUM(r.AlertType = 2) AS SIGNED) AS Status2Count
+  SELECT CAST(IFNULL(SUM(AlertType IS NULL OR r.AlertType = AlertType), 0) AS SIGNED) AS TotalItemsCount, CAST(COUNT(*) AS SIGNED) AS TotalItemsCountAllStatuses,
+    CAST(IFNULL(SUM(r.AlertType = 1), 0) AS SIGNED) AS Status1Count, CAST(IFNULL(SUM(r.AlertType = 2), 0) AS SIGNED) AS Status2Count
   FROM StockAlertRows r;
 
   DROP TEMPORARY TABLE StockAlertRows;

@@ -1,0 +1,311 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using NUnit.Framework;
+
+namespace BackEnd.Tests
+{
+    // The catalogue's products and suppliers come from seed.sql (no route creates them):
+    // 1 "Ceramic mug" and 2 "Ballpoint pen" (supplier 1, visible), 3 "Cotton bag" (supplier 2, deleted), 4 "Baseball cap" (supplier 2, not yet visible).
+    public class ProductsTests
+    {
+        static readonly Random random = new Random();
+        static int NewCustomerID() => random.Next(100000, 900000);
+
+        static JToken Ok(Api.Answer answer)
+        {
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            return answer.Json;
+        }
+
+        [Test]
+        public void ProductPreviewsArePagedAndReadInTheRoutesLanguage()
+        {
+            var first = Ok(Api.Get("api/en/productspreview?pageSize=1&pageIndex=1"));
+            var second = Ok(Api.Get("api/en/productspreview?pageSize=1&pageIndex=2"));
+            Assert.AreEqual(2, (int)first["TotalItemsCount"]);
+            Assert.AreEqual(1, first["ItemsCollection"].Count());
+            Assert.AreNotEqual((int)first["ItemsCollection"][0]["ProductID"], (int)second["ItemsCollection"][0]["ProductID"]);
+
+            var mug = Ok(Api.Get("api/da/productspreview/1"));
+            Assert.AreEqual("Keramikkrus", (string)mug["Name"]);
+            Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
+            Assert.AreEqual(1000, (int)mug["IncomingStockBalance"]);
+        }
+
+        [Test]
+        public void DeletedAndInvisibleProductsArePreviewedOnlyWhenAskedFor()
+        {
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/3").Status);
+            Assert.AreEqual("Cotton bag", (string)Ok(Api.Get("api/en/productspreview/3?deleted=true"))["Name"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/4").Status);
+            Assert.AreEqual("Baseball cap", (string)Ok(Api.Get("api/en/productspreview/4?invisible=true"))["Name"]);
+
+            var newProducts = Ok(Api.Get("api/en/productspreview?new=true"));
+            Assert.AreEqual(new[] { 1 }, newProducts["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
+        }
+
+        [Test]
+        public void AdminSearchFiltersBySupplierStateAndName()
+        {
+            var supplier = Ok(Api.Post("api/en/productsadminsearch", new { SupplierID = 2 }));
+            CollectionAssert.AreEquivalent(new[] { 3, 4 }, supplier["ItemsCollection"].Select(p => (int)p["ProductID"]));
+            Assert.IsNull(supplier["ItemsCollection"][0]["TotalItemsCount"].Value<int?>());
+
+            var active = Ok(Api.Post("api/en/productsadminsearch", new { SupplierID = 2, OnlyNotDeleted = true }));
+            Assert.AreEqual(new[] { 4 }, active["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
+
+            var byName = Ok(Api.Post("api/en/productsadminsearch?pageSize=1", new { ProductName = "a" }));
+            Assert.AreEqual(4, (int)byName["TotalItemsCount"]);
+            Assert.AreEqual(1, byName["ItemsCollection"].Count());
+        }
+
+        [Test]
+        public void SearchFindsProductsNamesAndMaterials()
+        {
+            var found = Ok(Api.Post("api/en/search", new { ProductName = "  mug " }));
+            Assert.AreEqual(new[] { 1 }, found["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
+            Assert.AreEqual(0, (int)found["NumberOfUnreadEmails"]);
+
+            Assert.AreEqual(new[] { "Ballpoint pen" }, Ok(Api.Get("api/en/search?name=pen&customerID=0")).Select(p => (string)p["ProductName"]).ToArray());
+            Assert.AreEqual(new[] { "Ceramic" }, Ok(Api.Get("api/en/search?material=eram&customerID=0")).Select(p => (string)p["ProductMaterial"]).ToArray());
+        }
+
+        [Test]
+        public void SearchRulesOfTheSpecialCategoryAndEmptyMaterial()
+        {
+            var special = Ok(Api.Post("api/en/search", new { CategoryID = 10519 }));
+            Assert.AreEqual(1, (int)special["NumberOfUnreadEmails"]);
+            Assert.AreEqual(0, (int)special["TotalItemsCount"]);
+
+            Assert.IsEmpty(Ok(Api.Get("api/en/search?material=%20&customerID=0")));
+            Assert.IsEmpty(Ok(Api.Get("api/en/search?name=cotton&customerID=0")));
+        }
+
+        [Test]
+        public void ProductsAreExportedWithPricesPerCustomerStocksAndCategories()
+        {
+            var ids = Ok(Api.Get("api/productexport/getproductids/1?updatedAfterDate=01-01-2020%2000:00"));
+            CollectionAssert.AreEquivalent(new[] { 1, 2 }, ids.Select(p => (int)p["ProductId"]));
+            Assert.IsEmpty(Ok(Api.Get("api/productexport/getproductids/1?updatedAfterDate=01-01-2099%2000:00")));
+
+            var data = Ok(Api.Post("api/productexport/getexportproduct/data", new { ProductIdExportModels = new[] { new { ProductId = 1 } }, CustomerIds = new[] { 11, 12 } }));
+            Assert.AreEqual("NP-1001", (string)data["Products"].Single()["ProductIdManual"]);
+            Assert.AreEqual(4, data["ProductPrice"].Count());
+            CollectionAssert.AreEquivalent(new[] { 11, 12 }, data["ProductPrice"].Select(p => (int)p["CustomerID"]).Distinct());
+            Assert.IsTrue(data["ProductsTranslations"].Any(t => (string)t["PropertyValue"] == "Ceramic mug"));
+            Assert.AreEqual(1000, (int)data["FutureStocks"].Single()["Quantity"]);
+
+            var stocks = Ok(Api.Get("api/productexport/getproductsstocks"));
+            Assert.AreEqual(1000, (int)stocks.Single(s => (string)s["ProductId"] == "1")["FutureStockQuantity"]);
+            Assert.IsFalse(stocks.Any(s => (string)s["ProductId"] == "3"));
+
+            var categories = Ok(Api.Get("api/productexport/getcategoriesdata"));
+            Assert.IsNotNull(categories["Categories"]);
+            Assert.IsNotNull(categories["CategoriesTranslations"]);
+        }
+
+        [Test]
+        public void SitemapOfAWebshopListsItsProductsAndIsSaved()
+        {
+            int customerID = NewCustomerID();
+            Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, Action = 1 } } }));
+
+            var products = Ok(Api.Post("api/en/sitemap/productstest", new { customerID, LanguageCode = "en" }));
+            Assert.AreEqual("Ballpoint pen", (string)products.Single()["Name"]);
+
+            var answer = Api.Post("api/en/sitemap/products", new { customerID, LanguageCode = "en" });
+            StringAssert.Contains("Number of products: 1.", answer.Text);
+            var file = Api.Get("var/files/SitemapFiles/" + customerID + "/Customer_" + customerID + "_sitemap_en.xml");
+            Assert.AreEqual(HttpStatusCode.OK, file.Status);
+            StringAssert.Contains("ProductID=2", file.Text);
+
+            StringAssert.Contains("<urlset", Api.Get("api/en/sitemap/sampleXml").Text);
+        }
+
+        [Test]
+        public void StockAlertsListProductsBelowTheirAlertLevel()
+        {
+            var alerts = Ok(Api.Get("api/en/products/stockalerts"));
+            var pen = alerts.Single(a => (int)a["ProductID"] == 2);
+            Assert.AreEqual(1, (int)pen["AlertType"]);
+            Assert.AreEqual(20, (int)pen["StockValue"]);
+            Assert.IsFalse(alerts.Any(a => (int)a["ProductID"] == 1));
+
+            int customerID = NewCustomerID();
+            Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, Action = 1 } } }));
+            var paged = Ok(Api.Get("api/en/products/stockalertswithpaging?alertType=1&customerID=" + customerID));
+            Assert.AreEqual(1, (int)paged["TotalItemsCount"]);
+            Assert.AreEqual(1, (int)paged["Status1Count"]);
+            Assert.AreEqual(2, (int)paged["ItemsCollection"].Single()["ProductID"]);
+
+            var none = Ok(Api.Get("api/en/products/stockalertswithpaging?customerID=" + NewCustomerID()));
+            Assert.AreEqual(0, (int)none["TotalItemsCount"]);
+            Assert.IsEmpty(none["ItemsCollection"]);
+        }
+
+        static object CustomerProduct(int customerID, string name) => new
+        {
+            CustomerID = customerID,
+            ProductID = 1,
+            IsLogoDisabled = true,
+            HSCode = "6912.00",
+            CustomerProductFixedLogos = new[] { new { LogoTypeID = 3, NumberOfColors = 2 } },
+            CustomerProductImages = new[] { new { ImageName = "own-mug.jpg", Position = 1, Action = 1,
+                Translations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ImageAlternativeText", PropertyValue = "Our mug" } } } },
+            CustomerTranslations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ProductName", PropertyValue = name } }
+        };
+
+        [Test]
+        public void ACustomerProductIsUpdatedReadBackAndDeleted()
+        {
+            int customerID = NewCustomerID();
+            Assert.AreEqual(true, (bool)Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug"))));
+
+            var read = Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/1"));
+            Assert.AreEqual(customerID, (int)read["CustomerID"]);
+            Assert.IsTrue((bool)read["IsLogoDisabled"]);
+            Assert.AreEqual("6912.00", (string)read["HSCode"]);
+            Assert.AreEqual(2, (int)read["CustomerProductFixedLogos"].Single()["NumberOfColors"]);
+            Assert.AreEqual("Our mug", (string)read["CustomerProductImages"].Single()["Translations"].Single()["PropertyValue"]);
+            Assert.AreEqual("Company mug", (string)read["CustomerTranslations"].Single()["PropertyValue"]);
+            Assert.AreEqual("Company mug", (string)Ok(Api.Get("api/en/productspreview/1?customerID=" + customerID))["Name"]);
+            Assert.AreEqual(customerID, (int)Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/1/true")).Single()["CustomerID"]);
+
+            Assert.AreEqual(true, (bool)Ok(Api.Delete("api/en/CustomerProducts/" + customerID + "/1")));
+            var reset = Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/1"));
+            Assert.IsFalse((bool)reset["IsLogoDisabled"]);
+            Assert.IsEmpty(reset["CustomerProductFixedLogos"]);
+            Assert.IsTrue(reset["CustomerTranslations"].All(t => (string)t["PropertyValue"] == ""));
+
+            Assert.AreEqual(true, (bool)Ok(Api.Delete("api/en/CustomerFromProducts/" + customerID + "/1")));
+            Assert.AreEqual(0, (int)Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/1"))["CustomerID"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/1?customerID=" + customerID).Status);
+        }
+
+        [Test]
+        public void CustomerProductRulesAndErrors()
+        {
+            int customerID = NewCustomerID();
+            var noImages = Api.Post("api/en/CustomerProducts", new { CustomerID = customerID, ProductID = 1,
+                CustomerTranslations = new[] { new { LanguageID = 1, PropertyName = "ProductName", PropertyValue = "x" } } });
+            Assert.AreEqual(HttpStatusCode.BadRequest, noImages.Status);
+            StringAssert.Contains("At least one product image is required.", noImages.Text);
+
+            var noTranslations = Api.Post("api/en/CustomerProducts", new { CustomerID = customerID, ProductID = 1,
+                CustomerProductImages = new[] { new { ImageName = "a.jpg", Action = 1 } } });
+            StringAssert.Contains("Product translations are required.", noTranslations.Text);
+            StringAssert.Contains("Product image translations are required.", noTranslations.Text);
+
+            var notMapped = Api.Delete("api/en/CustomerFromProducts/" + customerID + "/1");
+            Assert.AreEqual(HttpStatusCode.BadRequest, notMapped.Status);
+            StringAssert.Contains("customer not mapped to that product.", notMapped.Text);
+        }
+
+        [Test]
+        public void CustomersProductInfoSetsMeasuresAndTranslations()
+        {
+            int customerID = NewCustomerID();
+            Assert.AreEqual(true, (bool)Ok(Api.Post("api/en/CustomersProductInfo", new
+            {
+                BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, UnitHeight = 3.5, HSCode = "9608", ProductDiscountPercentage = 5, Action = 1 } },
+                CustomerTranslations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ProductName", PropertyValue = "Our pen", Action = 1 } }
+            })));
+
+            var read = Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/2"));
+            Assert.AreEqual(3.5, (double)read["UnitHeight"]);
+            Assert.AreEqual(5, (int)read["ProductDiscountPercentage"]);
+            var name = read["CustomerTranslations"].Single();
+            Assert.AreEqual("Our pen", (string)name["PropertyValue"]);
+
+            Ok(Api.Post("api/en/CustomersProductInfo", new
+            {
+                CustomerTranslations = new[] { new { TranslationID = (int)name["TranslationID"], LanguageID = 1, PropertyName = "ProductName", PropertyValue = "Pen", Action = 2 } }
+            }));
+            Assert.AreEqual("Pen", (string)Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/2"))["CustomerTranslations"].Single()["PropertyValue"]);
+        }
+
+        // An .xlsx of one sheet whose cells are inline strings, as ExcelDataReader reads them.
+        static byte[] Workbook(params string[][] rows)
+        {
+            var sheet = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>");
+            for (int r = 0; r < rows.Length; r++)
+            {
+                sheet.Append("<row r=\"" + (r + 1) + "\">");
+                for (int c = 0; c < rows[r].Length; c++)
+                    if (rows[r][c] != "")
+                        sheet.Append("<c r=\"" + (c < 26 ? "" : "A") + (char)('A' + c % 26) + (r + 1) + "\" t=\"inlineStr\"><is><t>" + rows[r][c] + "</t></is></c>");
+                sheet.Append("</row>");
+            }
+            sheet.Append("</sheetData></worksheet>");
+
+            var parts = new[]
+            {
+                new[] { "[Content_Types].xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>" },
+                new[] { "_rels/.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>" },
+                new[] { "xl/workbook.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Users\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>" },
+                new[] { "xl/_rels/workbook.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>" },
+                new[] { "xl/worksheets/sheet1.xml", sheet.ToString() }
+            };
+            using (var stream = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                    foreach (var part in parts)
+                        using (var writer = new StreamWriter(zip.CreateEntry(part[0]).Open()))
+                            writer.Write(part[1]);
+                return stream.ToArray();
+            }
+        }
+
+        static string[] Row(params string[] first)
+        {
+            var row = Enumerable.Repeat("", 34).ToArray();
+            first.CopyTo(row, 0);
+            row[33] = "N";
+            return row;
+        }
+
+        static Api.Answer Upload(string path, string fileName, byte[] file, params string[] form)
+        {
+            using (var client = new HttpClient())
+            using (var content = new MultipartFormDataContent())
+            {
+                for (int i = 0; i < form.Length; i++)
+                    content.Add(new StringContent(form[i]), "field" + i);
+                content.Add(new ByteArrayContent(file), "file", fileName);
+                var response = client.PostAsync(Api.Root + path, content).Result;
+                return new Api.Answer { Status = response.StatusCode, Text = response.Content.ReadAsStringAsync().Result };
+            }
+        }
+
+        [Test]
+        public void BulkUserCreationReadsTheUploadedWorkbookAndReportsRowsInError()
+        {
+            var file = Workbook(Row("First name", "Last name", "Email", "Phone", "Reward points"),
+                Row("Ann", "Lee", "ann@example.com", "12345678", ""),
+                Row("Bo", "", "bo@example.com", "87654321", "10"));
+            var answer = Ok(Upload("api/en/BulkCreation/BulkUserCreationV1", "users.xlsx", file, "42", "shop"));
+            Assert.IsTrue((bool)answer["IsSuccess"]);
+            var errors = answer["creationError"].ToDictionary(e => (string)e["UserName"], e => (string)e["Error"]);
+            Assert.AreEqual("RewardPoints Should Not be Empty", errors["ann@example.com"]);
+            Assert.AreEqual("LastName Should Not be Empty", errors["bo@example.com"]);
+        }
+
+        [Test]
+        public void BulkCreationRejectsOtherFilesAndMissingFields()
+        {
+            var file = Workbook(new[] { "Username", "Name" }, new[] { "b", "B" });
+            Assert.AreEqual("The file format is not supported.", (string)Ok(Upload("api/en/BulkCreation/BulkUserCreation", "users.csv", file, "42"))["ErrorMessage"]);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Upload("api/en/BulkCreation/BulkUserCreation", "users.xlsx", file, "none").Status);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Upload("api/en/BulkCreation/BulkUserCreationV1", "users.xlsx", file, "42", " ").Status);
+
+            Assert.AreEqual("", (string)Ok(Upload("api/en/BulkCreation", "products.xlsx", file)));
+            Assert.AreEqual("The file format is not supported.", (string)Ok(Upload("api/en/BulkCreation", "products.txt", file)));
+        }
+    }
+}
