@@ -333,12 +333,12 @@ BEGIN
   FROM Products_ProductOptions po JOIN ExportProducts e ON e.ProductID = po.ProductID;
 
   SELECT ac.ProductAdditionalCostID, ac.ProductID, ac.Price, ac.CurrencyID, ac.ProductAdditionalCostTypeID, ac.isOptional
-  FROM ProductAdditionalCosts ac JOIN ExportProducts e ON e.ProductID = ac.ProductID;
+  FROM Products_ProductAdditionalCosts ac JOIN ExportProducts e ON e.ProductID = ac.ProductID;
 
-  SELECT aco.ProductAdditionalCostOptionID, aco.ProductAdditionalCostID, ac.ProductID, aco.Price
-  FROM ProductAdditionalCostOptions aco
-  JOIN ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = aco.ProductAdditionalCostID
-  JOIN ExportProducts e ON e.ProductID = ac.ProductID;
+  SELECT aco.ProductAdditionalCostOptionID, o.ProductAdditionalCostID, aco.ProductID, aco.Price
+  FROM Products_ProductAdditionalCostOptions aco
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN ExportProducts e ON e.ProductID = aco.ProductID;
 
   SELECT CAST(ROW_NUMBER() OVER (ORDER BY pc.ProductID, pc.CategoryID) AS SIGNED) AS ID, pc.ProductID, pc.CategoryID
   FROM Products_Categories pc JOIN ExportProducts e ON e.ProductID = pc.ProductID
