@@ -230,6 +230,56 @@ namespace BackEnd.Tests
             Assert.AreEqual("Pen", (string)Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/2"))["CustomerTranslations"].Single()["PropertyValue"]);
         }
 
+        [Test]
+        public void AProductIsReadWithItsImagesAndAWebshopsOwnTexts()
+        {
+            var mug = Ok(Api.Get("api/en/products/1"));
+            Assert.AreEqual("Ceramic mug", (string)mug["Name"]);
+            Assert.AreEqual("Ceramic", (string)mug["Material"]);
+            Assert.AreEqual("Mug seen from the side", (string)mug["ProductImages"].Single()["ImageAlternativeText"]);
+            Assert.AreEqual(1000, (int)mug["ProductFutureStock"].Single()["Value"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/products/3").Status);
+
+            int customerID = NewCustomerID();
+            Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug")));
+            var own = Ok(Api.Get("api/en/products/1?customerID=" + customerID));
+            Assert.AreEqual("Company mug", (string)own["Name"]);
+            Assert.AreEqual("own-mug.jpg", (string)own["ProductImages"].Single()["ImageName"]);
+            Assert.AreEqual(2, own["ProductPrices"].Count());
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/products/2?customerID=" + customerID).Status);
+        }
+
+        [Test]
+        public void ProductDetailsPageShowsTheProductForSearchEngines()
+        {
+            var page = Api.Get("SEO/ProductDetails.aspx?ProductID=1&LanguageCode=da");
+            Assert.AreEqual(HttpStatusCode.OK, page.Status, page.Text);
+            StringAssert.Contains("Keramikkrus med dit logo", page.Text);
+            StringAssert.Contains("ProductImages/1/NP-1001/mug.jpg", page.Text);
+            StringAssert.DoesNotContain("NOINDEX", page.Text);
+
+            var pen = Api.Get("SEO/ProductDetails.aspx?ProductID=2");
+            StringAssert.Contains("NOINDEX, FOLLOW", pen.Text);
+            StringAssert.Contains("A blue ballpoint pen.", pen.Text);
+
+            var deleted = Api.Get("SEO/ProductDetails.aspx?ProductID=3");
+            Assert.AreEqual(HttpStatusCode.OK, deleted.Status);
+            StringAssert.DoesNotContain("Cotton bag", deleted.Text);
+        }
+
+        [Test]
+        public void SharingPageCarriesTheProductsSocialTags()
+        {
+            var twitter = Api.Get("SocialSharing/SharingPage.aspx?productID=1&social=twitter&subDomain=shop");
+            Assert.AreEqual(HttpStatusCode.OK, twitter.Status, twitter.Text);
+            StringAssert.Contains("name=\"twitter:title\" content=\"Ceramic mug\"", twitter.Text);
+            StringAssert.Contains("name=\"twitter:description\" content=\"A white ceramic mug.\"", twitter.Text);
+            StringAssert.Contains("/productdetail/1/", twitter.Text);
+
+            var order = Api.Get("SocialSharing/SharingPage.aspx?productID=1&order=1&language=da");
+            StringAssert.Contains("property=\"og:title\" content=\"Jeg har købt dette produkt.\"", order.Text);
+        }
+
         // An .xlsx of one sheet whose cells are inline strings, as ExcelDataReader reads them.
         static byte[] Workbook(params string[][] rows)
         {

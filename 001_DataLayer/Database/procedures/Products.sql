@@ -597,4 +597,209 @@ BEGIN
   SET RETURN_VALUE = 1;
 END //
 
+CREATE PROCEDURE GetProducts(IN ProductID INT, IN Admin BOOLEAN, IN Deleted BOOLEAN, IN Invisible BOOLEAN, IN LanguageCode VARCHAR(10), IN CurrencyID INT,
+  IN CustomerID INT, IN UserID INT, IN FilterBatchProducts BOOLEAN, IN IsWebshop BOOLEAN, IN OrderByName BOOLEAN, IN SalesPrices BOOLEAN,
+  IN LoggedInCustomerID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
+  DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
+  DECLARE vIsEditable BOOLEAN DEFAULT IFNULL((SELECT p.CustomerID IS NULL OR p.CustomerID = IFNULL(LoggedInCustomerID, CustomerID) FROM Products p WHERE p.ProductID = ProductID), 0);
+
+  DROP TEMPORARY TABLE IF EXISTS ProductSet;
+  CREATE TEMPORARY TABLE ProductSet AS
+  SELECT p.ProductID FROM Products p
+  WHERE (ProductID IS NULL OR p.ProductID = ProductID)
+    AND (IFNULL(Admin, 0) = 1 OR IFNULL(Deleted, 0) = 1 OR p.isDeleted = 0)
+    AND (IFNULL(Admin, 0) = 1 OR IFNULL(Invisible, 0) = 1 OR p.VisibleDate <= NOW())
+    AND (CustomerID IS NULL OR IFNULL(Admin, 0) = 1 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1));
+
+  SELECT p.ProductID, p.SupplierID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductGroupID, CAST(NULL AS CHAR) AS ProductGroupName,
+    p.ProductIdManual, p.OriginalProductID, p.ParentProductID, pp.ProductIdManual AS ParentProductIdManual, p.StockParentProductID,
+    sp.ProductIdManual AS StockParentProductIdManual, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
+    p.ProductionProductID, prp.ProductIdManual AS ProductionProductIdManual, p.ProductBatchID, p.UndersupplierID, p.UndersupplierProductID,
+    p.VisibleOnEvraFen, p.MinimumOrder, p.MinimumProductionOrder, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, IFNULL(p.ImageName, '') AS ImageName, p.LinkToVideo,
+    p.PiecesPerUnit, p.FixedUnits, p.UnitWeight, IFNULL(cp.UnitHeight, p.UnitHeight) AS UnitHeight, IFNULL(cp.UnitWidth, p.UnitWidth) AS UnitWidth,
+    IFNULL(cp.UnitDepth, p.UnitDepth) AS UnitDepth, p.UnitDiameter, p.UnitsPerCarton, p.CartonWeight, p.CartonHeight, p.CartonWidth, p.CartonDepth, p.UnitsOnPallet,
+    c.CurrencyID AS RequestedCurrencyID, c.CurrencyID AS RequestedPrintPricesCurrencyID, c.Code AS CurrencyCode, c.Symbol AS CurrencySymbol,
+    p.VisibleDate, p.DiscontinuedDate, CAST(NULL AS DATETIME) AS UpdateReminderDate, p.AllowOrderSketch, p.SketchPrice,
+    CAST(cp.IsLogoDisabled AS SIGNED) AS isLogoDisabled, CAST(cp.IsSampleWithoutLogoDisabled AS SIGNED) AS isSampleWithoutLogoDisabled,
+    CAST(cp.IsSampleWithLogoDisabled AS SIGNED) AS isSampleWithLogoDisabled,
+    p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.SampleWithoutLogoDeliveryDays, p.AllowOrderSampleWithLogo, p.SampleWithLogoPrice,
+    p.SampleWithLogoDeliveryDays, CAST(NULL AS DECIMAL(18,4)) AS InspectionFee, p.isInternalStockProduct, p.StockBalance, p.StockBalanceAlert, p.OnStockFromDate,
+    CAST(NULL AS DATETIME) AS NextShipmentDate, CAST(NULL AS SIGNED) AS NextShipmentStockBalance, p.ProductNewEndDate,
+    CAST(NULL AS DATETIME) AS ProductFeaturedEndDate, CAST(NULL AS DATETIME) AS ProductHotDealEndDate,
+    IFNULL(cp.ProductDiscountEndDate, p.ProductDiscountEndDate) AS ProductDiscountEndDate,
+    IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
+    CAST(NULL AS DATETIME) AS ChristmasGiftEndDate, CAST(NULL AS DATETIME) AS ExpressDeliveryEndDate, CAST(NULL AS DATETIME) AS NewsEndDate,
+    CAST(NULL AS DATETIME) AS SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
+    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'Name', NULL) AS ProductUnitName, p.CreationDate,
+    CAST(NULL AS SIGNED) AS CreatedByUserID, CAST(NULL AS CHAR) AS CreatedByUserName, p.CustomerID AS CreatedByCustomerID, p.LastUpdateDate,
+    CAST(NULL AS SIGNED) AS LastUpdatedByUserID, CAST(NULL AS CHAR) AS LastUpdatedByUserName,
+    CAST(0 AS SIGNED) AS TotalLikedQuantity, CAST(0 AS SIGNED) AS TotalNumberOfLikes, CAST(NULL AS DOUBLE) AS AverageProductReviewRank,
+    CAST(NULL AS DOUBLE) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isExpressOrderEnabled, p.isTransportationFree,
+    p.DisableTransportationCostCalculation, p.isTransportationHandlingCostFree, p.TransportationOriginCountryCode,
+    CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isVolumeItem,
+    (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID,
+    CAST(NULL AS DATETIME) AS PriorityProductProductionDate, CAST(NULL AS DATETIME) AS PriorityProductDeliveryDate,
+    CAST(NULL AS SIGNED) AS LockedProductProductionLineID, CAST(NULL AS DATETIME) AS LockedProductProductionDate, CAST(NULL AS DATETIME) AS LockedProductDeliveryDate,
+    CAST(NULL AS DOUBLE) AS VATPercentage, CAST(NULL AS SIGNED) AS DefaultLogoTypeID, CAST(NULL AS SIGNED) AS DefaultLogoPositionID,
+    CAST(NULL AS SIGNED) AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, CAST(NULL AS SIGNED) AS WarehouseID,
+    p.SupplierFamilyCode, p.SupplierProductBrand, p.SupplierIntraCode, p.CountryOfOrigin, p.DisablePriceDropNotification,
+    vIsEditable AS IsEditable, CAST(NULL AS CHAR) AS BarCode, CAST(NULL AS SIGNED) AS ISPCount, CAST(NULL AS SIGNED) AS ISPProductID,
+    IFNULL(p.SupplierID, 0) AS OpenbookBasedSupplierID, CAST(0 AS SIGNED) AS MRP, IFNULL(p.BrandId, 0) AS Brand,
+    pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
+    sp.StockBalance AS StockParentStockBalance, sp.OnStockFromDate AS StockParentOnStockFromDate, vTreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
+  FROM ProductSet ps
+  JOIN Products p ON p.ProductID = ps.ProductID
+  JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
+  LEFT JOIN Products pp ON pp.ProductID = p.ParentProductID
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
+  LEFT JOIN Products prp ON prp.ProductID = p.ProductionProductID
+  ORDER BY CASE WHEN OrderByName = 1 THEN ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) END, p.ProductID;
+
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice, pr.ProductPricePosition
+  FROM ProductPrices pr
+  WHERE pr.ProductID IN (SELECT ps.ProductID FROM ProductSet ps)
+     OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN ProductSet ps ON ps.ProductID = p.ProductID)
+  ORDER BY pr.ProductID, pr.MinimumQuantity;
+
+  SELECT pr.ProductID, ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, lt.Code AS LogoTypeCode, ppp.LogoPositionID, ppp.NumberOfColors,
+    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ppp.isFixedLogo, ppp.IsDefault AS isDefault, ppp.Price, ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost,
+    ppp.HandlingCostType, ppp.ToolCost, ppp.SupplierPrintTechniqueID
+  FROM ProductPrintPrices ppp
+  JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
+
+  SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductPrintPrices ppp ON ppp.ProductPrintPriceID = t.ObjectID AND t.ObjectType = 'ProductPrintPrices'
+  JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  JOIN Languages l ON l.LanguageID = t.LanguageID;
+
+  SELECT pr.ProductID, pr.ProductPriceID FROM ProductPrices pr JOIN ProductSet ps ON ps.ProductID = pr.ProductID WHERE IFNULL(Admin, 0) = 1 AND 0 = 1;
+
+  SELECT pr.ProductID, pr.ProductPriceID FROM ProductPrices pr JOIN ProductSet ps ON ps.ProductID = pr.ProductID WHERE IFNULL(Admin, 0) = 1 AND 0 = 1;
+
+  SELECT pr.ProductID, f.ProductPriceID, f.ProductPriceCustomerFeeID, f.CustomerID, cu.Name AS CustomerName, f.CustomerFeePercentage
+  FROM ProductPriceCustomerFees f
+  JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID
+  JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  LEFT JOIN Customers cu ON cu.CustomerID = f.CustomerID;
+
+  SELECT i.ProductImageID, i.ProductID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID, i.ShowInProductDetails
+  FROM ProductImages i JOIN ProductSet ps ON ps.ProductID = i.ProductID ORDER BY i.Position;
+
+  SELECT i.ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductImages i ON i.ProductImageID = t.ObjectID AND t.ObjectType = 'ProductImages'
+  JOIN ProductSet ps ON ps.ProductID = i.ProductID
+  JOIN Languages l ON l.LanguageID = t.LanguageID;
+
+  SELECT i.ProductImageID, i.ProductID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID, i.ShowInProductDetails,
+    CAST(1 AS SIGNED) AS isCustomerImage
+  FROM CustomerProductImages i JOIN ProductSet ps ON ps.ProductID = i.ProductID
+  WHERE i.CustomerID = CustomerID ORDER BY i.Position;
+
+  SELECT i.ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM CustomerProductTranslations t
+  JOIN CustomerProductImages i ON i.ProductImageID = t.ObjectID AND t.ObjectType = 'ProductImages'
+  JOIN ProductSet ps ON ps.ProductID = i.ProductID
+  JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE i.CustomerID = CustomerID;
+
+  SELECT ppz.ProductID, ppz.ProductSizeID, ppz.MOQ, ProductText(ppz.ProductSizeID, 'ProductSizes', LanguageCode, 'ProductSizeName', NULL) AS ProductSizeName
+  FROM Products_ProductSizes ppz JOIN ProductSet ps ON ps.ProductID = ppz.ProductID;
+
+  SELECT ppc.ProductID, ppc.ProductColorID, pc.ColorCode, ppc.MOQ, ProductText(ppc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ProductColorName,
+    pc.SupplierID, s.Name AS SupplierName, pc.ParentColorID
+  FROM Products_ProductColors ppc JOIN ProductSet ps ON ps.ProductID = ppc.ProductID
+  JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID LEFT JOIN Suppliers s ON s.SupplierID = pc.SupplierID;
+
+  SELECT DISTINCT ppo.ProductID, o.ProductPropertyID, ProductText(o.ProductPropertyID, 'ProductProperties', LanguageCode, 'ProductPropertyName', NULL) AS ProductPropertyName
+  FROM Products_ProductOptions ppo JOIN ProductSet ps ON ps.ProductID = ppo.ProductID
+  JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+
+  SELECT ppo.ProductID, ppo.ProductOptionID, o.ProductPropertyID, ppo.MOQ, ppo.isDefault,
+    ProductText(ppo.ProductOptionID, 'ProductOptions', LanguageCode, 'ProductOptionName', NULL) AS ProductOptionName
+  FROM Products_ProductOptions ppo JOIN ProductSet ps ON ps.ProductID = ppo.ProductID
+  JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+
+  SELECT cp.ProductID, cu.CustomerID, cu.Name AS CustomerName, cp.isApproved, cp.IsPublished AS IsOriginalProductPublished, cu.ImageName, cu.DomainName
+  FROM Customers_Products cp JOIN ProductSet ps ON ps.ProductID = cp.ProductID JOIN Customers cu ON cu.CustomerID = cp.CustomerID;
+
+  SELECT pc.ProductID, c.CategoryID, ProductText(c.CategoryID, 'Categories', LanguageCode, 'CategoryName', NULL) AS CategoryName,
+    ProductText(c.ParentID, 'Categories', LanguageCode, 'CategoryName', NULL) AS SubCategoryName, c.CustomerID, cu.Name AS CustomerName
+  FROM Products_Categories pc JOIN ProductSet ps ON ps.ProductID = pc.ProductID
+  JOIN Categories c ON c.CategoryID = pc.CategoryID LEFT JOIN Customers cu ON cu.CustomerID = c.CustomerID
+  WHERE pc.CustomerID = 0 OR pc.CustomerID = CustomerID;
+
+  SELECT ac.ProductID, ac.ProductAdditionalCostID FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID WHERE 0 = 1;
+  SELECT ac.ProductID, ac.ProductAdditionalCostID FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID WHERE 0 = 1;
+  SELECT aco.ProductID, aco.ProductAdditionalCostOptionID FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID WHERE 0 = 1;
+  SELECT aco.ProductID, aco.ProductAdditionalCostOptionID FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+
+  SELECT DISTINCT pr.ProductID, ppp.LogoPositionID, CAST(NULL AS DOUBLE) AS LogoWidth, CAST(NULL AS DOUBLE) AS LogoHeight, CAST(0 AS SIGNED) AS isDefault,
+    CAST(NULL AS CHAR) AS LogoPositionDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  WHERE ppp.LogoPositionID IS NOT NULL;
+
+  SELECT DISTINCT pr.ProductID, ppp.LogoMaxAreaID, CAST(NULL AS DOUBLE) AS Width, CAST(NULL AS DOUBLE) AS Height, CAST(NULL AS DOUBLE) AS Surface,
+    CAST(NULL AS DOUBLE) AS Diameter, CAST(0 AS SIGNED) AS isDefault, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  WHERE ppp.LogoMaxAreaID IS NOT NULL;
+
+  SELECT DISTINCT pr.ProductID, ppp.LogoTypeID, lt.Code AS LogoTypeName, CAST(NULL AS CHAR) AS LogoTypeDescription, CAST(0 AS SIGNED) AS isDefault
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t JOIN ProductSet ps ON ps.ProductID = t.ObjectID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'Products' AND (LanguageCode IS NULL OR l.Code = LanguageCode);
+
+  SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM CustomerProductTranslations t JOIN ProductSet ps ON ps.ProductID = t.ObjectID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE t.ObjectType = 'Products' AND t.CustomerID = CustomerID AND (LanguageCode IS NULL OR l.Code = LanguageCode);
+
+  SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date
+  FROM ProductFutureStocks fs
+  WHERE fs.ProductID IN (SELECT ps.ProductID FROM ProductSet ps)
+     OR fs.ProductID IN (SELECT IFNULL(p.ParentProductID, p.StockParentProductID) FROM Products p JOIN ProductSet ps ON ps.ProductID = p.ProductID)
+  ORDER BY fs.Date;
+
+  SELECT fs.ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductFutureStocks fs ON fs.FutureStockID = t.ObjectID AND t.ObjectType = 'ProductFutureStocks'
+  JOIN ProductSet ps ON ps.ProductID = fs.ProductID
+  JOIN Languages l ON l.LanguageID = t.LanguageID;
+
+  SELECT f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN ProductSet ps ON ps.ProductID = f.ProductID
+  WHERE f.CustomerID = CustomerID;
+
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+
+  SELECT d.ProductID, d.ProductDownloadID, d.URL FROM ProductDownloads d JOIN ProductSet ps ON ps.ProductID = d.ProductID;
+
+  SELECT d.ProductID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM Translations t
+  JOIN ProductDownloads d ON d.ProductDownloadID = t.ObjectID AND t.ObjectType = 'ProductDownloads'
+  JOIN ProductSet ps ON ps.ProductID = d.ProductID
+  JOIN Languages l ON l.LanguageID = t.LanguageID;
+
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+
+  DROP TEMPORARY TABLE ProductSet;
+END //
+
 DELIMITER ;
