@@ -96,7 +96,8 @@ INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
 
 INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
-  ('Categories', 'CategoryName');
+  ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
+  ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');
 
 -- Product catalogue (issue 7): no route creates products, so the catalogue's rows are seeded, with the suppliers they name.
 INSERT IGNORE INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (1, 'Nordic Promo', 4), (2, 'Print Partners', 2);

@@ -61,7 +61,7 @@ BEGIN
     p.ImageName, (SELECT MIN(pi.ProductImageID) FROM ProductImages pi WHERE pi.ProductID = p.ProductID AND pi.ImageName = p.ImageName) AS ProductImageID,
     ProductText(p.ProductID, 'Products', LanguageCode, 'ImageAlternativeText', CustomerID) AS ImageAlternativeText,
     ProductText(p.ProductID, 'Products', LanguageCode, 'ProductCardLabel', CustomerID) AS ProductCardLabel,
-    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'Name', NULL) AS ProductUnitName,
+    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName,
     c.CurrencyID, c.Code AS CurrencyCode, c.Symbol AS CurrencySymbol,
     p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct,
     p.StockBalance, p.OnStockFromDate, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
@@ -108,7 +108,7 @@ BEGIN
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID;
 
-  SELECT ppc.ProductID, pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'Name', NULL) AS ProductColorName, pc.ParentColorID
+  SELECT ppc.ProductID, pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ProductColorName, pc.ParentColorID
   FROM Products_ProductColors ppc
   JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID
   JOIN PreviewPage pg ON pg.ProductID = ppc.ProductID;
@@ -253,8 +253,8 @@ BEGIN
     AND (DateFrom IS NULL OR p.LastUpdateDate >= DateFrom)
   ORDER BY p.ProductID;
 
-  SELECT pc.ProductID, c.CategoryID, ProductText(c.CategoryID, 'Categories', LanguageCode, 'Name', NULL) AS CategoryName,
-    ProductText(c.ParentID, 'Categories', LanguageCode, 'Name', NULL) AS SubCategoryName, c.CustomerID, cu.Name AS CustomerName
+  SELECT pc.ProductID, c.CategoryID, ProductText(c.CategoryID, 'Categories', LanguageCode, 'CategoryName', NULL) AS CategoryName,
+    ProductText(c.ParentID, 'Categories', LanguageCode, 'CategoryName', NULL) AS SubCategoryName, c.CustomerID, cu.Name AS CustomerName
   FROM Products_Categories pc
   JOIN Categories c ON c.CategoryID = pc.CategoryID
   JOIN Customers_Products cp ON cp.ProductID = pc.ProductID AND cp.CustomerID = CustomerID
@@ -632,7 +632,7 @@ BEGIN
     IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
     CAST(NULL AS DATETIME) AS ChristmasGiftEndDate, CAST(NULL AS DATETIME) AS ExpressDeliveryEndDate, CAST(NULL AS DATETIME) AS NewsEndDate,
     CAST(NULL AS DATETIME) AS SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
-    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'Name', NULL) AS ProductUnitName, p.CreationDate,
+    ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName, p.CreationDate,
     CAST(NULL AS SIGNED) AS CreatedByUserID, CAST(NULL AS CHAR) AS CreatedByUserName, p.CustomerID AS CreatedByCustomerID, p.LastUpdateDate,
     CAST(NULL AS SIGNED) AS LastUpdatedByUserID, CAST(NULL AS CHAR) AS LastUpdatedByUserName,
     CAST(0 AS SIGNED) AS TotalLikedQuantity, CAST(0 AS SIGNED) AS TotalNumberOfLikes, CAST(NULL AS DOUBLE) AS AverageProductReviewRank,
@@ -719,7 +719,7 @@ BEGIN
   FROM Products_ProductColors ppc JOIN ProductSet ps ON ps.ProductID = ppc.ProductID
   JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID LEFT JOIN Suppliers s ON s.SupplierID = pc.SupplierID;
 
-  SELECT DISTINCT ppo.ProductID, o.ProductPropertyID, ProductText(o.ProductPropertyID, 'ProductProperties', LanguageCode, 'ProductPropertyName', NULL) AS ProductPropertyName
+  SELECT DISTINCT ppo.ProductID, o.ProductPropertyID, ProductText(o.ProductPropertyID, 'ProductProperties', LanguageCode, 'PropertyName', NULL) AS ProductPropertyName
   FROM Products_ProductOptions ppo JOIN ProductSet ps ON ps.ProductID = ppo.ProductID
   JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
 
