@@ -935,6 +935,30 @@ CREATE TABLE Products_ProductAdditionalCosts (
   PRIMARY KEY (ProductAdditionalCostID, ProductID)
 );
 
+CREATE TABLE ProductPriceSupplierProfits (
+  ProductPriceSupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  SupplierProfitPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE ProductPriceEvraFenCommissions (
+  ProductPriceEvraFenCommissionID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  EvraFenCommissionPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE Products_ProductGovernmentalCosts (
+  ProductGovernmentalCostID INT NOT NULL,
+  ProductID INT NOT NULL,
+  Price DECIMAL(18,4) NULL,
+  CurrencyID INT NOT NULL,
+  ProductAdditionalCostTypeID INT NOT NULL,
+  isOptional BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductGovernmentalCostID, ProductID)
+);
+
 CREATE TABLE Products_ProductAdditionalCostOptions (
   ProductAdditionalCostOptionID INT NOT NULL,
   ProductID INT NOT NULL,

@@ -680,9 +680,13 @@ BEGIN
   JOIN ProductSet ps ON ps.ProductID = pr.ProductID
   JOIN Languages l ON l.LanguageID = t.LanguageID;
 
-  SELECT pr.ProductID, pr.ProductPriceID FROM ProductPrices pr JOIN ProductSet ps ON ps.ProductID = pr.ProductID WHERE IFNULL(Admin, 0) = 1 AND 0 = 1;
+  SELECT pr.ProductID, f.ProductPriceID, f.ProductPriceSupplierProfitID, f.CustomerID, cu.Name AS CustomerName, f.SupplierProfitPercentage
+  FROM ProductPriceSupplierProfits f JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  LEFT JOIN Customers cu ON cu.CustomerID = f.CustomerID;
 
-  SELECT pr.ProductID, pr.ProductPriceID FROM ProductPrices pr JOIN ProductSet ps ON ps.ProductID = pr.ProductID WHERE IFNULL(Admin, 0) = 1 AND 0 = 1;
+  SELECT pr.ProductID, f.ProductPriceID, f.ProductPriceEvraFenCommissionID, f.CustomerID, cu.Name AS CustomerName, f.EvraFenCommissionPercentage
+  FROM ProductPriceEvraFenCommissions f JOIN ProductPrices pr ON pr.ProductPriceID = f.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
+  LEFT JOIN Customers cu ON cu.CustomerID = f.CustomerID;
 
   SELECT pr.ProductID, f.ProductPriceID, f.ProductPriceCustomerFeeID, f.CustomerID, cu.Name AS CustomerName, f.CustomerFeePercentage
   FROM ProductPriceCustomerFees f
@@ -737,11 +741,34 @@ BEGIN
   JOIN Categories c ON c.CategoryID = pc.CategoryID LEFT JOIN Customers cu ON cu.CustomerID = c.CustomerID
   WHERE pc.CustomerID = 0 OR pc.CustomerID = CustomerID;
 
-  SELECT ac.ProductID, ac.ProductAdditionalCostID FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID WHERE 0 = 1;
-  SELECT ac.ProductID, ac.ProductAdditionalCostID FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID WHERE 0 = 1;
-  SELECT aco.ProductID, aco.ProductAdditionalCostOptionID FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID WHERE 0 = 1;
-  SELECT aco.ProductID, aco.ProductAdditionalCostOptionID FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ac.ProductID, ac.ProductAdditionalCostID, ac.Price, ac.CurrencyID,
+    ProductText(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', LanguageCode, 'AdditionalCostName', NULL) AS ProductAdditionalCostName,
+    ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+    ProductText(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName, ac.isOptional
+  FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+
+  SELECT ac.ProductID, ac.ProductAdditionalCostID, CAST(NULL AS DECIMAL(18,4)) AS CostPriceWithFees
+  FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID;
+
+  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, aco.Price,
+    ProductText(aco.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName', NULL) AS ProductAdditionalCostOptionName
+  FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
+
+  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, CAST(NULL AS DECIMAL(18,4)) AS CostOptionPriceWithFees
+  FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
+
+  SELECT gc.ProductID, gc.ProductGovernmentalCostID, gc.Price, gc.CurrencyID,
+    ProductText(gc.ProductGovernmentalCostID, 'ProductGovernmentalCosts', LanguageCode, 'GovernmentalCostName', NULL) AS ProductGovernmentalCostName,
+    gc.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+    ProductText(gc.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName,
+    gc.isOptional, co.Name AS CountryName, co.Alpha2Code AS CountryAlpha2Code, co.Alpha3Code AS CountryAlpha3Code
+  FROM Products_ProductGovernmentalCosts gc JOIN ProductSet ps ON ps.ProductID = gc.ProductID
+  JOIN ProductGovernmentalCosts g ON g.ProductGovernmentalCostID = gc.ProductGovernmentalCostID
+  LEFT JOIN Countries co ON co.Alpha2Code = g.Country
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = gc.ProductAdditionalCostTypeID;
 
   SELECT DISTINCT pr.ProductID, ppp.LogoPositionID, CAST(NULL AS DOUBLE) AS LogoWidth, CAST(NULL AS DOUBLE) AS LogoHeight, CAST(0 AS SIGNED) AS isDefault,
     CAST(NULL AS CHAR) AS LogoPositionDescription
@@ -781,8 +808,15 @@ BEGIN
   FROM CustomerProductFixedLogos f JOIN ProductSet ps ON ps.ProductID = f.ProductID
   WHERE f.CustomerID = CustomerID;
 
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  SELECT ppr.ProductID, ppr.ProductRoleID, r.Name AS ProductRoleName, r.CustomerID, cu.Name AS CustomerName
+  FROM Products_ProductRoles ppr JOIN ProductSet ps ON ps.ProductID = ppr.ProductID
+  JOIN ProductRoles r ON r.ProductRoleID = ppr.ProductRoleID LEFT JOIN Customers cu ON cu.CustomerID = r.CustomerID;
+
+  SELECT ppt.ProductID, g.ProductTagsGroupID, ProductText(g.ProductTagsGroupID, 'ProductTagsGroups', LanguageCode, 'ProductTagsGroupName', NULL) AS ProductTagsGroupName,
+    ppt.ProductTagID, ProductText(ppt.ProductTagID, 'ProductTags', LanguageCode, 'ProductTagName', NULL) AS ProductTagName, g.CustomerID, cu.Name AS CustomerName
+  FROM Products_ProductTags ppt JOIN ProductSet ps ON ps.ProductID = ppt.ProductID
+  JOIN ProductTags t ON t.ProductTagID = ppt.ProductTagID JOIN ProductTagsGroups g ON g.ProductTagsGroupID = t.ProductTagsGroupID
+  LEFT JOIN Customers cu ON cu.CustomerID = g.CustomerID;
 
   SELECT d.ProductID, d.ProductDownloadID, d.URL FROM ProductDownloads d JOIN ProductSet ps ON ps.ProductID = d.ProductID;
 
@@ -792,12 +826,35 @@ BEGIN
   JOIN ProductSet ps ON ps.ProductID = d.ProductID
   JOIN Languages l ON l.LanguageID = t.LanguageID;
 
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
-  SELECT ps.ProductID FROM ProductSet ps WHERE 0 = 1;
+  DROP TEMPORARY TABLE IF EXISTS BatchProducts;
+  CREATE TEMPORARY TABLE BatchProducts AS
+  SELECT b.ProductID, b.SupplierID, b.ProductIdManual, IFNULL(b.ImageName, '') AS ImageName, b.StockBalance
+  FROM Products b JOIN Products p ON p.ProductBatchID = b.ProductBatchID JOIN ProductSet ps ON ps.ProductID = p.ProductID
+  WHERE b.ProductID <> p.ProductID AND b.isDeleted = 0;
+
+  SELECT bp.ProductID, bp.ProductIdManual, bp.SupplierID, bp.ImageName, ppc.ProductColorID, ppc.MOQ,
+    ProductText(ppc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ColorName, pc.ColorCode, bp.StockBalance AS TotalStockBalance, pc.ParentColorID
+  FROM BatchProducts bp JOIN Products_ProductColors ppc ON ppc.ProductID = bp.ProductID JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID;
+
+  SELECT ppc.ProductColorID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ProductText(fs.FutureStockID, 'ProductFutureStocks', LanguageCode, 'FutureStockName', NULL) AS FutureStockName
+  FROM BatchProducts bp JOIN Products_ProductColors ppc ON ppc.ProductID = bp.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = bp.ProductID;
+
+  SELECT ppc.ProductColorID, bp.ProductID, bp.ProductIdManual, bp.SupplierID, bp.ImageName, ppz.ProductSizeID, ppz.MOQ, bp.StockBalance,
+    ProductText(ppz.ProductSizeID, 'ProductSizes', LanguageCode, 'ProductSizeName', NULL) AS SizeName
+  FROM BatchProducts bp JOIN Products_ProductColors ppc ON ppc.ProductID = bp.ProductID JOIN Products_ProductSizes ppz ON ppz.ProductID = bp.ProductID;
+
+  SELECT bp.ProductID, bp.ProductIdManual, bp.SupplierID, bp.ImageName, ppz.ProductSizeID, ppz.MOQ, bp.StockBalance AS TotalStockBalance,
+    ProductText(ppz.ProductSizeID, 'ProductSizes', LanguageCode, 'ProductSizeName', NULL) AS SizeName
+  FROM BatchProducts bp JOIN Products_ProductSizes ppz ON ppz.ProductID = bp.ProductID;
+
+  SELECT ppz.ProductSizeID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ProductText(fs.FutureStockID, 'ProductFutureStocks', LanguageCode, 'FutureStockName', NULL) AS FutureStockName
+  FROM BatchProducts bp JOIN Products_ProductSizes ppz ON ppz.ProductID = bp.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = bp.ProductID;
+
+  SELECT i.ProductImageID, i.ProductID, bp.ProductIdManual, bp.SupplierID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID,
+    i.ShowInProductDetails, ProductText(i.ProductImageID, 'ProductImages', LanguageCode, 'ImageAlternativeText', NULL) AS ImageAlternativeText
+  FROM BatchProducts bp JOIN ProductImages i ON i.ProductID = bp.ProductID;
+
+  DROP TEMPORARY TABLE BatchProducts;
 
   DROP TEMPORARY TABLE ProductSet;
 END //
