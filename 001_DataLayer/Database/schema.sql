@@ -30,6 +30,7 @@ CREATE TABLE Customers (
   ParentCustomerID INT NULL,
   ImageName VARCHAR(255) NULL,
   DomainName VARCHAR(255) NULL,
+  HomePageCategoryID INT NULL,
   TreatDeliveryWeeksAsDaysForISPs BOOLEAN NOT NULL DEFAULT 0
 );
 
@@ -916,13 +917,6 @@ CREATE TABLE CustomerProductTranslations (
   ObjectType VARCHAR(50) NOT NULL,
   PropertyName VARCHAR(50) NOT NULL,
   PropertyValue LONGTEXT NULL
-);
-
-CREATE TABLE SearchPhrases (
-  SearchPhraseID INT AUTO_INCREMENT PRIMARY KEY,
-  CustomerID INT NULL,
-  SearchPhrase VARCHAR(255) NOT NULL,
-  SearchDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
 CREATE TABLE Products_ProductAdditionalCosts (

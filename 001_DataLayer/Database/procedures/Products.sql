@@ -12,49 +12,8 @@ BEGIN
      WHERE t.ObjectID = ObjectID AND t.ObjectType = ObjectType AND t.PropertyName = PropertyName AND l.Code = LanguageCode LIMIT 1));
 END //
 
-CREATE PROCEDURE GetProductsPreview(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10),
-  IN ActiveLinkOrders BOOLEAN, IN Featured BOOLEAN, IN Christmas BOOLEAN, IN Express BOOLEAN, IN News BOOLEAN, IN Special BOOLEAN,
-  IN HotDeals BOOLEAN, IN `New` BOOLEAN, IN StockBalance BOOLEAN, IN Deleted BOOLEAN, IN NotDeleted BOOLEAN, IN Visible BOOLEAN, IN Invisible BOOLEAN,
-  IN FilterBatchProducts BOOLEAN, IN CategoryID INT, IN SupplierID INT, IN CurrencyID INT, IN CustomerID INT, IN ChildCustomerID INT,
-  IN isAdmin BOOLEAN, IN OnlyWithoutWebshop BOOLEAN, IN OnlyWithoutWebshopCustomerID INT, IN OnlyISPs BOOLEAN, IN SortBy INT, IN SortByColorID INT,
-  IN FirstSubcategoryRule BOOLEAN, IN ReturnHomePageCategoryProducts BOOLEAN, IN UserID INT, IN IsWebshop BOOLEAN, IN BrandId INT,
-  IN ProductName VARCHAR(255), IN ProductMaterial VARCHAR(255), IN ProductID INT, IN Quantity INT, IN PriceFrom DECIMAL(18,4), IN PriceTo DECIMAL(18,4),
-  IN DeliveryDate DATETIME, IN ColorID INT, IN ProductBlockID INT, IN ProductManualID VARCHAR(50), IN OnlyInCategoriesOfSupplierID INT,
-  IN MaxDeliveryWeeks INT, IN ReturnBatchProducts BOOLEAN, IN MinimumSupplierQualityLevel INT, IN ShowPricesIncludingLogoType INT, IN SizeId INT,
-  IN ProductTagIDs LONGTEXT, OUT RETURN_VALUE INT)
+CREATE PROCEDURE PreviewProductSets(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN CurrencyID INT, IN TreatWeeksAsDays BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
-  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
-  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
-  DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
-  DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
-
-  DROP TEMPORARY TABLE IF EXISTS PreviewPage;
-  CREATE TEMPORARY TABLE PreviewPage AS
-  SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
-    SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
-      COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
-    FROM Products p
-    WHERE (ProductID IS NULL OR p.ProductID = ProductID)
-      AND ((p.isDeleted = 0 AND IFNULL(NotDeleted, 1) = 1) OR (p.isDeleted = 1 AND IFNULL(Deleted, 0) = 1))
-      AND ((p.VisibleDate <= NOW() AND IFNULL(Visible, 1) = 1) OR (IFNULL(p.VisibleDate > NOW(), 1) AND IFNULL(Invisible, 0) = 1))
-      AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
-      AND (BrandId IS NULL OR p.BrandID = BrandId)
-      AND (ProductManualID IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductManualID, '%'))
-      AND (IFNULL(`New`, 0) = 0 OR p.ProductNewEndDate > NOW())
-      AND (IFNULL(StockBalance, 0) = 0 OR p.StockBalance > 0)
-      AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
-      AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
-      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.ProductID = p.ProductID AND pc.CategoryID = CategoryID))
-      AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
-      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID) AND cp.IsPublished = 1))
-      AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
-      AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
-      AND (ProductMaterial IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) LIKE CONCAT('%', ProductMaterial, '%'))
-  ) x
-  ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END, CASE WHEN SortBy = 1 THEN x.ProductName END,
-    CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID
-  LIMIT vLimit OFFSET vOffset;
-
   SELECT p.ProductID, p.SupplierID, p.ProductBatchID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductIdManual,
     p.ParentProductID, p.StockParentProductID, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
     pg.ProductName, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductDescription', CustomerID) AS ProductDescription,
@@ -72,11 +31,11 @@ BEGIN
     p.isMarketingProduct, p.CreationDate, pg.TotalItemsCount,
     (SELECT GROUP_CONCAT(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.ProductID <> p.ProductID) AS ParentProductIDs,
     p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName,
-    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, vTreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
+    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, TreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
   FROM PreviewPage pg
   JOIN Products p ON p.ProductID = pg.ProductID
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
-  LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
+  LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID;
 
@@ -130,6 +89,73 @@ BEGIN
 
   SELECT d.ProductID, d.ProductDownloadID, d.URL, ProductText(d.ProductDownloadID, 'ProductDownloads', LanguageCode, 'ProductDownloadName', NULL) AS ProductDownloadName
   FROM ProductDownloads d JOIN PreviewPage pg ON pg.ProductID = d.ProductID;
+
+END //
+
+CREATE PROCEDURE GetProductsPreview(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10),
+  IN ActiveLinkOrders BOOLEAN, IN Featured BOOLEAN, IN Christmas BOOLEAN, IN Express BOOLEAN, IN News BOOLEAN, IN Special BOOLEAN,
+  IN HotDeals BOOLEAN, IN `New` BOOLEAN, IN StockBalance BOOLEAN, IN Deleted BOOLEAN, IN NotDeleted BOOLEAN, IN Visible BOOLEAN, IN Invisible BOOLEAN,
+  IN FilterBatchProducts BOOLEAN, IN CategoryID INT, IN SupplierID INT, IN CurrencyID INT, IN CustomerID INT, IN ChildCustomerID INT,
+  IN isAdmin BOOLEAN, IN OnlyWithoutWebshop BOOLEAN, IN OnlyWithoutWebshopCustomerID INT, IN OnlyISPs BOOLEAN, IN SortBy INT, IN SortByColorID INT,
+  IN FirstSubcategoryRule BOOLEAN, IN ReturnHomePageCategoryProducts BOOLEAN, IN UserID INT, IN IsWebshop BOOLEAN, IN BrandId INT,
+  IN ProductName VARCHAR(255), IN ProductMaterial VARCHAR(255), IN ProductID INT, IN Quantity INT, IN PriceFrom DECIMAL(18,4), IN PriceTo DECIMAL(18,4),
+  IN DeliveryDate DATETIME, IN ColorID INT, IN ProductBlockID INT, IN ProductManualID VARCHAR(50), IN OnlyInCategoriesOfSupplierID INT,
+  IN MaxDeliveryWeeks INT, IN ReturnBatchProducts BOOLEAN, IN MinimumSupplierQualityLevel INT, IN ShowPricesIncludingLogoType INT, IN SizeId INT,
+  IN ProductTagIDs LONGTEXT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
+  DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
+
+  DROP TEMPORARY TABLE IF EXISTS PreviewPage;
+  CREATE TEMPORARY TABLE PreviewPage AS
+  SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
+    SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
+      COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
+    FROM Products p
+    WHERE (ProductID IS NULL OR p.ProductID = ProductID)
+      AND ((p.isDeleted = 0 AND IFNULL(NotDeleted, 1) = 1) OR (p.isDeleted = 1 AND IFNULL(Deleted, 0) = 1))
+      AND ((p.VisibleDate <= NOW() AND IFNULL(Visible, 1) = 1) OR (IFNULL(p.VisibleDate > NOW(), 1) AND IFNULL(Invisible, 0) = 1))
+      AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
+      AND (BrandId IS NULL OR p.BrandID = BrandId)
+      AND (ProductManualID IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductManualID, '%'))
+      AND (IFNULL(`New`, 0) = 0 OR p.ProductNewEndDate > NOW())
+      AND (IFNULL(StockBalance, 0) = 0 OR p.StockBalance > 0)
+      AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
+      AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
+      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.ProductID = p.ProductID AND pc.CategoryID = CategoryID))
+      AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
+      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID) AND cp.IsPublished = 1))
+      AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
+      AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
+      AND (ProductMaterial IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) LIKE CONCAT('%', ProductMaterial, '%'))
+  ) x
+  ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END, CASE WHEN SortBy = 1 THEN x.ProductName END,
+    CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID
+  LIMIT vLimit OFFSET vOffset;
+
+  CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, @PreviewSetsReturn);
+
+  SELECT cu.HomePageCategoryID, ProductText(cu.HomePageCategoryID, 'Categories', LanguageCode, 'CategoryName', NULL) AS HomePageCategoryName
+  FROM Customers cu
+  WHERE cu.CustomerID = CustomerID AND cu.HomePageCategoryID IS NOT NULL AND IFNULL(ReturnHomePageCategoryProducts, 0) = 1;
+
+  IF IFNULL(ReturnHomePageCategoryProducts, 0) = 1 AND EXISTS (SELECT 1 FROM Customers cu WHERE cu.CustomerID = CustomerID AND cu.HomePageCategoryID IS NOT NULL) THEN
+    DELETE FROM PreviewPage;
+    INSERT INTO PreviewPage (ProductID, ProductName, TotalItemsCount)
+    SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
+      SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName, COUNT(*) OVER () AS TotalItemsCount
+      FROM Products p
+      JOIN Customers cu ON cu.CustomerID = CustomerID
+      JOIN Products_Categories pc ON pc.ProductID = p.ProductID AND pc.CategoryID = cu.HomePageCategoryID
+      JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1
+      WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+    ) x
+    ORDER BY x.ProductID
+    LIMIT vLimit;
+    CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, @PreviewSetsReturn);
+  END IF;
 
   DROP TEMPORARY TABLE PreviewPage;
 END //
