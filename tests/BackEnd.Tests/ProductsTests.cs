@@ -77,6 +77,16 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void SearchFiltersByPriceForTheQuantityAsked()
+        {
+            int[] Found(object search) => Ok(Api.Post("api/en/search", search))["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray();
+            Assert.AreEqual(new[] { 1 }, Found(new { PriceFrom = 10 }));
+            Assert.AreEqual(new[] { 2 }, Found(new { PriceTo = 5 }));
+            Assert.AreEqual(new[] { 1 }, Found(new { Quantity = 150, PriceTo = 16 }));
+            Assert.IsEmpty(Found(new { Quantity = 60, PriceTo = 16 }));
+        }
+
+        [Test]
         public void SearchRulesOfTheSpecialCategoryAndEmptyMaterial()
         {
             var special = Ok(Api.Post("api/en/search", new { CategoryID = 10519 }));

@@ -126,6 +126,16 @@ BEGIN
       AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
       AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.ProductID = p.ProductID AND pc.CategoryID = CategoryID))
       AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
+      AND (SizeId IS NULL OR EXISTS (SELECT 1 FROM Products_ProductSizes ppz WHERE ppz.ProductID = p.ProductID AND ppz.ProductSizeID = SizeId))
+      AND (ProductBlockID IS NULL OR EXISTS (SELECT 1 FROM ProductBlocks_Products bp WHERE bp.ProductID = p.ProductID AND bp.ProductBlockID = ProductBlockID))
+      AND (ProductTagIDs IS NULL OR EXISTS (SELECT 1 FROM Products_ProductTags ppt
+           JOIN JSON_TABLE(ProductTagIDs, '$[*]' COLUMNS(ProductTagID INT PATH '$.ProductTagID')) j ON j.ProductTagID = ppt.ProductTagID WHERE ppt.ProductID = p.ProductID))
+      AND (MinimumSupplierQualityLevel IS NULL OR EXISTS (SELECT 1 FROM Suppliers s WHERE s.SupplierID = p.SupplierID AND s.QualityLevel >= MinimumSupplierQualityLevel))
+      AND (OnlyInCategoriesOfSupplierID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc JOIN Categories c ON c.CategoryID = pc.CategoryID
+           WHERE pc.ProductID = p.ProductID AND c.SupplierID = OnlyInCategoriesOfSupplierID))
+      AND (PriceFrom IS NULL AND PriceTo IS NULL OR EXISTS (SELECT 1 FROM ProductPrices pr WHERE pr.ProductID = p.ProductID
+           AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
+           AND pr.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR pr.Price <= PriceTo)))
       AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID) AND cp.IsPublished = 1))
       AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
       AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
