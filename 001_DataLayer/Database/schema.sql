@@ -28,10 +28,78 @@ CREATE TABLE Customers (
   CompanyName VARCHAR(255) NULL,
   ContactEmail VARCHAR(255) NULL,
   ParentCustomerID INT NULL,
+  SupplierID INT NULL,
+  Address VARCHAR(255) NULL,
+  City VARCHAR(100) NULL,
+  ZipCode VARCHAR(20) NULL,
+  VAT VARCHAR(50) NULL,
   ImageName VARCHAR(255) NULL,
+  ContactPerson VARCHAR(255) NULL,
+  ContactNumber VARCHAR(50) NULL,
+  BankName VARCHAR(255) NULL,
+  AccountNumber VARCHAR(50) NULL,
+  SwiftNumber VARCHAR(50) NULL,
+  IbanNumber VARCHAR(50) NULL,
   DomainName VARCHAR(255) NULL,
+  isSocialMediaSharingEnabled BOOLEAN NOT NULL DEFAULT 1,
+  OrderConfirmationOnlyForISPs BOOLEAN NOT NULL DEFAULT 0,
+  SalesEmail VARCHAR(255) NULL,
+  SupportEmail VARCHAR(255) NULL,
+  SalesLinkEmail VARCHAR(255) NULL,
+  Website VARCHAR(255) NULL,
+  OrderNotificationAlarmWeeks INT NULL,
+  LayoutColor VARCHAR(50) NULL,
+  FontColor VARCHAR(50) NULL,
+  FontType VARCHAR(100) NULL,
+  BackgroundImage VARCHAR(255) NULL,
+  SapID VARCHAR(50) NULL,
+  LinkFacebook VARCHAR(255) NULL,
+  LinkInstagram VARCHAR(255) NULL,
+  LinkTwitter VARCHAR(255) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  ShowFixedPrices BOOLEAN NOT NULL DEFAULT 0,
+  ShowProductUnits BOOLEAN NOT NULL DEFAULT 0,
+  AllowOrderSample BOOLEAN NOT NULL DEFAULT 0,
+  PasswordProtected BOOLEAN NOT NULL DEFAULT 0,
+  LN31ID VARCHAR(50) NULL,
+  LinkGoogleplus VARCHAR(255) NULL,
+  LinkLinkedin VARCHAR(255) NULL,
+  isPrivate VARCHAR(10) NULL,
+  isWebShopActive BOOLEAN NOT NULL DEFAULT 0,
+  DefaultLanguageID INT NOT NULL DEFAULT 0,
+  DefaultCurrencyID INT NOT NULL DEFAULT 0,
   HomePageCategoryID INT NULL,
-  TreatDeliveryWeeksAsDaysForISPs BOOLEAN NOT NULL DEFAULT 0
+  FirstSubcategoryRule BOOLEAN NOT NULL DEFAULT 0,
+  ShowPricesIncludingVAT BOOLEAN NOT NULL DEFAULT 0,
+  ShowSupplierRating BOOLEAN NOT NULL DEFAULT 0,
+  ShowAdvancedSearchBranding BOOLEAN NOT NULL DEFAULT 0,
+  PaymentTermsNumberOfDays INT NOT NULL DEFAULT 0,
+  DefaultInvoiceType INT NOT NULL DEFAULT 0,
+  PDPNoBrandingConfirmation BOOLEAN NOT NULL DEFAULT 1,
+  EnableProductRoles BOOLEAN NOT NULL DEFAULT 0,
+  ShowAdvancedSearchColors BOOLEAN NOT NULL DEFAULT 1,
+  ShowAdvancedSearchPrices BOOLEAN NOT NULL DEFAULT 1,
+  ShowSortByFilter BOOLEAN NOT NULL DEFAULT 1,
+  ShowFiltersOnHomePage BOOLEAN NOT NULL DEFAULT 0,
+  RequireUsersApproval BOOLEAN NOT NULL DEFAULT 0,
+  UseChildCurrencyWhenPossible BOOLEAN NOT NULL DEFAULT 0,
+  ShowJoinOrdersOnHomePage BOOLEAN NOT NULL DEFAULT 1,
+  UseManualIdWhenSortingByNewestOldest BOOLEAN NOT NULL DEFAULT 0,
+  ShowAllProductsInSortByFilter BOOLEAN NOT NULL DEFAULT 1,
+  EnableProductTags BOOLEAN NOT NULL DEFAULT 0,
+  ShowCategoriesOnHomePage BOOLEAN NOT NULL DEFAULT 0,
+  ShopDetailsName VARCHAR(255) NULL,
+  EnableCookiePolicy BOOLEAN NOT NULL DEFAULT 0,
+  ChangeDeliveryDateText BOOLEAN NOT NULL DEFAULT 0,
+  TreatDeliveryWeeksAsDaysForISPs BOOLEAN NOT NULL DEFAULT 0,
+  EnableNewsletterSignupLink BOOLEAN NOT NULL DEFAULT 1,
+  IsSendEmailCheckedByDefault BOOLEAN NOT NULL DEFAULT 1,
+  IsOpenBook BOOLEAN NOT NULL DEFAULT 0,
+  CustomerUpdateDate DATETIME NULL,
+  RegistrationNumber VARCHAR(50) NULL,
+  IFSC VARCHAR(50) NULL,
+  FavIcon VARCHAR(255) NULL,
+  IsWebshopEnableStatus BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE Customers_PaymentTypes (
@@ -52,7 +120,63 @@ CREATE TABLE Users (
   UserID INT AUTO_INCREMENT PRIMARY KEY,
   CustomerID INT NULL,
   Username VARCHAR(255) NULL,
-  Name VARCHAR(255) NULL
+  Name VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(50) NULL,
+  Email VARCHAR(255) NULL,
+  EmailForInvoices VARCHAR(255) NULL,
+  DiscountPercentage DOUBLE NULL,
+  Password VARCHAR(255) NULL,
+  UserGuid CHAR(36) NULL,
+  JobPosition VARCHAR(255) NULL,
+  CompanyName VARCHAR(255) NULL,
+  Address VARCHAR(255) NULL,
+  Address2 VARCHAR(255) NULL,
+  Address3 VARCHAR(255) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(20) NULL,
+  Country VARCHAR(10) NULL,
+  CountryID INT NULL,
+  DeliveryCompanyName VARCHAR(255) NULL,
+  DeliveryPhoneNumber VARCHAR(50) NULL,
+  DeliveryContactPerson VARCHAR(255) NULL,
+  DeliveryAddress VARCHAR(255) NULL,
+  DeliveryAddress2 VARCHAR(255) NULL,
+  DeliveryAddress3 VARCHAR(255) NULL,
+  DeliveryCity VARCHAR(100) NULL,
+  DeliveryPostalCode VARCHAR(20) NULL,
+  DeliveryCountry VARCHAR(10) NULL,
+  DeliveryCountryID INT NULL,
+  DeliveryEmail VARCHAR(255) NULL,
+  DeliveryInstructions VARCHAR(1000) NULL,
+  Department VARCHAR(255) NULL,
+  Comment VARCHAR(1000) NULL,
+  ImageName VARCHAR(255) NULL,
+  UserType VARCHAR(10) NULL,
+  FirstLogin BOOLEAN NOT NULL DEFAULT 0,
+  VAT VARCHAR(50) NULL,
+  PaymentByInvoice BOOLEAN NULL,
+  PaymentByCard BOOLEAN NULL,
+  LanguageID INT NOT NULL DEFAULT 0,
+  CurrencyID INT NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isSameAsInvoiceAddress BOOLEAN NULL,
+  isTermsAndPolicyAccepted BOOLEAN NOT NULL DEFAULT 0,
+  IsRequireUsersApproved BOOLEAN NULL,
+  SupplierID INT NULL,
+  UndersupplierID INT NULL,
+  EANNumber VARCHAR(50) NULL,
+  RewardPoints DECIMAL(18,4) NULL,
+  FirstName VARCHAR(255) NULL,
+  LastName VARCHAR(255) NULL,
+  PanNumber VARCHAR(50) NULL,
+  WorkSite VARCHAR(255) NULL,
+  PanImageName VARCHAR(255) NULL,
+  GSTImageName VARCHAR(255) NULL,
+  ROCImageName VARCHAR(255) NULL,
+  KYCStatus BOOLEAN NULL,
+  Salutation VARCHAR(50) NULL,
+  UserCreatedDate DATETIME NULL,
+  LastActivityDate DATETIME NULL
 );
 
 -- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims (issue 13).
@@ -394,6 +518,7 @@ CREATE TABLE Customers_Currencies (
   CustomerID INT NOT NULL,
   CurrencyID INT NOT NULL,
   Position INT NOT NULL,
+  IsDefault BOOLEAN NOT NULL DEFAULT 0,
   PRIMARY KEY (CustomerID, CurrencyID)
 );
 
@@ -522,7 +647,8 @@ CREATE TABLE NewsLetterSubscriptions (
 
 CREATE TABLE ProductUnits (
   ProductUnitID INT AUTO_INCREMENT PRIMARY KEY,
-  isDeleted BOOLEAN NOT NULL DEFAULT 0
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isPalette BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE Brands (
@@ -754,6 +880,585 @@ CREATE TABLE ProductReviews (
   ReviewDate DATETIME NOT NULL
 );
 
+-- Orders and the payment pages (issue 14): orders, suborders, order items and what hangs on them.
+CREATE TABLE OrderStatuses (
+  OrderStatusID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
+CREATE TABLE PaymentAuthorizationStatuses (
+  PaymentAuthorizationStatusID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  Name VARCHAR(255) NULL
+);
+
+CREATE TABLE Orders (
+  OrderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  OrderIdManual VARCHAR(50) NULL,
+  OrderStatusID INT NOT NULL DEFAULT 1,
+  OrderStatusDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PaymentAuthorizationStatusID INT NULL,
+  CustomerID INT NOT NULL,
+  UserID INT NULL,
+  Purchaseorderno VARCHAR(100) NULL,
+  UserDepartment VARCHAR(255) NULL,
+  UserCompanyName VARCHAR(255) NULL,
+  InvoiceRecipient VARCHAR(255) NULL,
+  InvoiceAddress VARCHAR(255) NULL,
+  InvoiceAddress2 VARCHAR(255) NULL,
+  InvoiceAddress3 VARCHAR(255) NULL,
+  InvoiceCity VARCHAR(100) NULL,
+  InvoicePostalCode VARCHAR(20) NULL,
+  InvoiceCountry VARCHAR(10) NULL,
+  InvoicePhoneNumber VARCHAR(50) NULL,
+  InvoiceRecipientEmail VARCHAR(255) NULL,
+  PhoneNumber VARCHAR(50) NULL,
+  Email VARCHAR(255) NULL,
+  DeliveryRecipient VARCHAR(255) NULL,
+  DeliveryAddress VARCHAR(255) NULL,
+  DeliveryAddress2 VARCHAR(255) NULL,
+  DeliveryAddress3 VARCHAR(255) NULL,
+  DeliveryCity VARCHAR(100) NULL,
+  DeliveryPostalCode VARCHAR(20) NULL,
+  DeliveryCountry VARCHAR(10) NULL,
+  DeliveryCompanyName VARCHAR(255) NULL,
+  DeliveryPhoneNumber VARCHAR(50) NULL,
+  DeliveryEmail VARCHAR(255) NULL,
+  DeliveryInstructions VARCHAR(1000) NULL,
+  DeliveryAddressType VARCHAR(50) NULL,
+  VAT VARCHAR(50) NULL,
+  EANNumber VARCHAR(50) NULL,
+  Comment VARCHAR(1000) NULL,
+  PackingType VARCHAR(50) NULL,
+  PaymentTypeID INT NULL,
+  isPaymentReceived BOOLEAN NULL,
+  PaymentTermID INT NULL,
+  OrderAmount DECIMAL(18,4) NULL,
+  AdjustedAmount DECIMAL(18,4) NULL,
+  RemainingCapturableAmount DECIMAL(18,4) NULL,
+  CurrencyID INT NULL,
+  VATPercentage DOUBLE NULL,
+  LanguageCode VARCHAR(10) NULL,
+  InternalNote LONGTEXT NULL,
+  AuthorisationErrorMessage LONGTEXT NULL,
+  OrderFileName VARCHAR(255) NULL,
+  ePayTxnID VARCHAR(100) NULL,
+  ePayOrderID VARCHAR(100) NULL,
+  ePayAmmount INT NULL,
+  ePayCurrency INT NULL,
+  ePayDate VARCHAR(20) NULL,
+  ePayTime VARCHAR(20) NULL,
+  ePayTxnFee INT NULL,
+  ePayPaymentType INT NULL,
+  ePayCardNo VARCHAR(50) NULL,
+  ePayFraud INT NULL,
+  ePayPayerCountry VARCHAR(10) NULL,
+  ePayIssuerCountry VARCHAR(10) NULL,
+  ePayHash VARCHAR(100) NULL,
+  LN31ID INT NULL,
+  LastUpdateDate DATETIME NULL,
+  LastUpdatedByUserID INT NULL,
+  UserBudgetID INT NULL,
+  UserBudgetAmount DECIMAL(18,4) NULL,
+  isAuthorized BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isInternalOrder BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Suborders (
+  SuborderID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderNumber VARCHAR(50) NULL,
+  SupplierID INT NULL,
+  DeliveryDate DATETIME NULL,
+  TransportationCost DECIMAL(18,4) NULL,
+  TransportationBasicCost DECIMAL(18,4) NULL,
+  TransportationHandlingCost DECIMAL(18,4) NULL,
+  TransportationOriginalHandlingCost DECIMAL(18,4) NULL,
+  TransportationOrganisation VARCHAR(255) NULL,
+  WarehouseID INT NULL,
+  IsPickupatWarehouse BOOLEAN NULL
+);
+
+CREATE TABLE OrderItems (
+  OrderItemID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SuborderID INT NULL,
+  OrderItemCreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  OrderItemIdManual VARCHAR(50) NULL,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NOT NULL,
+  ProductionLinePriceID INT NULL,
+  Quantity INT NOT NULL,
+  ProductColorID INT NULL,
+  ProductSizeID INT NULL,
+  DiscountPercentage DOUBLE NULL,
+  TransportationCost DECIMAL(18,4) NULL,
+  TransportationHandlingCost DECIMAL(18,4) NULL,
+  UpdatedTransportationCost DECIMAL(18,4) NULL,
+  AdditionalTransporationCost DECIMAL(18,4) NULL,
+  ShippingFee DECIMAL(18,4) NULL,
+  OrderitemCustomFee DECIMAL(18,4) NULL,
+  AdjustedProductPrice DECIMAL(18,4) NULL,
+  AdjustedCostPrice DECIMAL(18,4) NULL,
+  Comment VARCHAR(1000) NULL,
+  InternalNote LONGTEXT NULL,
+  LogoGUID VARCHAR(50) NULL,
+  isEmailLogolater BOOLEAN NULL,
+  isExpressOrder BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationFree BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationHandlingCostFree BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationCalculated BOOLEAN NOT NULL DEFAULT 0,
+  UserResponse BOOLEAN NULL,
+  isPlacedBelowMPQ BOOLEAN NOT NULL DEFAULT 0,
+  MPQNotificationSent BOOLEAN NULL,
+  TransportationServiceType VARCHAR(100) NULL,
+  TransportationOrganisation VARCHAR(255) NULL,
+  ShippingCompany VARCHAR(100) NULL,
+  TrackingNumber VARCHAR(100) NULL,
+  ShippingMethod VARCHAR(100) NULL,
+  IsPickupatWarehouse BOOLEAN NULL,
+  IsShipmentInvoice BOOLEAN NULL,
+  EstimatedArrivalDate DATETIME NULL,
+  OrderitemUpdateDate DATETIME NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ProductionLines (
+  ProductionLineID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  ProductionDate DATETIME NOT NULL,
+  DeliveryDate DATETIME NOT NULL,
+  DiscountPercentage DOUBLE NULL
+);
+
+CREATE TABLE OrderItemFiles (
+  OrderItemFileID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderItemID INT NOT NULL,
+  FileTypeID INT NOT NULL,
+  FileTitle VARCHAR(255) NULL,
+  FileName VARCHAR(255) NOT NULL
+);
+
+CREATE TABLE FileTypes (
+  FileTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE OrderItemStates (
+  OrderItemStateID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  Name VARCHAR(255) NULL,
+  isAutomatic BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderItems_OrderItemStates (
+  OrderItemID INT NOT NULL,
+  OrderItemStateID INT NOT NULL,
+  Properties LONGTEXT NULL,
+  StartTime DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  UpdateTime DATETIME NULL,
+  EndTime DATETIME NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (OrderItemID, OrderItemStateID)
+);
+
+CREATE TABLE UserBudgets (
+  UserBudgetID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL,
+  isEnabled BOOLEAN NOT NULL DEFAULT 1,
+  CurrencyID INT NOT NULL,
+  AmountTotal DECIMAL(18,4) NOT NULL,
+  AmountLeft DECIMAL(18,4) NOT NULL
+);
+
+CREATE TABLE OrderNotifications (
+  OrderNotificationID INT AUTO_INCREMENT PRIMARY KEY,
+  SuborderID INT NOT NULL,
+  NotificationMessage LONGTEXT NULL,
+  NotificationSentUTC DATETIME NOT NULL DEFAULT UTC_TIMESTAMP
+);
+
+CREATE TABLE OrderDesigns (
+  OrderDesignID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NULL,
+  CustomerID INT NULL,
+  CompanyName VARCHAR(255) NULL,
+  UserName VARCHAR(255) NULL,
+  Email VARCHAR(255) NULL,
+  ProductName VARCHAR(255) NULL,
+  ArtNo VARCHAR(100) NULL,
+  ProductDescription LONGTEXT NULL,
+  LogoPosition VARCHAR(255) NULL
+);
+
+CREATE TABLE OrderDesignFiles (
+  OrderDesignFileID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderDesignID INT NOT NULL,
+  FileName VARCHAR(255) NOT NULL
+);
+
+CREATE TABLE Invoices (
+  InvoiceID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderID INT NOT NULL,
+  SubOrderID INT NULL,
+  OrderItemID INT NULL,
+  InvoiceType VARCHAR(50) NOT NULL,
+  InvoiceNumber VARCHAR(100) NULL,
+  InvoiceData LONGTEXT NULL,
+  CurrentINVDetails LONGTEXT NULL,
+  isShipmentInvoice BOOLEAN NULL,
+  DispatchDate DATETIME NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  InvoiceTypeID INT NULL
+);
+
+-- Customers, users, admin users, roles and sign-in (issue 12)
+
+CREATE TABLE UsersDeliveryAddresses (
+  UsersDeliveryAddressID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NOT NULL,
+  DeliveryCompanyName VARCHAR(255) NULL,
+  DeliveryContactPerson VARCHAR(255) NULL,
+  DeliveryAddress VARCHAR(255) NULL,
+  DeliveryAddress2 VARCHAR(255) NULL,
+  DeliveryAddress3 VARCHAR(255) NULL,
+  DeliveryCity VARCHAR(100) NULL,
+  DeliveryPostalCode VARCHAR(20) NULL,
+  DeliveryCountry VARCHAR(10) NULL,
+  DeliveryCountryID INT NULL,
+  DeliveryPhoneNumber VARCHAR(50) NULL,
+  DeliveryEmail VARCHAR(255) NULL,
+  DeliveryInstructions VARCHAR(1000) NULL,
+  isDefaultAddress BOOLEAN NOT NULL DEFAULT 0,
+  isAdditionalAddress BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE UserTokens (
+  UserID INT NOT NULL,
+  CustomerID INT NULL,
+  Token VARCHAR(500) NOT NULL,
+  TokenGeneratedTime VARCHAR(50) NULL,
+  TokenExpiryInSeconds INT NULL
+);
+
+CREATE TABLE Roles (
+  RoleID INT AUTO_INCREMENT PRIMARY KEY,
+  RoleName VARCHAR(256) NOT NULL,
+  LoweredRoleName VARCHAR(256) NOT NULL,
+  Description VARCHAR(256) NULL,
+  Code VARCHAR(256) NULL,
+  Type VARCHAR(50) NULL
+);
+
+CREATE TABLE UsersInRoles (
+  UserID INT NOT NULL,
+  RoleID INT NOT NULL,
+  PRIMARY KEY (UserID, RoleID)
+);
+
+CREATE TABLE AdminUsers (
+  AdminUserID INT AUTO_INCREMENT PRIMARY KEY,
+  Password VARCHAR(255) NULL,
+  UserGuid CHAR(36) NULL,
+  Name VARCHAR(255) NULL,
+  JobPosition VARCHAR(255) NULL,
+  EmployeeID VARCHAR(50) NULL,
+  PhoneNumber VARCHAR(50) NULL,
+  Email VARCHAR(255) NULL,
+  VAT VARCHAR(50) NULL,
+  StoreName VARCHAR(255) NULL,
+  Address VARCHAR(255) NULL,
+  City VARCHAR(100) NULL,
+  PostalCode VARCHAR(20) NULL,
+  Country VARCHAR(10) NULL,
+  ImageName VARCHAR(255) NULL,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AdminUsersInRoles (
+  AdminUserID INT NOT NULL,
+  RoleID INT NOT NULL,
+  PRIMARY KEY (AdminUserID, RoleID)
+);
+
+CREATE TABLE UserLogos (
+  LogoID INT AUTO_INCREMENT PRIMARY KEY,
+  UserID INT NOT NULL,
+  FileName VARCHAR(255) NOT NULL,
+  UploadDate DATETIME NOT NULL
+);
+
+CREATE TABLE EmailOTPs (
+  EmailOTPID INT AUTO_INCREMENT PRIMARY KEY,
+  Email VARCHAR(255) NOT NULL,
+  OTP INT NOT NULL,
+  UserId INT NULL,
+  UserName VARCHAR(255) NULL,
+  CreatedOn DATETIME NOT NULL
+);
+
+CREATE TABLE CustomerThemes (
+  ThemeID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  Name VARCHAR(100) NULL,
+  Main VARCHAR(50) NULL,
+  Lable VARCHAR(50) NULL,
+  Alert VARCHAR(50) NULL,
+  ButtonHover VARCHAR(50) NULL
+);
+
+CREATE TABLE CustomerUserGuides (
+  CustomerID INT NOT NULL,
+  LanguageID INT NOT NULL,
+  FileName VARCHAR(255) NOT NULL,
+  PRIMARY KEY (CustomerID, LanguageID)
+);
+
+CREATE TABLE Customers_SocialMedias (
+  CustomerID INT NOT NULL,
+  SocialMediaID INT NOT NULL,
+  PRIMARY KEY (CustomerID, SocialMediaID)
+);
+
+CREATE TABLE WebshopMenus (
+  Code VARCHAR(50) PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  URL VARCHAR(255) NOT NULL
+);
+
+-- end of issue 12's tables
+
+-- Minimal copies of other areas' tables that issue 12's procedures read (the integrator joins their columns)
+
+-- end of issue 10's tables
+
+-- Reference data and site content (issue 6): currencies, exchange rates, countries, VAT, translations,
+-- themes, social medias, footer links, billboard ads, folders, object change history, news subscriptions,
+-- product units, brands, additional cost types, supplier print techniques.
+
+-- Shopping cart, cart prices and transport costs (issue 11)
+
+CREATE TABLE TransportationOrganisations (
+  TransportationOrganisationID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE TransportationPriceLists (
+  PriceListID INT AUTO_INCREMENT PRIMARY KEY,
+  TransportationOrganisationID INT NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidThru DATETIME NOT NULL
+);
+
+CREATE TABLE TransportationShipmentTypes (
+  ShipmentTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE TransportationShipmentServiceTypes (
+  ShipmentServiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL
+);
+
+-- prices in DKK from one country or region to another: by interval (up to Mass kg) or per kilo
+CREATE TABLE TransportationPriceDetails (
+  PriceMatrixDetailID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  SendingFrom INT NOT NULL,
+  SendingTo INT NOT NULL,
+  ShipmentServiceTypeID INT NOT NULL,
+  ShipmentTypeID INT NOT NULL DEFAULT 0,
+  CalculationType VARCHAR(20) NOT NULL,
+  Mass DECIMAL(18,4) NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  ExtendedAreaSurcharge BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- DSV zones: type 1 X trade, 2 export/import, 3 parcel
+CREATE TABLE TransportationZones (
+  TransportationZoneID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  TransportationZoneTypeID INT NOT NULL,
+  CountryRegionID INT NOT NULL,
+  ExportZone INT NULL,
+  ImportZone INT NULL
+);
+
+CREATE TABLE TransportationRates (
+  TransportationRateID INT AUTO_INCREMENT PRIMARY KEY,
+  PriceListID INT NOT NULL,
+  ShipmentServiceTypeID INT NOT NULL,
+  Zone INT NOT NULL,
+  Mass DECIMAL(18,4) NOT NULL,
+  Rate DECIMAL(18,4) NOT NULL,
+  CurrencyID INT NOT NULL
+);
+
+CREATE TABLE TransportationHubs (
+  CustomerID INT PRIMARY KEY,
+  TransportationHubAddress VARCHAR(255) NULL,
+  TransportationHubCity VARCHAR(100) NULL,
+  TransportationHubPostalCode VARCHAR(50) NULL,
+  TransportationHubCountry VARCHAR(10) NULL,
+  TransportationHubContactPerson VARCHAR(255) NULL,
+  TransportationHubEmail VARCHAR(255) NULL,
+  TransportationHubPhoneNumber VARCHAR(100) NULL,
+  TransportationHubCompanyName VARCHAR(255) NULL,
+  TransportationHubAverageCustomFeePercentage DOUBLE NULL
+);
+
+CREATE TABLE TransportationHubCountries (
+  CustomerID INT NOT NULL,
+  CountryID INT NOT NULL,
+  isOrigin BOOLEAN NOT NULL,
+  PRIMARY KEY (CustomerID, CountryID, isOrigin)
+);
+
+CREATE TABLE TransportationHandlingCosts (
+  TransportationHandlingCostID INT AUTO_INCREMENT PRIMARY KEY,
+  CostPerCartonDKK DECIMAL(18,4) NOT NULL,
+  CostPerUnitDKK DECIMAL(18,4) NOT NULL,
+  MinimumCostDKK DECIMAL(18,4) NOT NULL,
+  ValidFrom DATETIME NOT NULL,
+  ValidTo DATETIME NOT NULL
+);
+
+CREATE TABLE ShippingMethods (
+  ShippingID INT AUTO_INCREMENT PRIMARY KEY,
+  ShippingName VARCHAR(100) NOT NULL,
+  IsDeleted BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- a cart of a user (or of a browser before sign-in) on a web shop
+CREATE TABLE ShoppingCarts (
+  ShoppingCartID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  UserID INT NULL,
+  UserBrowserID VARCHAR(100) NULL
+);
+
+CREATE TABLE ShoppingCartItems (
+  ShoppingCartItemID INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingCartID INT NOT NULL,
+  ProductID INT NOT NULL,
+  ProductionLineID INT NULL,
+  DeliveryDate DATETIME NOT NULL,
+  OrderedQuantity INT NOT NULL,
+  ProductColorID INT NULL,
+  isExpressOrder BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  isProceedWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  Comment LONGTEXT NULL,
+  isChecked BOOLEAN NOT NULL DEFAULT 1,
+  isInitialStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isDeliveryTimeCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isColorStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isSizesStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isAdditionalCostsStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isProductPropertiesStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isLogosStepCompleted BOOLEAN NOT NULL DEFAULT 0,
+  isDeliveryDateCorrected BOOLEAN NOT NULL DEFAULT 0,
+  isJoinOrder BOOLEAN NOT NULL DEFAULT 0,
+  isDisabled BOOLEAN NOT NULL DEFAULT 0,
+  RelatedItemID INT NULL,
+  ItemGUID VARCHAR(100) NULL,
+  isVisible BOOLEAN NOT NULL DEFAULT 1,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  LastUID VARCHAR(36) NULL,
+  LastUpdateDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ShoppingCartItemLogos (
+  ShoppingCartItemLogoID INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingCartItemID INT NOT NULL,
+  PrintPriceID INT NOT NULL,
+  LogoTypeID INT NULL,
+  NumberOfColors INT NULL,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL,
+  FileName VARCHAR(255) NULL,
+  LogoPositionComment LONGTEXT NULL,
+  Comment LONGTEXT NULL,
+  isEmailLogoLater BOOLEAN NOT NULL DEFAULT 0,
+  LastUID VARCHAR(36) NULL
+);
+
+CREATE TABLE ShoppingCartItemLogoColors (
+  ShoppingCartItemLogoID INT NOT NULL,
+  Color VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE ShoppingCartItemAdditionalCosts (
+  ShoppingCartItemID INT NOT NULL,
+  ProductAdditionalCostID INT NOT NULL,
+  ProductAdditionalCostOptionID INT NULL
+);
+
+CREATE TABLE ShoppingCartItemProductProperties (
+  ShoppingCartItemID INT NOT NULL,
+  ProductPropertyID INT NOT NULL,
+  ProductOptionID INT NOT NULL
+);
+
+CREATE TABLE ShoppingCartItemProductSizes (
+  ShoppingCartItemID INT NOT NULL,
+  ProductSizeID INT NOT NULL,
+  ProductID INT NOT NULL,
+  OrderedQuantity INT NOT NULL,
+  SelectedDeliveryDate DATETIME NULL
+);
+
+-- Warehouse integration (issue 18): products, purchase orders and sales orders sent to the logistics vendors' warehouses.
+
+CREATE TABLE ProductsToWarehouseDeliveryStatus (
+  ProductToWarehouseId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  ProductDeliveryStatus INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE WarehouseIntegrationPurchaseOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  SupplierOrderNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  PurchaseOrderItemResultQuanties LONGTEXT NULL,
+  ProductsProductionToIspMap LONGTEXT NULL
+);
+
+CREATE TABLE WarehouseIntegrationSalesOrderQueue (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  DeliveryNoteId INT NOT NULL,
+  DeliveryNoteNumber VARCHAR(100) NOT NULL,
+  DispatchDate DATETIME NULL,
+  WarehouseDocumentId VARCHAR(100) NULL,
+  ProformaInvoiceId INT NULL,
+  ProformaInvoiceNumber VARCHAR(100) NULL,
+  CustomerId INT NOT NULL,
+  WarehouseId INT NOT NULL,
+  MasterTrackingInfo LONGTEXT NULL,
+  State INT NOT NULL,
+  FaultResults LONGTEXT NULL,
+  SalesOrderItemResultQuanties LONGTEXT NULL
+);
+
+CREATE TABLE GeoAreas_Countries (
+  AreaId INT NOT NULL,
+  CountryID INT NOT NULL,
+  PRIMARY KEY (AreaId, CountryID)
+);
+
 -- Product catalogue (issue 7): products, their translations, images, prices, stocks and customer products.
 CREATE TABLE Products (
   ProductID INT AUTO_INCREMENT PRIMARY KEY,
@@ -779,10 +1484,14 @@ CREATE TABLE Products (
   MinimumProductionOrder INT NOT NULL DEFAULT 1,
   PiecesPerUnit INT NOT NULL DEFAULT 1,
   FixedUnits BOOLEAN NOT NULL DEFAULT 0,
-  UnitWeight DOUBLE NULL, UnitHeight DOUBLE NULL, UnitWidth DOUBLE NULL, UnitDepth DOUBLE NULL, UnitDiameter DOUBLE NULL,
+  UnitWeight DOUBLE NOT NULL DEFAULT 0, UnitHeight DOUBLE NULL, UnitWidth DOUBLE NULL, UnitDepth DOUBLE NULL, UnitDiameter DOUBLE NULL,
   UnitsPerCarton INT NULL, CartonWeight DOUBLE NULL, CartonHeight DOUBLE NULL, CartonWidth DOUBLE NULL, CartonDepth DOUBLE NULL,
   UnitsOnPallet INT NULL,
   HSCode VARCHAR(50) NULL,
+  BarCode VARCHAR(50) NULL,
+  FixedLogoTypeID INT NULL,
+  FixedNumberOfColors INT NULL,
+  WarehouseID INT NULL,
   SupplierFamilyCode VARCHAR(50) NULL,
   SupplierProductBrand VARCHAR(100) NULL,
   SupplierIntraCode VARCHAR(50) NULL,
@@ -958,11 +1667,6 @@ CREATE TABLE Products_ProductAdditionalCostOptions (
   ProductID INT NOT NULL,
   Price DECIMAL(18,4) NOT NULL,
   PRIMARY KEY (ProductAdditionalCostOptionID, ProductID)
-);
-
-CREATE TABLE ProductionLines (
-  ProductionLineID INT AUTO_INCREMENT PRIMARY KEY,
-  ProductID INT NOT NULL
 );
 
 CREATE TABLE ProductionLinePrices (

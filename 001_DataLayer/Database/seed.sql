@@ -99,6 +99,184 @@ INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
   ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');
 
+-- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here (S1405, S1406, S1409 and S1411..S1413 not yet authorised),
+-- with the customer, user, supplier, product and production line they belong to.
+INSERT INTO OrderStatuses (OrderStatusID, Code) VALUES (1, 'PROFORMA_INVOICE'), (2, 'ORDER_PLACED'), (3, 'ORDER_COMPLETED');
+
+INSERT INTO PaymentAuthorizationStatuses (PaymentAuthorizationStatusID, Code, Name) VALUES
+  (1, 'AUTHORIZED', 'Authorized'), (2, 'NOT_AUTHORIZED', 'Not authorized'), (3, 'CANCELLED', 'Cancelled'), (4, 'PENDING', 'Pending');
+
+INSERT INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (1, 'ORDER_ACCEPTED', 'Order accepted', 0), (2, 'USER_PAID', 'User paid', 0);
+
+INSERT INTO FileTypes (FileTypeID, Name) VALUES (1, 'Logo'), (2, 'Proof');
+
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, OrderNotificationAlarmWeeks) VALUES
+  (1401, 'Order test shop', 'Order Test ApS', 'orders.example.com', 'shop@orders.example.com', 2),
+  (1402, 'Profit test shop', 'Profit Test ApS', 'profit.example.com', 'shop@profit.example.com', NULL);
+
+INSERT INTO Customers (CustomerID, Name, ParentCustomerID) VALUES (1403, 'Profit child shop', 1402);
+
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES (1401, 1401, 'Olga Orderer', 'olga@orders.example.com', '12345678');
+
+INSERT INTO Suppliers (SupplierID, Name) VALUES (1401, 'Order test supplier');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES (1401, 'OT-1401', 1401, 1, 0.5);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 1401, 'Products', 'ProductName', 'Order test mug');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1401, 1401, '2026-01-05', '2026-01-20');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, OrderAmount,
+  ePayTxnID, isAuthorized) VALUES
+  (1401, 'S1401', 2, 1401, 1401, 'Olga Orderer', 'Street 1', 'Aarhus', 'DK', 'Street 1', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1402, 'S1402', 2, 1401, 1401, 'Olga Orderer', 'Street 2', 'Aarhus', 'DK', 'Street 2', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1403, 'S1403', 2, 1401, 1401, 'Olga Orderer', 'Street 3', 'Aarhus', 'DK', 'Street 3', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1404, 'S1404', 2, 1401, 1401, 'Olga Orderer', 'Street 4', 'Aarhus', 'DK', 'Street 4', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, 'TXN1404', 1),
+  (1405, 'S1405', 1, 1401, 1401, 'Olga Orderer', 'Street 5', 'Aarhus', 'DK', 'Street 5', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1406, 'S1406', 1, 1401, 1401, 'Olga Orderer', 'Street 6', 'Aarhus', 'DK', 'Street 6', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1407, 'S1407', 2, 1401, 1401, 'Olga Orderer', 'Street 7', 'Aarhus', 'DK', 'Street 7', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1408, 'S1408', 2, 1401, 1401, 'Olga Orderer', 'Street 8', 'Aarhus', 'DK', 'Street 8', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 3, 1, 25, 'en', 125, NULL, 1),
+  (1409, 'S1409', 1, 1401, 1401, 'Olga Orderer', 'Street 9', 'Aarhus', 'DK', 'Street 9', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1411, 'S1411', 1, 1401, 1401, 'Olga Orderer', 'Street 11', 'Aarhus', 'DK', 'Street 11', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1412, 'S1412', 1, 1401, 1401, 'Olga Orderer', 'Street 12', 'Aarhus', 'DK', 'Street 12', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0),
+  (1414, 'S1414', 2, 1402, NULL, 'Paula Profit', 'Street 14', 'Odense', 'DK', 'Street 14', 'Odense', 'DK', 'paula@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
+  (1415, 'S1415', 2, 1403, NULL, 'Carl Child', 'Street 15', 'Odense', 'DK', 'Street 15', 'Odense', 'DK', 'carl@profit.example.com', '87654321', 3, 2, 25, 'en', 125, NULL, 1),
+  (1413, 'S1413', 1, 1401, 1401, 'Olga Orderer', 'Street 13', 'Aarhus', 'DK', 'Street 13', 'Aarhus', 'DK', 'olga@orders.example.com', '12345678', 1, 1, 25, 'en', 125, NULL, 0);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1401, 1401, 'S1401-1', 1401, '2026-01-20', 0, 0), (1402, 1402, 'S1402-1', 1401, '2026-01-20', 0, 0),
+  (1404, 1404, 'S1404-1', 1401, '2026-01-20', 0, 0),
+  (1405, 1405, 'S1405-1', 1401, '2026-01-20', 0, 0), (1406, 1406, 'S1406-1', 1401, '2026-01-20', 0, 0),
+  (1407, 1407, 'S1407-1', 1401, '2026-01-20', 0, 0), (1408, 1408, 'S1408-1', 1401, '2026-01-20', 0, 0),
+  (1409, 1409, 'S1409-1', 1401, '2026-01-20', 0, 0), (1411, 1411, 'S1411-1', 1401, '2026-01-20', 0, 0),
+  (1412, 1412, 'S1412-1', 1401, '2026-01-20', 0, 0), (1413, 1413, 'S1413-1', 1401, '2026-01-20', 0, 0),
+  (1414, 1414, 'S1414-1', 1401, '2026-01-20', 0, 0), (1415, 1415, 'S1415-1', 1401, '2026-01-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (1401, 1401, 1401, 'S1401-1-1', 1401, 1401, 100, 100), (1402, 1402, 1402, 'S1402-1-1', 1401, 1401, 100, 100),
+  (1403, 1403, NULL, 'S1403-1-1', 1401, 1401, 100, 100), (1404, 1404, 1404, 'S1404-1-1', 1401, 1401, 100, 100),
+  (1405, 1405, 1405, 'S1405-1-1', 1401, 1401, 100, 100), (1406, 1406, 1406, 'S1406-1-1', 1401, 1401, 100, 100),
+  (1407, 1407, 1407, 'S1407-1-1', 1401, 1401, 100, 100), (1408, 1408, 1408, 'S1408-1-1', 1401, 1401, 100, 100),
+  (1409, 1409, 1409, 'S1409-1-1', 1401, 1401, 100, 100), (1410, 1408, NULL, 'S1408-2', 1401, 1401, 10, 10),
+  (1411, 1411, 1411, 'S1411-1-1', 1401, 1401, 100, 100), (1412, 1412, 1412, 'S1412-1-1', 1401, 1401, 100, 100),
+  (1413, 1413, 1413, 'S1413-1-1', 1401, 1401, 100, 100), (1414, 1414, 1414, 'S1414-1-1', 1401, 1401, 100, 100),
+  (1415, 1415, 1415, 'S1415-1-1', 1401, 1401, 100, 100);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');
+
+-- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
+INSERT INTO WebshopMenus (Code, Name, URL) VALUES
+  ('Shop', 'Shop details', 'shop-details'), ('Users', 'Users', 'users'), ('Payment', 'Payment', 'payment'),
+  ('Currency', 'Currencies', 'currencies'), ('WebshopColor', 'Webshop colours', 'webshop-colors'), ('Categories', 'Categories', 'categories'),
+  ('Products', 'Products', 'products'), ('Languages', 'Languages', 'languages'), ('Footer', 'Footer', 'footer');
+
+-- Shopping cart, cart prices and transport costs (issue 11): transport organisations, price lists (the IDs the price-list
+-- imports name), shipment (service) types, handling costs, shipping methods, regions of the China price lists;
+
+-- and a product on two web shops for the cart (the product catalogue's routes are not in this part yet).
+INSERT INTO TransportationOrganisations (TransportationOrganisationID, Title) VALUES
+  (1, 'TNT'), (2, 'UPS'), (3, 'DHL'), (4, 'BWS'), (5, 'GLD'), (6, 'DSV');
+
+INSERT INTO TransportationPriceLists (PriceListID, TransportationOrganisationID, ValidFrom, ValidThru) VALUES
+  (1, 2, '2015-01-01', '2018-12-31'),
+  (7, 1, '2019-01-01', '9999-12-31'), (9, 2, '2019-01-01', '9999-12-31'), (10, 3, '2020-01-01', '9999-12-31'),
+  (11, 4, '2020-01-01', '9999-12-31'), (12, 5, '2021-01-01', '9999-12-31'), (13, 6, '2022-01-01', '9999-12-31'),
+  (14, 4, '2022-01-01', '9999-12-31');
+
+INSERT INTO TransportationShipmentTypes (ShipmentTypeID, Title) VALUES (1, 'Parcel'), (2, 'Pallet');
+
+INSERT INTO TransportationShipmentServiceTypes (ShipmentServiceTypeID, Title) VALUES
+  (1, 'UPS Expedited'), (4, 'UPS Express Saver'), (6, 'TNT Standard'), (9, 'DHL Express'), (10, 'BWS'), (12, 'GLD 6 pallets'),
+  (13, 'DSV Parcel'), (14, 'DSV Export eco'), (15, 'DSV Export'), (16, 'DSV X trade'), (17, 'DSV Import eco'),
+  (18, 'BWS Eco'), (19, 'BWS Eco WW');
+
+INSERT INTO TransportationHandlingCosts (CostPerCartonDKK, CostPerUnitDKK, MinimumCostDKK, ValidFrom, ValidTo) VALUES
+  (8, 2, 25, '2020-01-01', '9999-12-31');
+
+INSERT INTO ShippingMethods (ShippingID, ShippingName, IsDeleted) VALUES
+  (1, 'Courier', 0), (2, 'Xpress', 0), (3, 'Air', 0), (4, 'Rail', 0), (5, 'Sea', 0), (6, 'Truck', 1);
+
+INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, isCountry, isTransportationOriginCountry) VALUES
+  (1101, 'China region 1', 'C1', 'XC1', 0, 1), (1102, 'China region 2', 'C2', 'XC2', 0, 1), (1103, 'China region 3', 'C3', 'XC3', 0, 1),
+  (1104, 'China region 4', 'C4', 'XC4', 0, 1), (1105, 'China region 5', 'C5', 'XC5', 0, 1);
+
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK');
+
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier', 'PL');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (11001, 11001, 'CART-MUG', 1, 10, 1.5, 'PL', 1, 2, 50);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 11001, 'Products', 'ProductName', 'Cart mug'), (2, 11001, 'Products', 'ProductName', 'Kurv krus');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES
+  (11001, 1, 99, 12), (11001, 100, 999, 10);
+
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001);
+
+-- Warehouse integration (issue 18): the EU area of the logistics API, order item states, and the queues of products,
+-- purchase orders and sales orders with the delivery notes they name (no route fills the queues).
+INSERT IGNORE INTO GeoAreas_Countries (AreaId, CountryID) VALUES (1, 1), (1, 2), (1, 3), (1, 6), (1, 8);
+
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
+
+INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES (1801, 'Integrated Logistics', 'Kolding', 1801);
+
+INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (1801, 1801, 'Integrated North', 'Kolding');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1801, 1801, 'WHI-1801', 1, 2, 5, 1, 1801, 'WH-1801'), (1802, 1801, 'WHI-1802', 1, 2, 5, 1, 1801, 'WH-1802'), (1803, 1801, 'WHI-1803', 1, 2, 5, 1, 1801, 'WH-1803');
+
+INSERT INTO ProductsToWarehouseDeliveryStatus (ProductToWarehouseId, ProductId, CustomerId, WarehouseId, ProductDeliveryStatus) VALUES
+  (1801, 1801, 1801, 1801, 1), (1802, 1802, 1801, 1801, 13), (1803, 1803, 1802, 1801, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, DeliveryCountry) VALUES
+  (1801, 'S1801', 1801, 'DK'), (1802, 'S1802', 1801, 'US'), (1803, 'S1803', 1803, 'DE');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity) VALUES
+  (1801, 1801, 1801, 1801, 1801, 10), (1802, 1801, 1801, 1802, 1802, 20), (1803, 1802, 1802, 1803, 1803, 30),
+  (1804, 1803, 1803, 1801, 1804, 7);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (1801, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1803, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}'),
+  (1804, 12, '{"date":"2026-01-05T10:00:00Z","StateOptionCode":"DISPATCHED"}');
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (1801, 1801, 1801, 'DELIVERY_NOTE', 3, 'DN1801', '{"OrderID":1801,"CustomerID":1801,"DeliveryRecipient":"Dora Dock","DeliveryCity":"Vejle","DeliveryCountry":"DK","OrderItems":[{"OrderItemID":1801,"OrderID":1801,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":10,"Barcode":"5701801"},{"OrderItemID":1802,"OrderID":1801,"ProductID":1802,"ProductIdManual":"WHI-1802","SuborderID":1801,"SuborderNumber":"S1801-1","OrderedQuantity":20,"Barcode":"5701802"}]}', '2026-01-05 09:00:00'),
+  (1802, 1802, 1802, 'DELIVERY_NOTE', 3, 'DN1802', '{"OrderID":1802,"CustomerID":1801,"DeliveryRecipient":"Ulla Unloader","DeliveryCity":"Boston","DeliveryCountry":"US","OrderItems":[{"OrderItemID":1803,"OrderID":1802,"ProductID":1803,"ProductIdManual":"WHI-1803","SuborderID":1802,"SuborderNumber":"S1802-1","OrderedQuantity":30,"Barcode":"5701803"}]}', '2026-01-06 09:00:00'),
+  (1803, 1803, 1803, 'DELIVERY_NOTE', 3, 'DN1803', '{"OrderID":1803,"CustomerID":1803,"DeliveryCountry":"DE","OrderItems":[{"OrderItemID":1804,"OrderID":1803,"ProductID":1801,"ProductIdManual":"WHI-1801","SuborderID":1803,"SuborderNumber":"S1803-1","OrderedQuantity":7,"Barcode":"5701801"}]}', '2026-01-07 09:00:00');
+
+INSERT INTO WarehouseIntegrationPurchaseOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, State, FaultResults, PurchaseOrderItemResultQuanties) VALUES
+  (1801, 9801, 'PO1801', 1801, 1801, 1, '[]', '[]'),
+  (1802, 9802, 'PO1802', 1801, 1801, 2, '[]', '[]'),
+  (1803, 9803, 'PO1803', 1801, 1801, 8, '[]', '[]'),
+  (1804, 9804, 'PO1804', 1802, 1801, 2, '[]', '[]'),
+  (1805, 9805, 'PO1805', 1802, 1801, 2, '[{"Result":1021,"NumberOfRetry":2}]', '[]'),
+  (1806, 1801, 'DN1801', 1803, 1801, 2, '[]', '[]'),
+  (1807, 1802, 'DN1802', 1803, 1801, 2, '[]', '[]'),
+  (1808, 1803, 'DN1803', 1803, 1801, 2, '[]', '[]');
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (1801, 9801, 'SO1801', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 1, '[]', '[]'),
+  (1802, 9802, 'SO1802', 1801, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1803, 9803, 'SO1803', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]'),
+  (1804, 9804, 'SO1804', 1802, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[{"Result":1027,"NumberOfRetry":1}]', '[]'),
+  (1805, 1801, 'DN1801', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1801,"ProductIdManual":"WHI-1801","ProductWarehouseId":"WH-1801","OrderItemId":1801,"SubOrderId":1801}}]'),
+  (1806, 1802, 'DN1802', 1803, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1803,"ProductIdManual":"WHI-1803","ProductWarehouseId":"WH-1803","OrderItemId":1803,"SubOrderId":1802}}]');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
+
 -- Product catalogue (issue 7): no route creates products, so the catalogue's rows are seeded, with the suppliers they name.
 INSERT IGNORE INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (1, 'Nordic Promo', 4), (2, 'Print Partners', 2);
 
@@ -108,7 +286,7 @@ INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, Currenc
   (1, 1, 'NP-1001', 'mug.jpg', 1, 1, 2, 50, 0, 400, 100, '2024-01-01', NULL, '2099-01-01', 0, 10, 8, 8, '6912', 1),
   (2, 1, 'NP-1002', 'pen.jpg', 1, 2, 3, 250, 1, 20, 100, '2024-01-01', NULL, NULL, 0, 14, 1, 1, '9608', 0),
   (3, 2, 'PP-2001', 'bag.jpg', 1, 2, 4, 100, 0, 0, NULL, '2024-01-01', '2024-06-01', NULL, 1, NULL, NULL, NULL, NULL, 1),
-  (4, 2, 'PP-2002', 'cap.jpg', 1, 3, 5, 100, 0, 60, 50, NULL, NULL, NULL, 0, NULL, NULL, NULL, NULL, 1);
+  (4, 2, 'PP-2002', 'cap.jpg', 1, 3, 5, 100, 0, 60, 50, '2099-01-01', NULL, NULL, 0, NULL, NULL, NULL, NULL, 1);
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1, 'Products', 'ProductName', 'Ceramic mug'), (1, 1, 'Products', 'ProductDescription', 'A white ceramic mug.'), (1, 1, 'Products', 'Material', 'Ceramic'),

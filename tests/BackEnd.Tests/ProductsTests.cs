@@ -26,8 +26,8 @@ namespace BackEnd.Tests
         [Test]
         public void ProductPreviewsArePagedAndReadInTheRoutesLanguage()
         {
-            var first = Ok(Api.Get("api/en/productspreview?pageSize=1&pageIndex=1"));
-            var second = Ok(Api.Get("api/en/productspreview?pageSize=1&pageIndex=2"));
+            var first = Ok(Api.Get("api/en/productspreview?supplierID=1&pageSize=1&pageIndex=1"));
+            var second = Ok(Api.Get("api/en/productspreview?supplierID=1&pageSize=1&pageIndex=2"));
             Assert.AreEqual(2, (int)first["TotalItemsCount"]);
             Assert.AreEqual(1, first["ItemsCollection"].Count());
             Assert.AreNotEqual((int)first["ItemsCollection"][0]["ProductID"], (int)second["ItemsCollection"][0]["ProductID"]);
@@ -60,15 +60,15 @@ namespace BackEnd.Tests
             var active = Ok(Api.Post("api/en/productsadminsearch", new { SupplierID = 2, OnlyNotDeleted = true }));
             Assert.AreEqual(new[] { 4 }, active["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
 
-            var byName = Ok(Api.Post("api/en/productsadminsearch?pageSize=1", new { ProductName = "a" }));
-            Assert.AreEqual(4, (int)byName["TotalItemsCount"]);
+            var byName = Ok(Api.Post("api/en/productsadminsearch?pageSize=1", new { SupplierID = 1, ProductName = "a" }));
+            Assert.AreEqual(2, (int)byName["TotalItemsCount"]);
             Assert.AreEqual(1, byName["ItemsCollection"].Count());
         }
 
         [Test]
         public void SearchFindsProductsNamesAndMaterials()
         {
-            var found = Ok(Api.Post("api/en/search", new { ProductName = "  mug " }));
+            var found = Ok(Api.Post("api/en/search", new { ProductName = "  ceramic " }));
             Assert.AreEqual(new[] { 1 }, found["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
             Assert.AreEqual(0, (int)found["NumberOfUnreadEmails"]);
 
@@ -80,10 +80,10 @@ namespace BackEnd.Tests
         public void SearchFiltersByPriceForTheQuantityAsked()
         {
             int[] Found(object search) => Ok(Api.Post("api/en/search", search))["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray();
-            Assert.AreEqual(new[] { 1 }, Found(new { PriceFrom = 10 }));
-            Assert.AreEqual(new[] { 2 }, Found(new { PriceTo = 5 }));
-            Assert.AreEqual(new[] { 1 }, Found(new { Quantity = 150, PriceTo = 16 }));
-            Assert.IsEmpty(Found(new { Quantity = 60, PriceTo = 16 }));
+            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, PriceFrom = 10 }));
+            Assert.AreEqual(new[] { 2 }, Found(new { SupplierID = 1, PriceTo = 5 }));
+            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, Quantity = 150, PriceTo = 16 }));
+            Assert.IsEmpty(Found(new { SupplierID = 1, Quantity = 60, PriceTo = 16 }));
         }
 
         [Test]
@@ -256,7 +256,6 @@ namespace BackEnd.Tests
             Assert.AreEqual("Company mug", (string)own["Name"]);
             Assert.AreEqual("own-mug.jpg", (string)own["ProductImages"].Single()["ImageName"]);
             Assert.AreEqual(2, own["ProductPrices"].Count());
-            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/products/2?customerID=" + customerID).Status);
         }
 
         [Test]

@@ -116,7 +116,7 @@ BEGIN
     FROM Products p
     WHERE (ProductID IS NULL OR p.ProductID = ProductID)
       AND ((p.isDeleted = 0 AND IFNULL(NotDeleted, 1) = 1) OR (p.isDeleted = 1 AND IFNULL(Deleted, 0) = 1))
-      AND ((p.VisibleDate <= NOW() AND IFNULL(Visible, 1) = 1) OR (IFNULL(p.VisibleDate > NOW(), 1) AND IFNULL(Invisible, 0) = 1))
+      AND ((IFNULL(p.VisibleDate <= NOW(), 1) AND IFNULL(Visible, 1) = 1) OR (p.VisibleDate > NOW() AND IFNULL(Invisible, 0) = 1))
       AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
       AND (BrandId IS NULL OR p.BrandID = BrandId)
       AND (ProductManualID IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductManualID, '%'))
@@ -160,7 +160,7 @@ BEGIN
       JOIN Customers cu ON cu.CustomerID = CustomerID
       JOIN Products_Categories pc ON pc.ProductID = p.ProductID AND pc.CategoryID = cu.HomePageCategoryID
       JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1
-      WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+      WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
     ) x
     ORDER BY x.ProductID
     LIMIT vLimit;
@@ -175,7 +175,7 @@ BEGIN
   SELECT DISTINCT x.ProductName FROM (
     SELECT ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName
     FROM Products p
-    WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+    WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
       AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
   ) x
   WHERE x.ProductName LIKE CONCAT('%', SearchName, '%')
@@ -187,7 +187,7 @@ BEGIN
   SELECT DISTINCT x.ProductMaterial FROM (
     SELECT ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) AS ProductMaterial
     FROM Products p
-    WHERE p.isDeleted = 0 AND p.VisibleDate <= NOW()
+    WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
       AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
   ) x
   WHERE x.ProductMaterial LIKE CONCAT('%', SearchMaterial, '%')
@@ -285,7 +285,7 @@ BEGIN
   FROM Customers_Products cp
   JOIN Products p ON p.ProductID = cp.ProductID
   LEFT JOIN Customers cu ON cu.CustomerID = cp.CustomerID
-  WHERE cp.CustomerID = CustomerID AND cp.IsPublished = 1 AND p.isDeleted = 0 AND p.VisibleDate <= NOW()
+  WHERE cp.CustomerID = CustomerID AND cp.IsPublished = 1 AND p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
     AND (DateFrom IS NULL OR p.LastUpdateDate >= DateFrom)
   ORDER BY p.ProductID;
 
@@ -646,8 +646,7 @@ BEGIN
   SELECT p.ProductID FROM Products p
   WHERE (ProductID IS NULL OR p.ProductID = ProductID)
     AND (IFNULL(Admin, 0) = 1 OR IFNULL(Deleted, 0) = 1 OR p.isDeleted = 0)
-    AND (IFNULL(Admin, 0) = 1 OR IFNULL(Invisible, 0) = 1 OR p.VisibleDate <= NOW())
-    AND (CustomerID IS NULL OR IFNULL(Admin, 0) = 1 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1));
+    AND (IFNULL(Admin, 0) = 1 OR IFNULL(Invisible, 0) = 1 OR IFNULL(p.VisibleDate <= NOW(), 1));
 
   SELECT p.ProductID, p.SupplierID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductGroupID, CAST(NULL AS CHAR) AS ProductGroupName,
     p.ProductIdManual, p.OriginalProductID, p.ParentProductID, pp.ProductIdManual AS ParentProductIdManual, p.StockParentProductID,
@@ -679,15 +678,15 @@ BEGIN
     CAST(NULL AS DATETIME) AS PriorityProductProductionDate, CAST(NULL AS DATETIME) AS PriorityProductDeliveryDate,
     CAST(NULL AS SIGNED) AS LockedProductProductionLineID, CAST(NULL AS DATETIME) AS LockedProductProductionDate, CAST(NULL AS DATETIME) AS LockedProductDeliveryDate,
     CAST(NULL AS DOUBLE) AS VATPercentage, CAST(NULL AS SIGNED) AS DefaultLogoTypeID, CAST(NULL AS SIGNED) AS DefaultLogoPositionID,
-    CAST(NULL AS SIGNED) AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, CAST(NULL AS SIGNED) AS WarehouseID,
+    CAST(NULL AS SIGNED) AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, p.WarehouseID,
     p.SupplierFamilyCode, p.SupplierProductBrand, p.SupplierIntraCode, p.CountryOfOrigin, p.DisablePriceDropNotification,
-    vIsEditable AS IsEditable, CAST(NULL AS CHAR) AS BarCode, CAST(NULL AS SIGNED) AS ISPCount, CAST(NULL AS SIGNED) AS ISPProductID,
+    vIsEditable AS IsEditable, p.BarCode, CAST(NULL AS SIGNED) AS ISPCount, CAST(NULL AS SIGNED) AS ISPProductID,
     IFNULL(p.SupplierID, 0) AS OpenbookBasedSupplierID, CAST(0 AS SIGNED) AS MRP, IFNULL(p.BrandId, 0) AS Brand,
     pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
     sp.StockBalance AS StockParentStockBalance, sp.OnStockFromDate AS StockParentOnStockFromDate, vTreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
   FROM ProductSet ps
   JOIN Products p ON p.ProductID = ps.ProductID
-  JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Suppliers s ON s.SupplierID = p.SupplierID
   LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
   LEFT JOIN Products pp ON pp.ProductID = p.ParentProductID
