@@ -17,6 +17,17 @@ namespace BackEnd.Tests
         static readonly Random random = new Random();
         static int NewCustomerID() => random.Next(100000, 900000);
 
+        static int CreateWebshop(string name)
+        {
+            return (int)Ok(Api.Post("api/en/customers", new
+            {
+                Name = name, CompanyName = name + " Ltd", DomainName = name.ToLower(), DefaultLanguageID = 1, ContactEmail = name + "@shop.example",
+                Languages = new[] { new { LanguageID = 1, Position = 1 } },
+                PaymentTypes = new[] { new { PaymentTypeID = 3 } },
+                Themes = new[] { new { Name = "default", Main = "#123456" } }
+            }));
+        }
+
         static JToken Ok(Api.Answer answer)
         {
             Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
@@ -136,6 +147,20 @@ namespace BackEnd.Tests
             StringAssert.Contains("ProductID=2", file.Text);
 
             StringAssert.Contains("<urlset", Api.Get("api/en/sitemap/sampleXml").Text);
+        }
+
+        [Test]
+        public void SitemapListsTheWebshops()
+        {
+            string name = "Sitemap" + NewCustomerID();
+            int customerID = CreateWebshop(name);
+            var shops = Ok(Api.Get("api/en/sitemap/customers?CustomerID=" + customerID));
+            Assert.AreEqual(1, (int)shops["TotalItemsCount"]);
+            Assert.AreEqual(name, (string)shops["ItemsCollection"].Single()["Name"]);
+
+            var page = Ok(Api.Get("api/en/sitemap/customers?pageSize=1"));
+            Assert.Greater((int)page["TotalItemsCount"], 1);
+            Assert.AreEqual(1, page["ItemsCollection"].Count());
         }
 
         [Test]
@@ -353,6 +378,24 @@ namespace BackEnd.Tests
             var errors = answer["creationError"].ToDictionary(e => (string)e["UserName"], e => (string)e["Error"]);
             Assert.AreEqual("RewardPoints Should Not be Empty", errors["ann@example.com"]);
             Assert.AreEqual("LastName Should Not be Empty", errors["bo@example.com"]);
+        }
+
+        [Test]
+        public void BulkUserCreationCreatesEachUserOnceOnTheWebshop()
+        {
+            string first = "Bulk" + NewCustomerID();
+            int customerID = CreateWebshop(first + "shop");
+            var row = Row(first, "Lee", first.ToLower() + "@example.com", "12345678", "10", "Acme", "Sales", "Buyer", "HQ", "Vejle");
+            row[18] = "Y";
+            var file = Workbook(Row("First name"), row);
+
+            var created = Ok(Upload("api/en/BulkCreation/BulkUserCreationV1", "users.xlsx", file, customerID.ToString(), "shop"));
+            Assert.IsEmpty(created["creationError"]);
+            var user = Ok(Api.Get("api/en/users?name=" + first + "&customerID=" + customerID)).Single();
+            Assert.AreEqual(first.ToLower() + "@example.com", (string)user["EmailID"]);
+
+            var again = Ok(Upload("api/en/BulkCreation/BulkUserCreationV1", "users.xlsx", file, customerID.ToString(), "shop"));
+            StringAssert.StartsWith("User with this username already exists", (string)again["creationError"].Single()["Error"]);
         }
 
         [Test]
