@@ -41,7 +41,10 @@ namespace BackEnd.Tests
             var second = Ok(Api.Get("api/en/productspreview?supplierID=1&pageSize=1&pageIndex=2"));
             Assert.AreEqual(2, (int)first["TotalItemsCount"]);
             Assert.AreEqual(1, first["ItemsCollection"].Count());
-            Assert.AreNotEqual((int)first["ItemsCollection"][0]["ProductID"], (int)second["ItemsCollection"][0]["ProductID"]);
+            Assert.AreEqual(1, (int)first["ItemsCollection"][0]["ProductID"]);
+            Assert.AreEqual(2, (int)second["ItemsCollection"][0]["ProductID"]);
+            var byName = Ok(Api.Get("api/en/productspreview?supplierID=1&sortBy=1"));
+            Assert.AreEqual(new[] { 2, 1 }, byName["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
 
             var mug = Ok(Api.Get("api/da/productspreview/1"));
             Assert.AreEqual("Keramikkrus", (string)mug["Name"]);

@@ -37,7 +37,8 @@ BEGIN
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
   LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
-  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID;
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
+  ORDER BY pg.Position;
 
   SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
   FROM ProductPrices pr
@@ -110,7 +111,8 @@ BEGIN
 
   DROP TEMPORARY TABLE IF EXISTS PreviewPage;
   CREATE TEMPORARY TABLE PreviewPage AS
-  SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
+  SELECT x.ProductID, x.ProductName, x.TotalItemsCount, ROW_NUMBER() OVER (ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END,
+      CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position FROM (
     SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
       COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
     FROM Products p
@@ -141,8 +143,7 @@ BEGIN
       AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
       AND (ProductMaterial IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) LIKE CONCAT('%', ProductMaterial, '%'))
   ) x
-  ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END, CASE WHEN SortBy = 1 THEN x.ProductName END,
-    CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID
+  ORDER BY Position
   LIMIT vLimit OFFSET vOffset;
 
   CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, @PreviewSetsReturn);
@@ -153,8 +154,8 @@ BEGIN
 
   IF IFNULL(ReturnHomePageCategoryProducts, 0) = 1 AND EXISTS (SELECT 1 FROM Customers cu WHERE cu.CustomerID = CustomerID AND cu.HomePageCategoryID IS NOT NULL) THEN
     DELETE FROM PreviewPage;
-    INSERT INTO PreviewPage (ProductID, ProductName, TotalItemsCount)
-    SELECT x.ProductID, x.ProductName, x.TotalItemsCount FROM (
+    INSERT INTO PreviewPage (ProductID, ProductName, TotalItemsCount, Position)
+    SELECT x.ProductID, x.ProductName, x.TotalItemsCount, x.ProductID FROM (
       SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName, COUNT(*) OVER () AS TotalItemsCount
       FROM Products p
       JOIN Customers cu ON cu.CustomerID = CustomerID
