@@ -282,11 +282,11 @@ INSERT IGNORE INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (1, 'Nordic
 
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, CurrencyID, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder,
   isInternalStockProduct, StockBalance, StockBalanceAlert, VisibleDate, DiscontinuedDate, ProductNewEndDate, isDeleted, UnitHeight, UnitWidth, UnitDepth, HSCode,
-  isIndexedBySearchEngines) VALUES
-  (1, 1, 'NP-1001', 'mug.jpg', 1, 1, 2, 50, 0, 400, 100, '2024-01-01', NULL, '2099-01-01', 0, 10, 8, 8, '6912', 1),
-  (2, 1, 'NP-1002', 'pen.jpg', 1, 2, 3, 250, 1, 20, 100, '2024-01-01', NULL, NULL, 0, 14, 1, 1, '9608', 0),
-  (3, 2, 'PP-2001', 'bag.jpg', 1, 2, 4, 100, 0, 0, NULL, '2024-01-01', '2024-06-01', NULL, 1, NULL, NULL, NULL, NULL, 1),
-  (4, 2, 'PP-2002', 'cap.jpg', 1, 3, 5, 100, 0, 60, 50, '2099-01-01', NULL, NULL, 0, NULL, NULL, NULL, NULL, 1);
+  isIndexedBySearchEngines, ProductFeaturedEndDate) VALUES
+  (1, 1, 'NP-1001', 'mug.jpg', 1, 1, 2, 50, 0, 400, 100, '2024-01-01', NULL, '2099-01-01', 0, 10, 8, 8, '6912', 1, NULL),
+  (2, 1, 'NP-1002', 'pen.jpg', 1, 2, 3, 250, 1, 20, 100, '2024-01-01', NULL, NULL, 0, 14, 1, 1, '9608', 0, '2099-01-01'),
+  (3, 2, 'PP-2001', 'bag.jpg', 1, 2, 4, 100, 0, 0, NULL, '2024-01-01', '2024-06-01', NULL, 1, NULL, NULL, NULL, NULL, 1, NULL),
+  (4, 2, 'PP-2002', 'cap.jpg', 1, 3, 5, 100, 0, 60, 50, '2099-01-01', NULL, NULL, 0, NULL, NULL, NULL, NULL, 1, NULL);
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1, 'Products', 'ProductName', 'Ceramic mug'), (1, 1, 'Products', 'ProductDescription', 'A white ceramic mug.'), (1, 1, 'Products', 'Material', 'Ceramic'),

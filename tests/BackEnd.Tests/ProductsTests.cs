@@ -53,7 +53,7 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void DeletedAndInvisibleProductsArePreviewedOnlyWhenAskedFor()
+        public void PreviewsShowDeletedAndInvisibleProductsOnlyWhenAskedForAndFilterByBadges()
         {
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/3").Status);
             Assert.AreEqual("Cotton bag", (string)Ok(Api.Get("api/en/productspreview/3?deleted=true"))["Name"]);
@@ -62,6 +62,8 @@ namespace BackEnd.Tests
 
             var newProducts = Ok(Api.Get("api/en/productspreview?new=true"));
             Assert.AreEqual(new[] { 1 }, newProducts["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
+            var featured = Ok(Api.Get("api/en/productspreview?featured=true"));
+            Assert.AreEqual(new[] { 2 }, featured["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
         }
 
         [Test]

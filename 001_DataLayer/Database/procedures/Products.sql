@@ -123,6 +123,13 @@ BEGIN
       AND (BrandId IS NULL OR p.BrandID = BrandId)
       AND (ProductManualID IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductManualID, '%'))
       AND (IFNULL(`New`, 0) = 0 OR p.ProductNewEndDate > NOW())
+      AND (IFNULL(Featured, 0) = 0 OR p.ProductFeaturedEndDate > NOW())
+      AND (IFNULL(HotDeals, 0) = 0 OR p.ProductHotDealEndDate > NOW())
+      AND (IFNULL(Christmas, 0) = 0 OR p.ChristmasGiftEndDate > NOW())
+      AND (IFNULL(Express, 0) = 0 OR p.ExpressDeliveryEndDate > NOW())
+      AND (IFNULL(News, 0) = 0 OR p.NewsEndDate > NOW())
+      AND (IFNULL(Special, 0) = 0 OR p.SpecialOffersEndDate > NOW())
+      AND (IFNULL(ActiveLinkOrders, 0) = 0 OR EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.ProductionDate > NOW()))
       AND (IFNULL(StockBalance, 0) = 0 OR p.StockBalance > 0)
       AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
       AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
@@ -663,11 +670,10 @@ BEGIN
     p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.SampleWithoutLogoDeliveryDays, p.AllowOrderSampleWithLogo, p.SampleWithLogoPrice,
     p.SampleWithLogoDeliveryDays, CAST(NULL AS DECIMAL(18,4)) AS InspectionFee, p.isInternalStockProduct, p.StockBalance, p.StockBalanceAlert, p.OnStockFromDate,
     CAST(NULL AS DATETIME) AS NextShipmentDate, CAST(NULL AS SIGNED) AS NextShipmentStockBalance, p.ProductNewEndDate,
-    CAST(NULL AS DATETIME) AS ProductFeaturedEndDate, CAST(NULL AS DATETIME) AS ProductHotDealEndDate,
+    p.ProductFeaturedEndDate, p.ProductHotDealEndDate,
     IFNULL(cp.ProductDiscountEndDate, p.ProductDiscountEndDate) AS ProductDiscountEndDate,
     IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
-    CAST(NULL AS DATETIME) AS ChristmasGiftEndDate, CAST(NULL AS DATETIME) AS ExpressDeliveryEndDate, CAST(NULL AS DATETIME) AS NewsEndDate,
-    CAST(NULL AS DATETIME) AS SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
+    p.ChristmasGiftEndDate, p.ExpressDeliveryEndDate, p.NewsEndDate, p.SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
     ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName, p.CreationDate,
     CAST(NULL AS SIGNED) AS CreatedByUserID, CAST(NULL AS CHAR) AS CreatedByUserName, p.CustomerID AS CreatedByCustomerID, p.LastUpdateDate,
     CAST(NULL AS SIGNED) AS LastUpdatedByUserID, CAST(NULL AS CHAR) AS LastUpdatedByUserName,
