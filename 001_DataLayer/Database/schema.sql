@@ -1022,7 +1022,9 @@ CREATE TABLE OrderItems (
   IsShipmentInvoice BOOLEAN NULL,
   EstimatedArrivalDate DATETIME NULL,
   OrderitemUpdateDate DATETIME NULL,
-  isDeleted BOOLEAN NOT NULL DEFAULT 0
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0
 );
 
 CREATE TABLE ProductionLines (
@@ -1693,4 +1695,34 @@ CREATE TABLE ProductionLinePrintPrices (
   LogoMaxAreaID INT NULL,
   isFixedLogo BOOLEAN NOT NULL DEFAULT 0,
   Price DECIMAL(18,4) NOT NULL
+);
+
+-- E-mails: the message centre and the log of auto-generated mails (issue 17).
+
+CREATE TABLE EmailTypes (
+  EmailTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE Emails (
+  EmailID INT AUTO_INCREMENT PRIMARY KEY,
+  SenderID INT NOT NULL DEFAULT 0,
+  ReceiverID INT NOT NULL DEFAULT 0,
+  CustomerID INT NULL,
+  EmailTypeID INT NOT NULL,
+  Subject VARCHAR(255) NULL,
+  Body LONGTEXT NULL,
+  SendingTime DATETIME NULL,
+  SenderType VARCHAR(50) NULL,
+  ReceiverType VARCHAR(50) NULL,
+  RelatedToEmailID INT NULL,
+  OriginalEmailID INT NULL,
+  Status VARCHAR(50) NOT NULL DEFAULT 'NEW',
+  isImportant BOOLEAN NOT NULL DEFAULT 0,
+  isDraft BOOLEAN NOT NULL DEFAULT 0,
+  isTrash BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  isUnreadLink BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadWebshop BOOLEAN NOT NULL DEFAULT 1,
+  isUnreadByUser BOOLEAN NOT NULL DEFAULT 1
 );

@@ -88,7 +88,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(new[] { 1 }, found["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray());
             Assert.AreEqual(0, (int)found["NumberOfUnreadEmails"]);
 
-            Assert.AreEqual(new[] { "Ballpoint pen" }, Ok(Api.Get("api/en/search?name=pen&customerID=0")).Select(p => (string)p["ProductName"]).ToArray());
+            Assert.AreEqual(new[] { "Ballpoint pen" }, Ok(Api.Get("api/en/search?name=point&customerID=0")).Select(p => (string)p["ProductName"]).ToArray());
             Assert.AreEqual(new[] { "Ceramic" }, Ok(Api.Get("api/en/search?material=eram&customerID=0")).Select(p => (string)p["ProductMaterial"]).ToArray());
         }
 
