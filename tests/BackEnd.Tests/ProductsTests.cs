@@ -10,7 +10,7 @@ using NUnit.Framework;
 
 namespace BackEnd.Tests
 {
-    // The catalogue's products and suppliers come from seed.sql (no route creates them):
+    // The catalogue's products come from seed.sql with their suppliers (no route creates products):
     // 1 "Ceramic mug" and 2 "Ballpoint pen" (supplier 1, visible), 3 "Cotton bag" (supplier 2, deleted), 4 "Baseball cap" (supplier 2, not yet visible).
     public class ProductsTests
     {
