@@ -364,57 +364,6 @@ CREATE TABLE Currencies (
   IsDefault BOOLEAN NOT NULL DEFAULT 0
 );
 
-CREATE TABLE Products (
-  ProductID INT AUTO_INCREMENT PRIMARY KEY,
-  SupplierID INT NULL,
-  BrandId INT NULL,
-  ProductIdManual VARCHAR(50) NULL,
-  ImageName VARCHAR(255) NULL,
-  ProductBatchID INT NULL,
-  ProductGroupID INT NULL,
-  ParentProductID INT NULL,
-  StockParentProductID INT NULL,
-  DeliveryWeeksFrom INT NULL,
-  DeliveryWeeksTo INT NULL,
-  MinimumOrder INT NULL,
-  MinimumProductionOrder INT NULL,
-  StockBalance INT NULL,
-  isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
-  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
-  PiecesPerUnit INT NOT NULL DEFAULT 1,
-  UnitWeight DOUBLE NOT NULL DEFAULT 0,
-  UnitsPerCarton INT NULL,
-  FixedUnits BOOLEAN NOT NULL DEFAULT 0,
-  AllowOrderSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
-  SampleWithoutLogoPrice DECIMAL(18,4) NULL,
-  AllowOrderSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
-  SampleWithLogoPrice DECIMAL(18,4) NULL,
-  FixedLogoTypeID INT NULL,
-  FixedNumberOfColors INT NULL,
-  isLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
-  CurrencyID INT NOT NULL DEFAULT 0,
-  TransportationOriginCountryCode VARCHAR(10) NULL,
-  SampleWithoutLogoDeliveryDays INT NULL,
-  SampleWithLogoDeliveryDays INT NULL,
-  isTransportationFree BOOLEAN NOT NULL DEFAULT 0,
-  isTransportationHandlingCostFree BOOLEAN NOT NULL DEFAULT 0,
-  DisableTransportationCostCalculation BOOLEAN NOT NULL DEFAULT 0,
-  isVolumeItem BOOLEAN NOT NULL DEFAULT 0,
-  ProductUnitID INT NOT NULL DEFAULT 0,
-  UnitHeight DOUBLE NULL,
-  UnitWidth DOUBLE NULL,
-  UnitDepth DOUBLE NULL,
-  CartonWeight DOUBLE NULL,
-  CartonHeight DOUBLE NULL,
-  CartonWidth DOUBLE NULL,
-  CartonDepth DOUBLE NULL,
-  UnitsOnPallet INT NULL,
-  WarehouseID INT NULL,
-  isDeleted BOOLEAN NOT NULL DEFAULT 0,
-  BarCode VARCHAR(50) NULL,
-  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
-
 -- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
 
 CREATE TABLE Translations (
@@ -1401,25 +1350,6 @@ CREATE TABLE ShippingMethods (
   IsDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
-CREATE TABLE ProductPrices (
-  ProductPriceID INT AUTO_INCREMENT PRIMARY KEY,
-  ProductID INT NOT NULL,
-  MinimumQuantity INT NOT NULL,
-  MaximumQuantity INT NOT NULL,
-  Price DECIMAL(18,4) NOT NULL,
-  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
-  ProductPricePosition INT NULL
-);
-
-CREATE TABLE Customers_Products (
-  CustomerID INT NOT NULL,
-  ProductID INT NOT NULL,
-  ImageName VARCHAR(255) NULL,
-  isApproved BOOLEAN NOT NULL DEFAULT 1,
-  IsPublished BOOLEAN NOT NULL DEFAULT 1,
-  PRIMARY KEY (CustomerID, ProductID)
-);
-
 -- a cart of a user (or of a browser before sign-in) on a web shop
 CREATE TABLE ShoppingCarts (
   ShoppingCartID INT AUTO_INCREMENT PRIMARY KEY,
@@ -1544,6 +1474,234 @@ CREATE TABLE GeoAreas_Countries (
   AreaId INT NOT NULL,
   CountryID INT NOT NULL,
   PRIMARY KEY (AreaId, CountryID)
+);
+
+-- Product catalogue (issue 7): products, their translations, images, prices, stocks and customer products.
+CREATE TABLE Products (
+  ProductID INT AUTO_INCREMENT PRIMARY KEY,
+  SupplierID INT NOT NULL,
+  ProductIdManual VARCHAR(50) NOT NULL,
+  ImageName VARCHAR(255) NULL,
+  ParentProductID INT NULL,
+  StockParentProductID INT NULL,
+  ProductBatchID INT NULL,
+  OriginalProductID INT NULL,
+  CustomerID INT NULL,
+  UndersupplierID INT NULL,
+  UndersupplierProductID VARCHAR(50) NULL,
+  ProductionProductID INT NULL,
+  ProductGroupID INT NULL,
+  BrandId INT NULL,
+  ProductUnitID INT NOT NULL DEFAULT 0,
+  CurrencyID INT NOT NULL DEFAULT 0,
+  PrintPricesCurrencyID INT NOT NULL DEFAULT 0,
+  DeliveryWeeksFrom INT NOT NULL DEFAULT 1,
+  DeliveryWeeksTo INT NOT NULL DEFAULT 2,
+  MinimumOrder INT NOT NULL DEFAULT 1,
+  MinimumProductionOrder INT NOT NULL DEFAULT 1,
+  PiecesPerUnit INT NOT NULL DEFAULT 1,
+  FixedUnits BOOLEAN NOT NULL DEFAULT 0,
+  UnitWeight DOUBLE NOT NULL DEFAULT 0, UnitHeight DOUBLE NULL, UnitWidth DOUBLE NULL, UnitDepth DOUBLE NULL, UnitDiameter DOUBLE NULL,
+  UnitsPerCarton INT NULL, CartonWeight DOUBLE NULL, CartonHeight DOUBLE NULL, CartonWidth DOUBLE NULL, CartonDepth DOUBLE NULL,
+  UnitsOnPallet INT NULL,
+  HSCode VARCHAR(50) NULL,
+  BarCode VARCHAR(50) NULL,
+  FixedLogoTypeID INT NULL,
+  FixedNumberOfColors INT NULL,
+  isLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
+  WarehouseID INT NULL,
+  SupplierFamilyCode VARCHAR(50) NULL,
+  SupplierProductBrand VARCHAR(100) NULL,
+  SupplierIntraCode VARCHAR(50) NULL,
+  CountryOfOrigin VARCHAR(50) NULL,
+  TransportationOriginCountryCode VARCHAR(10) NULL,
+  AllowOrderSketch BOOLEAN NOT NULL DEFAULT 0,
+  SketchPrice DECIMAL(18,4) NULL,
+  AllowOrderSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0,
+  AllowOrderSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
+  SampleWithoutLogoDeliveryDays INT NULL,
+  SampleWithLogoDeliveryDays INT NULL,
+  SampleWithoutLogoPrice DECIMAL(18,4) NULL,
+  SampleWithLogoPrice DECIMAL(18,4) NULL,
+  isInternalStockProduct BOOLEAN NOT NULL DEFAULT 0,
+  isMarketingProduct BOOLEAN NOT NULL DEFAULT 0,
+  isImported BOOLEAN NOT NULL DEFAULT 0,
+  isDeleted BOOLEAN NOT NULL DEFAULT 0,
+  VisibleOnEvraFen BOOLEAN NOT NULL DEFAULT 1,
+  DisablePrices BOOLEAN NOT NULL DEFAULT 0,
+  isIndexedBySearchEngines BOOLEAN NOT NULL DEFAULT 1,
+  isExpressOrderEnabled BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationFree BOOLEAN NOT NULL DEFAULT 0,
+  DisableTransportationCostCalculation BOOLEAN NOT NULL DEFAULT 0,
+  isTransportationHandlingCostFree BOOLEAN NOT NULL DEFAULT 0,
+  isVolumeItem BOOLEAN NOT NULL DEFAULT 0,
+  DisablePriceDropNotification BOOLEAN NOT NULL DEFAULT 0,
+  LinkToVideo VARCHAR(500) NULL,
+  StockBalance INT NULL,
+  StockBalanceAlert INT NULL,
+  OnStockFromDate DATETIME NULL,
+  VisibleDate DATETIME NULL,
+  DiscontinuedDate DATETIME NULL,
+  ProductNewEndDate DATETIME NULL,
+  ProductFeaturedEndDate DATETIME NULL,
+  ProductHotDealEndDate DATETIME NULL,
+  ChristmasGiftEndDate DATETIME NULL,
+  ExpressDeliveryEndDate DATETIME NULL,
+  NewsEndDate DATETIME NULL,
+  SpecialOffersEndDate DATETIME NULL,
+  ProductDiscountEndDate DATETIME NULL,
+  ProductDiscountPercentage INT NULL,
+  CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  LastUpdateDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+CREATE TABLE ProductImages (
+  ProductImageID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  ImageName VARCHAR(255) NULL,
+  LargeImageName VARCHAR(255) NULL,
+  Position INT NULL,
+  LogoPositionID INT NULL,
+  ProductColorID INT NULL,
+  ShowInProductDetails BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE ProductPrices (
+  ProductPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  MinimumQuantity INT NOT NULL,
+  MaximumQuantity INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  ProductPricePosition INT NULL
+);
+
+CREATE TABLE ProductPrintPrices (
+  ProductPrintPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  LogoTypeID INT NOT NULL,
+  LogoPositionID INT NULL,
+  NumberOfColors INT NOT NULL DEFAULT 0,
+  IsFullColourPrint BOOLEAN NULL,
+  LogoMaxAreaID INT NULL,
+  isFixedLogo BOOLEAN NOT NULL DEFAULT 0,
+  IsDefault BOOLEAN NOT NULL DEFAULT 0,
+  Price DECIMAL(18,4) NOT NULL,
+  ScreenChargesCost DECIMAL(18,4) NULL, SetupCost DECIMAL(18,4) NULL, HandlingCost DECIMAL(18,4) NULL,
+  HandlingCostType VARCHAR(50) NULL, ToolCost DECIMAL(18,4) NULL,
+  SupplierPrintTechniqueID INT NULL
+);
+
+CREATE TABLE ProductPriceCustomerFees (
+  ProductPriceCustomerFeeID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  CustomerFeePercentage DOUBLE NULL
+);
+
+CREATE TABLE ProductDownloads (
+  ProductDownloadID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductID INT NOT NULL,
+  URL VARCHAR(500) NULL
+);
+
+CREATE TABLE Customers_Products (
+  CustomerID INT NOT NULL,
+  ProductID INT NOT NULL,
+  ImageName VARCHAR(255) NULL,
+  isApproved BOOLEAN NOT NULL DEFAULT 1,
+  IsPublished BOOLEAN NOT NULL DEFAULT 1,
+  IsLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
+  IsSampleWithoutLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
+  IsSampleWithLogoDisabled BOOLEAN NOT NULL DEFAULT 0,
+  UnitHeight DOUBLE NULL, UnitWidth DOUBLE NULL, UnitDepth DOUBLE NULL,
+  HSCode VARCHAR(50) NULL,
+  ProductDiscountPercentage INT NULL,
+  ProductDiscountEndDate DATETIME NULL,
+  PRIMARY KEY (CustomerID, ProductID)
+);
+
+CREATE TABLE CustomerProductFixedLogos (
+  CustomerID INT NOT NULL,
+  ProductID INT NOT NULL,
+  LogoTypeID INT NOT NULL,
+  NumberOfColors INT NOT NULL DEFAULT 0,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL
+);
+
+CREATE TABLE CustomerProductImages (
+  ProductImageID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  ProductID INT NOT NULL,
+  ImageName VARCHAR(255) NULL,
+  LargeImageName VARCHAR(255) NULL,
+  Position INT NULL,
+  LogoPositionID INT NULL,
+  ProductColorID INT NULL,
+  ShowInProductDetails BOOLEAN NOT NULL DEFAULT 1
+);
+
+CREATE TABLE CustomerProductTranslations (
+  TranslationID INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerID INT NOT NULL,
+  LanguageID INT NOT NULL,
+  ObjectID INT NOT NULL,
+  ObjectType VARCHAR(50) NOT NULL,
+  PropertyName VARCHAR(50) NOT NULL,
+  PropertyValue LONGTEXT NULL
+);
+
+CREATE TABLE Products_ProductAdditionalCosts (
+  ProductAdditionalCostID INT NOT NULL,
+  ProductID INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  CurrencyID INT NOT NULL,
+  ProductAdditionalCostTypeID INT NOT NULL,
+  isOptional BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductAdditionalCostID, ProductID)
+);
+
+CREATE TABLE ProductPriceSupplierProfits (
+  ProductPriceSupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  SupplierProfitPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE ProductPriceEvraFenCommissions (
+  ProductPriceEvraFenCommissionID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductPriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  EvraFenCommissionPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE Products_ProductGovernmentalCosts (
+  ProductGovernmentalCostID INT NOT NULL,
+  ProductID INT NOT NULL,
+  Price DECIMAL(18,4) NULL,
+  CurrencyID INT NOT NULL,
+  ProductAdditionalCostTypeID INT NOT NULL,
+  isOptional BOOLEAN NOT NULL DEFAULT 0,
+  PRIMARY KEY (ProductGovernmentalCostID, ProductID)
+);
+
+CREATE TABLE Products_ProductAdditionalCostOptions (
+  ProductAdditionalCostOptionID INT NOT NULL,
+  ProductID INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  PRIMARY KEY (ProductAdditionalCostOptionID, ProductID)
+);
+
+CREATE TABLE ProductionLinePrintPrices (
+  ProductionLinePrintPriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLinePriceID INT NOT NULL,
+  LogoTypeID INT NOT NULL,
+  NumberOfColors INT NOT NULL DEFAULT 0,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL,
+  isFixedLogo BOOLEAN NOT NULL DEFAULT 0,
+  Price DECIMAL(18,4) NOT NULL
 );
 
 -- E-mails: the message centre and the log of auto-generated mails (issue 17).
