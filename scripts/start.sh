@@ -12,6 +12,8 @@ DB=$ROOT/001_DataLayer/Database
 mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files"
 # The EvraFen logo that printed mails and documents take from the files folder.
 cp -n "$SITE/EmailTemplates/images/EvraFenLogo.png" "$SITE/var/files/"
+# The image files of seed.sql's product images.
+cp -rn "$DB/files/." "$SITE/var/files/"
 
 # Web.config names the mail pickup folder and the files folder by absolute path, and the ports.
 sed -i -e "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$SITE/var/mail\"#" \

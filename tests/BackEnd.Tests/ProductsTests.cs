@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -139,7 +140,8 @@ namespace BackEnd.Tests
         [Test]
         public void SitemapOfAWebshopListsItsProductsAndIsSaved()
         {
-            int customerID = NewCustomerID();
+            string name = "Sitemap" + NewCustomerID();
+            int customerID = CreateWebshop(name);
             Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, Action = 1 } } }));
 
             var products = Ok(Api.Post("api/en/sitemap/productstest", new { customerID, LanguageCode = "en" }));
@@ -149,7 +151,7 @@ namespace BackEnd.Tests
             StringAssert.Contains("Number of products: 1.", answer.Text);
             var file = Api.Get("var/files/SitemapFiles/" + customerID + "/Customer_" + customerID + "_sitemap_en.xml");
             Assert.AreEqual(HttpStatusCode.OK, file.Status);
-            StringAssert.Contains("ProductID=2", file.Text);
+            StringAssert.Contains("<loc>http://" + name.ToLower() + ".localhost/SEO/ProductDetails.aspx?LanguageCode=en&amp;ProductID=2&amp;CustomerID=" + customerID + "</loc>", file.Text);
 
             StringAssert.Contains("<urlset", Api.Get("api/en/sitemap/sampleXml").Text);
         }
@@ -189,14 +191,14 @@ namespace BackEnd.Tests
             Assert.IsEmpty(none["ItemsCollection"]);
         }
 
-        static object CustomerProduct(int customerID, string name) => new
+        static object CustomerProduct(int customerID, string name, string imageName = "own-mug.jpg") => new
         {
             CustomerID = customerID,
             ProductID = 1,
             IsLogoDisabled = true,
             HSCode = "6912.00",
             CustomerProductFixedLogos = new[] { new { LogoTypeID = 3, NumberOfColors = 2 } },
-            CustomerProductImages = new[] { new { ImageName = "own-mug.jpg", Position = 1, Action = 1,
+            CustomerProductImages = new[] { new { ImageName = imageName, Position = 1, Action = 1,
                 Translations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ImageAlternativeText", PropertyValue = "Our mug" } } } },
             CustomerTranslations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ProductName", PropertyValue = name } }
         };
@@ -293,7 +295,7 @@ namespace BackEnd.Tests
         {
             var page = Api.Get("SEO/ProductDetails.aspx?ProductID=1&LanguageCode=da");
             Assert.AreEqual(HttpStatusCode.OK, page.Status, page.Text);
-            StringAssert.Contains("Keramikkrus med dit logo", page.Text);
+            StringAssert.IsMatch(@"<title>\s*Keramikkrus med dit logo\s*</title>", page.Text);
             StringAssert.Contains("ProductImages/1/NP-1001/mug.jpg", page.Text);
             StringAssert.DoesNotContain("NOINDEX", page.Text);
 
@@ -314,9 +316,47 @@ namespace BackEnd.Tests
             StringAssert.Contains("name=\"twitter:title\" content=\"Ceramic mug\"", twitter.Text);
             StringAssert.Contains("name=\"twitter:description\" content=\"A white ceramic mug.\"", twitter.Text);
             StringAssert.Contains("/productdetail/1/", twitter.Text);
+            StringAssert.Contains("name=\"twitter:image\" content=\"" + Api.Root + "var/files/NP-1001.jpg\"", twitter.Text);
+            Assert.AreEqual(new Size(1200, 630), ImageSize(Api.Root + "var/files/NP-1001.jpg"));
 
             var order = Api.Get("SocialSharing/SharingPage.aspx?productID=1&order=1&language=da");
             StringAssert.Contains("property=\"og:title\" content=\"Jeg har købt dette produkt.\"", order.Text);
+        }
+
+        static Size ImageSize(string url)
+        {
+            using (var image = Image.FromStream(new MemoryStream(new HttpClient().GetByteArrayAsync(url).Result)))
+                return image.Size;
+        }
+
+        static object ResizeRequest(int imageID, bool isCustomerImage, string newImageName) =>
+            new { ProductImageID = imageID, Width = 300, Height = 200, NewImageName = newImageName, isCustomerImage };
+
+        [Test]
+        public void AProductImageIsResizedIntoTheFilesFolder()
+        {
+            string name = "resized-" + NewCustomerID() + ".jpg";
+            var resized = Ok(Api.Post("api/en/products/resizeproductimage", ResizeRequest(1, false, name)));
+            Assert.AreEqual(name, (string)resized["ImageName"]);
+            Assert.AreEqual(Api.Root + "var/files/" + name, (string)resized["ImageURL"]);
+            Assert.AreEqual(new Size(300, 200), ImageSize((string)resized["ImageURL"]));
+        }
+
+        [Test]
+        public void ACustomersImageIsResizedAndImagesWithoutRowOrFileAreNotFound()
+        {
+            int customerID = NewCustomerID();
+            Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug", "mug.jpg")));
+            int imageID = (int)Ok(Api.Get("api/en/products/1?customerID=" + customerID))["ProductImages"].Single()["ProductImageID"];
+            var resized = Ok(Api.Post("api/en/products/resizeproductimage", ResizeRequest(imageID, true, "customer-" + customerID + ".jpg")));
+            Assert.AreEqual(new Size(300, 200), ImageSize((string)resized["ImageURL"]));
+
+            int otherCustomerID = NewCustomerID();
+            Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(otherCustomerID, "Other mug")));
+            int missingFileID = (int)Ok(Api.Get("api/en/products/1?customerID=" + otherCustomerID))["ProductImages"].Single()["ProductImageID"];
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/products/resizeproductimage", ResizeRequest(missingFileID, true, "missing.jpg")).Status);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/products/resizeproductimage", ResizeRequest(2, false, "missing.jpg")).Status);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/products/resizeproductimage", ResizeRequest(999999, false, "missing.jpg")).Status);
         }
 
         // An .xlsx of one sheet whose cells are inline strings, as ExcelDataReader reads them.

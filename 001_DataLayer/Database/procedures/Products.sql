@@ -306,6 +306,19 @@ BEGIN
   WHERE pc.CustomerID IN (0, CustomerID);
 END //
 
+CREATE PROCEDURE GetProductImageData(IN ProductImageID INT, IN IsCustomerImage INT, OUT RETURN_VALUE INT)
+BEGIN
+  IF IFNULL(IsCustomerImage, 0) = 1 THEN
+    SELECT i.ImageName, p.ProductIdManual, p.SupplierID
+    FROM CustomerProductImages i JOIN Products p ON p.ProductID = i.ProductID
+    WHERE i.ProductImageID = ProductImageID;
+  ELSE
+    SELECT i.ImageName, p.ProductIdManual, p.SupplierID
+    FROM ProductImages i JOIN Products p ON p.ProductID = i.ProductID
+    WHERE i.ProductImageID = ProductImageID;
+  END IF;
+END //
+
 CREATE PROCEDURE GetExportProductsId(IN SupplierId INT, IN UpdatedAfterDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
   SELECT p.ProductID AS ProductId FROM Products p

@@ -1,5 +1,9 @@
 using DataLayer;
 using Models;
+using System.Configuration;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Web;
 using System.Net.Http;
 using System.Net;
@@ -36,6 +40,37 @@ namespace WebService.Controllers
             }
 
             return product;
+        }
+
+        /// <summary>
+        /// Resize a product image (or a customer's product image) and save it in the files folder under a new name.
+        /// </summary>
+        /// <param name="request">Image id, size and new name.</param>
+        /// <returns>Name and URL of the resized image.</returns>
+        /// <exception cref="HttpResponseException">If no image, not found.</exception>
+        [HttpPost]
+        [Route("api/{language_id}/products/resizeproductimage")]
+        public ResizeImageResponse ResizeProductImage(ResizeImageRequest request)
+        {
+            ProductImageData imageData = new Products().GetProductImageData(request.ProductImageID, request.isCustomerImage);
+            string imagePath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages/" + imageData.SupplierID + "/" + imageData.ProductIdManual + "/" + imageData.ImageName;
+            if (imageData.ImageName == null || !File.Exists(imagePath))
+            {
+                Utils.CommonUtils.Log4NetWriteErrorLog(HttpContext.Current.Request.HttpMethod, HttpContext.Current.Request.Path, HttpContext.Current.Request.Url.ToString(), "Product image not found.", HttpStatusCode.NotFound);
+                throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.NotFound, "Product image not found."));
+            }
+
+            using (Image image = Image.FromFile(imagePath))
+            using (Bitmap resized = new Bitmap(request.Width, request.Height))
+            {
+                using (Graphics graphics = Graphics.FromImage(resized))
+                {
+                    graphics.DrawImage(image, 0, 0, request.Width, request.Height);
+                }
+                resized.Save(ConfigurationManager.AppSettings["FilesPhysicalPath40"] + request.NewImageName, ImageFormat.Jpeg);
+            }
+
+            return new ResizeImageResponse { ImageName = request.NewImageName, ImageURL = ConfigurationManager.AppSettings["FilesURL40"] + request.NewImageName };
         }
     }
 }
