@@ -9,7 +9,7 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 SITE=$ROOT/003_WebService
 VAR=$ROOT/var
 DB=$ROOT/001_DataLayer/Database
-mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files"
+mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files/Reports"
 
 # Web.config names the mail pickup folder and the files folder by absolute path, and the ports.
 sed -i -e "s#pickupDirectoryLocation=\"[^\"]*\"#pickupDirectoryLocation=\"$SITE/var/mail\"#" \

@@ -1163,7 +1163,8 @@ CREATE TABLE Invoices (
   isShipmentInvoice BOOLEAN NULL,
   DispatchDate DATETIME NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
-  InvoiceTypeID INT NULL
+  InvoiceTypeID INT NULL,
+  isSentToUser BOOLEAN NULL
 );
 
 -- Customers, users, admin users, roles and sign-in (issue 12)
@@ -1526,4 +1527,22 @@ CREATE TABLE GeoAreas_Countries (
   AreaId INT NOT NULL,
   CountryID INT NOT NULL,
   PRIMARY KEY (AreaId, CountryID)
+);
+
+-- Invoices, credit notes and reports (issue 16): the types of invoice and the prefix of their numbers;
+-- the prices of a production line (issue 15's table, the columns the orders read).
+CREATE TABLE ProductionLinePrices (
+  ProductionLinePriceID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLineID INT NOT NULL,
+  MinimumQuantity INT NOT NULL,
+  MaximumQuantity INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
+  ProductPricePosition INT NULL
+);
+
+CREATE TABLE InvoiceTypes (
+  InvoiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  NumberPrefix VARCHAR(10) NOT NULL
 );

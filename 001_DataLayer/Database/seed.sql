@@ -276,3 +276,50 @@ INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNot
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
+
+-- Invoices, credit notes and reports (issue 16): the types of invoice; an order with two suborders (S1601, completed,
+-- for the old orders' invoices), an order on its own production line (S1602) and orders to invoice and credit
+-- (S1603..S1606, whose suborder numbers the missing invoices' route names).
+INSERT INTO InvoiceTypes (InvoiceTypeID, Code, NumberPrefix) VALUES
+  (1, 'PROFORMA_INVOICE', 'PRF'), (2, 'INVOICE', 'INV'), (3, 'DELIVERY_NOTE', 'DN'), (4, 'CREDIT_NOTE', 'CN'), (7, 'PARTIAL_PROFORMA', 'PRFINV');
+
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, PaymentTermsNumberOfDays) VALUES
+  (1601, 'Invoice test shop', 'Invoice Test ApS', 'invoices.example.com', 'shop@invoices.example.com', 14);
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES (1601, 'IT-1601', 1401, 1, 0.5);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 1601, 'Products', 'ProductName', 'Invoice test pen');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1601, 1601, '2026-02-02', '2026-02-16'), (1602, 1601, '2026-03-02', '2026-03-16');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (1601, 1, 1000, 2, 0, 1), (1602, 1, 1000, 3, 0, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (1601, 'S1601', 3, 1601, 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 700, 1),
+  (1602, 'S1602', 2, 1601, 'Ivan Invoicer', 'Road 2', 'Vejle', 'DK', 'Ditte Delivery', 'Road 2', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 900, 1),
+  (1603, 'S1603', 2, 1601, 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1604, 'S1604', 2, 1601, 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1605, 'S1605', 2, 1601, 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1606, 'S1606', 2, 1601, 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1601, 1601, 'S1601-1', 1401, '2026-02-16', 0, 0), (1602, 1601, 'S1601-2', 1401, '2026-02-16', 0, 0),
+  (1603, 1602, 'S1602-1', 1401, '2026-03-16', 0, 0), (1604, 1603, 'PS-20170927-1-SUB-2', 1401, '2026-02-16', 0, 0),
+  (1605, 1604, 'PS-20170927-1-SUB-3', 1401, '2026-02-16', 0, 0), (1606, 1605, 'S1605-1', 1401, '2026-02-16', 0, 0),
+  (1607, 1606, 'S1606-1', 1401, '2026-02-16', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
+  (1601, 1601, 1601, 'S1601-1-1', 1601, 1601, 200, 0, 2), (1602, 1601, 1602, 'S1601-2-1', 1601, 1601, 100, 0, 2),
+  (1603, 1602, 1603, 'S1602-1-1', 1601, 1602, 300, 0, 3), (1604, 1603, 1604, 'S1603-1-1', 1601, 1601, 100, 0, 5),
+  (1605, 1604, 1605, 'S1604-1-1', 1601, 1601, 100, 0, 5), (1606, 1605, 1606, 'S1605-1-1', 1601, 1601, 100, 0, 5),
+  (1607, 1606, 1607, 'S1606-1-1', 1601, 1601, 100, 0, 5);
+
+INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
+  (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (1603, 12, '{"date":"2026-03-16 10:00:00","StateOptionCode":"DISPATCHED"}');

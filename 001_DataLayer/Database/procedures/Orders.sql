@@ -174,7 +174,9 @@ BEGIN
     FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
     JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
     -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT oi.OrderID, oi.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
+      plp.isFixedPrice, plp.ProductPricePosition
+    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
     SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
@@ -417,8 +419,12 @@ END //
 CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(10),
   IN CurrentINVDetails LONGTEXT, IN SubOrderID INT, IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, IN DispatchDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
-  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
-  VALUES (OrderID, SubOrderID, OrderItemID, InvoiceType, OrderNumber, InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate);
+  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
+  SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
+    IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',
+      (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
+    InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
+  FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
   SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
 END //
 

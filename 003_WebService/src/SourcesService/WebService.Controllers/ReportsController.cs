@@ -36,7 +36,7 @@ namespace WebService.Controllers
 
             string reportFileName = "SimpleOrderReport_" + (customerID.HasValue ? customerID.ToString() + "_" : "")
                                     + Guid.NewGuid().ToString().Substring(0, 8) + ".txt";
-            string filePhysicalPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + @"Reports\" + reportFileName;
+            string filePhysicalPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports/" + reportFileName;
 
             StreamWriter sw = File.CreateText(filePhysicalPath);
 
@@ -149,7 +149,7 @@ namespace WebService.Controllers
             var result = new OrdersReportResult();
 
             string reportFileName = $"ProdcutionLineExportData_{ProductionLineID}_" + Guid.NewGuid().ToString().Substring(0, 8);
-            string filePhysicalPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + @"Reports\" + reportFileName + @".csv";
+            string filePhysicalPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports/" + reportFileName + @".csv";
 
             var sw = new StreamWriter(File.Open(filePhysicalPath, FileMode.Create), System.Text.Encoding.GetEncoding(1200));
             
