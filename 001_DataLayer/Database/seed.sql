@@ -278,13 +278,16 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
 
 -- Invoices, credit notes and reports (issue 16): the types of invoice; an order with two suborders (S1601, completed,
--- for the old orders' invoices), an order on its own production line (S1602) and orders to invoice and credit
--- (S1603..S1606, whose suborder numbers the missing invoices' route names).
+-- for the old orders' invoices), an order on its own production line with a delivery note (S1602), orders to invoice
+-- and credit (S1603..S1606; the missing invoices' route names the suborder numbers of S1603 and S1604), and, on the
+-- shipment and WSA shop (CustomerID 45), a dispatched order (S1607); S1605 and S1607 have shipment invoices (no route
+-- in this part dispatches an order).
 INSERT INTO InvoiceTypes (InvoiceTypeID, Code, NumberPrefix) VALUES
   (1, 'PROFORMA_INVOICE', 'PRF'), (2, 'INVOICE', 'INV'), (3, 'DELIVERY_NOTE', 'DN'), (4, 'CREDIT_NOTE', 'CN'), (7, 'PARTIAL_PROFORMA', 'PRFINV');
 
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, PaymentTermsNumberOfDays) VALUES
-  (1601, 'Invoice test shop', 'Invoice Test ApS', 'invoices.example.com', 'shop@invoices.example.com', 14);
+  (1601, 'Invoice test shop', 'Invoice Test ApS', 'invoices.example.com', 'shop@invoices.example.com', 14),
+  (45, 'Shipment and WSA shop', 'Shipment WSA ApS', 'wsa.example.com', 'shop@wsa.example.com', 30);
 
 INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES (1601, 'IT-1601', 1401, 1, 0.5);
 
@@ -304,22 +307,30 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRe
   (1603, 'S1603', 2, 1601, 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
   (1604, 'S1604', 2, 1601, 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
   (1605, 'S1605', 2, 1601, 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
-  (1606, 'S1606', 2, 1601, 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1);
+  (1606, 'S1606', 2, 1601, 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1607, 'S1607', 2, 45, 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'wilma@wsa.example.com', '55667788', 3, 1, 25, 'en', 500, 1);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1601, 1601, 'S1601-1', 1401, '2026-02-16', 0, 0), (1602, 1601, 'S1601-2', 1401, '2026-02-16', 0, 0),
   (1603, 1602, 'S1602-1', 1401, '2026-03-16', 0, 0), (1604, 1603, 'PS-20170927-1-SUB-2', 1401, '2026-02-16', 0, 0),
   (1605, 1604, 'PS-20170927-1-SUB-3', 1401, '2026-02-16', 0, 0), (1606, 1605, 'S1605-1', 1401, '2026-02-16', 0, 0),
-  (1607, 1606, 'S1606-1', 1401, '2026-02-16', 0, 0);
+  (1607, 1606, 'S1606-1', 1401, '2026-02-16', 0, 0), (1608, 1607, 'S1607-1', 1401, '2026-02-16', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
   (1601, 1601, 1601, 'S1601-1-1', 1601, 1601, 200, 0, 2), (1602, 1601, 1602, 'S1601-2-1', 1601, 1601, 100, 0, 2),
   (1603, 1602, 1603, 'S1602-1-1', 1601, 1602, 300, 0, 3), (1604, 1603, 1604, 'S1603-1-1', 1601, 1601, 100, 0, 5),
   (1605, 1604, 1605, 'S1604-1-1', 1601, 1601, 100, 0, 5), (1606, 1605, 1606, 'S1605-1-1', 1601, 1601, 100, 0, 5),
-  (1607, 1606, 1607, 'S1606-1-1', 1601, 1601, 100, 0, 5);
+  (1607, 1606, 1607, 'S1606-1-1', 1601, 1601, 100, 0, 5), (1608, 1607, 1608, 'S1607-1-1', 1601, 1601, 100, 0, 5);
 
 INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
   (12, 'DISPATCHED', 'Dispatched', 0), (13, 'DELIVERED', 'Delivered', 0);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
-  (1603, 12, '{"date":"2026-03-16 10:00:00","StateOptionCode":"DISPATCHED"}');
+  (1603, 12, '{"date":"2026-03-16 10:00:00","StateOptionCode":"DISPATCHED"}'),
+  (1606, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'),
+  (1608, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}');
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, isShipmentInvoice, InvoiceData, CreationDate) VALUES
+  (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
+  (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CurrencyCode":"DKK","VATPercentage":25,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductPrice":5,"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
+  (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CurrencyCode":"DKK","VATPercentage":25,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductPrice":5,"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
