@@ -334,3 +334,63 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CurrencyCode":"DKK","VATPercentage":25,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductPrice":5,"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CurrencyCode":"DKK","VATPercentage":25,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductPrice":5,"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
+-- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES
+  (1701, 'Mail shop A', 'a@mailshop.example', 'a.png', NULL), (1703, 'Mail shop B', 'b@mailshop.example', NULL, NULL),
+  (1704, 'Mail shop C', 'c@mailshop.example', NULL, NULL), (1705, 'Mail shop D', 'd@mailshop.example', NULL, NULL),
+  (1706, 'Mail shop D child', 'dc@mailshop.example', NULL, 1705);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email, ImageName) VALUES
+  (1701, 1701, 'ulla@mailshop.example', 'Ulla User', 'ulla@mailshop.example', 'ulla.png'),
+  (1703, 1703, 'bo@mailshop.example', 'Bo User', 'bo@mailshop.example', NULL),
+  (1704, 1704, 'cai@mailshop.example', 'Cai User', 'cai@mailshop.example', NULL);
+
+INSERT INTO EmailTypes (EmailTypeID, Code) VALUES (1, 'Message');
+
+INSERT INTO Emails (EmailID, SenderID, ReceiverID, CustomerID, EmailTypeID, Subject, Body, SendingTime, SenderType, ReceiverType,
+  RelatedToEmailID, OriginalEmailID, isDraft, isUnreadWebshop, isUnreadLink) VALUES
+  (1701, 1701, 1701, 1701, 1, 'Mugs in blue?', 'Can the mugs be blue?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1702, 1701, 1701, 1701, 1, 'Re: Mugs in blue?', 'Yes, they can.', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', 1701, 1701, 0, 0, 1),
+  (1703, 1701, 1701, 1701, 1, 'Pens', 'Not sent yet', '2026-01-07 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 1, 1, 1),
+  (1711, 1703, 1703, 1703, 1, 'Delivery date', 'When do the bags come?', '2026-01-05 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1712, 1703, 1703, 1703, 1, 'Invoice copy', 'Please send a copy.', '2026-01-06 10:00:00', 'USER', 'WEBSHOP', NULL, NULL, 0, 1, 1),
+  (1721, 1704, 1704, 1704, 1, 'First', 'One', '2026-01-05 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1722, 1704, 1704, 1704, 1, 'Second', 'Two', '2026-01-06 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1723, 1704, 1704, 1704, 1, 'Third', 'Three', '2026-01-07 10:00:00', 'WEBSHOP', 'USER', NULL, NULL, 0, 0, 1),
+  (1731, 0, 1705, 1705, 1, 'To the parent shop', 'P', '2026-01-05 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0),
+  (1732, 0, 1706, 1706, 1, 'To the child shop', 'C', '2026-01-06 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0);
+
+-- E-mails (issue 17): orders the order notification and MPQ mails are written from (no route places an order);
+-- production line 1707 is short of its minimum production quantity, line 1708 has reached it.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, ContactNumber, SupportEmail, DomainName, isSocialMediaSharingEnabled) VALUES
+  (1707, 'Mail order shop', 'shop@mailorders.example', '11223344', 'support@mailorders.example', 'mailorders', 1);
+
+INSERT INTO CustomerThemes (CustomerID, Main) VALUES (1707, '#336699');
+
+INSERT INTO Customers_SocialMedias (CustomerID, SocialMediaID) VALUES (1707, 1);
+
+INSERT INTO Users (UserID, CustomerID, Username, Name, Email) VALUES
+  (1707, 1707, 'mona@mailorders.example', 'Mona Mailer', 'mona@mailorders.example'),
+  (1708, 1707, 'nils@mailorders.example', 'Nils Mailer', 'nils@mailorders.example');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, MinimumProductionOrder) VALUES (1707, 'MO-1707', 1401, 500), (1708, 'MO-1708', 1401, 100);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1707, 'Products', 'ProductName', 'Mail mug'), (1, 1708, 'Products', 'ProductName', 'Mail pen');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1707, 1707, '2026-03-05', '2026-03-20'), (1708, 1708, '2026-03-05', '2026-03-20');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, Email, PaymentTypeID, CurrencyID, VATPercentage,
+  LanguageCode, OrderAmount, isAuthorized) VALUES
+  (1707, 'S1707', 2, 1707, 1707, 'Mona Mailer', 'mona@mailorders.example', 3, 1, 25, 'en', 125, 1),
+  (1708, 'S1708', 2, 1707, 1708, 'Nils Mailer', 'nils@mailorders.example', 3, 1, 25, 'en', 125, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1707, 1707, 'S1707-1', 1401, '2026-03-20', 0, 0), (1708, 1708, 'S1708-1', 1401, '2026-03-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity) VALUES
+  (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
+  (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
