@@ -1547,6 +1547,7 @@ CREATE TABLE InvoiceTypes (
   InvoiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(50) NOT NULL,
   NumberPrefix VARCHAR(10) NOT NULL
+);
 
 -- E-mails: the message centre and the log of auto-generated mails (issue 17).
 
