@@ -285,13 +285,14 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
 INSERT INTO InvoiceTypes (InvoiceTypeID, Code, NumberPrefix) VALUES
   (1, 'PROFORMA_INVOICE', 'PRF'), (2, 'INVOICE', 'INV'), (3, 'DELIVERY_NOTE', 'DN'), (4, 'CREDIT_NOTE', 'CN'), (7, 'PARTIAL_PROFORMA', 'PRFINV');
 
-INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, PaymentTermsNumberOfDays) VALUES
-  (1601, 'Invoice test shop', 'Invoice Test ApS', 'invoices.example.com', 'shop@invoices.example.com', 14),
-  (45, 'Shipment and WSA shop', 'Shipment WSA ApS', 'wsa.example.com', 'shop@wsa.example.com', 30);
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, SalesEmail, PaymentTermsNumberOfDays) VALUES
+  (1601, 'Invoice test shop', 'Invoice Test ApS', 'invoices.example.com', 'shop@invoices.example.com', 'sales@invoices.example.com', 14),
+  (45, 'Shipment and WSA shop', 'Shipment WSA ApS', 'wsa.example.com', 'shop@wsa.example.com', 'sales@wsa.example.com', 30);
 
-INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES (1601, 'IT-1601', 1401, 1, 0.5);
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight, ImageName) VALUES (1601, 'IT-1601', 1401, 1, 0.5, 'pen.png');
 
-INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 1601, 'Products', 'ProductName', 'Invoice test pen');
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1601, 'Products', 'ProductName', 'Invoice test pen'), (1, 1601, 'Products', 'ProductDescription', 'A blue ballpoint pen');
 
 INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
   (1601, 1601, '2026-02-02', '2026-02-16'), (1602, 1601, '2026-03-02', '2026-03-16');
@@ -300,15 +301,15 @@ INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuan
   (1601, 1, 1000, 2, 0, 1), (1602, 1, 1000, 3, 0, 1);
 
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
-  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
   OrderAmount, isAuthorized) VALUES
-  (1601, 'S1601', 3, 1601, 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 700, 1),
-  (1602, 'S1602', 2, 1601, 'Ivan Invoicer', 'Road 2', 'Vejle', 'DK', 'Ditte Delivery', 'Road 2', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 900, 1),
-  (1603, 'S1603', 2, 1601, 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
-  (1604, 'S1604', 2, 1601, 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
-  (1605, 'S1605', 2, 1601, 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
-  (1606, 'S1606', 2, 1601, 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
-  (1607, 'S1607', 2, 45, 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'wilma@wsa.example.com', '55667788', 3, 1, 25, 'en', 500, 1);
+  (1601, 'S1601', 3, 1601, 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 1', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 700, 1),
+  (1602, 'S1602', 2, 1601, 'Ivan Invoicer', 'Road 2', 'Vejle', 'DK', 'Ditte Delivery', 'Road 2', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 900, 1),
+  (1603, 'S1603', 2, 1601, 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 3', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1604, 'S1604', 2, 1601, 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 4', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1605, 'S1605', 2, 1601, 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 5', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1606, 'S1606', 2, 1601, 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'Ivan Invoicer', 'Road 6', 'Vejle', 'DK', 'ivan@invoices.example.com', 'ivan@invoices.example.com', '11223344', 3, 1, 25, 'en', 500, 1),
+  (1607, 'S1607', 2, 45, 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'Wilma Wsa', 'Road 7', 'Kolding', 'DK', 'wilma@wsa.example.com', 'wilma@wsa.example.com', '55667788', 3, 1, 25, 'en', 500, 1);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (1601, 1601, 'S1601-1', 1401, '2026-02-16', 0, 0), (1602, 1601, 'S1601-2', 1401, '2026-02-16', 0, 0),

@@ -61,7 +61,7 @@ BEGIN
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
@@ -85,6 +85,8 @@ BEGIN
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
     AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = oi.ProductID AND pd.PropertyName = 'ProductDescription'
+    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
   ORDER BY oi.OrderItemID;
 
 END //
