@@ -92,7 +92,7 @@ namespace WebService.Controllers
 							{
 								if (state.StateCode == "DISPATCHED")
 								{
-									if (state.Properties.StateOptionCode.ToUpper().ToString() != "DISPATCHED")
+									if (state.Properties.StateOptionCode.ToString().ToUpper() != "DISPATCHED")
 									{
 										isInvoiceExist = false;
 									}
