@@ -7,8 +7,8 @@ CREATE PROCEDURE GetInvoicesByOrder(IN OrderID INT, IN OrderIDs LONGTEXT, IN Inv
 BEGIN
   SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
     i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber, o.CustomerID,
-    c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
-  FROM Invoices i JOIN Orders o ON o.OrderID = i.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
   WHERE (i.OrderID = OrderID OR i.OrderID IN (SELECT j.OrderID FROM JSON_TABLE(IFNULL(OrderIDs, '[]'), '$[*]' COLUMNS(OrderID INT PATH '$.OrderID')) j))
     AND (InvoiceType IS NULL OR FIND_IN_SET(i.InvoiceType, REPLACE(InvoiceType, '|', ',')) > 0)
   ORDER BY i.InvoiceID;
@@ -18,7 +18,7 @@ CREATE PROCEDURE GetInvoicesBySubOrder(IN SubOrderID INT, IN InvoiceType VARCHAR
 BEGIN
   SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.isShipmentInvoice,
     i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber
-  FROM Invoices i JOIN Orders o ON o.OrderID = i.OrderID
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID
   WHERE i.SubOrderID = SubOrderID AND i.InvoiceType = InvoiceType
   ORDER BY i.InvoiceID;
 END //
@@ -27,8 +27,8 @@ CREATE PROCEDURE GetInvoiceByID(IN InvoiceID INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
     i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber,
-    c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
-  FROM Invoices i JOIN Orders o ON o.OrderID = i.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
   WHERE i.InvoiceID = InvoiceID;
 END //
 
