@@ -58,6 +58,11 @@ namespace BackEnd.Tests
             StringAssert.Contains("1125.00", pdf);
             Assert.AreEqual(HttpStatusCode.Gone, Api.Get("api/en/invoices/pdf/999999").Status);
 
+            var saved = Api.Post("api/en/invoices?OrderID=1602&InvoiceType=CASH_RECEIPT&orderItemID=0&languageCode=en", null);
+            Assert.AreEqual(HttpStatusCode.OK, saved.Status, saved.Text);
+            StringAssert.EndsWith("-1602.pdf", (string)saved.Json);
+            StringAssert.Contains("1125.00", Pdf("var/files/Invoices/" + (string)saved.Json));
+
             var terms = Api.Post("api/en/invoices?languageCode=en&PartnerDomain=partnershop", null);
             Assert.AreEqual(HttpStatusCode.OK, terms.Status, terms.Text);
             string text = System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)terms.Json));

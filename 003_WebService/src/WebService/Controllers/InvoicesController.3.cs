@@ -210,7 +210,7 @@ namespace WebService.Controllers
                 //saving pdf file on orderpdfpath
                 string directoryName = "Invoices";
 
-                string pdffilepath = physicalPath + directoryName + "\\" + fileName;
+                string pdffilepath = physicalPath + directoryName + "/" + fileName;
 
                 if (!Directory.Exists(ConfigurationManager.AppSettings["FilesPhysicalPath40"] + directoryName))
                 {
