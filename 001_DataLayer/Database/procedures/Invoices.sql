@@ -1,18 +1,6 @@
--- Procedures of the invoices, credit notes and reports: invoices by order, suborder, number and id, their deletion,
--- the order details a new invoice is calculated from, and the production line export.
+-- Procedures of the invoices, credit notes and reports: invoices by suborder and by number, and the production line export
+-- (invoices by order and by id, their deletion and the order details of a new invoice are in OrderItemStates.sql).
 DELIMITER //
-
--- the invoices of an order (or of the orders listed in OrderIDs); InvoiceType may name several types, separated by |
-CREATE PROCEDURE GetInvoicesByOrder(IN OrderID INT, IN OrderIDs LONGTEXT, IN InvoiceType VARCHAR(255), OUT RETURN_VALUE INT)
-BEGIN
-  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
-    i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber, o.CustomerID,
-    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
-  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
-  WHERE (i.OrderID = OrderID OR i.OrderID IN (SELECT j.OrderID FROM JSON_TABLE(IFNULL(OrderIDs, '[]'), '$[*]' COLUMNS(OrderID INT PATH '$.OrderID')) j))
-    AND (InvoiceType IS NULL OR FIND_IN_SET(i.InvoiceType, REPLACE(InvoiceType, '|', ',')) > 0)
-  ORDER BY i.InvoiceID;
-END //
 
 CREATE PROCEDURE GetInvoicesBySubOrder(IN SubOrderID INT, IN InvoiceType VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
@@ -23,41 +11,10 @@ BEGIN
   ORDER BY i.InvoiceID;
 END //
 
-CREATE PROCEDURE GetInvoiceByID(IN InvoiceID INT, OUT RETURN_VALUE INT)
-BEGIN
-  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
-    i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber,
-    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
-  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
-  WHERE i.InvoiceID = InvoiceID;
-END //
-
 CREATE PROCEDURE GetInvoiceByNumber(IN InvoiceNumber VARCHAR(100), OUT RETURN_VALUE INT)
 BEGIN
   SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CreationDate AS InvoiceCreationDate
   FROM Invoices i WHERE i.InvoiceNumber = InvoiceNumber;
-END //
-
-CREATE PROCEDURE DeleteInvoice(IN InvoiceID INT, OUT RETURN_VALUE INT)
-BEGIN
-  DELETE i FROM Invoices i WHERE i.InvoiceID = InvoiceID;
-  SET RETURN_VALUE = ROW_COUNT();
-END //
-
-CREATE PROCEDURE GetSupplierIDsByProductIDs(IN ProductIDs LONGTEXT, OUT RETURN_VALUE INT)
-BEGIN
-  SELECT p.ProductID, p.SupplierID FROM Products p
-  WHERE p.ProductID IN (SELECT j.ProductID FROM JSON_TABLE(ProductIDs, '$[*]' COLUMNS(ProductID INT PATH '$.ProductID')) j);
-END //
-
--- the order, whether it has been invoiced yet, and its earlier invoices (of the type asked for, else invoices)
-CREATE PROCEDURE GetOrderDetailsforInvoice(IN OrderID INT, IN InvoiceType VARCHAR(50), OUT RETURN_VALUE INT)
-BEGIN
-  DECLARE vFirstInvoice BOOLEAN;
-  SET vFirstInvoice = NOT EXISTS (SELECT 1 FROM Invoices i WHERE i.OrderID = OrderID AND i.InvoiceType = IFNULL(InvoiceType, 'INVOICE'));
-  SELECT o.OrderID, o.LanguageCode, vFirstInvoice AS FirstInvoice FROM Orders o WHERE o.OrderID = OrderID;
-  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails
-  FROM Invoices i WHERE i.OrderID = OrderID AND i.InvoiceType = IFNULL(InvoiceType, 'INVOICE') ORDER BY i.InvoiceID;
 END //
 
 -- the production line with its order items, their states and what was chosen on them, of the logged-in shop's orders
