@@ -1130,7 +1130,8 @@ CREATE TABLE Invoices (
   isShipmentInvoice BOOLEAN NULL,
   DispatchDate DATETIME NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
-  InvoiceTypeID INT NULL
+  InvoiceTypeID INT NULL,
+  isSentToUser BOOLEAN NULL
 );
 
 -- Customers, users, admin users, roles and sign-in (issue 12)
@@ -1785,4 +1786,11 @@ CREATE TABLE UPSShipmentTrackings (
   OrderNumber VARCHAR(50) NULL,
   SuborderNumber VARCHAR(50) NULL,
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Invoices, credit notes and reports (issue 16): the types of invoice and the prefix of their numbers.
+CREATE TABLE InvoiceTypes (
+  InvoiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL,
+  NumberPrefix VARCHAR(10) NOT NULL
 );

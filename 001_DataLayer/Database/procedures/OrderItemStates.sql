@@ -689,9 +689,10 @@ END //
 -- InvoiceType may name several types, separated by |
 CREATE PROCEDURE GetInvoicesByOrder(IN OrderID INT, IN OrderIDs LONGTEXT, IN InvoiceType VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
-  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
-    i.isShipmentInvoice, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.CustomerID
-  FROM Invoices i JOIN Orders o ON o.OrderID = i.OrderID
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
+    i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber, o.CustomerID,
+    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
   WHERE (i.OrderID = OrderID OR i.OrderID IN (SELECT j.OrderID FROM JSON_TABLE(IFNULL(OrderIDs, '[]'), '$[*]' COLUMNS(OrderID INT PATH '$.OrderID')) j))
     AND (InvoiceType IS NULL OR FIND_IN_SET(i.InvoiceType, REPLACE(InvoiceType, '|', ',')) > 0)
   ORDER BY i.InvoiceID;
@@ -699,9 +700,11 @@ END //
 
 CREATE PROCEDURE GetInvoiceByID(IN InvoiceID INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
-    i.isShipmentInvoice, i.DispatchDate, i.CreationDate AS InvoiceCreationDate
-  FROM Invoices i WHERE i.InvoiceID = InvoiceID;
+  SELECT i.InvoiceID, i.OrderID, i.SubOrderID, i.OrderItemID, i.InvoiceType, i.InvoiceTypeID, i.InvoiceNumber, i.InvoiceData, i.CurrentINVDetails,
+    i.isShipmentInvoice, i.isSentToUser, i.DispatchDate, i.CreationDate AS InvoiceCreationDate, o.OrderIdManual AS OrderNumber,
+    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
+  WHERE i.InvoiceID = InvoiceID;
 END //
 
 CREATE PROCEDURE GetInvoiceIDbysuborder(IN SubOrderID INT, OUT RETURN_VALUE INT)

@@ -61,7 +61,7 @@ BEGIN
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
@@ -85,6 +85,8 @@ BEGIN
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
     AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = oi.ProductID AND pd.PropertyName = 'ProductDescription'
+    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
   ORDER BY oi.OrderItemID;
 
 END //
@@ -422,8 +424,12 @@ END //
 CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(10),
   IN CurrentINVDetails LONGTEXT, IN SubOrderID INT, IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, IN DispatchDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
-  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
-  VALUES (OrderID, SubOrderID, OrderItemID, InvoiceType, OrderNumber, InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate);
+  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
+  SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
+    IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',
+      (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
+    InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
+  FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
   SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
 END //
 
