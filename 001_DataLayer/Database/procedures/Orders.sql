@@ -430,7 +430,10 @@ BEGIN
       (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
     InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
   FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
-  SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
+  SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CreationDate AS InvoiceCreationDate,
+    IFNULL(c.PaymentTermsNumberOfDays, 0) AS PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
+  FROM Invoices i LEFT JOIN Orders o ON o.OrderID = i.OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
+  WHERE i.InvoiceID = LAST_INSERT_ID();
 END //
 
 CREATE PROCEDURE GetDeleteOrderAmountStatus(IN OrderID INT, IN OrderItemID INT, OUT RETURN_VALUE INT)

@@ -34,6 +34,7 @@ namespace DataLayer
         public string GetCustomerSubDomain()
         {
             string returnValue = null;
+            if (HttpContext.Current == null) return returnValue;
 
             HttpRequest request = HttpContext.Current.Request;
 
