@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
 using NUnit.Framework;
+using static BackEnd.Tests.Workbooks;
 
 namespace BackEnd.Tests
 {
@@ -125,6 +127,68 @@ namespace BackEnd.Tests
         {
             Assert.IsEmpty(Api.Get("api/en/invoices/InvoicesReport").Json);
             Assert.IsEmpty(Api.Get("api/en/invoices/changeGovtCost").Json);
+        }
+
+        // the text of a pdf an import saved in the site's folder (the file is removed)
+        static string SavedPdf(string path)
+        {
+            string file = SiteFile(path);
+            Assert.IsTrue(File.Exists(file), path);
+            string text = File.ReadAllText(file);
+            File.Delete(file);
+            StringAssert.StartsWith("%PDF", text);
+            return text;
+        }
+
+        [Test]
+        public void TheInvoicesListSavesThePdfOfEachSuborderOfTheSpreadsheet()
+        {
+            string folder = @"D:\project Files\EvraFen\Documents\LN_invoices\";
+            File.Delete(SiteFile(folder + @"April-Invoices\INV-S1605-1.pdf"));
+            string workbook = Workbook(folder + "LN_April2017.xlsx", ("Sheet3", new[] { new[] { "FAKTURANUMMER" }, new[] { "S1605-1" }, new[] { "S9999-1" } }));
+            var listed = Api.Get("api/en/invoices");
+            File.Delete(workbook);
+            Assert.AreEqual(HttpStatusCode.OK, listed.Status, listed.Text);
+            Assert.AreEqual(new[] { "S1605-1", "S9999-1" }, listed.Json["Table"].Select(r => (string)r["FAKTURANUMMER"]).ToArray());
+
+            string pdf = SavedPdf(folder + @"April-Invoices\INV-S1605-1.pdf");
+            StringAssert.Contains("INV-S1605-1", pdf);
+            StringAssert.Contains("625.00", pdf);
+            Assert.IsFalse(File.Exists(SiteFile(folder + @"April-Invoices\INV-S9999-1.pdf")));
+        }
+
+        [Test]
+        public void TheInvoicesReportSavesTheInvoiceOfEachDeliveredSuborder()
+        {
+            string folder = @"C:\Workspace\evrafen\API\LN_invoices\";
+            File.Delete(SiteFile(folder + @"Dec-Invoices\INV-S1605-1--1602.pdf"));
+            string workbook = Workbook(folder + "LN_Dec2017.xlsx", ("DeliveredOrders_ObviRix_A", new[] { new[] { "FAKTURANUMMER" }, new[] { "S1605-1" }, new[] { "S9999-1" } }));
+            var report = Api.Get("api/en/invoices/InvoicesReport");
+            File.Delete(workbook);
+            Assert.AreEqual(HttpStatusCode.OK, report.Status, report.Text);
+
+            var row = report.Json.Single();
+            Assert.AreEqual("S1605-1", (string)row["SubOrderNumber"]);
+            Assert.AreEqual(1606, (int)row["SubOrderId"]);
+            Assert.AreEqual(1605, (int)row["OrderId"]);
+            Assert.AreEqual("INV-S1605-1--1602.pdf", (string)row["InvoiceNumber"]);
+            Assert.IsTrue((bool)row["IsExist"]);
+            string pdf = SavedPdf(folder + @"Dec-Invoices\INV-S1605-1--1602.pdf");
+            StringAssert.Contains("INV-S1605-1", pdf);
+            StringAssert.Contains("Payment within 14 days", pdf);
+        }
+
+        [Test]
+        public void TheGovernmentalCostChangeSavesThePdfsAgainAndListsTheirSuborders()
+        {
+            string folder = @"C:\Users\devuser\Documents\GitHub\evrafen\WebService\EmailContent\";
+            File.Delete(SiteFile(folder + @"March-Invoices-Changes\INV-S1605-1.pdf"));
+            string workbook = Workbook(folder + "LN2.xlsx", ("Sheet2", new[] { new[] { "FAKTURANUMMER" }, new[] { "S1605-1" }, new[] { "S9999-1" } }));
+            var changed = Api.Get("api/en/invoices/changeGovtCost");
+            File.Delete(workbook);
+            Assert.AreEqual(HttpStatusCode.OK, changed.Status, changed.Text);
+            Assert.AreEqual(new[] { "S1605-1" }, changed.Json.Select(s => (string)s).Distinct().ToArray());
+            StringAssert.Contains("625.00", SavedPdf(folder + @"March-Invoices-Changes\INV-S1605-1.pdf"));
         }
 
         [Test]

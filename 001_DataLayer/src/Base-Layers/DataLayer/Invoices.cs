@@ -284,7 +284,7 @@ namespace DataLayer
             try
             {
 
-                string strquery = "select sb.OrderID , sb.SubOrderID ,o.LanguageCode from Suborders sb inner join Orders o on o.OrderId = sb.OrderID where sb.SubOrdernumber = @SubOrderNumber";
+                string strquery = "select sb.OrderID , sb.SubOrderID ,o.LanguageCode, i.InvoiceID, i.InvoiceData from Suborders sb inner join Orders o on o.OrderId = sb.OrderID left join Invoices i on i.SubOrderID = sb.SubOrderID and i.InvoiceTypeId=2 where sb.SubOrdernumber = @SubOrderNumber";
 
 
                 using (SqlCommand sqlComm = new SqlCommand(strquery, connection))
@@ -324,7 +324,7 @@ namespace DataLayer
             try
             {
 
-                string strquery = "select i.InvoiceID,i.SubOrderID AS OrderWise, sb.OrderID , sb.SubOrderID ,o.LanguageCode from Suborders sb inner join Orders o on o.OrderId = sb.OrderID inner join Invoices i on i.orderID = o.OrderID  where   i.InvoiceTypeId=2 AND sb.SubOrdernumber = @SubOrderNumber";
+                string strquery = "select i.InvoiceID,i.SubOrderID AS OrderWise, sb.OrderID , sb.SubOrderID ,o.LanguageCode, i.isShipmentInvoice, c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText from Suborders sb inner join Orders o on o.OrderId = sb.OrderID inner join Invoices i on i.orderID = o.OrderID left join Customers c on c.CustomerID = o.CustomerID where   i.InvoiceTypeId=2 AND sb.SubOrdernumber = @SubOrderNumber";
 
                 
                 using (SqlCommand sqlComm = new SqlCommand(strquery, connection))

@@ -51,6 +51,7 @@ namespace WebService.Controllers
                 FileStream fs = new FileStream(filePath, System.IO.FileMode.OpenOrCreate);
                 fs.Write(htmlPager, 0, htmlPager.Length);
                 fs.Close();
+                ret = true;
             }
             catch (Exception ex) { CommonUtils.Log4NetWriteRequestLog("GET", "Pdf Save Failed" + Invoicename, "Invoices List", ex, "EvraFenAPIRequestProcess"); }
 
@@ -155,7 +156,7 @@ namespace WebService.Controllers
                                             string appendParam = date.ToString("dd-MM-yyyy");
                                             bool? orderWised = null;
                                             int paymentTerms = int.Parse(dtwithorder.Rows[0]["PaymentTermsNumberOfDays"].ToString());
-                                            bool isReminderinvoice = bool.Parse(dtwithorder.Rows[0]["PaymentTermsNumberOfDays"].ToString());
+                                            bool isReminderinvoice = bool.Parse(dtwithorder.Rows[0]["ChangeDeliveryDateText"].ToString());
 
                                             if (dtwithorder.Rows[0]["isShipmentInvoice"] != DBNull.Value)
                                                 orderWised = (bool?)dtwithorder.Rows[0]["isShipmentInvoice"];
