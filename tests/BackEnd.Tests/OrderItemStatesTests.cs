@@ -247,6 +247,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(20, (int)Api.Get("api/en/deliverynote/availableorderitems/1514").Json.Single()["OrderedQuantity"]);
             Assert.IsTrue(Api.Get("api/en/orderitemstates/1514").Json.Any(s => (string)s["StateCode"] == "DELIVERY_NOTE_GENERATED"));
 
+            var pdf = Api.Get("api/en/deliverynote/pdf/" + invoiceID);
+            Assert.AreEqual(HttpStatusCode.OK, pdf.Status, pdf.Text);
+            StringAssert.StartsWith("%PDF", pdf.Text);
+            StringAssert.Contains((string)note["DeliveryNoteNumber"], pdf.Text);
+            StringAssert.Contains("Production line cap", pdf.Text);
+            StringAssert.Contains("(15)", pdf.Text);
+
             Assert.IsTrue((bool)Api.Delete("api/en/deliverynote/" + invoiceID).Json);
             CollectionAssert.IsEmpty(Api.Get("api/en/deliverynote/list/1514").Json);
             Assert.IsFalse(Api.Get("api/en/orderitemstates/1514").Json.Any(s => (string)s["StateCode"] == "DELIVERY_NOTE_GENERATED"));
@@ -254,11 +261,12 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void ADeliveryNoteNeedsOrderItems()
+        public void ADeliveryNoteNeedsOrderItemsAndAnUnknownOneHasNoPdf()
         {
             var empty = Api.Post("api/en/deliverynote", new object[0]);
             Assert.AreEqual(HttpStatusCode.InternalServerError, empty.Status);
             StringAssert.Contains("List of OrderItems not supplied.", empty.Text);
+            StringAssert.Contains("Delivery Note not found.", Api.Get("api/en/deliverynote/pdf/999999").Text);
         }
 
         [Test]
