@@ -367,8 +367,9 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
   (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
 
--- E-mails (issue 17): orders whose dispatch, invoice and credit note are mailed (no route places an order), each with its
--- buyer's, delivery and invoice addresses, on a shop with a sales address and a product with a description.
+-- E-mails (issue 17): orders whose dispatch, invoice, shipping notice, credit note and changed delivery date are mailed
+-- (no route places an order), each with its buyer's, delivery and invoice addresses, on a shop with a sales address and a
+-- product with a description; S1714 is on its own production line.
 INSERT INTO Customers (CustomerID, Name, CompanyName, ContactEmail, SalesEmail, DomainName, PaymentTermsNumberOfDays) VALUES
   (1711, 'Mail invoice shop', 'Mail Invoice ApS', 'shop@mailinvoices.example', 'sales@mailinvoices.example', 'mailinvoices', 30);
 
@@ -379,10 +380,11 @@ INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, Ima
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1711, 'Products', 'ProductName', 'Mail invoice cup'), (1, 1711, 'Products', 'ProductDescription', 'A white cup');
 
-INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (1711, 1711, '2026-04-01', '2026-04-15');
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (1711, 1711, '2026-04-01', '2026-04-15'), (1714, 1711, '2026-05-01', '2026-05-15');
 
 INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
-  (1711, 1, 1000, 4, 0, 1);
+  (1711, 1, 1000, 4, 0, 1), (1714, 1, 1000, 4, 0, 1);
 
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
   DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, DeliveryEmail, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID,
@@ -390,13 +392,19 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
   (1711, 'S1711', 2, 1711, 1711, 'Olga Orderer', 'Road 11', 'Vejle', 'DK', 'Olga Orderer', 'Dock 11', 'Vejle', 'DK', 'olga@mailinvoices.example',
    'dock@mailinvoices.example', 'books@mailinvoices.example', '11223344', 3, 1, 25, 'en', 400, 1),
   (1712, 'S1712', 2, 1711, 1711, 'Olga Orderer', 'Road 12', 'Vejle', 'DK', 'Olga Orderer', 'Dock 12', 'Vejle', 'DK', 'olga@mailinvoices.example',
+   'dock@mailinvoices.example', 'books@mailinvoices.example', '11223344', 3, 1, 25, 'en', 400, 1),
+  (1713, 'S1713', 2, 1711, 1711, 'Olga Orderer', 'Road 13', 'Vejle', 'DK', 'Olga Orderer', 'Dock 13', 'Vejle', 'DK', 'olga@mailinvoices.example',
+   'dock@mailinvoices.example', 'books@mailinvoices.example', '11223344', 3, 1, 25, 'en', 400, 1),
+  (1714, 'S1714', 2, 1711, 1711, 'Olga Orderer', 'Road 14', 'Vejle', 'DK', 'Olga Orderer', 'Dock 14', 'Vejle', 'DK', 'olga@mailinvoices.example',
    'dock@mailinvoices.example', 'books@mailinvoices.example', '11223344', 3, 1, 25, 'en', 400, 1);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
-  (1711, 1711, 'S1711-1', 1401, '2026-04-15', 0, 0), (1712, 1712, 'S1712-1', 1401, '2026-04-15', 0, 0);
+  (1711, 1711, 'S1711-1', 1401, '2026-04-15', 0, 0), (1712, 1712, 'S1712-1', 1401, '2026-04-15', 0, 0),
+  (1713, 1713, 'S1713-1', 1401, '2026-04-15', 0, 0), (1714, 1714, 'S1714-1', 1401, '2026-05-15', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
-  (1711, 1711, 1711, 'S1711-1-1', 1711, 1711, 100, 0, 4), (1712, 1712, 1712, 'S1712-1-1', 1711, 1711, 100, 0, 4);
+  (1711, 1711, 1711, 'S1711-1-1', 1711, 1711, 100, 0, 4), (1712, 1712, 1712, 'S1712-1-1', 1711, 1711, 100, 0, 4),
+  (1713, 1713, 1713, 'S1713-1-1', 1711, 1711, 100, 0, 4), (1714, 1714, 1714, 'S1714-1-1', 1711, 1714, 100, 0, 4);
 
 -- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
 -- production line states, names of the payment authorisation statuses; and, as no route places an order, the orders on

@@ -272,6 +272,138 @@ namespace BackEnd.Tests
             StringAssert.Contains("<p> {UserName},</p>", unknown);
         }
 
+        // Delivers the suborder of the seeded order (S1711-S1714, one item of 100 cups) through a delivery note and dispatches it;
+        // the id of the invoice the dispatch makes.
+        static int Dispatch(int suborderID, string query = "")
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = suborderID, Quantity = 100 } });
+            var dispatched = Api.Post("api/en/dispatchItems/" + suborderID + "/enter" + query,
+                new[] { new { OrderItemID = suborderID, ShippingCompany = "GLS", TrackingNumber = "GLS-" + suborderID, DispatchDate = "2026-04-15 09:00:00" } });
+            Assert.AreEqual(HttpStatusCode.NoContent, dispatched.Status, dispatched.Text);
+            return (int)Api.Get("api/en/invoices/getAllInvoices/" + suborderID).Json.Single()["InvoiceID"];
+        }
+
+        // The log row a mail that went out with a pdf wrote (read back by id after the seeded mails), with the subject and text.
+        static JToken LoggedMail(string subject, string text)
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                for (int id = 1733; ; id++)
+                {
+                    var mail = Api.Get("api/en/emails?email_id=" + id).Json;
+                    if (mail["EmailID"].Type == JTokenType.Null)
+                        break;
+                    if ((string)mail["Subject"] == subject && ((string)mail["Body"]).Contains(text))
+                        return mail;
+                }
+                System.Threading.Thread.Sleep(100);
+            }
+            Assert.Fail("No logged mail " + subject);
+            return null;
+        }
+
+        [Test]
+        public void ADispatchIsMailedWithTheInvoiceWhichIsMailedAgainOnRequest()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            int invoiceID = Dispatch(1711, "?sendEmail=true");
+            string mail = MailTo(since, "To: books@mailinvoices.example", "GLS-1711");
+            StringAssert.Contains("Cc: dock@mailinvoices.example, olga@mailinvoices.example", mail);
+            StringAssert.Contains("Subject: Invoice - Goods dispatched", mail);
+            StringAssert.Contains("<p>Hi Olga Orderer,</p>", mail);
+            StringAssert.Contains("Your goods have been dispatched.", mail);
+            StringAssert.Contains("A white cup", mail);
+            StringAssert.Contains("filename=INV-S1711-1.pdf", mail);
+            StringAssert.Contains("Cc: sales@localhost", MailTo(since, "To: sales@mailinvoices.example", "GLS-1711"));
+            Assert.IsTrue((bool)Api.Get("api/en/invoices/getAllInvoices/1711").Json.Single()["isSentToUser"]);
+            StringAssert.Contains("Your goods have been dispatched.", (string)LoggedMail("Invoice - Goods dispatched", "GLS-1711")["Body"]);
+
+            since = DateTime.UtcNow.AddSeconds(-1);
+            var sent = Api.Get("api/en/sendInvoiceToEmail/pdf/" + invoiceID);
+            Assert.AreEqual("Email with attached invoice successfully sent.", (string)sent.Json, sent.Text);
+            mail = MailTo(since, "Cc: olga@mailinvoices.example, dock@mailinvoices.example", "S1711");
+            StringAssert.Contains("To: books@mailinvoices.example", mail);
+            StringAssert.Contains("Subject: Invoice", mail);
+            StringAssert.Contains("The invoice is attached.", mail);
+            StringAssert.Contains("filename=INV-S1711-1.pdf", mail);
+            StringAssert.Contains("The invoice is attached.", (string)LoggedMail("Invoice", "S1711")["Body"]);
+        }
+
+        [Test]
+        public void AShippingNoticeIsMailedAndAnUnknownInvoiceIsNot()
+        {
+            int invoiceID = Dispatch(1713, "?isShipmentInvoice=true");
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            var sent = Api.Get("api/en/sendInvoiceToEmail/pdf/" + invoiceID);
+            Assert.AreEqual("Email with attached shipping notice successfully sent.", (string)sent.Json, sent.Text);
+            string mail = MailTo(since, "To: books@mailinvoices.example", "S1713");
+            StringAssert.Contains("Subject: Shipping notice", mail);
+            StringAssert.Contains("The shipping notice is attached.", mail);
+            StringAssert.Contains("filename=INV-S1713-1.pdf", mail);
+            StringAssert.Contains("Shipping notice", MailTo(since, "To: sales@mailinvoices.example", "S1713"));
+
+            Assert.AreEqual(HttpStatusCode.InternalServerError, Api.Get("api/en/sendInvoiceToEmail/pdf/999999").Status);
+        }
+
+        [Test]
+        public void ACreditNoteIsMailedWithItsPdf()
+        {
+            Dispatch(1712);
+            var created = Api.Post("api/en/creditnote", new[] { new { OrderItemID = 1712, Quantity = 10, ReturnTransportation = false } });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            var sent = Api.Get("api/en/sendCreditNoteToEmail/pdf/" + (int)created.Json);
+            Assert.AreEqual("Email with attached credit note successfully sent.", (string)sent.Json, sent.Text);
+            string mail = MailTo(since, "To: books@mailinvoices.example", "filename=CN-S1712-1.pdf");
+            StringAssert.Contains("Subject: Credit note", mail);
+            StringAssert.Contains("The credit note is attached.", mail);
+            StringAssert.Contains("Order number S1712", mail);
+            MailTo(since, "To: sales@mailinvoices.example", "filename=CN-S1712-1.pdf");
+            Assert.IsTrue((bool)Api.Get("api/en/creditnote/list/1712?noInvoiceData=true").Json.Single()["isSentToUser"]);
+            StringAssert.Contains("The credit note is attached.", (string)LoggedMail("Credit note", "S1712")["Body"]);
+
+            StringAssert.Contains("Credit Note not found.", Api.Get("api/en/sendCreditNoteToEmail/pdf/999999").Text);
+        }
+
+        [Test]
+        public void AMovedDeliveryDateIsMailedToTheBuyerTheDeliveryAddressAndTheShop()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            var updated = Api.Post("api/en/productionlines/1714?roleCode=evrafen_superadmin", new { DeliveryDate = "2026-06-30", LastUpdatedByUserID = 1711, IsProductionLineEmail = true });
+            Assert.AreEqual("Production line successfully updated.", (string)updated.Json, updated.Text);
+
+            string mail = MailTo(since, "To: olga@mailinvoices.example", "in order S1714 is moved from 15-05-2026.");
+            StringAssert.Contains("Subject: The delivery date of your order has changed", mail);
+            StringAssert.Contains("<p>30-06-2026</p>", mail);
+            StringAssert.Contains("<p>A white cup</p>", mail);
+            StringAssert.Contains("filename=S1714.pdf", mail);
+            MailTo(since, "To: dock@mailinvoices.example", "in order S1714 is moved");
+            StringAssert.Contains("Cc: sales@localhost", MailTo(since, "To: sales@mailinvoices.example", "in order S1714 is moved"));
+        }
+
+        [Test]
+        public void ANewUserIsMailedToTheShopsSupportAndToItsParentShop()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            string support = UniqueAddress("support"), parent = UniqueAddress("parent"), user = UniqueAddress("rita");
+            var shop = new { Name = "Signup shop", ContactEmail = "shop@signup.example", SupportEmail = support, Themes = new[] { new { Main = "#224466" } } };
+            string signup = "api/en/users?Name=Rita%20Register&Address=Road%201&Email=" + user + "&PhoneNumber=5555&CompanyName=Rita%20ApS&City=Vejle&Country=Denmark&CustomerId=&LanguageCode=en";
+            var sent = Api.Post(signup, shop);
+            Assert.AreEqual(HttpStatusCode.NoContent, sent.Status, sent.Text);
+            string mail = MailTo(since, "To: " + support);
+            StringAssert.Contains("Subject: New User Signed Up", mail);
+            StringAssert.Contains("A new user has registered.", mail);
+            StringAssert.Contains("Webshop name: Signup shop", mail);
+            StringAssert.Contains("Name: Rita Register", mail);
+            StringAssert.Contains("E-mail: " + user, mail);
+            StringAssert.Contains("color: #224466", mail);
+
+            var child = new { Name = "Signup child shop", SupportEmail = support, ParentCustomerID = 1, ParentCustomerContactEmail = parent, Themes = new object[0] };
+            Assert.AreEqual(HttpStatusCode.NoContent, Api.Post(signup, child).Status);
+            StringAssert.Contains("Webshop name: Signup child shop", MailTo(since, "To: " + parent));
+        }
+
         // The text of the newest mail written to the service's pickup folder since the given time that names the address and holds
         // the text (null when none comes and none is expected).
         static string MailTo(DateTime since, string address, string text = "", bool expected = true)

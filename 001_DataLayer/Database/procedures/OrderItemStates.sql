@@ -384,11 +384,12 @@ END //
 -- the orders on a line with what the delivery date mails need
 CREATE PROCEDURE SelectProductionLineOrders(IN PLID INT)
 BEGIN
-  SELECT o.OrderID AS Orderid, o.OrderIdManual, u.Username AS UserName, u.Username AS BuyerName, NULL AS UserEmail, o.PaymentTypeID, o.LanguageCode,
-    NULL AS DomainName, c.ContactEmail AS CustomerEmail, NULL AS CustomerContactNumber, NULL AS CustomerImageName, p.ProductID, p.ProductIdManual,
-    p.SupplierID, pl.DeliveryDate, NULL AS CustomerTheme, pn.PropertyValue AS ProductName, p.ImageName AS ProductImageName, NULL AS ProductDescription,
-    o.CustomerID, NULL AS CustomerWebsite, NULL AS CustomerSalesEmail, NULL AS CustomerSupportEmail, pl.DeliveryNotificationMessage,
-    pl.DonotAllowJoinOrders, IsProductionLineUpdated(pl.ProductionLineID) AS ChangeDeliveryDateText, NULL AS EmailForInvoices, pl.ProductionLineCreationDate,
+  SELECT o.OrderID AS Orderid, o.OrderIdManual, u.Username AS UserName, u.Username AS BuyerName, u.Email AS UserEmail, o.PaymentTypeID, o.LanguageCode,
+    c.DomainName, c.ContactEmail AS CustomerEmail, c.ContactNumber AS CustomerContactNumber, c.ImageName AS CustomerImageName, p.ProductID, p.ProductIdManual,
+    p.SupplierID, pl.DeliveryDate, (SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = o.CustomerID ORDER BY t.ThemeID LIMIT 1) AS CustomerTheme,
+    pn.PropertyValue AS ProductName, p.ImageName AS ProductImageName, pd.PropertyValue AS ProductDescription,
+    o.CustomerID, c.Website AS CustomerWebsite, c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail, pl.DeliveryNotificationMessage,
+    pl.DonotAllowJoinOrders, IsProductionLineUpdated(pl.ProductionLineID) AS ChangeDeliveryDateText, u.EmailForInvoices, pl.ProductionLineCreationDate,
     o.InvoiceRecipientEmail, o.DeliveryEmail
   FROM ProductionLines pl
   JOIN OrderItems oi ON oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0
@@ -398,6 +399,8 @@ BEGIN
   LEFT JOIN Users u ON u.UserID = o.UserID
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
     AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = p.ProductID AND pd.PropertyName = 'ProductDescription'
+    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
   WHERE pl.ProductionLineID = PLID
   ORDER BY o.OrderID;
 END //
