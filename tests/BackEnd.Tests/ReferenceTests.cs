@@ -308,6 +308,29 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void AFoldersProductsAreReadBackWithTheirPricesAPageAtATime()
+        {
+            int user = Unique();
+            int id = (int)Api.Post("api/en/folders", new { UserId = user, FolderTitle = "Catalogue", Type = "fav" }).Json;
+            Assert.AreEqual("true", Api.Post("api/en/folders/" + id, new[] { new { ProductID = 1, Action = 1 }, new { ProductID = 2, Action = 1 } }).Text);
+
+            var read = Api.Get("api/en/folders/" + id + "?sortBy=1");
+            Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);
+            Assert.AreEqual(2, (int)read.Json["TotalItemsCount"]);
+            CollectionAssert.AreEqual(new[] { "Ballpoint pen", "Ceramic mug" }, read.Json["ItemsCollection"].Select(p => (string)p["Name"]));
+            var mug = read.Json["ItemsCollection"][1];
+            Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
+            Assert.AreEqual(15m, (decimal)mug["MinPrice"]);
+            Assert.AreEqual(1000, (int)mug["ProductFutureStock"].Single()["Value"]);
+
+            var second = Api.Get("api/en/folders/" + id + "?sortBy=1&pageSize=1&pageIndex=2").Json;
+            Assert.AreEqual("Ceramic mug", (string)second["ItemsCollection"].Single()["Name"]);
+
+            Api.Post("api/en/folders/" + id, new[] { new { ProductID = 1, Action = 3 } });
+            Assert.AreEqual(2, (int)Api.Get("api/en/folders/" + id).Json["ItemsCollection"].Single()["ProductID"]);
+        }
+
+        [Test]
         public void ChangesAreWrittenToTheObjectChangeHistory()
         {
             string title = UniqueName("history");

@@ -12,7 +12,7 @@ BEGIN
      WHERE t.ObjectID = ObjectID AND t.ObjectType = ObjectType AND t.PropertyName = PropertyName AND l.Code = LanguageCode LIMIT 1));
 END //
 
-CREATE PROCEDURE PreviewProductSets(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN CurrencyID INT, IN TreatWeeksAsDays BOOLEAN, OUT RETURN_VALUE INT)
+CREATE PROCEDURE PreviewProductSets(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN CurrencyID INT, IN TreatWeeksAsDays BOOLEAN, IN FolderSets BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   SELECT p.ProductID, p.SupplierID, p.ProductBatchID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductIdManual,
     p.ParentProductID, p.StockParentProductID, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
@@ -31,7 +31,7 @@ BEGIN
     p.isMarketingProduct, p.CreationDate, pg.TotalItemsCount,
     (SELECT GROUP_CONCAT(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.ProductID <> p.ProductID) AS ParentProductIDs,
     p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName,
-    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, TreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
+    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, TreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs, pg.FolderID
   FROM PreviewPage pg
   JOIN Products p ON p.ProductID = pg.ProductID
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
@@ -73,10 +73,12 @@ BEGIN
   JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID
   JOIN PreviewPage pg ON pg.ProductID = ppc.ProductID;
 
-  SELECT cp.ProductID, cu.CustomerID, cu.Name AS CustomerName, cu.ImageName, cu.DomainName
-  FROM Customers_Products cp
-  JOIN Customers cu ON cu.CustomerID = cp.CustomerID
-  JOIN PreviewPage pg ON pg.ProductID = cp.ProductID;
+  IF IFNULL(FolderSets, 0) = 0 THEN
+    SELECT cp.ProductID, cu.CustomerID, cu.Name AS CustomerName, cu.ImageName, cu.DomainName
+    FROM Customers_Products cp
+    JOIN Customers cu ON cu.CustomerID = cp.CustomerID
+    JOIN PreviewPage pg ON pg.ProductID = cp.ProductID;
+  END IF;
 
   SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ProductText(fs.FutureStockID, 'ProductFutureStocks', LanguageCode, 'FutureStockName', NULL) AS FutureStockName
   FROM ProductFutureStocks fs JOIN PreviewPage pg ON pg.ProductID = fs.ProductID
@@ -87,6 +89,13 @@ BEGIN
   WHERE fs.ProductID IN (SELECT IFNULL(p.ParentProductID, p.StockParentProductID) FROM Products p JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
      OR fs.ProductID IN (SELECT b.ProductID FROM Products b JOIN Products p ON p.ProductBatchID = b.ProductBatchID JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
   ORDER BY fs.Date;
+
+  IF IFNULL(FolderSets, 0) = 1 THEN
+    SELECT DISTINCT pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ColorName
+    FROM Products_ProductColors ppc
+    JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID
+    JOIN PreviewPage pg ON pg.ProductID = ppc.ProductID;
+  END IF;
 
   SELECT d.ProductID, d.ProductDownloadID, d.URL, ProductText(d.ProductDownloadID, 'ProductDownloads', LanguageCode, 'ProductDownloadName', NULL) AS ProductDownloadName
   FROM ProductDownloads d JOIN PreviewPage pg ON pg.ProductID = d.ProductID;
@@ -112,7 +121,7 @@ BEGIN
   DROP TEMPORARY TABLE IF EXISTS PreviewPage;
   CREATE TEMPORARY TABLE PreviewPage AS
   SELECT x.ProductID, x.ProductName, x.TotalItemsCount, ROW_NUMBER() OVER (ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END,
-      CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position FROM (
+      CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position, CAST(NULL AS SIGNED) AS FolderID FROM (
     SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
       COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
     FROM Products p
@@ -153,7 +162,7 @@ BEGIN
   ORDER BY Position
   LIMIT vLimit OFFSET vOffset;
 
-  CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, @PreviewSetsReturn);
+  CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, 0, @PreviewSetsReturn);
 
   SELECT cu.HomePageCategoryID, ProductText(cu.HomePageCategoryID, 'Categories', LanguageCode, 'CategoryName', NULL) AS HomePageCategoryName
   FROM Customers cu
@@ -172,7 +181,7 @@ BEGIN
     ) x
     ORDER BY x.ProductID
     LIMIT vLimit;
-    CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, @PreviewSetsReturn);
+    CALL PreviewProductSets(LanguageCode, CustomerID, vCurrencyID, vTreatWeeksAsDays, 0, @PreviewSetsReturn);
   END IF;
 
   DROP TEMPORARY TABLE PreviewPage;

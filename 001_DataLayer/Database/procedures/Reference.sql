@@ -333,18 +333,21 @@ BEGIN
     FROM Folders f
     WHERE (f.FolderID = FolderID OR f.ParentFolderID = FolderID) AND (IFNULL(Deleted, 0) = 1 OR f.isDeleted = 0)
     ORDER BY f.FolderID;
-    -- the product preview columns and the product detail sets belong to the products' area; here the folder's products that exist
-    SELECT fp.FolderID, fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
-    SELECT fp.ProductID FROM FolderProducts fp JOIN Products p ON p.ProductID = fp.ProductID WHERE fp.FolderID = FolderID;
+    DROP TEMPORARY TABLE IF EXISTS PreviewPage;
+    CREATE TEMPORARY TABLE PreviewPage AS
+    SELECT x.ProductID, x.ProductName, COUNT(*) OVER () AS TotalItemsCount, ROW_NUMBER() OVER (ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END,
+        CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position, x.FolderID FROM (
+      SELECT fp.FolderID, p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName, p.ProductIdManual, p.CreationDate
+      FROM FolderProducts fp
+      JOIN Folders f ON f.FolderID = fp.FolderID
+      JOIN Products p ON p.ProductID = fp.ProductID
+      WHERE (f.FolderID = FolderID OR f.ParentFolderID = FolderID)
+        AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
+        AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+    ) x;
+    CALL PreviewProductSets(LanguageCode, CustomerID, IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1)),
+      IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0), 1, @PreviewSetsReturn);
+    DROP TEMPORARY TABLE PreviewPage;
   END IF;
 END //
 
