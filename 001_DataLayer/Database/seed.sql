@@ -307,6 +307,32 @@ INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price, i
 
 INSERT INTO ProductFutureStocks (ProductID, Value, Date) VALUES (1, 1000, '2099-03-01');
 
+-- Product attributes (issue 8): no route links colours and sizes to products, gives a colour its supplier's colour ID or a product
+-- its downloads and print prices, so two products of their own supplier are seeded with them.
+INSERT INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (801, 'Attribute Textiles', 3);
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, CurrencyID, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder, StockBalance, VisibleDate) VALUES
+  (801, 801, 'AT-801', 'tee.jpg', 1, 1, 2, 10, 30, '2024-01-01'), (802, 801, 'AT-802', 'polo.jpg', 1, 1, 2, 10, 40, '2024-01-01');
+
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode, SupplierColorID) VALUES (801, 801, '#000080', 'NAVY-801'), (802, 801, '#808000', 'OLIVE-802');
+
+INSERT INTO ProductSizes (ProductSizeID, SupplierID) VALUES (801, 801);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 801, 'Products', 'ProductName', 'Attribute tee'), (1, 802, 'Products', 'ProductName', 'Attribute polo'),
+  (1, 801, 'ProductColors', 'ProductColorName', 'Attribute navy'), (1, 802, 'ProductColors', 'ProductColorName', 'Attribute olive'),
+  (1, 801, 'ProductSizes', 'ProductSizeName', 'Attribute XL');
+
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (801, 801, 10), (802, 802, 20);
+
+INSERT INTO Products_ProductSizes (ProductID, ProductSizeID, MOQ) VALUES (801, 801, 5), (802, 801, 5);
+
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice) VALUES (801, 801, 10, 2147483647, 7.5000, 0);
+
+INSERT INTO ProductPrintPrices (ProductPriceID, LogoTypeID, NumberOfColors, isFixedLogo, Price) VALUES (801, 1, 1, 1, 1.5000);
+
+INSERT INTO ProductDownloads (ProductDownloadID, ProductID, URL) VALUES (801, 801, 'http://127.0.0.1/files/tee-sheet.pdf');
+
 -- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
 -- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
 INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES

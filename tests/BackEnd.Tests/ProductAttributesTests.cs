@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using NUnit.Framework;
 
@@ -352,6 +353,140 @@ namespace BackEnd.Tests
             var stats = Api.Post("api/en/productlikes/stats", new { Start = "1990-01-01", End = "1990-12-31", Count = 5 });
             Assert.AreEqual(HttpStatusCode.OK, stats.Status, stats.Text);
             Assert.IsEmpty(stats.Json);
+        }
+
+        // products 801 and 802 of supplier 801 come from seed.sql with their colours (801 navy, 802 olive), size 801 and, for 801, a price with a fixed print price and a download
+        [Test]
+        public void ABatchsProductsBringTheirColoursAndSizes()
+        {
+            string code = Unique("B");
+            int batchID = int.Parse(Regex.Match((string)Api.Post("api/en/productbatches", new { BatchCode = code }).Json, @"= (\d+)\)").Groups[1].Value);
+            Assert.AreEqual("Product successfully added to batch", (string)Api.Post("api/en/productBatches/" + batchID + "/801", null).Json);
+            Assert.AreEqual("Product successfully added to batch", (string)Api.Post("api/en/productBatches/" + batchID + "/802", null).Json);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productBatches/" + batchID + "/802", null).Status);
+            Assert.AreEqual(2, Api.Get("api/en/productbatches?ID=" + batchID).Json["ItemsCollection"].Single()["Products"].Count());
+
+            var colours = Api.Post("api/en/productbatchcolors", new { ProductID = 801 });
+            Assert.AreEqual(HttpStatusCode.OK, colours.Status, colours.Text);
+            CollectionAssert.AreEqual(new[] { "Attribute navy", "Attribute olive" }, colours.Json.Select(c => (string)c["Name"]));
+            Assert.AreEqual(20, (int)colours.Json[1]["MOQ"]);
+            Assert.AreEqual("Attribute XL", (string)colours.Json[1]["AvailableSizes"].Single()["Name"]);
+            CollectionAssert.AreEquivalent(new[] { 801, 802 }, Api.Post("api/en/productbatchsizes", new { ProductID = 801 }).Json.Select(z => (int)z["ProductID"]));
+
+            Assert.AreEqual("Product successfully removed from batch", (string)Api.Delete("api/en/productBatches/" + batchID + "/802").Json);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Delete("api/en/productBatches/" + batchID + "/802").Status);
+            Assert.AreEqual("Attribute navy", (string)Api.Post("api/en/productbatchcolors", new { ProductID = 801 }).Json.Single()["Name"]);
+            Api.Delete("api/en/productBatches/" + batchID + "/801");
+        }
+
+        [Test]
+        public void ColoursAreFoundBySupplierAndByTheProductsSearched()
+        {
+            var navy = Api.Get("api/en/productcolors/by_supplier/801/NAVY-801");
+            Assert.AreEqual(HttpStatusCode.OK, navy.Status, navy.Text);
+            Assert.AreEqual(801, (int)navy.Json["ProductColorID"]);
+            Assert.AreEqual("Attribute Textiles", (string)navy.Json["SupplierName"]);
+            Assert.AreEqual(JTokenType.Null, Api.Get("api/en/productcolors/by_supplier/801/NONE").Json.Type);
+
+            var found = Api.Post("api/en/searchcolors", new { ProductName = "Attribute polo" });
+            Assert.AreEqual(HttpStatusCode.OK, found.Status, found.Text);
+            Assert.AreEqual("#808000", (string)found.Json.Single()["ColorCode"]);
+        }
+
+        [Test]
+        public void TagsRolesAndGroupsLinkAndUnlinkProducts()
+        {
+            int customerID = NewCustomerID();
+            int first = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Fabric")) }).Json;
+            int second = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Fit")) }).Json;
+            int cotton = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = first, Translations = English("ProductTagName", "Cotton") }).Json;
+            int wool = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = first, Translations = English("ProductTagName", "Wool") }).Json;
+            int slim = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = second, Translations = English("ProductTagName", "Slim") }).Json;
+            Api.Post("api/en/producttags", new { ProductTagsGroupID = second, Translations = English("ProductTagName", "Loose") });
+            Assert.IsTrue((bool)Api.Post("api/en/producttags/product/" + cotton + "/801", null).Json);
+            Assert.IsFalse((bool)Api.Post("api/en/producttags/product/" + cotton + "/801", null).Json);
+            Api.Post("api/en/producttags/product/" + wool + "/802", null);
+            Api.Post("api/en/producttags/product/" + slim + "/801", null);
+
+            var all = Api.Post("api/en/webshopproducttagsgroups?customerID=" + customerID, new int[0]);
+            Assert.AreEqual(HttpStatusCode.OK, all.Status, all.Text);
+            CollectionAssert.AreEqual(new[] { "Cotton", "Wool" }, all.Json.Single(g => (int)g["ProductTagsGroupID"] == first)["ProductTags"].Select(t => (string)t["Name"]));
+            CollectionAssert.AreEqual(new[] { "Slim" }, all.Json.Single(g => (int)g["ProductTagsGroupID"] == second)["ProductTags"].Select(t => (string)t["Name"]));
+            var slimOnly = Api.Post("api/en/webshopproducttagsgroups?customerID=" + customerID, new[] { slim }).Json;
+            CollectionAssert.AreEqual(new[] { "Cotton" }, slimOnly.Single(g => (int)g["ProductTagsGroupID"] == first)["ProductTags"].Select(t => (string)t["Name"]));
+            Assert.IsTrue((bool)Api.Delete("api/en/producttags/product/" + cotton + "/801").Json);
+            Assert.IsFalse((bool)Api.Delete("api/en/producttags/product/" + cotton + "/801").Json);
+
+            int roleID = (int)Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Json;
+            Assert.IsTrue((bool)Api.Post("api/en/productroles/product/" + roleID + "/801", null).Json);
+            Assert.IsTrue((bool)Api.Post("api/en/productroles/user/" + roleID + "/1401", null).Json);
+            var role = Api.Get("api/en/productroles/" + roleID).Json;
+            Assert.AreEqual("Attribute tee", (string)role["Products"].Single()["ProductName"]);
+            Assert.AreEqual("Olga Orderer", (string)role["Users"].Single()["UserName"]);
+            Assert.IsTrue((bool)Api.Delete("api/en/productroles/product/" + roleID + "/801").Json);
+            Assert.IsTrue((bool)Api.Delete("api/en/productroles/user/" + roleID + "/1401").Json);
+            Assert.AreEqual(0, (int)Api.Get("api/en/productroles/" + roleID).Json["NumOfUsers"]);
+
+            int groupID = (int)Api.Post("api/en/productgroups", new { Name = Unique("Group") }).Json;
+            Assert.IsTrue((bool)Api.Post("api/en/productgroups/" + groupID + "/802", null).Json);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productgroups/" + groupID + "/802", null).Status);
+            Assert.AreEqual("Attribute polo", (string)Api.Get("api/en/productgroups/" + groupID).Json["Products"].Single()["Name"]);
+            Assert.AreEqual("Product successfully removed from group.", (string)Api.Delete("api/en/productgroups/" + groupID + "/802").Json);
+            Assert.AreEqual("Product is not member of that group.", (string)Api.Delete("api/en/productgroups/" + groupID + "/802").Json);
+        }
+
+        [Test]
+        public void ABlocksProductsAreAddedPagedWithTheirPricesAndRemoved()
+        {
+            int customerID = NewCustomerID();
+            int blockID = (int)Api.Post("api/en/productblocks", new { CustomerID = customerID, BlockColor = "#000", TextColor = "#fff", IsVisible = true, Translations = English("ProductBlockName", "Tees") }).Json;
+            Assert.IsTrue((bool)Api.Post("api/en/productblocks/" + blockID + "/801", null).Json);
+            Assert.IsTrue((bool)Api.Post("api/en/productblocks/bulk/" + blockID, new { ListOfID = new[] { 802, 1 } }).Json);
+            Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productblocks/bulk/" + blockID, new { ListOfID = new[] { 802 } }).Status);
+
+            var page = Api.Get("api/en/productblocks/" + blockID + "?admin=true&pageSize=2&pageIndex=1");
+            Assert.AreEqual(HttpStatusCode.OK, page.Status, page.Text);
+            Assert.AreEqual(3, (int)page.Json["TotalItemsCount"]);
+            var tee = page.Json["Products"].Single(p => (int)p["ProductID"] == 801);
+            Assert.AreEqual(9m, (decimal)tee["MinPrice"]);
+            Assert.AreEqual("Attribute navy", (string)tee["ProductColors"].Single()["Name"]);
+            Assert.AreEqual("http://127.0.0.1/files/tee-sheet.pdf", (string)tee["ProductDownloads"].Single()["URL"]);
+            Assert.AreEqual(15m, (decimal)page.Json["Products"].Single(p => (int)p["ProductID"] == 1)["MinPrice"]);
+            Assert.AreEqual(802, (int)Api.Get("api/en/productblocks/" + blockID + "?admin=true&pageSize=2&pageIndex=2").Json["Products"].Single()["ProductID"]);
+            var childShop = Api.Get("api/en/productblocks?customerID=" + customerID + "&IsChildShop=true&numOfProductsPerBlock=1").Json.Single();
+            Assert.AreEqual(3, (int)childShop["NumberOfProducts"]);
+            Assert.AreEqual(1, childShop["Products"].Count());
+
+            Assert.IsTrue((bool)Api.Delete("api/en/productblocks/" + blockID + "/1").Json);
+            Assert.IsFalse((bool)Api.Delete("api/en/productblocks/" + blockID + "/1").Json);
+            Assert.IsTrue((bool)Api.Send(System.Net.Http.HttpMethod.Delete, "api/en/productblocks/bulk/" + blockID, new { ListOfID = new[] { 801, 802 } }).Json);
+            Assert.AreEqual(0, (int)Api.Get("api/en/productblocks/" + blockID + "?admin=true").Json["NumberOfProducts"]);
+        }
+
+        [Test]
+        public void LikesAreReadWithTheirProductAndSummedUpPerShop()
+        {
+            Assert.IsTrue((bool)Api.Post("api/en/productlikes", new { ProductID = 801, UserID = 1401, Quantity = 100 }).Json);
+            Assert.IsTrue((bool)Api.Post("api/en/productlikes", new { ProductID = 801, UserID = 1401, Quantity = 50 }).Json);
+
+            var page = Api.Get("api/en/productlikes?productID=801&pageSize=1&pageIndex=1");
+            Assert.AreEqual(HttpStatusCode.OK, page.Status, page.Text);
+            Assert.AreEqual(2, (int)page.Json["TotalItemsCount"]);
+            var like = page.Json["ItemsCollection"].Single();
+            Assert.AreEqual(150, (int)like["TotalQuantity"]);
+            Assert.AreEqual("Olga Orderer", (string)like["UserName"]);
+            Assert.AreEqual(9m, (decimal)like["MinPrice"]);
+            Assert.AreEqual(1, like["ProductDownloads"].Count());
+            var read = Api.Get("api/en/productlikes/" + (int)like["ProductLikeID"]).Json;
+            Assert.AreEqual("Attribute tee", (string)read["Name"]);
+            Assert.AreEqual(2, (int)read["NumberOfLikes"]);
+
+            var overview = Api.Get("api/en/productlikes/LikedProductOverview?customerID=1401&ProductIdManual=AT-801");
+            Assert.AreEqual(HttpStatusCode.OK, overview.Status, overview.Text);
+            Assert.AreEqual(150, (int)overview.Json["ItemsCollection"].Single()["TotalQuantity"]);
+            var posted = Api.Post("api/en/productlikes/LikedProductOverview", new { CustomerId = 1401, ProductIdManual = "AT-801", PageSize = 5, PageIndex = 1 }).Json;
+            Assert.AreEqual(2, (int)posted["ItemsCollection"].Single()["NumberOfLikes"]);
+            Assert.IsEmpty(Api.Get("api/en/productlikes/LikedProductOverview?customerID=987654321").Json["ItemsCollection"]);
         }
     }
 }

@@ -816,7 +816,6 @@ BEGIN
 END //
 
 -- ---------------------------------------------------------------- blocks
--- Prices, print prices, fixed logos and downloads belong to the price and product areas: their sets come back empty here, with the columns the caller filters on.
 
 CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT, OUT RETURN_VALUE INT)
 BEGIN
@@ -841,21 +840,28 @@ BEGIN
          CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode) AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', pLanguageCode) AS ProductCardLabel,
          CAST(NULL AS CHAR) AS ProductUnitName, CAST(NULL AS CHAR) AS CurrencyCode, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder,
-         p.isInternalStockProduct, p.StockBalance, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
+         p.isInternalStockProduct, p.StockBalance, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
          CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
          CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
          IFNULL(p.BrandId, 0) AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
          vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
          CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
   FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID);
-  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS INT) AS MinimumQuantity,
-         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS LogoTypeID, CAST(NULL AS INT) AS NumberOfColors,
-         CAST(NULL AS INT) AS LogoPositionID, CAST(NULL AS INT) AS LogoMaxAreaID FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedLogo FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductBlockID, CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS INT) AS MinimumQuantity,
-         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT bp.ProductBlockID, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
+  FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID)
+  ORDER BY pr.ProductID, pr.MinimumQuantity;
+  SELECT bp.ProductBlockID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
+  JOIN CustomerProductFixedLogos f ON f.ProductID = bp.ProductID AND f.CustomerID = b.CustomerID;
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
+  SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
+  FROM tmpBlockProducts bp JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
   WHERE t.ObjectType = 'ProductBlocks' AND t.ObjectID IN (SELECT x.ProductBlockID FROM tmpBlocks x);
@@ -867,7 +873,8 @@ BEGIN
   SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', pLanguageCode) AS FutureStockName
   FROM ProductFutureStocks fs JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
   WHERE p.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+  SELECT d.ProductID, d.ProductDownloadID, d.URL, ProductAttributeName('ProductDownloads', d.ProductDownloadID, 'ProductDownloadName', pLanguageCode) AS ProductDownloadName
+  FROM ProductDownloads d WHERE d.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SET RETURN_VALUE = 0;
 END //
 
@@ -993,7 +1000,7 @@ BEGIN
          ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', LanguageCode) AS ProductCardLabel, CAST(NULL AS CHAR) AS ProductUnitName,
          IFNULL(cur.CurrencyID, 0) AS CurrencyID, cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct, p.StockBalance,
-         CAST(NULL AS DATETIME) AS OnStockFromDate, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
+         CAST(NULL AS DATETIME) AS OnStockFromDate, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
          CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity, CAST(NULL AS DOUBLE) AS VATPercentage,
          CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
          pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate, vFalse AS TreatDeliveryWeeksAsDaysForISPs,
@@ -1005,14 +1012,23 @@ BEGIN
   LEFT JOIN Users u ON u.UserID = x.UserID
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c))
   ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS INT) AS MinimumQuantity, CAST(NULL AS INT) AS MaximumQuantity,
-         CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedPrice FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductLikeID, CAST(NULL AS INT) AS LogoTypeID, CAST(NULL AS INT) AS NumberOfColors, CAST(NULL AS INT) AS LogoPositionID,
-         CAST(NULL AS INT) AS LogoMaxAreaID FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedLogo FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS INT) AS MinimumQuantity, CAST(NULL AS INT) AS MaximumQuantity,
-         CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedPrice FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
+  FROM ProductPrices pr
+  WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x)
+     OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN tmpLikes x ON x.ProductID = p.ProductID)
+  ORDER BY pr.ProductID, pr.MinimumQuantity;
+  SELECT x.ProductLikeID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM tmpLikes x JOIN Users u ON u.UserID = x.UserID JOIN CustomerProductFixedLogos f ON f.ProductID = x.ProductID AND f.CustomerID = u.CustomerID;
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
+  FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', LanguageCode) AS ProductColorName
   FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID
   WHERE pc.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
@@ -1021,7 +1037,8 @@ BEGIN
   SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', LanguageCode) AS FutureStockName
   FROM ProductFutureStocks fs JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
   WHERE p.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+  SELECT d.ProductID, d.ProductDownloadID, d.URL, ProductAttributeName('ProductDownloads', d.ProductDownloadID, 'ProductDownloadName', LanguageCode) AS ProductDownloadName
+  FROM ProductDownloads d WHERE d.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SET RETURN_VALUE = 0;
 END //
 
