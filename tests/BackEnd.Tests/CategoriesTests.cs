@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using Newtonsoft.Json.Linq;
@@ -264,6 +265,68 @@ namespace BackEnd.Tests
             Assert.IsEmpty(answer.Json);
         }
 
+        [Test]
+        public void AParentShowsItsCategoriesAndProductsToItsChildAndHidesThemAgain()
+        {
+            int parent = (int)Api.Post("api/en/customers", new { Name = Unique("Parent"), DomainName = Unique("parent").Replace(" ", "") }).Json;
+            int child = (int)Api.Post("api/en/customers", new { Name = Unique("Child"), DomainName = Unique("child").Replace(" ", ""), ParentCustomerID = parent }).Json;
+            int category = CreateCategory(Unique("Shirts"));
+            Api.Post("api/en/categories/" + category + "/" + parent, null);
+            CopyProducts(category, parent, 801, 2);
+
+            var shown = Api.Post("api/en/CategoriesProductsSetVisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, IncludeProducts = true, Categories = new[] { category } });
+            Assert.AreEqual(HttpStatusCode.OK, shown.Status, shown.Text);
+            Assert.AreEqual("Categories and/or products successfully set visible to child web shop.", (string)shown.Json["Message"]);
+            Assert.AreEqual(2, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Assert.AreEqual("No changes were made.", (string)Api.Post("api/en/CategoriesProductsSetVisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, IncludeProducts = true, Categories = new[] { category } }).Json["Message"]);
+
+            var hidden = Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Products = new[] { 2 } }).Json;
+            Assert.AreEqual("Categories and/or products successfully set invisible to child web shop.", (string)hidden["Message"]);
+            Assert.AreEqual(1, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Categories = new[] { category } });
+            Assert.IsEmpty(Api.Get("api/en/categories?customerID=" + child).Json);
+
+            var denied = Api.Post("api/en/CategoriesProductsBulkCopy", new { DestinationCustomerID = child, Categories = new[] { category }, IncludeProducts = true }).Json;
+            Assert.AreEqual("Access denied. Web shop admin of child web shop can only copy from his parent web shop.", (string)denied["Message"]);
+            Assert.IsEmpty(Api.Get("api/en/categories?customerID=" + child).Json);
+            var fromParent = Api.Post("api/en/CategoriesProductsBulkCopy", new { SourceCustomerID = parent, DestinationCustomerID = child, Categories = new[] { category }, IncludeProducts = true }).Json;
+            Assert.AreEqual("Categories and/or products successfully copied to web shop.", (string)fromParent["Message"]);
+            Assert.AreEqual(2, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+        }
+
+        // products 801 and 802 come from seed.sql; the test puts them in a batch of its own and takes them out again
+        [Test]
+        public void ABatchsProductsAreCountedAndCopiedTogether()
+        {
+            int batch = int.Parse(System.Text.RegularExpressions.Regex.Match((string)Api.Post("api/en/productbatches", new { BatchCode = Unique("CB") }).Json, @"= (\d+)\)").Groups[1].Value);
+            Api.Post("api/en/productBatches/" + batch + "/801", null);
+            Api.Post("api/en/productBatches/" + batch + "/802", null);
+            int category = CreateCategory(Unique("Polos"));
+            int alone = NewId(), together = NewId();
+            try
+            {
+                var counts = Api.Post("api/en/ProductBatchCount", new[] { 801, 2 });
+                Assert.AreEqual(HttpStatusCode.OK, counts.Status, counts.Text);
+                var count = counts.Json.Single();
+                Assert.AreEqual(801, (int)count["ProductId"]);
+                Assert.AreEqual(batch, (int)count["ProductBatchID"]);
+                Assert.AreEqual(2, (int)count["Count"]);
+
+                Api.Post("api/en/categories/" + category + "/" + alone, null);
+                Api.Post("api/en/categories/" + category + "/" + together, null);
+                CopyProducts(category, alone, 801);
+                var copied = Api.Post("api/en/CategoriesProductsBulkCopy", new { RoleCode = "evrafen_superadmin", DestinationCustomerID = together, DestinationCategoryID = category, Products = new[] { 801 }, CopyBatchProducts = true }).Json;
+                Assert.AreEqual("Categories and/or products successfully copied to web shop.", (string)copied["Message"]);
+            }
+            finally
+            {
+                Api.Delete("api/en/productBatches/" + batch + "/801");
+                Api.Delete("api/en/productBatches/" + batch + "/802");
+            }
+            Assert.AreEqual(1, (int)Api.Get("api/en/categories?customerID=" + alone).Json.Single()["ProductsCount"]);
+            Assert.AreEqual(2, (int)Api.Get("api/en/categories?customerID=" + together).Json.Single()["ProductsCount"]);
+        }
+
         static int CreateCampaign(string name)
         {
             var created = Api.Post("api/en/CreateCampaign", new { CampaignName = name, CampaignDesc = "Reward points", validFrom = "2020-01-01", validTo = "2099-12-31", IsActive = true, CreatedBy = 1 });
@@ -293,6 +356,25 @@ namespace BackEnd.Tests
 
             Assert.AreEqual("true", Api.Get("api/en/DeleteProduct/1/" + id + "/" + product).Text);
             Assert.AreEqual(0, (int)Api.Get("api/en/CampaignProductList?pageSize=1").Json.Single()["ProductCount"]);
+        }
+
+        [Test]
+        public void ACampaignsProductsAreShownWithTheirPricesColoursAndDownloads()
+        {
+            int id = CreateCampaign(Unique("Autumn"));
+            Api.Get("api/en/CampaignProduct/1/" + id + "/801");
+            Api.Get("api/en/CampaignProduct/1/" + id + "/1");
+
+            var shown = Api.Get("api/en/CampaignProduct/" + id + "/0");
+            Assert.AreEqual(HttpStatusCode.OK, shown.Status, shown.Text);
+            var campaign = shown.Json.Single();
+            Assert.AreEqual(2, (int)campaign["NumberOfProducts"]);
+            CollectionAssert.AreEqual(new[] { "Attribute tee", "Ceramic mug" }, campaign["Products"].Select(p => (string)p["Name"]));
+            var tee = campaign["Products"][0];
+            Assert.AreEqual(9m, (decimal)tee["MinPrice"]);
+            Assert.AreEqual("Attribute navy", (string)tee["ProductColors"].Single()["Name"]);
+            Assert.AreEqual("http://127.0.0.1/files/tee-sheet.pdf", (string)tee["ProductDownloads"].Single()["URL"]);
+            Assert.AreEqual(15m, (decimal)campaign["Products"][1]["MinPrice"]);
         }
 
         [Test]
@@ -337,6 +419,41 @@ namespace BackEnd.Tests
             Assert.AreEqual(120, (int)mine["BalancePoints"]);
             Assert.AreNotEqual(0, (int)mine["RewardId"]);
             Assert.AreEqual(id, (int)Api.Post("api/en/Banner4?UserId=" + user, null).Json.Single()["CampaignId"]);
+        }
+
+        // the mails to the address in the service's pickup folder, once there are as many as expected
+        static string[] MailsTo(string address, int expected)
+        {
+            string root = TestContext.CurrentContext.TestDirectory;
+            while (!Directory.Exists(Path.Combine(root, "003_WebService")))
+                root = Path.GetDirectoryName(root);
+            var folder = new DirectoryInfo(Path.Combine(root, "003_WebService", "var", "mail"));
+            string[] mails = new string[0];
+            for (int i = 0; i < 50 && mails.Length < expected; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+                mails = folder.GetFiles("*.eml").Select(f => File.ReadAllText(f.FullName)).Where(t => t.Contains("To: " + address)).ToArray();
+            }
+            return mails;
+        }
+
+        [Test]
+        public void CreditedRewardsAreMailedToTheUser()
+        {
+            string name = Unique("Loyalty");
+            int id = CreateCampaign(name);
+            string email = Guid.NewGuid().ToString("N").Substring(0, 10) + "@reward.example";
+            Assert.AreEqual("true", Api.Post("api/en/Campaign/RewardPoints", new { UserId = 1401, CampaignId = id, RewardPoints = 100, ExpairyDate = "2099-01-01", IsActive = true, IsPointAdd = true, Desc = "Welcome", Email = email }).Text);
+
+            var mails = MailsTo(email, 2);
+            Assert.AreEqual(2, mails.Length);
+            var welcome = mails.Single(m => m.Contains("Subject: Welcome to your webshop"));
+            StringAssert.Contains("Olga Orderer", welcome);
+            var credited = mails.Single(m => m.Contains("Subject: Reward points credited"));
+            StringAssert.Contains("<b>100</b> points of " + name, credited);
+
+            Assert.AreEqual("true", Api.Post("api/en/Campaign/ExtraRewards", new { UserId = 1401, CampaignId = id, RewardPoints = 25, IsActive = true, IsPointAdd = true, Email = email }).Text);
+            StringAssert.Contains("<b>25</b> points of " + name, MailsTo(email, 3).Single(m => m.Contains("<b>25</b>")));
         }
     }
 }

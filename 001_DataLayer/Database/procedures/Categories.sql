@@ -624,8 +624,7 @@ BEGIN
   SET RETURN_VALUE = 0;
 END //
 
--- a campaign and its products as the web shop shows them; prices, print prices, fixed logos and downloads
--- belong to the price and product areas: their sets come back empty here, with the columns the caller filters on
+-- a campaign and its products as the web shop shows them
 CREATE PROCEDURE CampaignProduct(IN CampaignId INT, IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vFalse BOOLEAN DEFAULT 0;
@@ -640,35 +639,43 @@ BEGIN
          CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate, pn.PropertyValue AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, CAST(NULL AS CHAR) AS ProductCardLabel,
          CAST(NULL AS CHAR) AS ProductUnitName, CAST(NULL AS CHAR) AS CurrencyCode, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder,
-         p.isInternalStockProduct, p.StockBalance, CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
+         p.isInternalStockProduct, p.StockBalance, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
          CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
          CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
-         p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
+         IFNULL(p.BrandID, 0) AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
          vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
          CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = 1;
-  SELECT CAST(NULL AS INT) AS CampaignId, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS INT) AS MinimumQuantity,
-         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS CampaignId, CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS LogoTypeID, CAST(NULL AS INT) AS NumberOfColors,
-         CAST(NULL AS INT) AS LogoPositionID, CAST(NULL AS INT) AS LogoMaxAreaID FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductPriceID, CAST(NULL AS DECIMAL(18,4)) AS Price, vFalse AS isFixedLogo FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS CampaignId, CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS INT) AS MinimumQuantity,
-         CAST(NULL AS INT) AS MaximumQuantity, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
-  SELECT CAST(NULL AS INT) AS ProductionLineID, CAST(NULL AS INT) AS ProductionLinePriceID, CAST(NULL AS DECIMAL(18,4)) AS Price FROM DUAL WHERE FALSE;
+  SELECT cp.CampaignId, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
+  FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID)
+  ORDER BY pr.ProductID, pr.MinimumQuantity;
+  SELECT cp.CampaignId, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM tmpCampaignProducts cp JOIN CustomerProductFixedLogos f ON f.ProductID = cp.ProductID AND f.CustomerID = CustomerID;
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
+  SELECT cp.CampaignId, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
+  FROM tmpCampaignProducts cp JOIN ProductionLines pl ON pl.ProductID = cp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
   WHERE t.ObjectType = 'Campaigns' AND t.ObjectID = CampaignId;
-  SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID
+  SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', 'en') AS ProductColorName
   FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID
   WHERE pc.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
-  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date FROM ProductFutureStocks fs
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', 'en') AS FutureStockName
+  FROM ProductFutureStocks fs
   WHERE fs.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
-  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date FROM ProductFutureStocks fs
+  SELECT fs.FutureStockID, fs.ProductID, fs.Value, fs.Date, ProductAttributeName('ProductFutureStocks', fs.FutureStockID, 'FutureStockName', 'en') AS FutureStockName
+  FROM ProductFutureStocks fs
   JOIN Products p ON fs.ProductID IN (p.ParentProductID, p.StockParentProductID)
   WHERE p.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
-  SELECT CAST(NULL AS INT) AS ProductID, CAST(NULL AS INT) AS ProductDownloadID FROM DUAL WHERE FALSE;
+  SELECT d.ProductID, d.ProductDownloadID, d.URL FROM ProductDownloads d WHERE d.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
   SET RETURN_VALUE = 0;
 END //
 
