@@ -168,6 +168,33 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (1404, 2, '{"date":"2026-01-02 10:00:00","StateOptionCode":"NOT_PAID"}');
 
+-- An order (S1420, not yet authorised, its item not yet in a suborder) that takes its production line to the next price and to the minimum
+-- production quantity, beside another buyer's order placed below it (S1421), of a product low on stock.
+INSERT INTO Customers (CustomerID, Name, ContactEmail, SupportEmail) VALUES (1420, 'Price drop shop', 'shop@pricedrop.example.com', 'support@pricedrop.example.com');
+
+INSERT INTO Users (UserID, CustomerID, Name, Email) VALUES (1420, 1420, 'Anna Authoriser', 'anna@pricedrop.example.com'), (1421, 1420, 'Bo Buyer', 'bo@pricedrop.example.com');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, ImageName, MinimumProductionOrder, StockBalance, StockBalanceAlert) VALUES
+  (1420, 'PD-1420', 1401, 'drop.jpg', 150, 5, 10);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 1420, 'Products', 'ProductName', 'Price drop mug');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (1420, 1420, '2030-02-01', '2030-02-20');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (1420, 10, 99, 6, 0, 1), (1420, 100, 2147483647, 5, 0, 2);
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceCountry, DeliveryCountry, Email,
+  PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, OrderAmount, isAuthorized) VALUES
+  (1420, 'S1420', 1, 1420, 1420, 'Anna Authoriser', 'DK', 'DK', 'anna@pricedrop.example.com', 1, 2, 25, 'en', 675, 0),
+  (1421, 'S1421', 2, 1420, 1421, 'Bo Buyer', 'DK', 'DK', 'bo@pricedrop.example.com', 3, 2, 25, 'en', 450, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (1421, 1421, 'S1421-1', 1401, '2030-02-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, isPlacedBelowMPQ) VALUES
+  (1420, 1420, NULL, 'S1420-1', 1420, 1420, 90, 0, 0), (1421, 1421, 1421, 'S1421-1-1', 1420, 1420, 60, 0, 1);
+
 -- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
 INSERT INTO WebshopMenus (Code, Name, URL) VALUES
   ('Shop', 'Shop details', 'shop-details'), ('Users', 'Users', 'users'), ('Payment', 'Payment', 'payment'),
@@ -276,6 +303,39 @@ INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNot
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1801, 'Products', 'ProductName', 'Warehouse mug'), (1, 1803, 'Products', 'ProductName', 'Warehouse cap');
+
+-- A delivery note (DN1804) of an order whose item is not dispatched yet, sent to the warehouse, with what the dispatch reads: the order's
+-- customer, suborder and item, the product's supplier, production line and price.
+INSERT INTO Customers (CustomerID, Name, CompanyName, Country, ContactEmail) VALUES (1804, 'Warehouse shop', 'Warehouse Shop ApS', 'DK', 'shop@warehouse.example.com');
+
+INSERT INTO Suppliers (SupplierID, Name, CurrencyID, Country) VALUES (1804, 'Warehouse supplier', 1, 'DK');
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1804, 1804, 'WHI-1804', 1, 2, 50, 1, 1801, 'WH-1804');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 1804, 'Products', 'ProductName', 'Warehouse bag'), (1, 1804, 'Products', 'ProductDescription', 'A cotton bag');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate, ProductionLineCreationDate) VALUES (1805, 1804, '2030-01-01', '2030-01-20', '2026-01-02');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (1805, 1, 2147483647, 8, 0, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry,
+  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email) VALUES
+  (1804, 'S1804', 1804, 'Warehouse Shop ApS', 'Willy Warehouse', 'DK', 'Willy Warehouse', 'DK', 3, 1, 'en', 1, '2026-01-08', 2, 1, 25, 150, 'willy@warehouse.example.com');
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES
+  (1804, 1804, 'S1804-1', 1804, 0, 0, '2030-01-20');
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost) VALUES
+  (1805, 1804, 1804, 1804, 1805, 15, '2026-01-08', 'S1804-1-1', 0);
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (1804, 1804, 1804, 'DELIVERY_NOTE', 3, 'DN1804', '{"OrderID":1804,"CustomerID":1804,"DeliveryRecipient":"Willy Warehouse","DeliveryCountry":"DK","OrderItems":[{"OrderItemID":1805,"OrderID":1804,"ProductID":1804,"ProductIdManual":"WHI-1804","SuborderID":1804,"SuborderNumber":"S1804-1","OrderedQuantity":15,"Barcode":"WH-1804"}]}', '2026-01-08 09:00:00');
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (1807, 1804, 'DN1804', 1804, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
+    '[{"OrderItem":{"ProductId":1804,"ProductIdManual":"WHI-1804","ProductWarehouseId":"WH-1804","OrderItemId":1805,"SubOrderId":1804}}]');
 
 -- Product catalogue (issue 7): no route creates products, so the catalogue's rows are seeded, with the suppliers they name.
 INSERT IGNORE INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (1, 'Nordic Promo', 4), (2, 'Print Partners', 2);

@@ -274,7 +274,7 @@ namespace BackEnd.Tests
 
         // The text of the newest mail written to the service's pickup folder since the given time that names the address and holds
         // the text (null when none comes and none is expected).
-        static string MailTo(DateTime since, string address, string text = "", bool expected = true)
+        internal static string MailTo(DateTime since, string address, string text = "", bool expected = true)
         {
             string root = TestContext.CurrentContext.TestDirectory;
             while (!Directory.Exists(Path.Combine(root, "003_WebService")))

@@ -127,6 +127,29 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void AnAuthorisedOrderTellsTheLinesOtherBuyersOfThePriceDropAndTheReachedMpqAndTheShopOfLowStock()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            var authorised = Api.Put("api/en/orders/1420/1", new { ePayTxnID = "TXN1420", ePayAmmount = 67500, ePayCurrency = 208 });
+            Assert.AreEqual(HttpStatusCode.OK, authorised.Status, authorised.Text);
+            Assert.IsTrue((bool)authorised.Json);
+
+            string drop = EmailsTests.MailTo(since, "To: bo@pricedrop.example.com", "has dropped");
+            StringAssert.Contains("Subject: The price of your order has dropped", drop);
+            StringAssert.Contains("The price of Price drop mug in your order S1421 has dropped from 6.00 DKK to 5.00 DKK.", drop);
+            Assert.IsNull(EmailsTests.MailTo(since, "To: anna@pricedrop.example.com", expected: false));
+
+            string reached = "The minimum production quantity has been reached";
+            StringAssert.Contains("Subject: Minimum production quantity", EmailsTests.MailTo(since, "To: bo@pricedrop.example.com", reached));
+            StringAssert.Contains("Hi Bo Buyer,", EmailsTests.MailTo(since, "To: shop@pricedrop.example.com", reached));
+
+            string stock = EmailsTests.MailTo(since, "To: support@pricedrop.example.com", "Stock balance: 5");
+            StringAssert.Contains("Subject: Stock Alarm", stock);
+            StringAssert.Contains("Item number: PD-1420", stock);
+            StringAssert.Contains("Stock balance alert: 10", EmailsTests.MailTo(since, "To: shop@pricedrop.example.com", "Stock Alarm"));
+        }
+
+        [Test]
         public void AnOrderWithoutAProformaInvoiceIsNotDeleted()
         {
             var answer = Api.Delete("api/en/orders/1407");

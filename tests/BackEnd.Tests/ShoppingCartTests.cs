@@ -72,6 +72,37 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void AShippingPriceRequestIsMailedToTheLogisticsWithTheWeightOfEachItem()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            string user = "buyer" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@cart.example";
+            var sent = Api.Post("api/en/SendShippingPricemail", new
+            {
+                UserName = "Carl Cart", UserEmail = user, UserCompanyName = "Cart ApS", InvoiceCountry = "Denmark", InvoiceCountryPostalCode = "8000",
+                DeliveryCountry = "Norway", DeliveryCountryPostalCode = "0150", ShipmentType = "Sea", CustomerID = Shop,
+                Items = new object[]
+                {
+                    new { ItemNumber = "CM-1", ItemName = "Cart mug", Quantity = 100, Weight = 1.5, PiecesPerUnit = 10, DeliveryDate = new DateTime(2027, 3, 1) },
+                    new { ItemName = "Cart pen", Quantity = 4, Weight = 0.5 }
+                }
+            });
+            Assert.AreEqual("true", sent.Text, sent.Text);
+
+            string mail = EmailsTests.MailTo(since, "To: logistics@localhost", user);
+            StringAssert.Contains("Subject: Shipping price request: Sea", mail);
+            StringAssert.Contains("Cc: sales@localhost", mail);
+            StringAssert.Contains("<p>User name: Carl Cart</p>", mail);
+            StringAssert.Contains("<p>Delivery country: Norway 0150</p>", mail);
+            StringAssert.Contains("<p>Item number CM-1</p>", mail);
+            StringAssert.Contains("<p>Total weight 15</p>", mail);
+            StringAssert.Contains("<p>Delivery date 01-03-2027</p>", mail);
+            StringAssert.Contains("<p>Product name Cart pen</p>", mail);
+            StringAssert.Contains("<p>Total weight 2</p>", mail);
+
+            Assert.AreEqual("false", Api.Post("api/en/SendShippingPricemail", null).Text);
+        }
+
+        [Test]
         public void TheCartIsPricedWithTransportAndHandling()
         {
             Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = PriceShop, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 2 }).Text);

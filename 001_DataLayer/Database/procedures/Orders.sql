@@ -422,9 +422,15 @@ END //
 CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(10),
   IN CurrentINVDetails LONGTEXT, IN SubOrderID INT, IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, IN DispatchDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
+  DECLARE vPaymentTermsNumberOfDays INT DEFAULT 0;
+  DECLARE vChangeDeliveryDateText BOOLEAN DEFAULT FALSE;
   INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
   VALUES (OrderID, SubOrderID, OrderItemID, InvoiceType, OrderNumber, InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate);
-  SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
+  SELECT c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText INTO vPaymentTermsNumberOfDays, vChangeDeliveryDateText
+  FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID WHERE o.OrderID = OrderID;
+  SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CreationDate AS InvoiceCreationDate,
+    vPaymentTermsNumberOfDays AS PaymentTermsNumberOfDays, vChangeDeliveryDateText AS ChangeDeliveryDateText
+  FROM Invoices i WHERE i.InvoiceID = LAST_INSERT_ID();
 END //
 
 CREATE PROCEDURE GetDeleteOrderAmountStatus(IN OrderID INT, IN OrderItemID INT, OUT RETURN_VALUE INT)
@@ -491,6 +497,110 @@ BEGIN
   SELECT r.CurrencyExchangeRateID, r.CurrencyExchangeRateListID, r.CurrencyID, cu.Code AS CurrencyCode, r.ExchangeRate
   FROM CurrencyExchangeRates r LEFT JOIN Currencies cu ON cu.CurrencyID = r.CurrencyID;
   DROP TEMPORARY TABLE SelectedOrders;
+END //
+
+-- the other order items on an order item's production line, with the price of a piece before and after the item joined the line (GetPriceDropStatus)
+CREATE PROCEDURE GetPriceDropStatus(IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLine INT;
+  DECLARE vQuantity INT;
+  DECLARE vTotal INT;
+  SELECT oi.ProductionLineID, oi.Quantity INTO vLine, vQuantity FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID;
+  SET vTotal = (SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = vLine AND x.isDeleted = 0);
+  DROP TEMPORARY TABLE IF EXISTS PriceDropItems;
+  CREATE TEMPORARY TABLE PriceDropItems AS
+  SELECT oi.OrderItemID, oi.OrderID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0 AND o.isAuthorized = 1
+  WHERE oi.ProductionLineID = vLine AND oi.OrderItemID <> OrderItemID AND oi.isDeleted = 0;
+  SELECT oi.OrderItemID, o.OrderID, o.OrderIdManual, o.OrderCreationDate, o.CustomerID, c.ParentCustomerID, c.Name AS CustomerName, c.ContactEmail AS CustomerEmail,
+    o.UserID, u.Name AS UserName, u.Email AS UserEmail, o.LanguageCode, o.LanguageCode AS UserLanguage, cu.Code AS Currency,
+    oi.ProductID, pn.PropertyValue AS ProductName, oi.Quantity, vQuantity AS LastQuantity, vTotal AS TotalOrderedQuantity,
+    vTotal AS ProductionLineOrderedQuantityForFixedLogoProducts, p.FixedLogoTypeID, p.FixedNumberOfColors,
+    ProductionLineUnitPrice(vLine, vTotal - vQuantity) AS OldPrice, ProductionLineUnitPrice(vLine, vTotal) AS NewPrice
+  FROM PriceDropItems d
+  JOIN OrderItems oi ON oi.OrderItemID = d.OrderItemID
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  JOIN Products p ON p.ProductID = oi.ProductID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
+  ORDER BY oi.OrderItemID;
+  SELECT p.ProductID, sp.Name, pl.ProductionDate, pl.DeliveryDate, o.CustomerID, p.SupplierID, p.ProductIdManual, IFNULL(p.ImageName, '') AS ProductImageName
+  FROM ProductionLines pl
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  JOIN (SELECT DISTINCT x.CustomerID FROM PriceDropItems d JOIN Orders x ON x.OrderID = d.OrderID) o
+  WHERE pl.ProductionLineID = vLine;
+  -- OrdersWithBudget: no order here is paid from a user budget
+  SELECT d.OrderID FROM PriceDropItems d WHERE FALSE;
+  -- OrderLogos
+  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
+  SELECT d.OrderID, d.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
+    plp.isFixedPrice, plp.ProductPricePosition
+  FROM PriceDropItems d JOIN ProductionLinePrices plp ON plp.ProductionLineID = vLine;
+  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
+  SELECT o.CustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  SELECT o.CustomerID AS SupplierProfitID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  SELECT o.CustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  SELECT o.CustomerID AS EvraFenCommissionID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  SELECT o.CustomerID AS CustomerFeeID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  DROP TEMPORARY TABLE PriceDropItems;
+END //
+
+-- the buyers who ordered below the minimum production quantity of an order item's production line, and their web shops, once the line reaches it;
+-- each is told once (GetMPQStatus)
+CREATE PROCEDURE GetMPQStatus(IN OrderItemID INT, OUT RETURN_VALUE INT)
+BEGIN
+  DECLARE vLine INT;
+  DECLARE vMPQ INT;
+  DECLARE vTotal INT;
+  SELECT oi.ProductionLineID, p.MinimumProductionOrder INTO vLine, vMPQ FROM OrderItems oi JOIN Products p ON p.ProductID = oi.ProductID WHERE oi.OrderItemID = OrderItemID;
+  SET vTotal = (SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = vLine AND x.isDeleted = 0);
+  DROP TEMPORARY TABLE IF EXISTS MPQItems;
+  CREATE TEMPORARY TABLE MPQItems AS
+  SELECT oi.OrderItemID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  WHERE oi.ProductionLineID = vLine AND oi.isDeleted = 0 AND oi.isPlacedBelowMPQ = 1 AND IFNULL(oi.MPQNotificationSent, 0) = 0 AND vTotal >= vMPQ;
+  SELECT u.Email AS UserEmail, oi.Quantity, o.OrderID, c.Name AS CustomerName, o.CustomerID, u.Name AS UserName, o.LanguageCode,
+    pn.PropertyValue AS ProductName, o.OrderIdManual AS OrderNumber, c.ContactEmail AS CustomerEmail, vTotal AS TotalOrderedQuantity
+  FROM MPQItems m
+  JOIN OrderItems oi ON oi.OrderItemID = m.OrderItemID
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(o.LanguageCode, 'en'))
+  ORDER BY oi.OrderItemID;
+  SELECT p.ProductID, sp.Name, pl.ProductionDate, pl.DeliveryDate
+  FROM ProductionLines pl
+  JOIN Products p ON p.ProductID = pl.ProductID
+  LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  WHERE pl.ProductionLineID = vLine AND EXISTS (SELECT 1 FROM MPQItems);
+  UPDATE OrderItems oi JOIN MPQItems m ON m.OrderItemID = oi.OrderItemID SET oi.MPQNotificationSent = 1;
+  DROP TEMPORARY TABLE MPQItems;
+END //
+
+-- the products of an order whose stock balance is at or below their alert level, with the order's web shop (GetStockAlertsByOrderID)
+CREATE PROCEDURE GetStockAlertsByOrderID(IN OrderID INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT DISTINCT p.ProductID, p.SupplierID, p.ProductIdManual, ProductText(p.ProductID, 'Products', o.LanguageCode, 'ProductName', NULL) AS ProductName,
+    IFNULL(p.ImageName, '') AS ImageName, IFNULL(p.StockBalance, 0) AS StockValue, p.StockBalanceAlert,
+    ProductIsPublished(p.ProductID, o.CustomerID) AS IsPublished,
+    CASE WHEN p.DiscontinuedDate IS NOT NULL THEN DATEDIFF(p.DiscontinuedDate, NOW()) END AS ExpiresInDays, 1 AS AlertType,
+    o.CustomerID, c.ContactEmail AS CustomerContactEmail, c.Name AS CustomerName, c.ContactNumber AS CustomerContactNumber, c.ImageName AS CustomerImageName,
+    IFNULL((SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = o.CustomerID ORDER BY t.ThemeID LIMIT 1), '') AS CustomerTheme,
+    c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail
+  FROM Orders o
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  WHERE o.OrderID = OrderID AND p.StockBalance <= p.StockBalanceAlert;
 END //
 
 DELIMITER ;
