@@ -61,7 +61,7 @@ BEGIN
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
@@ -85,6 +85,8 @@ BEGIN
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
     AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+  LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = oi.ProductID AND pd.PropertyName = 'ProductDescription'
+    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
   ORDER BY oi.OrderItemID;
 
 END //
@@ -424,8 +426,12 @@ CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTE
 BEGIN
   DECLARE vPaymentTermsNumberOfDays INT DEFAULT 0;
   DECLARE vChangeDeliveryDateText BOOLEAN DEFAULT FALSE;
-  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
-  VALUES (OrderID, SubOrderID, OrderItemID, InvoiceType, OrderNumber, InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate);
+  INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
+  SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
+    IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',
+      (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
+    InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
+  FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
   SELECT c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText INTO vPaymentTermsNumberOfDays, vChangeDeliveryDateText
   FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID WHERE o.OrderID = OrderID;
   SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CreationDate AS InvoiceCreationDate,
