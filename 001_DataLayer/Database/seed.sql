@@ -306,12 +306,13 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
 
 -- A delivery note (DN1804) of an order whose item is not dispatched yet, sent to the warehouse, with what the dispatch reads: the order's
 -- customer, suborder and item, the product's supplier, production line and price.
-INSERT INTO Customers (CustomerID, Name, CompanyName, Country, ContactEmail) VALUES (1804, 'Warehouse shop', 'Warehouse Shop ApS', 'DK', 'shop@warehouse.example.com');
+INSERT INTO Customers (CustomerID, Name, CompanyName, Country, ContactEmail, SalesEmail) VALUES
+  (1804, 'Warehouse shop', 'Warehouse Shop ApS', 'DK', 'shop@warehouse.example.com', 'sales@warehouse.example.com');
 
 INSERT INTO Suppliers (SupplierID, Name, CurrencyID, Country) VALUES (1804, 'Warehouse supplier', 1, 'DK');
 
-INSERT INTO Products (ProductID, SupplierID, ProductIdManual, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
-  (1804, 1804, 'WHI-1804', 1, 2, 50, 1, 1801, 'WH-1804');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, DeliveryWeeksFrom, DeliveryWeeksTo, StockBalance, isInternalStockProduct, WarehouseID, BarCode) VALUES
+  (1804, 1804, 'WHI-1804', 'bag.jpg', 1, 2, 50, 1, 1801, 'WH-1804');
 
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 1804, 'Products', 'ProductName', 'Warehouse bag'), (1, 1804, 'Products', 'ProductDescription', 'A cotton bag');
@@ -321,8 +322,9 @@ INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, Delive
 INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (1805, 1, 2147483647, 8, 0, 1);
 
 INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry,
-  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email) VALUES
-  (1804, 'S1804', 1804, 'Warehouse Shop ApS', 'Willy Warehouse', 'DK', 'Willy Warehouse', 'DK', 3, 1, 'en', 1, '2026-01-08', 2, 1, 25, 150, 'willy@warehouse.example.com');
+  PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email, InvoiceRecipientEmail) VALUES
+  (1804, 'S1804', 1804, 'Warehouse Shop ApS', 'Willy Warehouse', 'DK', 'Willy Warehouse', 'DK', 3, 1, 'en', 1, '2026-01-08', 2, 1, 25, 150, 'willy@warehouse.example.com',
+    'willy@warehouse.example.com');
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES
   (1804, 1804, 'S1804-1', 1804, 0, 0, '2030-01-20');

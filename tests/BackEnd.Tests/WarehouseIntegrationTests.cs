@@ -5,7 +5,7 @@ using NUnit.Framework;
 
 namespace BackEnd.Tests
 {
-    // The queues are filled by the warehouse system, not by a route: seed.sql holds their rows (customers 1801-1803, warehouse 1801).
+    // The queues are filled by the warehouse system, not by a route: seed.sql holds their rows (customers 1801-1804, warehouse 1801).
     public class WarehouseIntegrationTests
     {
         const string Products = "api/en/transportexchanger/";
@@ -212,6 +212,30 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.BadRequest, dispatched.Status);
             var status = Api.Post(SalesOrders + "v2/getdeliverynotestatus/", new { DeliveryNoteNumber = "DN1802" }).Json;
             Assert.AreEqual("Order is sent to logistic vendor.", (string)status["StateMessage"]);
+        }
+
+        [Test]
+        public void AnUndispatchedNoteIsDispatchedItsInvoiceMailedAndItsStateSaved()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            var dispatched = Api.Post(SalesOrders + "dispatch/", new
+            {
+                DeliveryNoteNumber = "DN1804", State = 3, TransporterName = "GLS", TrackingNumbers = new[] { "GLS-1804" }, FaultResults = NoFaults,
+                SalesOrderItemResultQuanties = new[] { new { OrderItem = new { ProductIdManual = "WHI-1804" }, DispatchDate = "2026-02-02T09:00:00+00:00" } }
+            });
+            Assert.AreEqual(HttpStatusCode.OK, dispatched.Status, dispatched.Text);
+            Assert.AreEqual(1804, (int)dispatched.Json);
+
+            var state = Api.Get("api/en/orderitemstates/1805").Json.Single(s => (string)s["StateCode"] == "DISPATCHED");
+            Assert.AreEqual("DISPATCHED", (string)state["Properties"]["StateOptionCode"]);
+            var status = Api.Post(SalesOrders + "v2/getdeliverynotestatus/", new { DeliveryNoteNumber = "DN1804" }).Json;
+            Assert.AreEqual("Order dispatched.", (string)status["StateMessage"]);
+            CollectionAssert.AreEqual(new[] { "GLS-1804" }, status["TrackingNumbers"].Select(t => (string)t));
+
+            string mail = EmailsTests.MailTo(since, "To: willy@warehouse.example.com", "Tracking number GLS-1804");
+            StringAssert.Contains("Subject: Invoice - Goods dispatched", mail);
+            StringAssert.Contains("<p>Shipping company GLS</p>", mail);
+            StringAssert.Contains("filename=INV-S1804-1.pdf", mail);
         }
     }
 }
