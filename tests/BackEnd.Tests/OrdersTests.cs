@@ -370,5 +370,22 @@ namespace BackEnd.Tests
             Assert.IsNull(Api.Get("api/en/ordersprofit").Json["NumberOfOrders"].Value<int?>());
             Assert.AreEqual(0, (int)Api.Get("api/en/ordersprofit?customerID=987654").Json["NumberOfOrders"]);
         }
+
+        [Test]
+        public void PrimeCargoReadsTheWorkbooksOnTheWarehouseDesktop()
+        {
+            string desktop = @"C:\Users\warehouse_user\Desktop\";
+            System.IO.File.Delete(Workbooks.SiteFile(desktop + "OrderStatusDetailed.xlsx"));
+            Assert.AreEqual(HttpStatusCode.InternalServerError, Api.Get("api/en/primecargo/getorderstatus").Status);
+
+            string status = Workbooks.Workbook(desktop + "OrderStatusDetailed.xlsx", ("Salesorder closed", new[] { new[] { "OrderNumber", "OrderClosed", "PartNumber", "CartonTrackingNumber" }, new[] { "S1401", "1", "MUG-1", "T-1401" } }));
+            string info = Workbooks.Workbook(desktop + "LND2017.xlsm", ("Plukinfo", new[] { new[] { "OrderNumber", "PartNumber" }, new[] { "S1401", "MUG-1" } }));
+            var statusAnswer = Api.Get("api/en/primecargo/getorderstatus");
+            var infoAnswer = Api.Get("api/en/primecargo/getorderinfo");
+            System.IO.File.Delete(status);
+            System.IO.File.Delete(info);
+            Assert.AreEqual(HttpStatusCode.NoContent, statusAnswer.Status, statusAnswer.Text);
+            Assert.AreEqual(HttpStatusCode.NoContent, infoAnswer.Status, infoAnswer.Text);
+        }
     }
 }
