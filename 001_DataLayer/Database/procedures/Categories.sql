@@ -189,23 +189,6 @@ BEGIN
 END //
 
 -- Translations come as JSON rows (TranslationID, LanguageID, LanguageCode, ObjectID, ObjectType, PropertyName, PropertyValue, ParentUID, Action)
-CREATE PROCEDURE SaveCategoryTranslations(IN pCategoryID INT, IN pTranslations LONGTEXT, OUT RETURN_VALUE INT)
-BEGIN
-  DROP TEMPORARY TABLE IF EXISTS tmpCategoryTranslations;
-  CREATE TEMPORARY TABLE tmpCategoryTranslations AS
-    SELECT IFNULL(j.LanguageID, l.LanguageID) AS LanguageID, j.PropertyName, j.PropertyValue, LOWER(IFNULL(j.Action, '')) AS Action
-    FROM JSON_TABLE(IFNULL(pTranslations, '[]'), '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
-      PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue', Action VARCHAR(20) PATH '$.Action')) j
-    LEFT JOIN Languages l ON l.Code = j.LanguageCode;
-  DELETE tr FROM Translations tr
-    JOIN tmpCategoryTranslations j ON j.LanguageID = tr.LanguageID AND j.PropertyName = tr.PropertyName
-    WHERE tr.ObjectType = 'Categories' AND tr.ObjectID = pCategoryID AND j.Action <> 'nochange';
-  INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
-    SELECT j.LanguageID, pCategoryID, 'Categories', j.PropertyName, j.PropertyValue FROM tmpCategoryTranslations j
-    WHERE j.Action NOT IN ('nochange', 'delete') AND j.LanguageID IS NOT NULL AND j.PropertyValue IS NOT NULL;
-  SET RETURN_VALUE = 0;
-END //
-
 CREATE PROCEDURE CreateCategory(IN CategoryTableParameter LONGTEXT, IN TranslationsTableParameter LONGTEXT, OUT CategoryID INT, OUT RETURN_VALUE INT)
 BEGIN
   INSERT INTO Categories (ParentID, CustomerID, ImageName, IconName, SupplierID, SupplierCategoryID, isDeleted)
@@ -214,7 +197,8 @@ BEGIN
     ImageName VARCHAR(100) PATH '$.ImageName', IconName VARCHAR(100) PATH '$.IconName', SupplierID INT PATH '$.SupplierID',
     SupplierCategoryID VARCHAR(100) PATH '$.SupplierCategoryID', isDeleted VARCHAR(10) PATH '$.isDeleted')) j;
   SET CategoryID = LAST_INSERT_ID();
-  CALL SaveCategoryTranslations(CategoryID, TranslationsTableParameter, RETURN_VALUE);
+  CALL SaveTranslations('Categories', CategoryID, TranslationsTableParameter, NULL);
+  SET RETURN_VALUE = 0;
 END //
 
 CREATE PROCEDURE UpdateCategory(IN CategoryTableParameter LONGTEXT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
@@ -229,7 +213,8 @@ BEGIN
   SET c.ParentID = j.ParentID, c.CustomerID = j.CustomerID, c.ImageName = j.ImageName, c.IconName = j.IconName,
       c.SupplierID = j.SupplierID, c.SupplierCategoryID = j.SupplierCategoryID, c.isDeleted = IFNULL(j.isDeleted IN ('1', 'true'), c.isDeleted)
   WHERE c.CategoryID = vCategoryID;
-  CALL SaveCategoryTranslations(vCategoryID, TranslationsTableParameter, RETURN_VALUE);
+  CALL SaveTranslations('Categories', vCategoryID, TranslationsTableParameter, NULL);
+  SET RETURN_VALUE = 0;
 END //
 
 -- a category with sub-categories or products stays; Result says why

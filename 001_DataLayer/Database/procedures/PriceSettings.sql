@@ -28,26 +28,6 @@ BEGIN
       AND (pObjectType <> 'LogoPositions' OR EXISTS (SELECT 1 FROM LogoPositions p WHERE p.LogoPositionID = t.ObjectID AND p.isDeleted = 0)));
 END //
 
--- writes the translations of one object: delete removes, nochange leaves, any other action sets the value
-CREATE PROCEDURE PriceSettings_SaveTranslations(IN pObjectType VARCHAR(50), IN pObjectID INT, IN pTranslations LONGTEXT, IN pParentUID VARCHAR(50))
-BEGIN
-  DELETE t FROM Translations t
-  JOIN JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
-       PropertyName VARCHAR(50) PATH '$.PropertyName', ParentUID VARCHAR(50) PATH '$.ParentUID', Act VARCHAR(20) PATH '$.Action')) j
-  LEFT JOIN Languages l ON l.Code = j.LanguageCode
-  WHERE t.ObjectType = pObjectType AND t.ObjectID = pObjectID AND t.PropertyName = j.PropertyName
-    AND t.LanguageID = IFNULL(j.LanguageID, l.LanguageID) AND (pParentUID IS NULL OR j.ParentUID = pParentUID)
-    AND IFNULL(j.Act, '') <> 'nochange';
-  INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
-  SELECT IFNULL(j.LanguageID, l.LanguageID), pObjectID, pObjectType, j.PropertyName, j.PropertyValue
-  FROM JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
-       PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue', ParentUID VARCHAR(50) PATH '$.ParentUID',
-       Act VARCHAR(20) PATH '$.Action')) j
-  LEFT JOIN Languages l ON l.Code = j.LanguageCode
-  WHERE (pParentUID IS NULL OR j.ParentUID = pParentUID) AND IFNULL(j.Act, '') NOT IN ('nochange', 'delete')
-    AND j.PropertyValue IS NOT NULL AND IFNULL(j.LanguageID, l.LanguageID) IS NOT NULL;
-END //
-
 CREATE PROCEDURE PriceSettings_GetTranslations(IN pObjectType VARCHAR(50))
 BEGIN
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
@@ -125,7 +105,7 @@ BEGIN
       DELETE FROM Translations WHERE ObjectType = 'ProductAdditionalCostOptions' AND ObjectID = vOptionID;
     END IF;
     IF IFNULL(vAction, '') <> 'delete' AND vOptionID IS NOT NULL AND pTranslations IS NOT NULL THEN
-      CALL PriceSettings_SaveTranslations('ProductAdditionalCostOptions', vOptionID, pTranslations, vUID);
+      CALL SaveTranslations('ProductAdditionalCostOptions', vOptionID, pTranslations, vUID);
     END IF;
     SET i = i + 1;
   END WHILE;
@@ -147,7 +127,7 @@ BEGIN
     INSERT INTO ProductAdditionalCosts (SupplierID, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional)
     VALUES (SupplierID, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional);
     SET ProductAdditionalCostID = LAST_INSERT_ID();
-    CALL PriceSettings_SaveTranslations('ProductAdditionalCosts', ProductAdditionalCostID, TranslationsTableParameter, NULL);
+    CALL SaveTranslations('ProductAdditionalCosts', ProductAdditionalCostID, TranslationsTableParameter, NULL);
     CALL PriceSettings_SaveProductAdditionalCostOptions(ProductAdditionalCostID, ProductAdditionalCostOptionsTableParameter,
       ProductAdditionalCostOptionsTranslationsTableParameter);
   END IF;
@@ -170,7 +150,7 @@ BEGIN
       c.DefaultProductAdditionalCostTypeID = DefaultProductAdditionalCostTypeID, c.DefaultIsOptional = DefaultIsOptional
     WHERE c.ProductAdditionalCostID = ProductAdditionalCostID;
     IF TranslationsTableParameter IS NOT NULL THEN
-      CALL PriceSettings_SaveTranslations('ProductAdditionalCosts', ProductAdditionalCostID, TranslationsTableParameter, NULL);
+      CALL SaveTranslations('ProductAdditionalCosts', ProductAdditionalCostID, TranslationsTableParameter, NULL);
     END IF;
     CALL PriceSettings_SaveProductAdditionalCostOptions(ProductAdditionalCostID, ProductAdditionalCostOptionsTableParameter,
       ProductAdditionalCostOptionsTranslationsTableParameter);
@@ -211,7 +191,7 @@ BEGIN
     INSERT INTO ProductGovernmentalCosts (SupplierID, Country, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional)
     VALUES (SupplierID, Country, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional);
     SET ProductGovernmentalCostID = LAST_INSERT_ID();
-    CALL PriceSettings_SaveTranslations('ProductGovernmentalCosts', ProductGovernmentalCostID, TranslationsTableParameter, NULL);
+    CALL SaveTranslations('ProductGovernmentalCosts', ProductGovernmentalCostID, TranslationsTableParameter, NULL);
   END IF;
 END //
 
@@ -232,7 +212,7 @@ BEGIN
       g.DefaultProductAdditionalCostTypeID = DefaultProductAdditionalCostTypeID, g.DefaultIsOptional = DefaultIsOptional
     WHERE g.ProductGovernmentalCostID = ProductGovernmentalCostID;
     IF TranslationsTableParameter IS NOT NULL THEN
-      CALL PriceSettings_SaveTranslations('ProductGovernmentalCosts', ProductGovernmentalCostID, TranslationsTableParameter, NULL);
+      CALL SaveTranslations('ProductGovernmentalCosts', ProductGovernmentalCostID, TranslationsTableParameter, NULL);
     END IF;
     SET RETURN_VALUE = 1;
   END IF;
@@ -292,7 +272,7 @@ CREATE PROCEDURE CreateLogoType(IN SupplierID INT, IN Code VARCHAR(50), IN Trans
 BEGIN
   INSERT INTO LogoTypes (SupplierID, Code) VALUES (SupplierID, Code);
   SET LogoTypeID = LAST_INSERT_ID();
-  CALL PriceSettings_SaveTranslations('LogoTypes', LogoTypeID, TranslationsTableParameter, NULL);
+  CALL SaveTranslations('LogoTypes', LogoTypeID, TranslationsTableParameter, NULL);
   SET RETURN_VALUE = 0;
 END //
 
@@ -302,7 +282,7 @@ BEGIN
   IF EXISTS (SELECT 1 FROM LogoTypes lt WHERE lt.LogoTypeID = LogoTypeID AND lt.isDeleted = 0) THEN
     UPDATE LogoTypes lt SET lt.Code = Code WHERE lt.LogoTypeID = LogoTypeID;
     IF TranslationsTableParameter IS NOT NULL THEN
-      CALL PriceSettings_SaveTranslations('LogoTypes', LogoTypeID, TranslationsTableParameter, NULL);
+      CALL SaveTranslations('LogoTypes', LogoTypeID, TranslationsTableParameter, NULL);
     END IF;
     SET RETURN_VALUE = 1;
   END IF;
@@ -357,7 +337,7 @@ BEGIN
   ELSE
     INSERT INTO LogoPositions (SupplierID) VALUES (SupplierID);
     SET LogoPositionID = LAST_INSERT_ID();
-    CALL PriceSettings_SaveTranslations('LogoPositions', LogoPositionID, TranslationsTableParameter, NULL);
+    CALL SaveTranslations('LogoPositions', LogoPositionID, TranslationsTableParameter, NULL);
   END IF;
 END //
 
@@ -368,7 +348,7 @@ BEGIN
     SET RETURN_VALUE = 2;
   ELSEIF EXISTS (SELECT 1 FROM LogoPositions p WHERE p.LogoPositionID = LogoPositionID AND p.isDeleted = 0) THEN
     IF TranslationsTableParameter IS NOT NULL THEN
-      CALL PriceSettings_SaveTranslations('LogoPositions', LogoPositionID, TranslationsTableParameter, NULL);
+      CALL SaveTranslations('LogoPositions', LogoPositionID, TranslationsTableParameter, NULL);
     END IF;
     SET RETURN_VALUE = 1;
   END IF;
@@ -513,7 +493,7 @@ BEGIN
           pp.HandlingCostTypeID = j.HandlingCostTypeID, pp.ToolCost = j.ToolCost, pp.LogoPositionID = j.LogoPositionID, pp.LogoMaxAreaID = j.LogoMaxAreaID
       WHERE pp.SupplierPrintPriceID = vID;
     END IF;
-    CALL PriceSettings_SaveTranslations('SupplierPrintPrices', vID, pTranslations, NULL);
+    CALL SaveTranslations('SupplierPrintPrices', vID, pTranslations, NULL);
     SET pResult = 1;
   END IF;
 END //

@@ -178,6 +178,26 @@ BEGIN
   DROP TEMPORARY TABLE NewTranslations;
 END //
 
+-- writes the translations of one object: delete removes, nochange leaves, any other action sets the value
+CREATE PROCEDURE SaveTranslations(IN pObjectType VARCHAR(50), IN pObjectID INT, IN pTranslations LONGTEXT, IN pParentUID VARCHAR(50))
+BEGIN
+  DELETE t FROM Translations t
+  JOIN JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
+       PropertyName VARCHAR(50) PATH '$.PropertyName', ParentUID VARCHAR(50) PATH '$.ParentUID', Act VARCHAR(20) PATH '$.Action')) j
+  LEFT JOIN Languages l ON l.Code = j.LanguageCode
+  WHERE t.ObjectType = pObjectType AND t.ObjectID = pObjectID AND t.PropertyName = j.PropertyName
+    AND t.LanguageID = IFNULL(j.LanguageID, l.LanguageID) AND (pParentUID IS NULL OR j.ParentUID = pParentUID)
+    AND IFNULL(j.Act, '') <> 'nochange';
+  INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue)
+  SELECT IFNULL(j.LanguageID, l.LanguageID), pObjectID, pObjectType, j.PropertyName, j.PropertyValue
+  FROM JSON_TABLE(pTranslations, '$[*]' COLUMNS(LanguageID INT PATH '$.LanguageID', LanguageCode VARCHAR(10) PATH '$.LanguageCode',
+       PropertyName VARCHAR(50) PATH '$.PropertyName', PropertyValue LONGTEXT PATH '$.PropertyValue', ParentUID VARCHAR(50) PATH '$.ParentUID',
+       Act VARCHAR(20) PATH '$.Action')) j
+  LEFT JOIN Languages l ON l.Code = j.LanguageCode
+  WHERE (pParentUID IS NULL OR j.ParentUID = pParentUID) AND IFNULL(j.Act, '') NOT IN ('nochange', 'delete')
+    AND j.PropertyValue IS NOT NULL AND IFNULL(j.LanguageID, l.LanguageID) IS NOT NULL;
+END //
+
 CREATE PROCEDURE GetDefaultTranslations(IN ObjectType VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
   SELECT l.LanguageID, l.Code AS LanguageCode, 0 AS ObjectID, tp.ObjectType, tp.PropertyName, '' AS PropertyValue
