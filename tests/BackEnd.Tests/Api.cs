@@ -11,6 +11,10 @@ namespace BackEnd.Tests
     {
         public static readonly string Root = "http://127.0.0.1:" + (System.Environment.GetEnvironmentVariable("HTTP_PORT") ?? "8080") + "/";
         static readonly HttpClient client = new HttpClient();
+        static int next = new System.Random().Next(100000, 900000) * 100;
+
+        // an id no other test and no seeded row uses (customers, users and the like that the routes take as given)
+        public static int NewID() => System.Threading.Interlocked.Increment(ref next);
 
         public class Answer
         {

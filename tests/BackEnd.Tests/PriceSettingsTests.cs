@@ -9,8 +9,6 @@ namespace BackEnd.Tests
 {
     public class PriceSettingsTests
     {
-        static int next = new Random().Next(100000, 900000) * 100;
-        static int NewID() => Interlocked.Increment(ref next);
         static string NewName(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
         static object En(string property, string value, int action = 1) => new { LanguageID = 1, LanguageCode = "en", PropertyName = property, PropertyValue = value, Action = action };
         static int IdIn(Api.Answer answer) => int.Parse(Regex.Match((string)answer.Json, @"(\d+)\)?$").Groups[1].Value);
@@ -18,7 +16,7 @@ namespace BackEnd.Tests
         [Test]
         public void AProductAdditionalCostWithOptionsIsCreatedReadUpdatedPagedAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string name = NewName("Cost");
             var created = Api.Post("api/en/productadditionalcosts", new
             {
@@ -63,7 +61,7 @@ namespace BackEnd.Tests
         [Test]
         public void ProductAdditionalCostsRefuseMissingNamesDuplicatesAndTwinOptions()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string name = NewName("Cost");
             Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/productadditionalcosts", new { SupplierID = supplier, Price = 3m, Translations = new[] { En("AdditionalCostName", name) } }).Status);
 
@@ -89,7 +87,7 @@ namespace BackEnd.Tests
         [Test]
         public void AProductGovernmentalCostIsCreatedReadUpdatedListedAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string name = NewName("Fee");
             var created = Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "DK", DefaultPrice = 7m, DefaultCurrencyID = 1, Translations = new[] { En("GovernmentalCostName", name) } });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -113,7 +111,7 @@ namespace BackEnd.Tests
         [Test]
         public void ProductGovernmentalCostsRefuseMissingNamesAndDuplicates()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string name = NewName("Fee");
             Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "DK", DefaultPrice = 7m, Translations = new[] { En("GovernmentalCostName", name) } });
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "DK" }).Status);
@@ -125,7 +123,7 @@ namespace BackEnd.Tests
         [Test]
         public void ALogoTypeIsCreatedReadUpdatedPagedFoundAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string name = NewName("Screen");
             var created = Api.Post("api/en/logotypes", new { SupplierID = supplier, Code = "SCR", Translations = new[] { En("LogoTypeName", name), En("LogoTypeDescription", "Screen print") } });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -162,7 +160,7 @@ namespace BackEnd.Tests
         [Test]
         public void ALogoPositionIsCreatedReadUpdatedPagedFoundAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string description = NewName("Front");
             var created = Api.Post("api/en/logopositions", new { SupplierID = supplier, Translations = new[] { En("LogoPositionDescription", description) } });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -197,7 +195,7 @@ namespace BackEnd.Tests
         [Test]
         public void ALogoMaxAreaIsCreatedReadUpdatedPagedFoundAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string description = NewName("Area");
             var created = Api.Post("api/en/logomaxareas", new { SupplierID = supplier, Width = 40.5, Height = 20, Surface = 810, Description = description });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -223,7 +221,7 @@ namespace BackEnd.Tests
         [Test]
         public void LogoMaxAreasRefuseTwinsByDiameterOrBySides()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             Api.Post("api/en/logomaxareas", new { SupplierID = supplier, Diameter = 30, Surface = 700, Description = "Round" });
             Api.Post("api/en/logomaxareas", new { SupplierID = supplier, Width = 10, Height = 10, Surface = 100, Description = "Square" });
             StringAssert.Contains("Diameter", Api.Post("api/en/logomaxareas", new { SupplierID = supplier, Diameter = 30, Surface = 700, Description = "Round" }).Text);
@@ -236,7 +234,7 @@ namespace BackEnd.Tests
         [Test]
         public void ASupplierPrintPriceIsCreatedListedUpdatedAndDeleted()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string description = NewName("Print");
             var created = Api.Post("api/en/supplierprintprices", new { SupplierID = supplier, CurrencyID = 1, LogoTypeID = 3, NumberOfColors = 2, Price = 1.25m, SetupCost = 30m, Translations = new[] { En("PrintPriceDescription", description) } });
             Assert.AreEqual("true", created.Text);
@@ -261,7 +259,7 @@ namespace BackEnd.Tests
         [Test]
         public void SupplierPrintPricesRefuseIDsWhereTheyDoNotBelongAndTakenDescriptions()
         {
-            int supplier = NewID();
+            int supplier = Api.NewID();
             string description = NewName("Print");
             Api.Post("api/en/supplierprintprices", new { SupplierID = supplier, CurrencyID = 1, LogoTypeID = 3, NumberOfColors = 1, Price = 1m, Translations = new[] { En("PrintPriceDescription", description) } });
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/supplierprintprices", new { SupplierPrintPriceID = 5, SupplierID = supplier, CurrencyID = 1, LogoTypeID = 3, NumberOfColors = 1, Price = 1m }).Status);
@@ -274,7 +272,7 @@ namespace BackEnd.Tests
         [Test]
         public void ANewSupplierProfitReplacesTheOldOneWhichStaysInTheHistory()
         {
-            int supplier = NewID(), customer = NewID();
+            int supplier = Api.NewID(), customer = Api.NewID();
             Assert.AreEqual("true", Api.Post("api/en/supplierprofit", new { SupplierID = supplier, CustomerID = customer, SupplierProfitRates = new[] { new { Percentage = 10.5, ProductPricePosition = 1 }, new { Percentage = 8.0, ProductPricePosition = 2 } } }).Text);
             var current = Api.Get("api/en/supplierprofit/" + supplier + "?customerID=" + customer);
             Assert.AreEqual(HttpStatusCode.OK, current.Status, current.Text);
@@ -290,7 +288,7 @@ namespace BackEnd.Tests
         [Test]
         public void RatesMustBeGivenStartAtPositionOneAndHaveNoGapsOrTwins()
         {
-            int supplier = NewID(), customer = NewID();
+            int supplier = Api.NewID(), customer = Api.NewID();
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/supplierprofit", new { SupplierID = supplier, CustomerID = customer }).Status);
             StringAssert.Contains("start with ProductPricePosition = 1", Api.Post("api/en/supplierprofit", new { SupplierID = supplier, CustomerID = customer, SupplierProfitRates = new[] { new { Percentage = 1.0, ProductPricePosition = 2 } } }).Text);
             StringAssert.Contains("gaps", Api.Post("api/en/evrafencommission", new { CustomerID = customer, EvraFenCommissionRates = new[] { new { Percentage = 1.0, ProductPricePosition = 1 }, new { Percentage = 1.0, ProductPricePosition = 3 } } }).Text);
@@ -303,7 +301,7 @@ namespace BackEnd.Tests
         [Test]
         public void AnEvraFenCommissionIsCreatedAndReadForItsCustomer()
         {
-            int customer = NewID();
+            int customer = Api.NewID();
             Assert.AreEqual("true", Api.Post("api/en/evrafencommission", new { CustomerID = customer, EvraFenCommissionRates = new[] { new { Percentage = 5.0, ProductPricePosition = 1 }, new { Percentage = 4.0, ProductPricePosition = 2 } } }).Text);
             var read = Api.Get("api/en/evrafencommission?customerID=" + customer);
             Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);
@@ -315,7 +313,7 @@ namespace BackEnd.Tests
         [Test]
         public void CustomerFeesAreKeptApartPerChildCustomer()
         {
-            int customer = NewID(), child = NewID();
+            int customer = Api.NewID(), child = Api.NewID();
             Assert.AreEqual("true", Api.Post("api/en/customerfee", new { CustomerID = customer, CustomerFeeRates = new[] { new { Percentage = 3.0, ProductPricePosition = 1 } } }).Text);
             Assert.AreEqual("true", Api.Post("api/en/customerfee", new { CustomerID = customer, ChildCustomerID = child, CustomerFeeRates = new[] { new { Percentage = 6.0, ProductPricePosition = 1 } } }).Text);
 
@@ -330,7 +328,7 @@ namespace BackEnd.Tests
         [Test]
         public void TransportationHandlingCostPricesAreCreatedAndReadWithTheirHistory()
         {
-            int customer = NewID();
+            int customer = Api.NewID();
             Assert.AreEqual("true", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 5.5m, MinimumPricePerSuborder = 20m, CurrencyID = 2 }).Text);
             var read = Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer);
             Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);

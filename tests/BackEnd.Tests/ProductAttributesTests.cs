@@ -22,8 +22,6 @@ namespace BackEnd.Tests
             return int.Parse(Regex.Match((string)answer.Json, @"= (\d+)\)").Groups[1].Value);
         }
 
-        static int NewCustomerID() => 100000 + new Random().Next(800000000);
-
         [Test]
         public void ASizeIsCreatedReadUpdatedPagedAndDeleted()
         {
@@ -149,7 +147,7 @@ namespace BackEnd.Tests
         [Test]
         public void ATagsGroupWithATagIsCreatedListedUpdatedAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             string name = Unique("Material");
             var created = Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", name) });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -177,7 +175,7 @@ namespace BackEnd.Tests
         [Test]
         public void TagsGroupsNeedACustomerAndANameFreeInTheWebshop()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             string name = Unique("Material");
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/producttagsgroups").Status);
             Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", name) }).Status);
@@ -189,7 +187,7 @@ namespace BackEnd.Tests
         [Test]
         public void ARoleIsCreatedListedUpdatedLinkedAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             var created = Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             int id = (int)created.Json;
@@ -209,7 +207,7 @@ namespace BackEnd.Tests
         [Test]
         public void RolesNeedACustomerAndANameFreeInTheWebshop()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/productroles").Status);
             int id = (int)Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Json;
             Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Sellers" });
@@ -222,7 +220,7 @@ namespace BackEnd.Tests
         [Test]
         public void TagsRolesAndGroupsRefuseAnUnknownProduct()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             int groupID = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Kind")) }).Json;
             int tagID = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = groupID, Translations = English("ProductTagName", "Pens") }).Json;
             int roleID = (int)Api.Post("api/en/productroles", new { CustomerID = customerID, Name = "Buyers" }).Json;
@@ -292,7 +290,7 @@ namespace BackEnd.Tests
         [Test]
         public void ABlockIsCreatedReadUpdatedReorderedAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             var created = Api.Post("api/en/productblocks", new { CustomerID = customerID, BlockColor = "#000", TextColor = "#fff", IsVisible = true, Translations = English("ProductBlockName", "Summer") });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             int first = (int)created.Json;
@@ -320,7 +318,7 @@ namespace BackEnd.Tests
         [Test]
         public void BlockPositionsMustChangeAndExist()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/productblocks/changeSortOrder", new { CustomerID = customerID, CurrentSortOrder = 1, DesiredSortOrder = 1 }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/productblocks/changeSortOrder", new { CustomerID = customerID, CurrentSortOrder = 1, DesiredSortOrder = 2 }).Status);
         }
@@ -328,7 +326,7 @@ namespace BackEnd.Tests
         [Test]
         public void AReviewIsCreatedListedReadAndDeleted()
         {
-            int productID = NewCustomerID();
+            int productID = Api.NewID();
             var created = Api.Post("api/en/productreviews", new { ProductID = productID, UserID = 5, Rank = 4, Title = "Good", Comment = "Nice print" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             Assert.IsTrue((bool)created.Json);
@@ -396,7 +394,7 @@ namespace BackEnd.Tests
         [Test]
         public void TagsRolesAndGroupsLinkAndUnlinkProducts()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             int first = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Fabric")) }).Json;
             int second = (int)Api.Post("api/en/producttagsgroups", new { CustomerID = customerID, Translations = English("ProductTagsGroupName", Unique("Fit")) }).Json;
             int cotton = (int)Api.Post("api/en/producttags", new { ProductTagsGroupID = first, Translations = English("ProductTagName", "Cotton") }).Json;
@@ -438,7 +436,7 @@ namespace BackEnd.Tests
         [Test]
         public void ABlocksProductsAreAddedPagedWithTheirPricesAndRemoved()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             int blockID = (int)Api.Post("api/en/productblocks", new { CustomerID = customerID, BlockColor = "#000", TextColor = "#fff", IsVisible = true, Translations = English("ProductBlockName", "Tees") }).Json;
             Assert.IsTrue((bool)Api.Post("api/en/productblocks/" + blockID + "/801", null).Json);
             Assert.IsTrue((bool)Api.Post("api/en/productblocks/bulk/" + blockID, new { ListOfID = new[] { 802, 1 } }).Json);

@@ -15,8 +15,6 @@ namespace BackEnd.Tests
     // 1 "Ceramic mug" and 2 "Ballpoint pen" (supplier 1, visible), 3 "Cotton bag" (supplier 2, deleted), 4 "Baseball cap" (supplier 2, not yet visible).
     public class ProductsTests
     {
-        static readonly Random random = new Random();
-        static int NewCustomerID() => random.Next(100000, 900000);
 
         static int CreateWebshop(string name)
         {
@@ -140,7 +138,7 @@ namespace BackEnd.Tests
         [Test]
         public void SitemapOfAWebshopListsItsProductsAndIsSaved()
         {
-            string name = "Sitemap" + NewCustomerID();
+            string name = "Sitemap" + Api.NewID();
             int customerID = CreateWebshop(name);
             Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, Action = 1 } } }));
 
@@ -159,7 +157,7 @@ namespace BackEnd.Tests
         [Test]
         public void SitemapListsTheWebshops()
         {
-            string name = "Sitemap" + NewCustomerID();
+            string name = "Sitemap" + Api.NewID();
             int customerID = CreateWebshop(name);
             var shops = Ok(Api.Get("api/en/sitemap/customers?CustomerID=" + customerID));
             Assert.AreEqual(1, (int)shops["TotalItemsCount"]);
@@ -179,14 +177,14 @@ namespace BackEnd.Tests
             Assert.AreEqual(20, (int)pen["StockValue"]);
             Assert.IsFalse(alerts.Any(a => (int)a["ProductID"] == 1));
 
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, Action = 1 } } }));
             var paged = Ok(Api.Get("api/en/products/stockalertswithpaging?alertType=1&customerID=" + customerID));
             Assert.AreEqual(1, (int)paged["TotalItemsCount"]);
             Assert.AreEqual(1, (int)paged["Status1Count"]);
             Assert.AreEqual(2, (int)paged["ItemsCollection"].Single()["ProductID"]);
 
-            var none = Ok(Api.Get("api/en/products/stockalertswithpaging?customerID=" + NewCustomerID()));
+            var none = Ok(Api.Get("api/en/products/stockalertswithpaging?customerID=" + Api.NewID()));
             Assert.AreEqual(0, (int)none["TotalItemsCount"]);
             Assert.IsEmpty(none["ItemsCollection"]);
         }
@@ -206,7 +204,7 @@ namespace BackEnd.Tests
         [Test]
         public void ACustomerProductIsUpdatedReadBackAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Assert.AreEqual(true, (bool)Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug"))));
 
             var read = Ok(Api.Get("api/en/CustomerProducts/" + customerID + "/1"));
@@ -233,7 +231,7 @@ namespace BackEnd.Tests
         [Test]
         public void CustomerProductRulesAndErrors()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             var noImages = Api.Post("api/en/CustomerProducts", new { CustomerID = customerID, ProductID = 1,
                 CustomerTranslations = new[] { new { LanguageID = 1, PropertyName = "ProductName", PropertyValue = "x" } } });
             Assert.AreEqual(HttpStatusCode.BadRequest, noImages.Status);
@@ -252,7 +250,7 @@ namespace BackEnd.Tests
         [Test]
         public void CustomersProductInfoSetsMeasuresAndTranslations()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Assert.AreEqual(true, (bool)Ok(Api.Post("api/en/CustomersProductInfo", new
             {
                 BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2, UnitHeight = 3.5, HSCode = "9608", ProductDiscountPercentage = 5, Action = 1 } },
@@ -282,7 +280,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(1000, (int)mug["ProductFutureStock"].Single()["Value"]);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/products/3").Status);
 
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug")));
             var own = Ok(Api.Get("api/en/products/1?customerID=" + customerID));
             Assert.AreEqual("Company mug", (string)own["Name"]);
@@ -335,7 +333,7 @@ namespace BackEnd.Tests
         [Test]
         public void AProductImageIsResizedIntoTheFilesFolder()
         {
-            string name = "resized-" + NewCustomerID() + ".jpg";
+            string name = "resized-" + Api.NewID() + ".jpg";
             var resized = Ok(Api.Post("api/en/products/resizeproductimage", ResizeRequest(1, false, name)));
             Assert.AreEqual(name, (string)resized["ImageName"]);
             Assert.AreEqual(Api.Root + "var/files/" + name, (string)resized["ImageURL"]);
@@ -345,13 +343,13 @@ namespace BackEnd.Tests
         [Test]
         public void ACustomersImageIsResizedAndImagesWithoutRowOrFileAreNotFound()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(customerID, "Company mug", "mug.jpg")));
             int imageID = (int)Ok(Api.Get("api/en/products/1?customerID=" + customerID))["ProductImages"].Single()["ProductImageID"];
             var resized = Ok(Api.Post("api/en/products/resizeproductimage", ResizeRequest(imageID, true, "customer-" + customerID + ".jpg")));
             Assert.AreEqual(new Size(300, 200), ImageSize((string)resized["ImageURL"]));
 
-            int otherCustomerID = NewCustomerID();
+            int otherCustomerID = Api.NewID();
             Ok(Api.Post("api/en/CustomerProducts", CustomerProduct(otherCustomerID, "Other mug")));
             int missingFileID = (int)Ok(Api.Get("api/en/products/1?customerID=" + otherCustomerID))["ProductImages"].Single()["ProductImageID"];
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/products/resizeproductimage", ResizeRequest(missingFileID, true, "missing.jpg")).Status);
@@ -428,7 +426,7 @@ namespace BackEnd.Tests
         [Test]
         public void BulkUserCreationCreatesEachUserOnceOnTheWebshop()
         {
-            string first = "Bulk" + NewCustomerID();
+            string first = "Bulk" + Api.NewID();
             int customerID = CreateWebshop(first + "shop");
             var row = Row(first, "Lee", first.ToLower() + "@example.com", "12345678", "10", "Acme", "Sales", "Buyer", "HQ", "Vejle");
             row[18] = "Y";

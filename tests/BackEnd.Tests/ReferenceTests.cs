@@ -9,8 +9,6 @@ namespace BackEnd.Tests
 {
     public class ReferenceTests
     {
-        static readonly Random random = new Random();
-        static int Unique() => random.Next(100000, 999999999);
         static string UniqueName(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         static object Translation(string property, string value, string language = "en", int action = 1) =>
@@ -24,7 +22,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("Danske kroner", (string)danish.Json.Single(c => (string)c["Code"] == "DKK")["Name"]);
             Assert.AreEqual("EUR", (string)Api.Get("api/en/currencies/1").Json["Code"]);
 
-            int customer = Unique();
+            int customer = Api.NewID();
             var saved = Api.Post("api/en/currencies/customer/" + customer, new object[] {
                 new { CurrencyID = 2, CurrencyName = "Danish krone", isAllowedOnWebshop = true },
                 new { CurrencyID = 1, CurrencyName = "Euro", isAllowedOnWebshop = true, IsDefault = true },
@@ -171,7 +169,7 @@ namespace BackEnd.Tests
         [Test]
         public void AFooterLinkIsCreatedUpdatedPagedAndDeleted()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             var created = Api.Post("api/en/footerlinks", new { CustomerID = customer, Translations = new[] { Translation("FooterLinkDescription", "About"), Translation("FooterLinkURL", "http://about") } });
             Assert.AreEqual("\"FooterLink successfully created\"", created.Text, created.Text);
             Api.Post("api/en/footerlinks", new { CustomerID = customer, Translations = new[] { Translation("FooterLinkDescription", "Terms"), Translation("FooterLinkURL", "http://terms") } });
@@ -199,7 +197,7 @@ namespace BackEnd.Tests
         [Test]
         public void AFooterLinkNeedsAnEnglishDescriptionAndURL()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/footerlinks", new { CustomerID = customer }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/footerlinks", new { CustomerID = customer, Translations = new[] { Translation("FooterLinkDescription", " "), Translation("FooterLinkURL", "http://x") } }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/footerlinks", new { CustomerID = customer, Translations = new[] { Translation("FooterLinkDescription", "x"), Translation("FooterLinkURL", "") } }).Status);
@@ -209,7 +207,7 @@ namespace BackEnd.Tests
         [Test]
         public void FooterLinksChangePositionOnlyToAnotherExistingPosition()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             foreach (var name in new[] { "One", "Two", "Three" })
                 Api.Post("api/en/footerlinks", new { CustomerID = customer, Translations = new[] { Translation("FooterLinkDescription", name), Translation("FooterLinkURL", "http://" + name) } });
 
@@ -236,7 +234,7 @@ namespace BackEnd.Tests
         [Test]
         public void BillboardAdsAreAddedUpdatedMovedAndDeleted()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             var added = Api.Post("api/en/billboard/add/" + customer, new[] {
                 new { ImageName = "first.png", AdURL = "http://first", VisibleOnEvraFen = true, LanguageID = 1 },
                 new { ImageName = "second.png", AdURL = "", VisibleOnEvraFen = false, LanguageID = 2 } });
@@ -264,7 +262,7 @@ namespace BackEnd.Tests
         [Test]
         public void BillboardAdsChangePositionOnlyToAnotherExistingPosition()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             Api.Post("api/en/billboard/add/" + customer, new[] { new { ImageName = "only.png", VisibleOnEvraFen = true, LanguageID = 1 } });
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/billboard/changePosition", new { CreatedByCustomerID = customer, CurrentPosition = 1, DesiredPosition = 1 }).Status);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Put("api/en/billboard/changePosition", new { CreatedByCustomerID = customer, CurrentPosition = 1, DesiredPosition = 2 }).Status);
@@ -273,7 +271,7 @@ namespace BackEnd.Tests
         [Test]
         public void AFolderIsCreatedFilledRenamedAndDeleted()
         {
-            int user = Unique();
+            int user = Api.NewID();
             var created = Api.Post("api/en/folders", new { UserId = user, FolderTitle = "Favourites", Type = "fav" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             int id = (int)created.Json;
@@ -299,7 +297,7 @@ namespace BackEnd.Tests
         [Test]
         public void FoldersAreFilteredByTypeAndAnUnknownOneIsNotFound()
         {
-            int user = Unique();
+            int user = Api.NewID();
             Api.Post("api/en/folders", new { UserId = user, FolderTitle = "A", Type = "fav" });
             Api.Post("api/en/folders", new { UserId = user, FolderTitle = "B", Type = "offer" });
             CollectionAssert.AreEqual(new[] { "B" }, Api.Get("api/en/" + user + "/folders?foldersType=offer").Json.Select(f => (string)f["FolderTitle"]));
@@ -310,7 +308,7 @@ namespace BackEnd.Tests
         [Test]
         public void AFoldersProductsAreReadBackWithTheirPricesAPageAtATime()
         {
-            int user = Unique();
+            int user = Api.NewID();
             int id = (int)Api.Post("api/en/folders", new { UserId = user, FolderTitle = "Catalogue", Type = "fav" }).Json;
             Assert.AreEqual("true", Api.Post("api/en/folders/" + id, new[] { new { ProductID = 1, Action = 1 }, new { ProductID = 2, Action = 1 } }).Text);
 
@@ -334,7 +332,7 @@ namespace BackEnd.Tests
         public void ChangesAreWrittenToTheObjectChangeHistory()
         {
             string title = UniqueName("history");
-            int user = Unique();
+            int user = Api.NewID();
             Api.Post("api/en/folders?userID=" + user, new { UserId = user, FolderTitle = title, Type = "fav" });
             Api.Post("api/en/folders?userID=" + user, new { UserId = user, FolderTitle = title + " 2", Type = "fav" });
 
@@ -351,7 +349,7 @@ namespace BackEnd.Tests
         [Test]
         public void ANewsSubscriptionIsSavedAndListedByItsState()
         {
-            int customer = Unique();
+            int customer = Api.NewID();
             var created = Api.Post("api/en/newssubscription", new { Name = "Reader", CustomerID = customer, CompanyName = "Readers Ltd" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             Assert.Greater((int)created.Json, 0);
@@ -446,7 +444,7 @@ namespace BackEnd.Tests
         [Test]
         public void ASupplierPrintTechniqueIsAddedOnceAndUpdated()
         {
-            int supplier = Unique();
+            int supplier = Api.NewID();
             var added = Api.Post("api/all/supplierprinttechniques/addnew", new { SupplierID = supplier, TechniqueId = "SP1", TechniqueDescription = "Screen print", LogoTypeID = 2, LogoTypeName = "Print" });
             Assert.AreEqual("1", added.Text, added.Text);
             Assert.AreEqual("0", Api.Post("api/all/supplierprinttechniques/addnew", new { SupplierID = supplier, TechniqueId = "SP1", LogoTypeID = 2 }).Text);

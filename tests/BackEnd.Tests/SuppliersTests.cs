@@ -8,10 +8,8 @@ namespace BackEnd.Tests
 {
     public class SuppliersTests
     {
-        static readonly Random random = new Random();
 
         static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
-        static int NewCustomerID() { lock (random) return random.Next(100000, 900000); }
 
         static int CreateSupplier(string name, object extra = null)
         {
@@ -57,7 +55,7 @@ namespace BackEnd.Tests
         [Test]
         public void CustomerSuppliersAreInsertedAndRemovedWithTheirMessages()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             int a = CreateSupplier(Unique("Linked")), b = CreateSupplier(Unique("Linked"));
 
             Assert.AreEqual("\"No Changes Detected\"", Api.Post("api/en/suppliers/CustomerSupplier",
@@ -86,7 +84,7 @@ namespace BackEnd.Tests
         [Test]
         public void SuppliersWithActionLinkTheCustomerAndOnlyTheCreatorMayEdit()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             string name = Unique("Own");
             var created = Api.Post("api/en/suppliers/CreateSupplierWithAction", new { Name = name, CustomerID = customerID, CreatedByCustomerID = customerID, SupplierAction = "insert" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -95,7 +93,7 @@ namespace BackEnd.Tests
             var own = Api.Get("api/en/supplierswithedit?customerID=" + customerID + "&LoggedInCustomerID=" + customerID).Json["ItemsCollection"].Single();
             Assert.AreEqual(id, (int)own["SupplierID"]);
             Assert.IsTrue((bool)own["IsEditable"]);
-            var other = Api.Get("api/en/supplierswithedit?name=" + Uri.EscapeDataString(name) + "&LoggedInCustomerID=" + NewCustomerID()).Json["ItemsCollection"].Single();
+            var other = Api.Get("api/en/supplierswithedit?name=" + Uri.EscapeDataString(name) + "&LoggedInCustomerID=" + Api.NewID()).Json["ItemsCollection"].Single();
             Assert.IsFalse((bool)other["IsEditable"]);
 
             var updated = Api.Post("api/en/suppliers/UpdateSupplierWithAction/" + id, new { Name = name + " renamed", CustomerID = customerID, CreatedByCustomerID = customerID, SupplierAction = "delete" });
@@ -130,7 +128,7 @@ namespace BackEnd.Tests
         [Test]
         public void AnUndersupplierIsCreatedReadUpdatedListedAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             int supplierID = CreateSupplier(Unique("Main"));
             var created = Api.Post("api/en/undersuppliers", new { Name = "Under A", CustomerID = customerID, SupplierID = supplierID, City = "Kolding", Country = "DK" });
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
@@ -174,7 +172,7 @@ namespace BackEnd.Tests
         [Test]
         public void ALogisticsVendorIsCreatedReadUpdatedListedAndDeleted()
         {
-            int customerID = NewCustomerID();
+            int customerID = Api.NewID();
             string name = Unique("Vendor");
             int id = CreateLogisticsVendor(name, customerID);
             CreateLogisticsVendor(name + " second", customerID);
@@ -277,7 +275,7 @@ namespace BackEnd.Tests
         [Test]
         public void AClaimIsCreatedReadListedAndDeleted()
         {
-            int customerID = NewCustomerID(), sender = NewCustomerID(), receiver = NewCustomerID();
+            int customerID = Api.NewID(), sender = Api.NewID(), receiver = Api.NewID();
             var created = Api.Post("api/en/claims", NewClaim(sender, receiver, customerID));
             Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
             int id = (int)created.Json;
@@ -306,7 +304,7 @@ namespace BackEnd.Tests
         [Test]
         public void AClaimMovesBetweenFoldersOneAtATime()
         {
-            int customerID = NewCustomerID(), sender = NewCustomerID(), receiver = NewCustomerID();
+            int customerID = Api.NewID(), sender = Api.NewID(), receiver = Api.NewID();
             int id = (int)Api.Post("api/en/claims", NewClaim(sender, receiver, customerID)).Json;
             string folder(string name) => "api/en/claims?user_id=" + sender + "&customerId=" + customerID + "&" + name + "=true";
 
@@ -336,7 +334,7 @@ namespace BackEnd.Tests
         [Test]
         public void ClaimRulesCountsTypesAndReading()
         {
-            int customerID = NewCustomerID(), sender = NewCustomerID(), receiver = NewCustomerID();
+            int customerID = Api.NewID(), sender = Api.NewID(), receiver = Api.NewID();
             var tooMany = Api.Post("api/en/claims", NewClaim(sender, receiver, customerID, whole: 5, defect: 6));
             Assert.AreEqual(HttpStatusCode.NotFound, tooMany.Status);
             StringAssert.Contains("quantity is not correct", tooMany.Text);
