@@ -164,6 +164,7 @@ CREATE TABLE Users (
   IsRequireUsersApproved BOOLEAN NULL,
   SupplierID INT NULL,
   UndersupplierID INT NULL,
+  DistributorUserID INT NULL,
   EANNumber VARCHAR(50) NULL,
   RewardPoints DECIMAL(18,4) NULL,
   FirstName VARCHAR(255) NULL,
@@ -738,7 +739,8 @@ CREATE TABLE Rewards (
   Description VARCHAR(1000) NULL,
   Action VARCHAR(50) NULL,
   IsPointAdd BOOLEAN NOT NULL DEFAULT 1,
-  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+  CreatedDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  OrderItemID INT NULL
 );
 
 CREATE TABLE ProductFutureStocks (

@@ -473,6 +473,33 @@ namespace BackEnd.Tests
             Assert.AreEqual(1, (int)Api.Get("api/en/users/widget?customerID=" + customerID + "&showDeletedUsers=true").Json["TotalItemsCount"]);
         }
 
+        [Test]
+        public void AdminCredentialsAreRefusedByTheWebshopSignIn()
+        {
+            // admin user 2350 and web-shop user 2350 (seed.sql): the web-shop sign-in must not answer the user for the admin's credentials
+            if (!Api.Get("api/en/roles?rolename=User").Json.Value<bool>())
+                Api.Post("api/en/roles", new { RoleName = "User", Code = "User", Description = "Webshop user" });
+            int roleID = (int)Api.Get("api/en/roles").Json.Single(r => (string)r["Code"] == "User")["RoleID"];
+            Api.Post("api/en/roles?userID=2350&roleID=" + roleID, null);
+            var login = Api.Post("api/en/users/login", new { UserName = "ada@admin.example", Password = "Secret7x", RoleCode = "User" });
+            Assert.AreEqual(HttpStatusCode.NotFound, login.Status, login.Text);
+        }
+
+        [Test]
+        public void TheChangeHistoryNamesTheUserTheirCompanyAndShop()
+        {
+            string name = Unique("Shop");
+            string email = Unique("history") + "@shop.example";
+            int user = CreateUser(CreateCustomer(name), email, "Secret7x");
+            Api.Post("api/en/folders?userID=" + user, new { UserId = user, FolderTitle = "Mugs", Type = "fav" });
+
+            var history = Api.Post("api/en/objectchangehistory", new { LogDate = DateTime.Now.ToString("yyyy-MM-dd"), Controller = "folders", UserID = user });
+            var entry = history.Json["ItemsCollection"].Single();
+            Assert.AreEqual(email, (string)entry["UserName"], history.Text);
+            Assert.AreEqual("Berg ApS", (string)entry["UsersCompanyName"]);
+            Assert.AreEqual(name, (string)entry["CustomerName"]);
+        }
+
         static readonly HttpClient Client = new HttpClient();
 
         // A workbook of one sheet holding the given rows as inline strings.

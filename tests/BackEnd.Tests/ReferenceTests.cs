@@ -457,5 +457,18 @@ namespace BackEnd.Tests
             Assert.AreEqual("Pad print", (string)technique["TechniqueDescription"]);
             Assert.IsNull((string)technique["LogoTypeName"]);
         }
+
+        [Test]
+        public void AVATSaveWithoutARateIsRefusedAndTheCurrentRateStays()
+        {
+            Api.Post("api/en/vatrates", new { CountryAlpha2Code = "NO", Percentage = 25 });
+            Assert.AreEqual("false", Api.Post("api/en/vatrates", new { CountryAlpha2Code = "NO" }).Text);
+            Assert.AreEqual(25, (double)Api.Get("api/en/vatrates?countryCode=NO").Json.Single()["Percentage"]);
+            Assert.AreEqual(25, (double)Api.Post("api/en/vat", new { CustomerCountry = "NO", DeliveryCountry = "NO" }).Json["VATPercentage"]);
+
+            var noRate = Api.Post("api/en/vat", new { CustomerCountry = "US", DeliveryCountry = "US" });
+            Assert.AreEqual(HttpStatusCode.InternalServerError, noRate.Status);
+            StringAssert.Contains("VAT information not found.", noRate.Text);
+        }
     }
 }

@@ -119,10 +119,11 @@ namespace BackEnd.Tests
             Assert.AreEqual(name, (string)counts.Json.Single()["SupplierName"]);
             Assert.AreEqual(0, (int)counts.Json.Single()["ProductCount"]);
 
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/categories", new { SupplierID = id, Translations = new[] { new { LanguageCode = "en", PropertyName = "CategoryName", PropertyValue = name } } }).Status);
             var categories = Api.Get("api/en/supplierswithcategories?pageSize=1&pageIndex=1");
             Assert.AreEqual(HttpStatusCode.OK, categories.Status, categories.Text);
             Assert.AreEqual(1, categories.Json["ItemsCollection"].Count());
-            Assert.GreaterOrEqual((int)categories.Json["TotalItemsCount"], 1);
+            Assert.IsTrue(Api.Get("api/en/supplierswithcategories?pageSize=10000&pageIndex=1").Json["ItemsCollection"].Any(s => (int)s["SupplierID"] == id));
         }
 
         [Test]
@@ -354,6 +355,37 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, types.Status, types.Text);
             Assert.AreEqual("Defective goods", (string)types.Json.First(t => (int)t["ClaimTypeID"] == 1)["ClaimTypeName"]);
             Assert.IsEmpty(Api.Get("api/en/claims?claim_id=" + id + "&related=true&customerId=" + customerID).Json["ItemsCollection"]);
+        }
+
+        [Test]
+        public void ALoggedInShopMayEditOnlyTheSuppliersItMade()
+        {
+            string name = Unique("Listed");
+            int shop = Api.NewID(), other = CreateSupplier(name + " common");
+            int own = (int)Api.Post("api/en/suppliers", new { Name = name + " own", CreatedByCustomerID = shop }).Json;
+
+            var list = Api.Get("api/en/suppliers?LoggedInCustomerID=" + shop + "&name=" + Uri.EscapeDataString(name));
+            Assert.AreEqual(HttpStatusCode.OK, list.Status, list.Text);
+            var editable = list.Json["ItemsCollection"].ToDictionary(s => (int)s["SupplierID"], s => (bool)s["IsEditable"]);
+            CollectionAssert.AreEquivalent(new Dictionary<int, bool> { { own, true }, { other, false } }, editable);
+
+            var withEdit = Api.Get("api/en/supplierswithedit?customerID=" + shop + "&LoggedInCustomerID=" + shop + "&name=" + Uri.EscapeDataString(name));
+            Assert.AreEqual(HttpStatusCode.OK, withEdit.Status, withEdit.Text);
+            Assert.AreEqual(own, (int)withEdit.Json["ItemsCollection"].Single()["SupplierID"]);
+        }
+
+        [Test]
+        public void ProductsAreCountedPerSupplierAndBrandInTheShop()
+        {
+            int shop = Api.NewID(), otherShop = Api.NewID();
+            Assert.AreEqual("true", Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = 2350, Action = 1 } } }).Text);
+            foreach (var (customer, count) in new[] { (shop, 1), (otherShop, 0) })
+            {
+                var suppliers = Api.Post("api/en/suppliers/GetSupplierProductCount", new { CustomerID = customer, SupplierIDs = new[] { 2350 } });
+                Assert.AreEqual(count, (int)suppliers.Json.Single()["ProductCount"], suppliers.Text);
+                var brands = Api.Get("api/en/productbrand?UserId=0&CustomerId=" + customer);
+                Assert.AreEqual(count, (int)brands.Json.Single(b => (int)b["BrandId"] == 2350)["TotalProducts"], brands.Text);
+            }
         }
     }
 }

@@ -305,7 +305,8 @@ LEFT JOIN Countries dco ON dco.Alpha2Code = u.DeliveryCountry //
 
 CREATE PROCEDURE GetUser(IN UserID INT, IN DistributorUserID INT, IN Deleted BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT d.* FROM UserDetails d WHERE d.UserID = UserID AND (d.isDeleted = 0 OR IFNULL(Deleted, 0) = 1);
+  SELECT d.* FROM UserDetails d WHERE d.UserID = UserID AND (d.isDeleted = 0 OR IFNULL(Deleted, 0) = 1)
+    AND (DistributorUserID IS NULL OR d.DistributorUserID = DistributorUserID);
   SELECT ur.UserID, r.RoleID, r.Code, r.RoleName FROM UsersInRoles ur JOIN Roles r ON r.RoleID = ur.RoleID WHERE ur.UserID = UserID;
   SELECT t.UserID, t.Token FROM UserTokens t WHERE t.UserID = UserID;
   SELECT a.*, co.Name AS DeliveryCountryName FROM UsersDeliveryAddresses a LEFT JOIN Countries co ON co.Alpha2Code = a.DeliveryCountry WHERE a.UserID = UserID;
@@ -329,6 +330,7 @@ BEGIN
     AND (CompanyName IS NULL OR d.CompanyName LIKE CONCAT('%', CompanyName, '%'))
     AND (Email IS NULL OR d.Email LIKE CONCAT('%', Email, '%'))
     AND (CountryCode IS NULL OR d.Country = CountryCode)
+    AND (DistributorUserID IS NULL OR d.DistributorUserID = DistributorUserID)
   ORDER BY d.UserID
   LIMIT skip, PageSize;
   SELECT ur.UserID, r.RoleID, r.Code, r.RoleName
@@ -483,7 +485,8 @@ BEGIN
   WHERE u.Username = paramUsername AND u.CustomerID = paramCustomerId AND u.UserID <> IFNULL(paramUserId, 0) AND u.isDeleted = 0;
 END //
 
--- Sign-in: the user of that name (within the customer, role and domain when given), else the admin user of that e-mail.
+-- Sign-in: the user of that name (within the customer, role and domain when given), else, where no role is asked
+-- (basic authentication; the web-shop sign-in always names a role), the admin user of that e-mail.
 CREATE PROCEDURE LoginUser(IN Username VARCHAR(255), IN CustomerID INT, IN RoleCode VARCHAR(256), IN Domain VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
   SELECT u.UserID, u.Password, u.UserGuid
@@ -492,7 +495,7 @@ BEGIN
     AND (CustomerID IS NULL OR u.CustomerID = CustomerID)
     AND (Domain IS NULL OR c.DomainName = Domain)
     AND (RoleCode IS NULL OR EXISTS (SELECT 1 FROM UsersInRoles ur JOIN Roles r ON r.RoleID = ur.RoleID WHERE ur.UserID = u.UserID AND r.Code = RoleCode));
-  SELECT a.AdminUserID AS UserID, a.Password, a.UserGuid FROM AdminUsers a WHERE a.Email = Username AND a.isDeleted = 0;
+  SELECT a.AdminUserID AS UserID, a.Password, a.UserGuid FROM AdminUsers a WHERE a.Email = Username AND a.isDeleted = 0 AND RoleCode IS NULL;
 END //
 
 CREATE PROCEDURE IsUserInRole(IN UserID INT, IN RoleCode VARCHAR(256), OUT RETURN_VALUE INT)
@@ -540,6 +543,7 @@ END //
 -- The admin's new password for the user; answers the number of users changed.
 CREATE PROCEDURE UpdatePasswordByAdmin(IN UserId INT, IN AdminId INT, IN Password VARCHAR(255), IN UserGuid CHAR(36), OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: AdminId (the admin who sets the password; the user's row keeps no record of who set it)
   UPDATE Users u SET u.Password = Password, u.UserGuid = UserGuid WHERE u.UserID = UserId;
   SELECT ROW_COUNT();
 END //
@@ -551,6 +555,7 @@ END //
 
 CREATE PROCEDURE GetUserRewardDetails(IN UserID INT, IN RewardId INT, IN TemplateName VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: TemplateName (the mail template the caller fills with these details; the details are the same for each)
   SELECT u.Name AS NAME, cmp.CampaignName, UserRewardPoints(u.UserID) AS BalancePoints, u.CompanyName
   FROM Users u LEFT JOIN Campaigns cmp ON cmp.CampaignId = RewardId
   WHERE u.UserID = UserID;
@@ -720,7 +725,7 @@ BEGIN
   ORDER BY 3
   LIMIT skip, PageSize;
 
-  SELECT d.*, x.TotalItemsCount, CAST(NULL AS SIGNED) AS TotalClaimsCount,
+  SELECT d.*, x.TotalItemsCount, (SELECT COUNT(*) FROM Claims cl WHERE cl.CustomerID = d.CustomerID AND cl.isDeleted = 0) AS TotalClaimsCount,
          (SELECT COUNT(*) FROM Orders o WHERE o.CustomerID = d.CustomerID) AS TotalOrdersCount
   FROM CustomerDetails d JOIN tmpCustomerIDs x ON x.CustomerID = d.CustomerID
   ORDER BY x.RowNo;
@@ -740,7 +745,8 @@ BEGIN
   LIMIT 1;
 
   SELECT d.* FROM CustomerDetails d JOIN tmpCustomerIDs x ON x.CustomerID = d.CustomerID;
-  CALL GetCustomerParts(LanguageCode, TRUE);
+  -- the parts' names in the signed-in user's language: the one asked, else the user's own, else the shop's
+  CALL GetCustomerParts(COALESCE(UserLanguageCode, (SELECT l.Code FROM Users u JOIN Languages l ON l.LanguageID = u.LanguageID WHERE u.UserID = UserID), LanguageCode), TRUE);
   DROP TEMPORARY TABLE tmpCustomerIDs;
 END //
 
@@ -850,6 +856,7 @@ BEGIN
   WHERE c.isDeleted = 0
     AND (ParentCustomerID IS NULL OR c.ParentCustomerID = ParentCustomerID OR (IFNULL(ReturnParentCustomer, 0) = 1 AND c.CustomerID = ParentCustomerID))
     AND (UserSupplierID IS NULL OR c.SupplierID = UserSupplierID)
+    AND (UserUndersupplierID IS NULL OR c.CustomerID IN (SELECT u.CustomerID FROM Undersuppliers u WHERE u.UndersupplierID = UserUndersupplierID))
   ORDER BY CASE WHEN IFNULL(IsFrontOrderbyname, 0) = 1 THEN c.Name END, c.CustomerID;
 END //
 
@@ -905,9 +912,12 @@ END //
 
 CREATE PROCEDURE GetRewardPointUsage(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT r.RewardPoints AS UsedPoint, CAST(NULL AS CHAR(50)) AS OrderIdManual, r.Description AS PropertyValue, CAST(NULL AS SIGNED) AS Quantity,
-         u.Username, u.CompanyName, CAST(NULL AS SIGNED) AS OrderID
+  SELECT r.RewardPoints AS UsedPoint, o.OrderIdManual, IFNULL(pn.PropertyValue, r.Description) AS PropertyValue, oi.Quantity,
+         u.Username, u.CompanyName, o.OrderID
   FROM Rewards r JOIN Users u ON u.UserID = r.UserId
+  LEFT JOIN OrderItems oi ON oi.OrderItemID = r.OrderItemID
+  LEFT JOIN Orders o ON o.OrderID = oi.OrderID
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = u.LanguageID
   WHERE r.UserId = UserId AND r.IsPointAdd = 0
   ORDER BY r.RewardId;
 END //
@@ -959,6 +969,7 @@ END //
 -- (WebshopMenus) with IsCompleted when all are; the footer's fields are the customer's texts, one row each.
 CREATE PROCEDURE GetWebshopMenuDetails(IN CustomerID INT, IN UserID INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: UserID (the menu shows how far the shop is set up, the same for each of its users)
   DECLARE shop, users, payments, currencies, colors, categories, products, languages, footer INT;
   SELECT IFNULL(c.Name, '') > '' AS Name, IFNULL(c.CompanyName, '') > '' AS CompanyName, IFNULL(c.DomainName, '') > '' AS DomainName, IFNULL(c.ImageName, '') > '' AS Logo, IFNULL(c.ContactEmail, '') > '' AS ContactEmail
   FROM Customers c WHERE c.CustomerID = CustomerID;

@@ -38,8 +38,8 @@ BEGIN
       AND (IFNULL(CustomerID, 0) = 0 OR e.CustomerID = CustomerID)
       AND (RelatedToEmailID IS NULL OR e.RelatedToEmailID = RelatedToEmailID)
       AND (RelatedToEmailID IS NOT NULL OR OriginalEmailID IS NULL OR e.OriginalEmailID = OriginalEmailID OR e.EmailID = OriginalEmailID)
-      AND (UserID IS NULL OR (e.SenderType = 'USER' AND e.SenderID = UserID AND IFNULL(Inbox, 0) = 0)
-        OR (e.ReceiverType = 'USER' AND e.ReceiverID = UserID AND IFNULL(SendEmails, 0) = 0))
+      AND (UserID IS NULL OR (e.SenderType = 'USER' AND e.SenderID = UserID AND (IFNULL(AllEmails, 0) = 1 OR IFNULL(Inbox, 0) = 0))
+        OR (e.ReceiverType = 'USER' AND e.ReceiverID = UserID AND (IFNULL(AllEmails, 0) = 1 OR IFNULL(SendEmails, 0) = 0)))
     ORDER BY e.SendingTime DESC, e.EmailID DESC
     LIMIT lim OFFSET off;
   END IF;
@@ -58,7 +58,10 @@ BEGIN
   WHERE e.isDeleted = 0 AND e.isDraft = IFNULL(Drafts, 0) AND e.isTrash = IFNULL(Trash, 0)
     AND (IFNULL(Important, 0) = 0 OR e.isImportant = 1)
     AND (IFNULL(CustomerID, 0) = 0 OR e.CustomerID = CustomerID OR (IFNULL(IncludeChildCustomers, 0) = 1 AND e.ParentCustomerID = CustomerID))
-    AND ((e.SenderType = RoleCode AND IFNULL(Inbox, 0) = 0) OR (e.ReceiverType = RoleCode AND IFNULL(SendEmails, 0) = 0))
+    AND (RelatedToEmailID IS NULL OR e.RelatedToEmailID = RelatedToEmailID)
+    AND (RelatedToEmailID IS NOT NULL OR OriginalEmailID IS NULL OR e.OriginalEmailID = OriginalEmailID OR e.EmailID = OriginalEmailID)
+    AND ((e.SenderType = RoleCode AND (IFNULL(AllEmails, 0) = 1 OR IFNULL(Inbox, 0) = 0))
+      OR (e.ReceiverType = RoleCode AND (IFNULL(AllEmails, 0) = 1 OR IFNULL(SendEmails, 0) = 0)))
   ORDER BY e.SendingTime DESC, e.EmailID DESC
   LIMIT lim OFFSET off;
 END //
@@ -84,7 +87,8 @@ CREATE PROCEDURE UpdateEmail(IN EmailID INT, IN Status VARCHAR(50), IN ReceiverI
 BEGIN
   UPDATE Emails e SET e.Status = IFNULL(Status, e.Status), e.ReceiverID = IFNULL(ReceiverID, e.ReceiverID),
     e.isImportant = IFNULL(isImportant, e.isImportant), e.isTrash = IFNULL(isTrash, e.isTrash), e.isDeleted = IFNULL(isDeleted, e.isDeleted),
-    e.isDraft = IFNULL(isDraft, e.isDraft), e.Body = IFNULL(Body, e.Body), e.Subject = IFNULL(subject, e.Subject)
+    e.isDraft = IFNULL(isDraft, e.isDraft), e.Body = IFNULL(Body, e.Body), e.Subject = IFNULL(subject, e.Subject),
+    e.isUnreadByUser = IF(e.ReceiverType = 'USER' AND e.ReceiverID = UserID, 0, e.isUnreadByUser)
   WHERE e.EmailID = EmailID;
 END //
 

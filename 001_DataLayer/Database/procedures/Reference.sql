@@ -68,7 +68,7 @@ END //
 CREATE PROCEDURE GetAllowedCustomerCurrencies(IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT c.CurrencyID, c.Name AS CurrencyName, c.Code AS CurrencyCode,
-         CAST(cc.CurrencyID IS NOT NULL AS SIGNED) AS isAllowedOnWebshop, CAST(IFNULL(cc.Position = 1, 0) AS SIGNED) AS IsDefault
+         IF(cc.CurrencyID IS NULL, 0, 1) AS isAllowedOnWebshop, IF(cc.Position = 1, 1, 0) AS IsDefault
   FROM Currencies c
   LEFT JOIN Customers_Currencies cc ON cc.CurrencyID = c.CurrencyID AND cc.CustomerID = CustomerID
   ORDER BY c.Position, c.CurrencyID;
@@ -137,7 +137,7 @@ CREATE PROCEDURE GetVAT(IN LanguageCode VARCHAR(10), IN CustomerCountryAlpha2Cod
 BEGIN
   SELECT COALESCE(t.PropertyValue, co.Name) AS CountryName, v.Percentage AS VATPercentage
   FROM Countries co
-  LEFT JOIN VATRates v ON v.CountryAlpha2Code = co.Alpha2Code AND IFNULL(Date, NOW()) >= v.ValidFrom AND IFNULL(Date, NOW()) < v.ValidTo
+  JOIN VATRates v ON v.CountryAlpha2Code = co.Alpha2Code AND IFNULL(Date, NOW()) >= v.ValidFrom AND IFNULL(Date, NOW()) < v.ValidTo
   LEFT JOIN Languages l ON l.Code = LanguageCode
   LEFT JOIN Translations t ON t.ObjectType = 'Countries' AND t.ObjectID = co.CountryID AND t.LanguageID = l.LanguageID AND t.PropertyName = 'CountryName'
   WHERE co.Alpha2Code = CustomerCountryAlpha2Code;
@@ -158,9 +158,11 @@ END //
 CREATE PROCEDURE CreateVATRate(IN CountryAlpha2Code VARCHAR(2), IN Percentage DOUBLE, OUT VATRateID INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE Now DATETIME DEFAULT NOW();
-  UPDATE VATRates v SET v.ValidTo = Now WHERE v.CountryAlpha2Code = CountryAlpha2Code AND v.ValidTo > Now;
-  INSERT INTO VATRates (CountryAlpha2Code, Percentage, ValidFrom, ValidTo) VALUES (CountryAlpha2Code, Percentage, Now, '9999-12-31');
-  SET VATRateID = LAST_INSERT_ID();
+  IF Percentage IS NOT NULL THEN
+    UPDATE VATRates v SET v.ValidTo = Now WHERE v.CountryAlpha2Code = CountryAlpha2Code AND v.ValidTo > Now;
+    INSERT INTO VATRates (CountryAlpha2Code, Percentage, ValidFrom, ValidTo) VALUES (CountryAlpha2Code, Percentage, Now, '9999-12-31');
+    SET VATRateID = LAST_INSERT_ID();
+  END IF;
 END //
 
 CREATE PROCEDURE SaveObjectTranslations(IN ObjectType VARCHAR(50), IN ObjectID INT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
@@ -288,6 +290,9 @@ BEGIN
   FROM BillboardAds b LEFT JOIN Languages l ON l.LanguageID = b.LanguageID
   WHERE (BillboardAdId IS NULL OR b.BillboardAdID = BillboardAdId) AND (CustomerID IS NULL OR b.CustomerID = CustomerID)
     AND (LanguageCode IS NULL OR l.Code = LanguageCode)
+    AND (IFNULL(Admin, 0) = 1 OR UserID IS NULL OR NOT EXISTS (SELECT 1 FROM BillboardAds_ProductRoles bp WHERE bp.BillboardAdID = b.BillboardAdID)
+      OR EXISTS (SELECT 1 FROM BillboardAds_ProductRoles bp JOIN Users_ProductRoles up ON up.ProductRoleID = bp.ProductRoleID
+                 WHERE bp.BillboardAdID = b.BillboardAdID AND up.UserID = UserID))
   ORDER BY b.CustomerID, b.Position
   LIMIT Skip, PageSize;
   SELECT bp.BillboardAdID, pr.ProductRoleID, pr.Name AS ProductRoleName
@@ -364,6 +369,7 @@ BEGIN
       WHERE (f.FolderID = FolderID OR f.ParentFolderID = FolderID)
         AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
         AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+        AND (IFNULL(FilterBatchProducts, 0) = 0 OR p.ProductBatchID IS NULL)
     ) x;
     CALL PreviewProductSets(LanguageCode, CustomerID, IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1)),
       IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0), 1, @PreviewSetsReturn);
@@ -427,8 +433,11 @@ END //
 CREATE PROCEDURE GetObjectChangeHistory(IN LogDate DATETIME, IN WSPath VARCHAR(500), IN MethodType VARCHAR(10), IN UserID INT, IN PageSize INT, IN PageIndex INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE Skip INT DEFAULT (PageIndex - 1) * PageSize;
-  SELECT h.LogDate, h.SerializedJSONRequest, h.WSPath, h.UserID, h.MethodCalled, h.ActionType, CAST(COUNT(*) OVER () AS SIGNED) AS TotalItemsCount
+  SELECT h.LogDate, h.SerializedJSONRequest, h.WSPath, h.UserID, h.MethodCalled, h.ActionType, CAST(COUNT(*) OVER () AS SIGNED) AS TotalItemsCount,
+         u.Username AS UserName, u.CompanyName AS UsersCompanyName, c.Name AS CustomerName
   FROM ObjectChangeHistory h
+  LEFT JOIN Users u ON u.UserID = h.UserID
+  LEFT JOIN Customers c ON c.CustomerID = u.CustomerID
   WHERE DATE(h.LogDate) = DATE(LogDate)
     AND (WSPath IS NULL OR h.WSPath LIKE CONCAT(WSPath, '%'))
     AND (MethodType IS NULL OR h.MethodCalled = MethodType)
@@ -538,8 +547,10 @@ END //
 
 CREATE PROCEDURE GetBrandCount(IN UserId INT, IN CustomerId INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: UserId (a shop's brand counts are the same for each of its users)
   SELECT b.BrandId, b.Name, CAST(COUNT(p.ProductID) AS SIGNED) AS BrandCount
-  FROM Brands b LEFT JOIN Products p ON p.BrandId = b.BrandId
+  FROM Brands b LEFT JOIN Products p ON p.BrandId = b.BrandId AND p.isDeleted = 0
+    AND EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerId AND cp.IsPublished = 1)
   WHERE b.IsActive = 1
   GROUP BY b.BrandId, b.Name
   ORDER BY b.Name;

@@ -11,7 +11,7 @@ BEGIN
   DECLARE off INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
   SELECT s.SupplierID, s.Name, s.ContactName, s.Email, s.PhoneNumber, s.MobileNumber, s.CurrencyID, s.Address, s.City, s.PostalCode,
     s.Country, s.QualityLevel, s.WebsiteURL, cs.CustomerID, s.IsDeleted, s.ParentSupplierID, s.CreatedByCustomerID, c.Name AS CustomerName,
-    (LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID) AS IsEditable,
+    IFNULL(LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID, 0) AS IsEditable,
     NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID) AS IsDeletable,
     COUNT(*) OVER () AS TotalItemsCount
   FROM Suppliers s
@@ -20,8 +20,14 @@ BEGIN
   WHERE s.IsDeleted = 0
     AND (SupplierID IS NULL OR s.SupplierID = SupplierID)
     AND (Name IS NULL OR s.Name LIKE CONCAT('%', Name, '%'))
-    AND (IFNULL(ReturnOnlyCustomerSupplier, 0) = 0 OR cs.CustomerID IS NOT NULL)
+    AND (IFNULL(ReturnOnlyCustomerSupplier, 0) = 0 OR cs.CustomerID IS NOT NULL
+      OR (IFNULL(IncludeNotMappedSuppliers, 0) = 1 AND NOT EXISTS (SELECT 1 FROM Customers_Suppliers x WHERE x.SupplierID = s.SupplierID)))
     AND (CreatedByCustomerID IS NULL OR s.CreatedByCustomerID = CreatedByCustomerID)
+    AND (IFNULL(ForColors, 0) = 0 OR EXISTS (SELECT 1 FROM ProductColors pc WHERE pc.SupplierID = s.SupplierID))
+    AND (IFNULL(ForSizes, 0) = 0 OR EXISTS (SELECT 1 FROM ProductSizes ps WHERE ps.SupplierID = s.SupplierID))
+    AND (IFNULL(ForLogoPositions, 0) = 0 OR EXISTS (SELECT 1 FROM LogoPositions lp WHERE lp.SupplierID = s.SupplierID))
+    AND (IFNULL(ForLogoAreas, 0) = 0 OR EXISTS (SELECT 1 FROM LogoMaxAreas la WHERE la.SupplierID = s.SupplierID))
+    AND (IFNULL(IncludeInterfacedSuppliers, 1) = 1 OR NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID AND p.isImported = 1))
   ORDER BY s.Name, s.SupplierID
   LIMIT lim OFFSET off;
 END //
@@ -33,8 +39,8 @@ BEGIN
   DECLARE off INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
   SELECT s.SupplierID, s.Name, s.ContactName, s.Email, s.PhoneNumber, s.MobileNumber, s.CurrencyID, s.Address, s.City, s.PostalCode,
     s.Country, s.QualityLevel, s.WebsiteURL, cs.CustomerID, s.IsDeleted, s.ParentSupplierID, s.CreatedByCustomerID, c.Name AS CustomerName,
-    (LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID) AS IsEditable,
-    ((LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID)
+    IFNULL(LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID, 0) AS IsEditable,
+    (IFNULL(LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID, 0)
       AND NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID)) AS IsDeletable,
     COUNT(*) OVER () AS TotalItemsCount
   FROM Suppliers s
@@ -42,14 +48,30 @@ BEGIN
   LEFT JOIN Customers c ON c.CustomerID = s.CreatedByCustomerID
   WHERE s.IsDeleted = 0
     AND (Name IS NULL OR s.Name LIKE CONCAT('%', Name, '%'))
-    AND (CustomerID IS NULL OR cs.CustomerID IS NOT NULL OR s.CreatedByCustomerID = CustomerID)
+    AND (CustomerID IS NULL OR cs.CustomerID IS NOT NULL OR s.CreatedByCustomerID = CustomerID
+      OR (IFNULL(IncludeChildCustomers, 0) = 1 AND EXISTS (SELECT 1 FROM Customers ch WHERE ch.ParentCustomerID = CustomerID
+        AND (s.CreatedByCustomerID = ch.CustomerID OR EXISTS (SELECT 1 FROM Customers_Suppliers chs WHERE chs.CustomerID = ch.CustomerID AND chs.SupplierID = s.SupplierID)))))
   ORDER BY s.Name, s.SupplierID
   LIMIT lim OFFSET off;
 END //
 
+-- the suppliers that have categories of their own
 CREATE PROCEDURE GetSuppliersWithCategories(IN PageSize INT, IN PageIndex INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL GetSuppliers(PageSize, PageIndex, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, RETURN_VALUE);
+  DECLARE lim INT DEFAULT IFNULL(PageSize, 2147483647);
+  DECLARE off INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  SELECT s.SupplierID, s.Name, s.ContactName, s.Email, s.PhoneNumber, s.MobileNumber, s.CurrencyID, s.Address, s.City, s.PostalCode,
+    s.Country, s.QualityLevel, s.WebsiteURL, s.IsDeleted, s.ParentSupplierID, s.CreatedByCustomerID, c.Name AS CustomerName,
+    (SELECT MIN(cs.CustomerID) FROM Customers_Suppliers cs WHERE cs.SupplierID = s.SupplierID) AS CustomerID,
+    NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID) AS IsDeletable,
+    TRUE AS IsEditable, -- fixed value: no shop is logged in on this list, so each supplier is editable as GetSuppliers answers then
+    COUNT(*) OVER () AS TotalItemsCount
+  FROM Suppliers s
+  LEFT JOIN Customers c ON c.CustomerID = s.CreatedByCustomerID
+  WHERE s.IsDeleted = 0
+    AND EXISTS (SELECT 1 FROM Categories ca WHERE ca.SupplierID = s.SupplierID AND ca.isDeleted = 0)
+  ORDER BY s.Name, s.SupplierID
+  LIMIT lim OFFSET off;
 END //
 
 CREATE PROCEDURE CreateSupplier(IN Name VARCHAR(100), IN ContactName VARCHAR(100), IN Email VARCHAR(100), IN PhoneNumber VARCHAR(100),
@@ -111,8 +133,10 @@ END //
 
 CREATE PROCEDURE UpdateSupplierQualityLevel(IN SupplierID INT, IN QualityLevel INT, IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
-  SET RETURN_VALUE = EXISTS (SELECT 1 FROM Suppliers s WHERE s.SupplierID = SupplierID AND s.IsDeleted = 0);
-  UPDATE Suppliers s SET s.QualityLevel = QualityLevel WHERE s.SupplierID = SupplierID AND s.IsDeleted = 0;
+  SET RETURN_VALUE = EXISTS (SELECT 1 FROM Suppliers s WHERE s.SupplierID = SupplierID AND s.IsDeleted = 0
+    AND (CustomerID IS NULL OR s.CreatedByCustomerID = CustomerID));
+  UPDATE Suppliers s SET s.QualityLevel = QualityLevel
+  WHERE s.SupplierID = SupplierID AND s.IsDeleted = 0 AND (CustomerID IS NULL OR s.CreatedByCustomerID = CustomerID);
 END //
 
 CREATE PROCEDURE DeleteSupplier(IN SupplierID INT, OUT RETURN_VALUE INT)
@@ -126,7 +150,8 @@ BEGIN
   SELECT cs.CustomerID, cs.SupplierID
   FROM Customers_Suppliers cs
   JOIN Suppliers s ON s.SupplierID = cs.SupplierID AND s.IsDeleted = 0
-  WHERE CustomerID IS NULL OR cs.CustomerID = CustomerID
+  WHERE (CustomerID IS NULL OR cs.CustomerID = CustomerID)
+    AND (LoggedInCustomerID IS NULL OR s.CreatedByCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID)
   ORDER BY CASE WHEN IFNULL(IsOrderbyname, 0) = 1 THEN s.Name END, cs.SupplierID;
 END //
 
@@ -160,7 +185,8 @@ BEGIN
   SELECT s.SupplierID, s.Name AS SupplierName, COUNT(p.ProductID) AS ProductCount
   FROM JSON_TABLE(SupplierIDs, '$[*]' COLUMNS (SupplierID INT PATH '$.SupplierID')) t
   JOIN Suppliers s ON s.SupplierID = t.SupplierID
-  LEFT JOIN Products p ON p.SupplierID = s.SupplierID
+  LEFT JOIN Products p ON p.SupplierID = s.SupplierID AND p.isDeleted = 0
+    AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
   GROUP BY s.SupplierID, s.Name
   ORDER BY s.Name, s.SupplierID;
 END //
@@ -427,10 +453,13 @@ BEGIN
     c.ImportantForReceiver, c.Drafts, c.TrashForSender, c.TrashForReceiver, c.isDeleted, c.Locked, c.LockedByAdminID, c.OrderNo,
     c.DeliveryDate, c.QuantityOfWholeShipment, c.QuantityOfDefectGoods, c.Compensation, c.Complainment, c.ApprovarPictureName,
     c.RelatedToClaimID, c.Status, c.ClaimTypeID, t.Name AS ClaimTypeName, c.DiscountPercentage, c.ClaimDescription,
-    NULL AS ProductName, NULL AS ImageName, NULL AS SupplierID, NULL AS ProductIdManual, c.isUnreadLink, c.isUnreadWebshop,
+    pn.PropertyValue AS ProductName, p.ImageName, p.SupplierID, p.ProductIdManual, c.isUnreadLink, c.isUnreadWebshop,
     cu.Name, cu.ContactEmail, cu.CompanyName
   FROM Claims c
   LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN Products p ON p.ProductID = (SELECT oi.ProductID FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID
+    WHERE oi.OrderItemIdManual = c.OrderNo OR o.OrderIdManual = c.OrderNo ORDER BY oi.OrderItemIdManual = c.OrderNo DESC, oi.OrderItemID LIMIT 1)
+  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = l.LanguageID
   LEFT JOIN ClaimTypeTranslations t ON t.ClaimTypeID = c.ClaimTypeID AND t.LanguageID = l.LanguageID
   LEFT JOIN Customers cu ON cu.CustomerID = c.CustomerID
   WHERE c.ClaimID = ClaimID AND c.isDeleted = 0;

@@ -199,7 +199,10 @@ namespace DataLayer
                 foreach (AllowedCustomerCurrency i in currencies)
                 {
                     if (!i.isAllowedOnWebshop)
+                    {
+                        dtAllowedCustomerCurrencies.Rows.Add(customerID, i.CurrencyID, null, "delete");
                         continue;
+                    }
 
                     position++;
                     dtAllowedCustomerCurrencies.Rows.Add(customerID, i.CurrencyID, position, "update");
