@@ -470,5 +470,14 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.InternalServerError, noRate.Status);
             StringAssert.Contains("VAT information not found.", noRate.Text);
         }
+
+        [Test]
+        public void ACustomersCurrenciesAllMarkedNotAllowedAreSavedAsNone()
+        {
+            string path = "api/en/currencies/customer/" + Api.NewID();
+            Api.Post(path, new object[] { new { CurrencyID = 2, isAllowedOnWebshop = true, IsDefault = true } });
+            Assert.AreEqual("true", Api.Post(path, new object[] { new { CurrencyID = 2, isAllowedOnWebshop = false } }).Text);
+            Assert.IsFalse(Api.Get(path).Json.Any(c => (bool)c["isAllowedOnWebshop"]));
+        }
     }
 }
