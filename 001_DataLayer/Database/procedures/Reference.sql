@@ -550,7 +550,7 @@ BEGIN
   -- unread: UserId (a shop's brand counts are the same for each of its users)
   SELECT b.BrandId, b.Name, CAST(COUNT(p.ProductID) AS SIGNED) AS BrandCount
   FROM Brands b LEFT JOIN Products p ON p.BrandId = b.BrandId AND p.isDeleted = 0
-    AND EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerId AND cp.IsPublished = 1)
+    AND (IFNULL(CustomerId, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerId AND cp.IsPublished = 1))
   WHERE b.IsActive = 1
   GROUP BY b.BrandId, b.Name
   ORDER BY b.Name;

@@ -186,7 +186,7 @@ BEGIN
   FROM JSON_TABLE(SupplierIDs, '$[*]' COLUMNS (SupplierID INT PATH '$.SupplierID')) t
   JOIN Suppliers s ON s.SupplierID = t.SupplierID
   LEFT JOIN Products p ON p.SupplierID = s.SupplierID AND p.isDeleted = 0
-    AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+    AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
   GROUP BY s.SupplierID, s.Name
   ORDER BY s.Name, s.SupplierID;
 END //
