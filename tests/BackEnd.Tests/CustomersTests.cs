@@ -541,7 +541,7 @@ namespace BackEnd.Tests
             var folder = new DirectoryInfo(Path.Combine(RepositoryRoot(), "003_WebService", "var", "mail"));
             for (int i = 0; i < 50; i++)
             {
-                var match = folder.GetFiles("*.eml").OrderByDescending(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName))
+                var match = folder.GetFiles("*.eml").Where(f => f.LastWriteTimeUtc < DateTime.UtcNow.AddMilliseconds(-300)).OrderByDescending(f => f.LastWriteTimeUtc).Select(f => File.ReadAllText(f.FullName))
                     .Where(t => t.Contains("To: " + address))
                     .Select(t => t.Contains("Content-Transfer-Encoding: base64") ? Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(t, @"\r?\n\r?\n")[1])) : t)
                     .Select(t => Regex.Match(t, pattern)).FirstOrDefault(m => m.Success);

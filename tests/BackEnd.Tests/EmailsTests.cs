@@ -405,7 +405,7 @@ namespace BackEnd.Tests
         }
 
         // The text of the newest mail written to the service's pickup folder since the given time that names the address and holds
-        // the text (null when none comes and none is expected).
+        // the text (null when none comes and none is expected); a file written in the last 300 ms may be still half written.
         internal static string MailTo(DateTime since, string address, string text = "", bool expected = true)
         {
             string root = TestContext.CurrentContext.TestDirectory;
@@ -414,7 +414,7 @@ namespace BackEnd.Tests
             var folder = new DirectoryInfo(Path.Combine(root, "003_WebService", "var", "mail"));
             for (int i = 0; i < (expected ? 50 : 10); i++)
             {
-                var mail = folder.GetFiles("*.eml").Where(f => f.LastWriteTimeUtc >= since).OrderByDescending(f => f.LastWriteTimeUtc)
+                var mail = folder.GetFiles("*.eml").Where(f => f.LastWriteTimeUtc >= since && f.LastWriteTimeUtc < DateTime.UtcNow.AddMilliseconds(-300)).OrderByDescending(f => f.LastWriteTimeUtc)
                     .Select(f => File.ReadAllText(f.FullName))
                     .Select(t => t.Contains("Content-Transfer-Encoding: base64") ? t + Encoding.UTF8.GetString(Convert.FromBase64String(Regex.Split(t, @"\r?\n\r?\n")[1].Trim())) : t)
                     .FirstOrDefault(t => t.Contains(address) && t.Contains(text));
