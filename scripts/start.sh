@@ -9,7 +9,8 @@ ROOT=$(cd "$(dirname "$0")/.." && pwd)
 SITE=$ROOT/003_WebService
 VAR=$ROOT/var
 DB=$ROOT/001_DataLayer/Database
-mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files/Reports"
+mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files/Reports" \
+  "$SITE/var/files/Orders" "$SITE/var/files/UserLogos" "$SITE/var/files/InquiryFiles" "$SITE/var/files/CustomerUserGuides"
 # The EvraFen logo that printed mails and documents take from the files folder.
 cp -n "$SITE/EmailTemplates/images/EvraFenLogo.png" "$SITE/var/files/"
 # The image files of seed.sql's product images.

@@ -673,3 +673,33 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- Payment-page and cancellation mails (issue 25): as no route places an order, a shop with its logo, a buyer, two products and
+-- two card orders not yet authorised, each with two items: S2501 is paid on the payment pages, S2502 authorised and then deleted.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, ImageName) VALUES
+  (2501, 'Card shop', 'Card Shop ApS', 'cardshop', 'shop@cardshop.example', '44556677', 'http://cardshop.example', 'cardshop.png');
+
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES (2501, 2501, 'Kim Kortholder', 'kim@cardshop.example', '44556678');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, ImageName) VALUES
+  (2501, 'CS-2501', 1401, 1, 'cap.png'), (2502, 'CS-2502', 1401, 1, 'bag.png');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2501, 'Products', 'ProductName', 'Card cap'), (1, 2502, 'Products', 'ProductName', 'Card bag'),
+  (1, 2501, 'Products', 'ProductDescription', 'A cotton cap'), (1, 2502, 'Products', 'ProductDescription', 'A tote bag');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (2501, 2501, '2026-05-04', '2026-05-18'), (2502, 2502, '2026-05-04', '2026-05-18');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2501, 'S2501', 1, 2501, 2501, 'Kim Kortholder', 'Lane 1', 'Vejle', 'DK', 'Kim Kortholder', 'Lane 1', 'Vejle', 'DK', 'kim@cardshop.example', '44556678', 1, 2, 25, 'en', 450, 0),
+  (2502, 'S2502', 1, 2501, 2501, 'Kim Kortholder', 'Lane 2', 'Vejle', 'DK', 'Kim Kortholder', 'Lane 2', 'Vejle', 'DK', 'kim@cardshop.example', '44556678', 1, 2, 25, 'en', 450, 0);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2501, 2501, 'S2501-1', 1401, '2026-05-18', 0, 0), (2502, 2502, 'S2502-1', 1401, '2026-05-18', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (2501, 2501, 2501, 'S2501-1-1', 2501, 2501, 50, 50), (2502, 2501, 2501, 'S2501-1-2', 2502, 2502, 100, 50),
+  (2503, 2502, 2502, 'S2502-1-1', 2501, 2501, 50, 50), (2504, 2502, 2502, 'S2502-1-2', 2502, 2502, 100, 50);

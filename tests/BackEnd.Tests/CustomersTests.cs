@@ -300,7 +300,7 @@ namespace BackEnd.Tests
         {
             string mobile = new Random().Next(10000000, 99999999).ToString();
             Assert.AreEqual("true", Api.Get("api/en/SMS/SendSMS?Mobile=" + mobile + "&Template=OTP&LanguageCode=en&CustomerId=1").Text);
-            StringAssert.Contains("/stub/sms?key=&route=1&sender=&number=" + mobile, File.ReadAllText(Path.Combine(RepositoryRoot(), "var", "log", "nginx-access.log")));
+            StringAssert.Contains("/stub/sms?key=&route=1&sender=&number=" + mobile + "&sms=Your%20one-time%20code%20has%20been%20sent%20to%20your%20e-mail.&templateid=1001", File.ReadAllText(Path.Combine(RepositoryRoot(), "var", "log", "nginx-access.log")));
         }
 
 

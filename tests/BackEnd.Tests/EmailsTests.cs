@@ -406,6 +406,20 @@ namespace BackEnd.Tests
 
         // The text of the newest mail written to the service's pickup folder since the given time that names the address and holds
         // the text (null when none comes and none is expected).
+        [Test]
+        public void ANewsSubscriptionOnTheDanishRouteIsMailedInDanish()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            string name = "Nyhed" + Guid.NewGuid().ToString("N").Substring(0, 8), reader = UniqueAddress("laeser");
+            var shop = Api.Post("api/da/customers", new { Name = name, DomainName = name.ToLower(), DefaultLanguageID = 2, ContactEmail = name + "@shop.example", SupportEmail = UniqueAddress("support") });
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/da/newssubscription", new { Name = "Lise Laeser", CustomerID = (int)shop.Json, CompanyName = "Laesere ApS", Email = reader }).Status);
+            string mail = MailTo(since, "To: " + reader);
+            StringAssert.Contains("Subject: Nyhedsabonnement", mail);
+            StringAssert.Contains("Hej Lise Laeser,", mail);
+            StringAssert.Contains("Tak, fordi du abonnerer på vores nyheder.", mail);
+            StringAssert.Contains("Firmanavn: Laesere ApS", mail);
+        }
+
         internal static string MailTo(DateTime since, string address, string text = "", bool expected = true)
         {
             string root = TestContext.CurrentContext.TestDirectory;

@@ -387,5 +387,52 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.NoContent, statusAnswer.Status, statusAnswer.Text);
             Assert.AreEqual(HttpStatusCode.NoContent, infoAnswer.Status, infoAnswer.Text);
         }
+
+        [Test]
+        public void UploadedFilesAndTheProfitReportAreFoundAtTheUrlsTheRoutesAnswer()
+        {
+            foreach (var path in new[] { "Orders", "UserLogos", "ProductImages" })
+            {
+                var form = new MultipartFormDataContent { { new StringContent(path), "filePath" } };
+                if (path == "ProductImages")
+                {
+                    form.Add(new StringContent("2501"), "supplierID");
+                    form.Add(new StringContent("CS-2501"), "productIdManual");
+                }
+                form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "logo.png");
+                var names = JArray.Parse(pages.PostAsync(Api.Root + "api/en/uploadfile", form).Result.Content.ReadAsStringAsync().Result);
+                var file = pages.GetAsync((string)names[2]).Result;
+                Assert.AreEqual(HttpStatusCode.OK, file.StatusCode, path);
+                CollectionAssert.AreEqual(new byte[] { 1, 2, 3 }, file.Content.ReadAsByteArrayAsync().Result);
+            }
+            var report = pages.GetAsync((string)Api.Get("api/en/ordersprofit?customerID=1402").Json["ReportURL"]).Result;
+            Assert.AreEqual(HttpStatusCode.OK, report.StatusCode);
+            StringAssert.Contains("ORDER NUMBER", report.Content.ReadAsStringAsync().Result);
+        }
+
+        [Test]
+        public void ThePaymentSuccessPageMailsTheOrderToTheBuyer()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            var page = PostForm("Payments/PaymentSuccessPage.aspx?orderID=2501&lang=en&email=kim@cardshop.example&domain=cardshop",
+                new Dictionary<string, string> { { "shop_orderid", "S2501" }, { "amount", "450" }, { "transaction_id", "TXN2501" }, { "currency", "208" } });
+            Assert.AreEqual(HttpStatusCode.OK, page.StatusCode);
+            string mail = EmailsTests.MailTo(since, "To: kim@cardshop.example", "S2501");
+            StringAssert.Contains("Subject: Order received", mail);
+            StringAssert.Contains("Hi Kim Kortholder,", mail);
+            StringAssert.Contains("Card cap", mail);
+            StringAssert.Contains("Card bag", mail);
+        }
+
+        [Test]
+        public void ADeletedOrderIsMailedAsCancelled()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            Assert.IsTrue((bool)Api.Put("api/en/orders/2502/1", new { ePayTxnID = "TXN2502", ePayAmmount = 45000, ePayCurrency = 208 }).Json);
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Delete("api/en/orders/2502").Json);
+            string mail = EmailsTests.MailTo(since, "To: kim@cardshop.example", "Your order has been deleted.");
+            StringAssert.Contains("Subject: Your order has been cancelled", mail);
+            StringAssert.Contains("Order number S2502", mail);
+        }
     }
 }

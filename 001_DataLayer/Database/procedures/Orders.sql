@@ -430,8 +430,9 @@ BEGIN
   SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
     IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',
       (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
-    InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
-  FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
+    JSON_INSERT(InvoiceData, '$.DomainName', c.DomainName), CurrentINVDetails, IsShipmentInvoice, DispatchDate
+  FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType
+  LEFT JOIN Orders o ON o.OrderID = OrderID LEFT JOIN Customers c ON c.CustomerID = o.CustomerID;
   SELECT c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText INTO vPaymentTermsNumberOfDays, vChangeDeliveryDateText
   FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID WHERE o.OrderID = OrderID;
   SELECT i.InvoiceID, i.OrderID, i.InvoiceType, i.InvoiceNumber, i.InvoiceData, i.CreationDate AS InvoiceCreationDate,

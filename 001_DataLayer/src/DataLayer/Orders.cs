@@ -115,7 +115,7 @@ namespace DataLayer
                     reportFilename += System.Guid.NewGuid().ToString().Substring(0, 8) + ".csv";
 
 
-                    string physicalpath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports\\" + reportFilename;
+                    string physicalpath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports/" + reportFilename;
 
                     StreamWriter file = new System.IO.StreamWriter((Stream)System.IO.File.Open(physicalpath, FileMode.Create), Encoding.GetEncoding("UTF-16LE"));
 

@@ -49,11 +49,11 @@ namespace WebService.Utils
             //This is to prevent from error - Hosting environment not initialized
             try
             {
-                path = HttpContext.Current.Server.MapPath("~") + @"SMSContent\SMSContent_" + languageCode.ToUpper() + ".xml";
+                path = HttpContext.Current.Server.MapPath("~") + @"SMSContent/SMSContent_" + languageCode.ToUpper() + ".xml";
             }
             catch
             {
-                path = ConfigurationManager.AppSettings["baseApiUrl"].ToString() + @"SMSContent\SMSContent_" + languageCode.ToUpper() + ".xml";
+                path = ConfigurationManager.AppSettings["baseApiUrl"].ToString() + @"SMSContent/SMSContent_" + languageCode.ToUpper() + ".xml";
             }
 
             try

@@ -114,7 +114,7 @@ namespace DataLayer
 
                             _FileName += (orderPlacedFromDate != null || orderPlacedToDate != null ? "_" : "") + Guid.NewGuid().ToString().Substring(0, 8) + ".csv";
 
-                            string _PhysicalFileDestinationPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports\\" + _FileName;
+                            string _PhysicalFileDestinationPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "Reports/" + _FileName;
 
                             StreamWriter _StreamWriter = new StreamWriter(File.Open(_PhysicalFileDestinationPath, FileMode.Create), Encoding.GetEncoding("UTF-16LE"));
 

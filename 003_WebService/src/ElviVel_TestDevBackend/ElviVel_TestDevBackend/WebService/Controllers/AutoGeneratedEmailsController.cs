@@ -198,6 +198,7 @@ namespace WebService.Controllers
 		}
 
 
+		[NonAction]
 		public string TransportationCalculatedMailTemplate(Order order)
 		{
 			string strOrderBody;

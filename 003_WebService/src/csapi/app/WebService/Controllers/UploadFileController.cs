@@ -113,9 +113,9 @@ namespace WebService.Controllers
                             fileName = Guid.NewGuid().ToString() + Path.GetExtension(file.FileName);
                         }
 
-                        Directory.CreateDirectory(GetUploadPath(filePath + @"\" + supplierId.ToString() + @"\" + productIdManual));
+                        Directory.CreateDirectory(GetUploadPath(filePath + "/" + supplierId.ToString() + "/" + productIdManual));
                         fp = new FileStream(GetUploadPath(filePath +
-                                            @"\" + supplierId.ToString() + @"\" + productIdManual + @"\" + fileName), FileMode.Create);
+                                            "/" + supplierId.ToString() + "/" + productIdManual + "/" + fileName), FileMode.Create);
                     }
                     else
                     {
@@ -143,7 +143,7 @@ namespace WebService.Controllers
                         {
                             fileName = Guid.NewGuid().ToString() + postfix;
                         }
-                        fp = new FileStream(GetUploadPath(filePath + @"\" + fileName), FileMode.Create);
+                        fp = new FileStream(GetUploadPath(filePath + "/" + fileName), FileMode.Create);
                     }
 
                     ms = new MemoryStream(fileData);
@@ -155,7 +155,7 @@ namespace WebService.Controllers
 
                     result.Add(HttpUtility.UrlDecode(file.FileName));
                     result.Add(fileName);
-                    result.Add(ConfigurationManager.AppSettings["FilesURL40"] + filePath + @"\" + supplierId.ToString() + @"\" + productIdManual + @"\" + fileName);
+                    result.Add(ConfigurationManager.AppSettings["FilesURL40"] + filePath + "/" + supplierId.ToString() + "/" + productIdManual + "/" + fileName);
                 }
                 catch (Exception ex)
                 {
