@@ -683,3 +683,33 @@ INSERT INTO Products (ProductID, ProductIdManual, SupplierID, BrandId) VALUES (2
 INSERT INTO AdminUsers (AdminUserID, Password, UserGuid, Name, Email) VALUES
   (2350, '4fd3c06a9b18dbb00052b5ee0a90151340475150', '2b0d5c2e-2350-4e6a-9c1f-000000002350', 'Ada Admin', 'ada@admin.example');
 INSERT INTO Users (UserID, CustomerID, Username, Name, Email) VALUES (2350, 1401, 'ada.shop', 'Ada Shopper', 'ada@shop.example');
+
+-- Payment-page and cancellation mails (issue 25): as no route places an order, a shop with its logo, a buyer, two products and
+-- two card orders not yet authorised, each with two items: S2501 is paid on the payment pages, S2502 authorised and then deleted.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, ImageName) VALUES
+  (2501, 'Card shop', 'Card Shop ApS', 'cardshop', 'shop@cardshop.example', '44556677', 'http://cardshop.example', 'cardshop.png');
+
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES (2501, 2501, 'Kim Kortholder', 'kim@cardshop.example', '44556678');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, ImageName) VALUES
+  (2501, 'CS-2501', 1401, 1, 'cap.png'), (2502, 'CS-2502', 1401, 1, 'bag.png');
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2501, 'Products', 'ProductName', 'Card cap'), (1, 2502, 'Products', 'ProductName', 'Card bag'),
+  (1, 2501, 'Products', 'ProductDescription', 'A cotton cap'), (1, 2502, 'Products', 'ProductDescription', 'A tote bag');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (2501, 2501, '2026-05-04', '2026-05-18'), (2502, 2502, '2026-05-04', '2026-05-18');
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2501, 'S2501', 1, 2501, 2501, 'Kim Kortholder', 'Lane 1', 'Vejle', 'DK', 'Kim Kortholder', 'Lane 1', 'Vejle', 'DK', 'kim@cardshop.example', '44556678', 1, 2, 25, 'en', 450, 0),
+  (2502, 'S2502', 1, 2501, 2501, 'Kim Kortholder', 'Lane 2', 'Vejle', 'DK', 'Kim Kortholder', 'Lane 2', 'Vejle', 'DK', 'kim@cardshop.example', '44556678', 1, 2, 25, 'en', 450, 0);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2501, 2501, 'S2501-1', 1401, '2026-05-18', 0, 0), (2502, 2502, 'S2502-1', 1401, '2026-05-18', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (2501, 2501, 2501, 'S2501-1-1', 2501, 2501, 50, 50), (2502, 2501, 2501, 'S2501-1-2', 2502, 2502, 100, 50),
+  (2503, 2502, 2502, 'S2502-1-1', 2501, 2501, 50, 50), (2504, 2502, 2502, 'S2502-1-2', 2502, 2502, 100, 50);
