@@ -673,3 +673,24 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- Catalogue prices, colours, likes and reviews (issue 23): no route creates products or links them to colours and categories,
+-- so a supplier's two products (EUR prices), their colours, group, brand and category are seeded here.
+INSERT INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (2300, 'Catalogue Ceramics', 3);
+INSERT INTO ProductGroups (ProductGroupID, Name, SupplierID) VALUES (2300, 'Catalogue cups', 2300);
+INSERT INTO Brands (BrandId, Name) VALUES (2300, 'Catalogue brand');
+INSERT INTO Categories (CategoryID) VALUES (2300);
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, CurrencyID, ProductGroupID, BrandId, MinimumOrder, VisibleDate) VALUES
+  (2300, 2300, 'CC-2300', 'mug.jpg', 1, 2300, 2300, 10, '2024-01-01'), (2301, 2300, 'CC-2301', 'cup.jpg', 1, 2300, 2300, 10, '2024-01-01');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES (2300, 10, 2147483647, 12.5000), (2301, 10, 2147483647, 9.9000);
+
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2300, 2300, '#FFFFFF'), (2301, 2300, '#000000');
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2300, 2300, 10), (2301, 2301, 10);
+INSERT INTO Products_Categories (ProductID, CategoryID, CustomerID) VALUES (2300, 2300, 0), (2301, 2300, 0);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2300, 'Products', 'ProductName', 'Catalogue mug'), (1, 2301, 'Products', 'ProductName', 'Catalogue cup'),
+  (1, 2300, 'ProductColors', 'ProductColorName', 'Catalogue white'), (1, 2301, 'ProductColors', 'ProductColorName', 'Catalogue black'),
+  (1, 2300, 'Categories', 'CategoryName', 'Catalogue tableware');

@@ -486,5 +486,20 @@ namespace BackEnd.Tests
             Assert.AreEqual(2, (int)posted["ItemsCollection"].Single()["NumberOfLikes"]);
             Assert.IsEmpty(Api.Get("api/en/productlikes/LikedProductOverview?customerID=987654321").Json["ItemsCollection"]);
         }
+
+        // category 2300 holds the seeded mug (12.50 EUR = 93.25 DKK, white) and cup (9.90 EUR = 73.854 DKK, black)
+        [Test]
+        public void SearchColorsFilterByPriceRangeInTheCurrencyAskedAndSpanTheSlider()
+        {
+            var all = Api.Post("api/en/searchcolors", new { CategoryID = 2300, CurrencyID = 2 }).Json;
+            CollectionAssert.AreEquivalent(new[] { 2300, 2301 }, all.Select(c => (int)c["ProductColorID"]));
+            Assert.AreEqual(73.854m, (decimal)all[0]["SliderMinPrice"]);
+            Assert.AreEqual(93.25m, (decimal)all[0]["SliderMaxPrice"]);
+
+            var ranged = Api.Post("api/en/searchcolors", new { CategoryID = 2300, CurrencyID = 2, PriceFrom = 80, PriceTo = 100 }).Json;
+            Assert.AreEqual(2300, (int)ranged.Single()["ProductColorID"]);
+            Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2300, PriceFrom = 80, PriceTo = 100 }).Json);
+            Assert.IsEmpty(Api.Post("api/en/searchcolors", new { ProductName = "Catalogue", CategoryID = 987654 }).Json);
+        }
     }
 }

@@ -452,5 +452,43 @@ namespace BackEnd.Tests
             Assert.AreEqual("", (string)Ok(Upload("api/en/BulkCreation", "products.xlsx", file)));
             Assert.AreEqual("The file format is not supported.", (string)Ok(Upload("api/en/BulkCreation", "products.txt", file)));
         }
+
+        // supplier 2300's mug (12.50 EUR) and cup (9.90 EUR) come from seed.sql; EUR 7.46, USD 6.90 in DKK
+        [Test]
+        public void PreviewAndSearchAnswerPricesInTheCurrencyAskedWithTheShopsOwnDiscount()
+        {
+            int shop = Api.NewID();
+            Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = 2300, ProductDiscountPercentage = 10, Action = 1 } } }));
+            var dkk = Ok(Api.Get("api/en/productspreview/2300?customerID=" + shop));
+            Assert.AreEqual("DKK", (string)dkk["CurrencyCode"]);
+            Assert.AreEqual(93.25m, (decimal)dkk["ProductPrices"].Single()["Price"]);
+            Assert.AreEqual(10, (int)dkk["DiscountPercentage"]);
+            var usd = Ok(Api.Get("api/en/productspreview/2300?currencyID=3&customerID=" + shop));
+            Assert.AreEqual("USD", (string)usd["CurrencyCode"]);
+            Assert.AreEqual(13.52m, (decimal)usd["ProductPrices"].Single()["Price"]);
+
+            int[] Found(int currencyID) => Ok(Api.Post("api/en/search", new { SupplierID = 2300, CurrencyID = currencyID, PriceFrom = 80, PriceTo = 100 }))["ItemsCollection"]
+                .Select(p => (int)p["ProductID"]).ToArray();
+            Assert.AreEqual(new[] { 2300 }, Found(2));
+            Assert.IsEmpty(Found(1));
+        }
+
+        [Test]
+        public void AProductIsReadWithItsLikesReviewsGroupAndSupplierRank()
+        {
+            int user = Api.NewID();
+            Ok(Api.Post("api/en/productlikes", new { ProductID = 2301, UserID = user, Quantity = 100 }));
+            Ok(Api.Post("api/en/productlikes", new { ProductID = 2301, UserID = user, Quantity = 50 }));
+            Ok(Api.Post("api/en/productreviews", new { ProductID = 2301, UserID = user, Rank = 4, Title = "Good", Comment = "Sturdy" }));
+            Ok(Api.Post("api/en/productreviews", new { ProductID = 2301, UserID = user, Rank = 5, Title = "Fine", Comment = "Nice print" }));
+            Ok(Api.Post("api/en/supplierreviews", new { SupplierID = 2300, UserID = user, Rank = 3, Title = "Slow", Comment = "Late" }));
+
+            var cup = Ok(Api.Get("api/en/products/2301"));
+            Assert.AreEqual(150, (int)cup["TotalLikedQuantity"]);
+            Assert.AreEqual(2, (int)cup["TotalNumberOfLikes"]);
+            Assert.AreEqual(4.5, (double)cup["AverageProductReviewRank"]);
+            Assert.AreEqual(3, (double)cup["AverageSupplierReviewRank"]);
+            Assert.AreEqual("Catalogue cups", (string)cup["ProductGroupName"]);
+        }
     }
 }

@@ -318,7 +318,7 @@ namespace BackEnd.Tests
             CollectionAssert.AreEqual(new[] { "Ballpoint pen", "Ceramic mug" }, read.Json["ItemsCollection"].Select(p => (string)p["Name"]));
             var mug = read.Json["ItemsCollection"][1];
             Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
-            Assert.AreEqual(15m, (decimal)mug["MinPrice"]);
+            Assert.AreEqual(111.9m, (decimal)mug["MinPrice"]); // 15 EUR in the default currency, DKK
             Assert.AreEqual(1000, (int)mug["ProductFutureStock"].Single()["Value"]);
 
             var second = Api.Get("api/en/folders/" + id + "?sortBy=1&pageSize=1&pageIndex=2").Json;

@@ -77,6 +77,8 @@ CREATE PROCEDURE GetCategories(IN CategoryID INT, IN Deleted BOOLEAN, IN Languag
   IN ProductsWithoutWebshop BOOLEAN, IN ProductsWithoutWebshopCustomerID INT, IN FilterBatchProducts BOOLEAN,
   IN Translations BOOLEAN, IN Name VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: FilterBatchProducts (the batches' count always comes; the C# adds it when asked)
+  -- unread: Translations (the translations also give the categories' names, so they always come; the C# attaches them when asked)
   CALL FillCategoriesList(CategoryID, Deleted, LanguageCode, CustomerID, customerCreatedCategories, ExistsOnWebshopCustomerID,
     ChildCustomerID, SupplierID, ProductsWithoutWebshop, ProductsWithoutWebshopCustomerID, Name, RETURN_VALUE);
   SELECT t.* FROM tmpCategories t ORDER BY t.CategoryName, t.CategoryID;
@@ -91,6 +93,8 @@ BEGIN
   DECLARE vTotal INT;
   DECLARE vSize INT DEFAULT IFNULL(PageSize, 100);
   DECLARE vSkip INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 100);
+  -- unread: FilterBatchProducts (the batches' count always comes; the C# adds it when asked)
+  -- unread: Translations (the translations also give the categories' names, so they always come; the C# attaches them when asked)
   CALL FillCategoriesList(NULL, Deleted, LanguageCode, CustomerID, customerCreatedCategories, ExistsOnWebshopCustomerID,
     ChildCustomerID, SupplierID, ProductsWithoutWebshop, ProductsWithoutWebshopCustomerID, NULL, RETURN_VALUE);
   SET vTotal = (SELECT COUNT(*) FROM tmpCategories t WHERE t.ActiveParentID IS NULL);
@@ -181,6 +185,9 @@ BEGIN
   FROM Products_Categories pc
   JOIN Customers_Categories cc ON cc.CustomerID = pc.CustomerID AND cc.CategoryID = pc.CategoryID
   WHERE pc.CustomerID = CustomerID
+    AND ProductVisibleToUser(pc.ProductID, CustomerID, UserID, 1)
+    AND (IFNULL(IsChildShop, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp JOIN Customers cu ON cu.CustomerID = CustomerID
+         WHERE cp.ProductID = pc.ProductID AND cp.CustomerID IN (cu.CustomerID, cu.ParentCustomerID) AND cp.IsPublished = 1))
     AND (CampaignId IS NULL OR EXISTS (SELECT 1 FROM CampaignProducts cp WHERE cp.CampaignId = CampaignId AND cp.ProductId = pc.ProductID))
     AND (ProductTagIDs IS NULL OR EXISTS (SELECT 1 FROM Products_ProductTags pt
          JOIN JSON_TABLE(ProductTagIDs, '$[*]' COLUMNS(ProductTagID INT PATH '$.ProductTagID')) j ON j.ProductTagID = pt.ProductTagID
@@ -298,7 +305,7 @@ BEGIN
     SELECT DISTINCT j.CategoryID FROM JSON_TABLE(IFNULL(pCategories, '[]'), '$[*]' COLUMNS(CategoryID INT PATH '$.CategoryID')) j;
   DROP TEMPORARY TABLE IF EXISTS tmpBulkCategories;
   CREATE TEMPORARY TABLE tmpBulkCategories AS
-    SELECT s.CategoryID, CAST(NULL AS INT) AS SelectedParentID FROM tmpBulkSelected s;
+    SELECT s.CategoryID, CAST(NULL AS INT) AS SelectedParentID FROM tmpBulkSelected s; -- fixed value: a category selected itself has no selected parent
   IF IFNULL(pSubcategories, 0) = 1 THEN
     INSERT INTO tmpBulkCategories (CategoryID, SelectedParentID)
       SELECT c.CategoryID, s.CategoryID FROM Categories c
@@ -494,7 +501,7 @@ CREATE PROCEDURE UpdateCampaign(IN CampaignName VARCHAR(255), IN CampaignDesc VA
   IN IsActive BOOLEAN, IN CampaignId INT, IN CreatedBy INT, OUT RETURN_VALUE INT)
 BEGIN
   UPDATE Campaigns c SET c.CampaignName = CampaignName, c.CampaignDesc = CampaignDesc, c.ValidFrom = validFrom, c.ValidTo = validTo,
-    c.IsActive = IFNULL(IsActive, 0)
+    c.IsActive = IFNULL(IsActive, 0), c.LastUpdatedBy = CreatedBy
   WHERE c.CampaignId = CampaignId;
   SELECT COUNT(*) AS Result FROM Campaigns c WHERE c.CampaignId = CampaignId;
   SET RETURN_VALUE = 0;
@@ -594,6 +601,7 @@ END //
 -- 1: the product was not mapped, 2: unmapped
 CREATE PROCEDURE DeleteCampaignProduct(IN ProductId INT, IN CampaignId INT, IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: UserId (a campaign's product is unmapped whoever mapped it; the mapping row goes, so nothing keeps who unmapped it)
   DELETE cp FROM CampaignProducts cp WHERE cp.CampaignId = CampaignId AND cp.ProductId = ProductId;
   SELECT IF(ROW_COUNT() > 0, 2, 1) AS Result;
   SET RETURN_VALUE = 0;
@@ -612,7 +620,8 @@ END //
 -- a campaign and its products as the web shop shows them
 CREATE PROCEDURE CampaignProduct(IN CampaignId INT, IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
-  DECLARE vFalse BOOLEAN DEFAULT 0;
+  DECLARE vCurrencyID INT DEFAULT (SELECT c.CurrencyID FROM Customers cu JOIN Currencies c ON c.CurrencyID = cu.DefaultCurrencyID WHERE cu.CustomerID = CustomerID);
+  DECLARE vLanguageCode VARCHAR(10) DEFAULT (SELECT l.Code FROM Customers cu JOIN Languages l ON l.LanguageID = cu.DefaultLanguageID WHERE cu.CustomerID = CustomerID);
   DROP TEMPORARY TABLE IF EXISTS tmpCampaignProducts;
   CREATE TEMPORARY TABLE tmpCampaignProducts AS
     SELECT cp.CampaignId, cp.ProductId AS ProductID FROM CampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductId
@@ -620,29 +629,41 @@ BEGIN
   SELECT c.CampaignId, c.CampaignName, c.CampaignDesc, c.ValidFrom, c.ValidTo,
          (SELECT COUNT(*) FROM tmpCampaignProducts x) AS NumberOfProducts
   FROM Campaigns c WHERE c.CampaignId = CampaignId;
-  SELECT cp.CampaignId, p.ProductID, p.ProductIdManual, CAST(NULL AS INT) AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
-         CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate, pn.PropertyValue AS ProductName,
-         p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, CAST(NULL AS CHAR) AS ProductCardLabel,
-         CAST(NULL AS CHAR) AS ProductUnitName, CAST(NULL AS CHAR) AS CurrencyCode, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder,
-         p.isInternalStockProduct, p.StockBalance, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
-         CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
-         CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
-         IFNULL(p.BrandID, 0) AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
-         vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
-         CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
+  SELECT cp.CampaignId, p.ProductID, p.ProductIdManual, su.QualityLevel AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
+         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', vLanguageCode) AS ProductName,
+         p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', vLanguageCode) AS ProductCardLabel,
+         ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', vLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
+         p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
+         prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
+         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct,
+         IFNULL(p.BrandID, 0) AS BrandId, br.Name AS BrandName, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
+         ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs, p.ProductNewEndDate,
+         IF(w.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, w.ProductDiscountEndDate) AS ProductDiscountEndDate,
+         IFNULL(w.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage, ProductVATToInclude(CustomerID) AS VATPercentage
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
-  LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName' AND pn.LanguageID = 1;
-  SELECT cp.CampaignId, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
+  LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
+  LEFT JOIN Brands br ON br.BrandId = p.BrandID
+  LEFT JOIN Customers cu ON cu.CustomerID = CustomerID
+  LEFT JOIN Customers_Products w ON w.ProductID = p.ProductID AND w.CustomerID = CustomerID;
+  SELECT cp.CampaignId, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ConvertAmount(CustomerID, o.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID)
+  JOIN Products o ON o.ProductID = pr.ProductID
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT cp.CampaignId, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpCampaignProducts cp JOIN CustomerProductFixedLogos f ON f.ProductID = cp.ProductID AND f.CustomerID = CustomerID;
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
-  SELECT cp.CampaignId, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
-  FROM tmpCampaignProducts cp JOIN ProductionLines pl ON pl.ProductID = cp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
+  SELECT cp.CampaignId, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+  FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID
+  JOIN ProductionLines pl ON pl.ProductID = cp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID

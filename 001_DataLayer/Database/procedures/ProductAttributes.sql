@@ -128,7 +128,9 @@ BEGIN
   SELECT DISTINCT p.ProductID, p.ProductIdManual, p.SupplierID, p.ImageName, p.StockBalance
   FROM JSON_TABLE(ProductIDs, '$[*]' COLUMNS(ProductID INT PATH '$.ProductID')) j
   JOIN Products b ON b.ProductID = j.ProductID
-  JOIN Products p ON p.ProductID = b.ProductID OR p.ProductBatchID = b.ProductBatchID;
+  JOIN Products p ON p.ProductID = b.ProductID OR p.ProductBatchID = b.ProductBatchID
+  WHERE CustomerID IS NULL OR p.ProductID = b.ProductID
+     OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1);
   SELECT bp.ProductID, bp.ProductIdManual, bp.SupplierID, IFNULL(bp.ImageName, '') AS ImageName, ps.ProductSizeID, ps.MOQ,
          bp.StockBalance AS TotalStockBalance, ProductAttributeName('ProductSizes', ps.ProductSizeID, 'ProductSizeName', LanguageCode) AS SizeName
   FROM tmpBatchProducts bp JOIN Products_ProductSizes ps ON ps.ProductID = bp.ProductID
@@ -142,6 +144,14 @@ END //
 
 -- ---------------------------------------------------------------- colours
 
+-- true when a product of the customer's web shop has the colour or one of its child colours (on the web shop itself: a published
+-- product that the user may see)
+CREATE FUNCTION ProductColorOnWebshop(pProductColorID INT, pCustomerID INT, pUserID INT, pIsWebshop BOOLEAN) RETURNS BOOLEAN
+RETURN EXISTS (SELECT 1 FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID
+               JOIN Customers_Products cp ON cp.ProductID = pc.ProductID AND cp.CustomerID = pCustomerID
+               WHERE (c.ProductColorID = pProductColorID OR c.ParentColorID = pProductColorID)
+                 AND (IFNULL(pIsWebshop, 0) = 0 OR cp.IsPublished = 1) AND ProductVisibleToUser(pc.ProductID, pCustomerID, pUserID, pIsWebshop)) //
+
 CREATE PROCEDURE GetProductColors(IN LanguageCode VARCHAR(10), IN SupplierID INT, IN CustomerID INT, IN ProductID INT, IN UserID INT, IN OnlyParentColors BOOLEAN,
   IN IsWebshop BOOLEAN, IN IncludeDeleted BOOLEAN, IN ProductColorID INT, IN ChildColors BOOLEAN, IN ColorName VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
@@ -154,6 +164,7 @@ BEGIN
     AND (SupplierID IS NULL OR c.SupplierID = SupplierID)
     AND (ProductID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors pc WHERE pc.ProductID = ProductID AND pc.ProductColorID = c.ProductColorID))
     AND (IFNULL(OnlyParentColors, 0) = 0 OR c.ParentColorID IS NULL)
+    AND (CustomerID IS NULL OR ProductColorOnWebshop(c.ProductColorID, CustomerID, UserID, IsWebshop))
     AND (IFNULL(IncludeDeleted, 0) = 1 OR c.isDeleted = 0)
     AND (ColorName IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'ProductColors' AND t.ObjectID = c.ProductColorID
                                       AND t.PropertyName = 'ProductColorName' AND t.PropertyValue LIKE CONCAT('%', ColorName, '%')));
@@ -178,6 +189,7 @@ BEGIN
     AND (SupplierID IS NULL OR c.SupplierID = SupplierID)
     AND (ProductID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors pc WHERE pc.ProductID = ProductID AND pc.ProductColorID = c.ProductColorID))
     AND (IFNULL(OnlyParentColors, 0) = 0 OR c.ParentColorID IS NULL)
+    AND (CustomerID IS NULL OR IFNULL(ShowAllColors, 0) = 1 OR ProductColorOnWebshop(c.ProductColorID, CustomerID, UserID, IsWebshop))
     AND c.isDeleted = 0
     AND (Name IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'ProductColors' AND t.ObjectID = c.ProductColorID
                                  AND t.PropertyName = 'ProductColorName' AND t.PropertyValue LIKE CONCAT('%', Name, '%')))
@@ -237,22 +249,49 @@ BEGIN
                              WHERE c.SupplierID = SupplierID AND c.SupplierColorID = SupplierColorID AND c.isDeleted = 0), 0);
 END //
 
--- the colours of the products that match the search
+-- the colours of the products that match the search, with the range of their prices (in the currency asked for) for the price slider:
+-- the range is of the products that match all but the price, the colours of those whose price is in the range asked for
 CREATE PROCEDURE GetSearchColors(IN LanguageCode VARCHAR(10), IN ProductName VARCHAR(255), IN ProductMaterial VARCHAR(255), IN CurrencyID INT, IN CategoryID INT,
   IN Quantity INT, IN PriceFrom DECIMAL(18,4), IN PriceTo DECIMAL(18,4), IN DeliveryDate DATETIME, IN ColorID INT, IN CustomerID INT, IN FirstSubcategoryRule BOOLEAN,
   IN MinimumSupplierQualityLevel INT, IN ShowPricesIncludingLogoType INT, IN UserID INT, IN IsWebshop BOOLEAN, IN ProductTagIDs LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
+  DECLARE vSliderMin DECIMAL(18,4);
+  DECLARE vSliderMax DECIMAL(18,4);
+  -- unread: ShowPricesIncludingLogoType (the slider spans the products' own prices; the C# adds print prices to a preview's prices itself)
+  DROP TEMPORARY TABLE IF EXISTS tmpSearchProducts;
+  CREATE TEMPORARY TABLE tmpSearchProducts AS
+  SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice FROM (
+    SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price
+    FROM Products p
+    LEFT JOIN ProductPrices pr ON pr.ProductID = p.ProductID AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
+    WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
+      AND (ProductName IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'Products' AND t.ObjectID = p.ProductID
+                                          AND t.PropertyName = 'ProductName' AND t.PropertyValue LIKE CONCAT('%', ProductName, '%')))
+      AND (ProductMaterial IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'Products' AND t.ObjectID = p.ProductID
+                                              AND t.PropertyName = 'Material' AND t.PropertyValue LIKE CONCAT('%', ProductMaterial, '%')))
+      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc JOIN Categories c ON c.CategoryID = pc.CategoryID WHERE pc.ProductID = p.ProductID
+           AND (pc.CategoryID = CategoryID OR IFNULL(FirstSubcategoryRule, 0) = 1 AND c.ParentID = CategoryID)))
+      AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
+      AND (DeliveryDate IS NULL OR CURDATE() + INTERVAL p.DeliveryWeeksTo WEEK <= DeliveryDate
+           OR EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW() AND pl.DeliveryDate <= DeliveryDate))
+      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+      AND (MinimumSupplierQualityLevel IS NULL OR EXISTS (SELECT 1 FROM Suppliers su WHERE su.SupplierID = p.SupplierID AND su.QualityLevel >= MinimumSupplierQualityLevel))
+      AND ProductVisibleToUser(p.ProductID, CustomerID, UserID, IsWebshop)
+      AND (ProductTagIDs IS NULL OR EXISTS (SELECT 1 FROM Products_ProductTags ppt
+                                            JOIN JSON_TABLE(ProductTagIDs, '$[*]' COLUMNS(ProductTagID INT PATH '$.ProductTagID')) j ON j.ProductTagID = ppt.ProductTagID
+                                            WHERE ppt.ProductID = p.ProductID))
+  ) x
+  GROUP BY x.ProductID;
+  SELECT MIN(x.MinPrice), MAX(x.MaxPrice) INTO vSliderMin, vSliderMax FROM tmpSearchProducts x;
   SELECT DISTINCT c.ProductColorID, c.ColorCode, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', LanguageCode) AS ColorName,
-         CAST(NULL AS DECIMAL(18,4)) AS SliderMinPrice, CAST(NULL AS DECIMAL(18,4)) AS SliderMaxPrice
+         vSliderMin AS SliderMinPrice, vSliderMax AS SliderMaxPrice
   FROM ProductColors c
   JOIN Products_ProductColors pc ON pc.ProductColorID = c.ProductColorID
+  JOIN tmpSearchProducts x ON x.ProductID = pc.ProductID
   WHERE c.isDeleted = 0
-    AND (ProductName IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'Products' AND t.ObjectID = pc.ProductID
-                                        AND t.PropertyName = 'ProductName' AND t.PropertyValue LIKE CONCAT('%', ProductName, '%')))
-    AND (ProductTagIDs IS NULL OR EXISTS (SELECT 1 FROM Products_ProductTags ppt
-                                          JOIN JSON_TABLE(ProductTagIDs, '$[*]' COLUMNS(ProductTagID INT PATH '$.ProductTagID')) j ON j.ProductTagID = ppt.ProductTagID
-                                          WHERE ppt.ProductID = pc.ProductID))
+    AND (PriceFrom IS NULL OR x.MaxPrice >= PriceFrom) AND (PriceTo IS NULL OR x.MinPrice <= PriceTo)
   ORDER BY ColorName;
+  DROP TEMPORARY TABLE tmpSearchProducts;
   SET RETURN_VALUE = 0;
 END //
 
@@ -263,7 +302,9 @@ BEGIN
   SELECT DISTINCT p.ProductID, p.ProductIdManual, p.SupplierID, p.ImageName, p.StockBalance
   FROM JSON_TABLE(ProductIDs, '$[*]' COLUMNS(ProductID INT PATH '$.ProductID')) j
   JOIN Products b ON b.ProductID = j.ProductID
-  JOIN Products p ON p.ProductID = b.ProductID OR p.ProductBatchID = b.ProductBatchID;
+  JOIN Products p ON p.ProductID = b.ProductID OR p.ProductBatchID = b.ProductBatchID
+  WHERE CustomerID IS NULL OR p.ProductID = b.ProductID
+     OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1);
   SELECT bp.ProductID, bp.ProductIdManual, bp.SupplierID, IFNULL(bp.ImageName, '') AS ImageName, pc.ProductColorID, pc.MOQ, c.ColorCode, c.ParentColorID,
          ProductAttributeName('ProductColors', pc.ProductColorID, 'ProductColorName', LanguageCode) AS ColorName, bp.StockBalance AS TotalStockBalance
   FROM tmpBatchProducts bp
@@ -440,7 +481,7 @@ BEGIN
   ORDER BY pt.SortOrder, pt.ProductTagID;
   SELECT pt.ProductTagsGroupID, ppt.ProductTagID, ppt.ProductID
   FROM Products_ProductTags ppt JOIN ProductTags pt ON pt.ProductTagID = ppt.ProductTagID JOIN ProductTagsGroups g ON g.ProductTagsGroupID = pt.ProductTagsGroupID
-  WHERE g.CustomerID = CustomerID;
+  WHERE g.CustomerID = CustomerID AND ProductVisibleToUser(ppt.ProductID, CustomerID, UserID, 1);
   SET RETURN_VALUE = 0;
 END //
 
@@ -641,14 +682,19 @@ BEGIN
     AND (ProductIdManual IS NULL OR EXISTS (SELECT 1 FROM Products p WHERE p.ProductGroupID = g.ProductGroupID AND p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%')))
     AND (ProductName IS NULL OR EXISTS (SELECT 1 FROM Products p JOIN Translations t ON t.ObjectType = 'Products' AND t.ObjectID = p.ProductID AND t.PropertyName = 'ProductName'
                                         WHERE p.ProductGroupID = g.ProductGroupID AND t.PropertyValue LIKE CONCAT('%', ProductName, '%')))
+    AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Products p JOIN Customers_Products cp ON cp.ProductID = p.ProductID LEFT JOIN Customers cc ON cc.CustomerID = cp.CustomerID
+                                       WHERE p.ProductGroupID = g.ProductGroupID
+                                         AND (cp.CustomerID = CustomerID OR IFNULL(IncludChildShopGroups, 0) = 1 AND cc.ParentCustomerID = CustomerID)))
   ORDER BY g.Name, g.ProductGroupID
   LIMIT vOffset, vLimit;
   SELECT x.ProductGroupID, x.Name, x.SupplierID, x.NumberOfProducts, x.TotalItemsCount FROM tmpGroups x;
   SELECT p.ProductGroupID, p.ProductID, p.ProductIdManual, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS ProductName,
          IFNULL(p.ImageName, '') AS ImageName, p.SupplierID, ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', 'en') AS ImageAlternativeText,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder,
-         CAST(NULL AS INT) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS DeliveryDate, 0 AS OrderedQuantity, 0 AS TotalOrderedQuantity
+         prl.ProductionLineID AS PriorityProductProductionLineID, prl.DeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
+         CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductID = p.ProductID AND oi.isDeleted = 0), 0) AS INT) AS TotalOrderedQuantity
   FROM Products p
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
   WHERE p.ProductGroupID IN (SELECT x.ProductGroupID FROM tmpGroups x);
   SET RETURN_VALUE = 0;
 END //
@@ -817,9 +863,10 @@ END //
 
 -- ---------------------------------------------------------------- blocks
 
-CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT, OUT RETURN_VALUE INT)
+CREATE PROCEDURE GetProductBlocksOf(IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pAdmin BOOLEAN, IN pProductBlockID INT, IN pPerBlock INT, IN pOffset INT,
+  IN pCurrencyID INT, IN pFilterBatchProducts BOOLEAN, IN pUserID INT, IN pCampaignId INT, OUT RETURN_VALUE INT)
 BEGIN
-  DECLARE vFalse BOOLEAN DEFAULT 0;
+  DECLARE vCurrencyID INT DEFAULT pCurrencyID;
   DROP TEMPORARY TABLE IF EXISTS tmpBlocks;
   CREATE TEMPORARY TABLE tmpBlocks AS
   SELECT b.ProductBlockID, b.CustomerID, b.ImageName, b.VisibleFrom, b.IsVisible, b.VisibleTo, b.BlockColor, b.TextColor, b.SortOrder,
@@ -831,24 +878,41 @@ BEGIN
   CREATE TEMPORARY TABLE tmpBlockProducts AS
   SELECT n.ProductBlockID, n.ProductID FROM (
     SELECT bp.ProductBlockID, bp.ProductID, ROW_NUMBER() OVER (PARTITION BY bp.ProductBlockID ORDER BY bp.ProductID) AS RowNumber
-    FROM ProductBlocks_Products bp WHERE bp.ProductBlockID IN (SELECT x.ProductBlockID FROM tmpBlocks x)) n
+    FROM ProductBlocks_Products bp JOIN Products p ON p.ProductID = bp.ProductID
+    WHERE bp.ProductBlockID IN (SELECT x.ProductBlockID FROM tmpBlocks x)
+      AND (IFNULL(pFilterBatchProducts, 0) = 0 OR p.ProductBatchID IS NULL
+           OR p.ProductID = (SELECT MIN(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.isDeleted = 0))
+      AND ProductVisibleToUser(p.ProductID, pCustomerID, pUserID, IFNULL(pAdmin, 0) = 0)
+      AND (pCampaignId IS NULL OR EXISTS (SELECT 1 FROM CampaignProducts cp WHERE cp.CampaignId = pCampaignId AND cp.ProductId = p.ProductID))) n
   WHERE n.RowNumber > IFNULL(pOffset, 0) AND n.RowNumber <= IFNULL(pOffset, 0) + IFNULL(pPerBlock, 2147483647);
 
   SELECT x.ProductBlockID, x.CustomerID, x.ImageName, x.VisibleFrom, x.IsVisible, x.VisibleTo, x.BlockColor, x.TextColor, x.NumberOfProducts, x.TotalItemsCount
   FROM tmpBlocks x ORDER BY x.SortOrder, x.ProductBlockID;
-  SELECT bp.ProductBlockID, p.ProductID, p.ProductIdManual, CAST(NULL AS INT) AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
-         CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode) AS ProductName,
+  SELECT bp.ProductBlockID, p.ProductID, p.ProductIdManual, su.QualityLevel AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
+         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode) AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', pLanguageCode) AS ProductCardLabel,
-         CAST(NULL AS CHAR) AS ProductUnitName, CAST(NULL AS CHAR) AS CurrencyCode, p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder,
-         p.isInternalStockProduct, p.StockBalance, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
-         CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity,
-         CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct,
-         IFNULL(p.BrandId, 0) AS BrandId, CAST(NULL AS CHAR) AS BrandName, pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate,
-         vFalse AS TreatDeliveryWeeksAsDaysForISPs, CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate,
-         CAST(NULL AS INT) AS ProductDiscountPercentage, CAST(NULL AS DOUBLE) AS VATPercentage
-  FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID);
-  SELECT bp.ProductBlockID, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
-  FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID)
+         ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', pLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
+         p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
+         prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
+         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct,
+         IFNULL(p.BrandId, 0) AS BrandId, br.Name AS BrandName, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
+         ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs, p.ProductNewEndDate,
+         IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
+         IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage, ProductVATToInclude(b.CustomerID) AS VATPercentage
+  FROM tmpBlockProducts bp JOIN Products p ON p.ProductID = bp.ProductID JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
+  LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
+  LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
+  LEFT JOIN Brands br ON br.BrandId = p.BrandId
+  LEFT JOIN Customers cu ON cu.CustomerID = b.CustomerID
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = b.CustomerID;
+  SELECT bp.ProductBlockID, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ConvertAmount(b.CustomerID, o.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
+  FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
+  JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID) JOIN Products o ON o.ProductID = pr.ProductID
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT bp.ProductBlockID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
@@ -856,8 +920,10 @@ BEGIN
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
-  SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
-  FROM tmpBlockProducts bp JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
+  SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(b.CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+  FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
+  JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
@@ -881,15 +947,16 @@ END //
 CREATE PROCEDURE GetProductBlocks(IN ProductBlockID INT, IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT,
   IN isAdmin BOOLEAN, IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, ProductBlockID, IFNULL(PageSize, NumOfProductsPerBlock), (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0), RETURN_VALUE);
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, ProductBlockID, IFNULL(PageSize, NumOfProductsPerBlock), (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0),
+    CurrencyID, FilterBatchProducts, UserID, NULL, RETURN_VALUE);
   SET RETURN_VALUE = 0;
 END //
 
--- the blocks of a child webshop: those of the customer
+-- the blocks of a child webshop: those of the customer, with the products of the campaign (when one is given)
 CREATE PROCEDURE GetChildProductBlocks(IN CampaignId INT, IN LanguageCode VARCHAR(10), IN CurrencyID INT, IN CustomerID INT, IN isAdmin BOOLEAN,
   IN FilterBatchProducts BOOLEAN, IN NumOfProductsPerBlock INT, IN UserID INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, NULL, NumOfProductsPerBlock, 0, RETURN_VALUE);
+  CALL GetProductBlocksOf(LanguageCode, CustomerID, isAdmin, NULL, NumOfProductsPerBlock, 0, CurrencyID, FilterBatchProducts, UserID, CampaignId, RETURN_VALUE);
   SET RETURN_VALUE = 0;
 END //
 
@@ -980,40 +1047,50 @@ END //
 CREATE PROCEDURE GetProductLikes(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN FilterBatchProducts BOOLEAN, IN ProductID INT, IN UserID INT,
   IN CurrencyID INT, IN CustomerID INT, IN ProductLikeID INT, OUT RETURN_VALUE INT)
 BEGIN
-  DECLARE vFalse BOOLEAN DEFAULT 0;
   DECLARE vLimit INT DEFAULT IFNULL(PageSize, 2147483647);
   DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
+  DECLARE vCurrencyID INT DEFAULT CurrencyID;
   DROP TEMPORARY TABLE IF EXISTS tmpLikes;
   CREATE TEMPORARY TABLE tmpLikes AS
   SELECT pl.ProductLikeID, pl.ProductID, pl.UserID, pl.Quantity, pl.LikeDate, COUNT(*) OVER () AS TotalItemsCount
-  FROM ProductLikes pl LEFT JOIN Users u ON u.UserID = pl.UserID
+  FROM ProductLikes pl LEFT JOIN Users u ON u.UserID = pl.UserID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE (ProductLikeID IS NULL OR pl.ProductLikeID = ProductLikeID) AND (ProductID IS NULL OR pl.ProductID = ProductID)
+    AND (IFNULL(FilterBatchProducts, 0) = 0 OR p.ProductBatchID IS NULL
+         OR p.ProductID = (SELECT MIN(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.isDeleted = 0))
     AND (UserID IS NULL OR pl.UserID = UserID) AND (CustomerID IS NULL OR u.CustomerID = CustomerID)
   ORDER BY pl.LikeDate DESC, pl.ProductLikeID DESC
   LIMIT vOffset, vLimit;
-  SELECT x.ProductLikeID, p.SupplierID, su.Name AS SupplierName, CAST(NULL AS INT) AS SupplierQualityLevel, x.UserID, u.Name AS UserName, x.Quantity, x.LikeDate,
+  SELECT x.ProductLikeID, p.SupplierID, su.Name AS SupplierName, su.QualityLevel AS SupplierQualityLevel, x.UserID, u.Name AS UserName, x.Quantity, x.LikeDate,
          CAST((SELECT SUM(a.Quantity) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS INT) AS TotalQuantity,
          (SELECT COUNT(*) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS NumberOfLikes,
-         p.ProductID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID, CAST(NULL AS DATETIME) AS StockParentProductDiscontinuedDate,
+         p.ProductID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
          ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode) AS ProductName, IFNULL(p.ImageName, '') AS ImageName,
          ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', LanguageCode) AS ImageAlternativeText,
-         ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', LanguageCode) AS ProductCardLabel, CAST(NULL AS CHAR) AS ProductUnitName,
+         ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', LanguageCode) AS ProductCardLabel,
+         ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', LanguageCode) AS ProductUnitName,
          IFNULL(cur.CurrencyID, 0) AS CurrencyID, cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct, p.StockBalance,
-         CAST(NULL AS DATETIME) AS OnStockFromDate, (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID, CAST(NULL AS DATETIME) AS ProductionDate,
-         CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate, 0 AS OrderedQuantity, CAST(NULL AS DOUBLE) AS VATPercentage,
-         CAST(NULL AS CHAR) AS TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
-         pp.StockBalance AS ParentStockBalance, CAST(NULL AS DATETIME) AS ParentOnStockFromDate, vFalse AS TreatDeliveryWeeksAsDaysForISPs,
-         CAST(NULL AS DATETIME) AS ProductNewEndDate, CAST(NULL AS DATETIME) AS ProductDiscountEndDate, CAST(NULL AS INT) AS ProductDiscountPercentage
+         p.OnStockFromDate, prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate,
+         prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
+         ProductVATToInclude(IFNULL(CustomerID, u.CustomerID)) AS VATPercentage,
+         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
+         pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate, ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs,
+         p.ProductNewEndDate, IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
+         IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage
   FROM tmpLikes x
   JOIN Products p ON p.ProductID = x.ProductID
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
+  LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
   LEFT JOIN Users u ON u.UserID = x.UserID
-  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c))
+  LEFT JOIN Customers cu ON cu.CustomerID = IFNULL(CustomerID, u.CustomerID)
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(CustomerID, u.CustomerID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
   ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
-  FROM ProductPrices pr
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
+  FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x)
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN tmpLikes x ON x.ProductID = p.ProductID)
   ORDER BY pr.ProductID, pr.MinimumQuantity;
@@ -1022,8 +1099,9 @@ BEGIN
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
-  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
-  FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+  FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
@@ -1069,7 +1147,7 @@ BEGIN
   SET RETURN_VALUE = 0;
 END //
 
--- the products that the customer's users liked, with their likes summed up
+-- the products that the customer's users liked, with their likes summed up and their address on the customer's web shop
 CREATE PROCEDURE LikedProductOverview(IN CustomerId INT, IN ImageLocation VARCHAR(255), IN MainDomain VARCHAR(255), IN PageSize INT, IN PageIndex INT,
   IN ProductIdManual VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
@@ -1077,10 +1155,12 @@ BEGIN
   DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
   SELECT p.ProductID, p.ProductIdManual, p.SupplierID, ProductAttributeName('Products', p.ProductID, 'ProductName', 'en') AS Name, p.ImageName,
          CONCAT(IFNULL(ImageLocation, ''), 'ProductImages/', p.SupplierID, '/', p.ProductIdManual, '/', IFNULL(p.ImageName, '')) AS ImageURL,
-         COUNT(*) AS NumberOfLikes, CAST(SUM(pl.Quantity) AS INT) AS TotalQuantity, MAX(pl.LikeDate) AS LikeDate, COUNT(*) OVER () AS TotalItemsCount
+         COUNT(*) AS NumberOfLikes, CAST(SUM(pl.Quantity) AS INT) AS TotalQuantity, MAX(pl.LikeDate) AS LikeDate, COUNT(*) OVER () AS TotalItemsCount,
+         CONCAT(MAX(cu.DomainName), '.', MainDomain, '/product/', p.ProductID) AS ProductUrl
   FROM ProductLikes pl
   JOIN Products p ON p.ProductID = pl.ProductID
   LEFT JOIN Users u ON u.UserID = pl.UserID
+  LEFT JOIN Customers cu ON cu.CustomerID = CustomerId
   WHERE (CustomerId IS NULL OR u.CustomerID = CustomerId) AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
   GROUP BY p.ProductID, p.ProductIdManual, p.SupplierID, p.ImageName
   ORDER BY NumberOfLikes DESC, p.ProductID

@@ -12,6 +12,28 @@ BEGIN
      WHERE t.ObjectID = ObjectID AND t.ObjectType = ObjectType AND t.PropertyName = PropertyName AND l.Code = LanguageCode LIMIT 1));
 END //
 
+-- the quantity ordered so far on a production line
+CREATE FUNCTION ProductLineOrderedQuantity(pProductionLineID INT) RETURNS INT
+READS SQL DATA
+RETURN IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pProductionLineID AND oi.isDeleted = 0), 0) //
+
+-- the earliest delivery date of the product's production lines still to be produced
+CREATE FUNCTION ProductNearestDeliveryDate(pProductID INT) RETURNS DATETIME
+READS SQL DATA
+RETURN (SELECT MIN(pl.DeliveryDate) FROM ProductionLines pl WHERE pl.ProductID = pProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW()) //
+
+-- the VAT rate a web shop adds to the prices it shows (none when it shows them without VAT)
+CREATE FUNCTION ProductVATToInclude(pCustomerID INT) RETURNS DOUBLE
+READS SQL DATA
+RETURN IF((SELECT c.ShowPricesIncludingVAT FROM Customers c WHERE c.CustomerID = pCustomerID), ShoppingCart_VAT(pCustomerID), NULL) //
+
+-- on a web shop, a product given product roles of the shop is seen only by the users holding one of them
+CREATE FUNCTION ProductVisibleToUser(pProductID INT, pCustomerID INT, pUserID INT, pIsWebshop BOOLEAN) RETURNS BOOLEAN
+READS SQL DATA
+RETURN IFNULL(pIsWebshop, 0) = 0
+  OR NOT EXISTS (SELECT 1 FROM Products_ProductRoles r JOIN ProductRoles pr ON pr.ProductRoleID = r.ProductRoleID WHERE r.ProductID = pProductID AND pr.CustomerID = pCustomerID)
+  OR EXISTS (SELECT 1 FROM Products_ProductRoles r JOIN Users_ProductRoles ur ON ur.ProductRoleID = r.ProductRoleID WHERE r.ProductID = pProductID AND ur.UserID = pUserID) //
+
 CREATE PROCEDURE PreviewProductSets(IN LanguageCode VARCHAR(10), IN CustomerID INT, IN CurrencyID INT, IN TreatWeeksAsDays BOOLEAN, IN FolderSets BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   SELECT p.ProductID, p.SupplierID, p.ProductBatchID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductIdManual,
@@ -24,24 +46,29 @@ BEGIN
     c.CurrencyID, c.Code AS CurrencyCode, c.Symbol AS CurrencySymbol,
     p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct,
     p.StockBalance, p.OnStockFromDate, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
-    (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID,
-    CAST(NULL AS DATETIME) AS ProductionDate, CAST(NULL AS DATETIME) AS DeliveryDate, CAST(NULL AS DATETIME) AS NearestDeliveryDate,
-    CAST(0 AS SIGNED) AS OrderedQuantity, CAST(NULL AS DOUBLE) AS VATPercentage,
-    p.TransportationOriginCountryCode, CAST(NULL AS CHAR) AS TransportationOriginCountryName,
+    prl.ProductionLineID AS PriorityProductProductionLineID,
+    prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate,
+    ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity, ProductVATToInclude(CustomerID) AS VATPercentage,
+    p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName,
     p.isMarketingProduct, p.CreationDate, pg.TotalItemsCount,
     (SELECT GROUP_CONCAT(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.ProductID <> p.ProductID) AS ParentProductIDs,
-    p.BrandID AS BrandId, CAST(NULL AS CHAR) AS BrandName,
-    p.ProductNewEndDate, p.ProductDiscountEndDate, p.ProductDiscountPercentage, TreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs, pg.FolderID
+    p.BrandID AS BrandId, b.Name AS BrandName, p.ProductNewEndDate,
+    IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
+    IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage, TreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs, pg.FolderID
   FROM PreviewPage pg
   JOIN Products p ON p.ProductID = pg.ProductID
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
+  LEFT JOIN Brands b ON b.BrandId = p.BrandID
   LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
   LEFT JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.StockParentProductID)
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   ORDER BY pg.Position;
 
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice
-  FROM ProductPrices pr
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price, pr.isFixedPrice
+  FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT pg.ProductID FROM PreviewPage pg)
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
   ORDER BY pr.ProductID, pr.MinimumQuantity;
@@ -56,10 +83,12 @@ BEGIN
   JOIN PreviewPage pg ON pg.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
 
-  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lp.Price, lp.isFixedPrice
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM ProductionLinePrices lp
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
-  JOIN PreviewPage pg ON pg.ProductID = pl.ProductID;
+  JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
+  JOIN Products p ON p.ProductID = pl.ProductID;
 
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo, lpp.Price, lt.Code AS LogoTypeCode
   FROM ProductionLinePrintPrices lpp
@@ -117,15 +146,24 @@ BEGIN
   DECLARE vOffset INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 0);
   DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
   DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
+  -- unread: ReturnBatchProducts (the other products of a product's batch always come, in ParentProductIDs and the batch sets)
+  -- unread: ShowPricesIncludingLogoType (the C# adds the print prices of the logo type to the prices it reads)
 
   DROP TEMPORARY TABLE IF EXISTS PreviewPage;
   CREATE TEMPORARY TABLE PreviewPage AS
-  SELECT x.ProductID, x.ProductName, x.TotalItemsCount, ROW_NUMBER() OVER (ORDER BY CASE WHEN SortBy = 3 THEN x.ProductIdManual END,
-      CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position, CAST(NULL AS SIGNED) AS FolderID FROM (
+  SELECT x.ProductID, x.ProductName, x.TotalItemsCount, ROW_NUMBER() OVER (ORDER BY x.HasSortColor DESC, CASE WHEN SortBy = 3 THEN x.ProductIdManual END,
+      CASE WHEN SortBy = 1 THEN x.ProductName END, CASE WHEN SortBy = 2 THEN x.CreationDate END DESC, x.ProductID) AS Position,
+      CAST(NULL AS SIGNED) AS FolderID FROM ( -- fixed value: a catalogue page belongs to no folder
     SELECT p.ProductID, ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) AS ProductName,
-      COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate
+      COUNT(*) OVER () AS TotalItemsCount, p.ProductIdManual, p.CreationDate,
+      EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = SortByColorID) AS HasSortColor
     FROM Products p
     WHERE (ProductID IS NULL OR p.ProductID = ProductID)
+      AND (IFNULL(FilterBatchProducts, 0) = 0 OR p.ProductBatchID IS NULL
+           OR p.ProductID = (SELECT MIN(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.isDeleted = 0))
+      AND ProductVisibleToUser(p.ProductID, CustomerID, UserID, IsWebshop)
+      AND (DeliveryDate IS NULL OR CURDATE() + INTERVAL p.DeliveryWeeksTo WEEK <= DeliveryDate
+           OR EXISTS (SELECT 1 FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW() AND pl.DeliveryDate <= DeliveryDate))
       AND ((p.isDeleted = 0 AND IFNULL(NotDeleted, 1) = 1) OR (p.isDeleted = 1 AND IFNULL(Deleted, 0) = 1))
       AND ((IFNULL(p.VisibleDate <= NOW(), 1) AND IFNULL(Visible, 1) = 1) OR (p.VisibleDate > NOW() AND IFNULL(Invisible, 0) = 1))
       AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
@@ -142,7 +180,8 @@ BEGIN
       AND (IFNULL(StockBalance, 0) = 0 OR p.StockBalance > 0)
       AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
       AND (MaxDeliveryWeeks IS NULL OR p.DeliveryWeeksTo <= MaxDeliveryWeeks)
-      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.ProductID = p.ProductID AND pc.CategoryID = CategoryID))
+      AND (CategoryID IS NULL OR EXISTS (SELECT 1 FROM Products_Categories pc JOIN Categories c ON c.CategoryID = pc.CategoryID WHERE pc.ProductID = p.ProductID
+           AND (pc.CategoryID = CategoryID OR IFNULL(FirstSubcategoryRule, 0) = 1 AND c.ParentID = CategoryID)))
       AND (ColorID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductColors ppc WHERE ppc.ProductID = p.ProductID AND ppc.ProductColorID = ColorID))
       AND (SizeId IS NULL OR EXISTS (SELECT 1 FROM Products_ProductSizes ppz WHERE ppz.ProductID = p.ProductID AND ppz.ProductSizeID = SizeId))
       AND (ProductBlockID IS NULL OR EXISTS (SELECT 1 FROM ProductBlocks_Products bp WHERE bp.ProductID = p.ProductID AND bp.ProductBlockID = ProductBlockID))
@@ -153,8 +192,10 @@ BEGIN
            WHERE pc.ProductID = p.ProductID AND c.SupplierID = OnlyInCategoriesOfSupplierID))
       AND (PriceFrom IS NULL AND PriceTo IS NULL OR EXISTS (SELECT 1 FROM ProductPrices pr WHERE pr.ProductID = p.ProductID
            AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
-           AND pr.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR pr.Price <= PriceTo)))
-      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID) AND cp.IsPublished = 1))
+           AND ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) >= IFNULL(PriceFrom, 0)
+           AND (PriceTo IS NULL OR ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) <= PriceTo)))
+      AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID)
+           AND (cp.IsPublished = 1 OR IFNULL(isAdmin, 0) = 1)))
       AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
       AND (ProductName IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', CustomerID) LIKE CONCAT('%', ProductName, '%'))
       AND (ProductMaterial IS NULL OR ProductText(p.ProductID, 'Products', LanguageCode, 'Material', CustomerID) LIKE CONCAT('%', ProductMaterial, '%'))
@@ -194,6 +235,7 @@ BEGIN
     FROM Products p
     WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
       AND (IFNULL(CustomerID, 0) = 0 OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID AND cp.IsPublished = 1))
+      AND ProductVisibleToUser(p.ProductID, CustomerID, UserID, IFNULL(CustomerID, 0) <> 0)
   ) x
   WHERE x.ProductName LIKE CONCAT('%', SearchName, '%')
   ORDER BY x.ProductName;
@@ -222,7 +264,9 @@ BEGIN
     p.ProductIdManual, p.ParentProductID, p.StockParentProductID, p.ProductBatchID, p.OriginalProductID, p.ImageName,
     p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.MinimumProductionOrder, p.isInternalStockProduct, p.StockBalance,
     p.VisibleDate, p.DiscontinuedDate, p.isDeleted, p.isMarketingProduct, p.isImported, p.ProductionProductID, p.UndersupplierProductID,
-    COUNT(*) OVER () AS TotalItemsCount, cu.Name AS CustomerName,
+    COUNT(*) OVER () AS TotalItemsCount,
+    IF(IFNULL(ShowMappedCustomers, 0) = 1, (SELECT GROUP_CONCAT(mc.Name ORDER BY mc.Name SEPARATOR ', ') FROM Customers_Products mp
+       JOIN Customers mc ON mc.CustomerID = mp.CustomerID WHERE mp.ProductID = p.ProductID), cu.Name) AS CustomerName,
     CASE WHEN p.CustomerID IS NULL THEN 'Platform' WHEN p.CustomerID = LoggedInCustomerID THEN 'Editable' ELSE 'Customer' END AS EditableType,
     p.CustomerID
   FROM Products p
@@ -240,6 +284,7 @@ BEGIN
     AND (IFNULL(DontShowDeleted, 0) = 0 OR p.isDeleted = 0)
     AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID))
     AND (IFNULL(OnlyWithStockAlarm, 0) = 0 OR p.StockBalance <= p.StockBalanceAlert)
+    AND (IFNULL(PendingUpdate, 0) = 0 OR p.UpdateReminderDate <= NOW())
     AND (IFNULL(OnlyProductionProducts, 0) = 0 OR p.ProductionProductID IS NOT NULL)
     AND (IFNULL(InternalstockProducts, 0) = 0 OR p.isInternalStockProduct = 1)
     AND (UndersupplierProductID IS NULL OR p.UndersupplierProductID = UndersupplierProductID)
@@ -527,6 +572,7 @@ BEGIN
   DECLARE i INT DEFAULT 0;
   DECLARE vUID VARCHAR(50);
   DECLARE vImageID INT;
+  -- unread: ProductPricesTableParameter (a shop changes none of the product's prices; each fee row names its price itself)
 
   INSERT INTO Customers_Products (CustomerID, ProductID, ImageName, IsLogoDisabled, IsSampleWithoutLogoDisabled, IsSampleWithLogoDisabled,
     UnitHeight, UnitWidth, UnitDepth, HSCode, ProductDiscountPercentage, ProductDiscountEndDate)
@@ -670,15 +716,19 @@ BEGIN
   DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
   DECLARE vTreatWeeksAsDays BOOLEAN DEFAULT IFNULL((SELECT cu.TreatDeliveryWeeksAsDaysForISPs FROM Customers cu WHERE cu.CustomerID = CustomerID), 0);
   DECLARE vIsEditable BOOLEAN DEFAULT IFNULL((SELECT p.CustomerID IS NULL OR p.CustomerID = IFNULL(LoggedInCustomerID, CustomerID) FROM Products p WHERE p.ProductID = ProductID), 0);
+  -- unread: SalesPrices (the C# picks what it shows for sales prices out of the same sets)
 
   DROP TEMPORARY TABLE IF EXISTS ProductSet;
   CREATE TEMPORARY TABLE ProductSet AS
   SELECT p.ProductID FROM Products p
   WHERE (ProductID IS NULL OR p.ProductID = ProductID)
+    AND (IFNULL(FilterBatchProducts, 0) = 0 OR p.ProductBatchID IS NULL
+         OR p.ProductID = (SELECT MIN(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.isDeleted = 0))
+    AND ProductVisibleToUser(p.ProductID, CustomerID, UserID, IsWebshop)
     AND (IFNULL(Admin, 0) = 1 OR IFNULL(Deleted, 0) = 1 OR p.isDeleted = 0)
     AND (IFNULL(Admin, 0) = 1 OR IFNULL(Invisible, 0) = 1 OR IFNULL(p.VisibleDate <= NOW(), 1));
 
-  SELECT p.ProductID, p.SupplierID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductGroupID, CAST(NULL AS CHAR) AS ProductGroupName,
+  SELECT p.ProductID, p.SupplierID, s.Name AS SupplierName, s.QualityLevel AS SupplierQualityLevel, p.ProductGroupID, g.Name AS ProductGroupName,
     p.ProductIdManual, p.OriginalProductID, p.ParentProductID, pp.ProductIdManual AS ParentProductIdManual, p.StockParentProductID,
     sp.ProductIdManual AS StockParentProductIdManual, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
     p.ProductionProductID, prp.ProductIdManual AS ProductionProductIdManual, p.ProductBatchID, p.UndersupplierID, p.UndersupplierProductID,
@@ -686,31 +736,34 @@ BEGIN
     p.PiecesPerUnit, p.FixedUnits, p.UnitWeight, IFNULL(cp.UnitHeight, p.UnitHeight) AS UnitHeight, IFNULL(cp.UnitWidth, p.UnitWidth) AS UnitWidth,
     IFNULL(cp.UnitDepth, p.UnitDepth) AS UnitDepth, p.UnitDiameter, p.UnitsPerCarton, p.CartonWeight, p.CartonHeight, p.CartonWidth, p.CartonDepth, p.UnitsOnPallet,
     c.CurrencyID AS RequestedCurrencyID, c.CurrencyID AS RequestedPrintPricesCurrencyID, c.Code AS CurrencyCode, c.Symbol AS CurrencySymbol,
-    p.VisibleDate, p.DiscontinuedDate, CAST(NULL AS DATETIME) AS UpdateReminderDate, p.AllowOrderSketch, p.SketchPrice,
+    p.VisibleDate, p.DiscontinuedDate, p.UpdateReminderDate, p.AllowOrderSketch, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.SketchPrice) AS SketchPrice,
     CAST(cp.IsLogoDisabled AS SIGNED) AS isLogoDisabled, CAST(cp.IsSampleWithoutLogoDisabled AS SIGNED) AS isSampleWithoutLogoDisabled,
     CAST(cp.IsSampleWithLogoDisabled AS SIGNED) AS isSampleWithLogoDisabled,
-    p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.SampleWithoutLogoDeliveryDays, p.AllowOrderSampleWithLogo, p.SampleWithLogoPrice,
-    p.SampleWithLogoDeliveryDays, CAST(NULL AS DECIMAL(18,4)) AS InspectionFee, p.isInternalStockProduct, p.StockBalance, p.StockBalanceAlert, p.OnStockFromDate,
-    CAST(NULL AS DATETIME) AS NextShipmentDate, CAST(NULL AS SIGNED) AS NextShipmentStockBalance, p.ProductNewEndDate,
+    p.AllowOrderSampleWithoutLogo, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.SampleWithoutLogoPrice) AS SampleWithoutLogoPrice,
+    p.SampleWithoutLogoDeliveryDays, p.AllowOrderSampleWithLogo, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.SampleWithLogoPrice) AS SampleWithLogoPrice,
+    p.SampleWithLogoDeliveryDays, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.InspectionFee) AS InspectionFee, p.isInternalStockProduct, p.StockBalance,
+    p.StockBalanceAlert, p.OnStockFromDate, ns.Date AS NextShipmentDate, ns.Value AS NextShipmentStockBalance, p.ProductNewEndDate,
     p.ProductFeaturedEndDate, p.ProductHotDealEndDate,
     IFNULL(cp.ProductDiscountEndDate, p.ProductDiscountEndDate) AS ProductDiscountEndDate,
     IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
     p.ChristmasGiftEndDate, p.ExpressDeliveryEndDate, p.NewsEndDate, p.SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
     ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName, p.CreationDate,
-    CAST(NULL AS SIGNED) AS CreatedByUserID, CAST(NULL AS CHAR) AS CreatedByUserName, p.CustomerID AS CreatedByCustomerID, p.LastUpdateDate,
-    CAST(NULL AS SIGNED) AS LastUpdatedByUserID, CAST(NULL AS CHAR) AS LastUpdatedByUserName,
-    CAST(0 AS SIGNED) AS TotalLikedQuantity, CAST(0 AS SIGNED) AS TotalNumberOfLikes, CAST(NULL AS DOUBLE) AS AverageProductReviewRank,
-    CAST(NULL AS DOUBLE) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isExpressOrderEnabled, p.isTransportationFree,
+    p.CreatedByUserID, cu.Name AS CreatedByUserName, p.CustomerID AS CreatedByCustomerID, p.LastUpdateDate,
+    p.LastUpdatedByUserID, lu.Name AS LastUpdatedByUserName,
+    CAST(IFNULL((SELECT SUM(l.Quantity) FROM ProductLikes l WHERE l.ProductID = p.ProductID), 0) AS SIGNED) AS TotalLikedQuantity,
+    (SELECT COUNT(*) FROM ProductLikes l WHERE l.ProductID = p.ProductID) AS TotalNumberOfLikes,
+    (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM ProductReviews r WHERE r.ProductID = p.ProductID) AS AverageProductReviewRank,
+    (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM SupplierReviews r WHERE r.SupplierID = p.SupplierID AND r.IsDeleted = 0) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isExpressOrderEnabled, p.isTransportationFree,
     p.DisableTransportationCostCalculation, p.isTransportationHandlingCostFree, p.TransportationOriginCountryCode,
-    CAST(NULL AS CHAR) AS TransportationOriginCountryName, p.isVolumeItem,
-    (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID) AS PriorityProductProductionLineID,
-    CAST(NULL AS DATETIME) AS PriorityProductProductionDate, CAST(NULL AS DATETIME) AS PriorityProductDeliveryDate,
-    CAST(NULL AS SIGNED) AS LockedProductProductionLineID, CAST(NULL AS DATETIME) AS LockedProductProductionDate, CAST(NULL AS DATETIME) AS LockedProductDeliveryDate,
-    CAST(NULL AS DOUBLE) AS VATPercentage, CAST(NULL AS SIGNED) AS DefaultLogoTypeID, CAST(NULL AS SIGNED) AS DefaultLogoPositionID,
+    co.Name AS TransportationOriginCountryName, p.isVolumeItem,
+    prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate AS PriorityProductProductionDate, prl.DeliveryDate AS PriorityProductDeliveryDate,
+    lpl.ProductionLineID AS LockedProductProductionLineID, lpl.ProductionDate AS LockedProductProductionDate, lpl.DeliveryDate AS LockedProductDeliveryDate,
+    ProductVATToInclude(CustomerID) AS VATPercentage, CAST(NULL AS SIGNED) AS DefaultLogoTypeID, CAST(NULL AS SIGNED) AS DefaultLogoPositionID,
     CAST(NULL AS SIGNED) AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, p.WarehouseID,
     p.SupplierFamilyCode, p.SupplierProductBrand, p.SupplierIntraCode, p.CountryOfOrigin, p.DisablePriceDropNotification,
-    vIsEditable AS IsEditable, p.BarCode, CAST(NULL AS SIGNED) AS ISPCount, CAST(NULL AS SIGNED) AS ISPProductID,
-    IFNULL(p.SupplierID, 0) AS OpenbookBasedSupplierID, CAST(0 AS SIGNED) AS MRP, IFNULL(p.BrandId, 0) AS Brand,
+    vIsEditable AS IsEditable, p.BarCode, (SELECT COUNT(*) FROM Products i WHERE i.StockParentProductID = p.ProductID AND i.isInternalStockProduct = 1 AND i.isDeleted = 0) AS ISPCount,
+    (SELECT MIN(i.ProductID) FROM Products i WHERE i.StockParentProductID = p.ProductID AND i.isInternalStockProduct = 1 AND i.isDeleted = 0) AS ISPProductID,
+    IFNULL(p.SupplierID, 0) AS OpenbookBasedSupplierID, IFNULL(p.MRP, 0) AS MRP, IFNULL(p.BrandId, 0) AS Brand,
     pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
     sp.StockBalance AS StockParentStockBalance, sp.OnStockFromDate AS StockParentOnStockFromDate, vTreatWeeksAsDays AS TreatDeliveryWeeksAsDaysForISPs
   FROM ProductSet ps
@@ -721,10 +774,19 @@ BEGIN
   LEFT JOIN Products pp ON pp.ProductID = p.ParentProductID
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   LEFT JOIN Products prp ON prp.ProductID = p.ProductionProductID
+  LEFT JOIN ProductGroups g ON g.ProductGroupID = p.ProductGroupID
+  LEFT JOIN ProductFutureStocks ns ON ns.FutureStockID = (SELECT MIN(f.FutureStockID) FROM ProductFutureStocks f WHERE f.ProductID = p.ProductID
+    AND f.Date = (SELECT MIN(f2.Date) FROM ProductFutureStocks f2 WHERE f2.ProductID = p.ProductID AND f2.Date >= CURDATE()))
+  LEFT JOIN Users cu ON cu.UserID = p.CreatedByUserID
+  LEFT JOIN Users lu ON lu.UserID = p.LastUpdatedByUserID
+  LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines lpl ON lpl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isLocked = 1 AND pl.isDeleted = 0)
   ORDER BY CASE WHEN OrderByName = 1 THEN ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) END, p.ProductID;
 
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, pr.isFixedPrice, pr.ProductPricePosition
-  FROM ProductPrices pr
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price,
+    pr.isFixedPrice, pr.ProductPricePosition
+  FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT ps.ProductID FROM ProductSet ps)
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN ProductSet ps ON ps.ProductID = p.ProductID)
   ORDER BY pr.ProductID, pr.MinimumQuantity;
