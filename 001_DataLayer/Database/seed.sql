@@ -713,3 +713,24 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (2501, 2501, 2501, 'S2501-1-1', 2501, 2501, 50, 50), (2502, 2501, 2501, 'S2501-1-2', 2502, 2502, 100, 50),
   (2503, 2502, 2502, 'S2502-1-1', 2501, 2501, 50, 50), (2504, 2502, 2502, 'S2502-1-2', 2502, 2502, 100, 50);
+
+-- Catalogue prices, colours, likes and reviews (issue 23): no route creates products or links them to colours and categories,
+-- so a supplier's two products (EUR prices), their colours, group, brand and category are seeded here.
+INSERT INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (2300, 'Catalogue Ceramics', 3);
+INSERT INTO ProductGroups (ProductGroupID, Name, SupplierID) VALUES (2300, 'Catalogue cups', 2300);
+INSERT INTO Brands (BrandId, Name) VALUES (2300, 'Catalogue brand');
+INSERT INTO Categories (CategoryID) VALUES (2300);
+
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, CurrencyID, ProductGroupID, BrandId, MinimumOrder, VisibleDate) VALUES
+  (2300, 2300, 'CC-2300', 'mug.jpg', 1, 2300, 2300, 10, '2024-01-01'), (2301, 2300, 'CC-2301', 'cup.jpg', 1, 2300, 2300, 10, '2024-01-01');
+
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES (2300, 10, 2147483647, 12.5000), (2301, 10, 2147483647, 9.9000);
+
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2300, 2300, '#FFFFFF'), (2301, 2300, '#000000');
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2300, 2300, 10), (2301, 2301, 10);
+INSERT INTO Products_Categories (ProductID, CategoryID, CustomerID) VALUES (2300, 2300, 0), (2301, 2300, 0);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2300, 'Products', 'ProductName', 'Catalogue mug'), (1, 2301, 'Products', 'ProductName', 'Catalogue cup'),
+  (1, 2300, 'ProductColors', 'ProductColorName', 'Catalogue white'), (1, 2301, 'ProductColors', 'ProductColorName', 'Catalogue black'),
+  (1, 2300, 'Categories', 'CategoryName', 'Catalogue tableware');
