@@ -673,3 +673,20 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- Cart prices (issue 22): two DK web shops carrying a pen with one price tier (position 1), a one-colour pad print price
+-- on that tier, a DK governmental cost per unit (no route links print prices and costs to a product's tiers)
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (2201, 'Print shop', 'DK'), (2202, 'Fee shop', 'DK');
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2201, 'Pen supplier', 'PL');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (2201, 2201, 'PRINT-PEN', 2, 10, 0.5, 'PL', 1, 2, 10);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2201, 'Products', 'ProductName', 'Print pen'), (1, 2201, 'LogoTypes', 'LogoTypeName', 'Pad print');
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2201, 2201, 1, 9999, 4, 1);
+INSERT INTO LogoTypes (LogoTypeID, SupplierID, Code) VALUES (2201, 2201, 'PAD');
+INSERT INTO ProductPrintPrices (ProductPrintPriceID, ProductPriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2201, 2201, 2201, 1, 1.5, 40);
+INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES (2201, 'PerUnit');
+INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2201, 2201, 'DK');
+INSERT INTO Products_ProductGovernmentalCosts (ProductGovernmentalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID) VALUES (2201, 2201, 0.2, 2, 2201);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2201, 2201), (2202, 2201);

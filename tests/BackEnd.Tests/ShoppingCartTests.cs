@@ -254,5 +254,86 @@ namespace BackEnd.Tests
             Assert.AreEqual(-2.0, (double)Api.Get("api/en/transportationcosts_dsv?originCountryCode=US&destinationCountryCode=DE&mass=3").Json);
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/transportationcosts_dsv?destinationCountryCode=DE&mass=3").Status);
         }
+    
+
+        // the seeded pen 2201 on the DK shops 2201 and 2202: 4.00 a piece, pad print 1 colour 1.50 a piece and 40.00 setup,
+        // a DK governmental cost of 0.20 a piece; without a delivery country the prices hold the shop's VAT (25%)
+        static Api.Answer PenCart(int shop, object query, int? user = null, bool logo = true)
+        {
+            string browser = user == null ? Browser() : null;
+            var item = new { UserBrowserID = browser, UserID = user, ProductID = 2201, OrderedQuantity = 100, DeliveryDate = DateTime.Today.AddDays(60), isChecked = true,
+                Logos = logo ? new[] { new { PrintPriceID = 2201, LogoTypeID = 2201, NumberOfColors = 1 } } : null };
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = shop, UserID = user, UserBrowserID = browser, Items = new[] { item } });
+            var cart = JObject.FromObject(query);
+            cart.Merge(JObject.FromObject(new { CustomerID = shop, UserID = user, UserBrowserID = browser }));
+            return Api.Post("api/en/GetShoppingCart", cart);
+        }
+
+        [Test]
+        public void ACartItemWithALogoIsPricedWithItsPrintPrice()
+        {
+            var price = PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }).Json["Items"].Single()["Price"];
+            Assert.IsTrue((bool)price["isItemValid"]);
+            Assert.AreEqual("Pad print", (string)price["Logos"].Single()["LogoTypeName"]);
+            // 100 x 1.50 and 40.00 setup, with VAT
+            Assert.AreEqual(238m, (decimal)price["TotalLogosPrice"]);
+            Assert.AreEqual(738m, (decimal)price["TotalWithoutTransportationCost"]);
+        }
+
+        [Test]
+        public void ADanishDeliveryAddsTheProductsGovernmentalCost()
+        {
+            Assert.AreEqual(0m, (decimal)PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, logo: false).Json["Items"].Single()["Price"]["TotalGovernmentalCostsPrice"]);
+            var price = PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "DK" }, logo: false).Json["Items"].Single()["Price"];
+            Assert.AreEqual(25m, (decimal)price["TotalGovernmentalCostsPrice"]);
+            Assert.AreEqual(525m, (decimal)price["TotalWithoutTransportationCost"]);
+        }
+
+        [Test]
+        public void TheShopsProfitCommissionAndFeeRaiseTheCartPrice()
+        {
+            object Rates(double percentage) => new[] { new { Percentage = percentage, ProductPricePosition = 1 } };
+            decimal Pen() => (decimal)PenCart(2202, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, logo: false).Json["Items"].Single()["Price"]["ProductPrice"];
+            Api.Post("api/en/supplierprofit", new { SupplierID = 2201, CustomerID = 2202, SupplierProfitRates = Rates(0) });
+            Api.Post("api/en/evrafencommission", new { CustomerID = 2202, EvraFenCommissionRates = Rates(0) });
+            Api.Post("api/en/customerfee", new { CustomerID = 2202, CustomerFeeRates = Rates(0) });
+            Assert.AreEqual(5m, Pen());
+            // each on top of the one before: 4.00 x 1.5 x 1.1 x 1.2, with VAT
+            Assert.AreEqual("true", Api.Post("api/en/supplierprofit", new { SupplierID = 2201, CustomerID = 2202, SupplierProfitRates = Rates(50) }).Text);
+            Assert.AreEqual(7.5m, Pen());
+            Assert.AreEqual("true", Api.Post("api/en/evrafencommission", new { CustomerID = 2202, EvraFenCommissionRates = Rates(10) }).Text);
+            Assert.AreEqual(8.25m, Pen());
+            Assert.AreEqual("true", Api.Post("api/en/customerfee", new { CustomerID = 2202, CustomerFeeRates = Rates(20) }).Text);
+            Assert.AreEqual(9.9m, Pen());
+        }
+
+        [Test]
+        public void HandlingCostsHoldTheShopsVAT()
+        {
+            // 8.00 a carton, 2.00 a unit, at least 25.00; the DK shop's 25% VAT on top
+            var costs = Api.Get("api/en/transportationhandlingcosts?productID=2201&quantity=100&currencyID=2&customerID=2201").Json;
+            Assert.AreEqual(new[] { 10m, 2.5m, 31.25m }, new[] { (decimal)costs["CostPerCarton"], (decimal)costs["CostPerUnit"], (decimal)costs["MinimumCost"] });
+        }
+
+        [Test]
+        public void ThePricedCartNamesItsCurrency()
+        {
+            var cart = PenCart(2201, new { CurrencyID = 1, InitialDeliveryCountry = "SE" }).Json;
+            Assert.AreEqual("EUR", (string)cart["CurrencyCode"]);
+            Assert.AreEqual("€", (string)cart["CurrencySymbol"]);
+        }
+
+        [Test]
+        public void ARewardPointPaymentAboveTheBalanceIsRefused()
+        {
+            int user = Api.NewID();
+            Api.Post("api/en/CreateCampaign", new { CampaignName = "Pens " + user, validFrom = "2020-01-01", validTo = "2099-12-31", IsActive = true, CreatedBy = 1 });
+            int campaign = (int)Api.Get("api/en/campaign?pageSize=1").Json.Single()["CampaignId"];
+            Api.Post("api/en/Campaign/RewardPoints", new { UserId = user, CampaignId = campaign, RewardPoints = 500, ExpairyDate = "2099-01-01", IsActive = true, IsPointAdd = true });
+            // the cart of 738.00 costs more than the 500 points the user has
+            var refused = PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, user);
+            Assert.AreEqual(HttpStatusCode.BadRequest, refused.Status, refused.Text);
+            StringAssert.Contains("Reward Points are not enough", refused.Text);
+        }
     }
 }

@@ -60,7 +60,7 @@ BEGIN
     AND (IFNULL(IncludeDeleted, 0) = 1 OR c.isDeleted = 0)
     AND (Name IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'ProductAdditionalCosts' AND t.ObjectID = c.ProductAdditionalCostID
          AND t.PropertyName = 'AdditionalCostName' AND t.PropertyValue LIKE CONCAT('%', Name, '%')))
-  ORDER BY c.ProductAdditionalCostID;
+  ORDER BY PriceSettings_Translation('ProductAdditionalCosts', c.ProductAdditionalCostID, 'AdditionalCostName', LanguageCode), c.ProductAdditionalCostID;
   CALL PriceSettings_GetProductAdditionalCostOptions();
 END //
 
@@ -172,7 +172,7 @@ BEGIN
   FROM ProductGovernmentalCosts g
   WHERE (ProductGovernmentalCostID IS NULL OR g.ProductGovernmentalCostID = ProductGovernmentalCostID)
     AND (SupplierID IS NULL OR g.SupplierID = SupplierID)
-  ORDER BY g.ProductGovernmentalCostID;
+  ORDER BY PriceSettings_Translation('ProductGovernmentalCosts', g.ProductGovernmentalCostID, 'GovernmentalCostName', LanguageCode), g.ProductGovernmentalCostID;
   CALL PriceSettings_GetTranslations('ProductGovernmentalCosts');
 END //
 
@@ -234,7 +234,7 @@ BEGIN
   WHERE (LogoTypeID IS NULL OR lt.LogoTypeID = LogoTypeID)
     AND (SupplierID IS NULL OR lt.SupplierID = SupplierID)
     AND (IFNULL(IncludeDeleted, 0) = 1 OR lt.isDeleted = 0)
-  ORDER BY lt.LogoTypeID;
+  ORDER BY PriceSettings_Translation('LogoTypes', lt.LogoTypeID, 'LogoTypeName', LanguageCode), lt.LogoTypeID;
   CALL PriceSettings_GetTranslations('LogoTypes');
 END //
 
@@ -331,6 +331,7 @@ END //
 CREATE PROCEDURE CreateLogoPosition(IN SupplierID INT, IN SupplierName VARCHAR(255), IN TranslationsTableParameter LONGTEXT,
   OUT LogoPositionID INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: SupplierName (the position belongs to its supplier by SupplierID)
   SET RETURN_VALUE = 0;
   IF PriceSettings_NameTaken('LogoPositions', 'LogoPositionDescription', NULL, TranslationsTableParameter) THEN
     SET RETURN_VALUE = 2;
@@ -452,7 +453,8 @@ BEGIN
     AND (HandlingCostTypeID IS NULL OR pp.HandlingCostTypeID = HandlingCostTypeID)
     AND (TargetCurrencyID IS NULL OR pp.CurrencyID = TargetCurrencyID)
     AND (Description IS NULL OR EXISTS (SELECT 1 FROM Translations t WHERE t.ObjectType = 'SupplierPrintPrices' AND t.ObjectID = pp.SupplierPrintPriceID
-         AND t.PropertyName = 'PrintPriceDescription' AND t.PropertyValue LIKE CONCAT('%', Description, '%')))
+         AND t.PropertyName = 'PrintPriceDescription' AND t.PropertyValue LIKE CONCAT('%', Description, '%')
+         AND (LanguageCode IS NULL OR t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode))))
   ORDER BY pp.SupplierPrintPriceID
   LIMIT vSize OFFSET vSkip;
   CALL PriceSettings_GetTranslations('SupplierPrintPrices');
@@ -607,6 +609,7 @@ END //
 CREATE PROCEDURE GetTransportationHandlingCostPrices(IN CustomerID INT, IN CurrencyID INT, IN Date DATETIME, IN History INT, IN ProductID INT,
   OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: ProductID (a handling cost price is the customer's in a currency, the same for each product)
   SELECT h.TransportationHandlingCostPriceID, h.CustomerID, c.Name AS CustomerName, h.PricePerOrderItem, h.MinimumPricePerSuborder,
          h.CurrencyID, cu.Code AS CurrencyCode, h.ValidFrom, h.ValidTo, IFNULL(v.Percentage, 0) AS VATPercentage
   FROM TransportationHandlingCostPrices h

@@ -47,6 +47,7 @@ END //
 
 CREATE FUNCTION GetTransportationCosts(DestinationCountryCode VARCHAR(10), OriginCountryCode VARCHAR(10), Mass DECIMAL(18,4), MomentOfPayment DATETIME,
   NumberOfPackages INT, NumberOfUnits INT, CurrencyID INT, IsVolumeItem INT) RETURNS DECIMAL(18,4)
+-- unread: NumberOfPackages, NumberOfUnits, IsVolumeItem (the price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(NULL, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
   ShoppingCart_PriceDetailsCost(NULL, OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
 
@@ -57,6 +58,7 @@ RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.
 
 CREATE FUNCTION GetTransportationCosts_GLD(OriginCountryCode VARCHAR(10), DestinationCountryCode VARCHAR(10), NumOfPalettes INT, Mass DECIMAL(18,4),
   MomentOfPayment DATETIME, CurrencyID INT, CustomerID INT) RETURNS DECIMAL(18,4)
+-- unread: NumOfPalettes (GLD's price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
   ShoppingCart_PriceDetailsCost('GLD', OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
 
@@ -260,13 +262,22 @@ END //
 
 CREATE PROCEDURE GetTransportationHandlingCostsForProduct(IN ProductID INT, IN Quantity INT, IN CurrencyID INT, IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: Quantity (the caller counts the cartons and units of the quantity itself)
   SELECT ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.CostPerCartonDKK) AS CostPerCarton,
          ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.CostPerUnitDKK) AS CostPerUnit,
          ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.MinimumCostDKK) AS MinimumCost,
-         CAST(0 AS DOUBLE) AS VATPercentage
+         IFNULL(ShoppingCart_VAT(CustomerID), 0) AS VATPercentage
   FROM TransportationHandlingCosts h WHERE h.ValidFrom <= NOW() AND h.ValidTo >= NOW() LIMIT 1;
   SELECT p.PiecesPerUnit, p.isInternalStockProduct, p.FixedUnits, p.isTransportationHandlingCostFree, p.UnitsPerCarton
   FROM Products p WHERE p.ProductID = ProductID;
+END //
+
+-- a user's reward points: the balance of the active, unexpired points credited to (less those spent by) the user; a user who has had
+-- points under a campaign is a child user
+CREATE PROCEDURE GetRewaredPoints(IN UserId INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, COUNT(*) > 0 AS IsChildUser
+  FROM Rewards r WHERE r.UserId = UserId AND r.IsActive = 1 AND (r.ExpiryDate IS NULL OR r.ExpiryDate >= NOW());
 END //
 
 CREATE PROCEDURE GetShippingMethod(OUT RETURN_VALUE INT)
@@ -509,7 +520,7 @@ BEGIN
       OrderedQuantity INT PATH '$.OrderedQuantity', SelectedDeliveryDate VARCHAR(50) PATH '$.SelectedDeliveryDate', ParentUID VARCHAR(36) PATH '$.ParentUID')) j
     JOIN ShoppingCart_Touched t ON t.LastUID = j.ParentUID;
 
-    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0, RETURN_VALUE);
+    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, ShoppingCartItemIDForGET, NULL, 0, 0, RETURN_VALUE);
   END IF;
   SET RETURN_VALUE = 0;
 END //
@@ -552,12 +563,50 @@ BEGIN
   SET RETURN_VALUE = ROW_COUNT();
 END //
 
+-- a percentage of a price: the price's own for the customer, else the customer's rate now in force for the price's position
+CREATE FUNCTION ShoppingCart_Rate(pKind VARCHAR(20), pCustomerID INT, pChildCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT) RETURNS DOUBLE
+RETURN IFNULL(CASE pKind
+  WHEN 'profit' THEN IFNULL((SELECT f.SupplierProfitPercentage FROM ProductPriceSupplierProfits f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM SupplierProfits sp JOIN SupplierProfitRates r ON r.SupplierProfitID = sp.SupplierProfitID
+     WHERE sp.SupplierID = pSupplierID AND sp.CustomerID = pCustomerID AND sp.ValidFrom <= NOW() AND NOW() < sp.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  WHEN 'commission' THEN IFNULL((SELECT f.EvraFenCommissionPercentage FROM ProductPriceEvraFenCommissions f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM EvraFenCommissions e JOIN EvraFenCommissionRates r ON r.EvraFenCommissionID = e.EvraFenCommissionID
+     WHERE e.CustomerID = pCustomerID AND e.ValidFrom <= NOW() AND NOW() < e.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  ELSE IFNULL((SELECT f.CustomerFeePercentage FROM ProductPriceCustomerFees f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM CustomerFee cf JOIN CustomerFeeRates r ON r.CustomerFeeID = cf.CustomerFeeID
+     WHERE cf.CustomerID = pCustomerID AND cf.ChildCustomerID <=> pChildCustomerID AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  END, 0) //
+
+-- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee and the shop's fee on top, each on what came before
+CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
+BEGIN
+  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID);
+  DECLARE vPrice DECIMAL(18,4) DEFAULT pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+  SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+  IF vParentID IS NOT NULL THEN
+    SET vPrice = vPrice * (1 + ShoppingCart_Rate('fee', vParentID, pCustomerID, pSupplierID, pProductPriceID, pPosition) / 100);
+  END IF;
+  RETURN vPrice * (1 + ShoppingCart_Rate('fee', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+END //
+
 CREATE PROCEDURE GetProductsForShoppingCart(IN CurrencyID INT, IN CustomerID INT, IN LanguageCode VARCHAR(10), IN UserID INT, IN ProductIDs LONGTEXT,
   IN ProductionLineIDs LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: UserID (the prices are the web shop's, the same for each of its users)
   DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Products;
   CREATE TEMPORARY TABLE ShoppingCart_Products AS
   SELECT j.ProductID FROM JSON_TABLE(IFNULL(ProductIDs, '[]'), '$[*]' COLUMNS (ProductID INT PATH '$.ProductID')) j;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Lines;
+  CREATE TEMPORARY TABLE ShoppingCart_Lines AS
+  SELECT pl.ProductionLineID, pl.ProductID FROM ProductionLines pl
+  WHERE pl.ProductionLineID IN (SELECT j.ID FROM JSON_TABLE(IFNULL(ProductionLineIDs, '[]'), '$[*]' COLUMNS (ID INT PATH '$.ProductionLineID')) j);
+  -- the prices of the products and of their parents, each with its fees in the cart's currency
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Prices;
+  CREATE TEMPORARY TABLE ShoppingCart_Prices AS
+  SELECT x.ProductID, pp.ProductID AS PriceProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity, pp.isFixedPrice, pp.ProductPricePosition,
+         p.SupplierID, p.CurrencyID AS FromCurrencyID
+  FROM ShoppingCart_Products x JOIN Products c ON c.ProductID = x.ProductID
+  JOIN ProductPrices pp ON pp.ProductID = IFNULL(c.ParentProductID, c.ProductID) JOIN Products p ON p.ProductID = pp.ProductID;
 
   SELECT p.ProductID, p.SupplierID, p.ProductGroupID, p.ProductBatchID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID,
          cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol, cur.ParentCurrencyID, pcur.Code AS ParentCurrencyCode,
@@ -585,32 +634,136 @@ BEGIN
   WHERE p.isDeleted = 0;
 
   SELECT pp.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pp.Price) AS Price, pp.isFixedPrice, pp.ProductPricePosition
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice, pp.ProductPricePosition
   FROM ProductPrices pp JOIN Products p ON p.ProductID = pp.ProductID JOIN ShoppingCart_Products x ON x.ProductID = pp.ProductID
   ORDER BY pp.ProductID, pp.MinimumQuantity;
-  -- prices of parent products, print prices and their translations, fixed logos: the product catalogue's
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
+  SELECT pr.PriceProductID AS ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice, pp.ProductPricePosition
+  FROM ShoppingCart_Prices pr JOIN ProductPrices pp ON pp.ProductPriceID = pr.ProductPriceID
+  WHERE pr.PriceProductID <> pr.ProductID ORDER BY pp.ProductID, pp.MinimumQuantity;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_PrintPrices;
+  CREATE TEMPORARY TABLE ShoppingCart_PrintPrices AS
+  SELECT pr.ProductID, pr.PriceProductID, ppp.ProductPriceID, ppp.ProductPrintPriceID, ppp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, ppp.NumberOfColors, ppp.LogoPositionID,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.SetupCost) AS SetupCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ppp.HandlingCostType AS HandlingCostTypeCode,
+         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  SELECT * FROM ShoppingCart_PrintPrices WHERE PriceProductID = ProductID;
+  SELECT * FROM ShoppingCart_PrintPrices WHERE PriceProductID <> ProductID;
+  SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  JOIN Translations t ON t.ObjectType = 'ProductPrintPrices' AND t.ObjectID = ppp.ProductPrintPriceID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE pr.PriceProductID = pr.ProductID;
+  SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  JOIN Translations t ON t.ObjectType = 'ProductPrintPrices' AND t.ObjectID = ppp.ProductPrintPriceID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE pr.PriceProductID <> pr.ProductID;
+  SELECT f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN ShoppingCart_Products x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
   SELECT cp.ProductID, cp.CustomerID, c.Name AS CustomerName, cp.isApproved, cp.IsPublished AS IsOriginalProductPublished, cp.ImageName, c.DomainName
   FROM Customers_Products cp JOIN ShoppingCart_Products x ON x.ProductID = cp.ProductID LEFT JOIN Customers c ON c.CustomerID = cp.CustomerID;
-  -- additional and governmental costs, production lines: the product catalogue's
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
+
+  -- additional costs and their options: one price a quantity tier of the product (or production line), with the tier's fees
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Costs;
+  CREATE TEMPORARY TABLE ShoppingCart_Costs AS
+  SELECT x.ProductID, ac.ProductAdditionalCostID, ConvertAmount(CustomerID, ac.CurrencyID, CurrencyID, ac.Price) AS Price, IFNULL(CurrencyID, ac.CurrencyID) AS CurrencyID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', LanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, p.SupplierID
+  FROM (SELECT ProductID FROM ShoppingCart_Products UNION SELECT ProductID FROM ShoppingCart_Lines) x
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = x.ProductID JOIN Products p ON p.ProductID = x.ProductID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_CostOptions;
+  CREATE TEMPORARY TABLE ShoppingCart_CostOptions AS
+  SELECT c.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, ConvertAmount(CustomerID, ac.CurrencyID, CurrencyID, aco.Price) AS Price,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName, c.SupplierID
+  FROM ShoppingCart_Costs c JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostID = c.ProductAdditionalCostID
+  JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID AND aco.ProductID = c.ProductID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = c.ProductAdditionalCostID AND ac.ProductID = c.ProductID;
+  SELECT c.ProductID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
+         c.ProductAdditionalCostTypeName, c.isOptional
+  FROM ShoppingCart_Costs c JOIN ShoppingCart_Products x ON x.ProductID = c.ProductID;
+  SELECT c.ProductID, c.ProductAdditionalCostID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, c.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, c.Price) AS CostPriceWithFees
+  FROM ShoppingCart_Costs c JOIN ShoppingCart_Prices pr ON pr.ProductID = c.ProductID;
+  SELECT o.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, o.Price, o.ProductAdditionalCostOptionName
+  FROM ShoppingCart_CostOptions o JOIN ShoppingCart_Products x ON x.ProductID = o.ProductID;
+  SELECT o.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, o.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, o.Price) AS CostOptionPriceWithFees
+  FROM ShoppingCart_CostOptions o JOIN ShoppingCart_Prices pr ON pr.ProductID = o.ProductID;
+  SELECT gc.ProductID, gc.ProductGovernmentalCostID, ConvertAmount(CustomerID, gc.CurrencyID, CurrencyID, gc.Price) AS Price, IFNULL(CurrencyID, gc.CurrencyID) AS CurrencyID,
+         ShoppingCart_Text(gc.ProductGovernmentalCostID, 'ProductGovernmentalCosts', LanguageCode, 'GovernmentalCostName') AS ProductGovernmentalCostName,
+         gc.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(gc.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         gc.isOptional, co.Name AS CountryName, co.Alpha2Code AS CountryAlpha2Code, co.Alpha3Code AS CountryAlpha3Code
+  FROM Products_ProductGovernmentalCosts gc JOIN ShoppingCart_Products x ON x.ProductID = gc.ProductID
+  JOIN ProductGovernmentalCosts g ON g.ProductGovernmentalCostID = gc.ProductGovernmentalCostID
+  LEFT JOIN Countries co ON co.Alpha2Code = g.Country
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = gc.ProductAdditionalCostTypeID;
+
+  -- the production lines asked for: their product's measures, the quantity ordered on them so far, their prices with fees
+  SELECT pl.ProductionLineID, pl.ProductID, pl.ProductionDate, pl.DeliveryDate, IFNULL(CurrencyID, p.CurrencyID) AS CurrencyID,
+         IFNULL(CurrencyID, p.CurrencyID) AS PrintPricesCurrencyID, cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol, p.PiecesPerUnit, p.UnitWeight,
+         p.UnitsPerCarton, q.Quantity, q.Quantity AS QuantityForFixedLogoProducts, q.Quantity AS QuantityForFixedLogoProducts2, pl.ProductionLineCreationDate,
+         pl.DiscountPercentage, CAST(IFNULL(cp.IsLogoDisabled, p.isLogoDisabled) AS SIGNED) AS isLogoDisabled, ShoppingCart_VAT(CustomerID) AS VATPercentage,
+         pl.LastUpdateDate, pl.LastUpdatedByUserID, u.UserName AS LastUpdatedByUserName, pl.isLocked, pl.isDeleted, pl.InternalNote, pl.ProductionStartedNote,
+         pl.ProductionCompletedNote, p.MinimumOrder
+  FROM ShoppingCart_Lines x JOIN ProductionLines pl ON pl.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
+  JOIN (SELECT l.ProductionLineID, CAST(IFNULL(SUM(oi.Quantity), 0) AS SIGNED) AS Quantity FROM ProductionLines l
+        LEFT JOIN OrderItems oi ON oi.ProductionLineID = l.ProductionLineID AND oi.isDeleted = 0 GROUP BY l.ProductionLineID) q ON q.ProductionLineID = pl.ProductionLineID
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
+  LEFT JOIN Users u ON u.UserID = pl.LastUpdatedByUserID;
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price,
+         lp.isFixedPrice, lp.ProductPricePosition
+  FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = x.ProductID
+  ORDER BY lp.ProductionLineID, lp.MinimumQuantity;
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.ProductionLinePrintPriceID, lpp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(lpp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, lpp.NumberOfColors, lpp.LogoPositionID,
+         ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
+         ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID, ppp.HandlingCostType AS HandlingCostTypeCode,
+         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ppp.ToolCost, lpp.isFixedLogo, ShoppingCart_Text(ppp.ProductPrintPriceID, 'ProductPrintPrices', LanguageCode, 'PrintPriceDescription') AS PrintPriceDescription
+  FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID
+  JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID JOIN Products p ON p.ProductID = x.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
+  LEFT JOIN (SELECT MIN(a.ProductPrintPriceID) AS ProductPrintPriceID, a.LogoTypeID, a.NumberOfColors, a.LogoPositionID, a.LogoMaxAreaID, pp.ProductID
+             FROM ProductPrintPrices a JOIN ProductPrices pp ON pp.ProductPriceID = a.ProductPriceID
+             GROUP BY pp.ProductID, a.LogoTypeID, a.NumberOfColors, a.LogoPositionID, a.LogoMaxAreaID) m
+    ON m.ProductID = x.ProductID AND m.LogoTypeID = lpp.LogoTypeID AND m.NumberOfColors = lpp.NumberOfColors
+    AND m.LogoPositionID <=> lpp.LogoPositionID AND m.LogoMaxAreaID <=> lpp.LogoMaxAreaID
+  LEFT JOIN ProductPrintPrices ppp ON ppp.ProductPrintPriceID = m.ProductPrintPriceID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  SELECT x.ProductionLineID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN ShoppingCart_Lines x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
+  SELECT x.ProductionLineID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
+         c.ProductAdditionalCostTypeName, c.isOptional
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_Costs c ON c.ProductID = x.ProductID;
+  SELECT x.ProductionLineID, c.ProductAdditionalCostID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, c.SupplierID, NULL, lp.ProductPricePosition, c.Price) AS CostPriceWithFees
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_Costs c ON c.ProductID = x.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID;
+  SELECT x.ProductionLineID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, o.Price, o.ProductAdditionalCostOptionName
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_CostOptions o ON o.ProductID = x.ProductID;
+  SELECT x.ProductionLineID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, o.SupplierID, NULL, lp.ProductPricePosition, o.Price) AS CostOptionPriceWithFees
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_CostOptions o ON o.ProductID = x.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID;
 END //
 
 DELIMITER ;

@@ -92,6 +92,20 @@ namespace WebService.Controllers
             cart.VATAmount = Math.Round(cart.TotalWithoutVAT.Value * (decimal)cart.VATPercentage.Value / 100, 2);
             cart.GrandTotal = cart.TotalWithoutVAT + cart.VATAmount;
 
+            Product product = products.FirstOrDefault();
+            if (product != null)
+            {
+                cart.CurrencyCode = product.CurrencyCode;
+                cart.CurrencySymbol = product.CurrencySymbol;
+                cart.ParentCurrencyID = product.ParentCurrencyID;
+                cart.ParentCurrencyCode = product.ParentCurrencyCode;
+                cart.ParentCustomerID = product.ParentCustomerID;
+            }
+            ChildRewardPoints rewardPoints = transportationCosts.GetChildUserRewaredPoints(cart.UserID);
+            cart.IsChildUser = rewardPoints.IsChildUser;
+            cart.RewardPoints = rewardPoints.RewaredPoints;
+            cart.IsRewardPointValid = rewardPoints.RewaredPoints >= cart.GrandTotal;
+
             return cart;
         }
     }
