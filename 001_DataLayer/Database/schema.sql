@@ -1702,7 +1702,9 @@ CREATE TABLE ProductionLinePrintPrices (
   LogoPositionID INT NULL,
   LogoMaxAreaID INT NULL,
   isFixedLogo BOOLEAN NOT NULL DEFAULT 0,
-  Price DECIMAL(18,4) NOT NULL
+  Price DECIMAL(18,4) NOT NULL,
+  ScreenChargesCost DECIMAL(18,4) NULL, SetupCost DECIMAL(18,4) NULL, HandlingCost DECIMAL(18,4) NULL, HandlingCostTypeID INT NULL,
+  ToolCost DECIMAL(18,4) NULL, IsDefault BOOLEAN NOT NULL DEFAULT 0
 );
 
 -- E-mails: the message centre and the log of auto-generated mails (issue 17).

@@ -315,6 +315,10 @@ RETURN (SELECT sc.ShoppingCartID FROM ShoppingCarts sc WHERE sc.CustomerID = pCu
   AND ((pUserID IS NOT NULL AND sc.UserID = pUserID) OR (pUserID IS NULL AND pUserBrowserID IS NOT NULL AND sc.UserBrowserID = pUserBrowserID))
   ORDER BY sc.ShoppingCartID LIMIT 1) //
 
+-- the quantity ordered so far on a production line
+CREATE FUNCTION ShoppingCart_LineQuantity(pProductionLineID INT) RETURNS INT
+RETURN (SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pProductionLineID AND oi.isDeleted = 0) //
+
 -- the items of a cart with what the cart shows of their products, in the result sets GetShoppingCartItems, UpdateShoppingCartItems
 -- and DeleteShoppingCartItems hand back
 CREATE PROCEDURE ShoppingCart_SelectItems(IN pShoppingCartID INT, IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pCurrencyID INT,
@@ -336,17 +340,18 @@ BEGIN
          i.isAdditionalCostsStepCompleted, i.isProductPropertiesStepCompleted, i.isLogosStepCompleted,
          p.ProductIdManual, ShoppingCart_Text(p.ProductID, 'Products', pLanguageCode, 'ProductName') AS ProductName,
          ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', pLanguageCode, 'ProductUnitName') AS ProductUnitName, IFNULL(p.ImageName, '') AS ImageName,
-         p.StockBalance, pc.ColorCode AS ProductColorCode, ShoppingCart_Text(i.ProductColorID, 'ProductColors', pLanguageCode, 'ColorName') AS ProductColorName,
+         p.StockBalance, pc.ColorCode AS ProductColorCode, ShoppingCart_Text(i.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ProductColorName,
          p.isInternalStockProduct, IFNULL(p.MinimumOrder, 1) AS MinimumOrder, IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom,
          IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo, p.PiecesPerUnit, p.FixedUnits, p.UnitsPerCarton, p.SampleWithoutLogoDeliveryDays,
-         p.SampleWithLogoDeliveryDays, NULL AS ProductionLineOrderedQuantity, ShoppingCart_VAT(pCustomerID) AS VATPercentage,
-         (p.isDeleted = 1 OR cp.ProductID IS NULL) AS isProductDeleted, 0 AS isExpired, i.isDeliveryDateCorrected, i.isDisabled, i.RelatedItemID, i.isVisible,
+         p.SampleWithLogoDeliveryDays, ShoppingCart_LineQuantity(i.ProductionLineID) AS ProductionLineOrderedQuantity, ShoppingCart_VAT(pCustomerID) AS VATPercentage,
+         (p.isDeleted = 1 OR cp.ProductID IS NULL) AS isProductDeleted, IFNULL(pl.ProductionDate < NOW(), 0) AS isExpired, i.isDeliveryDateCorrected, i.isDisabled, i.RelatedItemID, i.isVisible,
          ShoppingCart_TreatDeliveryWeeksAsDays(pCustomerID) AS TreatDeliveryWeeksAsDaysForISPs
   FROM ShoppingCart_Selected s
   JOIN ShoppingCartItems i ON i.ShoppingCartItemID = s.ShoppingCartItemID
   JOIN Products p ON p.ProductID = i.ProductID
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = pCustomerID AND cp.isApproved = 1
   LEFT JOIN ProductColors pc ON pc.ProductColorID = i.ProductColorID
+  LEFT JOIN ProductionLines pl ON pl.ProductionLineID = i.ProductionLineID
   ORDER BY i.ShoppingCartItemID;
 
   SELECT l.ShoppingCartItemID, l.ShoppingCartItemLogoID, l.PrintPriceID, l.NumberOfColors, l.LogoTypeID,
@@ -361,38 +366,179 @@ BEGIN
   FROM ShoppingCart_Selected s JOIN ShoppingCartItemLogos l ON l.ShoppingCartItemID = s.ShoppingCartItemID
   JOIN ShoppingCartItemLogoColors c ON c.ShoppingCartItemLogoID = l.ShoppingCartItemLogoID;
 
-  -- additional costs, product properties and options, sizes, colours, batches, future stocks, logo choices:
-  -- the cart keeps the choices; the products' own lists belong to the product catalogue
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
+  -- each item's price tier: of its product (or the parent's) for its quantity, of its production line for the line's quantity and its own
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_ItemPrices;
+  CREATE TEMPORARY TABLE ShoppingCart_ItemPrices AS
+  SELECT s.ShoppingCartItemID, s.ProductID, IFNULL(p.ParentProductID, p.ProductID) AS PriceProductID, p.SupplierID, pp.CurrencyID AS FromCurrencyID,
+         i.ProductionLineID,
+         (SELECT pr.ProductPriceID FROM ProductPrices pr WHERE pr.ProductID = IFNULL(p.ParentProductID, p.ProductID)
+          AND i.OrderedQuantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity ORDER BY pr.MinimumQuantity LIMIT 1) AS ProductPriceID,
+         (SELECT lp.ProductionLinePriceID FROM ProductionLinePrices lp WHERE lp.ProductionLineID = i.ProductionLineID
+          AND ShoppingCart_LineQuantity(i.ProductionLineID) + i.OrderedQuantity BETWEEN lp.MinimumQuantity AND lp.MaximumQuantity
+          ORDER BY lp.MinimumQuantity LIMIT 1) AS ProductionLinePriceID
+  FROM ShoppingCart_Selected s JOIN ShoppingCartItems i ON i.ShoppingCartItemID = s.ShoppingCartItemID
+  JOIN Products p ON p.ProductID = s.ProductID JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.ProductID);
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_ItemProducts;
+  CREATE TEMPORARY TABLE ShoppingCart_ItemProducts AS
+  SELECT DISTINCT ip.ProductID, ip.PriceProductID, p.ProductBatchID FROM ShoppingCart_ItemPrices ip JOIN Products p ON p.ProductID = ip.ProductID;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Batches;
+  CREATE TEMPORARY TABLE ShoppingCart_Batches AS
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, IFNULL(b.ImageName, '') AS ImageName, b.StockBalance
+  FROM Products b WHERE b.isDeleted = 0 AND b.ProductBatchID IN (SELECT x.ProductBatchID FROM ShoppingCart_ItemProducts x);
 
-  SELECT pp.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
-         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, pp.Price) AS Price, pp.isFixedPrice
-  FROM ProductPrices pp JOIN Products p ON p.ProductID = pp.ProductID
-  WHERE pp.ProductID IN (SELECT s.ProductID FROM ShoppingCart_Selected s)
-  ORDER BY pp.ProductID, pp.MinimumQuantity;
-  SELECT i.ProductionLineID FROM ShoppingCartItems i WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
+  -- the product's additional costs and their options, each priced (with fees) at the item's tier, selected where the item chose it
+  SELECT ip.ShoppingCartItemID, ac.ProductAdditionalCostID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', pLanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostID = ac.ProductAdditionalCostID) AS isSelected,
+         CASE WHEN pr.ProductPriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, ac.Price)) END AS CostPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID
+  LEFT JOIN ProductPrices pr ON pr.ProductPriceID = ip.ProductPriceID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+  SELECT ip.ShoppingCartItemID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', pLanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName,
+         EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID) AS isSelected,
+         CASE WHEN pr.ProductPriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, aco.Price)) END AS CostOptionPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = ip.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID AND ac.ProductAdditionalCostID = o.ProductAdditionalCostID
+  LEFT JOIN ProductPrices pr ON pr.ProductPriceID = ip.ProductPriceID;
+  SELECT ip.ShoppingCartItemID, ac.ProductAdditionalCostID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', pLanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostID = ac.ProductAdditionalCostID) AS isSelected,
+         CASE WHEN lp.ProductionLinePriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, ac.Price)) END AS CostPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID
+  LEFT JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = ip.ProductionLinePriceID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID
+  WHERE ip.ProductionLineID IS NOT NULL;
+  SELECT ip.ShoppingCartItemID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', pLanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName,
+         EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID) AS isSelected,
+         CASE WHEN lp.ProductionLinePriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, aco.Price)) END AS CostOptionPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = ip.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID AND ac.ProductAdditionalCostID = o.ProductAdditionalCostID
+  LEFT JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = ip.ProductionLinePriceID
+  WHERE ip.ProductionLineID IS NOT NULL;
+
+  -- the product's properties and options (selected where the item chose them), the sizes the item ordered
+  SELECT DISTINCT s.ShoppingCartItemID, o.ProductPropertyID,
+         ShoppingCart_Text(o.ProductPropertyID, 'ProductProperties', pLanguageCode, 'PropertyName') AS ProductPropertyName
+  FROM ShoppingCart_Selected s JOIN Products_ProductOptions ppo ON ppo.ProductID = s.ProductID JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+  SELECT s.ShoppingCartItemID, o.ProductPropertyID, ppo.ProductOptionID,
+         ShoppingCart_Text(ppo.ProductOptionID, 'ProductOptions', pLanguageCode, 'ProductOptionName') AS ProductOptionName, ppo.MOQ,
+         EXISTS (SELECT 1 FROM ShoppingCartItemProductProperties x WHERE x.ShoppingCartItemID = s.ShoppingCartItemID AND x.ProductOptionID = ppo.ProductOptionID) AS isSelected
+  FROM ShoppingCart_Selected s JOIN Products_ProductOptions ppo ON ppo.ProductID = s.ProductID JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+  SELECT z.ShoppingCartItemID, z.ProductSizeID, z.ProductID, z.OrderedQuantity, z.SelectedDeliveryDate, IFNULL(pz.MOQ, 0) AS MOQ,
+         ShoppingCart_Text(z.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS ProductSizeName
+  FROM ShoppingCart_Selected s JOIN ShoppingCartItemProductSizes z ON z.ShoppingCartItemID = s.ShoppingCartItemID
+  LEFT JOIN Products_ProductSizes pz ON pz.ProductID = z.ProductID AND pz.ProductSizeID = z.ProductSizeID;
+
+  -- the sizes and colours of the products, and of the products of their batches with their future stocks
+  SELECT pz.ProductID, pz.ProductSizeID, pz.MOQ, ShoppingCart_Text(pz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS ProductSizeName
+  FROM ShoppingCart_ItemProducts x JOIN Products_ProductSizes pz ON pz.ProductID = x.ProductID;
+  SELECT ppc.ProductID, ppc.ProductColorID, pc.ColorCode, ppc.MOQ, ShoppingCart_Text(ppc.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ProductColorName,
+         pc.SupplierID, su.Name AS SupplierName, pc.ParentColorID
+  FROM ShoppingCart_ItemProducts x JOIN Products_ProductColors ppc ON ppc.ProductID = x.ProductID
+  JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID LEFT JOIN Suppliers su ON su.SupplierID = pc.SupplierID;
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppc.ProductColorID, ppc.MOQ,
+         ShoppingCart_Text(ppc.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ColorName, pc.ColorCode, b.StockBalance AS TotalStockBalance, pc.ParentColorID
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID;
+  SELECT b.ProductBatchID, ppc.ProductColorID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date,
+         ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, ppc.ProductColorID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppz.ProductSizeID, ppz.MOQ, b.StockBalance,
+         ShoppingCart_Text(ppz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS SizeName
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppz.ProductSizeID, ppz.MOQ, b.StockBalance AS TotalStockBalance,
+         ShoppingCart_Text(ppz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS SizeName
+  FROM ShoppingCart_Batches b JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, ppz.ProductSizeID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date,
+         ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_Batches b JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = b.ProductID;
+  SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_ItemProducts x JOIN ProductFutureStocks fs ON fs.ProductID = x.ProductID ORDER BY fs.Date;
+
+  -- the logo positions, max areas and types the product's print prices offer (the widest area at a position gives its size)
+  SELECT x.ProductID, ppp.LogoPositionID, MAX(ma.Width) AS LogoWidth, MAX(ma.Height) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoPositionID IS NOT NULL GROUP BY x.ProductID, ppp.LogoPositionID;
+  SELECT x.ProductID, ppp.LogoMaxAreaID, MAX(ma.Width) AS Width, MAX(ma.Height) AS Height, MAX(ma.Surface) AS Surface, MAX(ma.Diameter) AS Diameter,
+         CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, MAX(ma.Description) AS LogoMaxAreaDescription
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoMaxAreaID IS NOT NULL GROUP BY x.ProductID, ppp.LogoMaxAreaID;
+  SELECT x.ProductID, ppp.LogoTypeID, IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), MAX(lt.Code)) AS LogoTypeName,
+         ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeDescription') AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  GROUP BY x.ProductID, ppp.LogoTypeID;
+
+  SELECT x.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
+         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pp ON pp.ProductID = x.PriceProductID JOIN Products p ON p.ProductID = pp.ProductID
+  ORDER BY x.ProductID, pp.MinimumQuantity;
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price,
+         lp.isFixedPrice
+  FROM (SELECT DISTINCT ip.ProductionLineID, ip.ProductID FROM ShoppingCart_ItemPrices ip) x
+  JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = x.ProductID
+  ORDER BY lp.ProductionLineID, lp.MinimumQuantity;
+
+  -- each item's print prices: its product's (or the parent's) on every tier, its production line's
+  SELECT ip.ShoppingCartItemID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ppp.ProductPrintPriceID, ppp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, ppp.NumberOfColors, ppp.LogoPositionID,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.SetupCost) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ppp.HandlingCostType AS HandlingCostTypeCode,
+         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+  FROM ShoppingCart_ItemPrices ip JOIN ProductPrices pr ON pr.ProductID = ip.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  SELECT ip.ShoppingCartItemID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lpp.ProductionLinePrintPriceID AS ProductPrintPriceID, lpp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(lpp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, lpp.NumberOfColors, lpp.LogoPositionID,
+         ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.SetupCost) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ToolCost) AS ToolCost, lpp.IsDefault AS isDefault, lpp.isFixedLogo
+  FROM ShoppingCart_ItemPrices ip JOIN ProductionLinePrices lp ON lp.ProductionLineID = ip.ProductionLineID
+  JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = lpp.HandlingCostTypeID;
+  SELECT s.ShoppingCartItemID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM ShoppingCart_Selected s JOIN CustomerProductFixedLogos f ON f.ProductID = s.ProductID WHERE f.CustomerID = pCustomerID;
+
+  SELECT im.ProductImageID, im.ProductID, im.ImageName, im.LargeImageName, im.Position, im.LogoPositionID, im.ProductColorID, im.ShowInProductDetails,
+         ShoppingCart_Text(im.ProductImageID, 'ProductImages', pLanguageCode, 'ImageAlternativeText') AS ImageAlternativeText
+  FROM ShoppingCart_ItemProducts x JOIN ProductImages im ON im.ProductID = x.ProductID ORDER BY im.Position;
+  SELECT b.ProductBatchID, im.ProductImageID, im.ProductID, b.ProductIdManual, b.SupplierID, im.ImageName, im.LargeImageName, im.Position, im.LogoPositionID,
+         im.ProductColorID, im.ShowInProductDetails, ShoppingCart_Text(im.ProductImageID, 'ProductImages', pLanguageCode, 'ImageAlternativeText') AS ImageAlternativeText
+  FROM ShoppingCart_Batches b JOIN ProductImages im ON im.ProductID = b.ProductID ORDER BY im.Position;
 END //
 
 CREATE PROCEDURE GetShoppingCartItems(IN LanguageCode VARCHAR(10), IN UserID INT, IN UserBrowserID VARCHAR(100), IN CustomerID INT, IN CurrencyID INT,
@@ -737,20 +883,16 @@ BEGIN
          ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
          lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
          ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
-         ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID, ppp.HandlingCostType AS HandlingCostTypeCode,
-         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
-         ppp.ToolCost, lpp.isFixedLogo, ShoppingCart_Text(ppp.ProductPrintPriceID, 'ProductPrintPrices', LanguageCode, 'PrintPriceDescription') AS PrintPriceDescription
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.SetupCost) AS SetupCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ToolCost) AS ToolCost, lpp.isFixedLogo
   FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID
   JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID JOIN Products p ON p.ProductID = x.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
-  LEFT JOIN (SELECT MIN(a.ProductPrintPriceID) AS ProductPrintPriceID, a.LogoTypeID, a.NumberOfColors, a.LogoPositionID, a.LogoMaxAreaID, pp.ProductID
-             FROM ProductPrintPrices a JOIN ProductPrices pp ON pp.ProductPriceID = a.ProductPriceID
-             GROUP BY pp.ProductID, a.LogoTypeID, a.NumberOfColors, a.LogoPositionID, a.LogoMaxAreaID) m
-    ON m.ProductID = x.ProductID AND m.LogoTypeID = lpp.LogoTypeID AND m.NumberOfColors = lpp.NumberOfColors
-    AND m.LogoPositionID <=> lpp.LogoPositionID AND m.LogoMaxAreaID <=> lpp.LogoMaxAreaID
-  LEFT JOIN ProductPrintPrices ppp ON ppp.ProductPrintPriceID = m.ProductPrintPriceID
-  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = lpp.HandlingCostTypeID;
   SELECT x.ProductionLineID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM CustomerProductFixedLogos f JOIN ShoppingCart_Lines x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
   SELECT x.ProductionLineID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
