@@ -359,7 +359,9 @@ BEGIN
   WHERE t.ObjectType = 'Products';
 
   SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, ec.CustomerID,
-    CAST(NULL AS DOUBLE) AS GlobalFeePercentage, f.CustomerFeePercentage
+    (SELECT r.Percentage FROM CustomerFee cf JOIN CustomerFeeRates r ON r.CustomerFeeID = cf.CustomerFeeID
+     WHERE cf.CustomerID = ec.CustomerID AND cf.ChildCustomerID IS NULL AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo
+       AND r.ProductPricePosition = pr.ProductPricePosition LIMIT 1) AS GlobalFeePercentage, f.CustomerFeePercentage
   FROM ProductPrices pr
   JOIN ExportProducts e ON e.ProductID = pr.ProductID
   CROSS JOIN ExportCustomers ec
@@ -434,6 +436,7 @@ END //
 
 CREATE PROCEDURE GetCustomerProduct(IN CustomerID INT, IN ProductID INT, IN IncludeChildCustomers BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
+  DECLARE vLanguageCode VARCHAR(10) DEFAULT (SELECT l.Code FROM Languages l WHERE l.IsDefault = 1 LIMIT 1);
   DROP TEMPORARY TABLE IF EXISTS ProductCustomerSet;
   CREATE TEMPORARY TABLE ProductCustomerSet AS
   SELECT c.CustomerID FROM Customers_Products c
@@ -450,14 +453,17 @@ BEGIN
   WHERE p.ProductID = ProductID
   ORDER BY cp.CustomerID;
 
-  SELECT f.CustomerID, f.LogoTypeID, lt.Code AS LogoTypeName, f.NumberOfColors, f.LogoPositionID, CAST(NULL AS CHAR) AS LogoPositionDescription,
-    f.LogoMaxAreaID, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
-  FROM CustomerProductFixedLogos f LEFT JOIN LogoTypes lt ON lt.LogoTypeID = f.LogoTypeID
+  SELECT f.CustomerID, f.LogoTypeID, lt.Code AS LogoTypeName, f.NumberOfColors, f.LogoPositionID,
+    ProductText(f.LogoPositionID, 'LogoPositions', vLanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
+    f.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription
+  FROM CustomerProductFixedLogos f LEFT JOIN LogoTypes lt ON lt.LogoTypeID = f.LogoTypeID LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = f.LogoMaxAreaID
   WHERE f.ProductID = ProductID AND f.CustomerID IN (SELECT s.CustomerID FROM ProductCustomerSet s);
 
-  SELECT DISTINCT ppp.LogoTypeID, lt.Code AS LogoTypeName, ppp.NumberOfColors, ppp.isFixedLogo, ppp.LogoPositionID, CAST(NULL AS CHAR) AS LogoPositionDescription,
-    ppp.LogoMaxAreaID, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  SELECT DISTINCT ppp.LogoTypeID, lt.Code AS LogoTypeName, ppp.NumberOfColors, ppp.isFixedLogo, ppp.LogoPositionID,
+    ProductText(ppp.LogoPositionID, 'LogoPositions', vLanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
+    ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
   WHERE pr.ProductID = ProductID;
 
   SELECT i.CustomerID, i.ProductImageID, i.ProductID, i.ImageName, i.LargeImageName, i.Position, i.LogoPositionID, i.ProductColorID, i.ShowInProductDetails
@@ -488,19 +494,20 @@ BEGIN
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
   WHERE t.ObjectType = 'Products' AND t.ObjectID = ProductID;
 
-  SELECT DISTINCT ppp.LogoPositionID, CAST(NULL AS DOUBLE) AS LogoWidth, CAST(NULL AS DOUBLE) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
-    CAST(NULL AS CHAR) AS LogoPositionDescription
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT DISTINCT ppp.LogoPositionID, MAX(ma.Width) AS LogoWidth, MAX(ma.Height) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
+    ProductText(ppp.LogoPositionID, 'LogoPositions', vLanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
   WHERE pr.ProductID = ProductID AND ppp.LogoPositionID IS NOT NULL
   GROUP BY ppp.LogoPositionID;
 
-  SELECT ppp.LogoMaxAreaID, CAST(NULL AS DOUBLE) AS Width, CAST(NULL AS DOUBLE) AS Height, CAST(NULL AS DOUBLE) AS Surface, CAST(NULL AS DOUBLE) AS Diameter,
-    CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT ppp.LogoMaxAreaID, MAX(ma.Width) AS Width, MAX(ma.Height) AS Height, MAX(ma.Surface) AS Surface, MAX(ma.Diameter) AS Diameter,
+    CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, MAX(ma.Description) AS LogoMaxAreaDescription
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
   WHERE pr.ProductID = ProductID AND ppp.LogoMaxAreaID IS NOT NULL
   GROUP BY ppp.LogoMaxAreaID;
 
-  SELECT ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName, CAST(NULL AS CHAR) AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
+  SELECT ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName, ProductText(ppp.LogoTypeID, 'LogoTypes', vLanguageCode, 'LogoTypeDescription', NULL) AS LogoTypeDescription,
+    CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   WHERE pr.ProductID = ProductID
   GROUP BY ppp.LogoTypeID;
@@ -729,13 +736,20 @@ BEGIN
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN ProductSet ps ON ps.ProductID = p.ProductID)
   ORDER BY pr.ProductID, pr.MinimumQuantity;
 
-  SELECT pr.ProductID, ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, lt.Code AS LogoTypeCode, ppp.LogoPositionID, ppp.NumberOfColors,
-    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ppp.isFixedLogo, ppp.IsDefault AS isDefault, ppp.Price, ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost,
-    ppp.HandlingCostType, ppp.ToolCost, ppp.SupplierPrintTechniqueID
+  SELECT pr.ProductID, ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, lt.Code AS LogoTypeCode,
+    IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL), lt.Code) AS LogoTypeName, ppp.LogoPositionID,
+    ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription, ppp.NumberOfColors,
+    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault, ppp.Price,
+    ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+    ppp.HandlingCostType AS HandlingCostTypeCode,
+    ProductText(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS HandlingCostTypeName,
+    ppp.ToolCost, ppp.SupplierPrintTechniqueID
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   JOIN ProductSet ps ON ps.ProductID = pr.ProductID
-  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
 
   SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t
@@ -812,17 +826,21 @@ BEGIN
   FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID
   LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
 
-  SELECT ac.ProductID, ac.ProductAdditionalCostID, CAST(NULL AS DECIMAL(18,4)) AS CostPriceWithFees
-  FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID;
+  SELECT ac.ProductID, ac.ProductAdditionalCostID, pr.MinimumQuantity, pr.MaximumQuantity,
+    ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ac.Price) AS CostPriceWithFees
+  FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID JOIN Products p ON p.ProductID = ac.ProductID
+  JOIN ProductPrices pr ON pr.ProductID = IFNULL(p.ParentProductID, p.ProductID);
 
   SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, aco.Price,
     ProductText(aco.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName', NULL) AS ProductAdditionalCostOptionName
   FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
   JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
 
-  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, CAST(NULL AS DECIMAL(18,4)) AS CostOptionPriceWithFees
+  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, pr.MinimumQuantity, pr.MaximumQuantity,
+    ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, aco.Price) AS CostOptionPriceWithFees
   FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
-  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products p ON p.ProductID = aco.ProductID JOIN ProductPrices pr ON pr.ProductID = IFNULL(p.ParentProductID, p.ProductID);
 
   SELECT gc.ProductID, gc.ProductGovernmentalCostID, gc.Price, gc.CurrencyID,
     ProductText(gc.ProductGovernmentalCostID, 'ProductGovernmentalCosts', LanguageCode, 'GovernmentalCostName', NULL) AS ProductGovernmentalCostName,
@@ -834,19 +852,22 @@ BEGIN
   LEFT JOIN Countries co ON co.Alpha2Code = g.Country
   LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = gc.ProductAdditionalCostTypeID;
 
-  SELECT DISTINCT pr.ProductID, ppp.LogoPositionID, CAST(NULL AS DOUBLE) AS LogoWidth, CAST(NULL AS DOUBLE) AS LogoHeight, CAST(0 AS SIGNED) AS isDefault,
-    CAST(NULL AS CHAR) AS LogoPositionDescription
+  SELECT pr.ProductID, ppp.LogoPositionID, MAX(ma.Width) AS LogoWidth, MAX(ma.Height) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
+    ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
-  WHERE ppp.LogoPositionID IS NOT NULL;
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoPositionID IS NOT NULL GROUP BY pr.ProductID, ppp.LogoPositionID;
 
-  SELECT DISTINCT pr.ProductID, ppp.LogoMaxAreaID, CAST(NULL AS DOUBLE) AS Width, CAST(NULL AS DOUBLE) AS Height, CAST(NULL AS DOUBLE) AS Surface,
-    CAST(NULL AS DOUBLE) AS Diameter, CAST(0 AS SIGNED) AS isDefault, CAST(NULL AS CHAR) AS LogoMaxAreaDescription
+  SELECT pr.ProductID, ppp.LogoMaxAreaID, MAX(ma.Width) AS Width, MAX(ma.Height) AS Height, MAX(ma.Surface) AS Surface,
+    MAX(ma.Diameter) AS Diameter, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, MAX(ma.Description) AS LogoMaxAreaDescription
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
-  WHERE ppp.LogoMaxAreaID IS NOT NULL;
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoMaxAreaID IS NOT NULL GROUP BY pr.ProductID, ppp.LogoMaxAreaID;
 
-  SELECT DISTINCT pr.ProductID, ppp.LogoTypeID, lt.Code AS LogoTypeName, CAST(NULL AS CHAR) AS LogoTypeDescription, CAST(0 AS SIGNED) AS isDefault
+  SELECT pr.ProductID, ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName,
+    ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeDescription', NULL) AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
-  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID GROUP BY pr.ProductID, ppp.LogoTypeID;
 
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN ProductSet ps ON ps.ProductID = t.ObjectID JOIN Languages l ON l.LanguageID = t.LanguageID
