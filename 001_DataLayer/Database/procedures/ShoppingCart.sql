@@ -317,7 +317,8 @@ RETURN (SELECT sc.ShoppingCartID FROM ShoppingCarts sc WHERE sc.CustomerID = pCu
 
 -- the quantity ordered so far on a production line
 CREATE FUNCTION ShoppingCart_LineQuantity(pProductionLineID INT) RETURNS INT
-RETURN (SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pProductionLineID AND oi.isDeleted = 0) //
+RETURN CASE WHEN pProductionLineID IS NOT NULL THEN
+  IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pProductionLineID AND oi.isDeleted = 0), 0) END //
 
 -- the items of a cart with what the cart shows of their products, in the result sets GetShoppingCartItems, UpdateShoppingCartItems
 -- and DeleteShoppingCartItems hand back
@@ -893,7 +894,8 @@ BEGIN
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
   LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = lpp.HandlingCostTypeID;
-  SELECT x.ProductionLineID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  -- (the same table as the products' fixed logos: its rows name the line, not the product)
+  SELECT x.ProductionLineID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM CustomerProductFixedLogos f JOIN ShoppingCart_Lines x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
   SELECT x.ProductionLineID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
          c.ProductAdditionalCostTypeName, c.isOptional
