@@ -675,7 +675,8 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
 
 -- Cart prices (issue 22): two DK web shops carrying a pen with one price tier (position 1), a one-colour pad print price
--- on that tier, a DK governmental cost per unit (no route links print prices and costs to a product's tiers)
+-- on that tier, a DK governmental cost per unit, an optional packing cost per unit with a gift box option (no route links print
+-- prices and costs to a product or its tiers)
 INSERT INTO Customers (CustomerID, Name, Country) VALUES (2201, 'Print shop', 'DK'), (2202, 'Fee shop', 'DK');
 INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2201, 'Pen supplier', 'PL');
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
@@ -690,3 +691,9 @@ INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUE
 INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2201, 2201, 'DK');
 INSERT INTO Products_ProductGovernmentalCosts (ProductGovernmentalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID) VALUES (2201, 2201, 0.2, 2, 2201);
 INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2201, 2201), (2202, 2201);
+INSERT INTO ProductAdditionalCosts (ProductAdditionalCostID, SupplierID) VALUES (2201, 2201);
+INSERT INTO ProductAdditionalCostOptions (ProductAdditionalCostOptionID, ProductAdditionalCostID) VALUES (2201, 2201);
+INSERT INTO Products_ProductAdditionalCosts (ProductAdditionalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID, isOptional) VALUES (2201, 2201, 3, 2, 2201, 1);
+INSERT INTO Products_ProductAdditionalCostOptions (ProductAdditionalCostOptionID, ProductID, Price) VALUES (2201, 2201, 2);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2201, 'ProductAdditionalCosts', 'AdditionalCostName', 'Packing'), (1, 2201, 'ProductAdditionalCostOptions', 'AdditionalCostOptionName', 'Gift box');

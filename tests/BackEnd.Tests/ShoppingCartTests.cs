@@ -281,6 +281,21 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void TheAdditionalCostOptionAnItemChoseIsPricedPerUnit()
+        {
+            string browser = Browser();
+            var item = new { UserBrowserID = browser, ProductID = 2201, OrderedQuantity = 100, DeliveryDate = DateTime.Today.AddDays(60), isChecked = true,
+                AdditionalCosts = new[] { new { ProductAdditionalCostID = 2201, isSelected = true, SelectedOptionID = 2201 } } };
+            var chosen = Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = 2201, UserBrowserID = browser, Items = new[] { item } }).Json["Items"].Single()["AdditionalCosts"].Single();
+            Assert.AreEqual("Packing", (string)chosen["ProductAdditionalCostName"]);
+            Assert.AreEqual(2201, (int)chosen["SelectedOptionID"]);
+            // the gift box at 2.00 a piece, with VAT
+            var price = Cart(new { CustomerID = 2201, UserBrowserID = browser, CurrencyID = 2, InitialDeliveryCountry = "SE" })["Items"].Single()["Price"];
+            Assert.AreEqual("Gift box", (string)price["AdditionalCosts"].Single()["AdditionalCostOptionName"]);
+            Assert.AreEqual(250m, (decimal)price["TotalAdditionalCostsPrice"]);
+        }
+
+        [Test]
         public void ADanishDeliveryAddsTheProductsGovernmentalCost()
         {
             Assert.AreEqual(0m, (decimal)PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, logo: false).Json["Items"].Single()["Price"]["TotalGovernmentalCostsPrice"]);
