@@ -734,3 +734,27 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 2300, 'Products', 'ProductName', 'Catalogue mug'), (1, 2301, 'Products', 'ProductName', 'Catalogue cup'),
   (1, 2300, 'ProductColors', 'ProductColorName', 'Catalogue white'), (1, 2301, 'ProductColors', 'ProductColorName', 'Catalogue black'),
   (1, 2300, 'Categories', 'CategoryName', 'Catalogue tableware');
+
+-- Cart prices (issue 22): two DK web shops carrying a pen with one price tier (position 1), a one-colour pad print price
+-- on that tier, a DK governmental cost per unit, an optional packing cost per unit with a gift box option (no route links print
+-- prices and costs to a product or its tiers)
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (2201, 'Print shop', 'DK'), (2202, 'Fee shop', 'DK');
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2201, 'Pen supplier', 'PL');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode,
+  DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder) VALUES
+  (2201, 2201, 'PRINT-PEN', 2, 10, 0.5, 'PL', 1, 2, 10);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2201, 'Products', 'ProductName', 'Print pen'), (1, 2201, 'LogoTypes', 'LogoTypeName', 'Pad print');
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2201, 2201, 1, 9999, 4, 1);
+INSERT INTO LogoTypes (LogoTypeID, SupplierID, Code) VALUES (2201, 2201, 'PAD');
+INSERT INTO ProductPrintPrices (ProductPrintPriceID, ProductPriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2201, 2201, 2201, 1, 1.5, 40);
+INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES (2201, 'PerUnit');
+INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2201, 2201, 'DK');
+INSERT INTO Products_ProductGovernmentalCosts (ProductGovernmentalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID) VALUES (2201, 2201, 0.2, 2, 2201);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2201, 2201), (2202, 2201);
+INSERT INTO ProductAdditionalCosts (ProductAdditionalCostID, SupplierID) VALUES (2201, 2201);
+INSERT INTO ProductAdditionalCostOptions (ProductAdditionalCostOptionID, ProductAdditionalCostID) VALUES (2201, 2201);
+INSERT INTO Products_ProductAdditionalCosts (ProductAdditionalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID, isOptional) VALUES (2201, 2201, 3, 2, 2201, 1);
+INSERT INTO Products_ProductAdditionalCostOptions (ProductAdditionalCostOptionID, ProductID, Price) VALUES (2201, 2201, 2);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2201, 'ProductAdditionalCosts', 'AdditionalCostName', 'Packing'), (1, 2201, 'ProductAdditionalCostOptions', 'AdditionalCostOptionName', 'Gift box');

@@ -47,6 +47,7 @@ END //
 
 CREATE FUNCTION GetTransportationCosts(DestinationCountryCode VARCHAR(10), OriginCountryCode VARCHAR(10), Mass DECIMAL(18,4), MomentOfPayment DATETIME,
   NumberOfPackages INT, NumberOfUnits INT, CurrencyID INT, IsVolumeItem INT) RETURNS DECIMAL(18,4)
+-- unread: NumberOfPackages, NumberOfUnits, IsVolumeItem (the price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(NULL, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
   ShoppingCart_PriceDetailsCost(NULL, OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
 
@@ -57,6 +58,7 @@ RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.
 
 CREATE FUNCTION GetTransportationCosts_GLD(OriginCountryCode VARCHAR(10), DestinationCountryCode VARCHAR(10), NumOfPalettes INT, Mass DECIMAL(18,4),
   MomentOfPayment DATETIME, CurrencyID INT, CustomerID INT) RETURNS DECIMAL(18,4)
+-- unread: NumOfPalettes (GLD's price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
   ShoppingCart_PriceDetailsCost('GLD', OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
 
@@ -260,13 +262,22 @@ END //
 
 CREATE PROCEDURE GetTransportationHandlingCostsForProduct(IN ProductID INT, IN Quantity INT, IN CurrencyID INT, IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: Quantity (the caller counts the cartons and units of the quantity itself)
   SELECT ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.CostPerCartonDKK) AS CostPerCarton,
          ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.CostPerUnitDKK) AS CostPerUnit,
          ConvertAmount(IFNULL(CustomerID, 1), (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID, h.MinimumCostDKK) AS MinimumCost,
-         CAST(0 AS DOUBLE) AS VATPercentage
+         IFNULL(ShoppingCart_VAT(CustomerID), 0) AS VATPercentage
   FROM TransportationHandlingCosts h WHERE h.ValidFrom <= NOW() AND h.ValidTo >= NOW() LIMIT 1;
   SELECT p.PiecesPerUnit, p.isInternalStockProduct, p.FixedUnits, p.isTransportationHandlingCostFree, p.UnitsPerCarton
   FROM Products p WHERE p.ProductID = ProductID;
+END //
+
+-- a user's reward points: the balance of the active, unexpired points credited to (less those spent by) the user; a user who has had
+-- points under a campaign is a child user
+CREATE PROCEDURE GetRewaredPoints(IN UserId INT, OUT RETURN_VALUE INT)
+BEGIN
+  SELECT IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, COUNT(*) > 0 AS IsChildUser
+  FROM Rewards r WHERE r.UserId = UserId AND r.IsActive = 1 AND (r.ExpiryDate IS NULL OR r.ExpiryDate >= NOW());
 END //
 
 CREATE PROCEDURE GetShippingMethod(OUT RETURN_VALUE INT)
@@ -304,6 +315,11 @@ RETURN (SELECT sc.ShoppingCartID FROM ShoppingCarts sc WHERE sc.CustomerID = pCu
   AND ((pUserID IS NOT NULL AND sc.UserID = pUserID) OR (pUserID IS NULL AND pUserBrowserID IS NOT NULL AND sc.UserBrowserID = pUserBrowserID))
   ORDER BY sc.ShoppingCartID LIMIT 1) //
 
+-- the quantity ordered so far on a production line
+CREATE FUNCTION ShoppingCart_LineQuantity(pProductionLineID INT) RETURNS INT
+RETURN CASE WHEN pProductionLineID IS NOT NULL THEN
+  IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductionLineID = pProductionLineID AND oi.isDeleted = 0), 0) END //
+
 -- the items of a cart with what the cart shows of their products, in the result sets GetShoppingCartItems, UpdateShoppingCartItems
 -- and DeleteShoppingCartItems hand back
 CREATE PROCEDURE ShoppingCart_SelectItems(IN pShoppingCartID INT, IN pLanguageCode VARCHAR(10), IN pCustomerID INT, IN pCurrencyID INT,
@@ -325,17 +341,18 @@ BEGIN
          i.isAdditionalCostsStepCompleted, i.isProductPropertiesStepCompleted, i.isLogosStepCompleted,
          p.ProductIdManual, ShoppingCart_Text(p.ProductID, 'Products', pLanguageCode, 'ProductName') AS ProductName,
          ShoppingCart_Text(p.ProductUnitID, 'ProductUnits', pLanguageCode, 'ProductUnitName') AS ProductUnitName, IFNULL(p.ImageName, '') AS ImageName,
-         p.StockBalance, pc.ColorCode AS ProductColorCode, ShoppingCart_Text(i.ProductColorID, 'ProductColors', pLanguageCode, 'ColorName') AS ProductColorName,
+         p.StockBalance, pc.ColorCode AS ProductColorCode, ShoppingCart_Text(i.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ProductColorName,
          p.isInternalStockProduct, IFNULL(p.MinimumOrder, 1) AS MinimumOrder, IFNULL(p.DeliveryWeeksFrom, 0) AS DeliveryWeeksFrom,
          IFNULL(p.DeliveryWeeksTo, 0) AS DeliveryWeeksTo, p.PiecesPerUnit, p.FixedUnits, p.UnitsPerCarton, p.SampleWithoutLogoDeliveryDays,
-         p.SampleWithLogoDeliveryDays, NULL AS ProductionLineOrderedQuantity, ShoppingCart_VAT(pCustomerID) AS VATPercentage,
-         (p.isDeleted = 1 OR cp.ProductID IS NULL) AS isProductDeleted, 0 AS isExpired, i.isDeliveryDateCorrected, i.isDisabled, i.RelatedItemID, i.isVisible,
+         p.SampleWithLogoDeliveryDays, ShoppingCart_LineQuantity(i.ProductionLineID) AS ProductionLineOrderedQuantity, ShoppingCart_VAT(pCustomerID) AS VATPercentage,
+         (p.isDeleted = 1 OR cp.ProductID IS NULL) AS isProductDeleted, IFNULL(pl.ProductionDate < NOW(), 0) AS isExpired, i.isDeliveryDateCorrected, i.isDisabled, i.RelatedItemID, i.isVisible,
          ShoppingCart_TreatDeliveryWeeksAsDays(pCustomerID) AS TreatDeliveryWeeksAsDaysForISPs
   FROM ShoppingCart_Selected s
   JOIN ShoppingCartItems i ON i.ShoppingCartItemID = s.ShoppingCartItemID
   JOIN Products p ON p.ProductID = i.ProductID
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = pCustomerID AND cp.isApproved = 1
   LEFT JOIN ProductColors pc ON pc.ProductColorID = i.ProductColorID
+  LEFT JOIN ProductionLines pl ON pl.ProductionLineID = i.ProductionLineID
   ORDER BY i.ShoppingCartItemID;
 
   SELECT l.ShoppingCartItemID, l.ShoppingCartItemLogoID, l.PrintPriceID, l.NumberOfColors, l.LogoTypeID,
@@ -350,38 +367,179 @@ BEGIN
   FROM ShoppingCart_Selected s JOIN ShoppingCartItemLogos l ON l.ShoppingCartItemID = s.ShoppingCartItemID
   JOIN ShoppingCartItemLogoColors c ON c.ShoppingCartItemLogoID = l.ShoppingCartItemLogoID;
 
-  -- additional costs, product properties and options, sizes, colours, batches, future stocks, logo choices:
-  -- the cart keeps the choices; the products' own lists belong to the product catalogue
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
+  -- each item's price tier: of its product (or the parent's) for its quantity, of its production line for the line's quantity and its own
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_ItemPrices;
+  CREATE TEMPORARY TABLE ShoppingCart_ItemPrices AS
+  SELECT s.ShoppingCartItemID, s.ProductID, IFNULL(p.ParentProductID, p.ProductID) AS PriceProductID, p.SupplierID, pp.CurrencyID AS FromCurrencyID,
+         i.ProductionLineID,
+         (SELECT pr.ProductPriceID FROM ProductPrices pr WHERE pr.ProductID = IFNULL(p.ParentProductID, p.ProductID)
+          AND i.OrderedQuantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity ORDER BY pr.MinimumQuantity LIMIT 1) AS ProductPriceID,
+         (SELECT lp.ProductionLinePriceID FROM ProductionLinePrices lp WHERE lp.ProductionLineID = i.ProductionLineID
+          AND ShoppingCart_LineQuantity(i.ProductionLineID) + i.OrderedQuantity BETWEEN lp.MinimumQuantity AND lp.MaximumQuantity
+          ORDER BY lp.MinimumQuantity LIMIT 1) AS ProductionLinePriceID
+  FROM ShoppingCart_Selected s JOIN ShoppingCartItems i ON i.ShoppingCartItemID = s.ShoppingCartItemID
+  JOIN Products p ON p.ProductID = s.ProductID JOIN Products pp ON pp.ProductID = IFNULL(p.ParentProductID, p.ProductID);
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_ItemProducts;
+  CREATE TEMPORARY TABLE ShoppingCart_ItemProducts AS
+  SELECT DISTINCT ip.ProductID, ip.PriceProductID, p.ProductBatchID FROM ShoppingCart_ItemPrices ip JOIN Products p ON p.ProductID = ip.ProductID;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Batches;
+  CREATE TEMPORARY TABLE ShoppingCart_Batches AS
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, IFNULL(b.ImageName, '') AS ImageName, b.StockBalance
+  FROM Products b WHERE b.isDeleted = 0 AND b.ProductBatchID IN (SELECT x.ProductBatchID FROM ShoppingCart_ItemProducts x);
 
-  SELECT pp.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
-         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, pp.Price) AS Price, pp.isFixedPrice
-  FROM ProductPrices pp JOIN Products p ON p.ProductID = pp.ProductID
-  WHERE pp.ProductID IN (SELECT s.ProductID FROM ShoppingCart_Selected s)
-  ORDER BY pp.ProductID, pp.MinimumQuantity;
-  SELECT i.ProductionLineID FROM ShoppingCartItems i WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ShoppingCartItemID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT s.ProductID FROM ShoppingCart_Selected s WHERE FALSE;
-  SELECT p.ProductBatchID FROM Products p WHERE FALSE;
+  -- the product's additional costs and their options, each priced (with fees) at the item's tier, selected where the item chose it
+  SELECT ip.ShoppingCartItemID, ac.ProductAdditionalCostID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', pLanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostID = ac.ProductAdditionalCostID) AS isSelected,
+         CASE WHEN pr.ProductPriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, ac.Price)) END AS CostPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID
+  LEFT JOIN ProductPrices pr ON pr.ProductPriceID = ip.ProductPriceID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+  SELECT ip.ShoppingCartItemID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', pLanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName,
+         EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID) AS isSelected,
+         CASE WHEN pr.ProductPriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, aco.Price)) END AS CostOptionPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = ip.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID AND ac.ProductAdditionalCostID = o.ProductAdditionalCostID
+  LEFT JOIN ProductPrices pr ON pr.ProductPriceID = ip.ProductPriceID;
+  SELECT ip.ShoppingCartItemID, ac.ProductAdditionalCostID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', pLanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostID = ac.ProductAdditionalCostID) AS isSelected,
+         CASE WHEN lp.ProductionLinePriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, ac.Price)) END AS CostPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID
+  LEFT JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = ip.ProductionLinePriceID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID
+  WHERE ip.ProductionLineID IS NOT NULL;
+  SELECT ip.ShoppingCartItemID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', pLanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName,
+         EXISTS (SELECT 1 FROM ShoppingCartItemAdditionalCosts c WHERE c.ShoppingCartItemID = ip.ShoppingCartItemID
+           AND c.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID) AS isSelected,
+         CASE WHEN lp.ProductionLinePriceID IS NOT NULL THEN ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition,
+           ConvertAmount(pCustomerID, ac.CurrencyID, pCurrencyID, aco.Price)) END AS CostOptionPriceWithFees
+  FROM ShoppingCart_ItemPrices ip JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = ip.ProductID
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = ip.ProductID AND ac.ProductAdditionalCostID = o.ProductAdditionalCostID
+  LEFT JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = ip.ProductionLinePriceID
+  WHERE ip.ProductionLineID IS NOT NULL;
+
+  -- the product's properties and options (selected where the item chose them), the sizes the item ordered
+  SELECT DISTINCT s.ShoppingCartItemID, o.ProductPropertyID,
+         ShoppingCart_Text(o.ProductPropertyID, 'ProductProperties', pLanguageCode, 'PropertyName') AS ProductPropertyName
+  FROM ShoppingCart_Selected s JOIN Products_ProductOptions ppo ON ppo.ProductID = s.ProductID JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+  SELECT s.ShoppingCartItemID, o.ProductPropertyID, ppo.ProductOptionID,
+         ShoppingCart_Text(ppo.ProductOptionID, 'ProductOptions', pLanguageCode, 'ProductOptionName') AS ProductOptionName, ppo.MOQ,
+         EXISTS (SELECT 1 FROM ShoppingCartItemProductProperties x WHERE x.ShoppingCartItemID = s.ShoppingCartItemID AND x.ProductOptionID = ppo.ProductOptionID) AS isSelected
+  FROM ShoppingCart_Selected s JOIN Products_ProductOptions ppo ON ppo.ProductID = s.ProductID JOIN ProductOptions o ON o.ProductOptionID = ppo.ProductOptionID;
+  SELECT z.ShoppingCartItemID, z.ProductSizeID, z.ProductID, z.OrderedQuantity, z.SelectedDeliveryDate, IFNULL(pz.MOQ, 0) AS MOQ,
+         ShoppingCart_Text(z.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS ProductSizeName
+  FROM ShoppingCart_Selected s JOIN ShoppingCartItemProductSizes z ON z.ShoppingCartItemID = s.ShoppingCartItemID
+  LEFT JOIN Products_ProductSizes pz ON pz.ProductID = z.ProductID AND pz.ProductSizeID = z.ProductSizeID;
+
+  -- the sizes and colours of the products, and of the products of their batches with their future stocks
+  SELECT pz.ProductID, pz.ProductSizeID, pz.MOQ, ShoppingCart_Text(pz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS ProductSizeName
+  FROM ShoppingCart_ItemProducts x JOIN Products_ProductSizes pz ON pz.ProductID = x.ProductID;
+  SELECT ppc.ProductID, ppc.ProductColorID, pc.ColorCode, ppc.MOQ, ShoppingCart_Text(ppc.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ProductColorName,
+         pc.SupplierID, su.Name AS SupplierName, pc.ParentColorID
+  FROM ShoppingCart_ItemProducts x JOIN Products_ProductColors ppc ON ppc.ProductID = x.ProductID
+  JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID LEFT JOIN Suppliers su ON su.SupplierID = pc.SupplierID;
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppc.ProductColorID, ppc.MOQ,
+         ShoppingCart_Text(ppc.ProductColorID, 'ProductColors', pLanguageCode, 'ProductColorName') AS ColorName, pc.ColorCode, b.StockBalance AS TotalStockBalance, pc.ParentColorID
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN ProductColors pc ON pc.ProductColorID = ppc.ProductColorID;
+  SELECT b.ProductBatchID, ppc.ProductColorID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date,
+         ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, ppc.ProductColorID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppz.ProductSizeID, ppz.MOQ, b.StockBalance,
+         ShoppingCart_Text(ppz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS SizeName
+  FROM ShoppingCart_Batches b JOIN Products_ProductColors ppc ON ppc.ProductID = b.ProductID JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, b.ProductID, b.ProductIdManual, b.SupplierID, b.ImageName, ppz.ProductSizeID, ppz.MOQ, b.StockBalance AS TotalStockBalance,
+         ShoppingCart_Text(ppz.ProductSizeID, 'ProductSizes', pLanguageCode, 'ProductSizeName') AS SizeName
+  FROM ShoppingCart_Batches b JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID;
+  SELECT b.ProductBatchID, ppz.ProductSizeID, fs.ProductID, fs.FutureStockID, fs.Value, fs.Date,
+         ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_Batches b JOIN Products_ProductSizes ppz ON ppz.ProductID = b.ProductID JOIN ProductFutureStocks fs ON fs.ProductID = b.ProductID;
+  SELECT fs.ProductID, fs.FutureStockID, fs.Value, fs.Date, ShoppingCart_Text(fs.FutureStockID, 'ProductFutureStocks', pLanguageCode, 'FutureStockName') AS FutureStockName
+  FROM ShoppingCart_ItemProducts x JOIN ProductFutureStocks fs ON fs.ProductID = x.ProductID ORDER BY fs.Date;
+
+  -- the logo positions, max areas and types the product's print prices offer (the widest area at a position gives its size)
+  SELECT x.ProductID, ppp.LogoPositionID, MAX(ma.Width) AS LogoWidth, MAX(ma.Height) AS LogoHeight, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoPositionID IS NOT NULL GROUP BY x.ProductID, ppp.LogoPositionID;
+  SELECT x.ProductID, ppp.LogoMaxAreaID, MAX(ma.Width) AS Width, MAX(ma.Height) AS Height, MAX(ma.Surface) AS Surface, MAX(ma.Diameter) AS Diameter,
+         CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault, MAX(ma.Description) AS LogoMaxAreaDescription
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  WHERE ppp.LogoMaxAreaID IS NOT NULL GROUP BY x.ProductID, ppp.LogoMaxAreaID;
+  SELECT x.ProductID, ppp.LogoTypeID, IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), MAX(lt.Code)) AS LogoTypeName,
+         ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeDescription') AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pr ON pr.ProductID = x.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  GROUP BY x.ProductID, ppp.LogoTypeID;
+
+  SELECT x.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
+         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice
+  FROM ShoppingCart_ItemProducts x JOIN ProductPrices pp ON pp.ProductID = x.PriceProductID JOIN Products p ON p.ProductID = pp.ProductID
+  ORDER BY x.ProductID, pp.MinimumQuantity;
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(pCustomerID, p.CurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price,
+         lp.isFixedPrice
+  FROM (SELECT DISTINCT ip.ProductionLineID, ip.ProductID FROM ShoppingCart_ItemPrices ip) x
+  JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = x.ProductID
+  ORDER BY lp.ProductionLineID, lp.MinimumQuantity;
+
+  -- each item's print prices: its product's (or the parent's) on every tier, its production line's
+  SELECT ip.ShoppingCartItemID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ppp.ProductPrintPriceID, ppp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, ppp.NumberOfColors, ppp.LogoPositionID,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.SetupCost) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ppp.HandlingCostType AS HandlingCostTypeCode,
+         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+  FROM ShoppingCart_ItemPrices ip JOIN ProductPrices pr ON pr.ProductID = ip.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  SELECT ip.ShoppingCartItemID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity, lpp.ProductionLinePrintPriceID AS ProductPrintPriceID, lpp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(lpp.LogoTypeID, 'LogoTypes', pLanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, lpp.NumberOfColors, lpp.LogoPositionID,
+         ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.SetupCost) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ToolCost) AS ToolCost, lpp.IsDefault AS isDefault, lpp.isFixedLogo
+  FROM ShoppingCart_ItemPrices ip JOIN ProductionLinePrices lp ON lp.ProductionLineID = ip.ProductionLineID
+  JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = lpp.HandlingCostTypeID;
+  SELECT s.ShoppingCartItemID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM ShoppingCart_Selected s JOIN CustomerProductFixedLogos f ON f.ProductID = s.ProductID WHERE f.CustomerID = pCustomerID;
+
+  SELECT im.ProductImageID, im.ProductID, im.ImageName, im.LargeImageName, im.Position, im.LogoPositionID, im.ProductColorID, im.ShowInProductDetails,
+         ShoppingCart_Text(im.ProductImageID, 'ProductImages', pLanguageCode, 'ImageAlternativeText') AS ImageAlternativeText
+  FROM ShoppingCart_ItemProducts x JOIN ProductImages im ON im.ProductID = x.ProductID ORDER BY im.Position;
+  SELECT b.ProductBatchID, im.ProductImageID, im.ProductID, b.ProductIdManual, b.SupplierID, im.ImageName, im.LargeImageName, im.Position, im.LogoPositionID,
+         im.ProductColorID, im.ShowInProductDetails, ShoppingCart_Text(im.ProductImageID, 'ProductImages', pLanguageCode, 'ImageAlternativeText') AS ImageAlternativeText
+  FROM ShoppingCart_Batches b JOIN ProductImages im ON im.ProductID = b.ProductID ORDER BY im.Position;
 END //
 
 CREATE PROCEDURE GetShoppingCartItems(IN LanguageCode VARCHAR(10), IN UserID INT, IN UserBrowserID VARCHAR(100), IN CustomerID INT, IN CurrencyID INT,
@@ -509,7 +667,7 @@ BEGIN
       OrderedQuantity INT PATH '$.OrderedQuantity', SelectedDeliveryDate VARCHAR(50) PATH '$.SelectedDeliveryDate', ParentUID VARCHAR(36) PATH '$.ParentUID')) j
     JOIN ShoppingCart_Touched t ON t.LastUID = j.ParentUID;
 
-    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, NULL, NULL, 0, 0, RETURN_VALUE);
+    CALL ShoppingCart_SelectItems(ShoppingCartIDForGet, LanguageCode, CustomerID, CurrencyID, ShoppingCartItemIDForGET, NULL, 0, 0, RETURN_VALUE);
   END IF;
   SET RETURN_VALUE = 0;
 END //
@@ -552,12 +710,50 @@ BEGIN
   SET RETURN_VALUE = ROW_COUNT();
 END //
 
+-- a percentage of a price: the price's own for the customer, else the customer's rate now in force for the price's position
+CREATE FUNCTION ShoppingCart_Rate(pKind VARCHAR(20), pCustomerID INT, pChildCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT) RETURNS DOUBLE
+RETURN IFNULL(CASE pKind
+  WHEN 'profit' THEN IFNULL((SELECT f.SupplierProfitPercentage FROM ProductPriceSupplierProfits f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM SupplierProfits sp JOIN SupplierProfitRates r ON r.SupplierProfitID = sp.SupplierProfitID
+     WHERE sp.SupplierID = pSupplierID AND sp.CustomerID = pCustomerID AND sp.ValidFrom <= NOW() AND NOW() < sp.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  WHEN 'commission' THEN IFNULL((SELECT f.EvraFenCommissionPercentage FROM ProductPriceEvraFenCommissions f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM EvraFenCommissions e JOIN EvraFenCommissionRates r ON r.EvraFenCommissionID = e.EvraFenCommissionID
+     WHERE e.CustomerID = pCustomerID AND e.ValidFrom <= NOW() AND NOW() < e.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  ELSE IFNULL((SELECT f.CustomerFeePercentage FROM ProductPriceCustomerFees f WHERE f.ProductPriceID = pProductPriceID AND f.CustomerID = pCustomerID LIMIT 1),
+    (SELECT r.Percentage FROM CustomerFee cf JOIN CustomerFeeRates r ON r.CustomerFeeID = cf.CustomerFeeID
+     WHERE cf.CustomerID = pCustomerID AND cf.ChildCustomerID <=> pChildCustomerID AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
+  END, 0) //
+
+-- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee and the shop's fee on top, each on what came before
+CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
+BEGIN
+  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID);
+  DECLARE vPrice DECIMAL(18,4) DEFAULT pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+  SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+  IF vParentID IS NOT NULL THEN
+    SET vPrice = vPrice * (1 + ShoppingCart_Rate('fee', vParentID, pCustomerID, pSupplierID, pProductPriceID, pPosition) / 100);
+  END IF;
+  RETURN vPrice * (1 + ShoppingCart_Rate('fee', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+END //
+
 CREATE PROCEDURE GetProductsForShoppingCart(IN CurrencyID INT, IN CustomerID INT, IN LanguageCode VARCHAR(10), IN UserID INT, IN ProductIDs LONGTEXT,
   IN ProductionLineIDs LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
+  -- unread: UserID (the prices are the web shop's, the same for each of its users)
   DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Products;
   CREATE TEMPORARY TABLE ShoppingCart_Products AS
   SELECT j.ProductID FROM JSON_TABLE(IFNULL(ProductIDs, '[]'), '$[*]' COLUMNS (ProductID INT PATH '$.ProductID')) j;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Lines;
+  CREATE TEMPORARY TABLE ShoppingCart_Lines AS
+  SELECT pl.ProductionLineID, pl.ProductID FROM ProductionLines pl
+  WHERE pl.ProductionLineID IN (SELECT j.ID FROM JSON_TABLE(IFNULL(ProductionLineIDs, '[]'), '$[*]' COLUMNS (ID INT PATH '$.ProductionLineID')) j);
+  -- the prices of the products and of their parents, each with its fees in the cart's currency
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Prices;
+  CREATE TEMPORARY TABLE ShoppingCart_Prices AS
+  SELECT x.ProductID, pp.ProductID AS PriceProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity, pp.isFixedPrice, pp.ProductPricePosition,
+         p.SupplierID, p.CurrencyID AS FromCurrencyID
+  FROM ShoppingCart_Products x JOIN Products c ON c.ProductID = x.ProductID
+  JOIN ProductPrices pp ON pp.ProductID = IFNULL(c.ParentProductID, c.ProductID) JOIN Products p ON p.ProductID = pp.ProductID;
 
   SELECT p.ProductID, p.SupplierID, p.ProductGroupID, p.ProductBatchID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID,
          cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol, cur.ParentCurrencyID, pcur.Code AS ParentCurrencyCode,
@@ -585,32 +781,133 @@ BEGIN
   WHERE p.isDeleted = 0;
 
   SELECT pp.ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pp.Price) AS Price, pp.isFixedPrice, pp.ProductPricePosition
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice, pp.ProductPricePosition
   FROM ProductPrices pp JOIN Products p ON p.ProductID = pp.ProductID JOIN ShoppingCart_Products x ON x.ProductID = pp.ProductID
   ORDER BY pp.ProductID, pp.MinimumQuantity;
-  -- prices of parent products, print prices and their translations, fixed logos: the product catalogue's
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
+  SELECT pr.PriceProductID AS ProductID, pp.ProductPriceID, pp.MinimumQuantity, pp.MaximumQuantity,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pp.ProductPriceID, pp.ProductPricePosition, pp.Price)) AS Price,
+         pp.isFixedPrice, pp.ProductPricePosition
+  FROM ShoppingCart_Prices pr JOIN ProductPrices pp ON pp.ProductPriceID = pr.ProductPriceID
+  WHERE pr.PriceProductID <> pr.ProductID ORDER BY pp.ProductID, pp.MinimumQuantity;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_PrintPrices;
+  CREATE TEMPORARY TABLE ShoppingCart_PrintPrices AS
+  SELECT pr.ProductID, pr.PriceProductID, ppp.ProductPriceID, ppp.ProductPrintPriceID, ppp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, ppp.NumberOfColors, ppp.LogoPositionID,
+         ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.SetupCost) AS SetupCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ppp.HandlingCostType AS HandlingCostTypeCode,
+         ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes ht ON ht.Code = ppp.HandlingCostType;
+  SELECT * FROM ShoppingCart_PrintPrices WHERE PriceProductID = ProductID;
+  SELECT * FROM ShoppingCart_PrintPrices WHERE PriceProductID <> ProductID;
+  SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  JOIN Translations t ON t.ObjectType = 'ProductPrintPrices' AND t.ObjectID = ppp.ProductPrintPriceID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE pr.PriceProductID = pr.ProductID;
+  SELECT pr.ProductID, ppp.ProductPriceID, t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
+  FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
+  JOIN Translations t ON t.ObjectType = 'ProductPrintPrices' AND t.ObjectID = ppp.ProductPrintPriceID JOIN Languages l ON l.LanguageID = t.LanguageID
+  WHERE pr.PriceProductID <> pr.ProductID;
+  SELECT f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN ShoppingCart_Products x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
   SELECT cp.ProductID, cp.CustomerID, c.Name AS CustomerName, cp.isApproved, cp.IsPublished AS IsOriginalProductPublished, cp.ImageName, c.DomainName
   FROM Customers_Products cp JOIN ShoppingCart_Products x ON x.ProductID = cp.ProductID LEFT JOIN Customers c ON c.CustomerID = cp.CustomerID;
-  -- additional and governmental costs, production lines: the product catalogue's
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
-  SELECT x.ProductID AS ProductionLineID FROM ShoppingCart_Products x WHERE FALSE;
+
+  -- additional costs and their options: one price a quantity tier of the product (or production line), with the tier's fees
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_Costs;
+  CREATE TEMPORARY TABLE ShoppingCart_Costs AS
+  SELECT x.ProductID, ac.ProductAdditionalCostID, ConvertAmount(CustomerID, ac.CurrencyID, CurrencyID, ac.Price) AS Price, IFNULL(CurrencyID, ac.CurrencyID) AS CurrencyID,
+         ShoppingCart_Text(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', LanguageCode, 'AdditionalCostName') AS ProductAdditionalCostName,
+         ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         ac.isOptional, p.SupplierID
+  FROM (SELECT ProductID FROM ShoppingCart_Products UNION SELECT ProductID FROM ShoppingCart_Lines) x
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = x.ProductID JOIN Products p ON p.ProductID = x.ProductID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+  DROP TEMPORARY TABLE IF EXISTS ShoppingCart_CostOptions;
+  CREATE TEMPORARY TABLE ShoppingCart_CostOptions AS
+  SELECT c.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, ConvertAmount(CustomerID, ac.CurrencyID, CurrencyID, aco.Price) AS Price,
+         ShoppingCart_Text(o.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName') AS ProductAdditionalCostOptionName, c.SupplierID
+  FROM ShoppingCart_Costs c JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostID = c.ProductAdditionalCostID
+  JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductAdditionalCostOptionID = o.ProductAdditionalCostOptionID AND aco.ProductID = c.ProductID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = c.ProductAdditionalCostID AND ac.ProductID = c.ProductID;
+  SELECT c.ProductID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
+         c.ProductAdditionalCostTypeName, c.isOptional
+  FROM ShoppingCart_Costs c JOIN ShoppingCart_Products x ON x.ProductID = c.ProductID;
+  SELECT c.ProductID, c.ProductAdditionalCostID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, c.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, c.Price) AS CostPriceWithFees
+  FROM ShoppingCart_Costs c JOIN ShoppingCart_Prices pr ON pr.ProductID = c.ProductID;
+  SELECT o.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, o.Price, o.ProductAdditionalCostOptionName
+  FROM ShoppingCart_CostOptions o JOIN ShoppingCart_Products x ON x.ProductID = o.ProductID;
+  SELECT o.ProductID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, pr.MinimumQuantity, pr.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, o.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, o.Price) AS CostOptionPriceWithFees
+  FROM ShoppingCart_CostOptions o JOIN ShoppingCart_Prices pr ON pr.ProductID = o.ProductID;
+  SELECT gc.ProductID, gc.ProductGovernmentalCostID, ConvertAmount(CustomerID, gc.CurrencyID, CurrencyID, gc.Price) AS Price, IFNULL(CurrencyID, gc.CurrencyID) AS CurrencyID,
+         ShoppingCart_Text(gc.ProductGovernmentalCostID, 'ProductGovernmentalCosts', LanguageCode, 'GovernmentalCostName') AS ProductGovernmentalCostName,
+         gc.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+         ShoppingCart_Text(gc.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS ProductAdditionalCostTypeName,
+         gc.isOptional, co.Name AS CountryName, co.Alpha2Code AS CountryAlpha2Code, co.Alpha3Code AS CountryAlpha3Code
+  FROM Products_ProductGovernmentalCosts gc JOIN ShoppingCart_Products x ON x.ProductID = gc.ProductID
+  JOIN ProductGovernmentalCosts g ON g.ProductGovernmentalCostID = gc.ProductGovernmentalCostID
+  LEFT JOIN Countries co ON co.Alpha2Code = g.Country
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = gc.ProductAdditionalCostTypeID;
+
+  -- the production lines asked for: their product's measures, the quantity ordered on them so far, their prices with fees
+  SELECT pl.ProductionLineID, pl.ProductID, pl.ProductionDate, pl.DeliveryDate, IFNULL(CurrencyID, p.CurrencyID) AS CurrencyID,
+         IFNULL(CurrencyID, p.CurrencyID) AS PrintPricesCurrencyID, cur.Code AS CurrencyCode, cur.Symbol AS CurrencySymbol, p.PiecesPerUnit, p.UnitWeight,
+         p.UnitsPerCarton, q.Quantity, q.Quantity AS QuantityForFixedLogoProducts, q.Quantity AS QuantityForFixedLogoProducts2, pl.ProductionLineCreationDate,
+         pl.DiscountPercentage, CAST(IFNULL(cp.IsLogoDisabled, p.isLogoDisabled) AS SIGNED) AS isLogoDisabled, ShoppingCart_VAT(CustomerID) AS VATPercentage,
+         pl.LastUpdateDate, pl.LastUpdatedByUserID, u.UserName AS LastUpdatedByUserName, pl.isLocked, pl.isDeleted, pl.InternalNote, pl.ProductionStartedNote,
+         pl.ProductionCompletedNote, p.MinimumOrder
+  FROM ShoppingCart_Lines x JOIN ProductionLines pl ON pl.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
+  JOIN (SELECT l.ProductionLineID, CAST(IFNULL(SUM(oi.Quantity), 0) AS SIGNED) AS Quantity FROM ProductionLines l
+        LEFT JOIN OrderItems oi ON oi.ProductionLineID = l.ProductionLineID AND oi.isDeleted = 0 GROUP BY l.ProductionLineID) q ON q.ProductionLineID = pl.ProductionLineID
+  LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
+  LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
+  LEFT JOIN Users u ON u.UserID = pl.LastUpdatedByUserID;
+  SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price,
+         lp.isFixedPrice, lp.ProductPricePosition
+  FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID JOIN Products p ON p.ProductID = x.ProductID
+  ORDER BY lp.ProductionLineID, lp.MinimumQuantity;
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.ProductionLinePrintPriceID, lpp.LogoTypeID,
+         IFNULL(ShoppingCart_Text(lpp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName'), lt.Code) AS LogoTypeName, lpp.NumberOfColors, lpp.LogoPositionID,
+         ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
+         lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.SetupCost) AS SetupCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ToolCost) AS ToolCost, lpp.isFixedLogo
+  FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID
+  JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID JOIN Products p ON p.ProductID = x.ProductID
+  LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = lpp.LogoMaxAreaID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = lpp.HandlingCostTypeID;
+  -- (the same table as the products' fixed logos: its rows name the line, not the product)
+  SELECT x.ProductionLineID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM CustomerProductFixedLogos f JOIN ShoppingCart_Lines x ON x.ProductID = f.ProductID WHERE f.CustomerID = CustomerID;
+  SELECT x.ProductionLineID, c.ProductAdditionalCostID, c.Price, c.CurrencyID, c.ProductAdditionalCostName, c.ProductAdditionalCostTypeID, c.ProductAdditionalCostTypeCode,
+         c.ProductAdditionalCostTypeName, c.isOptional
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_Costs c ON c.ProductID = x.ProductID;
+  SELECT x.ProductionLineID, c.ProductAdditionalCostID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, c.SupplierID, NULL, lp.ProductPricePosition, c.Price) AS CostPriceWithFees
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_Costs c ON c.ProductID = x.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID;
+  SELECT x.ProductionLineID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, o.Price, o.ProductAdditionalCostOptionName
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_CostOptions o ON o.ProductID = x.ProductID;
+  SELECT x.ProductionLineID, o.ProductAdditionalCostID, o.ProductAdditionalCostOptionID, lp.MinimumQuantity, lp.MaximumQuantity,
+         ShoppingCart_WithFees(CustomerID, o.SupplierID, NULL, lp.ProductPricePosition, o.Price) AS CostOptionPriceWithFees
+  FROM ShoppingCart_Lines x JOIN ShoppingCart_CostOptions o ON o.ProductID = x.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID;
 END //
 
 DELIMITER ;
