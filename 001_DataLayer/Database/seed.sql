@@ -747,7 +747,7 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 2201, 'Products', 'ProductName', 'Print pen'), (1, 2201, 'LogoTypes', 'LogoTypeName', 'Pad print');
 INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2201, 2201, 1, 9999, 4, 1);
 INSERT INTO LogoTypes (LogoTypeID, SupplierID, Code) VALUES (2201, 2201, 'PAD');
-INSERT INTO ProductPrintPrices (ProductPrintPriceID, ProductPriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2201, 2201, 2201, 1, 1.5, 40);
+INSERT INTO ProductPrintPrices (ProductPrintPriceID, ProductPriceID, LogoTypeID, NumberOfColors, Price, SetupCost, IsDefault) VALUES (2201, 2201, 2201, 1, 1.5, 40, 1);
 INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES (2201, 'PerUnit');
 INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2201, 2201, 'DK');
 INSERT INTO Products_ProductGovernmentalCosts (ProductGovernmentalCostID, ProductID, Price, CurrencyID, ProductAdditionalCostTypeID) VALUES (2201, 2201, 0.2, 2, 2201);

@@ -490,5 +490,14 @@ namespace BackEnd.Tests
             Assert.AreEqual(3, (double)cup["AverageSupplierReviewRank"]);
             Assert.AreEqual("Catalogue cups", (string)cup["ProductGroupName"]);
         }
+
+        [Test]
+        public void AProductIsReadWithItsDefaultLogo()
+        {
+            // the print pen (seed.sql, cart prices) has one print price, pad print in one colour, marked as the default
+            var pen = Ok(Api.Get("api/en/products/2201"));
+            Assert.AreEqual(2201, (int)pen["DefaultLogoTypeID"]);
+            Assert.AreEqual(JTokenType.Null, pen["DefaultLogoPositionID"].Type);
+        }
     }
 }

@@ -765,8 +765,8 @@ BEGIN
     co.Name AS TransportationOriginCountryName, p.isVolumeItem,
     prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate AS PriorityProductProductionDate, prl.DeliveryDate AS PriorityProductDeliveryDate,
     lpl.ProductionLineID AS LockedProductProductionLineID, lpl.ProductionDate AS LockedProductProductionDate, lpl.DeliveryDate AS LockedProductDeliveryDate,
-    ProductVATToInclude(CustomerID) AS VATPercentage, CAST(NULL AS SIGNED) AS DefaultLogoTypeID, CAST(NULL AS SIGNED) AS DefaultLogoPositionID,
-    CAST(NULL AS SIGNED) AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, p.WarehouseID,
+    ProductVATToInclude(CustomerID) AS VATPercentage, dl.LogoTypeID AS DefaultLogoTypeID, dl.LogoPositionID AS DefaultLogoPositionID,
+    dl.LogoMaxAreaID AS DefaultLogoMaxAreaID, p.isMarketingProduct, IFNULL(cp.HSCode, p.HSCode) AS HSCode, p.WarehouseID,
     p.SupplierFamilyCode, p.SupplierProductBrand, p.SupplierIntraCode, p.CountryOfOrigin, p.DisablePriceDropNotification,
     vIsEditable AS IsEditable, p.BarCode, (SELECT COUNT(*) FROM Products i WHERE i.StockParentProductID = p.ProductID AND i.isInternalStockProduct = 1 AND i.isDeleted = 0) AS ISPCount,
     (SELECT MIN(i.ProductID) FROM Products i WHERE i.StockParentProductID = p.ProductID AND i.isInternalStockProduct = 1 AND i.isDeleted = 0) AS ISPProductID,
@@ -789,6 +789,8 @@ BEGIN
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
   LEFT JOIN ProductionLines lpl ON lpl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isLocked = 1 AND pl.isDeleted = 0)
+  LEFT JOIN ProductPrintPrices dl ON dl.ProductPrintPriceID = (SELECT MIN(ppp.ProductPrintPriceID) FROM ProductPrintPrices ppp
+    JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID WHERE pr.ProductID = p.ProductID AND ppp.IsDefault = 1)
   ORDER BY CASE WHEN OrderByName = 1 THEN ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) END, p.ProductID;
 
   SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price,
