@@ -673,3 +673,51 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- Orders split into suborders, partly dispatched (issue 24): a shop with two buyers, a mug and a pen on their production
+-- lines (and a mug line without orders); S2400 paid by invoice in two suborders, one dispatched; S2401 not yet authorised,
+-- beside Sara's order placed below the mug's minimum production quantity (S2403); S2402 completed in euro, a suborder of
+-- 210.00 + 117.00 and one of 210.00; a shop order number longer than ten characters (WEBSHOPORDER2404); S2405 for delivery notes.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, SalesEmail, PaymentTermsNumberOfDays) VALUES
+  (2400, 'Split order shop', 'Split Order ApS', 'split.example.com', 'shop@split.example.com', 'sales@split.example.com', 14);
+
+INSERT INTO Users (UserID, CustomerID, Name, Email) VALUES (2400, 2400, 'Sara Splitter', 'sara@split.example.com'), (2401, 2400, 'Tom Taker', 'tom@split.example.com');
+
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight, ImageName, MinimumProductionOrder) VALUES
+  (2400, 'SP-2400', 1401, 1, 0.3, 'cup.jpg', 200), (2401, 'SP-2401', 1401, 1, 0.1, 'pen.png', 50);
+
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2400, 'Products', 'ProductName', 'Split mug'), (1, 2401, 'Products', 'ProductName', 'Split pen');
+
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (2400, 2400, '2026-02-02', '2026-02-16'), (2401, 2401, '2026-02-02', '2026-02-16'), (2402, 2400, '2026-05-04', '2026-05-18');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (2400, 1, 99, 3, 0, 1), (2400, 100, 100000, 2.1, 0, 2), (2401, 1, 100000, 1.17, 0, 1), (2402, 1, 100000, 2.1, 0, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2400, 'S2400', 2, 2400, 2401, 'Tom Taker', 'Dock 1', 'Aalborg', 'DK', 'Tom Taker', 'Dock 1', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 537, 1),
+  (2401, 'S2401', 1, 2400, 2401, 'Tom Taker', 'Dock 1', 'Aalborg', 'DK', 'Tom Taker', 'Dock 1', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 1, 2, 25, 'en', 150, 0),
+  (2402, 'S2402', 3, 2400, 2401, 'Tom Taker', 'Dock 2', 'Aalborg', 'DK', 'Tom Taker', 'Dock 2', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 1, 25, 'en', 537, 1),
+  (2403, 'S2403', 2, 2400, 2400, 'Sara Splitter', 'Dock 3', 'Aalborg', 'DK', 'Sara Splitter', 'Dock 3', 'Aalborg', 'DK', 'sara@split.example.com', 'sara@split.example.com', '24002403', 3, 2, 25, 'en', 120, 1),
+  (2404, 'WEBSHOPORDER2404', 2, 2400, 2401, 'Tom Taker', 'Dock 4', 'Aalborg', 'DK', 'Tom Taker', 'Dock 4', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 117, 1),
+  (2405, 'S2405', 2, 2400, 2401, 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 268.5, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2400, 2400, 'S2400-1', 1401, '2026-02-16', 0, 0), (2401, 2400, 'S2400-2', 1401, '2026-02-16', 0, 0), (2402, 2401, 'S2401-1', 1401, '2026-02-16', 0, 0),
+  (2403, 2402, 'S2402-1', 1401, '2026-02-16', 0, 0), (2404, 2402, 'S2402-2', 1401, '2026-02-16', 0, 0), (2405, 2403, 'S2403-1', 1401, '2026-02-16', 0, 0),
+  (2406, 2404, 'WEBSHOPORDER2404-1', 1401, '2026-02-16', 0, 0), (2407, 2405, 'S2405-1', 1401, '2026-02-16', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
+  (2400, 2400, 2400, 'S2400-1-1', 2400, 2400, 100, 0, 2.1, 0), (2401, 2400, 2400, 'S2400-1-2', 2401, 2401, 100, 0, NULL, 0),
+  (2402, 2400, 2401, 'S2400-2-1', 2400, 2400, 100, 0, 2.1, 0), (2403, 2401, 2402, 'S2401-1-1', 2400, 2400, 50, 0, 3, 0),
+  (2404, 2402, 2403, 'S2402-1-1', 2400, 2400, 100, 0, 2.1, 0), (2405, 2402, 2403, 'S2402-1-2', 2401, 2401, 100, 0, 1.17, 0),
+  (2406, 2402, 2404, 'S2402-2-1', 2400, 2400, 100, 0, 2.1, 0), (2407, 2403, 2405, 'S2403-1-1', 2400, 2400, 40, 0, 3, 1),
+  (2408, 2404, 2406, 'WEBSHOPORDER2404-1-1', 2401, 2401, 100, 0, NULL, 0), (2409, 2405, 2407, 'S2405-1-1', 2400, 2400, 100, 0, 2.1, 0),
+  (2410, 2405, 2407, 'S2405-1-2', 2401, 2401, 50, 0, NULL, 0);
+
+INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
+  (2402, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'), (2404, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'),
+  (2405, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'), (2406, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}');

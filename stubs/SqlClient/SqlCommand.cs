@@ -134,7 +134,7 @@ namespace System.Data.SqlClient
             var returnParams = items.Where(p => p.Direction == ParameterDirection.ReturnValue && !binds.Any(b => b.Key == p)).ToList();
             copyBack = () =>
             {
-                foreach (var b in binds) b.Key.SetOutValue(b.Value.Value);
+                foreach (var b in binds) b.Key.SetOutValue(b.Key.Direction == ParameterDirection.ReturnValue && (b.Value.Value == null || b.Value.Value == DBNull.Value) ? 0 : b.Value.Value); // a NULL RETURN_VALUE is 0, as in SQL Server
                 foreach (var p in returnParams) p.Value = 0; // a procedure without RETURN_VALUE returns 0, as in SQL Server
             };
             return my;

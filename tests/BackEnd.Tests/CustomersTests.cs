@@ -585,5 +585,17 @@ namespace BackEnd.Tests
             Assert.AreEqual("true", changed.Text, changed.Text);
             return userID;
         }
+
+        [Test]
+        public void BasicAuthenticationSignsInTheUserOfTheShopGivenWhenTheEmailIsAlsoAnotherShopsUser()
+        {
+            string email = Unique("twoshops") + "@shop.example";
+            int first = CreateCustomer(Unique("Shop")), second = CreateCustomer(Unique("Shop"));
+            CreateUser(first, email, "Secret7x");
+            CreateUser(second, email, "Other7xy");
+            Assert.AreEqual(HttpStatusCode.OK, GetWithBasicAuth("api/en/authenticationtest?customerId=" + first, email + ":Secret7x"));
+            Assert.AreEqual(HttpStatusCode.OK, GetWithBasicAuth("api/en/authenticationtest?customerId=" + second, email + ":Other7xy"));
+            Assert.AreEqual(HttpStatusCode.Unauthorized, GetWithBasicAuth("api/en/authenticationtest?customerId=" + first, email + ":Other7xy"));
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace BackEnd.Tests
 
             string pdf = Pdf("api/en/invoiceDownload/pdf/" + (int)first["InvoiceID"]);
             StringAssert.Contains(number, pdf);
-            StringAssert.Contains("750.00", pdf);
+            StringAssert.Contains("500.00", pdf);
             StringAssert.Contains("Payment within 14 days", pdf);
         }
 
@@ -258,6 +258,28 @@ namespace BackEnd.Tests
             var order = Api.Get("api/en/orders?orderIdManual=S1607&suborders=true").Json["ItemsCollection"].Single();
             var paid = order["Suborders"].Single()["OrderItems"].Single()["OrderItemStates"].Single(s => (string)s["StateCode"] == "USER_PAID");
             Assert.AreEqual("PAY_BY_INVOICE", (string)paid["Properties"]["StateOptionCode"]);
+        }
+
+        [Test]
+        public void TheInvoiceOfOneSuborderPrintsThatSubordersTotalsInTheOrdersCurrency()
+        {
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/invoices/oldorders").Status);
+            var invoice = Invoices(2402).First(i => (int)i["SubOrderItems"][0]["SuborderID"] == 2403);
+            string pdf = Pdf("api/en/invoiceDownload/pdf/" + (int)invoice["InvoiceID"]);
+            StringAssert.Contains("210.00 EUR", pdf);
+            StringAssert.Contains("117.00 EUR", pdf);
+            StringAssert.Contains("327.00 EUR", pdf);
+            StringAssert.Contains("408.75 EUR", pdf);
+            StringAssert.DoesNotContain("537.00", pdf);
+        }
+
+        [Test]
+        public void TheProductionLineExportTakesTheLinesPriceForAnItemWithoutAnAdjustedOne()
+        {
+            var export = Api.Get("api/en/reports/ProductionLineExport/2401?LoggedInCustomerID=2400");
+            Assert.AreEqual(HttpStatusCode.OK, export.Status, export.Text);
+            string csv = new System.Net.Http.HttpClient().GetStringAsync((string)export.Json["ReportFileURL"]).Result;
+            Assert.IsTrue(csv.Split('\n').Any(l => l.StartsWith("WEBSHOPORDER2404\t") && l.Contains("\t1.17\t")), csv);
         }
     }
 }

@@ -337,5 +337,35 @@ namespace BackEnd.Tests
         }
 
         static readonly Newtonsoft.Json.Linq.JTokenType JTokenNull = Newtonsoft.Json.Linq.JTokenType.Null;
+
+        [Test]
+        public void AnOrderNumberWithALongShopPartGetsItsDeliveryNote()
+        {
+            var created = Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2408, Quantity = 40 } });
+            Assert.AreEqual(HttpStatusCode.OK, created.Status, created.Text);
+            var note = Api.Get("api/en/deliverynote/list/2404").Json.Single();
+            Assert.AreEqual((int)created.Json, (int)note["InvoiceID"]);
+            StringAssert.StartsWith("DN-WEBSHOPORDER2404-", (string)note["DeliveryNoteNumber"]);
+        }
+
+        [Test]
+        public void DeliveryNoteNumbersFollowTheHighestOneGivenAfterADelete()
+        {
+            int first = (int)Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2409, Quantity = 30 } }).Json;
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2410, Quantity = 20 } });
+            Assert.IsTrue((bool)Api.Delete("api/en/deliverynote/" + first).Json);
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2409, Quantity = 30 } });
+            var numbers = Api.Get("api/en/deliverynote/list/2405").Json.Select(n => (string)n["DeliveryNoteNumber"]).ToList();
+            Assert.AreEqual(2, numbers.Count);
+            CollectionAssert.AllItemsAreUnique(numbers);
+        }
+
+        [Test]
+        public void AProductionLineWithoutOrdersIsUpdated()
+        {
+            var moved = Api.Post("api/en/productionlines/2402?roleCode=evrafen_superadmin", new { DeliveryDate = "2026-05-25", LastUpdatedByUserID = 2400 });
+            Assert.AreEqual("\"Production line successfully updated.\"", moved.Text);
+            Assert.AreEqual(new DateTime(2026, 5, 25), (DateTime)Api.Get("api/en/productionlines/2402").Json["DeliveryDate"]);
+        }
     }
 }

@@ -387,5 +387,30 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.NoContent, statusAnswer.Status, statusAnswer.Text);
             Assert.AreEqual(HttpStatusCode.NoContent, infoAnswer.Status, infoAnswer.Text);
         }
+
+        [Test]
+        public void AReceivedPaymentMarksTheItemsOfEverySuborderPaid()
+        {
+            Assert.IsTrue((bool)Api.Put("api/en/orders/updateOrderIsPaymentReceived/2400/true", null).Json);
+            var items = Order("S2400", suborders: true)["Suborders"].SelectMany(s => s["OrderItems"]).ToList();
+            Assert.AreEqual(3, items.Count);
+            Assert.IsTrue(items.All(i => i["OrderItemStates"].Any(s => (string)s["StateCode"] == "USER_PAID")));
+        }
+
+        [Test]
+        public void AnAuthorisedOrderWithItsItemsInASuborderTellsTheLinesBuyerOfTheReachedMpq()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            Assert.IsTrue((bool)Api.Put("api/en/orders/2401/1", new { ePayTxnID = "TXN2401", ePayAmmount = 18750, ePayCurrency = 208 }).Json);
+            StringAssert.Contains("Hi Sara Splitter,", EmailsTests.MailTo(since, "To: sara@split.example.com", "The minimum production quantity has been reached"));
+        }
+
+        [Test]
+        public void ANotificationForAnUnknownSuborderIsRefused()
+        {
+            var answer = Api.Post("api/en/orders/notifications", new { SuborderID = 2499, NotificationMessage = "Proof ready" });
+            Assert.AreEqual(HttpStatusCode.OK, answer.Status, answer.Text);
+            Assert.AreEqual("false", answer.Text);
+        }
     }
 }

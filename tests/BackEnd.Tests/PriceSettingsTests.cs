@@ -343,5 +343,14 @@ namespace BackEnd.Tests
             Assert.AreEqual(2, history.Count());
             Assert.IsTrue(history.All(h => h["ValidTo"].Type == Newtonsoft.Json.Linq.JTokenType.Date));
         }
+
+        [Test]
+        public void AFailedTransportationHandlingCostPriceLeavesTheCurrentOneInForce()
+        {
+            int customer = Api.NewID();
+            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 4.5m, MinimumPricePerSuborder = 15m, CurrencyID = 1 });
+            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, MinimumPricePerSuborder = 15m, CurrencyID = 1 });
+            Assert.AreEqual(4.5m, (decimal)Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer + "&currencyID=1").Json.Single()["PricePerOrderItem"]);
+        }
     }
 }

@@ -33,7 +33,7 @@ BEGIN
   SELECT oi.ProductionLineID, oi.ProductID, oi.OrderItemID, oi.OrderID, o.OrderIdManual, o.CustomerID,
     o.InvoiceRecipient, o.UserCompanyName AS InvoiceCompanyName, ic.Name AS InvoiceCountryName,
     o.DeliveryRecipient, o.DeliveryCompanyName, dc.Name AS DeliveryCountryName,
-    p.ProductIdManual, oi.Quantity, ptt.Name AS PaymentType, oi.AdjustedProductPrice AS Price, cu.Code AS CurrencyCode,
+    p.ProductIdManual, oi.Quantity, ptt.Name AS PaymentType, IFNULL(oi.AdjustedProductPrice, (SELECT plp.Price FROM ProductionLinePrices plp WHERE plp.ProductionLineID = oi.ProductionLineID AND (SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0) BETWEEN plp.MinimumQuantity AND plp.MaximumQuantity LIMIT 1)) AS Price, cu.Code AS CurrencyCode,
     oi.TransportationCost, oi.UpdatedTransportationCost, oi.AdditionalTransporationCost, oi.OrderitemCustomFee AS OrderItemCustomFee, oi.ShippingFee
   FROM ExportItems e
   JOIN OrderItems oi ON oi.OrderItemID = e.OrderItemID

@@ -407,7 +407,29 @@ END //
 
 CREATE PROCEDURE GetUpdatedByProductionLine(IN ProductionLineID INT, OUT RETURN_VALUE INT)
 BEGIN
-  CALL SelectProductionLineOrders(ProductionLineID);
+  IF EXISTS (SELECT 1 FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+             WHERE oi.ProductionLineID = ProductionLineID AND oi.isDeleted = 0) THEN
+    CALL SelectProductionLineOrders(ProductionLineID);
+  ELSE
+    -- a line without orders: the line, its product and the product's shop, whose delivery date the update reads before it changes
+    SELECT 0 AS Orderid, '' AS OrderIdManual, '' AS UserName, '' AS BuyerName, '' AS UserEmail, 0 AS PaymentTypeID, -- fixed value: no order, no buyer
+      IFNULL(l.Code, 'en') AS LanguageCode, c.DomainName, c.ContactEmail AS CustomerEmail, c.ContactNumber AS CustomerContactNumber,
+      c.ImageName AS CustomerImageName, p.ProductID, p.ProductIdManual, p.SupplierID, pl.DeliveryDate,
+      (SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = p.CustomerID ORDER BY t.ThemeID LIMIT 1) AS CustomerTheme,
+      pn.PropertyValue AS ProductName, p.ImageName AS ProductImageName, pd.PropertyValue AS ProductDescription,
+      IFNULL(p.CustomerID, 0) AS CustomerID, c.Website AS CustomerWebsite, c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail,
+      pl.DeliveryNotificationMessage, pl.DonotAllowJoinOrders, IsProductionLineUpdated(pl.ProductionLineID) AS ChangeDeliveryDateText,
+      '' AS EmailForInvoices, pl.ProductionLineCreationDate, '' AS InvoiceRecipientEmail, '' AS DeliveryEmail -- fixed value: no order, no buyer
+    FROM ProductionLines pl
+    JOIN Products p ON p.ProductID = pl.ProductID
+    LEFT JOIN Customers c ON c.CustomerID = p.CustomerID
+    LEFT JOIN Languages l ON l.LanguageID = c.DefaultLanguageID
+    LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = p.ProductID AND pn.PropertyName = 'ProductName'
+      AND pn.LanguageID = (SELECT x.LanguageID FROM Languages x WHERE x.Code = IFNULL(l.Code, 'en'))
+    LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = p.ProductID AND pd.PropertyName = 'ProductDescription'
+      AND pd.LanguageID = (SELECT x.LanguageID FROM Languages x WHERE x.Code = IFNULL(l.Code, 'en'))
+    WHERE pl.ProductionLineID = ProductionLineID;
+  END IF;
 END //
 
 CREATE PROCEDURE GetUpdatedDeliveryDateProductionLine(IN ProductionLineID INT, IN DeliveryDate DATETIME, OUT RETURN_VALUE INT)

@@ -421,7 +421,7 @@ BEGIN
   ORDER BY OrdersYear, OrdersMonth;
 END //
 
-CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(10),
+CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTEXT, IN OrderID INT, IN OrderNumber VARCHAR(100), IN Prefix VARCHAR(100),
   IN CurrentINVDetails LONGTEXT, IN SubOrderID INT, IN OrderItemID INT, IN IsShipmentInvoice BOOLEAN, IN DispatchDate DATETIME, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vPaymentTermsNumberOfDays INT DEFAULT 0;
@@ -429,7 +429,8 @@ BEGIN
   INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
   SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
     IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',
-      (SELECT COUNT(*) + 1 FROM Invoices x WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType))),
+      (SELECT IFNULL(MAX(CAST(SUBSTRING_INDEX(x.InvoiceNumber, '-', -1) AS UNSIGNED)), 0) + 1 FROM Invoices x
+       WHERE x.OrderID = OrderID AND x.InvoiceType = InvoiceType AND x.InvoiceNumber REGEXP '-[0-9]+$'))),
     InvoiceData, CurrentINVDetails, IsShipmentInvoice, DispatchDate
   FROM (SELECT 1) one LEFT JOIN InvoiceTypes t ON t.Code = InvoiceType;
   SELECT c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText INTO vPaymentTermsNumberOfDays, vChangeDeliveryDateText

@@ -623,10 +623,10 @@ CREATE PROCEDURE CreateTransportationHandlingCostPrice(IN CustomerID INT, IN Pri
   IN CurrencyID INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vNow DATETIME DEFAULT NOW();
-  UPDATE TransportationHandlingCostPrices h SET h.ValidTo = vNow
-  WHERE h.CustomerID = CustomerID AND h.CurrencyID = CurrencyID AND h.ValidTo > vNow;
   INSERT INTO TransportationHandlingCostPrices (CustomerID, PricePerOrderItem, MinimumPricePerSuborder, CurrencyID, ValidFrom, ValidTo)
   VALUES (CustomerID, PricePerOrderItem, MinimumPricePerSuborder, CurrencyID, vNow, '9999-12-31');
+  UPDATE TransportationHandlingCostPrices h SET h.ValidTo = vNow
+  WHERE h.CustomerID = CustomerID AND h.CurrencyID = CurrencyID AND h.ValidTo > vNow AND h.TransportationHandlingCostPriceID <> LAST_INSERT_ID();
   SET RETURN_VALUE = 0;
 END //
 

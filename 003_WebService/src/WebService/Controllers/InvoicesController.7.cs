@@ -90,6 +90,13 @@ namespace WebService.Controllers
             else
                 titleKey = "Invoice_Title";
 
+            if (!orderWise && !isCommercialInvoice && order.Suborders != null && order.Suborders.Count > 0)
+            {
+                // the invoice of a suborder: its own amounts, not the order's (a commercial invoice holds the amounts of its quantities)
+                order.OrderCurrentAmount = order.Suborders[0].SuborderAmountWithTransportationCost;
+                order.OrderCurrentAmountWithVAT = order.Suborders[0].SuborderAmountWithTransportationCostAndVAT;
+            }
+
             return CreateInvoicePdf(order, orderItem => true, languageCode, invoiceNumber, invoiceDate, MultiLingualResource.GetText(titleKey, languageCode),
                 true, false, false, paymentTermsNumberOfDays, changeDeliveryDateText);
         }
@@ -281,7 +288,7 @@ namespace WebService.Controllers
                     subTotal += orderItem.ProductPrice * (decimal?)orderItem.OrderedQuantity;
                 }
             }
-            bodyContent = bodyContent.Replace("{OrderDetails}", orderDetails);
+            bodyContent = bodyContent.Replace("{OrderDetails}", orderDetails.Replace("{CurrencyCode}", Convert.ToString(order.CurrencyCode)));
 
             /*Payment and totals*/
             bodyContent = bodyContent.Replace("{PaymentTypeName}", HttpUtility.HtmlEncode(Convert.ToString(order.PaymentTypeName)));

@@ -43,7 +43,7 @@ namespace WebService.Controllers
         {
             bool isStateChanged = new DataLayer.Orders().updateOrderIsIsPaymentReceived(orderID, isPaymentReceived);
             if(isStateChanged && isPaymentReceived) {
-                Order order = new DataLayer.Orders().getOrder(orderID, "en");
+                Order order = new DataLayer.Orders().getOrder(orderID, "en", false, false);
                 if (order != null && order.OrderItems != null && order.OrderItems.Count > 0) {
                     var orderItemStateID = new DataLayer.OrderItemStates().getOrderItemStateIDByStateCode("USER_PAID");
                     if (orderItemStateID != null) {

@@ -33,7 +33,8 @@ namespace WebService.Filters
                 int separator = credentials == null ? -1 : credentials.IndexOf(':');
                 if (separator > 0)
                 {
-                    userID = new DataLayer.Users().loginUser(credentials.Substring(0, separator), credentials.Substring(separator + 1), null, null);
+                    userID = new DataLayer.Users().loginUser(credentials.Substring(0, separator), credentials.Substring(separator + 1),
+                        Utils.QueryStringHelper.GetInt(System.Web.HttpContext.Current, "customerId"), null, System.Web.HttpContext.Current.Request.QueryString["domain"]);
                 }
             }
 

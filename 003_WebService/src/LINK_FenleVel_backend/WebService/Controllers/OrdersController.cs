@@ -156,11 +156,11 @@ namespace WebService.Controllers
             {
                 try
                 {
-                    var order = new DataLayer.Orders().getOrder(order_id, language_id);
+                    var order = new DataLayer.Orders().getOrder(order_id, language_id, false, false);
 
                     if (order is null)
                     {
-                        order = new DataLayer.Orders().getOrder(order_id, language_id);
+                        order = new DataLayer.Orders().getOrder(order_id, language_id, false, false);
                         if (order is null || order.OrderStatusID == (int)DataLayer.Orders.eOrderStatus.PROFORMAINVOICE)
                         {
                             throw new Exception("Order not Exist.");
