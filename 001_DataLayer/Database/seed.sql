@@ -677,7 +677,8 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
 -- Orders split into suborders, partly dispatched (issue 24): a shop with two buyers, a mug and a pen on their production
 -- lines (and a mug line without orders); S2400 paid by invoice in two suborders, one dispatched; S2401 not yet authorised,
 -- beside Sara's order placed below the mug's minimum production quantity (S2403); S2402 completed in euro, a suborder of
--- 210.00 + 117.00 and one of 210.00; a shop order number longer than ten characters (WEBSHOPORDER2404); S2405 for delivery notes.
+-- 210.00 + 117.00 and one of 210.00; a shop order number longer than ten characters (WEBSHOPORDER2404); S2405 for delivery notes;
+-- S2406, whose delivery note waits at the integrated warehouse.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, SalesEmail, PaymentTermsNumberOfDays) VALUES
   (2400, 'Split order shop', 'Split Order ApS', 'split.example.com', 'shop@split.example.com', 'sales@split.example.com', 14);
 
@@ -703,12 +704,13 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
   (2402, 'S2402', 3, 2400, 2401, 'Tom Taker', 'Dock 2', 'Aalborg', 'DK', 'Tom Taker', 'Dock 2', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 1, 25, 'en', 537, 1),
   (2403, 'S2403', 2, 2400, 2400, 'Sara Splitter', 'Dock 3', 'Aalborg', 'DK', 'Sara Splitter', 'Dock 3', 'Aalborg', 'DK', 'sara@split.example.com', 'sara@split.example.com', '24002403', 3, 2, 25, 'en', 120, 1),
   (2404, 'WEBSHOPORDER2404', 2, 2400, 2401, 'Tom Taker', 'Dock 4', 'Aalborg', 'DK', 'Tom Taker', 'Dock 4', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 117, 1),
-  (2405, 'S2405', 2, 2400, 2401, 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 268.5, 1);
+  (2405, 'S2405', 2, 2400, 2401, 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'Tom Taker', 'Dock 5', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 268.5, 1),
+  (2406, 'S2406', 2, 2400, 2401, 'Tom Taker', 'Dock 6', 'Aalborg', 'DK', 'Tom Taker', 'Dock 6', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'en', 210, 1);
 
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
   (2400, 2400, 'S2400-1', 1401, '2026-02-16', 0, 0), (2401, 2400, 'S2400-2', 1401, '2026-02-16', 0, 0), (2402, 2401, 'S2401-1', 1401, '2026-02-16', 0, 0),
   (2403, 2402, 'S2402-1', 1401, '2026-02-16', 0, 0), (2404, 2402, 'S2402-2', 1401, '2026-02-16', 0, 0), (2405, 2403, 'S2403-1', 1401, '2026-02-16', 0, 0),
-  (2406, 2404, 'WEBSHOPORDER2404-1', 1401, '2026-02-16', 0, 0), (2407, 2405, 'S2405-1', 1401, '2026-02-16', 0, 0);
+  (2406, 2404, 'WEBSHOPORDER2404-1', 1401, '2026-02-16', 0, 0), (2407, 2405, 'S2405-1', 1401, '2026-02-16', 0, 0), (2408, 2406, 'S2406-1', 1401, '2026-02-16', 0, 0);
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
   (2400, 2400, 2400, 'S2400-1-1', 2400, 2400, 100, 0, 2.1, 0), (2401, 2400, 2400, 'S2400-1-2', 2401, 2401, 100, 0, NULL, 0),
@@ -716,8 +718,14 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (2404, 2402, 2403, 'S2402-1-1', 2400, 2400, 100, 0, 2.1, 0), (2405, 2402, 2403, 'S2402-1-2', 2401, 2401, 100, 0, 1.17, 0),
   (2406, 2402, 2404, 'S2402-2-1', 2400, 2400, 100, 0, 2.1, 0), (2407, 2403, 2405, 'S2403-1-1', 2400, 2400, 40, 0, 3, 1),
   (2408, 2404, 2406, 'WEBSHOPORDER2404-1-1', 2401, 2401, 100, 0, NULL, 0), (2409, 2405, 2407, 'S2405-1-1', 2400, 2400, 100, 0, 2.1, 0),
-  (2410, 2405, 2407, 'S2405-1-2', 2401, 2401, 50, 0, NULL, 0);
+  (2410, 2405, 2407, 'S2405-1-2', 2401, 2401, 50, 0, NULL, 0), (2411, 2406, 2408, 'S2406-1-1', 2400, 2400, 100, 0, 2.1, 0);
 
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES
   (2402, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'), (2404, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'),
   (2405, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}'), (2406, 12, '{"date":"2026-02-16 10:00:00","StateOptionCode":"DISPATCHED"}');
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (2400, 2406, 2408, 'DELIVERY_NOTE', 3, 'DN-S2406-1-1', '{"OrderID":2406,"OrderIdManual":"S2406","LanguageCode":"en","CustomerID":2400,"OrderItems":[{"OrderItemID":2411,"OrderID":2406,"ProductID":2400,"ProductIdManual":"SP-2400","SuborderID":2408,"SuborderNumber":"S2406-1","OrderedQuantity":100}]}', '2026-02-16 09:00:00');
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (2400, 2400, 'DN-S2406-1-1', 2400, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]');

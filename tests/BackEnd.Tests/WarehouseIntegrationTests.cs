@@ -237,5 +237,13 @@ namespace BackEnd.Tests
             StringAssert.Contains("<p>Shipping company GLS</p>", mail);
             StringAssert.Contains("filename=INV-S1804-1.pdf", mail);
         }
+
+        [Test]
+        public void ASuborderWhoseDeliveryNoteWaitsAtTheWarehouseIsNotDispatchedByHand()
+        {
+            var dispatched = Api.Post("api/en/dispatchItems/2408/enter", new[] { new { OrderItemID = 2411, ShippingCompany = "GLS", TrackingNumber = "GLS-2411", DispatchDate = "2026-02-20 09:00:00" } });
+            StringAssert.Contains("waits for the warehouse to dispatch it (delivery note DN-S2406-1-1)", dispatched.Text);
+            Assert.IsFalse(Api.Get("api/en/orderitemstates/2411").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace WebService.Controllers
 {
 	public partial class OrderItemStatesController : ApiController
 	{
-		internal void EnterSubOrderStateAction(int subOrderId, dynamic orderItemsList, bool sendEmail, bool isShipmentInvoice)
+		internal void EnterSubOrderStateAction(int subOrderId, dynamic orderItemsList, bool sendEmail = true, bool isShipmentInvoice = false, bool withChangeStateBack = true, bool skipCheckIsWarehouseActionNeeded = false)
         {
             int orderId = 0;
             string language = "";
@@ -35,6 +35,17 @@ namespace WebService.Controllers
                 language = ds.Tables["OrderDetails"].Rows[0]["LanguageCode"].ToString();
                 firstInvoice = Convert.ToBoolean(ds.Tables["OrderDetails"].Rows[0]["FirstInvoice"]);
                 DataTable orderItems = ds.Tables["InvoiceDetails"];
+
+                // a suborder whose delivery note waits in the warehouse's queue is dispatched by the warehouse
+                if (!skipCheckIsWarehouseActionNeeded)
+                {
+                    foreach (DataRow dn in new DataLayer.Invoices().getInvoicesByOrder(orderId, "DELIVERY_NOTE").Tables[0].Select("SubOrderID = " + subOrderId))
+                    {
+                        Models.WarehouseIntegration.WhiSalesOrderQueue so = new DataLayer.WarehouseIntegrationSalesOrders().GetSalesOrderDocumentByDnNumber(dn["InvoiceNumber"].ToString());
+                        if (so != null && (so.State == (int)Models.WarehouseIntegration.SalesOrderState.IN_QUEUE || so.State == (int)Models.WarehouseIntegration.SalesOrderState.SENT_TO_WAREHOUSE))
+                            throw new Exception("SubOrder " + subOrderId + " waits for the warehouse to dispatch it (delivery note " + so.DeliveryNoteNumber + ").");
+                    }
+                }
 
                 Models.Order order = new DataLayer.Orders().getOrder(orderId, language, false, true, false, false);
                 new OrdersController().AddOrderDeliveredAndDispatchedQuantities(order);
@@ -299,7 +310,18 @@ namespace WebService.Controllers
 
                     if (sendEmail)
                     {
-                        ic.SendDispatchedMail(cs, "INVOICE", invoice, subOrderId, isShipmentInvoice);
+                        try
+                        {
+                            ic.SendDispatchedMail(cs, "INVOICE", invoice, subOrderId, isShipmentInvoice);
+                        }
+                        catch
+                        {
+                            // the dispatch is not told to the buyer: its items' state changes back to not dispatched
+                            if (withChangeStateBack)
+                                foreach (var orderItem in orderItemsList)
+                                    new DataLayer.OrderItemStates().deleteOrderItemState((int)orderItem.OrderItemID, stateCode);
+                            throw;
+                        }
                     }
                 }
             }

@@ -227,7 +227,7 @@ namespace WebService.Controllers
                     // dispatch the order
                     try
                     {
-                        itemDispatcher.EnterSubOrderStateAction(subOrderId, subOrderOrderItemsForDispatch, sendEmail: true, isShipmentInvoice: false);
+                        itemDispatcher.EnterSubOrderStateAction(subOrderId, subOrderOrderItemsForDispatch, withChangeStateBack: false, skipCheckIsWarehouseActionNeeded: true);
                     }
                     catch (Exception ex)
                     {
