@@ -156,11 +156,11 @@ namespace WebService.Controllers
             {
                 try
                 {
-                    var order = new DataLayer.Orders().getOrder(order_id, language_id, false, false);
+                    var order = new DataLayer.Orders().getOrder(order_id, language_id);
 
                     if (order is null)
                     {
-                        order = new DataLayer.Orders().getOrder(order_id, language_id, false, false);
+                        order = new DataLayer.Orders().getOrder(order_id, language_id);
                         if (order is null || order.OrderStatusID == (int)DataLayer.Orders.eOrderStatus.PROFORMAINVOICE)
                         {
                             throw new Exception("Order not Exist.");
@@ -182,7 +182,7 @@ namespace WebService.Controllers
                     {
                         throw new Exception("Failed to save Invoice Details");
                     }
-                    foreach (var orderItem in order.OrderItems)
+                    foreach (var orderItem in new DataLayer.Orders().getOrder(order_id, language_id, false, false).OrderItems)
                     {
                         if (!orderItem.isSampleOrderItem.Value && !orderItem.isInternalStockProduct)
                         {
