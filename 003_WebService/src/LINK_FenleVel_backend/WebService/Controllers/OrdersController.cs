@@ -182,7 +182,7 @@ namespace WebService.Controllers
                     {
                         throw new Exception("Failed to save Invoice Details");
                     }
-                    foreach (var orderItem in order.OrderItems)
+                    foreach (var orderItem in new DataLayer.Orders().getOrder(order_id, language_id, false, false).OrderItems)
                     {
                         if (!orderItem.isSampleOrderItem.Value && !orderItem.isInternalStockProduct)
                         {
