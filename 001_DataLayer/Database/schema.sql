@@ -454,6 +454,12 @@ CREATE TABLE SupplierPrintPrices (
   LogoMaxAreaID INT NULL
 );
 
+-- how a print price's handling cost is counted, e.g. PerOrder (issue 21)
+CREATE TABLE HandlingCostTypes (
+  HandlingCostTypeID INT AUTO_INCREMENT PRIMARY KEY,
+  Code VARCHAR(50) NOT NULL
+);
+
 CREATE TABLE SupplierProfits (
   SupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
   SupplierID INT NOT NULL,
@@ -966,6 +972,12 @@ CREATE TABLE Orders (
   isInternalOrder BOOLEAN NOT NULL DEFAULT 0
 );
 
+-- the payment terms an order can be placed on (issue 21)
+CREATE TABLE PaymentTerms (
+  PaymentTermID INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL
+);
+
 CREATE TABLE Suborders (
   SuborderID INT AUTO_INCREMENT PRIMARY KEY,
   OrderID INT NOT NULL,
@@ -1025,6 +1037,50 @@ CREATE TABLE OrderItems (
   isDeleted BOOLEAN NOT NULL DEFAULT 0,
   isSampleWithLogo BOOLEAN NOT NULL DEFAULT 0,
   isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0
+);
+
+-- what an order item carries: its chosen product options, additional and governmental costs, its logos and their colours (issue 21)
+CREATE TABLE OrderItems_ProductOptions (
+  OrderItemID INT NOT NULL,
+  ProductPropertyID INT NOT NULL,
+  ProductOptionID INT NOT NULL,
+  PRIMARY KEY (OrderItemID, ProductOptionID)
+);
+
+CREATE TABLE OrderItems_ProductAdditionalCosts (
+  OrderItemID INT NOT NULL,
+  ProductAdditionalCostID INT NOT NULL,
+  ProductAdditionalCostOptionID INT NULL,
+  ProductAdditionalCostTypeID INT NOT NULL,
+  Price DECIMAL(18,4) NULL,
+  OptionPrice DECIMAL(18,4) NULL
+);
+
+CREATE TABLE OrderItems_ProductGovernmentalCosts (
+  OrderItemID INT NOT NULL,
+  ProductGovernmentalCostID INT NOT NULL,
+  ProductAdditionalCostTypeID INT NOT NULL,
+  Price DECIMAL(18,4) NOT NULL,
+  PRIMARY KEY (OrderItemID, ProductGovernmentalCostID)
+);
+
+CREATE TABLE OrderLogos (
+  OrderLogoID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderItemID INT NOT NULL,
+  LogoTypeID INT NOT NULL,
+  NumberOfColors INT NOT NULL DEFAULT 0,
+  LogoPositionID INT NULL,
+  LogoMaxAreaID INT NULL,
+  FileName VARCHAR(255) NULL,
+  LogoPositionComment LONGTEXT NULL,
+  Comment LONGTEXT NULL,
+  isEmailLogoLater BOOLEAN NOT NULL DEFAULT 0
+);
+
+CREATE TABLE OrderLogoColors (
+  OrderLogoColorID INT AUTO_INCREMENT PRIMARY KEY,
+  OrderLogoID INT NOT NULL,
+  Color VARCHAR(100) NOT NULL
 );
 
 CREATE TABLE ProductionLines (
@@ -1702,7 +1758,9 @@ CREATE TABLE ProductionLinePrintPrices (
   LogoPositionID INT NULL,
   LogoMaxAreaID INT NULL,
   isFixedLogo BOOLEAN NOT NULL DEFAULT 0,
-  Price DECIMAL(18,4) NOT NULL
+  Price DECIMAL(18,4) NOT NULL,
+  ScreenChargesCost DECIMAL(18,4) NULL, SetupCost DECIMAL(18,4) NULL, HandlingCost DECIMAL(18,4) NULL,
+  HandlingCostTypeID INT NULL, ToolCost DECIMAL(18,4) NULL
 );
 
 -- E-mails: the message centre and the log of auto-generated mails (issue 17).
@@ -1745,6 +1803,28 @@ CREATE TABLE ProductionLinePrices (
   Price DECIMAL(18,4) NOT NULL,
   isFixedPrice BOOLEAN NOT NULL DEFAULT 0,
   ProductPricePosition INT NULL
+);
+
+-- a web shop's own supplier profit, EvraFen commission and customer fee on one price of a production line (issue 21)
+CREATE TABLE ProductionLinePriceSupplierProfits (
+  ProductionLinePriceSupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLinePriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  SupplierProfitPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE ProductionLinePriceEvraFenCommissions (
+  ProductionLinePriceEvraFenCommissionID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLinePriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  EvraFenCommissionPercentage DOUBLE NOT NULL
+);
+
+CREATE TABLE ProductionLinePriceCustomerFees (
+  ProductionLinePriceCustomerFeeID INT AUTO_INCREMENT PRIMARY KEY,
+  ProductionLinePriceID INT NOT NULL,
+  CustomerID INT NOT NULL,
+  CustomerFeePercentage DOUBLE NOT NULL
 );
 
 -- production line states: 1 waiting for production, 2 production started, 3 production completed, 4 dispatched

@@ -673,3 +673,53 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1601, 1602, 1603, 'DELIVERY_NOTE', 3, 'DN-S1602-1', NULL, '{"OrderID":1602,"OrderIdManual":"S1602","LanguageCode":"en","OrderItems":[{"OrderItemID":1603,"OrderedQuantity":120}]}', '2026-03-16 09:00:00'),
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
+
+-- Orders read from the data (issue 21): no route places an order, so a shop's two orders are seeded with what an order item
+-- carries. S2101 holds two items on one priced production line of its supplier, the first with a printed logo in two colours,
+-- a chosen product option and a governmental cost; the line's price carries the shop's own supplier profit, EvraFen commission
+-- and customer fee. S2102 is completed, sent to Sweden and holds an express item of another supplier with its tracking number.
+-- The program names the dispatched option of the DISPATCHED state by ID 21 (SetWSADispatchedToShipmentInoviceAsPaid).
+UPDATE OrderItemStateOptions SET OrderItemStateOptionID = 21 WHERE OrderItemStateOptionID = 8;
+UPDATE Translations SET ObjectID = 21 WHERE ObjectType = 'OrderItemStateOptions' AND ObjectID = 8;
+
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail) VALUES
+  (2101, 'Logo print shop', 'Logo Print ApS', 'logoprint.example.com', 'shop@logoprint.example.com');
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES
+  (2101, 2101, 'Petra Printer', 'petra@logoprint.example.com', '20212021'), (2102, 2101, 'Sven Svensson', 'sven@logoprint.example.com', '20212022');
+INSERT INTO Suppliers (SupplierID, Name, Address, City, PostalCode, Country) VALUES
+  (2101, 'Cap maker', 'Factory road 1', 'Odense', '5000', 'DK'), (2102, 'Bag maker', 'Mill road 2', 'Malmo', '21100', 'SE');
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES
+  (2101, 'LC-2101', 2101, 1, 0.1), (2102, 'LB-2102', 2102, 1, 0.3);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2101, 'Products', 'ProductName', 'Logo cap'), (1, 2102, 'Products', 'ProductName', 'Logo bag'),
+  (1, 2101, 'ProductProperties', 'PropertyName', 'Fabric'), (1, 2101, 'ProductOptions', 'ProductOptionName', 'Cotton'),
+  (1, 2101, 'ProductGovernmentalCosts', 'GovernmentalCostName', 'Recycling fee'), (1, 2101, 'LogoTypes', 'LogoTypeName', 'Embroidery');
+INSERT INTO ProductProperties (ProductPropertyID, SupplierID) VALUES (2101, 2101);
+INSERT INTO ProductOptions (ProductOptionID, ProductPropertyID) VALUES (2101, 2101);
+INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2101, 2101, 'DK');
+INSERT INTO LogoTypes (LogoTypeID, SupplierID, Code) VALUES (2101, 2101, 'EMBROIDERY');
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (2101, 2101, '2026-04-01', '2026-04-15'), (2102, 2102, '2026-03-01', '2026-03-10');
+INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
+  (2101, 2101, 1, 1000, 10, 0, 1), (2102, 2102, 1, 1000, 20, 0, 1);
+INSERT INTO ProductionLinePrintPrices (ProductionLinePriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2101, 2101, 2, 2, 50);
+INSERT INTO ProductionLinePriceSupplierProfits (ProductionLinePriceID, CustomerID, SupplierProfitPercentage) VALUES (2101, 2101, 10);
+INSERT INTO ProductionLinePriceEvraFenCommissions (ProductionLinePriceID, CustomerID, EvraFenCommissionPercentage) VALUES (2101, 2101, 5);
+INSERT INTO ProductionLinePriceCustomerFees (ProductionLinePriceID, CustomerID, CustomerFeePercentage) VALUES (2101, 2101, 20);
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderCreationDate, isAuthorized) VALUES
+  (2101, 'S2101', 2, 2101, 2101, 'Petra Printer', 'Print street 1', 'Aalborg', 'DK', 'Petra Printer', 'Print street 1', 'Aalborg', 'DK',
+   'petra@logoprint.example.com', '20212021', 3, 2, 25, 'en', '2026-03-20 10:00:00', 1),
+  (2102, 'S2102', 3, 2101, 2102, 'Sven Svensson', 'Bag street 2', 'Lund', 'SE', 'Sven Svensson', 'Bag street 2', 'Lund', 'SE',
+   'sven@logoprint.example.com', '20212022', 3, 2, 25, 'en', '2026-02-20 10:00:00', 1);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2101, 2101, 'S2101-1', 2101, '2026-04-15', 0, 0), (2102, 2102, 'S2102-1', 2102, '2026-03-10', 0, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost,
+  isExpressOrder, TrackingNumber, ShippingCompany) VALUES
+  (2101, 2101, 2101, 'S2101-1-1', 2101, 2101, 100, 40, 0, NULL, NULL), (2102, 2101, 2101, 'S2101-1-2', 2101, 2101, 50, 60, 0, NULL, NULL),
+  (2103, 2102, 2102, 'S2102-1-1', 2102, 2102, 30, 0, 1, 'TRK-2103', 'UPS');
+INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOptionID) VALUES (2101, 2101, 2101);
+INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2101, 2101, 1, 0.5);
+INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
+INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');

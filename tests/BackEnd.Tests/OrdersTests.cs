@@ -387,5 +387,48 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.NoContent, statusAnswer.Status, statusAnswer.Text);
             Assert.AreEqual(HttpStatusCode.NoContent, infoAnswer.Status, infoAnswer.Text);
         }
-    }
+    
+
+        [Test]
+        public void AnItemsLogoOptionsAndPricedLineShowInTheOrderAndItsProfitCommissionAndFeeInTheProfits()
+        {
+            var item = Order("S2101", suborders: true)["Suborders"].Single()["OrderItems"].First(i => (int)i["OrderItemID"] == 2101);
+            var logo = item["OrderLogos"].Single();
+            Assert.AreEqual("cap-logo.png", (string)logo["FileName"]);
+            Assert.AreEqual("Embroidery", (string)logo["LogoTypeName"]);
+            CollectionAssert.AreEqual(new[] { "Red", "White" }, logo["OrderLogoColors"].Select(c => (string)c["Color"]));
+            Assert.AreEqual(50m, (decimal)logo["CostSetupCost"]);
+            Assert.AreEqual("Cotton", (string)item["ProductProperties"].Single()["ProductOptions"].Single()["Name"]);
+            Assert.AreEqual("Recycling fee", (string)item["ProductGovernmentalCosts"].Single()["Name"]);
+            Assert.AreEqual(13.86m, (decimal)item["ProductPrice"]);
+            var profit = item["OrderItemProfit"];
+            Assert.AreEqual(125m, (decimal)profit["SupplierProfitAmount"]);
+            Assert.AreEqual(68.75m, (decimal)profit["EvraFenCommissionAmount"]);
+            Assert.AreEqual(288.75m, (decimal)profit["CustomerFeeAmount"]);
+
+            var profits = Api.Get("api/en/ordersprofit?customerID=2101").Json;
+            Assert.AreEqual(2, (int)profits["NumberOfOrders"]);
+            Assert.AreEqual(175m, (decimal)profits["SupplierProfitAmount"]);
+            Assert.AreEqual(96.25m, (decimal)profits["EvraFenCommissionAmount"]);
+            Assert.AreEqual(404.25m, (decimal)profits["CustomerFeeAmount"]);
+            Assert.AreEqual(0m, (decimal)Api.Get("api/en/ordersprofit?customerID=2101&excludePPs=true").Json["SupplierProfitAmount"]);
+        }
+
+        [Test]
+        public void TheOrdersListIsFilteredByItemsBuyersAddressesFlagsShipmentsAndStatus()
+        {
+            System.Func<string, string> list = q => string.Join(",", Api.Get("api/en/orders?customerID=2101&" + q).Json["ItemsCollection"].Select(o => (string)o["OrderIdManual"]));
+            Assert.AreEqual("S2102,S2101", list(""));
+            Assert.AreEqual("S2102", list("supplierID=2102"));
+            Assert.AreEqual("", list("supplierID=999999"));
+            Assert.AreEqual("S2101", list("productIdManual=LC-2101"));
+            Assert.AreEqual("S2102", list("userName=Sven"));
+            Assert.AreEqual("S2102", list("deliveryCountryCode=SE"));
+            Assert.AreEqual("S2102", list("onlyExpressOrders=true"));
+            Assert.AreEqual("S2102", list("trackingNumber=TRK-2103"));
+            Assert.AreEqual("S2102", list("history=true"));
+            Assert.AreEqual("S2101", list("ongoing=true"));
+            Assert.AreEqual(2, (int)Api.Post("api/en/orderprocess?customerID=2101", new object[0]).Json["TotalItemsCount"]);
+        }
+}
 }

@@ -1,7 +1,8 @@
 -- Procedures of the orders: orders, suborders, order items, their notes, files, notifications and payments.
 DELIMITER //
 
--- The orders, suborders and order items of the orders listed in the temporary table SelectedOrders (GetOrders, GetOrdersProfit).
+-- The orders, suborders and order items listed in the temporary tables SelectedOrders and SelectedOrderItems (GetOrders, GetOrdersProfit);
+-- an order's own language names its products where none is asked.
 CREATE PROCEDURE GetOrdersSelected(IN LanguageCode VARCHAR(10), IN TotalItemsCount INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT o.OrderID, o.OrderCreationDate, o.OrderIdManual, o.OrderStatusID, os.Code AS OrderStatusCode, o.OrderStatusDate,
@@ -12,7 +13,7 @@ BEGIN
     c.BankName AS CustomerBankName, c.AccountNumber AS CustomerAccountNumber, c.IbanNumber AS CustomerIbanNumber, c.SwiftNumber AS CustomerSwiftNumber,
     c.OrderConfirmationOnlyForISPs, c.SupplierID AS CustomerSupplierID, c.isSocialMediaSharingEnabled, c.ContactPerson AS CustomerContactPerson,
     c.SalesEmail AS CustomerSalesEmail, c.SupportEmail AS CustomerSupportEmail, c.SalesLinkEmail AS CustomerSalesLinkEmail, c.Website AS CustomerWebsite,
-    NULL AS CustomerTheme,
+    IFNULL((SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = o.CustomerID ORDER BY t.ThemeID LIMIT 1), '') AS CustomerTheme,
     o.UserID, u.Name AS UserName, u.Email AS UserEmail, u.PhoneNumber AS UserPhoneNumber, u.DiscountPercentage AS UserDiscountPercentage,
     u.EmailForInvoices, o.UserCompanyName AS CompanyName, o.Purchaseorderno, c.Name AS ShopDetailsName, o.UserDepartment,
     o.InvoiceRecipient, o.InvoiceAddress, o.InvoiceAddress2, o.InvoiceAddress3, o.InvoiceCity, o.InvoicePostalCode, o.InvoiceCountry,
@@ -20,7 +21,7 @@ BEGIN
     o.DeliveryRecipient, o.DeliveryAddress, o.DeliveryAddress2, o.DeliveryAddress3, o.DeliveryCity, o.DeliveryPostalCode, o.DeliveryCountry,
     dc.Name AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
     o.VAT, o.EANNumber, o.Comment, o.PackingType,
-    o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, NULL AS PaymentTermName,
+    o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, ptm.Name AS PaymentTermName,
     o.OrderAmount, o.AdjustedAmount, o.RemainingCapturableAmount, o.CurrencyID, cu.Code AS CurrencyCode, o.VATPercentage, o.LanguageCode,
     o.InternalNote, o.AuthorisationErrorMessage, o.OrderFileName,
     o.ePayTxnID, o.ePayOrderID, o.ePayAmmount, o.ePayCurrency, o.ePayDate, o.ePayTime, o.ePayTxnFee, o.ePayPaymentType, o.ePayCardNo,
@@ -46,18 +47,20 @@ BEGIN
   LEFT JOIN Users u ON u.UserID = o.UserID
   LEFT JOIN Users lu ON lu.UserID = o.LastUpdatedByUserID
   LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
-  LEFT JOIN Languages l ON l.Code = LanguageCode
+  LEFT JOIN PaymentTerms ptm ON ptm.PaymentTermID = o.PaymentTermID
+  LEFT JOIN Languages l ON l.Code = IFNULL(LanguageCode, o.LanguageCode)
   LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID AND ptt.LanguageID = l.LanguageID
   LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
   ORDER BY o.OrderID DESC;
 
   SELECT so.SuborderID, so.OrderID, so.SuborderNumber, so.DeliveryDate, so.SupplierID, sp.Name AS SupplierName,
     so.TransportationCost, so.TransportationBasicCost, so.TransportationHandlingCost, so.TransportationOriginalHandlingCost,
-    so.TransportationOrganisation, so.WarehouseID, NULL AS WarehouseCountry, so.IsPickupatWarehouse, NULL AS TransportationOriginCountryCode,
+    so.TransportationOrganisation, so.WarehouseID, w.Country AS WarehouseCountry, so.IsPickupatWarehouse, sp.Country AS TransportationOriginCountryCode,
     (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID
   FROM SelectedOrders s
   JOIN Suborders so ON so.OrderID = s.OrderID
-  LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID;
+  LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID
+  LEFT JOIN Warehouses w ON w.WarehouseID = so.WarehouseID;
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
@@ -65,30 +68,146 @@ BEGIN
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.OrderItemID <> oi.OrderItemID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
-    oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, NULL AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
+    oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, CAST(cp.ProductDiscountPercentage AS DOUBLE) AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
     oi.InternalNote, oi.isExpressOrder, oi.isTransportationFree, oi.isTransportationHandlingCostFree, oi.isTransportationCalculated,
     oi.UserResponse, oi.LogoGUID, oi.isPlacedBelowMPQ, oi.MPQNotificationSent, oi.TransportationServiceType, oi.TransportationOrganisation,
-    NULL AS TransportationOriginAddress, NULL AS TransportationOriginCity, NULL AS TransportationOriginPostalCode, NULL AS TransportationOriginCountry,
-    NULL AS TransportationOriginPhoneNumber, NULL AS TransportationOriginPersonName, NULL AS TransportationOriginCompanyName,
+    sp.Address AS TransportationOriginAddress, sp.City AS TransportationOriginCity, sp.PostalCode AS TransportationOriginPostalCode, sp.Country AS TransportationOriginCountry,
+    sp.PhoneNumber AS TransportationOriginPhoneNumber, sp.ContactName AS TransportationOriginPersonName, sp.Name AS TransportationOriginCompanyName,
     oi.AdjustedProductPrice, oi.OrderitemUpdateDate, oi.ShippingCompany, oi.TrackingNumber, oi.IsPickupatWarehouse, oi.IsShipmentInvoice,
     oi.UpdatedTransportationCost, oi.AdditionalTransporationCost, oi.ShippingFee, oi.OrderitemCustomFee, oi.ShippingMethod,
     oi.EstimatedArrivalDate, oi.AdjustedCostPrice
-  FROM SelectedOrders s
-  JOIN Orders o ON o.OrderID = s.OrderID
-  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  FROM SelectedOrderItems s
+  JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN Orders o ON o.OrderID = oi.OrderID
   JOIN Products p ON p.ProductID = oi.ProductID
   JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
   LEFT JOIN Suborders so ON so.SuborderID = oi.SuborderID
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
+  LEFT JOIN Customers_Products cp ON cp.CustomerID = o.CustomerID AND cp.ProductID = oi.ProductID
   LEFT JOIN Translations pn ON pn.ObjectType = 'Products' AND pn.ObjectID = oi.ProductID AND pn.PropertyName = 'ProductName'
-    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+    AND pn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = s.LanguageCode)
   LEFT JOIN Translations pd ON pd.ObjectType = 'Products' AND pd.ObjectID = oi.ProductID AND pd.PropertyName = 'ProductDescription'
-    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
+    AND pd.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = s.LanguageCode)
   ORDER BY oi.OrderItemID;
 
+END //
+
+-- The product properties and options chosen for the order items listed in the temporary table SelectedOrderItems (GetOrders).
+CREATE PROCEDURE SelectOrderItemsProperties()
+BEGIN
+  SELECT DISTINCT s.OrderID, s.OrderItemID, x.ProductPropertyID,
+    ProductText(x.ProductPropertyID, 'ProductProperties', s.LanguageCode, 'PropertyName', NULL) AS ProductPropertyName
+  FROM SelectedOrderItems s JOIN OrderItems_ProductOptions x ON x.OrderItemID = s.OrderItemID;
+  SELECT s.OrderID, s.OrderItemID, x.ProductPropertyID, x.ProductOptionID,
+    ProductText(x.ProductOptionID, 'ProductOptions', s.LanguageCode, 'ProductOptionName', NULL) AS ProductOptionName
+  FROM SelectedOrderItems s JOIN OrderItems_ProductOptions x ON x.OrderItemID = s.OrderItemID;
+END //
+
+-- The additional costs (with their chosen options) and governmental costs of the order items in SelectedOrderItems, at the prices they were ordered at.
+CREATE PROCEDURE SelectOrderItemsCosts()
+BEGIN
+  SELECT s.OrderID, s.OrderItemID, x.ProductAdditionalCostID, x.Price AS CostPrice, x.ProductAdditionalCostTypeID,
+    IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+    ProductText(x.ProductAdditionalCostID, 'ProductAdditionalCosts', s.LanguageCode, 'AdditionalCostName', NULL) AS ProductAdditionalCostName,
+    ProductText(x.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', s.LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName
+  FROM SelectedOrderItems s JOIN OrderItems_ProductAdditionalCosts x ON x.OrderItemID = s.OrderItemID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = x.ProductAdditionalCostTypeID;
+  SELECT s.OrderID, s.OrderItemID, x.ProductAdditionalCostID, x.ProductAdditionalCostOptionID, x.OptionPrice AS CostOptionPrice,
+    ProductText(x.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', s.LanguageCode, 'AdditionalCostOptionName', NULL) AS ProductAdditionalCostOptionName
+  FROM SelectedOrderItems s JOIN OrderItems_ProductAdditionalCosts x ON x.OrderItemID = s.OrderItemID
+  WHERE x.ProductAdditionalCostOptionID IS NOT NULL;
+  SELECT s.OrderID, s.OrderItemID, x.ProductGovernmentalCostID, x.Price AS GovernmentalCostPrice, x.ProductAdditionalCostTypeID,
+    IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+    ProductText(x.ProductGovernmentalCostID, 'ProductGovernmentalCosts', s.LanguageCode, 'GovernmentalCostName', NULL) AS ProductGovernmentalCostName,
+    ProductText(x.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', s.LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName
+  FROM SelectedOrderItems s JOIN OrderItems_ProductGovernmentalCosts x ON x.OrderItemID = s.OrderItemID
+  LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = x.ProductAdditionalCostTypeID;
+END //
+
+-- The logos printed on the order items in SelectedOrderItems and, where WithColors, their colours.
+CREATE PROCEDURE SelectOrderItemsLogos(IN WithColors BOOLEAN)
+BEGIN
+  SELECT s.OrderID, s.OrderItemID, l.OrderLogoID, l.LogoTypeID, l.NumberOfColors, l.LogoPositionID, l.LogoMaxAreaID, l.FileName,
+    l.LogoPositionComment, l.Comment, l.isEmailLogoLater,
+    ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName,
+    ProductText(l.LogoPositionID, 'LogoPositions', s.LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
+    ma.Description AS LogoMaxAreaDescription
+  FROM SelectedOrderItems s JOIN OrderLogos l ON l.OrderItemID = s.OrderItemID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = l.LogoMaxAreaID
+  ORDER BY l.OrderLogoID;
+  IF WithColors THEN
+    SELECT s.OrderID, s.OrderItemID, lc.OrderLogoID, lc.OrderLogoColorID, lc.Color
+    FROM SelectedOrderItems s JOIN OrderLogos l ON l.OrderItemID = s.OrderItemID JOIN OrderLogoColors lc ON lc.OrderLogoID = l.OrderLogoID
+    ORDER BY lc.OrderLogoColorID;
+  END IF;
+END //
+
+-- The prices of the production lines of the order items in SelectedOrderItems, with their print prices and the web shops' own
+-- supplier profits, EvraFen commissions and customer fees on them.
+CREATE PROCEDURE SelectOrderItemsPrices()
+BEGIN
+  SELECT s.OrderID, s.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
+    plp.isFixedPrice, plp.ProductPricePosition
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID
+  ORDER BY plp.MinimumQuantity;
+  SELECT s.OrderID, s.OrderItemID, pp.ProductionLinePriceID, pp.ProductionLinePrintPriceID, pp.LogoTypeID, pp.NumberOfColors, pp.LogoPositionID,
+    pp.LogoMaxAreaID, pp.isFixedLogo, pp.Price, pp.ScreenChargesCost, pp.SetupCost, pp.HandlingCost, pp.HandlingCostTypeID, h.Code AS HandlingCostTypeCode,
+    pp.ToolCost, ProductText(pp.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName, ma.Description AS LogoMaxAreaDescription
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID
+  JOIN ProductionLinePrintPrices pp ON pp.ProductionLinePriceID = plp.ProductionLinePriceID
+  LEFT JOIN HandlingCostTypes h ON h.HandlingCostTypeID = pp.HandlingCostTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = pp.LogoMaxAreaID;
+  SELECT s.OrderID, s.OrderItemID, x.ProductionLinePriceID, x.ProductionLinePriceSupplierProfitID, x.CustomerID, x.SupplierProfitPercentage
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID
+  JOIN ProductionLinePriceSupplierProfits x ON x.ProductionLinePriceID = plp.ProductionLinePriceID;
+  SELECT s.OrderID, s.OrderItemID, x.ProductionLinePriceID, x.ProductionLinePriceEvraFenCommissionID, x.CustomerID, x.EvraFenCommissionPercentage
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID
+  JOIN ProductionLinePriceEvraFenCommissions x ON x.ProductionLinePriceID = plp.ProductionLinePriceID;
+  SELECT s.OrderID, s.OrderItemID, x.ProductionLinePriceID, x.ProductionLinePriceCustomerFeeID, x.CustomerID, x.CustomerFeePercentage
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
+  JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID
+  JOIN ProductionLinePriceCustomerFees x ON x.ProductionLinePriceID = plp.ProductionLinePriceID;
+END //
+
+-- The general supplier profits (of the items' suppliers), EvraFen commissions and customer fees, with their rates, of the web shops
+-- of the orders of SelectedOrderItems, and the fees their parent shops take on them.
+CREATE PROCEDURE SelectOrderItemsRates()
+BEGIN
+  DROP TEMPORARY TABLE IF EXISTS RateCustomers;
+  CREATE TEMPORARY TABLE RateCustomers AS
+  SELECT DISTINCT o.CustomerID, c.ParentCustomerID, p.SupplierID
+  FROM SelectedOrderItems s JOIN Orders o ON o.OrderID = s.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+  JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID JOIN Products p ON p.ProductID = oi.ProductID;
+  DROP TEMPORARY TABLE IF EXISTS RateSets;
+  CREATE TEMPORARY TABLE RateSets AS
+  SELECT DISTINCT 'SupplierProfit' AS Kind, sp.SupplierProfitID AS ID FROM SupplierProfits sp
+  JOIN RateCustomers r ON r.CustomerID = sp.CustomerID AND r.SupplierID = sp.SupplierID;
+  INSERT INTO RateSets
+  SELECT DISTINCT 'EvraFenCommission', e.EvraFenCommissionID FROM EvraFenCommissions e WHERE e.CustomerID IN (SELECT r.CustomerID FROM RateCustomers r);
+  INSERT INTO RateSets
+  SELECT DISTINCT 'CustomerFee', f.CustomerFeeID FROM CustomerFee f
+  JOIN RateCustomers r ON (f.CustomerID = r.CustomerID AND f.ChildCustomerID IS NULL) OR (f.CustomerID = r.ParentCustomerID AND f.ChildCustomerID = r.CustomerID);
+  SELECT sp.SupplierProfitID, sp.SupplierID, sp.CustomerID, sp.ValidFrom, sp.ValidTo
+  FROM RateSets k JOIN SupplierProfits sp ON sp.SupplierProfitID = k.ID WHERE k.Kind = 'SupplierProfit' ORDER BY sp.SupplierProfitID DESC;
+  SELECT r.SupplierProfitRateID, r.SupplierProfitID, r.Percentage, r.ProductPricePosition
+  FROM RateSets k JOIN SupplierProfitRates r ON r.SupplierProfitID = k.ID WHERE k.Kind = 'SupplierProfit';
+  SELECT e.EvraFenCommissionID, e.CustomerID, e.ValidFrom, e.ValidTo
+  FROM RateSets k JOIN EvraFenCommissions e ON e.EvraFenCommissionID = k.ID WHERE k.Kind = 'EvraFenCommission' ORDER BY e.EvraFenCommissionID DESC;
+  SELECT r.EvraFenCommissionRateID, r.EvraFenCommissionID, r.Percentage, r.ProductPricePosition
+  FROM RateSets k JOIN EvraFenCommissionRates r ON r.EvraFenCommissionID = k.ID WHERE k.Kind = 'EvraFenCommission';
+  SELECT f.CustomerFeeID, f.CustomerID, f.ChildCustomerID, f.ValidFrom, f.ValidTo
+  FROM RateSets k JOIN CustomerFee f ON f.CustomerFeeID = k.ID WHERE k.Kind = 'CustomerFee' ORDER BY f.CustomerFeeID DESC;
+  SELECT r.CustomerFeeRateID, r.CustomerFeeID, r.Percentage, r.ProductPricePosition
+  FROM RateSets k JOIN CustomerFeeRates r ON r.CustomerFeeID = k.ID WHERE k.Kind = 'CustomerFee';
+  DROP TEMPORARY TABLE RateSets;
+  DROP TEMPORARY TABLE RateCustomers;
 END //
 
 CREATE PROCEDURE GetOrders(IN PageSize INT, IN PageIndex INT, IN LanguageCode VARCHAR(10), IN SupplierID INT, IN CustomerID INT, IN UserID INT,
@@ -105,97 +224,138 @@ CREATE PROCEDURE GetOrders(IN PageSize INT, IN PageIndex INT, IN LanguageCode VA
 BEGIN
   DECLARE total INT;
   DECLARE skipped INT;
+  DECLARE one BOOLEAN DEFAULT OrderID IS NOT NULL OR OrderItemID IS NOT NULL;
   SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+
+  -- the orders that match every filter given; an order item's filters ask for one of the order's items
+  DROP TEMPORARY TABLE IF EXISTS MatchingOrders;
+  CREATE TEMPORARY TABLE MatchingOrders (OrderID INT PRIMARY KEY);
+  INSERT INTO MatchingOrders
+  SELECT o.OrderID FROM Orders o
+  JOIN Customers c ON c.CustomerID = o.CustomerID
+  JOIN OrderStatuses os ON os.OrderStatusID = o.OrderStatusID
+  LEFT JOIN Users u ON u.UserID = o.UserID
+  WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
+    AND (OrderID IS NULL OR o.OrderID = OrderID)
+    AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
+    AND (one OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0)
+         OR (IFNULL(UnauthorizedOrders, 0) = 1 AND o.isAuthorized = 0))
+    AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR (IFNULL(IncludChildShopOrders, 0) = 1 AND c.ParentCustomerID = CustomerID))
+    AND (LoggedInCustomerID IS NULL OR o.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)
+    AND (UserID IS NULL OR o.UserID = UserID)
+    AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
+    AND (UserName IS NULL OR u.Name LIKE CONCAT('%', UserName, '%'))
+    AND (OrderRecipient IS NULL OR o.DeliveryRecipient LIKE CONCAT('%', OrderRecipient, '%') OR o.InvoiceRecipient LIKE CONCAT('%', OrderRecipient, '%'))
+    AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
+    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
+    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
+    AND (InvoiceCountryCode IS NULL OR o.InvoiceCountry = InvoiceCountryCode)
+    AND (DeliveryCountryCode IS NULL OR o.DeliveryCountry = DeliveryCountryCode)
+    AND (IFNULL(OnlyInternalOrders, 0) = 0 OR o.isInternalOrder = 1)
+    AND (IFNULL(Ongoing, 0) = 0 OR os.Code <> 'ORDER_COMPLETED')
+    AND (IFNULL(History, 0) = 0 OR os.Code = 'ORDER_COMPLETED')
+    AND (IsHistory IS NULL OR (os.Code = 'ORDER_COMPLETED') = IsHistory)
+    AND (DocumentNumber IS NULL OR o.OrderIdManual = DocumentNumber
+         OR EXISTS (SELECT 1 FROM Suborders so WHERE so.OrderID = o.OrderID AND so.SuborderNumber = DocumentNumber)
+         OR EXISTS (SELECT 1 FROM Invoices i WHERE i.OrderID = o.OrderID AND i.InvoiceNumber = DocumentNumber))
+    AND (SupplierID IS NULL AND UserSupplierID IS NULL AND UserUndersupplierID IS NULL AND UndersupplierID IS NULL AND DistributorUserID IS NULL
+         AND ProductIdManual IS NULL AND ProductName IS NULL AND DeliveryDate IS NULL AND ProductionLineID IS NULL AND TrackingNumber IS NULL
+         AND Carrier IS NULL AND IFNULL(OnlyISPs, 0) = 0 AND IFNULL(OnlyExpressOrders, 0) = 0 AND IFNULL(SampleOrders, 0) = 0
+         AND IFNULL(OnlySampleOrders, 0) = 0 AND IFNULL(OnlyOrdersWithoutTransportation, 0) = 0
+      OR EXISTS (SELECT 1 FROM OrderItems oi JOIN Products p ON p.ProductID = oi.ProductID
+                 JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
+                 WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
+                   AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
+                   AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+                   AND (UserUndersupplierID IS NULL OR p.UndersupplierID = UserUndersupplierID)
+                   AND (UndersupplierID IS NULL OR p.UndersupplierID = UndersupplierID)
+                   AND (DistributorUserID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductRoles pr JOIN Users_ProductRoles ur ON ur.ProductRoleID = pr.ProductRoleID
+                                                             WHERE pr.ProductID = oi.ProductID AND ur.UserID = DistributorUserID))
+                   AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
+                   AND (ProductName IS NULL OR ProductText(oi.ProductID, 'Products', IFNULL(LanguageCode, o.LanguageCode), 'ProductName', NULL) LIKE CONCAT('%', ProductName, '%'))
+                   AND (DeliveryDate IS NULL OR DATE(pl.DeliveryDate) = DATE(DeliveryDate))
+                   AND (ProductionLineID IS NULL OR oi.ProductionLineID = ProductionLineID
+                        OR (IFNULL(IncludeBatchProductionLines, 0) = 1 AND p.ProductBatchID = (SELECT bp.ProductBatchID FROM ProductionLines bl
+                            JOIN Products bp ON bp.ProductID = bl.ProductID WHERE bl.ProductionLineID = ProductionLineID)))
+                   AND (TrackingNumber IS NULL OR oi.TrackingNumber LIKE CONCAT('%', TrackingNumber, '%'))
+                   AND (Carrier IS NULL OR oi.ShippingCompany LIKE CONCAT('%', Carrier, '%'))
+                   AND (IFNULL(OnlyISPs, 0) = 0 OR p.isInternalStockProduct = 1)
+                   AND (IFNULL(OnlyExpressOrders, 0) = 0 OR oi.isExpressOrder = 1)
+                   AND (IFNULL(SampleOrders, 0) = 0 AND IFNULL(OnlySampleOrders, 0) = 0 OR oi.isSampleWithLogo = 1 OR oi.isSampleWithoutLogo = 1)
+                   AND (IFNULL(OnlyOrdersWithoutTransportation, 0) = 0 OR oi.isTransportationCalculated = 0)))
+    -- finished: every item of the order is dispatched
+    AND (IFNULL(FinishedOrders, 0) = 0 OR NOT EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
+         AND NOT EXISTS (SELECT 1 FROM OrderItems_OrderItemStates ois JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
+                         WHERE ois.OrderItemID = oi.OrderItemID AND ois.isDeleted = 0 AND st.Code = 'DISPATCHED')))
+    AND (one OR IFNULL(UnfinishedOrders, 0) = 0 OR EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
+         AND NOT EXISTS (SELECT 1 FROM OrderItems_OrderItemStates ois JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
+                         WHERE ois.OrderItemID = oi.OrderItemID AND ois.isDeleted = 0 AND st.Code = 'DISPATCHED')))
+    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+                                             WHERE oi.OrderID = o.OrderID AND ois.OrderItemStateID = OrderItemStateID))
+    AND (OrderItemStateOptionID IS NULL AND OrderItemStateOptionMessage IS NULL AND OrderItemStateOptionDate IS NULL
+      OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+                 LEFT JOIN OrderItemStateOptions op ON op.OrderItemStateID = ois.OrderItemStateID AND op.Code = JSON_VALUE(ois.Properties, '$.StateOptionCode')
+                 WHERE oi.OrderID = o.OrderID AND ois.isDeleted = 0
+                   AND (OrderItemStateOptionID IS NULL OR op.OrderItemStateOptionID = OrderItemStateOptionID)
+                   AND (OrderItemStateOptionMessage IS NULL OR ois.Properties LIKE CONCAT('%', OrderItemStateOptionMessage, '%'))
+                   AND (OrderItemStateOptionDate IS NULL OR DATE(IFNULL(JSON_VALUE(ois.Properties, '$.date'), ois.StartTime)) = OrderItemStateOptionDate)))
+    -- an empty list of state criteria asks for no criteria
+    AND (IFNULL(JSON_LENGTH(StatesCriteriaTableParameter), 0) = 0 OR EXISTS (SELECT 1 FROM OrderItems oi
+      JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+      JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID',
+        OrderItemStateOptionID INT PATH '$.OrderItemStateOptionID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
+      LEFT JOIN OrderItemStateOptions op ON op.OrderItemStateOptionID = sc.OrderItemStateOptionID
+      WHERE oi.OrderID = o.OrderID AND (sc.OrderItemStateOptionID IS NULL OR op.Code = JSON_VALUE(ois.Properties, '$.StateOptionCode'))));
+  SELECT COUNT(*) INTO total FROM MatchingOrders;
 
   DROP TEMPORARY TABLE IF EXISTS SelectedOrders;
   CREATE TEMPORARY TABLE SelectedOrders (OrderID INT PRIMARY KEY);
-  INSERT INTO SelectedOrders
-  SELECT o.OrderID FROM Orders o
-  WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
-    AND (OrderID IS NULL OR o.OrderID = OrderID)
-    AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
-    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
-    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
-    AND (UserID IS NULL OR o.UserID = UserID)
-    AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
-    AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
-    AND (ProductionLineID IS NULL OR EXISTS (SELECT 1 FROM OrderItems pli WHERE pli.OrderID = o.OrderID AND pli.ProductionLineID = ProductionLineID AND pli.isDeleted = 0))
-    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
-    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
-    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
-                                             WHERE oi.OrderID = o.OrderID AND ois.OrderItemStateID = OrderItemStateID))
-    AND (StatesCriteriaTableParameter IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
-      JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
-      WHERE oi.OrderID = o.OrderID))
-  ORDER BY o.OrderID DESC
-  LIMIT skipped, PageSize;
-  SELECT COUNT(*) INTO total FROM Orders o
-  WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
-    AND (OrderID IS NULL OR o.OrderID = OrderID)
-    AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
-    AND (OrderID IS NOT NULL OR OrderItemID IS NOT NULL OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0))
-    AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
-    AND (UserID IS NULL OR o.UserID = UserID)
-    AND (OrderIdManual IS NULL OR o.OrderIdManual LIKE CONCAT('%', OrderIdManual, '%'))
-    AND (PaymentTypeID IS NULL OR o.PaymentTypeID = PaymentTypeID)
-    AND (ProductionLineID IS NULL OR EXISTS (SELECT 1 FROM OrderItems pli WHERE pli.OrderID = o.OrderID AND pli.ProductionLineID = ProductionLineID AND pli.isDeleted = 0))
-    AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
-    AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
-    AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
-                                             WHERE oi.OrderID = o.OrderID AND ois.OrderItemStateID = OrderItemStateID))
-    AND (StatesCriteriaTableParameter IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
-      JOIN JSON_TABLE(StatesCriteriaTableParameter, '$[*]' COLUMNS(OrderItemStateID INT PATH '$.OrderItemStateID')) sc ON sc.OrderItemStateID = ois.OrderItemStateID
-      WHERE oi.OrderID = o.OrderID));
+  INSERT INTO SelectedOrders SELECT m.OrderID FROM MatchingOrders m ORDER BY m.OrderID DESC LIMIT skipped, PageSize;
+  DROP TEMPORARY TABLE MatchingOrders;
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrderItems;
+  CREATE TEMPORARY TABLE SelectedOrderItems (OrderItemID INT PRIMARY KEY, OrderID INT NOT NULL, LanguageCode VARCHAR(10));
+  INSERT INTO SelectedOrderItems
+  SELECT oi.OrderItemID, oi.OrderID, IFNULL(LanguageCode, o.LanguageCode)
+  FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0;
 
   CALL GetOrdersSelected(LanguageCode, total, RETURN_VALUE);
 
   IF IFNULL(IsOrdersSearch, 0) = 0 THEN
-    -- ProductProperties, ProductOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts: none are held for order items here
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    -- OrderLogos, OrderLogoColors
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    -- ProductProperties, ProductOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors
+    CALL SelectOrderItemsProperties();
+    CALL SelectOrderItemsCosts();
+    CALL SelectOrderItemsLogos(TRUE);
     -- OrderItemFiles
-    SELECT oi.OrderID, f.OrderItemID, f.OrderItemFileID AS FileID, f.FileTypeID, ft.Name AS FileTypeName, f.FileTitle, f.FileName
-    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
-    JOIN OrderItemFiles f ON f.OrderItemID = oi.OrderItemID
+    SELECT s.OrderID, f.OrderItemID, f.OrderItemFileID AS FileID, f.FileTypeID, ft.Name AS FileTypeName, f.FileTitle, f.FileName
+    FROM SelectedOrderItems s
+    JOIN OrderItemFiles f ON f.OrderItemID = s.OrderItemID
     LEFT JOIN FileTypes ft ON ft.FileTypeID = f.FileTypeID
     ORDER BY f.OrderItemFileID;
-    -- OrderItemStates, OrderItemStateOptions
-    SELECT oi.OrderID, ois.OrderItemID, ois.OrderItemStateID, st.isAutomatic, ois.isDeleted, st.Name AS StateName, st.Code AS StateCode,
+    -- OrderItemStates, OrderItemStateOptions (the option each item's state was entered with)
+    SELECT s.OrderID, ois.OrderItemID, ois.OrderItemStateID, st.isAutomatic, ois.isDeleted, st.Name AS StateName, st.Code AS StateCode,
       ois.Properties, ois.StartTime, ois.UpdateTime, ois.EndTime
-    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
-    JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
+    FROM SelectedOrderItems s
+    JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = s.OrderItemID
     JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
     ORDER BY ois.StartTime, st.OrderItemStateID;
-    SELECT oi.OrderID, oi.OrderItemID, oi.ProductionLineID AS OrderItemStateID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    SELECT s.OrderID, ois.OrderItemID, op.OrderItemStateID, op.OrderItemStateOptionID, op.isDeleted, op.Code AS StateOptionCode,
+      IFNULL(ProductText(op.OrderItemStateOptionID, 'OrderItemStateOptions', s.LanguageCode, 'OrderItemStateOptionName', NULL), op.Code) AS StateOptionName
+    FROM SelectedOrderItems s
+    JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = s.OrderItemID
+    JOIN OrderItemStateOptions op ON op.OrderItemStateID = ois.OrderItemStateID AND op.Code = JSON_VALUE(ois.Properties, '$.StateOptionCode');
     -- ProductionLines
-    SELECT oi.OrderID, oi.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
-    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+    SELECT s.OrderID, s.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
+    FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
     JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
     -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
-    SELECT oi.OrderID, oi.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
-      plp.isFixedPrice, plp.ProductPricePosition
-    FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID JOIN ProductionLinePrices plp ON plp.ProductionLineID = oi.ProductionLineID;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-    SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+    CALL SelectOrderItemsPrices();
     -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
-    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-    SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-    SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+    CALL SelectOrderItemsRates();
     -- UPSShipment
     SELECT t.OrderID, t.UPSShipmentTrackingID, t.GraphicImage, t.OrderNumber, t.SuborderNumber
     FROM SelectedOrders s JOIN UPSShipmentTrackings t ON t.OrderID = s.OrderID ORDER BY t.UPSShipmentTrackingID;
   END IF;
+  DROP TEMPORARY TABLE SelectedOrderItems;
   DROP TEMPORARY TABLE SelectedOrders;
 END //
 
@@ -467,41 +627,42 @@ END //
 CREATE PROCEDURE GetOrdersProfit(IN CustomerID INT, IN OrderPlacedFromDate DATETIME, IN OrderPlacedToDate DATETIME, IN DistributorUserID INT,
   IN ExcludeISPs BOOLEAN, IN ExcludeInternalOrders BOOLEAN, IN excludePPs BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
-  DROP TEMPORARY TABLE IF EXISTS SelectedOrders;
-  CREATE TEMPORARY TABLE SelectedOrders (OrderID INT PRIMARY KEY);
-  INSERT INTO SelectedOrders
-  SELECT o.OrderID FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID
+  -- the items counted: without the internal stock products (ISPs) or the produced products (PPs) where asked, and only the products
+  -- of a distributor's product roles where one is given; an order is counted with the items left
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrderItems;
+  CREATE TEMPORARY TABLE SelectedOrderItems (OrderItemID INT PRIMARY KEY, OrderID INT NOT NULL, LanguageCode VARCHAR(10));
+  INSERT INTO SelectedOrderItems
+  SELECT oi.OrderItemID, o.OrderID, o.LanguageCode
+  FROM Orders o JOIN Customers c ON c.CustomerID = o.CustomerID
+  JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+  JOIN Products p ON p.ProductID = oi.ProductID
   WHERE o.isDeleted = 0 AND o.isAuthorized = 1
     AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR c.ParentCustomerID = CustomerID)
     AND (OrderPlacedFromDate IS NULL OR o.OrderCreationDate >= OrderPlacedFromDate)
     AND (OrderPlacedToDate IS NULL OR o.OrderCreationDate <= OrderPlacedToDate)
-    AND (IFNULL(ExcludeInternalOrders, 0) = 0 OR o.isInternalOrder = 0);
+    AND (IFNULL(ExcludeInternalOrders, 0) = 0 OR o.isInternalOrder = 0)
+    AND (IFNULL(ExcludeISPs, 0) = 0 OR p.isInternalStockProduct = 0)
+    AND (IFNULL(excludePPs, 0) = 0 OR p.isInternalStockProduct = 1)
+    AND (DistributorUserID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductRoles pr JOIN Users_ProductRoles ur ON ur.ProductRoleID = pr.ProductRoleID
+                                              WHERE pr.ProductID = oi.ProductID AND ur.UserID = DistributorUserID));
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrders;
+  CREATE TEMPORARY TABLE SelectedOrders (OrderID INT PRIMARY KEY);
+  INSERT INTO SelectedOrders SELECT DISTINCT s.OrderID FROM SelectedOrderItems s;
   CALL GetOrdersSelected(NULL, NULL, RETURN_VALUE);
-  -- ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors: none are held for order items here
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
-  FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID
+  -- ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors
+  CALL SelectOrderItemsCosts();
+  CALL SelectOrderItemsLogos(TRUE);
+  SELECT s.OrderID, s.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
+  FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
   JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
   -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
-  SELECT oi.OrderID, oi.OrderItemID FROM SelectedOrders s JOIN OrderItems oi ON oi.OrderID = s.OrderID WHERE FALSE;
+  CALL SelectOrderItemsPrices();
   -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
-  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-  SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
-  SELECT o.CustomerID FROM SelectedOrders s JOIN Orders o ON o.OrderID = s.OrderID WHERE FALSE;
+  CALL SelectOrderItemsRates();
   SELECT l.CurrencyExchangeRateListID, l.ValidFrom, l.ValidTo, l.CustomerID FROM CurrencyExchangeRateLists l ORDER BY l.ValidFrom;
   SELECT r.CurrencyExchangeRateID, r.CurrencyExchangeRateListID, r.CurrencyID, cu.Code AS CurrencyCode, r.ExchangeRate
   FROM CurrencyExchangeRates r LEFT JOIN Currencies cu ON cu.CurrencyID = r.CurrencyID;
+  DROP TEMPORARY TABLE SelectedOrderItems;
   DROP TEMPORARY TABLE SelectedOrders;
 END //
 
