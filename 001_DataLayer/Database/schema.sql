@@ -1074,7 +1074,8 @@ CREATE TABLE OrderLogos (
   FileName VARCHAR(255) NULL,
   LogoPositionComment LONGTEXT NULL,
   Comment LONGTEXT NULL,
-  isEmailLogoLater BOOLEAN NOT NULL DEFAULT 0
+  isEmailLogoLater BOOLEAN NOT NULL DEFAULT 0,
+  UID VARCHAR(36) NULL
 );
 
 CREATE TABLE OrderLogoColors (

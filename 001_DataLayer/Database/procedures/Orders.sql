@@ -373,6 +373,25 @@ BEGIN
     o.ePayAmmount = IFNULL(ePayAmount, o.ePayAmmount), o.ePayCurrency = IFNULL(ePayCurrency, o.ePayCurrency)
   WHERE o.OrderID = OrderID;
   SET RETURN_VALUE = ROW_COUNT();
+  -- a payment that failed can give the buyer the order's items back in the shopping cart, with their product options
+  IF IFNULL(RestoreShoppingCartItems, 0) = 1 AND RETURN_VALUE = 1 THEN
+    INSERT INTO ShoppingCarts (CustomerID, UserID)
+    SELECT o.CustomerID, o.UserID FROM Orders o
+    WHERE o.OrderID = OrderID AND NOT EXISTS (SELECT 1 FROM ShoppingCarts sc WHERE sc.CustomerID = o.CustomerID AND sc.UserID = o.UserID);
+    INSERT INTO ShoppingCartItems (ShoppingCartID, ProductID, ProductionLineID, DeliveryDate, OrderedQuantity, ProductColorID, isExpressOrder,
+      isSampleWithoutLogo, isSampleWithLogo, Comment, ItemGUID)
+    SELECT (SELECT MIN(sc.ShoppingCartID) FROM ShoppingCarts sc WHERE sc.CustomerID = o.CustomerID AND sc.UserID = o.UserID),
+      oi.ProductID, oi.ProductionLineID, pl.DeliveryDate, oi.Quantity, oi.ProductColorID, oi.isExpressOrder, oi.isSampleWithoutLogo, oi.isSampleWithLogo,
+      oi.Comment, CONCAT('order-item-', oi.OrderItemID)
+    FROM Orders o JOIN OrderItems oi ON oi.OrderID = o.OrderID AND oi.isDeleted = 0
+    JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID
+    WHERE o.OrderID = OrderID;
+    INSERT INTO ShoppingCartItemProductProperties (ShoppingCartItemID, ProductPropertyID, ProductOptionID)
+    SELECT sci.ShoppingCartItemID, x.ProductPropertyID, x.ProductOptionID
+    FROM OrderItems oi JOIN OrderItems_ProductOptions x ON x.OrderItemID = oi.OrderItemID
+    JOIN ShoppingCartItems sci ON sci.ItemGUID = CONCAT('order-item-', oi.OrderItemID)
+    WHERE oi.OrderID = OrderID AND oi.isDeleted = 0;
+  END IF;
 END //
 
 CREATE PROCEDURE UpdateOrderItemInternalNote(IN OrderItemID INT, IN InternalNote LONGTEXT, OUT RETURN_VALUE INT)
@@ -390,6 +409,12 @@ BEGIN
   JOIN OrderItems oi ON oi.OrderItemID = ids.ID
   JOIN ProductionLines pl ON pl.ProductionLineID = oi.ProductionLineID;
   UPDATE ProductionLines pl JOIN ChangedProductionLines c ON c.ProductionLineID = pl.ProductionLineID SET pl.DeliveryDate = DeliveryDate;
+  -- the shops named (the carriers' and warehouses' own shops) get the items' estimated arrival date moved with it
+  UPDATE OrderItems oi
+  JOIN JSON_TABLE(OrderItemIDs, '$[*]' COLUMNS(ID INT PATH '$.ID')) ids ON ids.ID = oi.OrderItemID
+  JOIN Orders o ON o.OrderID = oi.OrderID
+  JOIN JSON_TABLE(IFNULL(ChangeArrivalDateForCustomerIDs, '[]'), '$[*]' COLUMNS(ID INT PATH '$.ID')) c ON c.ID = o.CustomerID
+  SET oi.EstimatedArrivalDate = DeliveryDate;
   SELECT c.OrderID, c.ProductionLineID, c.PreviousDeliveryDate FROM ChangedProductionLines c;
   DROP TEMPORARY TABLE ChangedProductionLines;
 END //
@@ -434,6 +459,10 @@ END //
 
 CREATE PROCEDURE enterOrderItemState(IN OrderItemID INT, IN OrderItemStateID INT, IN Properties LONGTEXT, IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
+  -- the state's option is kept in its properties as StateOptionCode
+  IF OrderItemStateOptionCode IS NOT NULL THEN
+    SET Properties = JSON_SET(IFNULL(Properties, '{}'), '$.StateOptionCode', OrderItemStateOptionCode);
+  END IF;
   INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES (OrderItemID, OrderItemStateID, Properties)
   ON DUPLICATE KEY UPDATE Properties = VALUES(Properties), UpdateTime = NOW();
   SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID;
@@ -616,6 +645,112 @@ CREATE PROCEDURE UpdateOrder(IN OrderID INT, IN OnlyRecalculateTransportationCos
   IN OrderItemsTableParameter LONGTEXT, IN OrderItemsProductPropertiesTableParameter LONGTEXT, IN OrderLogosTableParameter LONGTEXT,
   IN OrderLogoColorsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
+  -- the order's addresses and payment, its items and their options, logos and logo colours are saved (each row by its Action:
+  -- Insert, Update or Delete; a value left out stays) unless only the transportation costs are recalculated
+  IF IFNULL(OnlyRecalculateTransportationCosts, 0) = 0 THEN
+    UPDATE Orders o
+    JOIN JSON_TABLE(IFNULL(OrderTableParameter, '[]'), '$[*]' COLUMNS(UserCompanyName VARCHAR(255) PATH '$.UserCompanyName',
+      InvoiceRecipient VARCHAR(255) PATH '$.InvoiceRecipient', InvoiceAddress VARCHAR(255) PATH '$.InvoiceAddress',
+      InvoiceAddress2 VARCHAR(255) PATH '$.InvoiceAddress2', InvoiceAddress3 VARCHAR(255) PATH '$.InvoiceAddress3', InvoiceCity VARCHAR(100) PATH '$.InvoiceCity',
+      InvoicePostalCode VARCHAR(20) PATH '$.InvoicePostalCode', InvoiceCountry VARCHAR(10) PATH '$.InvoiceCountry',
+      DeliveryRecipient VARCHAR(255) PATH '$.DeliveryRecipient', DeliveryAddress VARCHAR(255) PATH '$.DeliveryAddress',
+      DeliveryAddress2 VARCHAR(255) PATH '$.DeliveryAddress2', DeliveryAddress3 VARCHAR(255) PATH '$.DeliveryAddress3', DeliveryCity VARCHAR(100) PATH '$.DeliveryCity',
+      DeliveryPostalCode VARCHAR(20) PATH '$.DeliveryPostalCode', DeliveryCountry VARCHAR(10) PATH '$.DeliveryCountry',
+      DeliveryCompanyName VARCHAR(255) PATH '$.DeliveryCompanyName', DeliveryPhoneNumber VARCHAR(50) PATH '$.DeliveryPhoneNumber',
+      DeliveryEmail VARCHAR(255) PATH '$.DeliveryEmail', DeliveryInstructions VARCHAR(1000) PATH '$.DeliveryInstructions', VAT VARCHAR(50) PATH '$.VAT',
+      Email VARCHAR(255) PATH '$.Email', PhoneNumber VARCHAR(50) PATH '$.PhoneNumber', PaymentTypeID INT PATH '$.PaymentTypeID',
+      LastUpdatedByUserID INT PATH '$.LastUpdatedByUserID', AdjustedAmount DECIMAL(18,4) PATH '$.AdjustedAmount', Purchaseorderno VARCHAR(100) PATH '$.Purchaseorderno',
+      UserID INT PATH '$.UserID', EANNumber VARCHAR(50) PATH '$.EANNumber', InvoiceEmail VARCHAR(255) PATH '$.InvoiceEmail',
+      InvoicePhoneNumber VARCHAR(50) PATH '$.InvoicePhoneNumber')) j
+    SET o.UserCompanyName = IFNULL(j.UserCompanyName, o.UserCompanyName), o.InvoiceRecipient = IFNULL(j.InvoiceRecipient, o.InvoiceRecipient),
+      o.InvoiceAddress = IFNULL(j.InvoiceAddress, o.InvoiceAddress), o.InvoiceAddress2 = IFNULL(j.InvoiceAddress2, o.InvoiceAddress2),
+      o.InvoiceAddress3 = IFNULL(j.InvoiceAddress3, o.InvoiceAddress3), o.InvoiceCity = IFNULL(j.InvoiceCity, o.InvoiceCity),
+      o.InvoicePostalCode = IFNULL(j.InvoicePostalCode, o.InvoicePostalCode), o.InvoiceCountry = IFNULL(j.InvoiceCountry, o.InvoiceCountry),
+      o.DeliveryRecipient = IFNULL(j.DeliveryRecipient, o.DeliveryRecipient), o.DeliveryAddress = IFNULL(j.DeliveryAddress, o.DeliveryAddress),
+      o.DeliveryAddress2 = IFNULL(j.DeliveryAddress2, o.DeliveryAddress2), o.DeliveryAddress3 = IFNULL(j.DeliveryAddress3, o.DeliveryAddress3),
+      o.DeliveryCity = IFNULL(j.DeliveryCity, o.DeliveryCity), o.DeliveryPostalCode = IFNULL(j.DeliveryPostalCode, o.DeliveryPostalCode),
+      o.DeliveryCountry = IFNULL(j.DeliveryCountry, o.DeliveryCountry), o.DeliveryCompanyName = IFNULL(j.DeliveryCompanyName, o.DeliveryCompanyName),
+      o.DeliveryPhoneNumber = IFNULL(j.DeliveryPhoneNumber, o.DeliveryPhoneNumber), o.DeliveryEmail = IFNULL(j.DeliveryEmail, o.DeliveryEmail),
+      o.DeliveryInstructions = IFNULL(j.DeliveryInstructions, o.DeliveryInstructions), o.VAT = IFNULL(j.VAT, o.VAT), o.Email = IFNULL(j.Email, o.Email),
+      o.PhoneNumber = IFNULL(j.PhoneNumber, o.PhoneNumber), o.PaymentTypeID = IFNULL(j.PaymentTypeID, o.PaymentTypeID),
+      o.AdjustedAmount = IFNULL(j.AdjustedAmount, o.AdjustedAmount), o.Purchaseorderno = IFNULL(j.Purchaseorderno, o.Purchaseorderno),
+      o.UserID = IFNULL(j.UserID, o.UserID), o.EANNumber = IFNULL(j.EANNumber, o.EANNumber),
+      o.InvoiceRecipientEmail = IFNULL(j.InvoiceEmail, o.InvoiceRecipientEmail), o.InvoicePhoneNumber = IFNULL(j.InvoicePhoneNumber, o.InvoicePhoneNumber),
+      o.LastUpdatedByUserID = IFNULL(j.LastUpdatedByUserID, o.LastUpdatedByUserID), o.LastUpdateDate = NOW()
+    WHERE o.OrderID = OrderID;
+
+    UPDATE OrderItems oi
+    JOIN JSON_TABLE(IFNULL(OrderItemsTableParameter, '[]'), '$[*]' COLUMNS(OrderItemID INT PATH '$.OrderItemID', Quantity INT PATH '$.Quantity',
+      DiscountPercentage DOUBLE PATH '$.DiscountPercentage', ProductColorID INT PATH '$.ProductColorID', ProductSizeID INT PATH '$.ProductSizeID',
+      TransportationCost DECIMAL(18,4) PATH '$.TransportationCost', HandlingCost DECIMAL(18,4) PATH '$.HandlingCost',
+      AdjustedProductPrice DECIMAL(18,4) PATH '$.AdjustedProductPrice', UpdatedTransportationCost DECIMAL(18,4) PATH '$.UpdatedTransportationCost',
+      AdditionalTransporationCost DECIMAL(18,4) PATH '$.AdditionalTransporationCost', ShippingFee DECIMAL(18,4) PATH '$.ShippingFee',
+      OrderitemCustomFee DECIMAL(18,4) PATH '$.OrderitemCustomFee', ShippingMethod VARCHAR(100) PATH '$.ShippingMethod', Action VARCHAR(20) PATH '$.Action',
+      AdjustedCostPrice DECIMAL(18,4) PATH '$.AdjustedCostPrice', ApplyCostPriceToPL VARCHAR(10) PATH '$.ApplyCostPriceToPL')) j ON j.OrderItemID = oi.OrderItemID
+    SET oi.isDeleted = IF(j.Action IN ('Delete', '3'), 1, oi.isDeleted), oi.Quantity = IFNULL(j.Quantity, oi.Quantity),
+      oi.DiscountPercentage = IFNULL(j.DiscountPercentage, oi.DiscountPercentage), oi.ProductColorID = IFNULL(j.ProductColorID, oi.ProductColorID),
+      oi.ProductSizeID = IFNULL(j.ProductSizeID, oi.ProductSizeID), oi.TransportationCost = IFNULL(j.TransportationCost, oi.TransportationCost),
+      oi.TransportationHandlingCost = IFNULL(j.HandlingCost, oi.TransportationHandlingCost),
+      oi.AdjustedProductPrice = IFNULL(j.AdjustedProductPrice, oi.AdjustedProductPrice),
+      oi.UpdatedTransportationCost = IFNULL(j.UpdatedTransportationCost, oi.UpdatedTransportationCost),
+      oi.AdditionalTransporationCost = IFNULL(j.AdditionalTransporationCost, oi.AdditionalTransporationCost), oi.ShippingFee = IFNULL(j.ShippingFee, oi.ShippingFee),
+      oi.OrderitemCustomFee = IFNULL(j.OrderitemCustomFee, oi.OrderitemCustomFee), oi.ShippingMethod = IFNULL(j.ShippingMethod, oi.ShippingMethod),
+      oi.AdjustedCostPrice = IFNULL(j.AdjustedCostPrice, oi.AdjustedCostPrice), oi.OrderitemUpdateDate = NOW()
+    WHERE oi.OrderID = OrderID;
+    -- a cost price applied to the production line holds for every item on the line
+    UPDATE OrderItems x
+    JOIN OrderItems oi ON oi.ProductionLineID = x.ProductionLineID AND oi.OrderID = OrderID
+    JOIN JSON_TABLE(IFNULL(OrderItemsTableParameter, '[]'), '$[*]' COLUMNS(OrderItemID INT PATH '$.OrderItemID',
+      AdjustedCostPrice DECIMAL(18,4) PATH '$.AdjustedCostPrice', ApplyCostPriceToPL VARCHAR(10) PATH '$.ApplyCostPriceToPL')) j ON j.OrderItemID = oi.OrderItemID
+    SET x.AdjustedCostPrice = j.AdjustedCostPrice
+    WHERE j.ApplyCostPriceToPL IN ('True', 'true', '1') AND j.AdjustedCostPrice IS NOT NULL;
+
+    DELETE x FROM OrderItems_ProductOptions x
+    JOIN OrderItems oi ON oi.OrderItemID = x.OrderItemID AND oi.OrderID = OrderID
+    JOIN JSON_TABLE(IFNULL(OrderItemsProductPropertiesTableParameter, '[]'), '$[*]' COLUMNS(OrderItemID INT PATH '$.OrderItemID',
+      ProductPropertyID INT PATH '$.ProductPropertyID', Action VARCHAR(20) PATH '$.Action')) j
+      ON j.OrderItemID = x.OrderItemID AND j.ProductPropertyID = x.ProductPropertyID
+    WHERE j.Action IN ('Insert', '1', 'Update', '2', 'Delete', '3');
+    INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOptionID)
+    SELECT oi.OrderItemID, j.ProductPropertyID, j.ProductOptionID
+    FROM JSON_TABLE(IFNULL(OrderItemsProductPropertiesTableParameter, '[]'), '$[*]' COLUMNS(OrderItemID INT PATH '$.OrderItemID',
+      ProductPropertyID INT PATH '$.ProductPropertyID', ProductOptionID INT PATH '$.ProductOptionID', Action VARCHAR(20) PATH '$.Action')) j
+    JOIN OrderItems oi ON oi.OrderItemID = j.OrderItemID AND oi.OrderID = OrderID
+    WHERE j.Action IN ('Insert', '1', 'Update', '2');
+
+    DROP TEMPORARY TABLE IF EXISTS LogoRows;
+    CREATE TEMPORARY TABLE LogoRows AS
+    SELECT j.* FROM JSON_TABLE(IFNULL(OrderLogosTableParameter, '[]'), '$[*]' COLUMNS(OrderLogoID INT PATH '$.OrderLogoID', OrderItemID INT PATH '$.OrderItemID',
+      NumberOfColors INT PATH '$.NumberOfColors', LogoTypeID INT PATH '$.LogoTypeID', LogoPositionID INT PATH '$.LogoPositionID',
+      LogoMaxAreaID INT PATH '$.LogoMaxAreaID', FileName VARCHAR(255) PATH '$.FileName', LogoPositionComment LONGTEXT PATH '$.LogoPositionComment',
+      Comment LONGTEXT PATH '$.Comment', UID VARCHAR(36) PATH '$.UID', Action VARCHAR(20) PATH '$.Action')) j
+    JOIN OrderItems oi ON oi.OrderItemID = j.OrderItemID AND oi.OrderID = OrderID;
+    DELETE lc FROM OrderLogoColors lc JOIN LogoRows r ON r.OrderLogoID = lc.OrderLogoID WHERE r.Action IN ('Delete', '3');
+    DELETE l FROM OrderLogos l JOIN LogoRows r ON r.OrderLogoID = l.OrderLogoID AND r.OrderItemID = l.OrderItemID WHERE r.Action IN ('Delete', '3');
+    UPDATE OrderLogos l JOIN LogoRows r ON r.OrderLogoID = l.OrderLogoID AND r.OrderItemID = l.OrderItemID
+    SET l.NumberOfColors = IFNULL(r.NumberOfColors, l.NumberOfColors), l.LogoTypeID = IFNULL(r.LogoTypeID, l.LogoTypeID), l.LogoPositionID = r.LogoPositionID,
+      l.LogoMaxAreaID = r.LogoMaxAreaID, l.FileName = IFNULL(r.FileName, l.FileName), l.LogoPositionComment = r.LogoPositionComment, l.Comment = r.Comment,
+      l.UID = r.UID
+    WHERE r.Action IN ('Update', '2');
+    INSERT INTO OrderLogos (OrderItemID, LogoTypeID, NumberOfColors, LogoPositionID, LogoMaxAreaID, FileName, LogoPositionComment, Comment, UID)
+    SELECT r.OrderItemID, r.LogoTypeID, IFNULL(r.NumberOfColors, 0), r.LogoPositionID, r.LogoMaxAreaID, r.FileName, r.LogoPositionComment, r.Comment, r.UID
+    FROM LogoRows r WHERE r.Action IN ('Insert', '1');
+    DROP TEMPORARY TABLE LogoRows;
+
+    -- a new logo's colours find it by the UID it was sent with
+    DROP TEMPORARY TABLE IF EXISTS LogoColorRows;
+    CREATE TEMPORARY TABLE LogoColorRows AS
+    SELECT j.OrderLogoColorID, l.OrderLogoID, j.Color, j.Action
+    FROM JSON_TABLE(IFNULL(OrderLogoColorsTableParameter, '[]'), '$[*]' COLUMNS(OrderLogoColorID INT PATH '$.OrderLogoColorID', OrderLogoID INT PATH '$.OrderLogoID',
+      Color VARCHAR(100) PATH '$.Color', ParentUID VARCHAR(36) PATH '$.ParentUID', Action VARCHAR(20) PATH '$.Action')) j
+    JOIN OrderLogos l ON l.OrderLogoID = j.OrderLogoID OR (j.OrderLogoID IS NULL AND l.UID = j.ParentUID)
+    JOIN OrderItems oi ON oi.OrderItemID = l.OrderItemID AND oi.OrderID = OrderID;
+    DELETE lc FROM OrderLogoColors lc JOIN LogoColorRows r ON r.OrderLogoColorID = lc.OrderLogoColorID WHERE r.Action IN ('Delete', '3');
+    UPDATE OrderLogoColors lc JOIN LogoColorRows r ON r.OrderLogoColorID = lc.OrderLogoColorID SET lc.Color = r.Color WHERE r.Action IN ('Update', '2');
+    INSERT INTO OrderLogoColors (OrderLogoID, Color) SELECT r.OrderLogoID, r.Color FROM LogoColorRows r WHERE r.Action IN ('Insert', '1');
+    DROP TEMPORARY TABLE LogoColorRows;
+  END IF;
+
   UPDATE OrderItems oi SET oi.isTransportationCalculated = 1 WHERE oi.OrderID = OrderID AND oi.isDeleted = 0;
   UPDATE Suborders so
   SET so.TransportationCost = (SELECT IFNULL(SUM(IFNULL(oi.UpdatedTransportationCost, oi.TransportationCost)), 0) FROM OrderItems oi
@@ -699,25 +834,19 @@ BEGIN
   LEFT JOIN Suppliers sp ON sp.SupplierID = p.SupplierID
   JOIN (SELECT DISTINCT x.CustomerID FROM PriceDropItems d JOIN Orders x ON x.OrderID = d.OrderID) o
   WHERE pl.ProductionLineID = vLine;
-  -- OrdersWithBudget: no order here is paid from a user budget
-  SELECT d.OrderID FROM PriceDropItems d WHERE FALSE;
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrderItems;
+  CREATE TEMPORARY TABLE SelectedOrderItems (OrderItemID INT PRIMARY KEY, OrderID INT NOT NULL, LanguageCode VARCHAR(10));
+  INSERT INTO SelectedOrderItems
+  SELECT d.OrderItemID, d.OrderID, o.LanguageCode FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID;
+  -- OrdersWithBudget: the orders paid from a user budget, whose budget the lower price changes
+  SELECT DISTINCT d.OrderID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE o.UserBudgetID IS NOT NULL;
   -- OrderLogos
-  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  CALL SelectOrderItemsLogos(FALSE);
   -- ProductionLinePrices, ProductionLinePrintPrices, ProductionLinePriceSupplierProfits, ProductionLinePriceEvraFenCommissions, ProductionLinePriceCustomerFees
-  SELECT d.OrderID, d.OrderItemID, plp.ProductionLineID, plp.ProductionLinePriceID, plp.MinimumQuantity, plp.MaximumQuantity, plp.Price,
-    plp.isFixedPrice, plp.ProductPricePosition
-  FROM PriceDropItems d JOIN ProductionLinePrices plp ON plp.ProductionLineID = vLine;
-  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
-  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
-  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
-  SELECT d.OrderID, d.OrderItemID FROM PriceDropItems d WHERE FALSE;
+  CALL SelectOrderItemsPrices();
   -- SupplierProfit, SupplierProfitRates, EvraFenCommission, EvraFenCommissionRates, CustomerFee, CustomerFeeRates
-  SELECT o.CustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
-  SELECT o.CustomerID AS SupplierProfitID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
-  SELECT o.CustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
-  SELECT o.CustomerID AS EvraFenCommissionID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
-  SELECT o.CustomerID, o.CustomerID AS ChildCustomerID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
-  SELECT o.CustomerID AS CustomerFeeID FROM PriceDropItems d JOIN Orders o ON o.OrderID = d.OrderID WHERE FALSE;
+  CALL SelectOrderItemsRates();
+  DROP TEMPORARY TABLE SelectedOrderItems;
   DROP TEMPORARY TABLE PriceDropItems;
 END //
 
