@@ -1127,6 +1127,13 @@ CREATE TABLE OrderItemStates (
   isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
+-- the roles an order item state is shown to; a state with none is shown to every role (issue 21)
+CREATE TABLE OrderItemStateRoles (
+  OrderItemStateID INT NOT NULL,
+  RoleCode VARCHAR(256) NOT NULL,
+  PRIMARY KEY (OrderItemStateID, RoleCode)
+);
+
 CREATE TABLE OrderItems_OrderItemStates (
   OrderItemID INT NOT NULL,
   OrderItemStateID INT NOT NULL,

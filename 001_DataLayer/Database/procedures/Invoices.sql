@@ -52,13 +52,16 @@ BEGIN
   JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = e.OrderItemID
   JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
   ORDER BY ois.StartTime, st.OrderItemStateID;
+  DROP TEMPORARY TABLE IF EXISTS SelectedOrderItems;
+  CREATE TEMPORARY TABLE SelectedOrderItems (OrderItemID INT PRIMARY KEY, OrderID INT NOT NULL, LanguageCode VARCHAR(10));
+  INSERT INTO SelectedOrderItems
+  SELECT e.OrderItemID, oi.OrderID, o.LanguageCode FROM ExportItems e JOIN OrderItems oi ON oi.OrderItemID = e.OrderItemID JOIN Orders o ON o.OrderID = oi.OrderID;
   -- OrderItemStateOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductProperties, ProductOptions, OrderLogos
-  SELECT e.OrderItemID, 0 AS OrderItemStateID FROM ExportItems e WHERE FALSE;
-  SELECT e.OrderItemID, '' AS ProductAdditionalCostName FROM ExportItems e WHERE FALSE;
-  SELECT e.OrderItemID FROM ExportItems e WHERE FALSE;
-  SELECT e.OrderItemID, 0 AS ProductPropertyID, '' AS ProductPropertyName FROM ExportItems e WHERE FALSE;
-  SELECT e.OrderItemID, 0 AS ProductPropertyID, '' AS ProductOptionName FROM ExportItems e WHERE FALSE;
-  SELECT e.OrderItemID, '' AS PrintPriceDescription, '' AS LogoPositionDescription, '' AS LogoMaxAreaDescription FROM ExportItems e WHERE FALSE;
+  CALL SelectOrderItemsStateOptions();
+  CALL SelectOrderItemsAdditionalCosts();
+  CALL SelectOrderItemsProperties();
+  CALL SelectOrderItemsLogos(FALSE);
+  DROP TEMPORARY TABLE SelectedOrderItems;
 
   DROP TEMPORARY TABLE ExportItems;
 END //

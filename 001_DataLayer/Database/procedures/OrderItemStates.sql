@@ -43,14 +43,20 @@ BEGIN
   LEFT JOIN OrderItems_OrderItemStates x ON x.OrderItemID = oi.OrderItemID AND x.isDeleted = 0
   WHERE o.isDeleted = 0
     AND (CustomerID IS NULL OR o.CustomerID = CustomerID)
-    AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID);
+    AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+    AND (UserUndersupplierID IS NULL OR p.UndersupplierID = UserUndersupplierID)
+    AND (DistributorUserID IS NULL OR EXISTS (SELECT 1 FROM Products_ProductRoles pr JOIN Users_ProductRoles ur ON ur.ProductRoleID = pr.ProductRoleID
+                                              WHERE pr.ProductID = oi.ProductID AND ur.UserID = DistributorUserID));
 
+  -- a state kept for some roles is listed to those roles only
   SELECT s.OrderItemStateID, s.isAutomatic, s.isDeleted, s.Code AS StateCode,
     (SELECT COUNT(DISTINCT so.OrderID) FROM StateOrders so WHERE so.OrderItemStateID = s.OrderItemStateID) AS NumOfOrders
   FROM OrderItemStates s
   LEFT JOIN Translations t ON t.ObjectType = 'OrderItemStates' AND t.ObjectID = s.OrderItemStateID AND t.PropertyName = 'OrderItemStateName'
     AND t.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = IFNULL(LanguageCode, 'en'))
   WHERE s.isDeleted = 0
+    AND (NOT EXISTS (SELECT 1 FROM OrderItemStateRoles r WHERE r.OrderItemStateID = s.OrderItemStateID)
+         OR EXISTS (SELECT 1 FROM OrderItemStateRoles r WHERE r.OrderItemStateID = s.OrderItemStateID AND r.RoleCode = RoleCode))
   ORDER BY CASE WHEN IFNULL(IsFrontOrderbyname, 0) = 1 THEN t.PropertyValue END, s.OrderItemStateID;
 
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
@@ -98,6 +104,8 @@ BEGIN
   SELECT x.OrderItemID, x.OrderItemStateID, s.isAutomatic, x.isDeleted, s.Code AS StateCode, x.Properties, x.StartTime, x.UpdateTime, x.EndTime
   FROM OrderItems_OrderItemStates x JOIN OrderItemStates s ON s.OrderItemStateID = x.OrderItemStateID
   WHERE x.OrderItemID = OrderItemId AND x.isDeleted = 0
+    AND (NOT EXISTS (SELECT 1 FROM OrderItemStateRoles r WHERE r.OrderItemStateID = s.OrderItemStateID)
+         OR EXISTS (SELECT 1 FROM OrderItemStateRoles r WHERE r.OrderItemStateID = s.OrderItemStateID AND r.RoleCode = RoleCode))
   ORDER BY x.StartTime, x.OrderItemStateID;
 
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
@@ -172,6 +180,7 @@ BEGIN
     (SELECT COUNT(*) FROM ProductionLines pl JOIN Products p ON p.ProductID = pl.ProductID
      WHERE pl.isDeleted = 0 AND GetProductionLineStateID(pl.ProductionLineID) = st.ProductionLineStateID
        AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+       AND (UserUndersupplierID IS NULL OR p.UndersupplierID = UserUndersupplierID)
        AND EXISTS (SELECT 1 FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
          WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0 AND o.isDeleted = 0
            AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR (IFNULL(includChildShopOrders, 0) = 1 AND c.ParentCustomerID = CustomerID)))) AS NumOfPLs
@@ -184,6 +193,10 @@ END //
 CREATE PROCEDURE EnterProductionLineOrderItemState(IN ProductionLineID INT, IN OrderItemStateID INT, IN Properties LONGTEXT,
   IN OrderItemStateOptionCode VARCHAR(50), OUT RETURN_VALUE INT)
 BEGIN
+  -- the state's option is kept in its properties as StateOptionCode
+  IF OrderItemStateOptionCode IS NOT NULL THEN
+    SET Properties = JSON_SET(IFNULL(Properties, '{}'), '$.StateOptionCode', OrderItemStateOptionCode);
+  END IF;
   INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties, StartTime)
   SELECT oi.OrderItemID, OrderItemStateID, Properties, NOW() FROM OrderItems oi
   WHERE oi.ProductionLineID = ProductionLineID AND oi.isDeleted = 0
@@ -197,7 +210,8 @@ END //
 -- Production lines
 
 -- the lines in the temporary table SelectedProductionLines, a page of them, with their prices
-CREATE PROCEDURE SelectProductionLinesPage(IN CurrencyID INT, IN CustomerID INT, IN SortByPrice BOOLEAN, IN PageSize INT, IN PageIndex INT, IN Admin BOOLEAN)
+CREATE PROCEDURE SelectProductionLinesPage(IN CurrencyID INT, IN CustomerID INT, IN SortByPrice BOOLEAN, IN PageSize INT, IN PageIndex INT, IN Admin BOOLEAN,
+  IN LanguageCode VARCHAR(10))
 BEGIN
   DECLARE total INT;
   DECLARE skipped INT;
@@ -239,18 +253,45 @@ BEGIN
   FROM PageProductionLines pg JOIN ProductionLinePrices plp ON plp.ProductionLineID = pg.ProductionLineID
   ORDER BY plp.ProductionLineID, plp.MinimumQuantity;
 
-  -- print prices and fixed logos of the lines: none are held per production line here
-  SELECT plp.ProductionLineID, plp.ProductionLinePriceID, 0 AS LogoTypeID, 0 AS NumberOfColors, NULL AS LogoPositionID, NULL AS LogoMaxAreaID,
-    FALSE AS isFixedLogo FROM PageProductionLines pg JOIN ProductionLinePrices plp ON plp.ProductionLineID = pg.ProductionLineID WHERE FALSE;
-  SELECT pg.ProductionLineID, 0 AS LogoTypeID, 0 AS NumberOfColors, NULL AS LogoPositionID, NULL AS LogoMaxAreaID
-  FROM PageProductionLines pg WHERE FALSE;
+  -- print prices of the lines' prices, and the logos the web shop fixes on the lines' products
+  SELECT plp.ProductionLineID, pp.ProductionLinePriceID, pp.ProductionLinePrintPriceID, pp.LogoTypeID, pp.NumberOfColors, pp.LogoPositionID,
+    pp.LogoMaxAreaID, pp.isFixedLogo, pp.Price, pp.ScreenChargesCost, pp.SetupCost, pp.HandlingCost, pp.HandlingCostTypeID, h.Code AS HandlingCostTypeCode,
+    pp.ToolCost, ProductText(pp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName, ma.Description AS LogoMaxAreaDescription
+  FROM PageProductionLines pg JOIN ProductionLinePrices plp ON plp.ProductionLineID = pg.ProductionLineID
+  JOIN ProductionLinePrintPrices pp ON pp.ProductionLinePriceID = plp.ProductionLinePriceID
+  LEFT JOIN HandlingCostTypes h ON h.HandlingCostTypeID = pp.HandlingCostTypeID
+  LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = pp.LogoMaxAreaID;
+  SELECT pg.ProductionLineID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
+  FROM PageProductionLines pg JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+  JOIN CustomerProductFixedLogos f ON f.ProductID = pl.ProductID AND f.CustomerID = CustomerID;
 
   IF IFNULL(Admin, 0) = 0 THEN
-    -- additional costs of the lines, their prices, options and option prices: none are held per production line here
-    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
-    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
-    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
-    SELECT pg.ProductionLineID FROM PageProductionLines pg WHERE FALSE;
+    -- additional costs of the lines' products, their prices for each of the line's quantities, their options and option prices
+    SELECT pg.ProductionLineID, ac.ProductAdditionalCostID, ac.CurrencyID,
+      ProductText(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', LanguageCode, 'AdditionalCostName', CustomerID) AS ProductAdditionalCostName,
+      ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
+      ProductText(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName,
+      ac.isOptional
+    FROM PageProductionLines pg JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+    JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = pl.ProductID
+    LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
+    SELECT pg.ProductionLineID, ac.ProductAdditionalCostID, plp.MinimumQuantity, plp.MaximumQuantity, ac.Price AS CostPriceWithFees
+    FROM PageProductionLines pg JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+    JOIN Products_ProductAdditionalCosts ac ON ac.ProductID = pl.ProductID
+    JOIN ProductionLinePrices plp ON plp.ProductionLineID = pl.ProductionLineID
+    ORDER BY plp.MinimumQuantity;
+    SELECT pg.ProductionLineID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID,
+      ProductText(aco.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName', CustomerID) AS ProductAdditionalCostOptionName
+    FROM PageProductionLines pg JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+    JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = pl.ProductID
+    JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
+    SELECT pg.ProductionLineID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, plp.MinimumQuantity, plp.MaximumQuantity,
+      aco.Price AS CostOptionPriceWithFees
+    FROM PageProductionLines pg JOIN ProductionLines pl ON pl.ProductionLineID = pg.ProductionLineID
+    JOIN Products_ProductAdditionalCostOptions aco ON aco.ProductID = pl.ProductID
+    JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+    JOIN ProductionLinePrices plp ON plp.ProductionLineID = pl.ProductionLineID
+    ORDER BY plp.MinimumQuantity;
   END IF;
 
   DROP TEMPORARY TABLE PageProductionLines;
@@ -277,7 +318,12 @@ CREATE PROCEDURE GetProductionLines(IN LanguageCode VARCHAR(10), IN ProductID IN
   IN ProductionLineIDs LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
   CALL SelectProductionLines(ProductID, ProductionLineID, DeletedProducts, DeletedProductionLines, Inactive, ProductionLineIDs);
-  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, NULL, NULL, FALSE);
+  -- a user of a web shop with product roles sees only the lines of the products of his roles
+  DELETE s FROM SelectedProductionLines s JOIN ProductionLines pl ON pl.ProductionLineID = s.ProductionLineID
+  JOIN Users u ON u.UserID = UserID JOIN Customers c ON c.CustomerID = u.CustomerID
+  WHERE c.EnableProductRoles = 1 AND NOT EXISTS (SELECT 1 FROM Products_ProductRoles pr JOIN Users_ProductRoles ur ON ur.ProductRoleID = pr.ProductRoleID
+                                                 WHERE pr.ProductID = pl.ProductID AND ur.UserID = UserID);
+  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, NULL, NULL, FALSE, LanguageCode);
   DROP TEMPORARY TABLE SelectedProductionLines;
 END //
 
@@ -285,7 +331,7 @@ CREATE PROCEDURE GetAdminProductionLines(IN PageSize INT, IN PageIndex INT, IN P
   IN DeletedProducts BOOLEAN, IN DeletedProductionLines BOOLEAN, IN Inactive BOOLEAN, IN SortByPrice BOOLEAN, OUT RETURN_VALUE INT)
 BEGIN
   CALL SelectProductionLines(ProductID, NULL, DeletedProducts, DeletedProductionLines, Inactive, NULL);
-  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, PageSize, PageIndex, TRUE);
+  CALL SelectProductionLinesPage(CurrencyID, CustomerID, SortByPrice, PageSize, PageIndex, TRUE, NULL);
   DROP TEMPORARY TABLE SelectedProductionLines;
 END //
 
@@ -525,6 +571,10 @@ BEGIN
     AND (ProductionLineID IS NULL OR pl.ProductionLineID = ProductionLineID)
     AND (SupplierID IS NULL OR p.SupplierID = SupplierID)
     AND (UserSupplierID IS NULL OR p.SupplierID = UserSupplierID)
+    AND (UserUndersupplierID IS NULL OR p.UndersupplierID = UserUndersupplierID)
+    AND (LoggedInCustomerID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN Orders o ON o.OrderID = oi.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
+      WHERE oi.ProductionLineID = pl.ProductionLineID AND oi.isDeleted = 0 AND o.isDeleted = 0
+        AND (o.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)))
     AND (ProductIdManual IS NULL OR p.ProductIdManual LIKE CONCAT('%', ProductIdManual, '%'))
     AND (ProductName IS NULL OR pn.PropertyValue LIKE CONCAT('%', ProductName, '%'))
     AND (ProductionLineStateCode IS NULL OR st.Code = ProductionLineStateCode)
@@ -620,18 +670,21 @@ BEGIN
   LEFT JOIN PaymentTypes pt ON pt.PaymentTypeID = o.PaymentTypeID
   LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID
     AND ptt.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
-  WHERE CustomerID IS NULL OR o.CustomerID = CustomerID;
+  WHERE (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (LoggedInCustomerID IS NULL OR o.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID);
 
   SELECT oi.OrderItemID, oi.OrderID, oi.ProductionLineID, oi.Quantity, pl.DeliveryDate, oi.OrderItemCreationDate, oi.ProductColorID, oi.ProductSizeID,
-    cn.PropertyValue AS ColorName, NULL AS SizeName, pc.ColorCode
+    cn.PropertyValue AS ColorName, ProductText(oi.ProductSizeID, 'ProductSizes', LanguageCode, 'ProductSizeName', NULL) AS SizeName, pc.ColorCode
   FROM ShopProductionLines sp
   JOIN ProductionLines pl ON pl.ProductionLineID = sp.ProductionLineID
   JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
   JOIN Orders o ON o.OrderID = oi.OrderID AND o.isDeleted = 0
+  JOIN Customers c ON c.CustomerID = o.CustomerID
   LEFT JOIN ProductColors pc ON pc.ProductColorID = oi.ProductColorID
   LEFT JOIN Translations cn ON cn.ObjectType = 'ProductColors' AND cn.ObjectID = oi.ProductColorID AND cn.PropertyName = 'ColorName'
     AND cn.LanguageID = (SELECT l.LanguageID FROM Languages l WHERE l.Code = LanguageCode)
-  WHERE CustomerID IS NULL OR o.CustomerID = CustomerID
+  WHERE (CustomerID IS NULL OR o.CustomerID = CustomerID)
+    AND (LoggedInCustomerID IS NULL OR o.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)
   ORDER BY oi.OrderItemCreationDate;
 
   SELECT pl.DeliveryDate, oi.OrderItemCreationDate, oi.Quantity
@@ -640,9 +693,11 @@ BEGIN
   JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
   ORDER BY oi.OrderItemCreationDate;
 
-  -- properties and options of the order items: none are held for order items here
-  SELECT oi.OrderItemID, NULL AS PropertyName, NULL AS OptionName, NULL AS ProductOptionID
-  FROM ShopProductionLines sp JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID WHERE FALSE;
+  -- properties and options chosen for the order items
+  SELECT oi.OrderItemID, ProductText(x.ProductPropertyID, 'ProductProperties', LanguageCode, 'PropertyName', NULL) AS PropertyName,
+    ProductText(x.ProductOptionID, 'ProductOptions', LanguageCode, 'ProductOptionName', NULL) AS OptionName, x.ProductOptionID
+  FROM ShopProductionLines sp JOIN OrderItems oi ON oi.ProductionLineID = sp.ProductionLineID AND oi.isDeleted = 0
+  JOIN OrderItems_ProductOptions x ON x.OrderItemID = oi.OrderItemID;
 
   DROP TEMPORARY TABLE ItemStates;
   DROP TEMPORARY TABLE ShopProductionLines;

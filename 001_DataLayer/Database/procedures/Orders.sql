@@ -106,8 +106,8 @@ BEGIN
   FROM SelectedOrderItems s JOIN OrderItems_ProductOptions x ON x.OrderItemID = s.OrderItemID;
 END //
 
--- The additional costs (with their chosen options) and governmental costs of the order items in SelectedOrderItems, at the prices they were ordered at.
-CREATE PROCEDURE SelectOrderItemsCosts()
+-- The additional costs (with their chosen options) of the order items in SelectedOrderItems, at the prices they were ordered at.
+CREATE PROCEDURE SelectOrderItemsAdditionalCosts()
 BEGIN
   SELECT s.OrderID, s.OrderItemID, x.ProductAdditionalCostID, x.Price AS CostPrice, x.ProductAdditionalCostTypeID,
     IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
@@ -119,12 +119,27 @@ BEGIN
     ProductText(x.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', s.LanguageCode, 'AdditionalCostOptionName', NULL) AS ProductAdditionalCostOptionName
   FROM SelectedOrderItems s JOIN OrderItems_ProductAdditionalCosts x ON x.OrderItemID = s.OrderItemID
   WHERE x.ProductAdditionalCostOptionID IS NOT NULL;
+END //
+
+-- The governmental costs of the order items in SelectedOrderItems, at the prices they were ordered at.
+CREATE PROCEDURE SelectOrderItemsGovernmentalCosts()
+BEGIN
   SELECT s.OrderID, s.OrderItemID, x.ProductGovernmentalCostID, x.Price AS GovernmentalCostPrice, x.ProductAdditionalCostTypeID,
     IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
     ProductText(x.ProductGovernmentalCostID, 'ProductGovernmentalCosts', s.LanguageCode, 'GovernmentalCostName', NULL) AS ProductGovernmentalCostName,
     ProductText(x.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', s.LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName
   FROM SelectedOrderItems s JOIN OrderItems_ProductGovernmentalCosts x ON x.OrderItemID = s.OrderItemID
   LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = x.ProductAdditionalCostTypeID;
+END //
+
+-- The option each state of the order items in SelectedOrderItems was entered with.
+CREATE PROCEDURE SelectOrderItemsStateOptions()
+BEGIN
+  SELECT s.OrderID, ois.OrderItemID, op.OrderItemStateID, op.OrderItemStateOptionID, op.isDeleted, op.Code AS StateOptionCode,
+    IFNULL(ProductText(op.OrderItemStateOptionID, 'OrderItemStateOptions', s.LanguageCode, 'OrderItemStateOptionName', NULL), op.Code) AS StateOptionName
+  FROM SelectedOrderItems s
+  JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = s.OrderItemID
+  JOIN OrderItemStateOptions op ON op.OrderItemStateID = ois.OrderItemStateID AND op.Code = JSON_VALUE(ois.Properties, '$.StateOptionCode');
 END //
 
 -- The logos printed on the order items in SelectedOrderItems and, where WithColors, their colours.
@@ -134,7 +149,8 @@ BEGIN
     l.LogoPositionComment, l.Comment, l.isEmailLogoLater,
     ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName,
     ProductText(l.LogoPositionID, 'LogoPositions', s.LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
-    ma.Description AS LogoMaxAreaDescription
+    ma.Description AS LogoMaxAreaDescription,
+    CONCAT_WS(', ', ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL), CONCAT(l.NumberOfColors, ' color(s)')) AS PrintPriceDescription
   FROM SelectedOrderItems s JOIN OrderLogos l ON l.OrderItemID = s.OrderItemID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = l.LogoMaxAreaID
   ORDER BY l.OrderLogoID;
@@ -323,7 +339,8 @@ BEGIN
   IF IFNULL(IsOrdersSearch, 0) = 0 THEN
     -- ProductProperties, ProductOptions, ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors
     CALL SelectOrderItemsProperties();
-    CALL SelectOrderItemsCosts();
+    CALL SelectOrderItemsAdditionalCosts();
+    CALL SelectOrderItemsGovernmentalCosts();
     CALL SelectOrderItemsLogos(TRUE);
     -- OrderItemFiles
     SELECT s.OrderID, f.OrderItemID, f.OrderItemFileID AS FileID, f.FileTypeID, ft.Name AS FileTypeName, f.FileTitle, f.FileName
@@ -338,11 +355,7 @@ BEGIN
     JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = s.OrderItemID
     JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
     ORDER BY ois.StartTime, st.OrderItemStateID;
-    SELECT s.OrderID, ois.OrderItemID, op.OrderItemStateID, op.OrderItemStateOptionID, op.isDeleted, op.Code AS StateOptionCode,
-      IFNULL(ProductText(op.OrderItemStateOptionID, 'OrderItemStateOptions', s.LanguageCode, 'OrderItemStateOptionName', NULL), op.Code) AS StateOptionName
-    FROM SelectedOrderItems s
-    JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = s.OrderItemID
-    JOIN OrderItemStateOptions op ON op.OrderItemStateID = ois.OrderItemStateID AND op.Code = JSON_VALUE(ois.Properties, '$.StateOptionCode');
+    CALL SelectOrderItemsStateOptions();
     -- ProductionLines
     SELECT s.OrderID, s.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
     FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
@@ -785,7 +798,8 @@ BEGIN
   INSERT INTO SelectedOrders SELECT DISTINCT s.OrderID FROM SelectedOrderItems s;
   CALL GetOrdersSelected(NULL, NULL, RETURN_VALUE);
   -- ProductAdditionalCosts, ProductAdditionalCostsOptions, ProductGovernmentalCosts, OrderLogos, OrderLogoColors
-  CALL SelectOrderItemsCosts();
+  CALL SelectOrderItemsAdditionalCosts();
+  CALL SelectOrderItemsGovernmentalCosts();
   CALL SelectOrderItemsLogos(TRUE);
   SELECT s.OrderID, s.OrderItemID, pl.ProductionLineID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage
   FROM SelectedOrderItems s JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID
