@@ -336,6 +336,15 @@ namespace BackEnd.Tests
             Assert.IsTrue(LineDispatched());
         }
 
+        [Test]
+        public void ProductionLineDetailsTotalTheOptionsChosenOnTheItems()
+        {
+            var option = Api.Get("api/en/productionlinesdetails/2101?customerID=2101").Json.Single()["PropertiesTotals"].Single();
+            Assert.AreEqual("Fabric", (string)option["PropertyName"]);
+            Assert.AreEqual("Cotton", (string)option["OptionsTotals"].Single()["Name"]);
+            Assert.AreEqual(100, (int)option["OptionsTotals"].Single()["Quantity"]);
+        }
+
         static readonly Newtonsoft.Json.Linq.JTokenType JTokenNull = Newtonsoft.Json.Linq.JTokenType.Null;
     }
 }

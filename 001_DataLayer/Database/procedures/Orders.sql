@@ -240,7 +240,7 @@ CREATE PROCEDURE GetOrders(IN PageSize INT, IN PageIndex INT, IN LanguageCode VA
 BEGIN
   DECLARE total INT;
   DECLARE skipped INT;
-  DECLARE one BOOLEAN DEFAULT OrderID IS NOT NULL OR OrderItemID IS NOT NULL;
+  DECLARE vOneOrder BOOLEAN DEFAULT OrderID IS NOT NULL OR OrderItemID IS NOT NULL;
   SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
 
   -- the orders that match every filter given; an order item's filters ask for one of the order's items
@@ -254,7 +254,7 @@ BEGIN
   WHERE o.isDeleted = IFNULL(OnlyDeletedOrders, 0)
     AND (OrderID IS NULL OR o.OrderID = OrderID)
     AND (OrderItemID IS NULL OR o.OrderID = (SELECT oi.OrderID FROM OrderItems oi WHERE oi.OrderItemID = OrderItemID))
-    AND (one OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0)
+    AND (vOneOrder OR IFNULL(OnlyDeletedOrders, 0) = 1 OR o.isAuthorized = 1 - IFNULL(OnlyUnauthorisedOrders, 0)
          OR (IFNULL(UnauthorizedOrders, 0) = 1 AND o.isAuthorized = 0))
     AND (CustomerID IS NULL OR o.CustomerID = CustomerID OR (IFNULL(IncludChildShopOrders, 0) = 1 AND c.ParentCustomerID = CustomerID))
     AND (LoggedInCustomerID IS NULL OR o.CustomerID = LoggedInCustomerID OR c.ParentCustomerID = LoggedInCustomerID)
@@ -303,7 +303,7 @@ BEGIN
     AND (IFNULL(FinishedOrders, 0) = 0 OR NOT EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
          AND NOT EXISTS (SELECT 1 FROM OrderItems_OrderItemStates ois JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
                          WHERE ois.OrderItemID = oi.OrderItemID AND ois.isDeleted = 0 AND st.Code = 'DISPATCHED')))
-    AND (one OR IFNULL(UnfinishedOrders, 0) = 0 OR EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
+    AND (vOneOrder OR IFNULL(UnfinishedOrders, 0) = 0 OR EXISTS (SELECT 1 FROM OrderItems oi WHERE oi.OrderID = o.OrderID AND oi.isDeleted = 0
          AND NOT EXISTS (SELECT 1 FROM OrderItems_OrderItemStates ois JOIN OrderItemStates st ON st.OrderItemStateID = ois.OrderItemStateID
                          WHERE ois.OrderItemID = oi.OrderItemID AND ois.isDeleted = 0 AND st.Code = 'DISPATCHED')))
     AND (OrderItemStateID IS NULL OR EXISTS (SELECT 1 FROM OrderItems oi JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
