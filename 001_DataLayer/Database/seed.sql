@@ -676,8 +676,8 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
 
 -- Orders read from the data (issue 21): no route places an order, so a shop's two orders are seeded with what an order item
 -- carries. S2101 holds two items on one priced production line of its supplier, the first with a printed logo in two colours,
--- a chosen product option and a governmental cost; the line's price carries the shop's own supplier profit, EvraFen commission
--- and customer fee. S2102 is completed, sent to Sweden and holds an express item of another supplier with its tracking number.
+-- a chosen product option and a governmental cost; the line's price carries the shop's own supplier profit and EvraFen commission,
+-- and the shop takes its general customer fee (since January) on every price. S2102 is completed, sent to Sweden and holds an express item of another supplier with its tracking number.
 -- The program names the dispatched option of the DISPATCHED state by ID 21 (SetWSADispatchedToShipmentInoviceAsPaid).
 UPDATE OrderItemStateOptions SET OrderItemStateOptionID = 21 WHERE OrderItemStateOptionID = 8;
 UPDATE Translations SET ObjectID = 21 WHERE ObjectType = 'OrderItemStateOptions' AND ObjectID = 8;
@@ -705,7 +705,8 @@ INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, Minim
 INSERT INTO ProductionLinePrintPrices (ProductionLinePriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2101, 2101, 2, 2, 50);
 INSERT INTO ProductionLinePriceSupplierProfits (ProductionLinePriceID, CustomerID, SupplierProfitPercentage) VALUES (2101, 2101, 10);
 INSERT INTO ProductionLinePriceEvraFenCommissions (ProductionLinePriceID, CustomerID, EvraFenCommissionPercentage) VALUES (2101, 2101, 5);
-INSERT INTO ProductionLinePriceCustomerFees (ProductionLinePriceID, CustomerID, CustomerFeePercentage) VALUES (2101, 2101, 20);
+INSERT INTO CustomerFee (CustomerFeeID, CustomerID, ChildCustomerID, ValidFrom, ValidTo) VALUES (2101, 2101, NULL, '2026-01-01', '9999-12-31');
+INSERT INTO CustomerFeeRates (CustomerFeeID, Percentage, ProductPricePosition) VALUES (2101, 20, 1);
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
   DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
   OrderCreationDate, isAuthorized) VALUES

@@ -410,7 +410,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(2, (int)profits["NumberOfOrders"]);
             Assert.AreEqual(175m, (decimal)profits["SupplierProfitAmount"]);
             Assert.AreEqual(96.25m, (decimal)profits["EvraFenCommissionAmount"]);
-            Assert.AreEqual(404.25m, (decimal)profits["CustomerFeeAmount"]);
+            Assert.AreEqual(524.25m, (decimal)profits["CustomerFeeAmount"]);
             Assert.AreEqual(0m, (decimal)Api.Get("api/en/ordersprofit?customerID=2101&excludePPs=true").Json["SupplierProfitAmount"]);
         }
 

@@ -202,8 +202,9 @@ BEGIN
   FROM SelectedOrderItems s JOIN Orders o ON o.OrderID = s.OrderID JOIN Customers c ON c.CustomerID = o.CustomerID
   JOIN OrderItems oi ON oi.OrderItemID = s.OrderItemID JOIN Products p ON p.ProductID = oi.ProductID;
   DROP TEMPORARY TABLE IF EXISTS RateSets;
-  CREATE TEMPORARY TABLE RateSets AS
-  SELECT DISTINCT 'SupplierProfit' AS Kind, sp.SupplierProfitID AS ID FROM SupplierProfits sp
+  CREATE TEMPORARY TABLE RateSets (Kind VARCHAR(20) NOT NULL, ID INT NOT NULL);
+  INSERT INTO RateSets
+  SELECT DISTINCT 'SupplierProfit', sp.SupplierProfitID FROM SupplierProfits sp
   JOIN RateCustomers r ON r.CustomerID = sp.CustomerID AND r.SupplierID = sp.SupplierID;
   INSERT INTO RateSets
   SELECT DISTINCT 'EvraFenCommission', e.EvraFenCommissionID FROM EvraFenCommissions e WHERE e.CustomerID IN (SELECT r.CustomerID FROM RateCustomers r);
