@@ -96,11 +96,14 @@ namespace BackEnd.Tests
         [Test]
         public void PurchaseOrderDeliveryNotesAreReadWithTheirOrderItems()
         {
-            var notes = Api.Post(PurchaseOrders + "getdeliverynotes/", new[] { new { DeliveryNoteNumber = "DN1801" }, new { DeliveryNoteNumber = "DN1899" } });
+            var notes = Api.Post(PurchaseOrders + "getdeliverynotes/", new[] { new { DeliveryNoteNumber = "DN1801" }, new { DeliveryNoteNumber = "DN1899" }, new { DeliveryNoteNumber = "DN-S2406-1-1" } });
             Assert.AreEqual(HttpStatusCode.OK, notes.Status, notes.Text);
-            var note = notes.Json.Single();
+            var note = notes.Json.First();
             Assert.AreEqual("S1801", (string)note["OrderNumber"]);
             CollectionAssert.AreEqual(new[] { "5701801", "5701802" }, note["WhiOrderDto"]["OrderItems"].Select(i => (string)i["Barcode"]));
+            // the shop's payment terms (S2406 of the split order shop, 14 days)
+            Assert.AreEqual(new[] { "DN1801", "DN-S2406-1-1" }, notes.Json.Select(n => (string)n["InvoiceNumber"]).ToArray());
+            Assert.AreEqual("14", (string)notes.Json.Last()["PaymentTermsNumberOfDays"]);
         }
 
         [Test]

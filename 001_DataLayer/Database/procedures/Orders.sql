@@ -629,6 +629,7 @@ CREATE PROCEDURE CreateInvoice(IN InvoiceType VARCHAR(50), IN InvoiceData LONGTE
 BEGIN
   DECLARE vPaymentTermsNumberOfDays INT DEFAULT 0;
   DECLARE vChangeDeliveryDateText BOOLEAN DEFAULT FALSE;
+  -- unread: Prefix (the order's number before its first '-': the documents are numbered per order, which OrderID names)
   INSERT INTO Invoices (OrderID, SubOrderID, OrderItemID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CurrentINVDetails, isShipmentInvoice, DispatchDate)
   SELECT OrderID, SubOrderID, OrderItemID, InvoiceType, t.InvoiceTypeID,
     IF(t.InvoiceTypeID IS NULL, OrderNumber, CONCAT(t.NumberPrefix, '-', OrderNumber, '-',

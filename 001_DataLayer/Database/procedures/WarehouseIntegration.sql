@@ -93,10 +93,11 @@ END //
 CREATE PROCEDURE GetInvoicesByNumbers(IN invoicesNumbers LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT i.InvoiceID, i.InvoiceTypeID, i.CreationDate AS InvoiceCreationDate, i.InvoiceNumber, i.OrderID, i.InvoiceData,
-    o.OrderIdManual AS OrderNumber, CAST(NULL AS CHAR) AS PaymentTermsNumberOfDays, CAST(NULL AS CHAR) AS ChangeDeliveryDateText
+    o.OrderIdManual AS OrderNumber, c.PaymentTermsNumberOfDays, c.ChangeDeliveryDateText
   FROM JSON_TABLE(invoicesNumbers, '$[*]' COLUMNS(InvoiceNumber VARCHAR(100) PATH '$.InvoiceNumber')) n
   JOIN Invoices i ON i.InvoiceNumber = n.InvoiceNumber
   LEFT JOIN Orders o ON o.OrderID = i.OrderID
+  LEFT JOIN Customers c ON c.CustomerID = o.CustomerID
   ORDER BY i.InvoiceID;
 END //
 
