@@ -162,6 +162,9 @@ namespace BackEnd.Tests
             // within the interval its price, beyond it the price per kilo
             Assert.AreEqual(150.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=8&momentOfPayment=2026-06-01").Json);
             Assert.AreEqual(180.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=15&momentOfPayment=2026-06-01").Json);
+            // in two packages of 7.5 kg each, a volume item in three units of 5 kg each
+            Assert.AreEqual(300.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=15&momentOfPayment=2026-06-01&numberOfPackages=2").Json);
+            Assert.AreEqual(450.0, (double)Api.Get("api/en/transportationcosts?originCountryCodeId=CN&destinationCountryCodeId=SE&mass=15&momentOfPayment=2026-06-01&numberOfPackages=2&numberOfUnits=3&isVolumeItem=true").Json);
 
             Assert.AreEqual("true", Api.Post("api/en/transportationcosts/pricedetails/" + id, new { Price = 175m }).Text);
             Assert.AreEqual(175m, (decimal)Api.Get("api/en/transportationcosts/pricedetails?priceListID=7&sendingFrom=9&sendingTo=3").Json.Single(d => (int)d["PriceMatrixDetailID"] == id)["Price"]);

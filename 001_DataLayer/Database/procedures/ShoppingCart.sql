@@ -45,11 +45,17 @@ BEGIN
   RETURN IFNULL(vPrice, 0);
 END //
 
+-- a shipment sent in several pieces is priced a piece at a time, each piece carrying its share of the mass
+CREATE FUNCTION ShoppingCart_PiecesCost(pOrganisation VARCHAR(100), pOrigin VARCHAR(10), pDestination VARCHAR(10), pMass DECIMAL(18,4), pMoment DATETIME,
+  pPieces INT) RETURNS DECIMAL(18,4)
+RETURN IF(IFNULL(pPieces, 0) > 1, pPieces * ShoppingCart_PriceDetailsCost(pOrganisation, pOrigin, pDestination, pMass / pPieces, pMoment),
+  ShoppingCart_PriceDetailsCost(pOrganisation, pOrigin, pDestination, pMass, pMoment)) //
+
+-- a volume item goes in its units, any other shipment in its packages
 CREATE FUNCTION GetTransportationCosts(DestinationCountryCode VARCHAR(10), OriginCountryCode VARCHAR(10), Mass DECIMAL(18,4), MomentOfPayment DATETIME,
   NumberOfPackages INT, NumberOfUnits INT, CurrencyID INT, IsVolumeItem INT) RETURNS DECIMAL(18,4)
--- unread: NumberOfPackages, NumberOfUnits, IsVolumeItem (the price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(NULL, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
-  ShoppingCart_PriceDetailsCost(NULL, OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
+  ShoppingCart_PiecesCost(NULL, OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment, IF(IsVolumeItem = 1, NumberOfUnits, NumberOfPackages))) //
 
 CREATE FUNCTION GetTransportationCosts_BWS(OriginCountryCode VARCHAR(10), DestinationCountryCode VARCHAR(10), Mass DECIMAL(18,4), MomentOfPayment DATETIME,
   CurrencyID INT, CustomerID INT) RETURNS DECIMAL(18,4)
@@ -58,9 +64,8 @@ RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.
 
 CREATE FUNCTION GetTransportationCosts_GLD(OriginCountryCode VARCHAR(10), DestinationCountryCode VARCHAR(10), NumOfPalettes INT, Mass DECIMAL(18,4),
   MomentOfPayment DATETIME, CurrencyID INT, CustomerID INT) RETURNS DECIMAL(18,4)
--- unread: NumOfPalettes (GLD's price details price the whole mass of the shipment, by interval or by kilo)
 RETURN ConvertAmount(CustomerID, (SELECT c.CurrencyID FROM Currencies c WHERE c.Code = 'DKK'), CurrencyID,
-  ShoppingCart_PriceDetailsCost('GLD', OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment)) //
+  ShoppingCart_PiecesCost('GLD', OriginCountryCode, DestinationCountryCode, Mass, MomentOfPayment, NumOfPalettes)) //
 
 CREATE FUNCTION GetTransportationOrganisationByDestinationCountry(DestinationCountryCode VARCHAR(10)) RETURNS VARCHAR(100)
 RETURN (SELECT o.Title FROM TransportationPriceDetails d
