@@ -500,6 +500,14 @@ namespace BackEnd.Tests
             Assert.AreEqual("S2102", list("history=true"));
             Assert.AreEqual("S2101", list("ongoing=true"));
             Assert.AreEqual(2, (int)Api.Post("api/en/orderprocess?customerID=2101", new object[0]).Json["TotalItemsCount"]);
+            Assert.AreEqual("S2150", (string)Api.Get("api/en/orders?orderItemStateOptionDate=2026-06-16").Json["ItemsCollection"].Single()["OrderIdManual"]);
+        }
+
+        [Test]
+        public void TheItemsOfAnOrderArePricedAtTheTierTheirLineReachesTogether()
+        {
+            var items = Order("S2150", suborders: true)["Suborders"].Single()["OrderItems"];
+            CollectionAssert.AreEqual(new[] { 8m, 8m }, items.Select(i => (decimal)i["CostProductPrice"]));
         }
     }
 }

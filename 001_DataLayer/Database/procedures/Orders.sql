@@ -68,9 +68,13 @@ BEGIN
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
-    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
+    -- the line's other items; the program adds the item's own quantity unless the order is completed
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0
+      AND (x.OrderItemID <> oi.OrderItemID OR o.OrderStatusID = 3)), 0) AS SIGNED) AS ProductionLineOrderedQuantity,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0
+      AND (x.OrderItemID <> oi.OrderItemID OR o.OrderStatusID = 3)), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts,
+    CAST(IFNULL((SELECT SUM(x.Quantity) FROM OrderItems x WHERE x.ProductionLineID = oi.ProductionLineID AND x.isDeleted = 0
+      AND (x.OrderItemID <> oi.OrderItemID OR o.OrderStatusID = 3)), 0) AS SIGNED) AS ProductionLineOrderedQuantityForFixedLogoProducts2,
     oi.Comment, oi.ProductColorID, oi.ProductSizeID, oi.DiscountPercentage, CAST(cp.ProductDiscountPercentage AS DOUBLE) AS ProductDiscountPercentage, oi.isDeleted, oi.isEmailLogolater,
     oi.InternalNote, oi.isExpressOrder, oi.isTransportationFree, oi.isTransportationHandlingCostFree, oi.isTransportationCalculated,
     oi.UserResponse, oi.LogoGUID, oi.isPlacedBelowMPQ, oi.MPQNotificationSent, oi.TransportationServiceType, oi.TransportationOrganisation,
@@ -315,7 +319,7 @@ BEGIN
                  WHERE oi.OrderID = o.OrderID AND ois.isDeleted = 0
                    AND (OrderItemStateOptionID IS NULL OR op.OrderItemStateOptionID = OrderItemStateOptionID)
                    AND (OrderItemStateOptionMessage IS NULL OR ois.Properties LIKE CONCAT('%', OrderItemStateOptionMessage, '%'))
-                   AND (OrderItemStateOptionDate IS NULL OR DATE(IFNULL(JSON_VALUE(ois.Properties, '$.date'), ois.StartTime)) = OrderItemStateOptionDate)))
+                   AND (OrderItemStateOptionDate IS NULL OR LEFT(IFNULL(JSON_VALUE(ois.Properties, '$.date'), ois.StartTime), 10) = OrderItemStateOptionDate)))
     -- an empty list of state criteria asks for no criteria
     AND (IFNULL(JSON_LENGTH(StatesCriteriaTableParameter), 0) = 0 OR EXISTS (SELECT 1 FROM OrderItems oi
       JOIN OrderItems_OrderItemStates ois ON ois.OrderItemID = oi.OrderItemID
