@@ -867,19 +867,21 @@ INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, Fi
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
 
 -- Orders on a line's price tiers (issue 21, review): no route places an order, so a shop's order S2150 holds two items of 40 and
--- 50 bags in one suborder on a line priced 8.00 below 100 pieces and 6.00 from 100; the first item is dispatched, on a date
--- written as the program writes it.
+-- 50 bags in one suborder on a line priced 8.00 below 100 pieces and 6.00 from 100 (the first item is dispatched, on a date
+-- written as the program writes it), and in a second suborder a bottle kept in stock (an ISP).
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail) VALUES (2150, 'Tier shop', 'Tier ApS', 'tier.example.com', 'shop@tier.example.com');
-INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight) VALUES (2150, 'TB-2150', 2101, 1, 0.2);
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight, isInternalStockProduct) VALUES
+  (2150, 'TB-2150', 2101, 1, 0.2, 0), (2151, 'TB-2151', 2102, 1, 0.5, 1);
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 2150, 'Products', 'ProductName', 'Tier bag');
-INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2150, 2150, '2026-06-01', '2026-06-15');
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2150, 2150, '2026-06-01', '2026-06-15'), (2151, 2151, '2026-06-01', '2026-06-15');
 INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES
-  (2150, 2150, 1, 99, 8, 0, 1), (2151, 2150, 100, 10000, 6, 0, 2);
+  (2150, 2150, 1, 99, 8, 0, 1), (2151, 2150, 100, 10000, 6, 0, 2), (2152, 2151, 1, 10000, 12, 0, 1);
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
   DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, isAuthorized) VALUES
   (2150, 'S2150', 2, 2150, 'Karen Kunde', 'Havnegade 1', 'Aarhus', 'DK', 'Karen Kunde', 'Havnegade 1', 'Aarhus', 'DK', 'karen@tier.example.com', 3, 2, 25, 'en', 1);
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
-  (2150, 2150, 'S2150-1', 2101, '2026-06-15', 0, 0);
+  (2150, 2150, 'S2150-1', 2101, '2026-06-15', 0, 0), (2151, 2150, 'S2150-2', 2102, '2026-06-15', 0, 0);
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
-  (2150, 2150, 2150, 'S2150-1-1', 2150, 2150, 40, 0), (2151, 2150, 2150, 'S2150-1-2', 2150, 2150, 50, 0);
+  (2150, 2150, 2150, 'S2150-1-1', 2150, 2150, 40, 0), (2151, 2150, 2150, 'S2150-1-2', 2150, 2150, 50, 0),
+  (2152, 2150, 2151, 'S2150-2-1', 2151, 2151, 20, 0);
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES (2150, 12, '{"date":"2026-06-16T09:30:00Z","StateOptionCode":"DISPATCHED"}');

@@ -504,10 +504,11 @@ namespace BackEnd.Tests
         }
 
         [Test]
-        public void TheItemsOfAnOrderArePricedAtTheTierTheirLineReachesTogether()
+        public void AnOrdersItemsArePricedAtTheTierTheirLineReachesAndItsProfitsLeaveOutAnIspSuborder()
         {
-            var items = Order("S2150", suborders: true)["Suborders"].Single()["OrderItems"];
+            var items = Order("S2150", suborders: true)["Suborders"].First()["OrderItems"];
             CollectionAssert.AreEqual(new[] { 8m, 8m }, items.Select(i => (decimal)i["CostProductPrice"]));
+            Assert.AreEqual(1, (int)Api.Get("api/en/ordersprofit?customerID=2150&excludeISPs=true").Json["NumberOfOrders"]);
         }
     }
 }

@@ -58,7 +58,8 @@ BEGIN
     so.TransportationOrganisation, so.WarehouseID, w.Country AS WarehouseCountry, so.IsPickupatWarehouse, sp.Country AS TransportationOriginCountryCode,
     (SELECT MAX(n.OrderNotificationID) FROM OrderNotifications n WHERE n.SuborderID = so.SuborderID) AS OrderNotificationID
   FROM SelectedOrders s
-  JOIN Suborders so ON so.OrderID = s.OrderID
+  JOIN Suborders so ON so.OrderID = s.OrderID AND EXISTS (SELECT 1 FROM SelectedOrderItems x JOIN OrderItems oi ON oi.OrderItemID = x.OrderItemID
+                                                          WHERE oi.SuborderID = so.SuborderID)
   LEFT JOIN Suppliers sp ON sp.SupplierID = so.SupplierID
   LEFT JOIN Warehouses w ON w.WarehouseID = so.WarehouseID;
 
