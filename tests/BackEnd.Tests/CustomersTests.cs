@@ -590,7 +590,7 @@ namespace BackEnd.Tests
         }
 
         // A user made as the shop's bulk creation makes them (an .xlsx upload), then given a password by an admin.
-        static int CreateUser(int customerID, string email, string password)
+        internal static int CreateUser(int customerID, string email, string password)
         {
             if (!Api.Get("api/en/roles?rolename=User").Json.Value<bool>())
                 Api.Post("api/en/roles", new { RoleName = "User", Code = "User", Description = "Webshop user" });

@@ -352,6 +352,9 @@ namespace BackEnd.Tests
             var refused = PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, user);
             Assert.AreEqual(HttpStatusCode.BadRequest, refused.Status, refused.Text);
             StringAssert.Contains("Reward Points are not enough", refused.Text);
+            // a child user created with its 100 points and no campaign is refused too
+            int child = CustomersTests.CreateUser(2201, "child" + user + "@cart.example", "Secret7x");
+            Assert.AreEqual(HttpStatusCode.BadRequest, PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, child).Status);
         }
     }
 }

@@ -277,11 +277,12 @@ BEGIN
   FROM Products p WHERE p.ProductID = ProductID;
 END //
 
--- a user's reward points: the balance of the active, unexpired points credited to (less those spent by) the user; a user who has had
--- points under a campaign is a child user
+-- a user's reward points: the points the user was created with and the balance of the active, unexpired points credited to (less
+-- those spent by) the user; a user created with points or who has had points under a campaign is a child user
 CREATE PROCEDURE GetRewaredPoints(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, COUNT(*) > 0 AS IsChildUser
+  DECLARE vInitial DECIMAL(18,4) DEFAULT IFNULL((SELECT u.RewardPoints FROM Users u WHERE u.UserID = UserId), 0);
+  SELECT vInitial + IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, vInitial > 0 OR COUNT(*) > 0 AS IsChildUser
   FROM Rewards r WHERE r.UserId = UserId AND r.IsActive = 1 AND (r.ExpiryDate IS NULL OR r.ExpiryDate >= NOW());
 END //
 
