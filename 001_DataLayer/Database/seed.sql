@@ -865,3 +865,7 @@ INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOp
 INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2101, 2101, 1, 0.5);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
+
+-- Cart prices, review of issue 22: two child shops of the print shop 2201 carrying its pen, the second being the pen's supplier itself
+INSERT INTO Customers (CustomerID, Name, Country, ParentCustomerID, SupplierID) VALUES (2250, 'Child print shop', 'DK', 2201, NULL), (2251, 'Supplier child shop', 'DK', 2201, 2201);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2250, 2201), (2251, 2201);

@@ -326,6 +326,18 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void TheParentShopsFeeIsAddedSaveOnWhatAChildShopSuppliesItself()
+        {
+            // the child shops 2250 and 2251 of the print shop 2201; 2251 is the pen's supplier itself
+            foreach (int child in new[] { 2250, 2251 })
+                Api.Post("api/en/customerfee", new { CustomerID = 2201, ChildCustomerID = child, CustomerFeeRates = new[] { new { Percentage = 10.0, ProductPricePosition = 1 } } });
+            decimal Pen(int shop) => (decimal)PenCart(shop, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, logo: false).Json["Items"].Single()["Price"]["ProductPrice"];
+            // 4.00 with the parent's 10% and the VAT of DK
+            Assert.AreEqual(5.5m, Pen(2250));
+            Assert.AreEqual(5m, Pen(2251));
+        }
+
+        [Test]
         public void HandlingCostsHoldTheShopsVAT()
         {
             // 8.00 a carton, 2.00 a unit, at least 25.00; the DK shop's 25% VAT on top

@@ -730,10 +730,11 @@ RETURN IFNULL(CASE pKind
      WHERE cf.CustomerID = pCustomerID AND cf.ChildCustomerID <=> pChildCustomerID AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
   END, 0) //
 
--- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee and the shop's fee on top, each on what came before
+-- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee (not on the products a shop supplies itself) and the
+-- shop's fee on top, each on what came before
 CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
 BEGIN
-  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID);
+  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID AND NOT c.SupplierID <=> pSupplierID);
   DECLARE vPrice DECIMAL(18,4) DEFAULT pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   IF vParentID IS NOT NULL THEN
