@@ -885,3 +885,7 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (2150, 2150, 2150, 'S2150-1-1', 2150, 2150, 40, 0), (2151, 2150, 2150, 'S2150-1-2', 2150, 2150, 50, 0),
   (2152, 2150, 2151, 'S2150-2-1', 2151, 2151, 20, 0);
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES (2150, 12, '{"date":"2026-06-16T09:30:00Z","StateOptionCode":"DISPATCHED"}');
+
+-- Cart prices, review of issue 22: two child shops of the print shop 2201 carrying its pen, the second being the pen's supplier itself
+INSERT INTO Customers (CustomerID, Name, Country, ParentCustomerID, SupplierID) VALUES (2250, 'Child print shop', 'DK', 2201, NULL), (2251, 'Supplier child shop', 'DK', 2201, 2201);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2250, 2201), (2251, 2201);

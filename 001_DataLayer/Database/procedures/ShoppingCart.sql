@@ -277,11 +277,12 @@ BEGIN
   FROM Products p WHERE p.ProductID = ProductID;
 END //
 
--- a user's reward points: the balance of the active, unexpired points credited to (less those spent by) the user; a user who has had
--- points under a campaign is a child user
+-- a user's reward points: the points the user was created with and the balance of the active, unexpired points credited to (less
+-- those spent by) the user; a user created with points or who has had points under a campaign is a child user
 CREATE PROCEDURE GetRewaredPoints(IN UserId INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, COUNT(*) > 0 AS IsChildUser
+  DECLARE vInitial DECIMAL(18,4) DEFAULT IFNULL((SELECT u.RewardPoints FROM Users u WHERE u.UserID = UserId), 0);
+  SELECT vInitial + IFNULL(SUM(IF(r.IsPointAdd, r.RewardPoints, -r.RewardPoints)), 0) AS RewaredPoints, vInitial > 0 OR COUNT(*) > 0 AS IsChildUser
   FROM Rewards r WHERE r.UserId = UserId AND r.IsActive = 1 AND (r.ExpiryDate IS NULL OR r.ExpiryDate >= NOW());
 END //
 
@@ -729,10 +730,11 @@ RETURN IFNULL(CASE pKind
      WHERE cf.CustomerID = pCustomerID AND cf.ChildCustomerID <=> pChildCustomerID AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
   END, 0) //
 
--- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee and the shop's fee on top, each on what came before
+-- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee (not on the products a shop supplies itself) and the
+-- shop's fee on top, each on what came before
 CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
 BEGIN
-  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID);
+  DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID AND NOT c.SupplierID <=> pSupplierID);
   DECLARE vPrice DECIMAL(18,4) DEFAULT pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   IF vParentID IS NOT NULL THEN
