@@ -391,7 +391,8 @@ namespace BackEnd.Tests
         [Test]
         public void UploadedFilesAndTheProfitReportAreFoundAtTheUrlsTheRoutesAnswer()
         {
-            foreach (var path in new[] { "Orders", "UserLogos", "ProductImages" })
+            foreach (var path in new[] { "Orders", "UserLogos", "ProductImages", "InquiryFiles", "CustomerUserGuides", "CustomerImages", "CategoryImages", "UserImages",
+                "UserDocuments", "BrandImage", "ProductCertificates", "ProductBlocks", "OrderDesignFiles", "BillBoardImages" })
             {
                 var form = new MultipartFormDataContent { { new StringContent(path), "filePath" } };
                 if (path == "ProductImages")
