@@ -374,6 +374,8 @@ namespace BackEnd.Tests
             int id = CreateUser(customerID, email, "Secret7x");
             Assert.AreEqual(HttpStatusCode.NoContent, Api.Get("api/en/users/KYCStatus/" + id).Status);
             Assert.AreEqual("your documents", FromMailTo(email, "(your documents)"));
+            Assert.AreEqual("Your documents are still to be approved", FromMailTo(email, "Subject: (Your documents.*?)\r"));
+            Assert.AreEqual("Your account is approved", FromMailTo(email, "Subject: (Your account.*?)\r"));
 
             Assert.AreEqual("true", Api.Put("api/en/updateuserlanguageandcurrency/" + id, new { LanguageID = 2, CurrencyID = 7 }).Text);
             var user = Api.Get("api/en/users/" + id).Json;

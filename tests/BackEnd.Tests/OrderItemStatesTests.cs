@@ -251,6 +251,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, pdf.Status, pdf.Text);
             StringAssert.StartsWith("%PDF", pdf.Text);
             StringAssert.Contains((string)note["DeliveryNoteNumber"], pdf.Text);
+            StringAssert.Contains("Delivery note", pdf.Text);
             StringAssert.Contains("Production line cap", pdf.Text);
             StringAssert.Contains("(15)", pdf.Text);
 
