@@ -865,3 +865,26 @@ INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOp
 INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2101, 2101, 1, 0.5);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
+
+-- Danish order mails (issue 25 review): a Danish buyer's EUR card order S2550 with three items in two suborders of two suppliers;
+-- the products are named in English and Danish, the mug has no description.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, ImageName) VALUES
+  (2550, 'Tryk butik', 'Tryk Butik ApS', 'trykbutik', 'shop@tryk.example', '11223344', 'http://tryk.example', 'tryk.png');
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber) VALUES (2550, 2550, 'Mette Madsen', 'mette@tryk.example', '11223345');
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, ImageName) VALUES
+  (2550, 'TB-2550', 1401, 1, 'mug.png'), (2551, 'TB-2551', 2300, 1, 'pen.png'), (2552, 'TB-2552', 2300, 1, 'cup.png');
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2550, 'Products', 'ProductName', 'Print mug'), (2, 2550, 'Products', 'ProductName', 'Trykt krus'),
+  (1, 2551, 'Products', 'ProductName', 'Print pen'), (2, 2551, 'Products', 'ProductName', 'Trykt kuglepen'),
+  (1, 2552, 'Products', 'ProductName', 'Print cup'), (2, 2552, 'Products', 'ProductName', 'Trykt kop'),
+  (2, 2551, 'Products', 'ProductDescription', 'En blå kuglepen'), (2, 2552, 'Products', 'ProductDescription', 'En hvid kop');
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES
+  (2550, 2550, '2026-05-04', '2026-05-18'), (2551, 2551, '2026-05-04', '2026-05-20'), (2552, 2552, '2026-05-04', '2026-05-20');
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2550, 'S2550', 1, 2550, 2550, 'Mette Madsen', 'Vej 1', 'Odense', 'DK', 'Mette Madsen', 'Vej 1', 'Odense', 'DK', 'mette@tryk.example', '11223345', 1, 1, 25, 'da', 1234.5, 0);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2550, 2550, 'S2550-1', 1401, '2026-05-18', 10, 0), (2551, 2550, 'S2550-2', 2300, '2026-05-20', 20, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (2550, 2550, 2550, 'S2550-1-1', 2550, 2550, 30, 5), (2551, 2550, 2551, 'S2550-2-1', 2551, 2551, 200, 5), (2552, 2550, 2551, 'S2550-2-2', 2552, 2552, 40, 5);

@@ -437,6 +437,21 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void ADanishOrderIsMailedInDanishWhenPaidAndWhenDeleted()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            PostForm("Payments/PaymentSuccessPage.aspx?orderID=2550&lang=da&email=mette@tryk.example&domain=trykbutik",
+                new Dictionary<string, string> { { "shop_orderid", "S2550" }, { "amount", "1234.50" }, { "transaction_id", "TXN2550" }, { "currency", "978" } });
+            string mail = EmailsTests.MailTo(since, "To: mette@tryk.example", "Subject: Ordre modtaget");
+            StringAssert.Contains("Trykt kuglepen", mail);
+            StringAssert.DoesNotContain("{NewWebshopUrl}", mail);
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Delete("api/da/orders/2550").Json);
+            mail = EmailsTests.MailTo(since, "To: mette@tryk.example", "Subject: Din ordre er annulleret");
+            StringAssert.Contains("Trykt krus", mail);
+            StringAssert.Contains("Trykt kop", mail);
+        }
+
+        [Test]
         public void AReceivedPaymentMarksTheItemsOfEverySuborderPaid()
         {
             Assert.IsTrue((bool)Api.Put("api/en/orders/updateOrderIsPaymentReceived/2400/true", null).Json);

@@ -169,6 +169,8 @@ CREATE VIEW OrderedEmailItems AS
 
 CREATE PROCEDURE GetOrderedEmailContent(IN OrderID INT, IN LanguageCode VARCHAR(10), IN SuborderID INT, OUT RETURN_VALUE INT)
 BEGIN
+  -- the order mails ask for Danish as 'dk' (the code of their text files); the language's code is 'da'
+  SET LanguageCode = IF(LanguageCode = 'dk', 'da', LanguageCode);
   SELECT o.OrderID, o.OrderIdManual, o.CustomerID, o.UserID, u.Name AS UserName, c.ImageName AS CustomerImageName, c.ContactEmail AS CustomerEmail,
     c.ContactNumber AS CustomerContactNumber, c.Website AS CustomerWebsite, c.DomainName, c.isSocialMediaSharingEnabled,
     (SELECT t.Main FROM CustomerThemes t WHERE t.CustomerID = o.CustomerID ORDER BY t.ThemeID LIMIT 1) AS CustomerThemeColor

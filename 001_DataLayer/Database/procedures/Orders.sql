@@ -64,7 +64,7 @@ BEGIN
 
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
-    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, pn.PropertyValue AS ProductName, pd.PropertyValue AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
+    p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, IFNULL(pn.PropertyValue, '') AS ProductName, IFNULL(pd.PropertyValue, '') AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
     p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
@@ -243,6 +243,8 @@ BEGIN
   DECLARE skipped INT;
   DECLARE vOneOrder BOOLEAN DEFAULT OrderID IS NOT NULL OR OrderItemID IS NOT NULL;
   SET PageSize = IFNULL(PageSize, 1000000), skipped = (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 1000000);
+  -- the documents and order mails ask for Danish as 'dk' (the code of their text files); the language's code is 'da'
+  SET LanguageCode = IF(LanguageCode = 'dk', 'da', LanguageCode);
 
   -- the orders that match every filter given; an order item's filters ask for one of the order's items
   DROP TEMPORARY TABLE IF EXISTS MatchingOrders;

@@ -466,6 +466,7 @@ namespace WebService.Controllers
                     }
 
                     strMailTemplate = strMailTemplate.Replace("{ProductDetails}", productDetails);
+                    strMailTemplate = strMailTemplate.Replace("{NewWebshopUrl}", NewWebshopUrl);
                     string invoiceTemplate = "";
                     if (subject == "Dispatched")
                     {
