@@ -12,7 +12,7 @@ DB=$ROOT/001_DataLayer/Database
 mkdir -p "$VAR/log" "$VAR/nginx" "$VAR/tmp" "$SITE/var/mail" "$SITE/var/files/Reports" \
   "$SITE/var/files/Orders" "$SITE/var/files/UserLogos" "$SITE/var/files/InquiryFiles" "$SITE/var/files/CustomerUserGuides" \
   "$SITE/var/files/CustomerImages" "$SITE/var/files/CategoryImages" "$SITE/var/files/UserImages" "$SITE/var/files/UserDocuments" \
-  "$SITE/var/files/BrandImage" "$SITE/var/files/ProductCertificates" "$SITE/var/files/ProductBlocks" "$SITE/var/files/OrderDesignFiles" "$SITE/var/files/BillBoardImages"
+  "$SITE/var/files/BrandImage" "$SITE/var/files/ProductCertificates" "$SITE/var/files/ProductBlocks" "$SITE/var/files/OrderDesignFiles" "$SITE/var/files/BillBoardImages" "$SITE/var/files/ShipmentImage"
 # The EvraFen logo that printed mails and documents take from the files folder.
 cp -n "$SITE/EmailTemplates/images/EvraFenLogo.png" "$SITE/var/files/"
 # The image files of seed.sql's product images.

@@ -888,3 +888,10 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
   (2550, 2550, 'S2550-1', 1401, '2026-05-18', 10, 0), (2551, 2550, 'S2550-2', 2300, '2026-05-20', 20, 0);
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (2550, 2550, 2550, 'S2550-1-1', 2550, 2550, 30, 5), (2551, 2550, 2551, 'S2550-2-1', 2551, 2551, 200, 5), (2552, 2550, 2551, 'S2550-2-2', 2552, 2552, 40, 5);
+-- and S2560 of the dispatch shop, sent by DHL and dispatched as a whole order.
+INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserCompanyName, InvoiceRecipient, InvoiceCountry, DeliveryRecipient, DeliveryCountry, DeliveryAddress,
+  DeliveryCity, DeliveryPostalCode, PaymentTypeID, isPaymentReceived, LanguageCode, isAuthorized, OrderCreationDate, OrderStatusID, CurrencyID, VATPercentage, OrderAmount, Email) VALUES
+  (2560, 'S2560', 1504, 'Dispatch ApS', 'Dora Dispatch', 'DK', 'Dora Dispatch', 'DK', 'Havnegade 2', 'Odense', '5000', 3, 1, 'en', 1, '2026-01-20', 2, 1, 25, 125, 'buyer@lines.example.com');
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES (2560, 2560, 'S2560-1', 1501, 0, 0, '2030-04-20');
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost,
+  TransportationOrganisation, TransportationServiceType, IsPickupatWarehouse) VALUES (2560, 2560, 2560, 1503, 1502, 50, '2026-01-20', 'S2560-1-1', 0, 'DHL', 'P', 0);

@@ -294,6 +294,7 @@ namespace BackEnd.Tests
             var shipment = order["UPSShipment"].Single();
             Assert.AreEqual("PL1516-1", (string)shipment["SuborderNumber"]);
             StringAssert.EndsWith("PDF.pdf", (string)shipment["GraphicImage"]);
+            StringAssert.StartsWith("%PDF", Api.Get(((string)shipment["GraphicImage"]).Substring(Api.Root.Length)).Text);
             Assert.IsTrue(Api.Get("api/en/orderitemstates/1516").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
         }
 
@@ -376,6 +377,15 @@ namespace BackEnd.Tests
             var moved = Api.Post("api/en/productionlines/2402?roleCode=evrafen_superadmin", new { DeliveryDate = "2026-05-25", LastUpdatedByUserID = 2400 });
             Assert.AreEqual("\"Production line successfully updated.\"", moved.Text);
             Assert.AreEqual(new DateTime(2026, 5, 25), (DateTime)Api.Get("api/en/productionlines/2402").Json["DeliveryDate"]);
+        }
+
+        [Test]
+        public void ADhlOrderDispatchedWholeHasItsLabelAtTheUrlItSaves()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2560, Quantity = 50 } });
+            Api.Post("api/en/dispatchOrder/2560/enter", new[] { new { SuborderID = 2560, OrderItems = new[] { new { OrderItemID = 2560, ShippingCompany = "DHL", TrackingNumber = "", DispatchDate = "2026-02-04 10:00:00" } } } });
+            string label = (string)Api.Get("api/en/orders?orderIdManual=S2560&suborders=true").Json["ItemsCollection"].Single()["UPSShipment"].Single()["GraphicImage"];
+            StringAssert.StartsWith("%PDF", Api.Get(label.Substring(Api.Root.Length)).Text);
         }
     }
 }

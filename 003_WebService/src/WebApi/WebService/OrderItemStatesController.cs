@@ -171,7 +171,7 @@ namespace WebService.Controllers
                                         string folderName = "ShipmentImage";
                                         string graphicimage = string.Empty;
 
-                                        string path = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + folderName + "\\" + fileName;
+                                        string path = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + folderName + "/" + fileName;
 
                                         foreach (DHLShipLabelImage GraphicImageformate in objDHLShipmentResponse.ShipmentResponse.LabelImage)
                                         {
@@ -181,7 +181,7 @@ namespace WebService.Controllers
 
                                         byte[] bytes = Convert.FromBase64String(graphicimage);
 
-                                        string cfilePath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + folderName + "\\" + fileName + "PDF.pdf";
+                                        string cfilePath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + folderName + "/" + fileName + "PDF.pdf";
 
                                         FileStream fs = new FileStream(cfilePath, FileMode.CreateNew);
 
@@ -191,7 +191,7 @@ namespace WebService.Controllers
 
                                         bw.Close();
 
-                                        string fileURL = ConfigurationManager.AppSettings["FilesURL40"] + folderName + "\\" + fileName + "PDF.pdf";
+                                        string fileURL = ConfigurationManager.AppSettings["FilesURL40"] + folderName + "/" + fileName + "PDF.pdf";
 
                                         Boolean ss = new DataLayer.Orders().DHLshipmentTracking(objDHLShipmentResponse, order.OrderID, order.OrderIdManual, order.CurrencyID, objDHLShipmentRequest, fileURL, LogImageName, order.Suborders[0].SuborderNumber);
 

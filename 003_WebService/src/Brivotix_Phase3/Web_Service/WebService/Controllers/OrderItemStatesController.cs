@@ -153,7 +153,7 @@ namespace WebService.Controllers
                                                     TraceId = TraceId1;
                                                     string BindingFolderName = "ShipmentImage";
                                                     string strgraphicimage = string.Empty;
-                                                    string pathdocument = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + BindingFolderName + "\\" + TraceId;
+                                                    string pathdocument = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + BindingFolderName + "/" + TraceId;
                                                     foreach (Models.DHLShipLabelImage objDHLShipLabelImage in objDHLShipmentResponse.ShipmentResponse.LabelImage)
                                                     {
                                                         strgraphicimage = objDHLShipLabelImage.GraphicImage;
@@ -161,13 +161,13 @@ namespace WebService.Controllers
 
                                                     byte[] data = Convert.FromBase64String(strgraphicimage);
 
-                                                    string fullPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + BindingFolderName + "\\" + TraceId + "PDF.pdf";
+                                                    string fullPath = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + BindingFolderName + "/" + TraceId + "PDF.pdf";
                                                     FileStream objfilestream = new FileStream(fullPath, FileMode.CreateNew);
                                                     BinaryWriter binaryWriter = new BinaryWriter(objfilestream);
                                                     binaryWriter.Write(data, 0, data.Length);
                                                     binaryWriter.Close();
 
-                                                    string imageurl = ConfigurationManager.AppSettings["FilesURL40"] + BindingFolderName + "\\" + TraceId + "PDF.pdf";
+                                                    string imageurl = ConfigurationManager.AppSettings["FilesURL40"] + BindingFolderName + "/" + TraceId + "PDF.pdf";
 
                                                     blnDHL = (new DataLayer.Orders()).DHLshipmentTracking(objDHLShipmentResponse, objOrder.OrderID, objOrder.OrderIdManual, objOrder.CurrencyID, strjson, imageurl, TraceId1, subOrder.SuborderNumber);
                                                 }
