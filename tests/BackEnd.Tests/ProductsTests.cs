@@ -471,6 +471,10 @@ namespace BackEnd.Tests
                 .Select(p => (int)p["ProductID"]).ToArray();
             Assert.AreEqual(new[] { 2300 }, Found(2));
             Assert.IsEmpty(Found(1));
+
+            // the print pen's 4 DKK with its 1.50 DKK pad print, both in EUR
+            var pen = Ok(Api.Post("api/en/search", new { ProductID = 2201, CustomerID = 2201, CurrencyID = 1, ShowPricesIncludingLogoType = 1 }));
+            Assert.AreEqual(0.75m, (decimal)pen["ItemsCollection"].Single()["MinPrice"]);
         }
 
         [Test]
@@ -498,6 +502,9 @@ namespace BackEnd.Tests
             var pen = Ok(Api.Get("api/en/products/2201"));
             Assert.AreEqual(2201, (int)pen["DefaultLogoTypeID"]);
             Assert.AreEqual(JTokenType.Null, pen["DefaultLogoPositionID"].Type);
+            var print = Ok(Api.Get("api/en/products/2201?currencyID=1&customerID=2201"))["ProductPrices"].Single()["ProductPrintPrices"].Single();
+            Assert.AreEqual(0.21m, (decimal)print["Price"]); // 1.50 DKK in EUR
+            Assert.AreEqual(5.37m, (decimal)print["SetupCost"]);
         }
     }
 }

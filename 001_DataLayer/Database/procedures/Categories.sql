@@ -657,16 +657,18 @@ BEGIN
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT cp.CampaignId, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpCampaignProducts cp JOIN CustomerProductFixedLogos f ON f.ProductID = cp.ProductID AND f.CustomerID = CustomerID;
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
   SELECT cp.CampaignId, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
          ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID
   JOIN ProductionLines pl ON pl.ProductID = cp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
-  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID

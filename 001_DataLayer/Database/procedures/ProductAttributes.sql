@@ -917,16 +917,18 @@ BEGIN
   SELECT bp.ProductBlockID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
   JOIN CustomerProductFixedLogos f ON f.ProductID = bp.ProductID AND f.CustomerID = b.CustomerID;
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
          ConvertAmount(b.CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
   JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
-  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
@@ -1096,16 +1098,18 @@ BEGIN
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT x.ProductLikeID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpLikes x JOIN Users u ON u.UserID = x.UserID JOIN CustomerProductFixedLogos f ON f.ProductID = x.ProductID AND f.CustomerID = u.CustomerID;
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
          ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
-  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', LanguageCode) AS ProductColorName
   FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID

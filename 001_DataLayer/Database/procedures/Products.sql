@@ -77,10 +77,12 @@ BEGIN
   FROM CustomerProductFixedLogos f JOIN PreviewPage pg ON pg.ProductID = f.ProductID
   WHERE f.CustomerID = CustomerID;
 
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo, ppp.Price, lt.Code AS LogoTypeCode
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ppp.Price) AS Price, lt.Code AS LogoTypeCode
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   JOIN PreviewPage pg ON pg.ProductID = pr.ProductID
+  JOIN Products p ON p.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
 
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
@@ -90,11 +92,13 @@ BEGIN
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
   JOIN Products p ON p.ProductID = pl.ProductID;
 
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo, lpp.Price, lt.Code AS LogoTypeCode
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.Price) AS Price, lt.Code AS LogoTypeCode
   FROM ProductionLinePrintPrices lpp
   JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
+  JOIN Products p ON p.ProductID = pl.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID;
 
   SELECT ppc.ProductID, pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ProductColorName, pc.ParentColorID
@@ -803,13 +807,16 @@ BEGIN
   SELECT pr.ProductID, ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, lt.Code AS LogoTypeCode,
     IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL), lt.Code) AS LogoTypeName, ppp.LogoPositionID,
     ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription, ppp.NumberOfColors,
-    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault, ppp.Price,
-    ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.SetupCost) AS SetupCost, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.HandlingCost) AS HandlingCost,
+    ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
     ppp.HandlingCostType AS HandlingCostTypeCode,
     ProductText(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS HandlingCostTypeName,
-    ppp.ToolCost, ppp.SupplierPrintTechniqueID
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ToolCost) AS ToolCost, ppp.SupplierPrintTechniqueID
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN Products p ON p.ProductID = pr.ProductID
   JOIN ProductSet ps ON ps.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
