@@ -368,6 +368,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, list.Status, list.Text);
             var editable = list.Json["ItemsCollection"].ToDictionary(s => (int)s["SupplierID"], s => (bool)s["IsEditable"]);
             CollectionAssert.AreEquivalent(new Dictionary<int, bool> { { own, true }, { other, false } }, editable);
+            Assert.IsFalse((bool)list.Json["ItemsCollection"].Single(s => (int)s["SupplierID"] == other)["IsDeletable"]);
 
             var withEdit = Api.Get("api/en/supplierswithedit?customerID=" + shop + "&LoggedInCustomerID=" + shop + "&name=" + Uri.EscapeDataString(name));
             Assert.AreEqual(HttpStatusCode.OK, withEdit.Status, withEdit.Text);

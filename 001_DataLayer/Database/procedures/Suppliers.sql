@@ -12,7 +12,8 @@ BEGIN
   SELECT s.SupplierID, s.Name, s.ContactName, s.Email, s.PhoneNumber, s.MobileNumber, s.CurrencyID, s.Address, s.City, s.PostalCode,
     s.Country, s.QualityLevel, s.WebsiteURL, cs.CustomerID, s.IsDeleted, s.ParentSupplierID, s.CreatedByCustomerID, c.Name AS CustomerName,
     IFNULL(LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID, 0) AS IsEditable,
-    NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID) AS IsDeletable,
+    (IFNULL(LoggedInCustomerID IS NULL OR s.CreatedByCustomerID = LoggedInCustomerID, 0)
+      AND NOT EXISTS (SELECT 1 FROM Products p WHERE p.SupplierID = s.SupplierID)) AS IsDeletable,
     COUNT(*) OVER () AS TotalItemsCount
   FROM Suppliers s
   LEFT JOIN Customers_Suppliers cs ON cs.SupplierID = s.SupplierID AND cs.CustomerID = CustomerID
