@@ -865,3 +865,6 @@ INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOp
 INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2101, 2101, 1, 0.5);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
+
+-- Catalogue review (issue 23): Poland's Danish name, which the catalogue answers as a product's origin on Danish routes
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 8, 'Countries', 'CountryName', 'Polen');

@@ -49,6 +49,8 @@ namespace BackEnd.Tests
             Assert.AreEqual("Keramikkrus", (string)mug["Name"]);
             Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
             Assert.AreEqual(1000, (int)mug["IncomingStockBalance"]);
+            Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/productspreview/2201"))["TransportationOriginCountryName"]);
+            Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/products/2201?customerID=2201"))["TransportationOriginCountryName"]);
         }
 
         [Test]

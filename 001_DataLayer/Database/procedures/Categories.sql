@@ -635,7 +635,7 @@ BEGIN
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', vLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
          prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
-         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct,
+         p.TransportationOriginCountryCode, IFNULL(ProductAttributeName('Countries', co.CountryID, 'CountryName', vLanguageCode), co.Name) AS TransportationOriginCountryName, p.isMarketingProduct,
          IFNULL(p.BrandID, 0) AS BrandId, br.Name AS BrandName, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
          ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs, p.ProductNewEndDate,
          IF(w.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, w.ProductDiscountEndDate) AS ProductDiscountEndDate,

@@ -894,7 +894,7 @@ BEGIN
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', pLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
          prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
-         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct,
+         p.TransportationOriginCountryCode, IFNULL(ProductAttributeName('Countries', co.CountryID, 'CountryName', pLanguageCode), co.Name) AS TransportationOriginCountryName, p.isMarketingProduct,
          IFNULL(p.BrandId, 0) AS BrandId, br.Name AS BrandName, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
          ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs, p.ProductNewEndDate,
          IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
@@ -1075,7 +1075,8 @@ BEGIN
          p.OnStockFromDate, prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate,
          prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
          ProductVATToInclude(IFNULL(CustomerID, u.CustomerID)) AS VATPercentage,
-         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
+         p.TransportationOriginCountryCode, IFNULL(ProductAttributeName('Countries', co.CountryID, 'CountryName', LanguageCode), co.Name) AS TransportationOriginCountryName,
+         p.isMarketingProduct, x.TotalItemsCount,
          pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate, ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs,
          p.ProductNewEndDate, IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
          IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage
