@@ -868,3 +868,5 @@ INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101,
 
 -- Catalogue review (issue 23): Poland's Danish name, which the catalogue answers as a product's origin on Danish routes
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 8, 'Countries', 'CountryName', 'Polen');
+-- and a product whose own 5% discount ended in 2025, which a shop gives a discount of its own (no route sets a product's discount)
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, ProductDiscountPercentage, ProductDiscountEndDate) VALUES (2370, 2300, 'CC-2370', 1, 5, '2025-01-01');

@@ -468,6 +468,8 @@ namespace BackEnd.Tests
             var usd = Ok(Api.Get("api/en/productspreview/2300?currencyID=3&customerID=" + shop));
             Assert.AreEqual("USD", (string)usd["CurrencyCode"]);
             Assert.AreEqual(13.52m, (decimal)usd["ProductPrices"].Single()["Price"]);
+            Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = 2370, ProductDiscountPercentage = 20, Action = 1 } } }));
+            Assert.IsTrue((bool)Ok(Api.Get("api/en/products/2370?customerID=" + shop))["IsDiscountedProduct"]); // its own 5% ended in 2025
 
             int[] Found(int currencyID) => Ok(Api.Post("api/en/search", new { SupplierID = 2300, CurrencyID = currencyID, PriceFrom = 80, PriceTo = 100 }))["ItemsCollection"]
                 .Select(p => (int)p["ProductID"]).ToArray();

@@ -755,7 +755,7 @@ BEGIN
     p.SampleWithLogoDeliveryDays, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.InspectionFee) AS InspectionFee, p.isInternalStockProduct, p.StockBalance,
     p.StockBalanceAlert, p.OnStockFromDate, ns.Date AS NextShipmentDate, ns.Value AS NextShipmentStockBalance, p.ProductNewEndDate,
     p.ProductFeaturedEndDate, p.ProductHotDealEndDate,
-    IFNULL(cp.ProductDiscountEndDate, p.ProductDiscountEndDate) AS ProductDiscountEndDate,
+    IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
     IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
     p.ChristmasGiftEndDate, p.ExpressDeliveryEndDate, p.NewsEndDate, p.SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
     ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName, p.CreationDate,
