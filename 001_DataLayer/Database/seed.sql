@@ -870,3 +870,6 @@ INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101,
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 8, 'Countries', 'CountryName', 'Polen');
 -- and a product whose own 5% discount ended in 2025, which a shop gives a discount of its own (no route sets a product's discount)
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, ProductDiscountPercentage, ProductDiscountEndDate) VALUES (2370, 2300, 'CC-2370', 1, 5, '2025-01-01');
+-- and a product with two production lines still to be produced (no route creates a production line that is not locked)
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID) VALUES (2371, 2300, 'CC-2371', 1);
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2371, 2371, '2030-03-01', '2030-03-15'), (2372, 2371, '2030-05-01', '2030-05-15');

@@ -510,5 +510,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(0.21m, (decimal)print["Price"]); // 1.50 DKK in EUR
             Assert.AreEqual(5.37m, (decimal)print["SetupCost"]);
         }
+
+        [Test]
+        public void APreviewOffersTheFirstProductionLineNotDeleted()
+        {
+            // product 2371 (seed.sql) has lines 2371 and 2372, both still to be produced
+            Assert.IsTrue((bool)Ok(Api.Delete("api/en/productionlines/2371")));
+            Assert.AreEqual(2372, (int)Ok(Api.Get("api/en/productspreview/2371"))["PriorityProductionLineID"]);
+        }
     }
 }

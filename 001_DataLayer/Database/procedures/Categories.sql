@@ -645,7 +645,7 @@ BEGIN
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Brands br ON br.BrandId = p.BrandID
   LEFT JOIN Customers cu ON cu.CustomerID = CustomerID

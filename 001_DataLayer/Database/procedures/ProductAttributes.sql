@@ -694,7 +694,7 @@ BEGIN
          prl.ProductionLineID AS PriorityProductProductionLineID, prl.DeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
          CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductID = p.ProductID AND oi.isDeleted = 0), 0) AS INT) AS TotalOrderedQuantity
   FROM Products p
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   WHERE p.ProductGroupID IN (SELECT x.ProductGroupID FROM tmpGroups x);
   SET RETURN_VALUE = 0;
 END //
@@ -904,7 +904,7 @@ BEGIN
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Brands br ON br.BrandId = p.BrandId
   LEFT JOIN Customers cu ON cu.CustomerID = b.CustomerID
@@ -1088,7 +1088,7 @@ BEGIN
   LEFT JOIN Users u ON u.UserID = x.UserID
   LEFT JOIN Customers cu ON cu.CustomerID = IFNULL(CustomerID, u.CustomerID)
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(CustomerID, u.CustomerID)
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
   ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;

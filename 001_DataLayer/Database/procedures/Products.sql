@@ -22,6 +22,12 @@ CREATE FUNCTION ProductNearestDeliveryDate(pProductID INT) RETURNS DATETIME
 READS SQL DATA
 RETURN (SELECT MIN(pl.DeliveryDate) FROM ProductionLines pl WHERE pl.ProductID = pProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW()) //
 
+-- the production line a product's buyers join now: the first to be produced of its lines not deleted and still to be produced
+CREATE FUNCTION ProductPriorityLineID(pProductID INT) RETURNS INT
+READS SQL DATA
+RETURN (SELECT pl.ProductionLineID FROM ProductionLines pl WHERE pl.ProductID = pProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW()
+  ORDER BY pl.ProductionDate, pl.ProductionLineID LIMIT 1) //
+
 -- the VAT rate a web shop adds to the prices it shows (none when it shows them without VAT)
 CREATE FUNCTION ProductVATToInclude(pCustomerID INT) RETURNS DOUBLE
 READS SQL DATA
@@ -59,7 +65,7 @@ BEGIN
   JOIN Products p ON p.ProductID = pg.ProductID
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Brands b ON b.BrandId = p.BrandID
   LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
@@ -791,7 +797,7 @@ BEGIN
   LEFT JOIN Users cu ON cu.UserID = p.CreatedByUserID
   LEFT JOIN Users lu ON lu.UserID = p.LastUpdatedByUserID
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN ProductionLines lpl ON lpl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isLocked = 1 AND pl.isDeleted = 0)
   LEFT JOIN ProductPrintPrices dl ON dl.ProductPrintPriceID = (SELECT MIN(ppp.ProductPrintPriceID) FROM ProductPrintPrices ppp
     JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID WHERE pr.ProductID = p.ProductID AND ppp.IsDefault = 1)
