@@ -873,3 +873,9 @@ INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, Produc
 -- and a product with two production lines still to be produced (no route creates a production line that is not locked)
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID) VALUES (2371, 2300, 'CC-2371', 1);
 INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2371, 2371, '2030-03-01', '2030-03-15'), (2372, 2371, '2030-05-01', '2030-05-15');
+-- its two price tiers (4 and 3 EUR), a colour and a category of its own (no route links them)
+INSERT INTO Categories (CategoryID) VALUES (2371);
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES (2371, 10, 99, 4.0000), (2371, 100, 2147483647, 3.0000);
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2371, 2300, '#0000FF');
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2371, 2371, 10);
+INSERT INTO Products_Categories (ProductID, CategoryID, CustomerID) VALUES (2371, 2371, 0);

@@ -500,6 +500,8 @@ namespace BackEnd.Tests
             Assert.AreEqual(2300, (int)ranged.Single()["ProductColorID"]);
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2300, PriceFrom = 80, PriceTo = 100 }).Json);
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { ProductName = "Catalogue", CategoryID = 987654 }).Json);
+            // product 2371 (category 2371) costs 4 EUR, or 3 EUR from 100: no price between them, as the search finds
+            Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2371, CurrencyID = 1, PriceFrom = 3.2, PriceTo = 3.8 }).Json);
         }
     }
 }

@@ -260,7 +260,8 @@ BEGIN
   -- unread: ShowPricesIncludingLogoType (the slider spans the products' own prices; the C# adds print prices to a preview's prices itself)
   DROP TEMPORARY TABLE IF EXISTS tmpSearchProducts;
   CREATE TEMPORARY TABLE tmpSearchProducts AS
-  SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice FROM (
+  SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice,
+         MAX(x.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR x.Price <= PriceTo)) AS HasPriceInRange FROM (
     SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price
     FROM Products p
     LEFT JOIN ProductPrices pr ON pr.ProductID = p.ProductID AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
@@ -289,7 +290,7 @@ BEGIN
   JOIN Products_ProductColors pc ON pc.ProductColorID = c.ProductColorID
   JOIN tmpSearchProducts x ON x.ProductID = pc.ProductID
   WHERE c.isDeleted = 0
-    AND (PriceFrom IS NULL OR x.MaxPrice >= PriceFrom) AND (PriceTo IS NULL OR x.MinPrice <= PriceTo)
+    AND (PriceFrom IS NULL AND PriceTo IS NULL OR x.HasPriceInRange = 1)
   ORDER BY ColorName;
   DROP TEMPORARY TABLE tmpSearchProducts;
   SET RETURN_VALUE = 0;
