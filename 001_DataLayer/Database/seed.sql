@@ -919,3 +919,17 @@ INSERT INTO Orders (OrderID, OrderIdManual, CustomerID, UserCompanyName, Invoice
 INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, TransportationCost, TransportationHandlingCost, DeliveryDate) VALUES (2560, 2560, 'S2560-1', 1501, 0, 0, '2030-04-20');
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost,
   TransportationOrganisation, TransportationServiceType, IsPickupatWarehouse) VALUES (2560, 2560, 2560, 1503, 1502, 50, '2026-01-20', 'S2560-1-1', 0, 'DHL', 'P', 0);
+
+-- Catalogue review (issue 23): Poland's Danish name, which the catalogue answers as a product's origin on Danish routes
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 8, 'Countries', 'CountryName', 'Polen');
+-- and a product whose own 5% discount ended in 2025, which a shop gives a discount of its own (no route sets a product's discount)
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, ProductDiscountPercentage, ProductDiscountEndDate) VALUES (2370, 2300, 'CC-2370', 1, 5, '2025-01-01');
+-- and a product with two production lines still to be produced (no route creates a production line that is not locked)
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID) VALUES (2371, 2300, 'CC-2371', 1);
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2371, 2371, '2030-03-01', '2030-03-15'), (2372, 2371, '2030-05-01', '2030-05-15');
+-- its two price tiers (4 and 3 EUR), a colour and a category of its own (no route links them)
+INSERT INTO Categories (CategoryID) VALUES (2371);
+INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES (2371, 10, 99, 4.0000), (2371, 100, 2147483647, 3.0000);
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2371, 2300, '#0000FF');
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2371, 2371, 10);
+INSERT INTO Products_Categories (ProductID, CategoryID, CustomerID) VALUES (2371, 2371, 0);

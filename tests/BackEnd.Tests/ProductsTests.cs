@@ -49,6 +49,8 @@ namespace BackEnd.Tests
             Assert.AreEqual("Keramikkrus", (string)mug["Name"]);
             Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
             Assert.AreEqual(1000, (int)mug["IncomingStockBalance"]);
+            Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/productspreview/2201"))["TransportationOriginCountryName"]);
+            Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/products/2201?customerID=2201"))["TransportationOriginCountryName"]);
         }
 
         [Test]
@@ -466,11 +468,17 @@ namespace BackEnd.Tests
             var usd = Ok(Api.Get("api/en/productspreview/2300?currencyID=3&customerID=" + shop));
             Assert.AreEqual("USD", (string)usd["CurrencyCode"]);
             Assert.AreEqual(13.52m, (decimal)usd["ProductPrices"].Single()["Price"]);
+            Ok(Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = 2370, ProductDiscountPercentage = 20, Action = 1 } } }));
+            Assert.IsTrue((bool)Ok(Api.Get("api/en/products/2370?customerID=" + shop))["IsDiscountedProduct"]); // its own 5% ended in 2025
 
             int[] Found(int currencyID) => Ok(Api.Post("api/en/search", new { SupplierID = 2300, CurrencyID = currencyID, PriceFrom = 80, PriceTo = 100 }))["ItemsCollection"]
                 .Select(p => (int)p["ProductID"]).ToArray();
             Assert.AreEqual(new[] { 2300 }, Found(2));
             Assert.IsEmpty(Found(1));
+
+            // the print pen's 4 DKK with its 1.50 DKK pad print, both in EUR
+            var pen = Ok(Api.Post("api/en/search", new { ProductID = 2201, CustomerID = 2201, CurrencyID = 1, ShowPricesIncludingLogoType = 1 }));
+            Assert.AreEqual(0.75m, (decimal)pen["ItemsCollection"].Single()["MinPrice"]);
         }
 
         [Test]
@@ -498,6 +506,17 @@ namespace BackEnd.Tests
             var pen = Ok(Api.Get("api/en/products/2201"));
             Assert.AreEqual(2201, (int)pen["DefaultLogoTypeID"]);
             Assert.AreEqual(JTokenType.Null, pen["DefaultLogoPositionID"].Type);
+            var print = Ok(Api.Get("api/en/products/2201?currencyID=1&customerID=2201"))["ProductPrices"].Single()["ProductPrintPrices"].Single();
+            Assert.AreEqual(0.21m, (decimal)print["Price"]); // 1.50 DKK in EUR
+            Assert.AreEqual(5.37m, (decimal)print["SetupCost"]);
+        }
+
+        [Test]
+        public void APreviewOffersTheFirstProductionLineNotDeleted()
+        {
+            // product 2371 (seed.sql) has lines 2371 and 2372, both still to be produced
+            Assert.IsTrue((bool)Ok(Api.Delete("api/en/productionlines/2371")));
+            Assert.AreEqual(2372, (int)Ok(Api.Get("api/en/productspreview/2371"))["PriorityProductionLineID"]);
         }
     }
 }

@@ -260,7 +260,8 @@ BEGIN
   -- unread: ShowPricesIncludingLogoType (the slider spans the products' own prices; the C# adds print prices to a preview's prices itself)
   DROP TEMPORARY TABLE IF EXISTS tmpSearchProducts;
   CREATE TEMPORARY TABLE tmpSearchProducts AS
-  SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice FROM (
+  SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice,
+         MAX(x.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR x.Price <= PriceTo)) AS HasPriceInRange FROM (
     SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price
     FROM Products p
     LEFT JOIN ProductPrices pr ON pr.ProductID = p.ProductID AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
@@ -289,7 +290,7 @@ BEGIN
   JOIN Products_ProductColors pc ON pc.ProductColorID = c.ProductColorID
   JOIN tmpSearchProducts x ON x.ProductID = pc.ProductID
   WHERE c.isDeleted = 0
-    AND (PriceFrom IS NULL OR x.MaxPrice >= PriceFrom) AND (PriceTo IS NULL OR x.MinPrice <= PriceTo)
+    AND (PriceFrom IS NULL AND PriceTo IS NULL OR x.HasPriceInRange = 1)
   ORDER BY ColorName;
   DROP TEMPORARY TABLE tmpSearchProducts;
   SET RETURN_VALUE = 0;
@@ -694,7 +695,7 @@ BEGIN
          prl.ProductionLineID AS PriorityProductProductionLineID, prl.DeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
          CAST(IFNULL((SELECT SUM(oi.Quantity) FROM OrderItems oi WHERE oi.ProductID = p.ProductID AND oi.isDeleted = 0), 0) AS INT) AS TotalOrderedQuantity
   FROM Products p
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   WHERE p.ProductGroupID IN (SELECT x.ProductGroupID FROM tmpGroups x);
   SET RETURN_VALUE = 0;
 END //
@@ -894,7 +895,7 @@ BEGIN
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', pLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
          prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
-         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct,
+         p.TransportationOriginCountryCode, IFNULL(ProductAttributeName('Countries', co.CountryID, 'CountryName', pLanguageCode), co.Name) AS TransportationOriginCountryName, p.isMarketingProduct,
          IFNULL(p.BrandId, 0) AS BrandId, br.Name AS BrandName, pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate,
          ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs, p.ProductNewEndDate,
          IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
@@ -904,7 +905,7 @@ BEGIN
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   LEFT JOIN Suppliers su ON su.SupplierID = p.SupplierID
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Brands br ON br.BrandId = p.BrandId
   LEFT JOIN Customers cu ON cu.CustomerID = b.CustomerID
@@ -917,16 +918,18 @@ BEGIN
   SELECT bp.ProductBlockID, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
   JOIN CustomerProductFixedLogos f ON f.ProductID = bp.ProductID AND f.CustomerID = b.CustomerID;
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
          ConvertAmount(b.CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
   JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
-  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT t.TranslationID, t.LanguageID, l.Code AS LanguageCode, t.ObjectID, t.ObjectType, t.PropertyName, t.PropertyValue
   FROM Translations t JOIN Languages l ON l.LanguageID = t.LanguageID
@@ -1073,7 +1076,8 @@ BEGIN
          p.OnStockFromDate, prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate,
          prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate, ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity,
          ProductVATToInclude(IFNULL(CustomerID, u.CustomerID)) AS VATPercentage,
-         p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName, p.isMarketingProduct, x.TotalItemsCount,
+         p.TransportationOriginCountryCode, IFNULL(ProductAttributeName('Countries', co.CountryID, 'CountryName', LanguageCode), co.Name) AS TransportationOriginCountryName,
+         p.isMarketingProduct, x.TotalItemsCount,
          pp.StockBalance AS ParentStockBalance, pp.OnStockFromDate AS ParentOnStockFromDate, ShoppingCart_TreatDeliveryWeeksAsDays(cu.CustomerID) AS TreatDeliveryWeeksAsDaysForISPs,
          p.ProductNewEndDate, IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
          IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage
@@ -1085,7 +1089,7 @@ BEGIN
   LEFT JOIN Users u ON u.UserID = x.UserID
   LEFT JOIN Customers cu ON cu.CustomerID = IFNULL(CustomerID, u.CustomerID)
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(CustomerID, u.CustomerID)
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
   ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;
@@ -1096,16 +1100,18 @@ BEGIN
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT x.ProductLikeID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpLikes x JOIN Users u ON u.UserID = x.UserID JOIN CustomerProductFixedLogos f ON f.ProductID = x.ProductID AND f.CustomerID = u.CustomerID;
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.Price, ppp.isFixedLogo
-  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+  FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
          ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
   FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.Price, lpp.isFixedLogo
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
-  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
+  JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT pc.ProductID, c.ProductColorID, c.ColorCode, c.ParentColorID, ProductAttributeName('ProductColors', c.ProductColorID, 'ProductColorName', LanguageCode) AS ProductColorName
   FROM Products_ProductColors pc JOIN ProductColors c ON c.ProductColorID = pc.ProductColorID

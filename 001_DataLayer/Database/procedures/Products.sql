@@ -22,6 +22,12 @@ CREATE FUNCTION ProductNearestDeliveryDate(pProductID INT) RETURNS DATETIME
 READS SQL DATA
 RETURN (SELECT MIN(pl.DeliveryDate) FROM ProductionLines pl WHERE pl.ProductID = pProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW()) //
 
+-- the production line a product's buyers join now: the first to be produced of its lines not deleted and still to be produced
+CREATE FUNCTION ProductPriorityLineID(pProductID INT) RETURNS INT
+READS SQL DATA
+RETURN (SELECT pl.ProductionLineID FROM ProductionLines pl WHERE pl.ProductID = pProductID AND pl.isDeleted = 0 AND pl.ProductionDate > NOW()
+  ORDER BY pl.ProductionDate, pl.ProductionLineID LIMIT 1) //
+
 -- the VAT rate a web shop adds to the prices it shows (none when it shows them without VAT)
 CREATE FUNCTION ProductVATToInclude(pCustomerID INT) RETURNS DOUBLE
 READS SQL DATA
@@ -49,7 +55,7 @@ BEGIN
     prl.ProductionLineID AS PriorityProductProductionLineID,
     prl.ProductionDate, prl.DeliveryDate, ProductNearestDeliveryDate(p.ProductID) AS NearestDeliveryDate,
     ProductLineOrderedQuantity(prl.ProductionLineID) AS OrderedQuantity, ProductVATToInclude(CustomerID) AS VATPercentage,
-    p.TransportationOriginCountryCode, co.Name AS TransportationOriginCountryName,
+    p.TransportationOriginCountryCode, IFNULL(ProductText(co.CountryID, 'Countries', LanguageCode, 'CountryName', NULL), co.Name) AS TransportationOriginCountryName,
     p.isMarketingProduct, p.CreationDate, pg.TotalItemsCount,
     (SELECT GROUP_CONCAT(b.ProductID) FROM Products b WHERE b.ProductBatchID = p.ProductBatchID AND b.ProductID <> p.ProductID) AS ParentProductIDs,
     p.BrandID AS BrandId, b.Name AS BrandName, p.ProductNewEndDate,
@@ -59,7 +65,7 @@ BEGIN
   JOIN Products p ON p.ProductID = pg.ProductID
   JOIN Suppliers s ON s.SupplierID = p.SupplierID
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = CustomerID
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Brands b ON b.BrandId = p.BrandID
   LEFT JOIN Currencies c ON c.CurrencyID = IFNULL(CurrencyID, p.CurrencyID)
@@ -77,10 +83,12 @@ BEGIN
   FROM CustomerProductFixedLogos f JOIN PreviewPage pg ON pg.ProductID = f.ProductID
   WHERE f.CustomerID = CustomerID;
 
-  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo, ppp.Price, lt.Code AS LogoTypeCode
+  SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ppp.Price) AS Price, lt.Code AS LogoTypeCode
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   JOIN PreviewPage pg ON pg.ProductID = pr.ProductID
+  JOIN Products p ON p.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
 
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
@@ -90,11 +98,13 @@ BEGIN
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
   JOIN Products p ON p.ProductID = pl.ProductID;
 
-  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo, lpp.Price, lt.Code AS LogoTypeCode
+  SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.Price) AS Price, lt.Code AS LogoTypeCode
   FROM ProductionLinePrintPrices lpp
   JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
+  JOIN Products p ON p.ProductID = pl.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID;
 
   SELECT ppc.ProductID, pc.ProductColorID, pc.ColorCode, ProductText(pc.ProductColorID, 'ProductColors', LanguageCode, 'ProductColorName', NULL) AS ProductColorName, pc.ParentColorID
@@ -751,7 +761,7 @@ BEGIN
     p.SampleWithLogoDeliveryDays, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, p.InspectionFee) AS InspectionFee, p.isInternalStockProduct, p.StockBalance,
     p.StockBalanceAlert, p.OnStockFromDate, ns.Date AS NextShipmentDate, ns.Value AS NextShipmentStockBalance, p.ProductNewEndDate,
     p.ProductFeaturedEndDate, p.ProductHotDealEndDate,
-    IFNULL(cp.ProductDiscountEndDate, p.ProductDiscountEndDate) AS ProductDiscountEndDate,
+    IF(cp.ProductDiscountPercentage IS NULL, p.ProductDiscountEndDate, cp.ProductDiscountEndDate) AS ProductDiscountEndDate,
     IFNULL(cp.ProductDiscountPercentage, p.ProductDiscountPercentage) AS ProductDiscountPercentage,
     p.ChristmasGiftEndDate, p.ExpressDeliveryEndDate, p.NewsEndDate, p.SpecialOffersEndDate, p.isIndexedBySearchEngines, p.ProductUnitID,
     ProductText(p.ProductUnitID, 'ProductUnits', LanguageCode, 'ProductUnitName', NULL) AS ProductUnitName, p.CreationDate,
@@ -762,7 +772,7 @@ BEGIN
     (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM ProductReviews r WHERE r.ProductID = p.ProductID) AS AverageProductReviewRank,
     (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM SupplierReviews r WHERE r.SupplierID = p.SupplierID AND r.IsDeleted = 0) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isExpressOrderEnabled, p.isTransportationFree,
     p.DisableTransportationCostCalculation, p.isTransportationHandlingCostFree, p.TransportationOriginCountryCode,
-    co.Name AS TransportationOriginCountryName, p.isVolumeItem,
+    IFNULL(ProductText(co.CountryID, 'Countries', LanguageCode, 'CountryName', NULL), co.Name) AS TransportationOriginCountryName, p.isVolumeItem,
     prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate AS PriorityProductProductionDate, prl.DeliveryDate AS PriorityProductDeliveryDate,
     lpl.ProductionLineID AS LockedProductProductionLineID, lpl.ProductionDate AS LockedProductProductionDate, lpl.DeliveryDate AS LockedProductDeliveryDate,
     ProductVATToInclude(CustomerID) AS VATPercentage, dl.LogoTypeID AS DefaultLogoTypeID, dl.LogoPositionID AS DefaultLogoPositionID,
@@ -787,7 +797,7 @@ BEGIN
   LEFT JOIN Users cu ON cu.UserID = p.CreatedByUserID
   LEFT JOIN Users lu ON lu.UserID = p.LastUpdatedByUserID
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
-  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID)
+  LEFT JOIN ProductionLines prl ON prl.ProductionLineID = ProductPriorityLineID(p.ProductID)
   LEFT JOIN ProductionLines lpl ON lpl.ProductionLineID = (SELECT MIN(pl.ProductionLineID) FROM ProductionLines pl WHERE pl.ProductID = p.ProductID AND pl.isLocked = 1 AND pl.isDeleted = 0)
   LEFT JOIN ProductPrintPrices dl ON dl.ProductPrintPriceID = (SELECT MIN(ppp.ProductPrintPriceID) FROM ProductPrintPrices ppp
     JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID WHERE pr.ProductID = p.ProductID AND ppp.IsDefault = 1)
@@ -803,13 +813,16 @@ BEGIN
   SELECT pr.ProductID, ppp.ProductPrintPriceID, ppp.ProductPriceID, ppp.LogoTypeID, lt.Code AS LogoTypeCode,
     IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL), lt.Code) AS LogoTypeName, ppp.LogoPositionID,
     ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription, ppp.NumberOfColors,
-    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault, ppp.Price,
-    ppp.ScreenChargesCost, ppp.SetupCost, ppp.HandlingCost, ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+    ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.SetupCost) AS SetupCost, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.HandlingCost) AS HandlingCost,
+    ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
     ppp.HandlingCostType AS HandlingCostTypeCode,
     ProductText(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS HandlingCostTypeName,
-    ppp.ToolCost, ppp.SupplierPrintTechniqueID
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ToolCost) AS ToolCost, ppp.SupplierPrintTechniqueID
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
+  JOIN Products p ON p.ProductID = pr.ProductID
   JOIN ProductSet ps ON ps.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
