@@ -865,3 +865,12 @@ INSERT INTO OrderItems_ProductOptions (OrderItemID, ProductPropertyID, ProductOp
 INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2101, 2101, 1, 0.5);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
+
+-- Issue 24 review: S2450 in pounds, its proforma invoice of two suborders with their transport.
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2450, 'S2450', 2, 2400, 2401, 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 5, 20, 'en', 480, 1);
+
+INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
+  (2450, 2450, NULL, 'PROFORMA_INVOICE', 1, 'PRF-S2450-1', '{"OrderID":2450,"OrderIdManual":"S2450","LanguageCode":"en","CustomerID":2400,"CurrencyCode":"GBP","VATPercentage":20,"OrderCurrentAmount":480,"OrderCurrentAmountWithVAT":576,"Suborders":[{"SuborderID":2450,"SuborderNumber":"S2450-1","SuborderTransportationCost":10,"SuborderAmountWithTransportationCost":310,"SuborderAmountWithTransportationCostAndVAT":372,"OrderItems":[{"OrderItemID":2450,"ProductID":2401,"ProductIdManual":"SP-2401","OrderedQuantity":200,"ProductName":"Split pen","ProductPrice":1.5,"OrderItemAmount":300,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]},{"SuborderID":2451,"SuborderNumber":"S2450-2","SuborderTransportationCost":20,"SuborderAmountWithTransportationCost":170,"SuborderAmountWithTransportationCostAndVAT":204,"OrderItems":[{"OrderItemID":2451,"ProductID":2401,"ProductIdManual":"SP-2401","OrderedQuantity":100,"ProductName":"Split pen","ProductPrice":1.5,"OrderItemAmount":150,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-03-02 09:00:00');

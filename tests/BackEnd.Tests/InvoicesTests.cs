@@ -274,6 +274,14 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void TheProformaOfAnOrderInTwoSubordersPrintsTheOrdersTotals()
+        {
+            string pdf = Pdf("api/en/invoiceDownload/pdf/2450");
+            StringAssert.Contains("Subtotal 480.00 GBP", pdf);
+            StringAssert.Contains("Total 576.00 GBP", pdf);
+        }
+
+        [Test]
         public void TheProductionLineExportTakesTheLinesPriceForAnItemWithoutAnAdjustedOne()
         {
             var export = Api.Get("api/en/reports/ProductionLineExport/2401?LoggedInCustomerID=2400");

@@ -90,9 +90,9 @@ namespace WebService.Controllers
             else
                 titleKey = "Invoice_Title";
 
-            if (!orderWise && !isCommercialInvoice && order.Suborders != null && order.Suborders.Count > 0)
+            if (!orderWise && !isCommercialInvoice && order.Suborders != null && order.Suborders.Count == 1)
             {
-                // the invoice of a suborder: its own amounts, not the order's (a commercial invoice holds the amounts of its quantities)
+                // the invoice of a suborder: its own amounts, not the order's (a commercial invoice holds the amounts of its quantities; a document of several suborders is the order's)
                 order.OrderCurrentAmount = order.Suborders[0].SuborderAmountWithTransportationCost;
                 order.OrderCurrentAmountWithVAT = order.Suborders[0].SuborderAmountWithTransportationCostAndVAT;
             }
