@@ -874,3 +874,23 @@ INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, I
 
 INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID, InvoiceNumber, InvoiceData, CreationDate) VALUES
   (2450, 2450, NULL, 'PROFORMA_INVOICE', 1, 'PRF-S2450-1', '{"OrderID":2450,"OrderIdManual":"S2450","LanguageCode":"en","CustomerID":2400,"CurrencyCode":"GBP","VATPercentage":20,"OrderCurrentAmount":480,"OrderCurrentAmountWithVAT":576,"Suborders":[{"SuborderID":2450,"SuborderNumber":"S2450-1","SuborderTransportationCost":10,"SuborderAmountWithTransportationCost":310,"SuborderAmountWithTransportationCostAndVAT":372,"OrderItems":[{"OrderItemID":2450,"ProductID":2401,"ProductIdManual":"SP-2401","OrderedQuantity":200,"ProductName":"Split pen","ProductPrice":1.5,"OrderItemAmount":300,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]},{"SuborderID":2451,"SuborderNumber":"S2450-2","SuborderTransportationCost":20,"SuborderAmountWithTransportationCost":170,"SuborderAmountWithTransportationCostAndVAT":204,"OrderItems":[{"OrderItemID":2451,"ProductID":2401,"ProductIdManual":"SP-2401","OrderedQuantity":100,"ProductName":"Split pen","ProductPrice":1.5,"OrderItemAmount":150,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-03-02 09:00:00');
+
+-- S2451 in two suborders, pens on their own line; the warehouse has in its queue the first delivery note of the order by its number
+-- (DN-S2451-1; the note itself, and so its id, is made through the route).
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2450, 2401, '2026-03-02', '2026-03-16');
+
+INSERT INTO ProductionLinePrices (ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (2450, 1, 100000, 1.5, 0, 1);
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2451, 'S2451', 2, 2400, 2401, 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 5, 20, 'en', 450, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2452, 2451, 'S2451-1', 1401, '2026-03-16', 0, 0), (2453, 2451, 'S2451-2', 1401, '2026-03-16', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
+  (2452, 2451, 2452, 'S2451-1-1', 2401, 2450, 200, 0, 1.5, 0), (2453, 2451, 2453, 'S2451-2-1', 2401, 2450, 100, 0, 1.5, 0);
+
+INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
+  (2450, 0, 'DN-S2451-1', 2400, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]');

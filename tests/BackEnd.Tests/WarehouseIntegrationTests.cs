@@ -248,5 +248,13 @@ namespace BackEnd.Tests
             StringAssert.Contains("waits for the warehouse to dispatch it (delivery note DN-S2406-1-1)", dispatched.Text);
             Assert.IsFalse(Api.Get("api/en/orderitemstates/2411").Json.Any(s => (string)s["StateCode"] == "DISPATCHED"));
         }
+
+        [Test]
+        public void ADeliveryNoteOfTheSecondSuborderHoldsItsDispatchByHandThere()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2453, Quantity = 100 } });
+            var dispatched = Api.Post("api/en/dispatchItems/2453/enter", new[] { new { OrderItemID = 2453, ShippingCompany = "GLS", TrackingNumber = "GLS-2453", DispatchDate = "2026-03-20 09:00:00" } });
+            StringAssert.Contains("waits for the warehouse to dispatch it (delivery note DN-S2451-1)", dispatched.Text);
+        }
     }
 }

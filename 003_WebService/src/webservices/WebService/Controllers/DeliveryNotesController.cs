@@ -319,7 +319,7 @@ namespace WebService.Controllers {
                 }
             }
 
-            int suborderID = order.Suborders.Select(so => so.SuborderID).First();
+            int suborderID = order.Suborders.Where(so => so.OrderItems.Any(x => x.OrderItemID == OrderItemQuantities[0].OrderItemID)).Select(so => so.SuborderID).First();
 
             DataSet ds = new OrdersController().SaveInvoiceData(order,
                     "DELIVERY_NOTE",
