@@ -894,3 +894,15 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
 
 INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
   (2450, 0, 'DN-S2451-1', 2400, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]');
+
+-- S2455 in Danish, of the pen whose texts are in English only (no description).
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2455, 'S2455', 2, 2400, 2401, 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'Tom Taker', 'Dock 9', 'Aalborg', 'DK', 'tom@split.example.com', 'tom@split.example.com', '24002400', 3, 2, 25, 'da', 150, 1);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2455, 2455, 'S2455-1', 1401, '2026-03-16', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
+  (2455, 2455, 2455, 'S2455-1-1', 2401, 2450, 100, 0, 1.5, 0);

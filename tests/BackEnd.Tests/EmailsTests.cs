@@ -418,6 +418,14 @@ namespace BackEnd.Tests
             StringAssert.Contains("Firmanavn: Laesere ApS", mail);
         }
 
+        [Test]
+        public void ADispatchOfAProductWithoutTextsInTheOrdersLanguageIsMailed()
+        {
+            var since = DateTime.UtcNow.AddSeconds(-1);
+            Dispatch(2455, "?sendEmail=true");
+            StringAssert.Contains("Subject: Faktura - Varer afsendt", MailTo(since, "To: tom@split.example.com", "filename=INV-S2455-1.pdf"));
+        }
+
         // The text of the newest mail written to the service's pickup folder since the given time that names the address and holds
         // the text (null when none comes and none is expected); a file written in the last 300 ms may be still half written.
         internal static string MailTo(DateTime since, string address, string text = "", bool expected = true)
