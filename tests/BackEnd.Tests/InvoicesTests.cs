@@ -271,6 +271,7 @@ namespace BackEnd.Tests
             StringAssert.Contains("327.00 EUR", pdf);
             StringAssert.Contains("408.75 EUR", pdf);
             StringAssert.DoesNotContain("537.00", pdf);
+            StringAssert.DoesNotContain("{ShippingMethod}", pdf);
         }
 
         [Test]
