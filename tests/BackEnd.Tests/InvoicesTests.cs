@@ -271,6 +271,15 @@ namespace BackEnd.Tests
             StringAssert.Contains("327.00 EUR", pdf);
             StringAssert.Contains("408.75 EUR", pdf);
             StringAssert.DoesNotContain("537.00", pdf);
+            StringAssert.DoesNotContain("{ShippingMethod}", pdf);
+        }
+
+        [Test]
+        public void TheProformaOfAnOrderInTwoSubordersPrintsTheOrdersTotals()
+        {
+            string pdf = Pdf("api/en/invoiceDownload/pdf/2450");
+            StringAssert.Contains("Subtotal 480.00 GBP", pdf);
+            StringAssert.Contains("Total 576.00 GBP", pdf);
         }
 
         [Test]
