@@ -137,10 +137,15 @@ namespace BackEnd.Tests
             string drop = EmailsTests.MailTo(since, "To: bo@pricedrop.example.com", "has dropped");
             StringAssert.Contains("Subject: The price of your order has dropped", drop);
             StringAssert.Contains("The price of Price drop mug in your order S1421 has dropped from 6.00 DKK to 5.00 DKK.", drop);
+            StringAssert.Contains("shop@pricedrop.example.com", drop);
+            StringAssert.DoesNotContain("{ProductDetails}", drop);
             Assert.IsNull(EmailsTests.MailTo(since, "To: anna@pricedrop.example.com", expected: false));
 
             string reached = "The minimum production quantity has been reached";
-            StringAssert.Contains("Subject: Minimum production quantity", EmailsTests.MailTo(since, "To: bo@pricedrop.example.com", reached));
+            string mpq = EmailsTests.MailTo(since, "To: bo@pricedrop.example.com", reached);
+            StringAssert.Contains("Subject: Minimum production quantity", mpq);
+            StringAssert.Contains("Order number: S1421", mpq);
+            StringAssert.DoesNotContain("{MPQContent}", mpq);
             StringAssert.Contains("Hi Bo Buyer,", EmailsTests.MailTo(since, "To: shop@pricedrop.example.com", reached));
 
             string stock = EmailsTests.MailTo(since, "To: support@pricedrop.example.com", "Stock balance: 5");

@@ -77,7 +77,7 @@ namespace WebService.Controllers
 
                 mailBody = mailBody.Replace("{UserName}", user.UserName);
                 mailBody = mailBody.Replace("{heading}", heading);
-                mailBody = mailBody.Replace("{evraFenIconUrl}", EmailTemplateImagesUrl + "EvraFenLogo.png");
+                mailBody = NotificationMailBody(mailBody, user, languageCode);
 
                 try
                 {
@@ -123,7 +123,7 @@ namespace WebService.Controllers
                     mailBody = mailBody.Replace("{DeleteDate}", product.ProductionDate.HasValue ? product.ProductionDate.Value.ToString("dd-MM-yyyy") : "");
                     mailBody = mailBody.Replace("{DeliveryDate}", product.DeliveryDate.HasValue ? product.DeliveryDate.Value.ToString("dd-MM-yyyy") : "");
                 }
-                mailBody = mailBody.Replace("{evraFenIconUrl}", EmailTemplateImagesUrl + "EvraFenLogo.png");
+                mailBody = NotificationMailBody(mailBody, recipient, languageCode);
 
                 try
                 {
@@ -134,6 +134,27 @@ namespace WebService.Controllers
                     CommonUtils.Log4NetWriteRequestLog("POST", "Sending MPQ notification email failed. OrderItemID: " + orderItemID, "", null, "EvraFenAPIRequestProcess");
                 }
             }
+        }
+
+        /// <summary>
+        /// Fills the rest of a notification's mail template: the web shop's logo, contact details and theme, the order number and
+        /// product the notification is about, and no MPQ, invoice or comment content
+        /// </summary>
+        string NotificationMailBody(string mailBody, Notifications.EmailList recipient, string languageCode)
+        {
+            Customer customer = recipient.CustomerID != null ? new Customers().getCustomer(recipient.CustomerID, languageCode) : null;
+            string themeColor = customer != null && customer.Themes != null && customer.Themes.Count > 0 ? customer.Themes.Last().Main.ToString() : "";
+
+            mailBody = mailBody.Replace("{baseiconUrl}", customer != null ? customer.ImageURL : "");
+            mailBody = mailBody.Replace("{CustomerEmail}", customer != null ? customer.ContactEmail : "");
+            mailBody = mailBody.Replace("{CustomerContactNumber}", customer != null ? customer.ContactNumber : "");
+            mailBody = mailBody.Replace("{CustomerWebsite}", customer != null ? customer.Website : "");
+            mailBody = mailBody.Replace("{CustomerTheme}", themeColor);
+            mailBody = mailBody.Replace("{ProductDetails}", "<p>" + MultiLingualResource.GetText("ET_OrderNumber", languageCode) + ": " + recipient.OrderNumber + "<br/>" + recipient.ProductName + "</p>");
+            foreach (string content in new[] { "{notificationfontsize}", "{attachmentHeading}", "{RevisedComments}", "{WSAMPQMessage}", "{MPQContent}", "{InvoiceTemplate}", "{NewWebshopUrl}" })
+                mailBody = mailBody.Replace(content, "");
+            mailBody = mailBody.Replace("{evraFenIconUrl}", EmailTemplateImagesUrl + "EvraFenLogo.png");
+            return mailBody;
         }
 
         #endregion
