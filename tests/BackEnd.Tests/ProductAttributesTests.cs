@@ -498,7 +498,8 @@ namespace BackEnd.Tests
 
             var ranged = Api.Post("api/en/searchcolors", new { CategoryID = 2300, CurrencyID = 2, PriceFrom = 80, PriceTo = 100 }).Json;
             Assert.AreEqual(2300, (int)ranged.Single()["ProductColorID"]);
-            Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2300, PriceFrom = 80, PriceTo = 100 }).Json);
+            // with no currency asked, the default currency's (DKK) as the search shows them: no EUR figure
+            Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2300, PriceFrom = 10, PriceTo = 13 }).Json);
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { ProductName = "Catalogue", CategoryID = 987654 }).Json);
             // product 2371 (category 2371) costs 4 EUR, or 3 EUR from 100: no price between them, as the search finds
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2371, CurrencyID = 1, PriceFrom = 3.2, PriceTo = 3.8 }).Json);

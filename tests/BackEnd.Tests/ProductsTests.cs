@@ -97,10 +97,11 @@ namespace BackEnd.Tests
         public void SearchFiltersByPriceForTheQuantityAsked()
         {
             int[] Found(object search) => Ok(Api.Post("api/en/search", search))["ItemsCollection"].Select(p => (int)p["ProductID"]).ToArray();
-            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, PriceFrom = 10 }));
-            Assert.AreEqual(new[] { 2 }, Found(new { SupplierID = 1, PriceTo = 5 }));
-            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, Quantity = 150, PriceTo = 16 }));
-            Assert.IsEmpty(Found(new { SupplierID = 1, Quantity = 60, PriceTo = 16 }));
+            // in the default currency the search shows (DKK): the mug's 20.00 and 15.00 EUR are 149.20 and 111.90, the pen's 3.50 EUR 26.11
+            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, PriceFrom = 100 }));
+            Assert.AreEqual(new[] { 2 }, Found(new { SupplierID = 1, PriceTo = 30 }));
+            Assert.AreEqual(new[] { 1 }, Found(new { SupplierID = 1, Quantity = 150, PriceTo = 120 }));
+            Assert.IsEmpty(Found(new { SupplierID = 1, Quantity = 60, PriceTo = 120 }));
         }
 
         [Test]

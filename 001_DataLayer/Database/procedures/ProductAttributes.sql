@@ -257,12 +257,13 @@ CREATE PROCEDURE GetSearchColors(IN LanguageCode VARCHAR(10), IN ProductName VAR
 BEGIN
   DECLARE vSliderMin DECIMAL(18,4);
   DECLARE vSliderMax DECIMAL(18,4);
+  DECLARE vCurrencyID INT DEFAULT IFNULL(CurrencyID, (SELECT MIN(c.CurrencyID) FROM Currencies c WHERE c.IsDefault = 1));
   -- unread: ShowPricesIncludingLogoType (the slider spans the products' own prices; the C# adds print prices to a preview's prices itself)
   DROP TEMPORARY TABLE IF EXISTS tmpSearchProducts;
   CREATE TEMPORARY TABLE tmpSearchProducts AS
   SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice,
          MAX(x.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR x.Price <= PriceTo)) AS HasPriceInRange FROM (
-    SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price
+    SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price
     FROM Products p
     LEFT JOIN ProductPrices pr ON pr.ProductID = p.ProductID AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
     WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)

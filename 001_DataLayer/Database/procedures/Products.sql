@@ -202,8 +202,8 @@ BEGIN
            WHERE pc.ProductID = p.ProductID AND c.SupplierID = OnlyInCategoriesOfSupplierID))
       AND (PriceFrom IS NULL AND PriceTo IS NULL OR EXISTS (SELECT 1 FROM ProductPrices pr WHERE pr.ProductID = p.ProductID
            AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
-           AND ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) >= IFNULL(PriceFrom, 0)
-           AND (PriceTo IS NULL OR ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) <= PriceTo)))
+           AND ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) >= IFNULL(PriceFrom, 0)
+           AND (PriceTo IS NULL OR ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) <= PriceTo)))
       AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID)
            AND (cp.IsPublished = 1 OR IFNULL(isAdmin, 0) = 1)))
       AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
