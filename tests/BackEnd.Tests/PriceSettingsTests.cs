@@ -349,7 +349,7 @@ namespace BackEnd.Tests
         {
             int customer = Api.NewID();
             Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, PricePerOrderItem = 4.5m, MinimumPricePerSuborder = 15m, CurrencyID = 1 });
-            Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, MinimumPricePerSuborder = 15m, CurrencyID = 1 });
+            Assert.AreEqual("false", Api.Post("api/en/transportationhandlingcostprices", new { CustomerID = customer, MinimumPricePerSuborder = 15m, CurrencyID = 1 }).Text);
             Assert.AreEqual(4.5m, (decimal)Api.Get("api/en/transportationhandlingcostprices?customerID=" + customer + "&currencyID=1").Json.Single()["PricePerOrderItem"]);
         }
     }

@@ -626,6 +626,7 @@ CREATE PROCEDURE CreateTransportationHandlingCostPrice(IN CustomerID INT, IN Pri
   IN CurrencyID INT, OUT RETURN_VALUE INT)
 BEGIN
   DECLARE vNow DATETIME DEFAULT NOW();
+  DECLARE EXIT HANDLER FOR SQLEXCEPTION SET RETURN_VALUE = -1;
   INSERT INTO TransportationHandlingCostPrices (CustomerID, PricePerOrderItem, MinimumPricePerSuborder, CurrencyID, ValidFrom, ValidTo)
   VALUES (CustomerID, PricePerOrderItem, MinimumPricePerSuborder, CurrencyID, vNow, '9999-12-31');
   UPDATE TransportationHandlingCostPrices h SET h.ValidTo = vNow
