@@ -126,6 +126,8 @@ namespace BackEnd.Tests
             var bySuborders = Api.Post("api/en/GetShopingCartItemTransportationCost", new { CustomerID = PriceShop, UserBrowserID = browser, CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "NO", DeliveryCountry = "NO", OrderItemShippingMethods = new object[0] });
             Assert.AreEqual(HttpStatusCode.OK, bySuborders.Status, bySuborders.Text);
             Assert.AreEqual(1320m, (decimal)bySuborders.Json["TotalWithoutVAT"]);
+            // the shop's handling price in DKK, converted for a cart in EUR
+            Assert.AreEqual(2.69m, (decimal)Cart(new { query.CustomerID, query.UserBrowserID, CurrencyID = 1, query.CustomerCountry, query.InitialDeliveryCountry, query.DeliveryCountry })["OrderTotalHandlingCost"]);
         }
 
         [Test]

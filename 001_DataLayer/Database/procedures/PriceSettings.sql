@@ -610,14 +610,19 @@ CREATE PROCEDURE GetTransportationHandlingCostPrices(IN CustomerID INT, IN Curre
   OUT RETURN_VALUE INT)
 BEGIN
   -- unread: ProductID (a handling cost price is the customer's in a currency, the same for each product)
-  SELECT h.TransportationHandlingCostPriceID, h.CustomerID, c.Name AS CustomerName, h.PricePerOrderItem, h.MinimumPricePerSuborder,
-         h.CurrencyID, cu.Code AS CurrencyCode, h.ValidFrom, h.ValidTo, IFNULL(v.Percentage, 0) AS VATPercentage
+  -- a customer without a price in force in the currency asked has its price in another currency converted into it
+  SELECT h.TransportationHandlingCostPriceID, h.CustomerID, c.Name AS CustomerName,
+         ConvertAmount(h.CustomerID, h.CurrencyID, CurrencyID, h.PricePerOrderItem) AS PricePerOrderItem,
+         ConvertAmount(h.CustomerID, h.CurrencyID, CurrencyID, h.MinimumPricePerSuborder) AS MinimumPricePerSuborder,
+         cu.CurrencyID, cu.Code AS CurrencyCode, h.ValidFrom, h.ValidTo, IFNULL(v.Percentage, 0) AS VATPercentage
   FROM TransportationHandlingCostPrices h
   LEFT JOIN Customers c ON c.CustomerID = h.CustomerID
-  LEFT JOIN Currencies cu ON cu.CurrencyID = h.CurrencyID
+  LEFT JOIN Currencies cu ON cu.CurrencyID = IFNULL(CurrencyID, h.CurrencyID)
   LEFT JOIN VATRates v ON v.CountryAlpha2Code = c.Country AND IFNULL(Date, NOW()) BETWEEN v.ValidFrom AND v.ValidTo
   WHERE (CustomerID IS NULL OR h.CustomerID = CustomerID)
-    AND (CurrencyID IS NULL OR h.CurrencyID = CurrencyID)
+    AND (CurrencyID IS NULL OR h.CurrencyID = CurrencyID
+         OR IFNULL(History, 0) = 0 AND NOT EXISTS (SELECT 1 FROM TransportationHandlingCostPrices o WHERE o.CustomerID = h.CustomerID
+           AND o.CurrencyID = CurrencyID AND o.ValidFrom <= IFNULL(Date, NOW()) AND IFNULL(Date, NOW()) < o.ValidTo))
     AND (IFNULL(History, 0) = 1 OR h.ValidFrom <= IFNULL(Date, NOW()) AND IFNULL(Date, NOW()) < h.ValidTo)
   ORDER BY h.CustomerID, h.CurrencyID, h.ValidFrom DESC, h.TransportationHandlingCostPriceID DESC;
 END //
