@@ -506,6 +506,7 @@ namespace BackEnd.Tests
             // the print pen (seed.sql, cart prices) has one print price, pad print in one colour, marked as the default
             var pen = Ok(Api.Get("api/en/products/2201"));
             Assert.AreEqual(2201, (int)pen["DefaultLogoTypeID"]);
+            Assert.AreEqual("Pad print", (string)pen["ProductLogoTypes"].Single()["Name"]);
             Assert.AreEqual(JTokenType.Null, pen["DefaultLogoPositionID"].Type);
             var print = Ok(Api.Get("api/en/products/2201?currencyID=1&customerID=2201"))["ProductPrices"].Single()["ProductPrintPrices"].Single();
             Assert.AreEqual(0.21m, (decimal)print["Price"]); // 1.50 DKK in EUR

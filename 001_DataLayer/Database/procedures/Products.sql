@@ -561,7 +561,8 @@ BEGIN
   WHERE pr.ProductID = ProductID AND ppp.LogoMaxAreaID IS NOT NULL
   GROUP BY ppp.LogoMaxAreaID;
 
-  SELECT ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName, ProductText(ppp.LogoTypeID, 'LogoTypes', vLanguageCode, 'LogoTypeDescription', NULL) AS LogoTypeDescription,
+  SELECT ppp.LogoTypeID, IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', vLanguageCode, 'LogoTypeName', NULL), MAX(lt.Code)) AS LogoTypeName,
+    ProductText(ppp.LogoTypeID, 'LogoTypes', vLanguageCode, 'LogoTypeDescription', NULL) AS LogoTypeDescription,
     CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   WHERE pr.ProductID = ProductID
@@ -941,7 +942,7 @@ BEGIN
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
   WHERE ppp.LogoMaxAreaID IS NOT NULL GROUP BY pr.ProductID, ppp.LogoMaxAreaID;
 
-  SELECT pr.ProductID, ppp.LogoTypeID, MAX(lt.Code) AS LogoTypeName,
+  SELECT pr.ProductID, ppp.LogoTypeID, IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL), MAX(lt.Code)) AS LogoTypeName,
     ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeDescription', NULL) AS LogoTypeDescription, CAST(MAX(ppp.IsDefault) AS SIGNED) AS isDefault
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN ProductSet ps ON ps.ProductID = pr.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID GROUP BY pr.ProductID, ppp.LogoTypeID;
