@@ -325,6 +325,8 @@ namespace BackEnd.Tests
             Assert.AreEqual(8.25m, Pen());
             Assert.AreEqual("true", Api.Post("api/en/customerfee", new { CustomerID = 2202, CustomerFeeRates = Rates(20) }).Text);
             Assert.AreEqual(9.9m, Pen());
+            // the catalogue shows the same price, without the VAT
+            Assert.AreEqual(new[] { 7.92m, 7.92m }, new[] { "productspreview", "products" }.Select(r => (decimal)Api.Get("api/en/" + r + "/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["Price"]).ToArray());
         }
 
         [Test]

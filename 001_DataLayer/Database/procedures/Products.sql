@@ -73,7 +73,8 @@ BEGIN
   LEFT JOIN Products sp ON sp.ProductID = p.StockParentProductID
   ORDER BY pg.Position;
 
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, pr.Price) AS Price, pr.isFixedPrice
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) AS Price, pr.isFixedPrice
   FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT pg.ProductID FROM PreviewPage pg)
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN PreviewPage pg ON pg.ProductID = p.ProductID)
@@ -84,7 +85,7 @@ BEGIN
   WHERE f.CustomerID = CustomerID;
 
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID, ppp.isFixedLogo,
-    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ppp.Price) AS Price, lt.Code AS LogoTypeCode
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price, lt.Code AS LogoTypeCode
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   JOIN PreviewPage pg ON pg.ProductID = pr.ProductID
@@ -202,8 +203,8 @@ BEGIN
            WHERE pc.ProductID = p.ProductID AND c.SupplierID = OnlyInCategoriesOfSupplierID))
       AND (PriceFrom IS NULL AND PriceTo IS NULL OR EXISTS (SELECT 1 FROM ProductPrices pr WHERE pr.ProductID = p.ProductID
            AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
-           AND ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) >= IFNULL(PriceFrom, 0)
-           AND (PriceTo IS NULL OR ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) <= PriceTo)))
+           AND ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) >= IFNULL(PriceFrom, 0)
+           AND (PriceTo IS NULL OR ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) <= PriceTo)))
       AND (CustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND cp.CustomerID = IFNULL(ChildCustomerID, CustomerID)
            AND (cp.IsPublished = 1 OR IFNULL(isAdmin, 0) = 1)))
       AND (IFNULL(OnlyWithoutWebshop, 0) = 0 OR NOT EXISTS (SELECT 1 FROM Customers_Products cp WHERE cp.ProductID = p.ProductID AND (OnlyWithoutWebshopCustomerID IS NULL OR cp.CustomerID = OnlyWithoutWebshopCustomerID)))
@@ -804,7 +805,8 @@ BEGIN
     JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID WHERE pr.ProductID = p.ProductID AND ppp.IsDefault = 1)
   ORDER BY CASE WHEN OrderByName = 1 THEN ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', NULL) END, p.ProductID;
 
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price,
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, pr.Price, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price))) AS Price,
     pr.isFixedPrice, pr.ProductPricePosition
   FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT ps.ProductID FROM ProductSet ps)
@@ -815,7 +817,8 @@ BEGIN
     IFNULL(ProductText(ppp.LogoTypeID, 'LogoTypes', LanguageCode, 'LogoTypeName', NULL), lt.Code) AS LogoTypeName, ppp.LogoPositionID,
     ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription, ppp.NumberOfColors,
     ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault,
-    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.Price, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price))) AS Price,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
     ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.SetupCost) AS SetupCost, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.HandlingCost) AS HandlingCost,
     ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
     ppp.HandlingCostType AS HandlingCostTypeCode,
