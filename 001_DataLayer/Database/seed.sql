@@ -974,3 +974,13 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
   (2455, 2455, 2455, 'S2455-1-1', 2401, 2450, 100, 0, 1.5, 0);
+
+-- Catalogue prices with a shop's fees (second pass over issues 22 and 23): a supplier's product, 5.00 EUR from 10 pieces, in white
+-- (no route creates a product or links a colour to it), which a test's shop takes with a fee of its own.
+INSERT INTO Suppliers (SupplierID, Name) VALUES (2660, 'Fee tote supplier');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, MinimumOrder, VisibleDate) VALUES (2660, 2660, 'CC-2660', 1, 10, '2024-01-01');
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2660, 2660, 10, 2147483647, 5.0000, 1);
+INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2660, 2660, '#FAFAFA');
+INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2660, 2660, 10);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2660, 'Products', 'ProductName', 'Fee tote'), (1, 2660, 'ProductColors', 'ProductColorName', 'Fee white');

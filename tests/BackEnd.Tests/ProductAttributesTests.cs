@@ -503,6 +503,11 @@ namespace BackEnd.Tests
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { ProductName = "Catalogue", CategoryID = 987654 }).Json);
             // product 2371 (category 2371) costs 4 EUR, or 3 EUR from 100: no price between them, as the search finds
             Assert.IsEmpty(Api.Post("api/en/searchcolors", new { CategoryID = 2371, CurrencyID = 1, PriceFrom = 3.2, PriceTo = 3.8 }).Json);
+            // product 2660 (white, 5.00 EUR) in a shop that takes a fee of 50%: 7.50, as its search and cart show it
+            int shop = Api.NewID();
+            Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = 2660, Action = 1 } } });
+            Api.Post("api/en/customerfee", new { CustomerID = shop, CustomerFeeRates = new[] { new { Percentage = 50.0, ProductPricePosition = 1 } } });
+            Assert.AreEqual(7.5m, (decimal)Api.Post("api/en/searchcolors", new { CustomerID = shop, CurrencyID = 1, PriceFrom = 7, PriceTo = 8 }).Json.Single()["SliderMinPrice"]);
         }
     }
 }

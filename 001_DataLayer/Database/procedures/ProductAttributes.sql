@@ -263,7 +263,7 @@ BEGIN
   CREATE TEMPORARY TABLE tmpSearchProducts AS
   SELECT x.ProductID, MIN(x.Price) AS MinPrice, MAX(x.Price) AS MaxPrice,
          MAX(x.Price >= IFNULL(PriceFrom, 0) AND (PriceTo IS NULL OR x.Price <= PriceTo)) AS HasPriceInRange FROM (
-    SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price
+    SELECT p.ProductID, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) AS Price
     FROM Products p
     LEFT JOIN ProductPrices pr ON pr.ProductID = p.ProductID AND (Quantity IS NULL OR Quantity BETWEEN pr.MinimumQuantity AND pr.MaximumQuantity)
     WHERE p.isDeleted = 0 AND IFNULL(p.VisibleDate <= NOW(), 1)
