@@ -34,6 +34,9 @@ namespace BackEnd.Tests
             Assert.IsTrue((bool)allowed.Single(c => (string)c["CurrencyCode"] == "DKK")["isAllowedOnWebshop"]);
             Assert.IsFalse((bool)allowed.Single(c => (string)c["CurrencyCode"] == "USD")["isAllowedOnWebshop"]);
             CollectionAssert.AreEqual(new[] { "EUR", "DKK" }, Api.Get("api/en/currencies?customerID=" + customer).Json.Select(c => (string)c["Code"]));
+            // a shop made by the customers route with its default currency
+            int shop = (int)Api.Post("api/en/customers", new { Name = "Krona shop " + customer, DomainName = "kronashop" + customer, DefaultCurrencyID = 4, Currencies = new[] { new { CurrencyID = 2 }, new { CurrencyID = 4 } } }).Json;
+            Assert.AreEqual("SEK", (string)Api.Get("api/en/currencies/customer/" + shop).Json.Single(c => (bool)c["IsDefault"])["CurrencyCode"]);
 
             var all = Api.Get("api/all/currencies/getall");
             Assert.AreEqual(HttpStatusCode.OK, all.Status, all.Text);

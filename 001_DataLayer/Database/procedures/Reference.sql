@@ -68,7 +68,7 @@ END //
 CREATE PROCEDURE GetAllowedCustomerCurrencies(IN CustomerID INT, OUT RETURN_VALUE INT)
 BEGIN
   SELECT c.CurrencyID, c.Name AS CurrencyName, c.Code AS CurrencyCode,
-         IF(cc.CurrencyID IS NULL, 0, 1) AS isAllowedOnWebshop, IF(cc.Position = 1, 1, 0) AS IsDefault
+         IF(cc.CurrencyID IS NULL, 0, 1) AS isAllowedOnWebshop, IF(cc.IsDefault, 1, 0) AS IsDefault
   FROM Currencies c
   LEFT JOIN Customers_Currencies cc ON cc.CurrencyID = c.CurrencyID AND cc.CustomerID = CustomerID
   ORDER BY c.Position, c.CurrencyID;
@@ -78,8 +78,9 @@ CREATE PROCEDURE UpdateAllowedCustomerCurrencies(IN CustomersCurrenciesTablePara
 BEGIN
   DELETE FROM Customers_Currencies WHERE CustomerID IN
     (SELECT j.CustomerID FROM JSON_TABLE(CustomersCurrenciesTableParameter, '$[*]' COLUMNS(CustomerID INT PATH '$.CustomerID')) j);
-  INSERT INTO Customers_Currencies (CustomerID, CurrencyID, Position)
-  SELECT j.CustomerID, j.CurrencyID, j.Position
+  -- the C# gives the default currency position 1
+  INSERT INTO Customers_Currencies (CustomerID, CurrencyID, Position, IsDefault)
+  SELECT j.CustomerID, j.CurrencyID, j.Position, j.Position = 1
   FROM JSON_TABLE(CustomersCurrenciesTableParameter, '$[*]' COLUMNS(CustomerID INT PATH '$.CustomerID', CurrencyID INT PATH '$.CurrencyID',
        Position INT PATH '$.Position', Action VARCHAR(10) PATH '$.Action')) j
   WHERE j.Action = 'update';
