@@ -310,6 +310,10 @@ namespace BackEnd.Tests
             var blocks = Api.Get("api/en/productblocks?admin=true&customerID=" + customerID).Json;
             CollectionAssert.AreEqual(new[] { second, first }, blocks.Select(b => (int)b["ProductBlockID"]));
             Assert.IsEmpty(Api.Get("api/en/productblocks?customerID=" + customerID).Json);
+            // product 2660 (5.00 EUR) in the block, at the price with the shop's fee of 50%, as its cart shows it
+            Api.Post("api/en/productblocks/" + first + "/2660", new { });
+            Api.Post("api/en/customerfee", new { CustomerID = customerID, CustomerFeeRates = new[] { new { Percentage = 50.0, ProductPricePosition = 1 } } });
+            Assert.AreEqual(7.5m, (decimal)Api.Get("api/en/productblocks?currencyID=1&customerID=" + customerID).Json.Single()["Products"].Single()["ProductPrices"].Single()["Price"]);
 
             Assert.AreEqual("Product Block deleted successfully.", (string)Api.Delete("api/en/productblocks/" + first).Json);
             Assert.AreEqual("Product Block not found.", (string)Api.Delete("api/en/productblocks/" + first).Json);

@@ -651,22 +651,22 @@ BEGIN
   LEFT JOIN Customers cu ON cu.CustomerID = CustomerID
   LEFT JOIN Customers_Products w ON w.ProductID = p.ProductID AND w.CustomerID = CustomerID;
   SELECT cp.CampaignId, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
-         ConvertAmount(CustomerID, o.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
+         ConvertAmount(CustomerID, o.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, o.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) AS Price, pr.isFixedPrice
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID)
   JOIN Products o ON o.ProductID = pr.ProductID
   ORDER BY pr.ProductID, pr.MinimumQuantity;
   SELECT cp.CampaignId, f.ProductID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpCampaignProducts cp JOIN CustomerProductFixedLogos f ON f.ProductID = cp.ProductID AND f.CustomerID = CustomerID;
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);
   SELECT cp.CampaignId, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price, lp.isFixedPrice
   FROM tmpCampaignProducts cp JOIN Products p ON p.ProductID = cp.ProductID
   JOIN ProductionLines pl ON pl.ProductID = cp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpCampaignProducts x);

@@ -912,7 +912,7 @@ BEGIN
   LEFT JOIN Customers cu ON cu.CustomerID = b.CustomerID
   LEFT JOIN Customers_Products cp ON cp.ProductID = p.ProductID AND cp.CustomerID = b.CustomerID;
   SELECT bp.ProductBlockID, pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity,
-         ConvertAmount(b.CustomerID, o.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
+         ConvertAmount(b.CustomerID, o.CurrencyID, vCurrencyID, ShoppingCart_WithFees(b.CustomerID, o.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) AS Price, pr.isFixedPrice
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
   JOIN ProductPrices pr ON pr.ProductID IN (p.ProductID, p.ParentProductID) JOIN Products o ON o.ProductID = pr.ProductID
   ORDER BY pr.ProductID, pr.MinimumQuantity;
@@ -920,15 +920,15 @@ BEGIN
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID
   JOIN CustomerProductFixedLogos f ON f.ProductID = bp.ProductID AND f.CustomerID = b.CustomerID;
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
-         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
   SELECT bp.ProductBlockID, lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
-         ConvertAmount(b.CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+         ConvertAmount(b.CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(b.CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price, lp.isFixedPrice
   FROM tmpBlockProducts bp JOIN ProductBlocks b ON b.ProductBlockID = bp.ProductBlockID JOIN Products p ON p.ProductID = bp.ProductID
   JOIN ProductionLines pl ON pl.ProductID = bp.ProductID JOIN ProductionLinePrices lp ON lp.ProductionLineID = pl.ProductionLineID;
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
-         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
+         ConvertAmount(pCustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(pCustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpBlockProducts x);
@@ -1094,7 +1094,7 @@ BEGIN
   LEFT JOIN Countries co ON co.Alpha2Code = p.TransportationOriginCountryCode
   LEFT JOIN Currencies cur ON cur.CurrencyID = IFNULL(vCurrencyID, p.CurrencyID)
   ORDER BY x.LikeDate DESC, x.ProductLikeID DESC;
-  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, pr.Price) AS Price, pr.isFixedPrice
+  SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, pr.Price)) AS Price, pr.isFixedPrice
   FROM ProductPrices pr JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x)
      OR pr.ProductID IN (SELECT p.ParentProductID FROM Products p JOIN tmpLikes x ON x.ProductID = p.ProductID)
@@ -1102,15 +1102,15 @@ BEGIN
   SELECT x.ProductLikeID, f.LogoTypeID, f.NumberOfColors, f.LogoPositionID, f.LogoMaxAreaID
   FROM tmpLikes x JOIN Users u ON u.UserID = x.UserID JOIN CustomerProductFixedLogos f ON f.ProductID = x.ProductID AND f.CustomerID = u.CustomerID;
   SELECT pr.ProductID, ppp.ProductPriceID, ppp.LogoTypeID, ppp.NumberOfColors, ppp.LogoPositionID, ppp.LogoMaxAreaID,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.Price) AS Price, ppp.isFixedLogo
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price, ppp.isFixedLogo
   FROM ProductPrintPrices ppp JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID JOIN Products p ON p.ProductID = pr.ProductID
   WHERE pr.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lp.Price) AS Price, lp.isFixedPrice
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price, lp.isFixedPrice
   FROM ProductionLinePrices lp JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID,
-         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, lpp.Price) AS Price, lpp.isFixedLogo
+         ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price, lpp.isFixedLogo
   FROM ProductionLinePrintPrices lpp JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID JOIN Products p ON p.ProductID = pl.ProductID
   WHERE pl.ProductID IN (SELECT x.ProductID FROM tmpLikes x);

@@ -93,14 +93,14 @@ BEGIN
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID;
 
   SELECT lp.ProductionLineID, lp.ProductionLinePriceID, lp.MinimumQuantity, lp.MaximumQuantity,
-    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lp.Price) AS Price, lp.isFixedPrice
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lp.Price)) AS Price, lp.isFixedPrice
   FROM ProductionLinePrices lp
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
   JOIN PreviewPage pg ON pg.ProductID = pl.ProductID
   JOIN Products p ON p.ProductID = pl.ProductID;
 
   SELECT lp.ProductionLineID, lpp.ProductionLinePriceID, lpp.LogoTypeID, lpp.NumberOfColors, lpp.LogoPositionID, lpp.LogoMaxAreaID, lpp.isFixedLogo,
-    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.Price) AS Price, lt.Code AS LogoTypeCode
+    ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price, lt.Code AS LogoTypeCode
   FROM ProductionLinePrintPrices lpp
   JOIN ProductionLinePrices lp ON lp.ProductionLinePriceID = lpp.ProductionLinePriceID
   JOIN ProductionLines pl ON pl.ProductionLineID = lp.ProductionLineID
