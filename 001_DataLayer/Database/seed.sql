@@ -90,7 +90,7 @@ INSERT INTO SocialMedias (SocialMediaID, Name, ShortCode, isDeleted) VALUES
   (1, 'Facebook', 'fb', 0), (2, 'LinkedIn', 'in', 0), (3, 'Instagram', 'ig', 0), (4, 'Google+', 'gp', 1);
 
 INSERT INTO ProductAdditionalCostTypes (ProductAdditionalCostTypeID, Code) VALUES
-  (1, 'setup'), (2, 'handling'), (3, 'kg');
+  (1, 'PerOrder'), (2, 'PerUnit'), (3, 'PerKg');
 
 INSERT INTO PackingTypes (PackingTypeID, PackingType, Name) VALUES
   (1, 'BOXED', 'Boxed'), (2, 'PALETIZED', 'Palletized');
@@ -974,3 +974,29 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
   (2455, 2455, 2455, 'S2455-1-1', 2401, 2450, 100, 0, 1.5, 0);
+
+-- An order's life, second pass (issues 21 and 24): no route places an order, so a gift shop's order FJ2600 in kroner holds 40
+-- tees with a two-colour print and a bottle deposit (a governmental cost of the order), in a second suborder one tee ordered as a
+-- sample (the tee may be ordered as a sample at 5.00), both on the tee's production line priced 4.50 from one piece.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail) VALUES (2600, 'Fjord gifts', 'Fjord Gaver ApS', 'fjordgaver.example.com', 'shop@fjordgaver.example.com');
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2600, 'Baltic textiles', 'LV');
+INSERT INTO Products (ProductID, ProductIdManual, SupplierID, PiecesPerUnit, UnitWeight, ImageName, AllowOrderSampleWithoutLogo, SampleWithoutLogoPrice) VALUES
+  (2600, 'BT-2600', 2600, 1, 0.2, 'tee.png', 1, 5);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
+  (1, 2600, 'Products', 'ProductName', 'Harbour tee'), (1, 2600, 'LogoTypes', 'LogoTypeName', 'Screen print'),
+  (1, 2600, 'ProductGovernmentalCosts', 'GovernmentalCostName', 'Bottle deposit');
+INSERT INTO LogoTypes (LogoTypeID, SupplierID, Code) VALUES (2600, 2600, 'SCREEN');
+INSERT INTO ProductGovernmentalCosts (ProductGovernmentalCostID, SupplierID, Country) VALUES (2600, 2600, 'DK');
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2600, 2600, '2030-09-05', '2030-09-22');
+INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (2600, 2600, 1, 100000, 4.5, 0, 1);
+INSERT INTO ProductionLinePrintPrices (ProductionLinePriceID, LogoTypeID, NumberOfColors, Price, SetupCost) VALUES (2600, 2600, 2, 0.6, 35);
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, isAuthorized) VALUES
+  (2600, 'FJ2600', 2, 2600, 'Mette Holm', 'Kajen 4', 'Esbjerg', 'DK', 'Mette Holm', 'Kajen 4', 'Esbjerg', 'DK', 'mette@fjordgaver.example.com', 3, 2, 25, 'en', 1);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2600, 2600, 'FJ2600-1', 2600, '2030-09-22', 0, 0), (2601, 2600, 'FJ2600-2', 2600, '2030-09-22', 0, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, isSampleWithoutLogo) VALUES
+  (2600, 2600, 2600, 'FJ2600-1-1', 2600, 2600, 40, 0, 0), (2601, 2600, 2601, 'FJ2600-2-1', 2600, 2600, 1, 0, 1);
+INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2600, 2600, 1, 3);
+INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName) VALUES (2600, 2600, 2600, 2, 'fjord-logo.png');
+INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2600, 2600, 'Navy'), (2601, 2600, 'Gold');

@@ -19,6 +19,7 @@ namespace evohtmltopdf
         private static readonly Regex Cell = new Regex(@"</?(td|th)\b[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly Regex Tag = new Regex(@"<[^>]*>", RegexOptions.Compiled);
         private static readonly Regex Space = new Regex(@"[ \t\r\f\v\u00A0]+", RegexOptions.Compiled);
+        private static readonly Regex Undisplayed = new Regex(@"<(\w+)\b[^>]*\bstyle\s*=\s*[""'][^""']*display\s*:\s*none[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         // Helvetica advance widths (1/1000 em) of the characters 32..126.
         private static readonly short[] Widths =
@@ -36,7 +37,7 @@ namespace evohtmltopdf
             var result = new List<string>();
             if (string.IsNullOrEmpty(html)) return result;
 
-            string text = Hidden.Replace(html, " ");
+            string text = Hidden.Replace(Displayed(html), " ");
             text = ParagraphEnd.Replace(text, "\n\u0001\n"); // a blank line after a paragraph, heading, table or list
             text = LineBreak.Replace(text, "\n");
             text = Cell.Replace(text, " ");
@@ -58,6 +59,21 @@ namespace evohtmltopdf
                 Wrap(line, width, fontSize, result);
             }
             return result;
+        }
+
+        // Drops each element styled display: none, with all it holds, as a renderer shows nothing of it.
+        private static string Displayed(string html)
+        {
+            for (Match m = Undisplayed.Match(html); m.Success; m = Undisplayed.Match(html))
+            {
+                int end = html.Length, depth = 0;
+                if (m.Value.EndsWith("/>") || Regex.IsMatch(m.Groups[1].Value, "^(img|br|hr|input|meta|link)$", RegexOptions.IgnoreCase)) end = m.Index + m.Length;
+                else
+                    for (Match t = new Regex(@"<(/?)" + m.Groups[1].Value + @"\b[^>]*>", RegexOptions.IgnoreCase).Match(html, m.Index); t.Success; t = t.NextMatch())
+                        if (!t.Value.EndsWith("/>") && (depth += t.Groups[1].Value == "/" ? -1 : 1) == 0) { end = t.Index + t.Length; break; }
+                html = html.Remove(m.Index, end - m.Index);
+            }
+            return html;
         }
 
         private static float Measure(string s, float fontSize)

@@ -290,5 +290,15 @@ namespace BackEnd.Tests
             string csv = new System.Net.Http.HttpClient().GetStringAsync((string)export.Json["ReportFileURL"]).Result;
             Assert.IsTrue(csv.Split('\n').Any(l => l.StartsWith("WEBSHOPORDER2404\t") && l.Contains("\t1.17\t")), csv);
         }
+
+        [Test]
+        public void TheProformaPrintsAnItemsLogoWithItsCostsAndItsGovernmentalCostAndNoHiddenPlaceholders()
+        {
+            string pdf = Pdf("api/en/invoices/pdf/2600");
+            StringAssert.Contains("0.60 24.00", pdf);
+            StringAssert.Contains("Setup cost: 35.00", pdf);
+            StringAssert.Contains("Bottle deposit", pdf);
+            Assert.IsFalse(System.Text.RegularExpressions.Regex.IsMatch(pdf, @"\{\w+\}"), pdf);
+        }
     }
 }

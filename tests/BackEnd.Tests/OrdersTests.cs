@@ -531,5 +531,13 @@ namespace BackEnd.Tests
             CollectionAssert.AreEqual(new[] { 8m, 8m }, items.Select(i => (decimal)i["CostProductPrice"]));
             Assert.AreEqual(1, (int)Api.Get("api/en/ordersprofit?customerID=2150&excludeISPs=true").Json["NumberOfOrders"]);
         }
+
+        [Test]
+        public void OnlyTheItemOrderedAsASampleIsPricedAtTheSamplePrice()
+        {
+            var items = Order("FJ2600", suborders: true)["Suborders"].SelectMany(s => s["OrderItems"]);
+            CollectionAssert.AreEqual(new[] { false, true }, items.Select(i => (bool)i["isSampleOrderItem"]));
+            CollectionAssert.AreEqual(new[] { 4.5m, 5m }, items.Select(i => (decimal)i["CostProductPrice"]));
+        }
     }
 }

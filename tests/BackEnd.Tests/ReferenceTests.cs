@@ -436,9 +436,9 @@ namespace BackEnd.Tests
         {
             var types = Api.Get("api/da/productadditionalcosttypes");
             Assert.AreEqual(HttpStatusCode.OK, types.Status, types.Text);
-            Assert.AreEqual("Opstartsomkostning", (string)types.Json.Single(t => (string)t["Code"] == "setup")["Name"]);
-            Assert.IsTrue(types.Json.Any(t => (string)t["Code"] == "kg"));
-            Assert.IsFalse(Api.Get("api/da/productadditionalcosttypes?nokg=true").Json.Any(t => (string)t["Code"] == "kg"));
+            Assert.AreEqual("Opstartsomkostning", (string)types.Json.Single(t => (string)t["Code"] == "PerOrder")["Name"]);
+            Assert.IsTrue(types.Json.Any(t => (string)t["Code"] == "PerKg"));
+            Assert.IsFalse(Api.Get("api/da/productadditionalcosttypes?nokg=true").Json.Any(t => (string)t["Code"] == "PerKg"));
         }
 
         [Test]

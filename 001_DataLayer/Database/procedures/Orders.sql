@@ -66,7 +66,8 @@ BEGIN
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
     p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, IFNULL(pn.PropertyValue, '') AS ProductName, IFNULL(pd.PropertyValue, '') AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
-    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
+    -- the program takes the item's own choice of a sample under the product's names
+    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, oi.isSampleWithoutLogo AS AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, oi.isSampleWithLogo AS AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
     -- the line's other items; the program adds the item's own quantity unless the order is completed

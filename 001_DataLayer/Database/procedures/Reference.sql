@@ -563,7 +563,7 @@ BEGIN
   LEFT JOIN Languages l ON l.Code = LanguageCode
   LEFT JOIN Translations t ON t.ObjectType = 'ProductAdditionalCostTypes' AND t.ObjectID = a.ProductAdditionalCostTypeID
     AND t.LanguageID = l.LanguageID AND t.PropertyName = 'ProductAdditionalCostTypeName'
-  WHERE IFNULL(NoKg, 0) = 0 OR a.Code <> 'kg'
+  WHERE IFNULL(NoKg, 0) = 0 OR a.Code <> 'PerKg'
   ORDER BY a.ProductAdditionalCostTypeID;
 END //
 
