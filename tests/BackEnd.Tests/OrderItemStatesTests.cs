@@ -254,6 +254,7 @@ namespace BackEnd.Tests
             StringAssert.Contains("Delivery note", pdf.Text);
             StringAssert.Contains("Production line cap", pdf.Text);
             StringAssert.Contains("(15)", pdf.Text);
+            StringAssert.DoesNotContain("Subtotal", pdf.Text);
 
             Assert.IsTrue((bool)Api.Delete("api/en/deliverynote/" + invoiceID).Json);
             CollectionAssert.IsEmpty(Api.Get("api/en/deliverynote/list/1514").Json);

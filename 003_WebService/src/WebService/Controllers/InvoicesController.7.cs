@@ -190,7 +190,7 @@ namespace WebService.Controllers
             bodyContent = bodyContent.Replace("{QuantityLabel}", MultiLingualResource.GetText("ET_Quantity", languageCode));
             bodyContent = bodyContent.Replace("{UnitPriceLabel}", showPrices ? MultiLingualResource.GetText("ET_UnitPrice", languageCode) : "");
             bodyContent = bodyContent.Replace("{TotalPriceLabel}", showPrices ? MultiLingualResource.GetText("ET_TotalPrice", languageCode) : "");
-            bodyContent = bodyContent.Replace("{SubtotalLabel}", MultiLingualResource.GetText("ET_Subtotal", languageCode));
+            bodyContent = bodyContent.Replace("{SubtotalLabel}", showPrices ? MultiLingualResource.GetText("ET_Subtotal", languageCode) : "");
             bodyContent = bodyContent.Replace("{VATLabel}", MultiLingualResource.GetText("ET_VAT2", languageCode));
             bodyContent = bodyContent.Replace("{TotalLabel}", MultiLingualResource.GetText("ET_Total", languageCode));
 
@@ -218,8 +218,8 @@ namespace WebService.Controllers
             bodyContent = bodyContent.Replace("{CustomerLogo}", customerLogoBase64);
             bodyContent = bodyContent.Replace("{InvoiceNumber}", HttpUtility.HtmlEncode(Convert.ToString(invoiceNumber)));
             bodyContent = bodyContent.Replace("{InvoiceDate}", invoiceDate);
-            bodyContent = bodyContent.Replace("{CurrencyCode}", Convert.ToString(order.CurrencyCode));
-            bodyContent = bodyContent.Replace("{(CurrencyCode)}", Convert.ToString("(" + order.CurrencyCode + ")"));
+            bodyContent = bodyContent.Replace("{CurrencyCode}", showPrices ? Convert.ToString(order.CurrencyCode) : "");
+            bodyContent = bodyContent.Replace("{(CurrencyCode)}", showPrices ? Convert.ToString("(" + order.CurrencyCode + ")") : "");
             bodyContent = bodyContent.Replace("{InvoiceRecipient}", HttpUtility.HtmlEncode(Convert.ToString(order.InvoiceRecipient)));
             bodyContent = bodyContent.Replace("{InvoiceAddress}", HttpUtility.HtmlEncode(Convert.ToString(order.InvoiceAddress)));
             bodyContent = bodyContent.Replace("{InvoiceCity}", HttpUtility.HtmlEncode(Convert.ToString(order.InvoiceCity)));
@@ -288,7 +288,7 @@ namespace WebService.Controllers
                     subTotal += orderItem.ProductPrice * (decimal?)orderItem.OrderedQuantity;
                 }
             }
-            bodyContent = bodyContent.Replace("{OrderDetails}", orderDetails.Replace("{CurrencyCode}", Convert.ToString(order.CurrencyCode)));
+            bodyContent = bodyContent.Replace("{OrderDetails}", orderDetails.Replace("{CurrencyCode}", showPrices ? Convert.ToString(order.CurrencyCode) : ""));
 
             /*Payment and totals*/
             bodyContent = bodyContent.Replace("{PaymentTypeName}", HttpUtility.HtmlEncode(Convert.ToString(order.PaymentTypeName)));
