@@ -1000,3 +1000,11 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
 INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmentalCostID, ProductAdditionalCostTypeID, Price) VALUES (2600, 2600, 1, 3);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName) VALUES (2600, 2600, 2600, 2, 'fjord-logo.png');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2600, 2600, 'Navy'), (2601, 2600, 'Gold');
+-- and the Danish buyer Jens's order FJ2602 of 30 tees printed in one colour.
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 2600, 'LogoTypes', 'LogoTypeName', 'Serigrafi');
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, isAuthorized) VALUES
+  (2602, 'FJ2602', 2, 2600, 'Jens Lund', 'Strandvej 9', 'Ribe', 'DK', 'Jens Lund', 'Strandvej 9', 'Ribe', 'DK', 'jens@fjordgaver.example.com', 3, 2, 25, 'da', 1);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES (2602, 2602, 'FJ2602-1', 2600, '2030-09-22', 0, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES (2602, 2602, 2602, 'FJ2602-1-1', 2600, 2600, 30, 0);
+INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName) VALUES (2602, 2602, 2600, 1, 'ribe-logo.png');

@@ -539,5 +539,12 @@ namespace BackEnd.Tests
             CollectionAssert.AreEqual(new[] { false, true }, items.Select(i => (bool)i["isSampleOrderItem"]));
             CollectionAssert.AreEqual(new[] { 4.5m, 5m }, items.Select(i => (decimal)i["CostProductPrice"]));
         }
+
+        [Test]
+        public void ADanishOrdersLogoNamesItsColoursInDanish()
+        {
+            var order = Api.Get("api/da/orders?orderIdManual=FJ2602&suborders=true").Json["ItemsCollection"].Single();
+            Assert.AreEqual("Serigrafi, 1 farve(r)", (string)order["Suborders"].Single()["OrderItems"].Single()["OrderLogos"].Single()["PrintPriceDescription"]);
+        }
     }
 }

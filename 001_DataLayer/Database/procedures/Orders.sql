@@ -156,7 +156,8 @@ BEGIN
     ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName,
     ProductText(l.LogoPositionID, 'LogoPositions', s.LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
     ma.Description AS LogoMaxAreaDescription,
-    CONCAT_WS(', ', ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL), CONCAT(l.NumberOfColors, ' color(s)')) AS PrintPriceDescription
+    -- the number of colours in the words the program reads in English and Danish (OrderLogos.cs)
+    CONCAT_WS(', ', ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL), CONCAT(l.NumberOfColors, IF(s.LanguageCode = 'da', ' farve(r)', ' color(s)'))) AS PrintPriceDescription
   FROM SelectedOrderItems s JOIN OrderLogos l ON l.OrderItemID = s.OrderItemID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = l.LogoMaxAreaID
   ORDER BY l.OrderLogoID;
