@@ -66,7 +66,8 @@ BEGIN
   SELECT oi.OrderItemID, oi.OrderID, o.OrderIdManual, oi.OrderItemCreationDate, oi.OrderItemIdManual, oi.SuborderID, so.SuborderNumber,
     so.TransportationCost AS SuborderTransportationCost, oi.TransportationCost, oi.TransportationHandlingCost,
     p.SupplierID, sp.Name AS SupplierName, oi.ProductID, p.ProductIdManual, IFNULL(pn.PropertyValue, '') AS ProductName, IFNULL(pd.PropertyValue, '') AS ProductDescription, p.ImageName, p.MinimumOrder, p.MinimumProductionOrder, p.PiecesPerUnit,
-    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, p.AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, p.AllowOrderSampleWithLogo,
+    -- the program takes the item's own choice of a sample under the product's names
+    p.UnitWeight, p.UnitsPerCarton, p.FixedUnits, oi.isSampleWithoutLogo AS AllowOrderSampleWithoutLogo, p.SampleWithoutLogoPrice, oi.isSampleWithLogo AS AllowOrderSampleWithLogo,
     p.SampleWithLogoPrice, p.isInternalStockProduct, p.ParentProductID, p.FixedLogoTypeID, p.FixedNumberOfColors, p.ProductBatchID,
     oi.Quantity, oi.ProductionLineID, oi.ProductionLinePriceID, pl.ProductionDate, pl.DeliveryDate, pl.DiscountPercentage AS ProductionLineDiscountPercentage,
     -- the line's other items; the program adds the item's own quantity unless the order is completed
@@ -155,7 +156,8 @@ BEGIN
     ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL) AS LogoTypeName,
     ProductText(l.LogoPositionID, 'LogoPositions', s.LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription,
     ma.Description AS LogoMaxAreaDescription,
-    CONCAT_WS(', ', ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL), CONCAT(l.NumberOfColors, ' color(s)')) AS PrintPriceDescription
+    -- the number of colours in the words the program reads in English and Danish (OrderLogos.cs)
+    CONCAT_WS(', ', ProductText(l.LogoTypeID, 'LogoTypes', s.LanguageCode, 'LogoTypeName', NULL), CONCAT(l.NumberOfColors, IF(s.LanguageCode = 'da', ' farve(r)', ' color(s)'))) AS PrintPriceDescription
   FROM SelectedOrderItems s JOIN OrderLogos l ON l.OrderItemID = s.OrderItemID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = l.LogoMaxAreaID
   ORDER BY l.OrderLogoID;
