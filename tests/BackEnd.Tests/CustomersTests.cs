@@ -369,13 +369,15 @@ namespace BackEnd.Tests
         [Test]
         public void UserSettingsTokensSearchAndImportAreKept()
         {
-            int customerID = CreateCustomer(Unique("Shop"));
+            string shop = Unique("Shop");
+            int customerID = CreateCustomer(shop);
             string email = Unique("set") + "@shop.example";
             int id = CreateUser(customerID, email, "Secret7x");
             Assert.AreEqual(HttpStatusCode.NoContent, Api.Get("api/en/users/KYCStatus/" + id).Status);
             Assert.AreEqual("your documents", FromMailTo(email, "(your documents)"));
             Assert.AreEqual("Your documents are still to be approved", FromMailTo(email, "Subject: (Your documents.*?)\r"));
             Assert.AreEqual("Your account is approved", FromMailTo(email, "Subject: (Your account.*?)\r"));
+            Assert.AreEqual(shop + " Ltd", FromMailTo(email, "your account at (.*?) is approved"));
 
             Assert.AreEqual("true", Api.Put("api/en/updateuserlanguageandcurrency/" + id, new { LanguageID = 2, CurrencyID = 7 }).Text);
             var user = Api.Get("api/en/users/" + id).Json;

@@ -555,10 +555,14 @@ END //
 
 CREATE PROCEDURE GetUserRewardDetails(IN UserID INT, IN RewardId INT, IN TemplateName VARCHAR(255), OUT RETURN_VALUE INT)
 BEGIN
-  -- unread: TemplateName (the mail template the caller fills with these details; the details are the same for each)
+  -- the approval mails (ChildRegister_Success, ParentShop_Approved) are handed the user's shop id: the shop's name then
   SELECT u.Name AS NAME, cmp.CampaignName, UserRewardPoints(u.UserID) AS BalancePoints, u.CompanyName
   FROM Users u LEFT JOIN Campaigns cmp ON cmp.CampaignId = RewardId
-  WHERE u.UserID = UserID;
+  WHERE u.UserID = UserID AND TemplateName NOT IN ('ChildRegister_Success', 'ParentShop_Approved')
+  UNION ALL
+  SELECT c.Name, cmp.CampaignName, NULL, IFNULL(c.CompanyName, c.Name)
+  FROM Customers c LEFT JOIN Campaigns cmp ON cmp.CampaignId = RewardId
+  WHERE c.CustomerID = UserID AND TemplateName IN ('ChildRegister_Success', 'ParentShop_Approved');
 END //
 
 -- ---- Customers ----
