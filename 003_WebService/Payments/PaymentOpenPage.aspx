@@ -5,7 +5,7 @@
 <head runat="server">
     <meta charset="utf-8" />
     <meta name="viewport" content="width=device-width, initial-scale=1" />
-    <title>Payment pending</title>
+    <title><%: WebService.Utils.MultiLingualResource.GetText("PaymentPending", Request.QueryString["lang"] ?? "en") %></title>
 </head>
 <body>
     <form id="PensioPaymentForm" runat="server">

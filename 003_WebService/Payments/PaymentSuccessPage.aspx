@@ -5,12 +5,12 @@
 <head runat="server">
     <meta charset="utf-8" />
     <meta name="viewport" content="width=device-width, initial-scale=1" />
-    <title>Payment received</title>
+    <title><%: WebService.Utils.MultiLingualResource.GetText("Order_Received", Request.QueryString["lang"] ?? "en") %></title>
 </head>
 <body>
     <form id="PensioPaymentForm" runat="server">
         <div class="payment-result payment-success">
-            <h1 id="htext" runat="server">Thank you for your order</h1>
+            <h1 id="htext" runat="server"><%: WebService.Utils.MultiLingualResource.GetText("Order_Received", Request.QueryString["lang"] ?? "en") %></h1>
             <table>
                 <tr>
                     <td><asp:Label ID="lblOrderID" runat="server" /></td>

@@ -445,8 +445,9 @@ namespace BackEnd.Tests
         public void ADanishOrderIsMailedInDanishWhenPaidAndWhenDeleted()
         {
             var since = System.DateTime.UtcNow.AddSeconds(-1);
-            PostForm("Payments/PaymentSuccessPage.aspx?orderID=2550&lang=da&email=mette@tryk.example&domain=trykbutik",
+            var page = PostForm("Payments/PaymentSuccessPage.aspx?orderID=2550&lang=da&email=mette@tryk.example&domain=trykbutik",
                 new Dictionary<string, string> { { "shop_orderid", "S2550" }, { "amount", "1234.50" }, { "transaction_id", "TXN2550" }, { "currency", "978" } });
+            StringAssert.Contains(">Ordre modtaget</h1>", page.Content.ReadAsStringAsync().Result);
             string mail = EmailsTests.MailTo(since, "To: mette@tryk.example", "Subject: Ordre modtaget");
             StringAssert.Contains("Trykt kuglepen", mail);
             StringAssert.DoesNotContain("{NewWebshopUrl}", mail);
