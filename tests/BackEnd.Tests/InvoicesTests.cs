@@ -290,5 +290,13 @@ namespace BackEnd.Tests
             string csv = new System.Net.Http.HttpClient().GetStringAsync((string)export.Json["ReportFileURL"]).Result;
             Assert.IsTrue(csv.Split('\n').Any(l => l.StartsWith("WEBSHOPORDER2404\t") && l.Contains("\t1.17\t")), csv);
         }
+
+        [Test]
+        public void TheProformaOfADanishOrderIsInDanishWithTheCountriesNamedInDanish()
+        {
+            string pdf = Pdf("api/da/invoices/pdf/2455");
+            StringAssert.Contains("Proformafaktura", pdf);
+            StringAssert.Contains("(Danmark)", pdf);
+        }
     }
 }

@@ -17,9 +17,9 @@ BEGIN
     o.UserID, u.Name AS UserName, u.Email AS UserEmail, u.PhoneNumber AS UserPhoneNumber, u.DiscountPercentage AS UserDiscountPercentage,
     u.EmailForInvoices, o.UserCompanyName AS CompanyName, o.Purchaseorderno, c.Name AS ShopDetailsName, o.UserDepartment,
     o.InvoiceRecipient, o.InvoiceAddress, o.InvoiceAddress2, o.InvoiceAddress3, o.InvoiceCity, o.InvoicePostalCode, o.InvoiceCountry,
-    ic.Name AS InvoiceCountryName, o.InvoicePhoneNumber, o.UserCompanyName, o.PhoneNumber, o.Email, o.InvoiceRecipientEmail,
+    COALESCE(ict.PropertyValue, ic.Name) AS InvoiceCountryName, o.InvoicePhoneNumber, o.UserCompanyName, o.PhoneNumber, o.Email, o.InvoiceRecipientEmail,
     o.DeliveryRecipient, o.DeliveryAddress, o.DeliveryAddress2, o.DeliveryAddress3, o.DeliveryCity, o.DeliveryPostalCode, o.DeliveryCountry,
-    dc.Name AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
+    COALESCE(dct.PropertyValue, dc.Name) AS DeliveryCountryName, o.DeliveryCompanyName, o.DeliveryPhoneNumber, o.DeliveryEmail, o.DeliveryInstructions, o.DeliveryAddressType,
     o.VAT, o.EANNumber, o.Comment, o.PackingType,
     o.PaymentTypeID, pt.Code AS PaymentTypeCode, ptt.Name AS PaymentTypeName, o.isPaymentReceived, o.PaymentTermID, ptm.Name AS PaymentTermName,
     o.OrderAmount, o.AdjustedAmount, o.RemainingCapturableAmount, o.CurrencyID, cu.Code AS CurrencyCode, o.VATPercentage, o.LanguageCode,
@@ -50,6 +50,8 @@ BEGIN
   LEFT JOIN PaymentTerms ptm ON ptm.PaymentTermID = o.PaymentTermID
   LEFT JOIN Languages l ON l.Code = IFNULL(LanguageCode, o.LanguageCode)
   LEFT JOIN PaymentTypeTranslations ptt ON ptt.PaymentTypeID = o.PaymentTypeID AND ptt.LanguageID = l.LanguageID
+  LEFT JOIN Translations ict ON ict.ObjectType = 'Countries' AND ict.ObjectID = ic.CountryID AND ict.LanguageID = l.LanguageID AND ict.PropertyName = 'CountryName'
+  LEFT JOIN Translations dct ON dct.ObjectType = 'Countries' AND dct.ObjectID = dc.CountryID AND dct.LanguageID = l.LanguageID AND dct.PropertyName = 'CountryName'
   LEFT JOIN Currencies cu ON cu.CurrencyID = o.CurrencyID
   ORDER BY o.OrderID DESC;
 
