@@ -195,7 +195,7 @@ namespace BackEnd.Tests
 
             var user = Api.Get("api/en/users/" + id).Json;
             Assert.AreEqual("Ann Berg", (string)user["Name"]);
-            StringAssert.StartsWith("Your password was changed", FromMailTo(email, "<p>(Your password.*)</p>"));
+            Assert.AreEqual("Your password was changed by an administrator.", FromMailTo(email, "<p>(Your password.*)</p>"));
             Assert.AreEqual("User", (string)user["Roles"].Single()["Code"]);
 
             var login = Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" });
@@ -374,7 +374,7 @@ namespace BackEnd.Tests
             string email = Unique("set") + "@shop.example";
             int id = CreateUser(customerID, email, "Secret7x");
             Assert.AreEqual(HttpStatusCode.NoContent, Api.Get("api/en/users/KYCStatus/" + id).Status);
-            Assert.AreEqual("your documents", FromMailTo(email, "(your documents)"));
+            Assert.AreEqual("Your documents (KYC) are still to be approved.", FromMailTo(email, "<p>(Your documents.*)</p>"));
             Assert.AreEqual("Your documents are still to be approved", FromMailTo(email, "Subject: (Your documents.*?)\r"));
             Assert.AreEqual("Your account is approved", FromMailTo(email, "Subject: (Your account.*?)\r"));
             Assert.AreEqual(shop + " Ltd", FromMailTo(email, "your account at (.*?) is approved"));
