@@ -473,6 +473,7 @@ namespace BackEnd.Tests
             var rejected = Api.Put("api/en/users/" + id, new { UserName = email, Email = email, Country = "DK", DeliveryCountry = "DK", CustomerID = customerID, isDeleted = true });
             Assert.AreEqual(id, (int)rejected.Json["UserID"], rejected.Text);
             Assert.IsTrue((bool)rejected.Json["isDeleted"]);
+            Assert.AreEqual("Your user request has been rejected", FromMailTo(email, "Subject: (.*rejected)"));
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" }).Status);
             Assert.AreEqual(1, (int)Api.Get("api/en/users/widget?customerID=" + customerID + "&showDeletedUsers=true").Json["TotalItemsCount"]);
         }

@@ -752,6 +752,8 @@ namespace WebService.Controllers
             Task task = new Task(() =>
             {
                 string imgurl = !string.IsNullOrEmpty(ImageUrl) ? ConfigurationManager.AppSettings["FilesURL40"] + "/CustomerImages/" + ImageUrl : null;
+                if (string.IsNullOrEmpty(LanguageCode))
+                    LanguageCode = "en";
 
                 if (Email != null)
                 {
