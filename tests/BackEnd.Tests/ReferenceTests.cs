@@ -461,10 +461,10 @@ namespace BackEnd.Tests
         [Test]
         public void AVATSaveWithoutARateIsRefusedAndTheCurrentRateStays()
         {
-            Api.Post("api/en/vatrates", new { CountryAlpha2Code = "NO", Percentage = 25 });
-            Assert.AreEqual("false", Api.Post("api/en/vatrates", new { CountryAlpha2Code = "NO" }).Text);
-            Assert.AreEqual(25, (double)Api.Get("api/en/vatrates?countryCode=NO").Json.Single()["Percentage"]);
-            Assert.AreEqual(25, (double)Api.Post("api/en/vat", new { CustomerCountry = "NO", DeliveryCountry = "NO" }).Json["VATPercentage"]);
+            Api.Post("api/en/vatrates", new { CountryAlpha2Code = "Q1", Percentage = 25 });
+            Assert.AreEqual("false", Api.Post("api/en/vatrates", new { CountryAlpha2Code = "Q1" }).Text);
+            Assert.AreEqual(25, (double)Api.Get("api/en/vatrates?countryCode=Q1").Json.Single()["Percentage"]);
+            Assert.AreEqual(25, (double)Api.Post("api/en/vat", new { CustomerCountry = "Q1", DeliveryCountry = "Q1" }).Json["VATPercentage"]);
 
             var noRate = Api.Post("api/en/vat", new { CustomerCountry = "US", DeliveryCountry = "US" });
             Assert.AreEqual(HttpStatusCode.InternalServerError, noRate.Status);

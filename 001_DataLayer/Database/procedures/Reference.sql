@@ -136,11 +136,11 @@ END //
 CREATE PROCEDURE GetVAT(IN LanguageCode VARCHAR(10), IN CustomerCountryAlpha2Code VARCHAR(2), IN Date DATETIME, OUT RETURN_VALUE INT)
 BEGIN
   SELECT COALESCE(t.PropertyValue, co.Name) AS CountryName, v.Percentage AS VATPercentage
-  FROM Countries co
-  JOIN VATRates v ON v.CountryAlpha2Code = co.Alpha2Code AND IFNULL(Date, NOW()) >= v.ValidFrom AND IFNULL(Date, NOW()) < v.ValidTo
+  FROM VATRates v
+  LEFT JOIN Countries co ON co.Alpha2Code = v.CountryAlpha2Code
   LEFT JOIN Languages l ON l.Code = LanguageCode
   LEFT JOIN Translations t ON t.ObjectType = 'Countries' AND t.ObjectID = co.CountryID AND t.LanguageID = l.LanguageID AND t.PropertyName = 'CountryName'
-  WHERE co.Alpha2Code = CustomerCountryAlpha2Code;
+  WHERE v.CountryAlpha2Code = CustomerCountryAlpha2Code AND IFNULL(Date, NOW()) >= v.ValidFrom AND IFNULL(Date, NOW()) < v.ValidTo;
 END //
 
 CREATE PROCEDURE GetVATRates(IN LanguageCode VARCHAR(10), IN History INT, IN Date DATETIME, IN CountryAlpha2Code VARCHAR(2), OUT RETURN_VALUE INT)
