@@ -43,7 +43,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("Renamed Ltd", (string)customer["CompanyName"]);
             Assert.AreEqual(2, (int)customer["Languages"].Single()["LanguageID"]);
             Assert.IsTrue((bool)customer["Languages"].Single()["IsDefault"]);
-            Assert.AreEqual("Renamed Ltd", FromMailTo(name + "@shop.example", "The webshop (.*) is ready"));
+            Assert.AreEqual("The webshop Renamed Ltd is ready.", FromMailTo(name + "@shop.example", "<p>(The webshop .*)</p>"));
 
             var page = Api.Get("api/en/customers?CustomerID=" + id).Json;
             Assert.AreEqual(1, (int)page["TotalItemsCount"]);
