@@ -974,3 +974,21 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
   (2455, 2455, 2455, 'S2455-1-1', 2401, 2450, 100, 0, 1.5, 0);
+
+-- Languages, users and mails, second pass: a Danish bakery's shop with no logo uploaded yet, its buyer and a card order B2700
+-- of two items of the pen on its priced line, authorised and then deleted.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, Country) VALUES
+  (2700, 'Bageriet', 'Bageriet ApS', 'bageriet', 'kontakt@bageriet.example', '70101010', 'http://bageriet.example', 'DK');
+
+INSERT INTO Users (UserID, CustomerID, Name, Email, PhoneNumber, LanguageID) VALUES (2700, 2700, 'Søren Kjær', 'soren@bageriet.example', '23456789', 2);
+
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
+  DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
+  OrderAmount, isAuthorized) VALUES
+  (2700, 'B2700', 1, 2700, 2700, 'Søren Kjær', 'Torvet 3', 'Vejle', 'DK', 'Søren Kjær', 'Torvet 3', 'Vejle', 'DK', 'soren@bageriet.example', '23456789', 1, 2, 25, 'da', 1062.5, 0);
+
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2700, 2700, 'B2700-1', 1401, '2027-01-20', 0, 0);
+
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
+  (2700, 2700, 2700, 'B2700-1-1', 2401, 2450, 250, 0, 2.8), (2701, 2700, 2700, 'B2700-1-2', 2401, 2450, 60, 0, 2.5);

@@ -532,5 +532,14 @@ namespace BackEnd.Tests
             CollectionAssert.AreEqual(new[] { 8m, 8m }, items.Select(i => (decimal)i["CostProductPrice"]));
             Assert.AreEqual(1, (int)Api.Get("api/en/ordersprofit?customerID=2150&excludeISPs=true").Json["NumberOfOrders"]);
         }
+
+        [Test]
+        public void AnOrderOfAShopWithoutALogoIsMailedAsCancelled()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            Assert.IsTrue((bool)Api.Put("api/da/orders/2700/1", new { ePayTxnID = "TXN2700", ePayAmmount = 106250, ePayCurrency = 208 }).Json);
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Delete("api/da/orders/2700").Json);
+            StringAssert.Contains("Subject: Din ordre er annulleret", EmailsTests.MailTo(since, "To: soren@bageriet.example", "Din ordre er slettet."));
+        }
     }
 }

@@ -556,7 +556,7 @@ namespace WebService.Controllers
                     {
                         strMailTemplate = strMailTemplate.Replace("{RevisedComments}", " ");
                     }
-                    string customerLogoUrlWrapped2 = ConfigurationManager.AppSettings["FilesURL40"] + "/CustomerImages/" + order.CustomerLogoURL.ToString();
+                    string customerLogoUrlWrapped2 = ConfigurationManager.AppSettings["FilesURL40"] + "/CustomerImages/" + order.CustomerLogoURL;
                     strMailTemplate = strMailTemplate.Replace("{baseiconUrl}", customerLogoUrlWrapped2);
                     if (subject != "DelOrderItem") strMailTemplate = strMailTemplate.Replace("{UserName}", HttpUtility.HtmlEncode(order.DeliveryRecipient.ToString()));
                     strMailTemplate = strMailTemplate.Replace("{heading}", message);
