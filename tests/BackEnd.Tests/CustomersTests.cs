@@ -43,7 +43,7 @@ namespace BackEnd.Tests
             Assert.AreEqual("Renamed Ltd", (string)customer["CompanyName"]);
             Assert.AreEqual(2, (int)customer["Languages"].Single()["LanguageID"]);
             Assert.IsTrue((bool)customer["Languages"].Single()["IsDefault"]);
-            Assert.AreEqual("Renamed Ltd", FromMailTo(name + "@shop.example", "The webshop (.*) is ready"));
+            Assert.AreEqual("The webshop Renamed Ltd is ready.", FromMailTo(name + "@shop.example", "<p>(The webshop .*)</p>"));
 
             var page = Api.Get("api/en/customers?CustomerID=" + id).Json;
             Assert.AreEqual(1, (int)page["TotalItemsCount"]);
@@ -195,7 +195,7 @@ namespace BackEnd.Tests
 
             var user = Api.Get("api/en/users/" + id).Json;
             Assert.AreEqual("Ann Berg", (string)user["Name"]);
-            StringAssert.StartsWith("Your password was changed", FromMailTo(email, "<p>(Your password.*)</p>"));
+            Assert.AreEqual("Your password was changed by an administrator.", FromMailTo(email, "<p>(Your password.*)</p>"));
             Assert.AreEqual("User", (string)user["Roles"].Single()["Code"]);
 
             var login = Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" });
@@ -369,13 +369,15 @@ namespace BackEnd.Tests
         [Test]
         public void UserSettingsTokensSearchAndImportAreKept()
         {
-            int customerID = CreateCustomer(Unique("Shop"));
+            string shop = Unique("Shop");
+            int customerID = CreateCustomer(shop);
             string email = Unique("set") + "@shop.example";
             int id = CreateUser(customerID, email, "Secret7x");
             Assert.AreEqual(HttpStatusCode.NoContent, Api.Get("api/en/users/KYCStatus/" + id).Status);
-            Assert.AreEqual("your documents", FromMailTo(email, "(your documents)"));
+            Assert.AreEqual("Your documents (KYC) are still to be approved.", FromMailTo(email, "<p>(Your documents.*)</p>"));
             Assert.AreEqual("Your documents are still to be approved", FromMailTo(email, "Subject: (Your documents.*?)\r"));
             Assert.AreEqual("Your account is approved", FromMailTo(email, "Subject: (Your account.*?)\r"));
+            Assert.AreEqual(shop + " Ltd", FromMailTo(email, "your account at (.*?) is approved"));
 
             Assert.AreEqual("true", Api.Put("api/en/updateuserlanguageandcurrency/" + id, new { LanguageID = 2, CurrencyID = 7 }).Text);
             var user = Api.Get("api/en/users/" + id).Json;
@@ -471,6 +473,7 @@ namespace BackEnd.Tests
             var rejected = Api.Put("api/en/users/" + id, new { UserName = email, Email = email, Country = "DK", DeliveryCountry = "DK", CustomerID = customerID, isDeleted = true });
             Assert.AreEqual(id, (int)rejected.Json["UserID"], rejected.Text);
             Assert.IsTrue((bool)rejected.Json["isDeleted"]);
+            Assert.AreEqual("Your user request has been rejected", FromMailTo(email, "Subject: (.*rejected)"));
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" }).Status);
             Assert.AreEqual(1, (int)Api.Get("api/en/users/widget?customerID=" + customerID + "&showDeletedUsers=true").Json["TotalItemsCount"]);
         }

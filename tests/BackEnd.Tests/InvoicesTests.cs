@@ -300,5 +300,13 @@ namespace BackEnd.Tests
             StringAssert.Contains("Bottle deposit", pdf);
             Assert.IsFalse(System.Text.RegularExpressions.Regex.IsMatch(pdf, @"\{\w+\}"), pdf);
         }
+
+        [Test]
+        public void TheProformaOfADanishOrderIsInDanishWithTheCountriesNamedInDanish()
+        {
+            string pdf = Pdf("api/da/invoices/pdf/2455");
+            StringAssert.Contains("Proformafaktura", pdf);
+            StringAssert.Contains("(Danmark)", pdf);
+        }
     }
 }

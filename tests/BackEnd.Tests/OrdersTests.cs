@@ -445,8 +445,9 @@ namespace BackEnd.Tests
         public void ADanishOrderIsMailedInDanishWhenPaidAndWhenDeleted()
         {
             var since = System.DateTime.UtcNow.AddSeconds(-1);
-            PostForm("Payments/PaymentSuccessPage.aspx?orderID=2550&lang=da&email=mette@tryk.example&domain=trykbutik",
+            var page = PostForm("Payments/PaymentSuccessPage.aspx?orderID=2550&lang=da&email=mette@tryk.example&domain=trykbutik",
                 new Dictionary<string, string> { { "shop_orderid", "S2550" }, { "amount", "1234.50" }, { "transaction_id", "TXN2550" }, { "currency", "978" } });
+            StringAssert.Contains(">Ordre modtaget</h1>", page.Content.ReadAsStringAsync().Result);
             string mail = EmailsTests.MailTo(since, "To: mette@tryk.example", "Subject: Ordre modtaget");
             StringAssert.Contains("Trykt kuglepen", mail);
             StringAssert.DoesNotContain("{NewWebshopUrl}", mail);
@@ -545,6 +546,15 @@ namespace BackEnd.Tests
         {
             var order = Api.Get("api/da/orders?orderIdManual=FJ2602&suborders=true").Json["ItemsCollection"].Single();
             Assert.AreEqual("Serigrafi, 1 farve(r)", (string)order["Suborders"].Single()["OrderItems"].Single()["OrderLogos"].Single()["PrintPriceDescription"]);
+        }
+
+        [Test]
+        public void AnOrderOfAShopWithoutALogoIsMailedAsCancelled()
+        {
+            var since = System.DateTime.UtcNow.AddSeconds(-1);
+            Assert.IsTrue((bool)Api.Put("api/da/orders/2700/1", new { ePayTxnID = "TXN2700", ePayAmmount = 106250, ePayCurrency = 208 }).Json);
+            Assert.AreEqual("Order Deleted Successfully", (string)Api.Delete("api/da/orders/2700").Json);
+            StringAssert.Contains("Subject: Din ordre er annulleret", EmailsTests.MailTo(since, "To: soren@bageriet.example", "Din ordre er slettet."));
         }
     }
 }
