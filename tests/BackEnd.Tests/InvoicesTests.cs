@@ -58,6 +58,7 @@ namespace BackEnd.Tests
             StringAssert.Contains("Proforma invoice", pdf);
             StringAssert.Contains("S1602", pdf);
             StringAssert.Contains("1125.00", pdf);
+            StringAssert.Contains("Payment within 14 days", pdf);
             Assert.AreEqual(HttpStatusCode.Gone, Api.Get("api/en/invoices/pdf/999999").Status);
 
             var saved = Api.Post("api/en/invoices?OrderID=1602&InvoiceType=CASH_RECEIPT&orderItemID=0&languageCode=en", null);

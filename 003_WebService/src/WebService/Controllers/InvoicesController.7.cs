@@ -292,6 +292,11 @@ namespace WebService.Controllers
 
             /*Payment and totals*/
             bodyContent = bodyContent.Replace("{PaymentTypeName}", HttpUtility.HtmlEncode(Convert.ToString(order.PaymentTypeName)));
+            if (paymentTermsNumberOfDays == null && Convert.ToString(order.PaymentTypeID) == "3")
+            {
+                // an order paid by invoice is paid on its shop's terms, also on a document made from the order as it is now (InvoicesController.2.cs GeneratePDF)
+                paymentTermsNumberOfDays = new Customers().getCustomer(order.CustomerID, "en")?.PaymentTermsNumberOfDays;
+            }
             string paymentTerms = MultiLingualResource.GetText("Payment_Terms_Value", languageCode);
             if (paymentTermsNumberOfDays != null && paymentTermsNumberOfDays > 0)
             {
