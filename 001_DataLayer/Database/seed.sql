@@ -1036,3 +1036,18 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
   (2700, 2700, 2700, 'B2700-1-1', 2401, 2450, 250, 0, 2.8), (2701, 2700, 2700, 'B2700-1-2', 2401, 2450, 60, 0, 2.5);
+
+-- Dispatch and documents, second pass (issues 21 and 24): no route places an order, so a Swedish shop's buyer, paying by invoice on
+-- the shop's 30 days, has an order NW2750 in pounds of 80 pens on their own line priced 2.50, dispatched in parts.
+INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, SalesEmail, PaymentTermsNumberOfDays) VALUES
+  (2750, 'Nordic wares', 'Nordic Wares AB', 'nordicwares.example.com', 'shop@nordicwares.example.com', 'sales@nordicwares.example.com', 30);
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (2750, 2401, '2026-02-02', '2026-02-16');
+INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (2750, 2750, 1, 100000, 2.5, 0, 1);
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry, DeliveryRecipient, DeliveryAddress,
+  DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, DeliveryEmail, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode, OrderAmount, isAuthorized) VALUES
+  (2750, 'NW2750', 2, 2750, 'Sara Berg', 'Storgatan 1', 'Malmo', 'SE', 'Sara Berg', 'Storgatan 1', 'Malmo', 'SE', 'sara@nordicwares.example.com',
+   'sara@nordicwares.example.com', 'sara@nordicwares.example.com', 3, 5, 25, 'en', 200, 1);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (2750, 2750, 'NW2750-1', 1401, '2026-02-16', 0, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (2750, 2750, 2750, 'NW2750-1-1', 2401, 2750, 80, 0);

@@ -309,5 +309,22 @@ namespace BackEnd.Tests
             StringAssert.Contains("Proformafaktura", pdf);
             StringAssert.Contains("(Danmark)", pdf);
         }
+
+        [Test]
+        public void TheInvoicesListSavesAnOrdersInvoiceOfPartOfOneSuborderWithItsOwnTotals()
+        {
+            Api.Post("api/en/deliverynote", new[] { new { OrderItemID = 2750, Quantity = 20 } });
+            var dispatched = Api.Post("api/en/dispatchOrder/2750/enter", new[] { new { SuborderID = 2750, OrderItems = new[] { new { OrderItemID = 2750, ShippingCompany = "GLS", TrackingNumber = "GLS-2750", DispatchDate = "2026-02-20 08:00:00" } } } });
+            Assert.AreEqual(HttpStatusCode.OK, dispatched.Status, dispatched.Text);
+
+            string folder = @"D:\project Files\EvraFen\Documents\LN_invoices\";
+            string workbook = Workbook(folder + "LN_April2017.xlsx", ("Sheet3", new[] { new[] { "FAKTURANUMMER" }, new[] { "NW2750-1" } }));
+            var listed = Api.Get("api/en/invoices");
+            File.Delete(workbook);
+            Assert.AreEqual(HttpStatusCode.OK, listed.Status, listed.Text);
+            string pdf = SavedPdf(folder + @"April-Invoices\INV-NW2750-1.pdf");
+            StringAssert.Contains("Subtotal 50.00 GBP", pdf);
+            StringAssert.Contains("Total 62.50 GBP", pdf);
+        }
     }
 }

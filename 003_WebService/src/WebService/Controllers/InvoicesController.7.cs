@@ -146,7 +146,8 @@ namespace WebService.Controllers
             int paymentTermsNumberOfDays = invoiceRow.Table.Columns.Contains("PaymentTermsNumberOfDays") && invoiceRow["PaymentTermsNumberOfDays"] != DBNull.Value ? int.Parse(invoiceRow["PaymentTermsNumberOfDays"].ToString()) : 0;
             bool changeDeliveryDateText = invoiceRow.Table.Columns.Contains("ChangeDeliveryDateText") && invoiceRow["ChangeDeliveryDateText"] != DBNull.Value && bool.Parse(invoiceRow["ChangeDeliveryDateText"].ToString());
 
-            return GenerateInvoicePdfData(invoiceData, Convert.ToString(invoiceRow["InvoiceNumber"]), invoiceDate, subOrderID == null || subOrderID == 0, isShipmentInvoice, paymentTermsNumberOfDays, changeDeliveryDateText);
+            // an invoice saved without a suborder is the order's (InvoicesReport: i.SubOrderID AS OrderWise), whichever suborder it was looked up by
+            return GenerateInvoicePdfData(invoiceData, Convert.ToString(invoiceRow["InvoiceNumber"]), invoiceDate, invoiceRow["SubOrderID"] == DBNull.Value, isShipmentInvoice, paymentTermsNumberOfDays, changeDeliveryDateText);
         }
 
         private byte[] CreateInvoicePdf(Order order, Func<OrderItem, bool> include, string languageCode, string invoiceNumber, string invoiceDate, string title,
