@@ -455,5 +455,16 @@ namespace BackEnd.Tests
             Assert.AreEqual("true", Api.Post("api/en/Campaign/ExtraRewards", new { UserId = 1401, CampaignId = id, RewardPoints = 25, IsActive = true, IsPointAdd = true, Email = email }).Text);
             StringAssert.Contains("<b>25</b> points of " + name, MailsTo(email, 3).Single(m => m.Contains("<b>25</b>")));
         }
+
+        [Test]
+        public void ProductsCopiedToAWebshopAreOnItUntilRemovedFromItsCategories()
+        {
+            int shop = NewId();
+            Func<int> onShop = () => (int)Api.Get("api/en/productspreview?supplierID=2300&customerID=" + shop).Json["TotalItemsCount"];
+            Api.Post("api/en/CategoriesProductsBulkCopy", new { DestinationCustomerID = shop, IncludeProducts = true, Categories = new[] { 2300 } });
+            Assert.AreEqual(2, onShop());
+            Api.Post("api/en/CategoriesProductsBulkRemove", new { CustomerID = shop, Categories = new[] { 2300 } });
+            Assert.AreEqual(0, onShop());
+        }
     }
 }

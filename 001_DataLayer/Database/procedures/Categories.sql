@@ -379,6 +379,9 @@ proc: BEGIN
       SELECT b.ProductID, DestinationCategoryID, vDestination FROM tmpBulkProducts b;
     SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
   END IF;
+  -- a product in a web shop's categories is on that web shop
+  INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = vDestination AND vDestination > 0;
 END //
 
 -- the (product, category) rows a bulk remove takes away, in tmpBulkRemove
@@ -425,6 +428,9 @@ proc: BEGIN
   WHERE pc.CustomerID = vScope;
   SET NumberOfChanges = ROW_COUNT();
   IF vScope > 0 THEN
+    -- a product left in none of the web shop's categories is no longer on it
+    DELETE cp FROM Customers_Products cp JOIN tmpBulkRemove r ON r.ProductID = cp.ProductID
+    WHERE cp.CustomerID = vScope AND NOT EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.CustomerID = vScope AND pc.ProductID = cp.ProductID);
     DELETE cc FROM Customers_Categories cc JOIN tmpBulkCategories b ON b.CategoryID = cc.CategoryID WHERE cc.CustomerID = vScope;
     SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
   END IF;
