@@ -278,11 +278,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, shown.Status, shown.Text);
             Assert.AreEqual("Categories and/or products successfully set visible to child web shop.", (string)shown.Json["Message"]);
             Assert.AreEqual(2, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/productspreview/2?customerID=" + child).Status);
             Assert.AreEqual("No changes were made.", (string)Api.Post("api/en/CategoriesProductsSetVisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, IncludeProducts = true, Categories = new[] { category } }).Json["Message"]);
 
             var hidden = Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Products = new[] { 2 } }).Json;
             Assert.AreEqual("Categories and/or products successfully set invisible to child web shop.", (string)hidden["Message"]);
             Assert.AreEqual(1, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/2?customerID=" + child).Status);
             Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Categories = new[] { category } });
             Assert.IsEmpty(Api.Get("api/en/categories?customerID=" + child).Json);
 

@@ -460,6 +460,8 @@ proc: BEGIN
     JOIN Customers_Categories ch ON ch.CustomerID = ChildCustomerID AND ch.CategoryID = pc.CategoryID
     WHERE pc.CustomerID = ParentCustomerID;
   SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
+  INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID;
 END //
 
 CREATE PROCEDURE SetCategoriesAndProductsInvisibleToChildWebshop(IN ParentCustomerID INT, IN ChildCustomerID INT,
@@ -474,6 +476,8 @@ proc: BEGIN
   DELETE pc FROM Products_Categories pc JOIN tmpBulkRemove r ON r.ProductID = pc.ProductID AND r.CategoryID = pc.CategoryID
   WHERE pc.CustomerID = ChildCustomerID;
   SET NumberOfChanges = ROW_COUNT();
+  DELETE cp FROM Customers_Products cp JOIN tmpBulkRemove r ON r.ProductID = cp.ProductID
+  WHERE cp.CustomerID = ChildCustomerID AND NOT EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID AND pc.ProductID = cp.ProductID);
   DELETE cc FROM Customers_Categories cc JOIN tmpBulkCategories b ON b.CategoryID = cc.CategoryID WHERE cc.CustomerID = ChildCustomerID;
   SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
 END //
