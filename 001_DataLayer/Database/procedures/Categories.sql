@@ -381,7 +381,9 @@ proc: BEGIN
   END IF;
   -- a product in a web shop's categories is on that web shop
   INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
-    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = vDestination AND vDestination > 0;
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = vDestination AND vDestination > 0
+      AND (pc.ProductID IN (SELECT b.ProductID FROM tmpBulkProducts b) OR IFNULL(IncludeProducts, 0) = 1
+           AND (pc.CategoryID IN (SELECT b.CategoryID FROM tmpBulkCategories b) OR pc.CategoryID = DestinationCategoryID));
 END //
 
 -- the (product, category) rows a bulk remove takes away, in tmpBulkRemove
@@ -461,7 +463,8 @@ proc: BEGIN
     WHERE pc.CustomerID = ParentCustomerID;
   SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
   INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
-    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID;
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID
+      AND (pc.ProductID IN (SELECT b.ProductID FROM tmpBulkProducts b) OR IFNULL(IncludeProducts, 0) = 1 AND pc.CategoryID IN (SELECT b.CategoryID FROM tmpBulkCategories b));
 END //
 
 CREATE PROCEDURE SetCategoriesAndProductsInvisibleToChildWebshop(IN ParentCustomerID INT, IN ChildCustomerID INT,
