@@ -39,7 +39,8 @@ namespace BackEnd.Tests
         {
             string name = Unique("Pens");
             int id = CreateCategory(name, supplierID: 7, supplierCategoryID: "S-" + name);
-            int sub = CreateCategory(Unique("Ball pens"), parentID: id);
+            string subName = Unique("Ball pens");
+            int sub = CreateCategory(subName, parentID: id);
 
             var read = Api.Get("api/en/categories/" + id + "?translations=true");
             Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);
@@ -57,6 +58,7 @@ namespace BackEnd.Tests
             var found = Api.Get("api/en/AutoCompleteCategories?name=" + Uri.EscapeDataString(renamed)).Json.Single();
             Assert.AreEqual(id, (int)found["CategoryID"]);
             Assert.AreEqual("pencils.png", (string)found["ImageName"]);
+            Assert.AreEqual(sub, (int)Api.Get("api/en/AutoCompleteCategories?name=" + Uri.EscapeDataString(subName)).Json.Single()["SubCategories"].Single()["CategoryID"]);
 
             Assert.AreEqual(false, (bool?)Api.Delete("api/en/categories/" + sub).Json["Status"]);
             Assert.IsFalse(Api.Get("api/en/categories").Json.SelectMany(c => c["SubCategories"]).Any(c => (int)c["CategoryID"] == sub));

@@ -50,7 +50,10 @@ BEGIN
     AND (ChildCustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Categories ch WHERE ch.CustomerID = ChildCustomerID AND ch.CategoryID = c.CategoryID))
     AND (SupplierID IS NULL OR c.SupplierID = SupplierID)
     AND (CategoryID IS NULL OR c.CategoryID = CategoryID OR IF(vWebshop, cc.ParentID, c.ParentID) = CategoryID)
-    AND (Name IS NULL OR CategoryTranslatedName(c.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%'))
+    -- a sub-category found by its name comes under its parent, the tree's root
+    AND (Name IS NULL OR CategoryTranslatedName(c.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%')
+         OR EXISTS (SELECT 1 FROM Categories s LEFT JOIN Customers_Categories sc ON sc.CustomerID = CustomerID AND sc.CategoryID = s.CategoryID
+                    WHERE IF(vWebshop, sc.ParentID, s.ParentID) = c.CategoryID AND s.isDeleted = 0 AND CategoryTranslatedName(s.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%')))
   ORDER BY CategoryName, c.CategoryID;
   SET RETURN_VALUE = 0;
 END //
