@@ -196,6 +196,7 @@ namespace BackEnd.Tests
             var user = Api.Get("api/en/users/" + id).Json;
             Assert.AreEqual("Ann Berg", (string)user["Name"]);
             Assert.AreEqual("Your password was changed by an administrator.", FromMailTo(email, "<p>(Your password.*)</p>"));
+            Assert.AreEqual("http://shop.localhost?activeusername=" + email, FromMailTo(email, "href='([^']*activeusername[^']*)'"));
             Assert.AreEqual("User", (string)user["Roles"].Single()["Code"]);
 
             var login = Api.Post("api/en/users/login", new { UserName = email, Password = "Secret7x", CustomerID = customerID, RoleCode = "User" });
