@@ -372,5 +372,16 @@ namespace BackEnd.Tests
             int child = CustomersTests.CreateUser(2201, "child" + user + "@cart.example", "Secret7x");
             Assert.AreEqual(HttpStatusCode.BadRequest, PenCart(2201, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }, child).Status);
         }
+
+        [Test]
+        public void ACartNamesTheProductAsItsWebShopDoes()
+        {
+            int shop = Api.NewID();
+            string browser = Browser();
+            Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = shop, ProductID = Product, Action = 1 } },
+                CustomerTranslations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ProductName", PropertyValue = "Our mug", Action = 1 } } });
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = shop, UserBrowserID = browser, Items = new[] { Item(browser, 60) } });
+            Assert.AreEqual("Our mug", (string)Cart(new { CustomerID = shop, UserBrowserID = browser })["Items"].Single()["ProductName"]);
+        }
     }
 }
