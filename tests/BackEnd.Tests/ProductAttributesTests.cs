@@ -314,6 +314,9 @@ namespace BackEnd.Tests
             Api.Post("api/en/productblocks/" + first + "/2660", new { });
             Api.Post("api/en/customerfee", new { CustomerID = customerID, CustomerFeeRates = new[] { new { Percentage = 50.0, ProductPricePosition = 1 } } });
             Assert.AreEqual(7.5m, (decimal)Api.Get("api/en/productblocks?currencyID=1&customerID=" + customerID).Json.Single()["Products"].Single()["ProductPrices"].Single()["Price"]);
+            Api.Post("api/en/CustomersProductInfo", new { BasicProductInfo = new[] { new { CustomerID = customerID, ProductID = 2660, Action = 1 } },
+                CustomerTranslations = new[] { new { LanguageID = 1, LanguageCode = "en", PropertyName = "ProductName", PropertyValue = "Our bag", Action = 1 } } });
+            Assert.AreEqual("Our bag", (string)Api.Get("api/en/productblocks?customerID=" + customerID).Json.Single()["Products"].Single()["Name"]);
 
             Assert.AreEqual("Product Block deleted successfully.", (string)Api.Delete("api/en/productblocks/" + first).Json);
             Assert.AreEqual("Product Block not found.", (string)Api.Delete("api/en/productblocks/" + first).Json);

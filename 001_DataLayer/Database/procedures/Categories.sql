@@ -646,7 +646,8 @@ BEGIN
          (SELECT COUNT(*) FROM tmpCampaignProducts x) AS NumberOfProducts
   FROM Campaigns c WHERE c.CampaignId = CampaignId;
   SELECT cp.CampaignId, p.ProductID, p.ProductIdManual, su.QualityLevel AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
-         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', vLanguageCode) AS ProductName,
+         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
+         IFNULL(ProductText(p.ProductID, 'Products', vLanguageCode, 'ProductName', CustomerID), ProductAttributeName('Products', p.ProductID, 'ProductName', vLanguageCode)) AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', vLanguageCode) AS ProductCardLabel,
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', vLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,

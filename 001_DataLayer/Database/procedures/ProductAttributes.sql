@@ -891,7 +891,8 @@ BEGIN
   SELECT x.ProductBlockID, x.CustomerID, x.ImageName, x.VisibleFrom, x.IsVisible, x.VisibleTo, x.BlockColor, x.TextColor, x.NumberOfProducts, x.TotalItemsCount
   FROM tmpBlocks x ORDER BY x.SortOrder, x.ProductBlockID;
   SELECT bp.ProductBlockID, p.ProductID, p.ProductIdManual, su.QualityLevel AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
-         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode) AS ProductName,
+         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
+         IFNULL(ProductText(p.ProductID, 'Products', pLanguageCode, 'ProductName', b.CustomerID), ProductAttributeName('Products', p.ProductID, 'ProductName', pLanguageCode)) AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', pLanguageCode) AS ProductCardLabel,
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', pLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
@@ -1068,7 +1069,8 @@ BEGIN
          CAST((SELECT SUM(a.Quantity) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS INT) AS TotalQuantity,
          (SELECT COUNT(*) FROM ProductLikes a WHERE a.ProductID = x.ProductID) AS NumberOfLikes,
          p.ProductID, p.ProductIdManual, p.ParentProductID, p.StockParentProductID, sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
-         ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode) AS ProductName, IFNULL(p.ImageName, '') AS ImageName,
+         IFNULL(ProductText(p.ProductID, 'Products', LanguageCode, 'ProductName', cu.CustomerID), ProductAttributeName('Products', p.ProductID, 'ProductName', LanguageCode)) AS ProductName,
+         IFNULL(p.ImageName, '') AS ImageName,
          ProductAttributeName('Products', p.ProductID, 'ImageAlternativeText', LanguageCode) AS ImageAlternativeText,
          ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', LanguageCode) AS ProductCardLabel,
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', LanguageCode) AS ProductUnitName,
