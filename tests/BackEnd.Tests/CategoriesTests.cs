@@ -39,7 +39,8 @@ namespace BackEnd.Tests
         {
             string name = Unique("Pens");
             int id = CreateCategory(name, supplierID: 7, supplierCategoryID: "S-" + name);
-            int sub = CreateCategory(Unique("Ball pens"), parentID: id);
+            string subName = Unique("Ball pens");
+            int sub = CreateCategory(subName, parentID: id);
 
             var read = Api.Get("api/en/categories/" + id + "?translations=true");
             Assert.AreEqual(HttpStatusCode.OK, read.Status, read.Text);
@@ -57,6 +58,7 @@ namespace BackEnd.Tests
             var found = Api.Get("api/en/AutoCompleteCategories?name=" + Uri.EscapeDataString(renamed)).Json.Single();
             Assert.AreEqual(id, (int)found["CategoryID"]);
             Assert.AreEqual("pencils.png", (string)found["ImageName"]);
+            Assert.AreEqual(sub, (int)Api.Get("api/en/AutoCompleteCategories?name=" + Uri.EscapeDataString(subName)).Json.Single()["SubCategories"].Single()["CategoryID"]);
 
             Assert.AreEqual(false, (bool?)Api.Delete("api/en/categories/" + sub).Json["Status"]);
             Assert.IsFalse(Api.Get("api/en/categories").Json.SelectMany(c => c["SubCategories"]).Any(c => (int)c["CategoryID"] == sub));
@@ -278,11 +280,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, shown.Status, shown.Text);
             Assert.AreEqual("Categories and/or products successfully set visible to child web shop.", (string)shown.Json["Message"]);
             Assert.AreEqual(2, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/productspreview/2?customerID=" + child).Status);
             Assert.AreEqual("No changes were made.", (string)Api.Post("api/en/CategoriesProductsSetVisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, IncludeProducts = true, Categories = new[] { category } }).Json["Message"]);
 
             var hidden = Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Products = new[] { 2 } }).Json;
             Assert.AreEqual("Categories and/or products successfully set invisible to child web shop.", (string)hidden["Message"]);
             Assert.AreEqual(1, (int)Api.Get("api/en/categories?customerID=" + child).Json.Single()["ProductsCount"]);
+            Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productspreview/2?customerID=" + child).Status);
             Api.Post("api/en/CategoriesProductsSetInvisibleToChildWebshop", new { ParentCustomerID = parent, ChildCustomerID = child, Categories = new[] { category } });
             Assert.IsEmpty(Api.Get("api/en/categories?customerID=" + child).Json);
 
@@ -454,6 +458,17 @@ namespace BackEnd.Tests
 
             Assert.AreEqual("true", Api.Post("api/en/Campaign/ExtraRewards", new { UserId = 1401, CampaignId = id, RewardPoints = 25, IsActive = true, IsPointAdd = true, Email = email }).Text);
             StringAssert.Contains("<b>25</b> points of " + name, MailsTo(email, 3).Single(m => m.Contains("<b>25</b>")));
+        }
+
+        [Test]
+        public void ProductsCopiedToAWebshopAreOnItUntilRemovedFromItsCategories()
+        {
+            int shop = NewId();
+            Func<int> onShop = () => (int)Api.Get("api/en/productspreview?supplierID=2300&customerID=" + shop).Json["TotalItemsCount"];
+            Api.Post("api/en/CategoriesProductsBulkCopy", new { DestinationCustomerID = shop, IncludeProducts = true, Categories = new[] { 2300 } });
+            Assert.AreEqual(2, onShop());
+            Api.Post("api/en/CategoriesProductsBulkRemove", new { CustomerID = shop, Categories = new[] { 2300 } });
+            Assert.AreEqual(0, onShop());
         }
     }
 }

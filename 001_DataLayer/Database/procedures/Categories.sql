@@ -50,7 +50,10 @@ BEGIN
     AND (ChildCustomerID IS NULL OR EXISTS (SELECT 1 FROM Customers_Categories ch WHERE ch.CustomerID = ChildCustomerID AND ch.CategoryID = c.CategoryID))
     AND (SupplierID IS NULL OR c.SupplierID = SupplierID)
     AND (CategoryID IS NULL OR c.CategoryID = CategoryID OR IF(vWebshop, cc.ParentID, c.ParentID) = CategoryID)
-    AND (Name IS NULL OR CategoryTranslatedName(c.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%'))
+    -- a sub-category found by its name comes under its parent, the tree's root
+    AND (Name IS NULL OR CategoryTranslatedName(c.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%')
+         OR EXISTS (SELECT 1 FROM Categories s LEFT JOIN Customers_Categories sc ON sc.CustomerID = CustomerID AND sc.CategoryID = s.CategoryID
+                    WHERE IF(vWebshop, sc.ParentID, s.ParentID) = c.CategoryID AND s.isDeleted = 0 AND CategoryTranslatedName(s.CategoryID, LanguageCode) LIKE CONCAT('%', Name, '%')))
   ORDER BY CategoryName, c.CategoryID;
   SET RETURN_VALUE = 0;
 END //
@@ -379,6 +382,11 @@ proc: BEGIN
       SELECT b.ProductID, DestinationCategoryID, vDestination FROM tmpBulkProducts b;
     SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
   END IF;
+  -- a product in a web shop's categories is on that web shop
+  INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = vDestination AND vDestination > 0
+      AND (pc.ProductID IN (SELECT b.ProductID FROM tmpBulkProducts b) OR IFNULL(IncludeProducts, 0) = 1
+           AND (pc.CategoryID IN (SELECT b.CategoryID FROM tmpBulkCategories b) OR pc.CategoryID = DestinationCategoryID));
 END //
 
 -- the (product, category) rows a bulk remove takes away, in tmpBulkRemove
@@ -425,6 +433,9 @@ proc: BEGIN
   WHERE pc.CustomerID = vScope;
   SET NumberOfChanges = ROW_COUNT();
   IF vScope > 0 THEN
+    -- a product left in none of the web shop's categories is no longer on it
+    DELETE cp FROM Customers_Products cp JOIN tmpBulkRemove r ON r.ProductID = cp.ProductID
+    WHERE cp.CustomerID = vScope AND NOT EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.CustomerID = vScope AND pc.ProductID = cp.ProductID);
     DELETE cc FROM Customers_Categories cc JOIN tmpBulkCategories b ON b.CategoryID = cc.CategoryID WHERE cc.CustomerID = vScope;
     SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
   END IF;
@@ -454,6 +465,9 @@ proc: BEGIN
     JOIN Customers_Categories ch ON ch.CustomerID = ChildCustomerID AND ch.CategoryID = pc.CategoryID
     WHERE pc.CustomerID = ParentCustomerID;
   SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
+  INSERT IGNORE INTO Customers_Products (CustomerID, ProductID)
+    SELECT DISTINCT pc.CustomerID, pc.ProductID FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID
+      AND (pc.ProductID IN (SELECT b.ProductID FROM tmpBulkProducts b) OR IFNULL(IncludeProducts, 0) = 1 AND pc.CategoryID IN (SELECT b.CategoryID FROM tmpBulkCategories b));
 END //
 
 CREATE PROCEDURE SetCategoriesAndProductsInvisibleToChildWebshop(IN ParentCustomerID INT, IN ChildCustomerID INT,
@@ -468,6 +482,8 @@ proc: BEGIN
   DELETE pc FROM Products_Categories pc JOIN tmpBulkRemove r ON r.ProductID = pc.ProductID AND r.CategoryID = pc.CategoryID
   WHERE pc.CustomerID = ChildCustomerID;
   SET NumberOfChanges = ROW_COUNT();
+  DELETE cp FROM Customers_Products cp JOIN tmpBulkRemove r ON r.ProductID = cp.ProductID
+  WHERE cp.CustomerID = ChildCustomerID AND NOT EXISTS (SELECT 1 FROM Products_Categories pc WHERE pc.CustomerID = ChildCustomerID AND pc.ProductID = cp.ProductID);
   DELETE cc FROM Customers_Categories cc JOIN tmpBulkCategories b ON b.CategoryID = cc.CategoryID WHERE cc.CustomerID = ChildCustomerID;
   SET NumberOfChanges = NumberOfChanges + ROW_COUNT();
 END //
@@ -630,7 +646,8 @@ BEGIN
          (SELECT COUNT(*) FROM tmpCampaignProducts x) AS NumberOfProducts
   FROM Campaigns c WHERE c.CampaignId = CampaignId;
   SELECT cp.CampaignId, p.ProductID, p.ProductIdManual, su.QualityLevel AS SupplierQualityLevel, p.ParentProductID, p.StockParentProductID,
-         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate, ProductAttributeName('Products', p.ProductID, 'ProductName', vLanguageCode) AS ProductName,
+         sp.DiscontinuedDate AS StockParentProductDiscontinuedDate,
+         IFNULL(ProductText(p.ProductID, 'Products', vLanguageCode, 'ProductName', CustomerID), ProductAttributeName('Products', p.ProductID, 'ProductName', vLanguageCode)) AS ProductName,
          p.SupplierID, IFNULL(p.ImageName, '') AS ImageName, ProductAttributeName('Products', p.ProductID, 'ProductCardLabel', vLanguageCode) AS ProductCardLabel,
          ProductAttributeName('ProductUnits', p.ProductUnitID, 'ProductUnitName', vLanguageCode) AS ProductUnitName, cur.Code AS CurrencyCode,
          p.DeliveryWeeksFrom, p.DeliveryWeeksTo, p.MinimumOrder, p.isInternalStockProduct, p.StockBalance, prl.ProductionLineID AS PriorityProductProductionLineID,
