@@ -71,6 +71,7 @@ namespace BackEnd.Tests
             var sameName = Api.Post("api/en/productadditionalcosts", new { SupplierID = supplier, Price = 4m, Translations = new[] { En("AdditionalCostName", name) } });
             Assert.AreEqual(HttpStatusCode.BadRequest, sameName.Status);
             StringAssert.Contains("same Name", sameName.Text);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/productadditionalcosts", new { SupplierID = Api.NewID(), Price = 4m, Translations = new[] { En("AdditionalCostName", name) } }).Status);
             var sameCombination = Api.Post("api/en/productadditionalcosts", new { SupplierID = supplier, Price = 3m, Translations = new[] { En("AdditionalCostName", NewName("Cost")) } });
             Assert.AreEqual(HttpStatusCode.BadRequest, sameCombination.Status);
             StringAssert.Contains("duplicate record", sameCombination.Text);
@@ -117,6 +118,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "DK" }).Status);
             StringAssert.Contains("duplicate record", Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "DK", DefaultPrice = 7m, Translations = new[] { En("GovernmentalCostName", NewName("Fee")) } }).Text);
             StringAssert.Contains("same Name", Api.Post("api/en/productgovernmentalcosts", new { SupplierID = supplier, Country = "NO", DefaultPrice = 7m, Translations = new[] { En("GovernmentalCostName", name) } }).Text);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/productgovernmentalcosts", new { SupplierID = Api.NewID(), Country = "NO", DefaultPrice = 7m, Translations = new[] { En("GovernmentalCostName", name) } }).Status);
             Assert.AreEqual(1, Api.Get("api/en/productgovernmentalcosts?supplierID=" + supplier).Json.Count());
         }
 
@@ -187,6 +189,7 @@ namespace BackEnd.Tests
             int id = IdIn(Api.Post("api/en/logopositions", new { Translations = new[] { En("LogoPositionDescription", description) } }));
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Post("api/en/logopositions", new { SupplierID = 1 }).Status);
             StringAssert.Contains("same Name", Api.Post("api/en/logopositions", new { Translations = new[] { En("LogoPositionDescription", description) } }).Text);
+            Assert.AreEqual(HttpStatusCode.OK, Api.Post("api/en/logopositions", new { SupplierID = Api.NewID(), Translations = new[] { En("LogoPositionDescription", description) } }).Status);
             int other = IdIn(Api.Post("api/en/logopositions", new { Translations = new[] { En("LogoPositionDescription", NewName("Sleeve")) } }));
             StringAssert.Contains("same Name", Api.Post("api/en/logopositions/" + other, new { Translations = new[] { En("LogoPositionDescription", description, 2) } }).Text);
             StringAssert.Contains("doesn't exist", Api.Post("api/en/logopositions/" + (id + 100000), new { Translations = new[] { En("LogoPositionDescription", NewName("None"), 2) } }).Text);

@@ -12,8 +12,18 @@ BEGIN
             AND l.Code = IFNULL(pLanguageCode, 'en') LIMIT 1);
 END //
 
--- whether another object of the type holds one of the given values of the property (in the same language)
-CREATE FUNCTION PriceSettings_NameTaken(pObjectType VARCHAR(50), pPropertyName VARCHAR(50), pObjectID INT, pTranslations LONGTEXT) RETURNS BOOLEAN
+-- the supplier an additional cost, governmental cost or logo position belongs to
+CREATE FUNCTION PriceSettings_SupplierOf(pObjectType VARCHAR(50), pObjectID INT) RETURNS INT
+READS SQL DATA
+RETURN CASE pObjectType
+  WHEN 'ProductAdditionalCosts' THEN (SELECT c.SupplierID FROM ProductAdditionalCosts c WHERE c.ProductAdditionalCostID = pObjectID)
+  WHEN 'ProductGovernmentalCosts' THEN (SELECT g.SupplierID FROM ProductGovernmentalCosts g WHERE g.ProductGovernmentalCostID = pObjectID)
+  ELSE (SELECT p.SupplierID FROM LogoPositions p WHERE p.LogoPositionID = pObjectID) END //
+
+-- whether another object of the type of the same supplier (a new object's, else the object's own) holds one of the given values of the
+-- property (in the same language)
+CREATE FUNCTION PriceSettings_NameTaken(pObjectType VARCHAR(50), pPropertyName VARCHAR(50), pObjectID INT, pTranslations LONGTEXT,
+  pSupplierID INT) RETURNS BOOLEAN
 READS SQL DATA
 BEGIN
   RETURN EXISTS (
@@ -24,6 +34,7 @@ BEGIN
     JOIN Translations t ON t.ObjectType = pObjectType AND t.PropertyName = pPropertyName
       AND t.LanguageID = IFNULL(j.LanguageID, l.LanguageID) AND t.PropertyValue = j.PropertyValue
     WHERE j.PropertyName = pPropertyName AND IFNULL(j.Act, '') <> 'delete' AND t.ObjectID <> IFNULL(pObjectID, 0)
+      AND PriceSettings_SupplierOf(pObjectType, t.ObjectID) <=> IFNULL(pSupplierID, PriceSettings_SupplierOf(pObjectType, pObjectID))
       AND (pObjectType <> 'ProductAdditionalCosts' OR EXISTS (SELECT 1 FROM ProductAdditionalCosts c WHERE c.ProductAdditionalCostID = t.ObjectID AND c.isDeleted = 0))
       AND (pObjectType <> 'LogoPositions' OR EXISTS (SELECT 1 FROM LogoPositions p WHERE p.LogoPositionID = t.ObjectID AND p.isDeleted = 0)));
 END //
@@ -121,7 +132,7 @@ BEGIN
              AND c.DefaultCurrencyID <=> DefaultCurrencyID AND c.DefaultProductAdditionalCostTypeID <=> DefaultProductAdditionalCostTypeID
              AND c.DefaultIsOptional <=> DefaultIsOptional) THEN
     SET RETURN_VALUE = 2;
-  ELSEIF PriceSettings_NameTaken('ProductAdditionalCosts', 'AdditionalCostName', NULL, TranslationsTableParameter) THEN
+  ELSEIF PriceSettings_NameTaken('ProductAdditionalCosts', 'AdditionalCostName', NULL, TranslationsTableParameter, SupplierID) THEN
     SET RETURN_VALUE = 3;
   ELSE
     INSERT INTO ProductAdditionalCosts (SupplierID, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional)
@@ -143,7 +154,7 @@ BEGIN
              AND c.DefaultPrice <=> DefaultPrice AND c.DefaultCurrencyID <=> DefaultCurrencyID
              AND c.DefaultProductAdditionalCostTypeID <=> DefaultProductAdditionalCostTypeID AND c.DefaultIsOptional <=> DefaultIsOptional) THEN
     SET RETURN_VALUE = 2;
-  ELSEIF PriceSettings_NameTaken('ProductAdditionalCosts', 'AdditionalCostName', ProductAdditionalCostID, TranslationsTableParameter) THEN
+  ELSEIF PriceSettings_NameTaken('ProductAdditionalCosts', 'AdditionalCostName', ProductAdditionalCostID, TranslationsTableParameter, NULL) THEN
     SET RETURN_VALUE = 3;
   ELSEIF EXISTS (SELECT 1 FROM ProductAdditionalCosts c WHERE c.ProductAdditionalCostID = ProductAdditionalCostID) THEN
     UPDATE ProductAdditionalCosts c SET c.DefaultPrice = DefaultPrice, c.DefaultCurrencyID = DefaultCurrencyID,
@@ -185,7 +196,7 @@ BEGIN
              AND g.DefaultCurrencyID <=> DefaultCurrencyID AND g.DefaultProductAdditionalCostTypeID <=> DefaultProductAdditionalCostTypeID
              AND g.DefaultIsOptional <=> DefaultIsOptional) THEN
     SET RETURN_VALUE = 2;
-  ELSEIF PriceSettings_NameTaken('ProductGovernmentalCosts', 'GovernmentalCostName', NULL, TranslationsTableParameter) THEN
+  ELSEIF PriceSettings_NameTaken('ProductGovernmentalCosts', 'GovernmentalCostName', NULL, TranslationsTableParameter, SupplierID) THEN
     SET RETURN_VALUE = 3;
   ELSE
     INSERT INTO ProductGovernmentalCosts (SupplierID, Country, DefaultPrice, DefaultCurrencyID, DefaultProductAdditionalCostTypeID, DefaultIsOptional)
@@ -205,7 +216,7 @@ BEGIN
              AND g.DefaultPrice <=> DefaultPrice AND g.DefaultCurrencyID <=> DefaultCurrencyID
              AND g.DefaultProductAdditionalCostTypeID <=> DefaultProductAdditionalCostTypeID AND g.DefaultIsOptional <=> DefaultIsOptional) THEN
     SET RETURN_VALUE = 2;
-  ELSEIF PriceSettings_NameTaken('ProductGovernmentalCosts', 'GovernmentalCostName', ProductGovernmentalCostID, TranslationsTableParameter) THEN
+  ELSEIF PriceSettings_NameTaken('ProductGovernmentalCosts', 'GovernmentalCostName', ProductGovernmentalCostID, TranslationsTableParameter, NULL) THEN
     SET RETURN_VALUE = 3;
   ELSEIF EXISTS (SELECT 1 FROM ProductGovernmentalCosts g WHERE g.ProductGovernmentalCostID = ProductGovernmentalCostID) THEN
     UPDATE ProductGovernmentalCosts g SET g.Country = Country, g.DefaultPrice = DefaultPrice, g.DefaultCurrencyID = DefaultCurrencyID,
@@ -333,7 +344,7 @@ CREATE PROCEDURE CreateLogoPosition(IN SupplierID INT, IN SupplierName VARCHAR(2
 BEGIN
   -- unread: SupplierName (the position belongs to its supplier by SupplierID)
   SET RETURN_VALUE = 0;
-  IF PriceSettings_NameTaken('LogoPositions', 'LogoPositionDescription', NULL, TranslationsTableParameter) THEN
+  IF PriceSettings_NameTaken('LogoPositions', 'LogoPositionDescription', NULL, TranslationsTableParameter, SupplierID) THEN
     SET RETURN_VALUE = 2;
   ELSE
     INSERT INTO LogoPositions (SupplierID) VALUES (SupplierID);
@@ -345,7 +356,7 @@ END //
 CREATE PROCEDURE UpdateLogoPosition(IN LogoPositionID INT, IN TranslationsTableParameter LONGTEXT, OUT RETURN_VALUE INT)
 BEGIN
   SET RETURN_VALUE = 0;
-  IF PriceSettings_NameTaken('LogoPositions', 'LogoPositionDescription', LogoPositionID, TranslationsTableParameter) THEN
+  IF PriceSettings_NameTaken('LogoPositions', 'LogoPositionDescription', LogoPositionID, TranslationsTableParameter, NULL) THEN
     SET RETURN_VALUE = 2;
   ELSEIF EXISTS (SELECT 1 FROM LogoPositions p WHERE p.LogoPositionID = LogoPositionID AND p.isDeleted = 0) THEN
     IF TranslationsTableParameter IS NOT NULL THEN
