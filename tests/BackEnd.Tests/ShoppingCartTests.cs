@@ -327,6 +327,9 @@ namespace BackEnd.Tests
             Assert.AreEqual(9.9m, Pen());
             // the catalogue shows the same price, without the VAT
             Assert.AreEqual(new[] { 7.92m, 7.92m }, new[] { "productspreview", "products" }.Select(r => (decimal)Api.Get("api/en/" + r + "/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["Price"]).ToArray());
+            // the print's setup cost carries them too: 40.00 x 1.98, in the cart with the VAT and in the catalogue without
+            Assert.AreEqual(new[] { 99m, 79.2m }, new[] { PenCart(2202, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }).Json["Items"].Single()["Price"]["Logos"].Single(),
+                Api.Get("api/en/products/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["ProductPrintPrices"].Single() }.Select(l => (decimal)l["SetupCost"]).ToArray());
         }
 
         [Test]

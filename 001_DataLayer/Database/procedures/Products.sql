@@ -818,12 +818,13 @@ BEGIN
     ProductText(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription', NULL) AS LogoPositionDescription, ppp.NumberOfColors,
     ppp.IsFullColourPrint, ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription, ppp.isFixedLogo, ppp.IsDefault AS isDefault,
     ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.Price, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price))) AS Price,
-    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
-    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.SetupCost) AS SetupCost, ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.HandlingCost) AS HandlingCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.ScreenChargesCost, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ScreenChargesCost))) AS ScreenChargesCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.SetupCost, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.SetupCost))) AS SetupCost,
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.HandlingCost, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.HandlingCost))) AS HandlingCost,
     ppp.HandlingCostType, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
     ppp.HandlingCostType AS HandlingCostTypeCode,
     ProductText(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS HandlingCostTypeName,
-    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, ppp.ToolCost) AS ToolCost, ppp.SupplierPrintTechniqueID
+    ConvertAmount(CustomerID, p.CurrencyID, vCurrencyID, IF(Admin, ppp.ToolCost, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ToolCost))) AS ToolCost, ppp.SupplierPrintTechniqueID
   FROM ProductPrintPrices ppp
   JOIN ProductPrices pr ON pr.ProductPriceID = ppp.ProductPriceID
   JOIN Products p ON p.ProductID = pr.ProductID

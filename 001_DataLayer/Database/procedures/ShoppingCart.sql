@@ -512,12 +512,12 @@ BEGIN
          ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
          ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
          ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.SetupCost) AS SetupCost,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ScreenChargesCost)) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.SetupCost)) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.HandlingCost)) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
          ppp.HandlingCostType AS HandlingCostTypeCode,
          ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ToolCost)) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
   FROM ShoppingCart_ItemPrices ip JOIN ProductPrices pr ON pr.ProductID = ip.PriceProductID JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
@@ -527,11 +527,11 @@ BEGIN
          ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', pLanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
          lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
          ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.SetupCost) AS SetupCost,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.ScreenChargesCost)) AS ScreenChargesCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.SetupCost)) AS SetupCost,
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.HandlingCost)) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
          ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', pLanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
-         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, lpp.ToolCost) AS ToolCost, lpp.IsDefault AS isDefault, lpp.isFixedLogo
+         ConvertAmount(pCustomerID, ip.FromCurrencyID, pCurrencyID, ShoppingCart_WithFees(pCustomerID, ip.SupplierID, NULL, lp.ProductPricePosition, lpp.ToolCost)) AS ToolCost, lpp.IsDefault AS isDefault, lpp.isFixedLogo
   FROM ShoppingCart_ItemPrices ip JOIN ProductionLinePrices lp ON lp.ProductionLineID = ip.ProductionLineID
   JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
@@ -804,12 +804,12 @@ BEGIN
          ShoppingCart_Text(ppp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
          ppp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
          ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.Price)) AS Price,
-         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ScreenChargesCost) AS ScreenChargesCost,
-         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.SetupCost) AS SetupCost,
-         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.HandlingCost) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ScreenChargesCost)) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.SetupCost)) AS SetupCost,
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.HandlingCost)) AS HandlingCost, ht.ProductAdditionalCostTypeID AS HandlingCostTypeID,
          ppp.HandlingCostType AS HandlingCostTypeCode,
          ShoppingCart_Text(ht.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
-         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ppp.ToolCost) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
+         ConvertAmount(CustomerID, pr.FromCurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, pr.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ppp.ToolCost)) AS ToolCost, ppp.IsDefault AS isDefault, ppp.isFixedLogo
   FROM ShoppingCart_Prices pr JOIN ProductPrintPrices ppp ON ppp.ProductPriceID = pr.ProductPriceID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = ppp.LogoTypeID
   LEFT JOIN LogoMaxAreas ma ON ma.LogoMaxAreaID = ppp.LogoMaxAreaID
@@ -891,11 +891,11 @@ BEGIN
          ShoppingCart_Text(lpp.LogoPositionID, 'LogoPositions', LanguageCode, 'LogoPositionDescription') AS LogoPositionDescription,
          lpp.LogoMaxAreaID, ma.Description AS LogoMaxAreaDescription,
          ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.Price)) AS Price,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ScreenChargesCost) AS ScreenChargesCost,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.SetupCost) AS SetupCost,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.HandlingCost) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.ScreenChargesCost)) AS ScreenChargesCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.SetupCost)) AS SetupCost,
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.HandlingCost)) AS HandlingCost, lpp.HandlingCostTypeID, t.Code AS HandlingCostTypeCode,
          ShoppingCart_Text(lpp.HandlingCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName') AS HandlingCostTypeName,
-         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, lpp.ToolCost) AS ToolCost, lpp.isFixedLogo
+         ConvertAmount(CustomerID, p.CurrencyID, CurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, NULL, lp.ProductPricePosition, lpp.ToolCost)) AS ToolCost, lpp.isFixedLogo
   FROM ShoppingCart_Lines x JOIN ProductionLinePrices lp ON lp.ProductionLineID = x.ProductionLineID
   JOIN ProductionLinePrintPrices lpp ON lpp.ProductionLinePriceID = lp.ProductionLinePriceID JOIN Products p ON p.ProductID = x.ProductID
   LEFT JOIN LogoTypes lt ON lt.LogoTypeID = lpp.LogoTypeID
