@@ -1036,3 +1036,17 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
   (2700, 2700, 2700, 'B2700-1-1', 2401, 2450, 250, 0, 2.8), (2701, 2700, 2700, 'B2700-1-2', 2401, 2450, 60, 0, 2.5);
+
+-- Price settings, second pass (issues 22 and 23): a Swedish gift shop carrying a German supplier's mug priced in euros (6.00 from
+-- 50 pieces), kept in a stock of a logistics vendor in Malmo whose handling price a test sets through the warehouse route (no route
+-- creates a product or puts it in a warehouse)
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (2850, 'Swedish gift shop', 'SE');
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2850, 'Mug supplier', 'DE');
+INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES (2850, 'Nordic logistics', 'Malmo', 2850);
+INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (2850, 2850, 'Malmo stock', 'Malmo');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode, MinimumOrder,
+  WarehouseID, VisibleDate) VALUES
+  (2850, 2850, 'MUG-2850', 1, 25, 8, 'DE', 50, 2850, '2024-01-01');
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2850, 2850, 50, 2147483647, 6, 1);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2850, 2850);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 2850, 'Products', 'ProductName', 'Gift mug');

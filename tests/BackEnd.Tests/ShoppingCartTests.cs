@@ -361,6 +361,18 @@ namespace BackEnd.Tests
         }
 
         [Test]
+        public void AWarehousesHandlingPriceIsChargedInTheCartsCurrency()
+        {
+            // the seeded mug 2850 of the Swedish shop 2850 is kept in the warehouse 2850, which handles at 20.00 DKK an item, at least 40.00 a suborder
+            Assert.AreEqual("true", Api.Post("api/en/warehouses/2850", new { Name = "Malmo stock", City = "Malmo", HandlingPricePerOrderItem = 20m, MinimumHandlingPricePerSuborder = 40m, HandlingCurrencyID = 2 }).Text);
+            string browser = Browser();
+            var mug = new { UserBrowserID = browser, ProductID = 2850, OrderedQuantity = 100, DeliveryDate = DateTime.Today.AddDays(60), isChecked = true };
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = 2850, UserBrowserID = browser, Items = new[] { mug } });
+            // 40.00 DKK at 7.46 DKK a euro
+            Assert.AreEqual(5.37m, (decimal)Cart(new { CustomerID = 2850, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "SE", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" })["OrderTotalHandlingCost"]);
+        }
+
+        [Test]
         public void ARewardPointPaymentAboveTheBalanceIsRefused()
         {
             int user = Api.NewID();

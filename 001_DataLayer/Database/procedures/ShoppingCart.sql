@@ -777,7 +777,8 @@ BEGIN
          ShoppingCart_VAT(CustomerID) AS VATPercentage,
          w.WarehouseID, w.Address AS WarehouseAddress, w.City AS WarehouseCity, w.PostalCode AS WarehousePostalCode, w.Country AS WarehouseCountry,
          w.PhoneNumber AS WarehousePhoneNumber, w.ContactPerson AS WarehouseContactPerson, w.Name AS WarehouseCompanyName,
-         w.HandlingPricePerOrderItem, w.MinimumHandlingPricePerSuborder
+         ConvertAmount(CustomerID, IFNULL(w.HandlingCurrencyID, CurrencyID), CurrencyID, w.HandlingPricePerOrderItem) AS HandlingPricePerOrderItem,
+         ConvertAmount(CustomerID, IFNULL(w.HandlingCurrencyID, CurrencyID), CurrencyID, w.MinimumHandlingPricePerSuborder) AS MinimumHandlingPricePerSuborder
   FROM ShoppingCart_Products x
   JOIN Products p ON p.ProductID = x.ProductID
   LEFT JOIN Currencies cur ON cur.CurrencyID = CurrencyID
