@@ -508,9 +508,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(2201, (int)pen["DefaultLogoTypeID"]);
             Assert.AreEqual("Pad print", (string)pen["ProductLogoTypes"].Single()["Name"]);
             Assert.AreEqual(JTokenType.Null, pen["DefaultLogoPositionID"].Type);
-            var print = Ok(Api.Get("api/en/products/2201?currencyID=1&customerID=2201"))["ProductPrices"].Single()["ProductPrintPrices"].Single();
+            var inEuros = Ok(Api.Get("api/en/products/2201?currencyID=1&customerID=2201"));
+            var print = inEuros["ProductPrices"].Single()["ProductPrintPrices"].Single();
             Assert.AreEqual(0.21m, (decimal)print["Price"]); // 1.50 DKK in EUR
             Assert.AreEqual(5.37m, (decimal)print["SetupCost"]);
+            // its packing at 3.00 DKK, the gift box at 2.00 and the DK fee of 0.20, in EUR as well
+            var packing = inEuros["ProductAdditionalCosts"].Single();
+            Assert.AreEqual(new[] { 0.41m, 0.27m, 0.03m }, new[] { packing["Prices"].Single(), packing["ProductAdditionalCostOptions"].Single()["Prices"].Single(), inEuros["ProductGovernmentalCosts"].Single() }.Select(c => (decimal)c["Price"]).ToArray());
         }
 
         [Test]

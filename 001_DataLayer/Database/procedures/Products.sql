@@ -901,7 +901,7 @@ BEGIN
   JOIN Categories c ON c.CategoryID = pc.CategoryID LEFT JOIN Customers cu ON cu.CustomerID = c.CustomerID
   WHERE pc.CustomerID = 0 OR pc.CustomerID = CustomerID;
 
-  SELECT ac.ProductID, ac.ProductAdditionalCostID, ac.Price, ac.CurrencyID,
+  SELECT ac.ProductID, ac.ProductAdditionalCostID, ConvertAmount(CustomerID, ac.CurrencyID, vCurrencyID, ac.Price) AS Price, vCurrencyID AS CurrencyID,
     ProductText(ac.ProductAdditionalCostID, 'ProductAdditionalCosts', LanguageCode, 'AdditionalCostName', NULL) AS ProductAdditionalCostName,
     ac.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
     ProductText(ac.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName, ac.isOptional
@@ -909,22 +909,24 @@ BEGIN
   LEFT JOIN ProductAdditionalCostTypes t ON t.ProductAdditionalCostTypeID = ac.ProductAdditionalCostTypeID;
 
   SELECT ac.ProductID, ac.ProductAdditionalCostID, pr.MinimumQuantity, pr.MaximumQuantity,
-    ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ac.Price) AS CostPriceWithFees
+    ConvertAmount(CustomerID, ac.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, ac.Price)) AS CostPriceWithFees
   FROM Products_ProductAdditionalCosts ac JOIN ProductSet ps ON ps.ProductID = ac.ProductID JOIN Products p ON p.ProductID = ac.ProductID
   JOIN ProductPrices pr ON pr.ProductID = IFNULL(p.ParentProductID, p.ProductID);
 
-  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, aco.Price,
+  SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, ConvertAmount(CustomerID, ac.CurrencyID, vCurrencyID, aco.Price) AS Price,
     ProductText(aco.ProductAdditionalCostOptionID, 'ProductAdditionalCostOptions', LanguageCode, 'AdditionalCostOptionName', NULL) AS ProductAdditionalCostOptionName
   FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
-  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID;
+  JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = o.ProductAdditionalCostID AND ac.ProductID = aco.ProductID;
 
   SELECT aco.ProductID, o.ProductAdditionalCostID, aco.ProductAdditionalCostOptionID, pr.MinimumQuantity, pr.MaximumQuantity,
-    ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, aco.Price) AS CostOptionPriceWithFees
+    ConvertAmount(CustomerID, ac.CurrencyID, vCurrencyID, ShoppingCart_WithFees(CustomerID, p.SupplierID, pr.ProductPriceID, pr.ProductPricePosition, aco.Price)) AS CostOptionPriceWithFees
   FROM Products_ProductAdditionalCostOptions aco JOIN ProductSet ps ON ps.ProductID = aco.ProductID
   JOIN ProductAdditionalCostOptions o ON o.ProductAdditionalCostOptionID = aco.ProductAdditionalCostOptionID
+  JOIN Products_ProductAdditionalCosts ac ON ac.ProductAdditionalCostID = o.ProductAdditionalCostID AND ac.ProductID = aco.ProductID
   JOIN Products p ON p.ProductID = aco.ProductID JOIN ProductPrices pr ON pr.ProductID = IFNULL(p.ParentProductID, p.ProductID);
 
-  SELECT gc.ProductID, gc.ProductGovernmentalCostID, gc.Price, gc.CurrencyID,
+  SELECT gc.ProductID, gc.ProductGovernmentalCostID, ConvertAmount(CustomerID, gc.CurrencyID, vCurrencyID, gc.Price) AS Price, vCurrencyID AS CurrencyID,
     ProductText(gc.ProductGovernmentalCostID, 'ProductGovernmentalCosts', LanguageCode, 'GovernmentalCostName', NULL) AS ProductGovernmentalCostName,
     gc.ProductAdditionalCostTypeID, IFNULL(t.Code, '') AS ProductAdditionalCostTypeCode,
     ProductText(gc.ProductAdditionalCostTypeID, 'ProductAdditionalCostTypes', LanguageCode, 'ProductAdditionalCostTypeName', NULL) AS ProductAdditionalCostTypeName,
