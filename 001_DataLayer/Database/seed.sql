@@ -1051,3 +1051,17 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
   (2750, 2750, 'NW2750-1', 1401, '2026-02-16', 0, 0);
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (2750, 2750, 2750, 'NW2750-1-1', 2401, 2750, 80, 0);
+
+-- Price settings, second pass (issues 22 and 23): a Swedish gift shop carrying a German supplier's mug priced in euros (6.00 from
+-- 50 pieces), kept in a stock of a logistics vendor in Malmo whose handling price a test sets through the warehouse route (no route
+-- creates a product or puts it in a warehouse)
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (2850, 'Swedish gift shop', 'SE');
+INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (2850, 'Mug supplier', 'DE');
+INSERT INTO LogisticsVendors (LogisticsVendorID, Name, City, CustomerID) VALUES (2850, 'Nordic logistics', 'Malmo', 2850);
+INSERT INTO Warehouses (WarehouseID, LogisticsVendorID, Name, City) VALUES (2850, 2850, 'Malmo stock', 'Malmo');
+INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, PiecesPerUnit, UnitWeight, TransportationOriginCountryCode, MinimumOrder,
+  WarehouseID, VisibleDate) VALUES
+  (2850, 2850, 'MUG-2850', 1, 25, 8, 'DE', 50, 2850, '2024-01-01');
+INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2850, 2850, 50, 2147483647, 6, 1);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2850, 2850);
+INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 2850, 'Products', 'ProductName', 'Gift mug');

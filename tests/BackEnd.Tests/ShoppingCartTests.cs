@@ -327,6 +327,9 @@ namespace BackEnd.Tests
             Assert.AreEqual(9.9m, Pen());
             // the catalogue shows the same price, without the VAT
             Assert.AreEqual(new[] { 7.92m, 7.92m }, new[] { "productspreview", "products" }.Select(r => (decimal)Api.Get("api/en/" + r + "/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["Price"]).ToArray());
+            // the print's setup cost carries them too: 40.00 x 1.98, in the cart with the VAT and in the catalogue without
+            Assert.AreEqual(new[] { 99m, 79.2m }, new[] { PenCart(2202, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }).Json["Items"].Single()["Price"]["Logos"].Single(),
+                Api.Get("api/en/products/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["ProductPrintPrices"].Single() }.Select(l => (decimal)l["SetupCost"]).ToArray());
         }
 
         [Test]
@@ -355,6 +358,18 @@ namespace BackEnd.Tests
             var cart = PenCart(2201, new { CurrencyID = 1, InitialDeliveryCountry = "SE" }).Json;
             Assert.AreEqual("EUR", (string)cart["CurrencyCode"]);
             Assert.AreEqual("€", (string)cart["CurrencySymbol"]);
+        }
+
+        [Test]
+        public void AWarehousesHandlingPriceIsChargedInTheCartsCurrency()
+        {
+            // the seeded mug 2850 of the Swedish shop 2850 is kept in the warehouse 2850, which handles at 20.00 DKK an item, at least 40.00 a suborder
+            Assert.AreEqual("true", Api.Post("api/en/warehouses/2850", new { Name = "Malmo stock", City = "Malmo", HandlingPricePerOrderItem = 20m, MinimumHandlingPricePerSuborder = 40m, HandlingCurrencyID = 2 }).Text);
+            string browser = Browser();
+            var mug = new { UserBrowserID = browser, ProductID = 2850, OrderedQuantity = 100, DeliveryDate = DateTime.Today.AddDays(60), isChecked = true };
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = 2850, UserBrowserID = browser, Items = new[] { mug } });
+            // 40.00 DKK at 7.46 DKK a euro
+            Assert.AreEqual(5.37m, (decimal)Cart(new { CustomerID = 2850, UserBrowserID = browser, CurrencyID = 1, CustomerCountry = "SE", InitialDeliveryCountry = "FR", DeliveryCountry = "FR" })["OrderTotalHandlingCost"]);
         }
 
         [Test]
