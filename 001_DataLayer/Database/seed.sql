@@ -231,7 +231,7 @@ INSERT INTO Countries (CountryID, Name, Alpha2Code, Alpha3Code, isCountry, isTra
   (1101, 'China region 1', 'C1', 'XC1', 0, 1), (1102, 'China region 2', 'C2', 'XC2', 0, 1), (1103, 'China region 3', 'C3', 'XC3', 0, 1),
   (1104, 'China region 4', 'C4', 'XC4', 0, 1), (1105, 'China region 5', 'C5', 'XC5', 0, 1);
 
-INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK');
+INSERT INTO Customers (CustomerID, Name, Country) VALUES (11001, 'Cart shop', 'DK'), (11002, 'Cart price shop', 'DK'), (11003, 'Cart tier shop', 'DK');
 
 INSERT INTO Suppliers (SupplierID, Name, Country) VALUES (11001, 'Cart supplier', 'PL');
 
@@ -245,7 +245,7 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
 INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) VALUES
   (11001, 1, 99, 12), (11001, 100, 999, 10);
 
-INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001);
+INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001), (11003, 11001);
 
 -- Warehouse integration (issue 18): the EU area of the logistics API, order item states, and the queues of products,
 -- purchase orders and sales orders with the delivery notes they name (no route fills the queues).

@@ -10,9 +10,9 @@ namespace BackEnd.Tests
 {
     public class ShoppingCartTests
     {
-        // the seeded product (ProductID 11001, 10 pieces a unit of 1.5 kg, sent from PL) on the web shops 11001 and 11002:
-        // 12.00 a piece up to 99 pieces, 10.00 from 100
-        const int Product = 11001, Shop = 11001, PriceShop = 11002;
+        // the seeded product (ProductID 11001, 10 pieces a unit of 1.5 kg, sent from PL) on the web shops 11001, 11002 and 11003:
+        // 12.00 a piece up to 99 pieces, 10.00 from 100, prices without a position
+        const int Product = 11001, Shop = 11001, PriceShop = 11002, TierShop = 11003;
 
         static string Browser() => "browser-" + Guid.NewGuid().ToString("N");
 
@@ -330,6 +330,21 @@ namespace BackEnd.Tests
             // the print's setup cost carries them too: 40.00 x 1.98, in the cart with the VAT and in the catalogue without
             Assert.AreEqual(new[] { 99m, 79.2m }, new[] { PenCart(2202, new { CurrencyID = 2, InitialDeliveryCountry = "SE" }).Json["Items"].Single()["Price"]["Logos"].Single(),
                 Api.Get("api/en/products/2201?currencyID=2&customerID=2202").Json["ProductPrices"].Single()["ProductPrintPrices"].Single() }.Select(l => (decimal)l["SetupCost"]).ToArray());
+        }
+
+        [Test]
+        public void APriceWithoutAPositionTakesTheRatesOfItsTier()
+        {
+            object Rates(double first, double second) => new[] { new { Percentage = first, ProductPricePosition = 1 }, new { Percentage = second, ProductPricePosition = 2 } };
+            Assert.AreEqual("true", Api.Post("api/en/supplierprofit", new { SupplierID = 11001, CustomerID = TierShop, SupplierProfitRates = Rates(50, 20) }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/evrafencommission", new { CustomerID = TierShop, EvraFenCommissionRates = Rates(10, 0) }).Text);
+            Assert.AreEqual("true", Api.Post("api/en/customerfee", new { CustomerID = TierShop, CustomerFeeRates = Rates(20, 0) }).Text);
+            string browser = Browser();
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = TierShop, UserBrowserID = browser, Items = new[] { Item(browser, 100) } });
+            var item = Cart(new { CustomerID = TierShop, UserBrowserID = browser, CurrencyID = 2, InitialDeliveryCountry = "DK" })["Items"].Single();
+            // with the VAT of DK: 12.00 x 1.5 x 1.1 x 1.2 up to 99 pieces, 10.00 x 1.2 from 100, where the item is priced
+            Assert.AreEqual(new[] { 29.7m, 15m }, item["ProductPrices"].Select(p => (decimal)p["Price"]).ToArray());
+            Assert.AreEqual(15m, (decimal)item["Price"]["ProductPrice"]);
         }
 
         [Test]

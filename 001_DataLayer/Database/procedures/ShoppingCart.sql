@@ -731,11 +731,17 @@ RETURN IFNULL(CASE pKind
   END, 0) //
 
 -- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee (not on the products a shop supplies itself) and the
--- shop's fee on top, each on what came before
+-- shop's fee on top, each on what came before; a product price without a position takes its place among its product's prices by quantity
 CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
 BEGIN
   DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID AND NOT c.SupplierID <=> pSupplierID);
-  DECLARE vPrice DECIMAL(18,4) DEFAULT pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
+  DECLARE vPrice DECIMAL(18,4);
+  IF pPosition IS NULL AND pProductPriceID IS NOT NULL THEN
+    SET pPosition = (SELECT COUNT(*) FROM ProductPrices pr JOIN ProductPrices o ON o.ProductID = pr.ProductID
+      AND (o.MinimumQuantity < pr.MinimumQuantity OR (o.MinimumQuantity = pr.MinimumQuantity AND o.ProductPriceID <= pr.ProductPriceID))
+      WHERE pr.ProductPriceID = pProductPriceID);
+  END IF;
+  SET vPrice = pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   IF vParentID IS NOT NULL THEN
     SET vPrice = vPrice * (1 + ShoppingCart_Rate('fee', vParentID, pCustomerID, pSupplierID, pProductPriceID, pPosition) / 100);
