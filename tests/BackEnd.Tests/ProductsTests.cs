@@ -122,10 +122,14 @@ namespace BackEnd.Tests
             CollectionAssert.AreEquivalent(new[] { 1, 2 }, ids.Select(p => (int)p["ProductId"]));
             Assert.IsEmpty(Ok(Api.Get("api/productexport/getproductids/1?updatedAfterDate=01-01-2099%2000:00")));
 
-            var data = Ok(Api.Post("api/productexport/getexportproduct/data", new { ProductIdExportModels = new[] { new { ProductId = 1 } }, CustomerIds = new[] { 11, 12 } }));
+            // the mug's two prices have no position: the shop's fee for its first and second tier is theirs
+            int shop = CreateWebshop("Export" + Api.NewID());
+            Assert.AreEqual("true", Api.Post("api/en/CustomerFee", new { CustomerID = shop, CustomerFeeRates = new[] { new { ProductPricePosition = 1, Percentage = 20.0 }, new { ProductPricePosition = 2, Percentage = 15.0 } } }).Text);
+            var data = Ok(Api.Post("api/productexport/getexportproduct/data", new { ProductIdExportModels = new[] { new { ProductId = 1 } }, CustomerIds = new[] { 11, shop } }));
             Assert.AreEqual("NP-1001", (string)data["Products"].Single()["ProductIdManual"]);
             Assert.AreEqual(4, data["ProductPrice"].Count());
-            CollectionAssert.AreEquivalent(new[] { 11, 12 }, data["ProductPrice"].Select(p => (int)p["CustomerID"]).Distinct());
+            CollectionAssert.AreEquivalent(new[] { 11, shop }, data["ProductPrice"].Select(p => (int)p["CustomerID"]).Distinct());
+            CollectionAssert.AreEqual(new double?[] { 20, 15 }, data["ProductPrice"].Where(p => (int)p["CustomerID"] == shop).Select(p => (double?)p["GlobalFeePercentage"]));
             Assert.IsTrue(data["ProductsTranslations"].Any(t => (string)t["PropertyValue"] == "Ceramic mug"));
             Assert.AreEqual(1000, (int)data["FutureStocks"].Single()["Quantity"]);
 

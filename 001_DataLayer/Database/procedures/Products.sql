@@ -417,7 +417,7 @@ BEGIN
   SELECT pr.ProductID, pr.ProductPriceID, pr.MinimumQuantity, pr.MaximumQuantity, pr.Price, ec.CustomerID,
     (SELECT r.Percentage FROM CustomerFee cf JOIN CustomerFeeRates r ON r.CustomerFeeID = cf.CustomerFeeID
      WHERE cf.CustomerID = ec.CustomerID AND cf.ChildCustomerID IS NULL AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo
-       AND r.ProductPricePosition = pr.ProductPricePosition LIMIT 1) AS GlobalFeePercentage, f.CustomerFeePercentage
+       AND r.ProductPricePosition = ShoppingCart_PricePosition(pr.ProductPriceID) LIMIT 1) AS GlobalFeePercentage, f.CustomerFeePercentage
   FROM ProductPrices pr
   JOIN ExportProducts e ON e.ProductID = pr.ProductID
   CROSS JOIN ExportCustomers ec

@@ -730,16 +730,20 @@ RETURN IFNULL(CASE pKind
      WHERE cf.CustomerID = pCustomerID AND cf.ChildCustomerID <=> pChildCustomerID AND cf.ValidFrom <= NOW() AND NOW() < cf.ValidTo AND r.ProductPricePosition = pPosition LIMIT 1))
   END, 0) //
 
+-- a product price's position; one without takes its place among its product's prices by quantity
+CREATE FUNCTION ShoppingCart_PricePosition(pProductPriceID INT) RETURNS INT
+RETURN (SELECT IFNULL(pr.ProductPricePosition, COUNT(*)) FROM ProductPrices pr JOIN ProductPrices o ON o.ProductID = pr.ProductID
+  AND (o.MinimumQuantity < pr.MinimumQuantity OR (o.MinimumQuantity = pr.MinimumQuantity AND o.ProductPriceID <= pr.ProductPriceID))
+  WHERE pr.ProductPriceID = pProductPriceID GROUP BY pr.ProductPriceID) //
+
 -- a cost price with the supplier's profit, EvraFen's commission, the parent shop's fee (not on the products a shop supplies itself) and the
--- shop's fee on top, each on what came before; a product price without a position takes its place among its product's prices by quantity
+-- shop's fee on top, each on what came before
 CREATE FUNCTION ShoppingCart_WithFees(pCustomerID INT, pSupplierID INT, pProductPriceID INT, pPosition INT, pPrice DECIMAL(18,4)) RETURNS DECIMAL(18,4)
 BEGIN
   DECLARE vParentID INT DEFAULT (SELECT c.ParentCustomerID FROM Customers c WHERE c.CustomerID = pCustomerID AND NOT c.SupplierID <=> pSupplierID);
   DECLARE vPrice DECIMAL(18,4);
   IF pPosition IS NULL AND pProductPriceID IS NOT NULL THEN
-    SET pPosition = (SELECT COUNT(*) FROM ProductPrices pr JOIN ProductPrices o ON o.ProductID = pr.ProductID
-      AND (o.MinimumQuantity < pr.MinimumQuantity OR (o.MinimumQuantity = pr.MinimumQuantity AND o.ProductPriceID <= pr.ProductPriceID))
-      WHERE pr.ProductPriceID = pProductPriceID);
+    SET pPosition = ShoppingCart_PricePosition(pProductPriceID);
   END IF;
   SET vPrice = pPrice * (1 + ShoppingCart_Rate('profit', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
   SET vPrice = vPrice * (1 + ShoppingCart_Rate('commission', pCustomerID, NULL, pSupplierID, pProductPriceID, pPosition) / 100);
