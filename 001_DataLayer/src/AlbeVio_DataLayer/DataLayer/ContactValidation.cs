@@ -141,7 +141,7 @@ namespace DataLayer
                 command.CommandText = "[dbo].[GetCustomerName]";
                 command.Parameters.Add(new SqlParameter("UserId", UserId));
                 object ResultObj = await command.ExecuteScalarAsync();
-                Result = ResultObj.ToString();
+                Result = ResultObj?.ToString() ?? string.Empty;
             }
             catch (Exception ex)
             {
@@ -164,7 +164,7 @@ namespace DataLayer
                 command.CommandText = "[dbo].[GetCustomerNameByUserName]";
                 command.Parameters.Add(new SqlParameter("UserName", UserName));
                 object ResultObj = await command.ExecuteScalarAsync();
-                Result = ResultObj.ToString();
+                Result = ResultObj?.ToString() ?? string.Empty;
             }
             catch (Exception ex)
             {
