@@ -378,6 +378,10 @@ namespace DataLayer
             }
             catch
             { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
 
             return returnDataSet;
@@ -404,6 +408,10 @@ namespace DataLayer
                 da.Fill(returnDataSet);
             }
             catch { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
             return returnDataSet;
         }
@@ -442,6 +450,10 @@ namespace DataLayer
                 da.Fill(returnDataSet);
             }
             catch { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
             return returnDataSet;
         }
@@ -467,6 +479,10 @@ namespace DataLayer
                 da.Fill(returnDataSet);
             }
             catch { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
             return returnDataSet;
         }
@@ -609,6 +625,10 @@ namespace DataLayer
                 da.Fill(returnDataSet);
             }
             catch { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
             if (returnDataSet.Tables[0].Rows.Count > 0)
                 dtInvoice = returnDataSet.Tables[0];
@@ -640,7 +660,8 @@ namespace DataLayer
                 parameter.SqlDbType = SqlDbType.Structured;
 
                 // Execute the Command
-                SqlDataReader reader = sqlComm.ExecuteReader();
+                using (SqlDataReader reader = sqlComm.ExecuteReader())
+                {
 
                 // Convert
                 while (reader.Read())
@@ -650,9 +671,14 @@ namespace DataLayer
 
                 // Close the reader
                 reader.Close();
+                }
             }
             catch
             { }
+            finally
+            {
+                CloseConnection(connection);
+            }
 
 
             return ProductSuppliers;
