@@ -542,6 +542,7 @@ namespace DataLayer
                         {
                             product.ShowIncomingStock = true;
                             product.IncomingStockBalance = drProductFutureStock.Value;
+                            if (product.DeliveryWeeksTo != null)
                             product.IncomingStockDeliveryDate = drProductFutureStock.Date.Value.AddDays((product.DeliveryWeeksTo.Value) * ((TreatDeliveryWeeksAsDaysForISPs == true && product.isInternalStockProduct == true) ? 1 : 7)); //Factor 7 is used to convert weeks to days
                             break;
                         }
@@ -587,7 +588,7 @@ namespace DataLayer
                 }
                 else
                 {
-                    product.OrderedQuantityPlusMOQ = product.OrderedQuantity + product.MinimumOrder;
+                    product.OrderedQuantityPlusMOQ = product.OrderedQuantity + (product.MinimumOrder ?? 0);
 
                     if (product.ProductionDate != null)
                         product.DaysOnlineToJoin = (product.ProductionDate.Value.Date - DateTime.Now.Date).Days - 1;
