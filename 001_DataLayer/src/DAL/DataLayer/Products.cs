@@ -672,7 +672,7 @@ namespace DataLayer
 
                 foreach (Customer_Product cp in lstCP)
                 {
-                    tblCustomerProduct.Rows.Add(cp.CustomerID, cp.ProductID, null, null, null);
+                    tblCustomerProduct.Rows.Add(cp.ProductID, cp.CustomerID, null, null, null);
                 }
 
                 SqlParameter customerProductTableParam = cmd.Parameters.AddWithValue("CustomerProductTableParam", tblCustomerProduct);
