@@ -421,7 +421,7 @@ namespace DataLayer
             bool returnValue = false;
             string nonHashedPassword = "";
             string guidString = System.Guid.NewGuid().ToString();
-            nonHashedPassword = guidString;
+            nonHashedPassword = System.Guid.NewGuid().ToString();
             string hashedPassword = GetHash(nonHashedPassword + guidString);
             
 
