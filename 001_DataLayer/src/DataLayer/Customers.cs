@@ -1114,7 +1114,7 @@ namespace DataLayer
                 {
                     custName.Element("Name").Value = customer.Name;
                     custName.Element("Domain").Value = (customer.DomainName == null) ? "" : customer.DomainName;
-                    custName.Element("Subdomain").Value = (ParentCusSubDomain == null) ? "" : ParentCusSubDomain;
+                    custName.Element("Subdomain").Value = (customer.ParentCustomerID == null) ? ((customer.DomainName == null) ? "" : customer.DomainName) : ((ParentCusSubDomain == null) ? "" : ParentCusSubDomain);
                     
                     ObjXML.Save(AppDomain.CurrentDomain.BaseDirectory + "/Subdomain.xml");
 
@@ -1124,7 +1124,7 @@ namespace DataLayer
                     XElement node = new XElement("Customer",
                                                         new XElement("Name", customer.Name),
                                                         new XElement("Domain", customer.DomainName),
-                                                        new XElement("Subdomain", ParentCusSubDomain));
+                                                        new XElement("Subdomain", (customer.ParentCustomerID == null) ? customer.DomainName : ParentCusSubDomain));
 
                     ObjXML.Root.Add(node);
                     ObjXML.Save(AppDomain.CurrentDomain.BaseDirectory + "/Subdomain.xml");
