@@ -946,8 +946,8 @@ namespace DataLayer
                     {
                         if (transhcp == null)
                             transhcp = new TransportationHandlingCostPrices().GetTransportationHandlingCostPrices(CustomerID, CurrencyID).FirstOrDefault();
-                        handlingCostPerOrder = amountOfOrderItems * transhcp.PricePerOrderItem.Value;
-                        if (handlingCostPerOrder < transhcp.MinimumPricePerSuborder)
+                        handlingCostPerOrder = amountOfOrderItems * (transhcp?.PricePerOrderItem ?? 0m);
+                        if (transhcp != null && handlingCostPerOrder < transhcp.MinimumPricePerSuborder)
                         {
                             handlingCostPerOrder = (decimal)transhcp.MinimumPricePerSuborder;
                         }
@@ -2078,7 +2078,8 @@ namespace DataLayer
                 }
                 catch
                 {
-
+                    item.TransportationCost = 0;
+                    item.isTransportationCalculated = false;
                 }
             }
         }
