@@ -62,6 +62,7 @@ namespace DataLayer
 
                 order = new EvraFenCommission()
                 {
+                    EvraFenCommissionID = (int)row["EvraFenCommissionID"],
                     CustomerID = (int)row["CustomerID"],
                     CustomerName = row["CustomerName"].ToString(),
                     ValidFrom = (DateTime)row["ValidFrom"],
@@ -115,7 +116,7 @@ namespace DataLayer
 
                 if (rowsEvraFenCommissionRates != null)
                 {
-                    order.EvraFenCommissionRates = ProcessEvraFenCommissionRatesDataRows(rowsEvraFenCommissionRates);
+                    order.EvraFenCommissionRates = ProcessEvraFenCommissionRatesDataRows(rowsEvraFenCommissionRates.Where(r => r["EvraFenCommissionID"].Equals(row["EvraFenCommissionID"])));
                 }
 
                 orders.Add(order);
