@@ -3,6 +3,7 @@ namespace DataLayer
     using Models;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Data;
     using System.Data.SqlClient;
     public class CustomerFees : BaseClass
@@ -60,6 +61,7 @@ namespace DataLayer
             {
                 CustomerFee customerFee = new CustomerFee
                 {
+                    CustomerFeeID = (int)row["CustomerFeeID"],
                     CustomerID = (int)row["CustomerID"],
                     ChildCustomerID = row["ChildCustomerID"] == DBNull.Value ? null : (int?)row["ChildCustomerID"],
                     ValidFrom = (DateTime)row["ValidFrom"],
@@ -115,7 +117,7 @@ namespace DataLayer
 
                 if (rowsCustomerFeeRates != null)
                 {
-                    CustomerFee.CustomerFeeRates = ProcessCustomerFeeRatesDataRows(rowsCustomerFeeRates);
+                    CustomerFee.CustomerFeeRates = ProcessCustomerFeeRatesDataRows(rowsCustomerFeeRates.Where(r => r["CustomerFeeID"].Equals(row["CustomerFeeID"])));
                 }
                 Fees.Add(CustomerFee);
             }
