@@ -772,7 +772,7 @@ BEGIN
     CAST(IFNULL((SELECT SUM(l.Quantity) FROM ProductLikes l WHERE l.ProductID = p.ProductID), 0) AS SIGNED) AS TotalLikedQuantity,
     (SELECT COUNT(*) FROM ProductLikes l WHERE l.ProductID = p.ProductID) AS TotalNumberOfLikes,
     (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM ProductReviews r WHERE r.ProductID = p.ProductID) AS AverageProductReviewRank,
-    (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM SupplierReviews r WHERE r.SupplierID = p.SupplierID AND r.IsDeleted = 0) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isExpressOrderEnabled, p.isTransportationFree,
+    (SELECT CAST(AVG(r.`Rank`) AS DOUBLE) FROM SupplierReviews r WHERE r.SupplierID = p.SupplierID AND r.IsDeleted = 0) AS AverageSupplierReviewRank, p.isDeleted, p.DisablePrices, p.isImported AS isProductImported, p.isExpressOrderEnabled, p.isTransportationFree,
     p.DisableTransportationCostCalculation, p.isTransportationHandlingCostFree, p.TransportationOriginCountryCode,
     IFNULL(ProductText(co.CountryID, 'Countries', LanguageCode, 'CountryName', NULL), co.Name) AS TransportationOriginCountryName, p.isVolumeItem,
     prl.ProductionLineID AS PriorityProductProductionLineID, prl.ProductionDate AS PriorityProductProductionDate, prl.DeliveryDate AS PriorityProductDeliveryDate,

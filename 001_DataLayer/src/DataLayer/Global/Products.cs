@@ -111,7 +111,7 @@ namespace DataLayer
                     AverageSupplierReviewRank = dr["AverageSupplierReviewRank"] != DBNull.Value ? (double?)dr["AverageSupplierReviewRank"] : null,
                     isDeleted = (bool)dr["isDeleted"],
                     DisablePrices = (bool?)dr["DisablePrices"],
-                    isProductImported = (bool?)dr["DisablePrices"],
+                    isProductImported = (bool?)dr["isProductImported"],
                     isExpressOrderEnabled = (bool?)dr["isExpressOrderEnabled"],
                     isTransportationFree = (bool?)dr["isTransportationFree"],
                     DisableTransportationCostCalculation = (bool?)dr["DisableTransportationCostCalculation"],
