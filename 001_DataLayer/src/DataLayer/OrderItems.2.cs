@@ -408,7 +408,7 @@ namespace DataLayer
                         (oi.OrderID, ParentCustomerID, oi.ProductionLineID);
 
                     // parent / ProducingCustomerID this items quantities
-                    foreach (OrderItem item in oi.OrderLogos[0].OrderItemsForSameLogo)
+                    foreach (OrderItem item in oi.OrderLogos[0].OrderItemsForSameLogo.Where(o => o.ProductName == oi.ProductName))
                     {
                         oi.OrderedQuantity = item.OrderedQuantity;
                     }
@@ -513,8 +513,8 @@ namespace DataLayer
                                                     x.MaximumQuantity >= TotalQuantityForSameLogo).FirstOrDefault().PrintPrices.AsEnumerable<ProductionLinePrintPrice>().Where(x => x.LogoTypeID == oi.OrderLogos[i].LogoTypeID &&
                                                     x.NumberOfColors == oi.OrderLogos[i].NumberOfColors &&
                                                     ((x.LogoPositionID == oi.OrderLogos[i].LogoPositionID) ||
-                                                    (x.LogoPositionID == null) ||
-                                                    (x.LogoMaxAreaID == oi.OrderLogos[0].LogoMaxAreaID) ||
+                                                    (x.LogoPositionID == null)) &&
+                                                    ((x.LogoMaxAreaID == oi.OrderLogos[0].LogoMaxAreaID) ||
                                                     (x.LogoMaxAreaID == null))).FirstOrDefault();
 
                                 if (printPrintPrice != null)
@@ -797,7 +797,7 @@ namespace DataLayer
                         (oi.OrderID, ParentCustomerID, oi.ProductionLineID);
                     
                     // parent / ProducingCustomerID this items quantities
-                    foreach (OrderItem item in oi.OrderLogos[0].OrderItemsForSameLogo)
+                    foreach (OrderItem item in oi.OrderLogos[0].OrderItemsForSameLogo.Where(o => o.ProductName == oi.ProductName))
                     {
                         oi.OrderedQuantity = item.OrderedQuantity;
                     }
@@ -907,8 +907,8 @@ namespace DataLayer
                                                     x.MaximumQuantity >= TotalQuantityForSameLogo).FirstOrDefault().PrintPrices.AsEnumerable<ProductionLinePrintPrice>().Where(x => x.LogoTypeID == oi.OrderLogos[i].LogoTypeID &&
                                                     x.NumberOfColors == oi.OrderLogos[i].NumberOfColors &&
                                                     ((x.LogoPositionID == oi.OrderLogos[i].LogoPositionID) ||
-                                                    (x.LogoPositionID == null) ||
-                                                    (x.LogoMaxAreaID == oi.OrderLogos[0].LogoMaxAreaID) ||
+                                                    (x.LogoPositionID == null)) &&
+                                                    ((x.LogoMaxAreaID == oi.OrderLogos[0].LogoMaxAreaID) ||
                                                     (x.LogoMaxAreaID == null))).FirstOrDefault();
 
                                 if (printPrintPrice != null)
