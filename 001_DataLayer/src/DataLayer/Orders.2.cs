@@ -18,7 +18,7 @@ namespace DataLayer
                 var o = new Models.Order
                 {
                     OrderID = (int)r["OrderID"],
-                    OrderCreationDate = (DateTime?)r["OrderCreationDate"],
+                    OrderCreationDate = r["OrderCreationDate"] == DBNull.Value ? (DateTime?)null : (DateTime?)r["OrderCreationDate"],
                     OrderIdManual = r["OrderIdManual"].ToString(),
                     UserBudgetAmount = r["UserBudgetAmount"] == DBNull.Value ? (decimal?)null : (decimal?)r["UserBudgetAmount"],
                 };
