@@ -78,8 +78,8 @@ namespace DataLayer
                         excludeISPsProfit
                     );
                 }
-                OrdersProfit.CurrencyID = 2;
-                OrdersProfit.CurrencyCode = "DKK";
+                OrdersProfit.CurrencyID = 1;
+                OrdersProfit.CurrencyCode = "EUR";
                 OrdersProfit.NumberOfOrders = Orders.Count();
                 if (customerID != null)
                 {
@@ -146,8 +146,11 @@ namespace DataLayer
                         else
                         {
                             CurrencyExchangeRateList = CurrencyExchangeRateLists.SingleOrDefault(x => x.ValidFrom <= Order.OrderCreationDate && Order.OrderCreationDate <= x.ValidTo && x.CustomerID == (Order.ParentCustomerID != null ? Order.ParentCustomerID : Order.CustomerID));
+                            if (CurrencyExchangeRateList == null) continue;
                             if (Order.CurrencyCode != "DKK") CurrencyExchangeRate = CurrencyExchangeRateList.CurrencyExchangeRates.SingleOrDefault(x => x.CurrencyID == Order.CurrencyID); else CurrencyExchangeRate = new CurrencyExchangeRate() { ExchangeRate = equalsOne };
-                            paymentCur = (decimal)CurrencyExchangeRateList.CurrencyExchangeRates.SingleOrDefault(x => x.CurrencyID == 1).ExchangeRate;
+                            CurrencyExchangeRate paymentRate = CurrencyExchangeRateList.CurrencyExchangeRates.SingleOrDefault(x => x.CurrencyID == 1);
+                            if (CurrencyExchangeRate == null || paymentRate == null) continue;
+                            paymentCur = (decimal)paymentRate.ExchangeRate;
                             EUR_ExchangeCurrentRate = (decimal)CurrencyExchangeRate.ExchangeRate / paymentCur;
                         }
                         
