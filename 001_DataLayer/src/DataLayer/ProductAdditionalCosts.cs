@@ -37,6 +37,7 @@ namespace DataLayer
                     cmd.Parameters.Add(new SqlParameter("LanguageCode", languageCode));
                 if (supplierID != null)
                     cmd.Parameters.Add(new SqlParameter("SupplierID", supplierID));
+                cmd.Parameters.Add(new SqlParameter("IncludeDeleted", includeDeleted));
 
                 SqlDataAdapter dataAdapter = new SqlDataAdapter();
                 dataAdapter.SelectCommand = cmd;
@@ -498,7 +499,7 @@ namespace DataLayer
                 }
                 catch
                 {
-                    returnValue = 0;
+                    throw;
                 }
                 
 
