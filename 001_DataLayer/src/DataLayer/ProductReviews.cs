@@ -181,7 +181,7 @@ namespace DataLayer
         
             foreach (DataRow dr in rowsProductReviews)
             {
-                pr = new ProductReview { ProductReviewID = (int)dr["ProductReviewID"],UserID = dr["UserID"] == DBNull.Value ? (int?)null : (int?)dr["UserID"],UserName = "John Smith",Rank = dr["Rank"] == DBNull.Value ? (int?)null : (int?)dr["Rank"],Title = dr["Title"].ToString(),Comment = dr["Comment"].ToString(),ReviewDate = dr["ReviewDate"] == DBNull.Value ? (DateTime?)null : (DateTime?)dr["ReviewDate"] };
+                pr = new ProductReview { ProductReviewID = (int)dr["ProductReviewID"],ProductID = (int)dr["ProductID"],UserID = dr["UserID"] == DBNull.Value ? (int?)null : (int?)dr["UserID"],UserName = "John Smith",Rank = dr["Rank"] == DBNull.Value ? (int?)null : (int?)dr["Rank"],Title = dr["Title"].ToString(),Comment = dr["Comment"].ToString(),ReviewDate = dr["ReviewDate"] == DBNull.Value ? (DateTime?)null : (DateTime?)dr["ReviewDate"] };
 
                 prLst.Add(pr);
             }
