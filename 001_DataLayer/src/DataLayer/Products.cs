@@ -573,6 +573,9 @@ namespace DataLayer
 
                     foreach (Product_ProductProperty productProperty in product.ProductProperties)
                     {
+                        if (productProperty.Action == ActionOptions.update)
+                            productProperty.Action = ActionOptions.insert;
+
                         dtProductProperty.Rows.Add(new object[] {
                             null,
                             productProperty.ProductPropertyID,
@@ -680,6 +683,9 @@ namespace DataLayer
 
                     foreach (Product_PaymentType productPaymentType in product.ProductPaymentTypes)
                     {
+                        if (productPaymentType.Action == ActionOptions.update)
+                            productPaymentType.Action = ActionOptions.insert;
+
                         dtProductPaymentType.Rows.Add(new object[] {
                             null,
                             productPaymentType.PaymentTypeID,
@@ -1070,7 +1076,7 @@ namespace DataLayer
                                     productDownloadTranslation.PropertyName,
                                     Utils.EmptyString2DBNull(productDownloadTranslation.PropertyValue),
                                     UIDProductDownload,
-                                    productDownloadTranslation.Action.ToString().ToLower()
+                                    productDownload.Action.ToString().ToLower()
                                 });
                             }
                         }
