@@ -1033,7 +1033,7 @@ namespace DataLayer
                                     , futureStock.FutureStockID
                                     , "ProductFutureStocks"
                                     , translation.PropertyName
-                                    , Utils.EmptyString2DBNull((translation.PropertyValue).Replace("Ã¦", "æ"))
+                                    , Utils.EmptyString2DBNull(translation.PropertyValue == null ? null : (translation.PropertyValue).Replace("Ã¦", "æ"))
                                     , GUID
                                     , translation.Action.ToString().ToLower()
                                     );
@@ -1162,6 +1162,11 @@ namespace DataLayer
 
                 cm.Parameters.Add(new SqlParameter("BrandId", product.Brand));
 
+                if (product.Action == ActionOptions.Update
+                    && (product.ProductIdManual.ToLower() != OldProductIdManual.ToLower() || product.SupplierID != OldSupplierID)
+                    && (!IsImageFolderName(product.ProductIdManual) || !IsImageFolderName(OldProductIdManual)))
+                    throw new ArgumentException("Product code cannot be used as an image folder name.");
+
                 if (!product.isImported.HasValue || !product.isImported.Value)
                 {
                     SqlDataAdapter da = new SqlDataAdapter();
@@ -1197,9 +1202,10 @@ namespace DataLayer
                                 System.IO.Directory.CreateDirectory(System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + product.SupplierID);
                             }
                             string oldPath = System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + OldSupplierID + "\\" + OldProductIdManual;
-                            System.IO.Directory.Move(oldPath, System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + product.SupplierID + "\\" + product.ProductIdManual);
+                            if (System.IO.Directory.Exists(oldPath))
+                                System.IO.Directory.Move(oldPath, System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + product.SupplierID + "\\" + product.ProductIdManual);
                         }
-                        else
+                        else if (System.IO.Directory.Exists(System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + OldSupplierID + "\\" + OldProductIdManual))
                         {
                             string[] files = System.IO.Directory.GetFiles(System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + OldSupplierID + "\\" + OldProductIdManual);
                             for (int i = 0; i < files.Length; i++)
