@@ -1059,7 +1059,7 @@ namespace DataLayer
                 p.TransportationOriginCountryCode = dr["TransportationOriginCountryCode"].ToString();
                 p.TransportationOriginCountryName = dr["TransportationOriginCountryName"].ToString();
                 p.isMarketingProduct = (bool?)dr["isMarketingProduct"];
-                p.BrandId = Convert.ToInt32(dr["BrandId"]);
+                p.BrandId = (dr["BrandId"] != DBNull.Value ? (int?)Convert.ToInt32(dr["BrandId"]) : null);
                 p.BrandName = dr["BrandName"].ToString();
 
                 #region "Product Colors - also used for colors mix match (advanced colors search)"
