@@ -464,7 +464,7 @@ namespace DataLayer
                     o.OrderCurrentAmount = o.OrderItems.Select(oi => oi.OrderItemAmount).Sum();
                     o.OrderCurrentAmountWithVAT = o.OrderItems.Select(oi => oi.OrderItemAmountWithVAT).Sum();
 
-                    if (o.AdjustedAmount != null && o.AdjustedAmount != 0)
+                    if (o.AdjustedAmount != null && o.AdjustedAmount != 0 && o.Suborders == null)
                     {
                         if (o.AdjustedAmount > 0)
                         {
