@@ -135,7 +135,7 @@ namespace DataLayer
                 }
                 catch
                 {
-
+                    return false;
                 }
 
             }
