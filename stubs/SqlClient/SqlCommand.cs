@@ -169,9 +169,14 @@ namespace System.Data.SqlClient
         static readonly Regex Brackets = new Regex(@"\[([^\]]*)\]");
         static readonly Regex Dbo = new Regex(@"(?<![\w$`.])`?dbo`?\.", RegexOptions.IgnoreCase);
 
-        // in text outside '...' literals: [x] -> `x`, dbo. dropped
+        static readonly Regex Top = new Regex(@"^\s*SELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase);
+
+        // in text outside '...' literals: [x] -> `x`, dbo. dropped; "SELECT TOP n ..." -> "SELECT ... LIMIT n"
         internal static string TranslateText(string text)
         {
+            Match top = Top.Match(text);
+            if (top.Success)
+                return TranslateText("SELECT " + text.Substring(top.Length)) + " LIMIT " + top.Groups[1].Value;
             var sb = new StringBuilder();
             int i = 0;
             while (i < text.Length)

@@ -1230,7 +1230,7 @@ namespace DataLayer
         {
             string RoleCode = string.Empty;
             SqlConnection conn = OpenConnection();
-            string query = "SELECT Roles.Code FROM [Users] INNER JOIN [UsersInRoles] ON UsersInRoles.UserID = Users.UserID INNER JOIN [Roles] ON UsersInRoles.RoleID = Roles.RoleID WHERE Users.Username = @Username AND Users.isDeleted = 0 AND Roles.Code IN ('EvraFen_SuperAdmin', 'EvraFen_Manager', 'EvraFen_Executive', 'Supplier_Admin') LIMIT 1";
+            string query = "SELECT TOP 1 Roles.Code FROM [Users] INNER JOIN [UsersInRoles] ON UsersInRoles.UserID = Users.UserID INNER JOIN [Roles] ON UsersInRoles.RoleID = Roles.RoleID WHERE Users.Username = @Username AND Users.isDeleted = 0 AND Roles.Code IN ('EvraFen_SuperAdmin', 'EvraFen_Manager', 'EvraFen_Executive', 'Supplier_Admin')";
             try
             {
                 using (SqlCommand command = new SqlCommand(query, conn))
@@ -1414,7 +1414,7 @@ namespace DataLayer
             string nonHashedPassword = "";
 
             Guid guid = Guid.NewGuid();
-            nonHashedPassword = guid.ToString();
+            nonHashedPassword = Guid.NewGuid().ToString();
             string hashedPassword = GetHash(nonHashedPassword + guid);
 
             DataSet ds = new DataSet();
