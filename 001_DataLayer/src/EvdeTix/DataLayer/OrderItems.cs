@@ -647,7 +647,7 @@ namespace DataLayer
                                     oi.OrderItemProfit.PrintPriceEvraFenCommissionPercentage = PrintPriceEvraFenCommissionPercentage;
 
                                     double PrintPriceParentCustomerFeePercentage = 0;
-                                    if (ParentCustomerID != null)
+                                    if (ParentCustomerID != null && (CustomerSupplierID == null || CustomerSupplierID != oi.SupplierID))
                                     {
                                         ProductionLinePriceCustomerFee ParentCustomerFee = CurrentPrice.ProductionLinePriceCustomerFees.SingleOrDefault(x => x.CustomerID == ParentCustomerID);
                                         if (ParentCustomerFee != null)
