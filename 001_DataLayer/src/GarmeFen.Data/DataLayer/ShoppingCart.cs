@@ -401,11 +401,11 @@ namespace DataLayer
                         {
                             if (item.isExpressOrder == true && item.DeliveryWeeksFrom > 0)
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksFrom.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksFrom.Value);
                             }
                             else
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksTo.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksTo.Value);
                             }
                         }
                     }
@@ -419,11 +419,11 @@ namespace DataLayer
                         {
                             if (item.isExpressOrder == true && item.DeliveryWeeksFrom > 0)
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksFrom.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksFrom.Value);
                             }
                             else
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksTo.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksTo.Value);
                             }
                         }
                     }
@@ -438,11 +438,11 @@ namespace DataLayer
                                 {
                                     if (item.isExpressOrder == true && item.DeliveryWeeksFrom > 0)
                                     {
-                                        fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksFrom.Value);
+                                        fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksFrom.Value);
                                     }
                                     else
                                     {
-                                        fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksTo.Value);
+                                        fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksTo.Value);
                                     }
                                 }
                             }
@@ -458,11 +458,11 @@ namespace DataLayer
                         {
                             if (item.isExpressOrder == true && item.DeliveryWeeksFrom > 0)
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksFrom.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksFrom.Value);
                             }
                             else
                             {
-                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksTo.Value);
+                                fs.EarliestDeliveryDate = fs.Date.Value.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksTo.Value);
                             }
                         }
                     }
@@ -699,11 +699,11 @@ namespace DataLayer
                 //Earliest delivery date
                 if (item.isExpressOrder == true && item.DeliveryWeeksFrom > 0) //For Express
                 {
-                    item.EarliestDeliveryDate = DateTime.Now.Date.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksFrom.Value);
+                    item.EarliestDeliveryDate = DateTime.Now.Date.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksFrom.Value);
                 }
                 else //For In Stock
                 {
-                    item.EarliestDeliveryDate = DateTime.Now.Date.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 1) * item.DeliveryWeeksTo.Value);
+                    item.EarliestDeliveryDate = DateTime.Now.Date.AddDays((treatDeliveryWeeksAsDaysForISPs && item.isInternalStockProduct == true ? 1 : 7) * item.DeliveryWeeksTo.Value);
                 }
 
                 if (item.isInternalStockProduct != true && item.isExpressOrder != true)
