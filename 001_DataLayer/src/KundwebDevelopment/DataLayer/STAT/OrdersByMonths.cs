@@ -60,7 +60,7 @@ namespace DataLayer
             {
                 Year = (int)reader["OrdersYear"],
                 Month = (int)reader["OrdersMonth"],
-                NumberOfOrders = (int?)reader["NumberOfOrders"]
+                NumberOfOrders = reader["NumberOfOrders"] == DBNull.Value ? (int?)null : (int)reader["NumberOfOrders"]
             };
             return item;
         }
