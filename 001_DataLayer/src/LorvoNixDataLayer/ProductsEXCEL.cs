@@ -283,7 +283,7 @@ namespace DataLayer
                                                                               fs.FutureStockID,
                                                                               "ProductFutureStocks",
                                                                               t.PropertyName,
-                                                                              Utils.EmptyString2DBNull(t.PropertyValue.Replace("Ã¦", "æ")),
+                                                                              Utils.EmptyString2DBNull((t.PropertyValue ?? string.Empty).Replace("Ã¦", "æ")),
                                                                               UID,
                                                                               t.Action.ToString().ToLower()
                                                                               );
