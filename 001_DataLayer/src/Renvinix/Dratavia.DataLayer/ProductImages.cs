@@ -24,7 +24,7 @@ namespace DataLayer
                 productImage.ImageName = dr["ImageName"] != DBNull.Value ? dr["ImageName"].ToString() : null;
                 productImage.ImageURL = dr["ImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + supplierID.ToString() + "/" + productIdManual + "/" + (string)dr["ImageName"];
                 productImage.LargeImageName = dr["LargeImageName"] != DBNull.Value ? dr["LargeImageName"].ToString() : null;
-                productImage.LargeImageURL = dr["LargeImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + supplierID.ToString() + "/" + productIdManual + (string)dr["LargeImageName"];
+                productImage.LargeImageURL = dr["LargeImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + supplierID.ToString() + "/" + productIdManual + "/" + (string)dr["LargeImageName"];
                 productImage.Position = dr["Position"] != DBNull.Value ? (int?)dr["Position"] : null;
                 productImage.LogoPositionID = dr["LogoPositionID"] != DBNull.Value ? (int?)dr["LogoPositionID"] : null;
                 productImage.ProductColorID = dr["ProductColorID"] != DBNull.Value ? (int?)dr["ProductColorID"] : null;
@@ -76,7 +76,7 @@ namespace DataLayer
                 productImage.ImageName = dr["ImageName"] != DBNull.Value ? dr["ImageName"].ToString() : null;
                 productImage.ImageURL = dr["ImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + dr["SupplierID"].ToString() + "/" + dr["ProductIdManual"]?.ToString() + "/" + (string)dr["ImageName"];
                 productImage.LargeImageName = dr["LargeImageName"] != DBNull.Value ? dr["LargeImageName"].ToString() : null;
-                productImage.LargeImageURL = dr["LargeImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + dr["SupplierID"].ToString() + "/" + dr["ProductIdManual"]?.ToString() + (string)dr["LargeImageName"];
+                productImage.LargeImageURL = dr["LargeImageName"] == DBNull.Value ? null : ConfigurationManager.AppSettings["FilesURL40"] + "ProductImages/" + dr["SupplierID"].ToString() + "/" + dr["ProductIdManual"]?.ToString() + "/" + (string)dr["LargeImageName"];
                 productImage.Position = dr["Position"] != DBNull.Value ? (int?)dr["Position"] : null;
                 productImage.LogoPositionID = dr["LogoPositionID"] != DBNull.Value ? (int?)dr["LogoPositionID"] : null;
                 productImage.ProductColorID = dr["ProductColorID"] != DBNull.Value ? (int?)dr["ProductColorID"] : null;
