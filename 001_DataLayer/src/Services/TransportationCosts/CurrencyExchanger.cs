@@ -67,7 +67,13 @@ namespace DataLayer.Services.TransportationCosts
                 return -1;
             }
 
-            return GetExchangeRateBetweenCurrencies(customerId, currencyFromId, currencyToId) * sum;
+            var rate = GetExchangeRateBetweenCurrencies(customerId, currencyFromId, currencyToId);
+            if (rate == -1)
+            {
+                return -1;
+            }
+
+            return rate * sum;
         }
     }
 }
