@@ -33,8 +33,15 @@ namespace DataLayer.Services.TransportationCosts.DSV
                 return result;
             }
 
+            var transportationCost = _currencyExchanger.GetExchangedValue(customerId, 2, currencyId, destinationCharges + freightCharges);
+            if (transportationCost < 0)
+            {
+                result.ResutltType = DsvTransportationCostsResultType.NOT_CALCULATED;
+                return result;
+            }
+
             result.ResutltType = DsvTransportationCostsResultType.OK;
-            result.TransportationCost = destinationCharges + freightCharges;
+            result.TransportationCost = transportationCost;
             return result;
         }
 
