@@ -52,7 +52,9 @@ namespace DataLayer.Services.TransportationCosts
                 result.CalculatedByCartons = false;
             }
 
-            result.TotalNumberOfUnits = (result.NumberOfCartons * item.UnitsPerCarton.Value + result.NumberOfRemainingUnits);
+            result.TotalNumberOfUnits = result.CalculatedByCartons
+                ? (result.NumberOfCartons * item.UnitsPerCarton.Value + result.NumberOfRemainingUnits)
+                : (item.product.FixedUnits.Value ? result.NumberOfCartons : result.NumberOfRemainingUnits);
             return result;
         }
 
@@ -74,7 +76,7 @@ namespace DataLayer.Services.TransportationCosts
                     oi.isTransportationFree == false &&
                     oi.IsPickupatWarehouse == false &&
                     oi.DisableTransportationCostCalculation == false)
-                .Select(oi => oi.OrderedQuantity * oi.UnitWeight / oi.PiecesPerUnit).Sum();
+                .Select(oi => oi.OrderedQuantity * oi.UnitWeight / (oi.PiecesPerUnit > 0 ? oi.PiecesPerUnit.Value : 1)).Sum();
         }
 
 
