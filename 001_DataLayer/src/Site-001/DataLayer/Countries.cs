@@ -132,11 +132,12 @@ namespace DataLayer
 
             foreach (var item in countries)
             {
-                var countryTranslation = countryTranslations.Where(p => p.ObjectID == item.CountryID).FirstOrDefault();
-
-                if (countryTranslation != null)
+                foreach (var countryTranslation in countryTranslations.Where(p => p.ObjectID == item.CountryID))
                 {
-                    item.Translations.Add(countryTranslation);
+                    if (countryTranslation != null)
+                    {
+                        item.Translations.Add(countryTranslation);
+                    }
                 }
             }
 
