@@ -74,8 +74,8 @@ namespace DataLayer
                         _Orders = ProcessDataSet(_ds, true, false, false, false, adminCustomerID, onlyProfitData: true, includeCostPrice: includeCostPrice, excludeISPsFromProfit: excludeISPsProfit);
 
 
-                        _OrdersProfit.CurrencyID = 2;
-                        _OrdersProfit.CurrencyCode = "DKK";
+                        _OrdersProfit.CurrencyID = showPricesInEUR ? EURID : 2;
+                        _OrdersProfit.CurrencyCode = showPricesInEUR ? "EUR" : "DKK";
                         _OrdersProfit.NumberOfOrders = _Orders.Count;
 
                         if (customerID != null)
@@ -161,7 +161,7 @@ namespace DataLayer
                                 _ConvertFrom = null;
                                 _ConvertTo = null;
 
-                                if (_Order.CurrencyCode != _Currency)
+                                if (_Order.CurrencyCode != "DKK" || _Currency == "EUR")
                                 {
                                     _CurrencyExchangeRateList = _CurrencyExchangeRateLists.SingleOrDefault(x => x.ValidFrom <= _Order.OrderCreationDate && _Order.OrderCreationDate <= x.ValidTo && x.CustomerID == (_Order.ParentCustomerID != null ? _Order.ParentCustomerID : _Order.CustomerID));
                                 }
@@ -184,7 +184,7 @@ namespace DataLayer
 
                                     if (_Currency == "EUR" && _ConvertFrom != null)
                                     {
-                                        _ConvertTo = _CurrencyExchangeRateList.CurrencyExchangeRates.FirstOrDefault(x => x.CurrencyID == 1);
+                                        _ConvertTo = _CurrencyExchangeRateList?.CurrencyExchangeRates.FirstOrDefault(x => x.CurrencyID == 1);
 
                                         if (_ConvertTo != null)
                                         {
@@ -196,6 +196,8 @@ namespace DataLayer
                                         }
                                     }
                                 }
+                                if (_Order.CurrencyCode == _Currency)
+                                    _ConvertFrom = new CurrencyExchangeRate() { ExchangeRate = 1 };
 
 
                                 if (_ConvertFrom != null)
