@@ -178,6 +178,7 @@ namespace DataLayer
                 if (inquiry.ProductName != null)
                     cmd.Parameters.Add(new SqlParameter("ProductName", inquiry.ProductName));
 
+                string copiedFile = null;
                 if (!string.IsNullOrWhiteSpace(inquiry.ProductIdManual)
                     && (inquiry.InquiryFiles == null || inquiry.InquiryFiles.Count == 0))
                 {
@@ -197,7 +198,8 @@ namespace DataLayer
                             {
                                 //Vygenerujem unikatny nazov pre kopirovany obrazok
                                 var newFileName = Guid.NewGuid().ToString() + Path.GetExtension(productsList[0].ImageName);
-                                File.Copy(fileToCopy, ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "InquiryFiles\\" + newFileName, true);
+                                copiedFile = ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "InquiryFiles\\" + newFileName;
+                                File.Copy(fileToCopy, copiedFile, true);
                                 if (inquiry.InquiryFiles == null)
                                     inquiry.InquiryFiles = new List<InquiryFile>();
                                 Models.InquiryFile f = new InquiryFile();
@@ -237,7 +239,9 @@ namespace DataLayer
                 }
                 catch
                 {
-
+                    if (copiedFile != null)
+                        File.Delete(copiedFile);
+                    throw;
                 }
             }
             catch (Exception ex)
