@@ -640,7 +640,7 @@ namespace DataLayer
                     SuborderID = (int)dr["SuborderID"],
                     OrderID = (int)dr["OrderID"],
                     SuborderNumber = dr["SuborderNumber"].ToString(),
-                    DeliveryDate = (DateTime?)dr["DeliveryDate"],
+                    DeliveryDate = dr["DeliveryDate"] == DBNull.Value ? (DateTime?)null : (DateTime)dr["DeliveryDate"],
                     UserName = dr["UserName"].ToString(),
                     CompanyName = dr["CompanyName"].ToString(),
                     InvoiceCountryName = dr["InvoiceCountryName"].ToString(),
