@@ -612,7 +612,7 @@ namespace DataLayer
             objEmail.SenderID = (Nullable<int>)reader["SenderID"];
             objEmail.ReceiverID = (Nullable<int>)reader["ReceiverID"];
             objEmail.CustomerID = reader["CustomerID"] == DBNull.Value ? (Nullable<int>)null : (Nullable<int>)reader["CustomerID"];
-            objEmail.EmailTypeID = (Nullable<int>)reader["EmailTypeID"];
+            objEmail.EmailTypeID = reader["EmailTypeID"] == DBNull.Value ? (Nullable<int>)null : (Nullable<int>)reader["EmailTypeID"];
             objEmail.Subject = reader["Subject"] != DBNull.Value ? (string)reader["Subject"] : null;
             objEmail.Body = reader["Body"] != DBNull.Value ? (string)reader["Body"] : null;
             objEmail.SendingTime = reader["SendingTime"] == DBNull.Value ? (Nullable<DateTime>)null : (Nullable<DateTime>)reader["SendingTime"];
