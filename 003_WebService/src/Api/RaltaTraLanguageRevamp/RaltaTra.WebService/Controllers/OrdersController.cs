@@ -188,10 +188,10 @@ namespace WebService.Controllers
                         PaymentProperty.date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                         PaymentProperty.StateOptionCode = PaymentMethodCode;
 
-                        var capturedAmount = 0.0M;
+                        var capturedAmount = objOrder.OrderAmount.Value - (objOrder.RemainingCapturableAmount ?? objOrder.OrderAmount.Value);
                         foreach (var item in CurrentInvoice.Suborders.Where(s => s.SubOrderId == suborder_id))
                         {
-                            capturedAmount = 0.0M;
+                            capturedAmount = objOrder.OrderAmount.Value - (objOrder.RemainingCapturableAmount ?? objOrder.OrderAmount.Value);
                             foreach (var item2 in item.OrderItems)
                             {
                                 OrderItemStates captureStateObj = new OrderItemStates();
