@@ -103,17 +103,21 @@ namespace WebService.Controllers
             }
             if (data1.ProductProperties.Count > 0)
             {
+                string propNames = "";
+                string propOptionNames = "";
                 foreach (var item in data1.ProductProperties)
                 {
-                    ordItemHtml = ordItemHtml.Replace("{propName}", HttpUtility.HtmlEncode(Convert.ToString(item.Name)));
+                    propNames += (propNames.Length > 0 ? ", " : "") + HttpUtility.HtmlEncode(Convert.ToString(item.Name));
                     if (item.ProductOptions.Count > 0)
                     {
                         foreach (var items in item.ProductOptions)
                         {
-                            ordItemHtml = ordItemHtml.Replace("{propOptionName}", HttpUtility.HtmlEncode(Convert.ToString(items.Name)));
+                            propOptionNames += (propOptionNames.Length > 0 ? ", " : "") + HttpUtility.HtmlEncode(Convert.ToString(items.Name));
                         }
                     }
                 }
+                ordItemHtml = ordItemHtml.Replace("{propName}", propNames);
+                ordItemHtml = ordItemHtml.Replace("{propOptionName}", propOptionNames);
             }
             else
             {
