@@ -10,14 +10,14 @@ namespace WebService.PaymentForms
 {
     public partial class PaymentSuccessPage : System.Web.UI.Page
     {
-        public static string subDomain = string.Empty;
-        public static int orderID = 0;
-        public static string ccToken = string.Empty;
-        public static string amount = string.Empty;
-        public static string transactionID = string.Empty;
-        public static string currency = string.Empty;
-        public static string email = string.Empty;
-        public static string language = string.Empty;
+        public string subDomain = string.Empty;
+        public int orderID = 0;
+        public string ccToken = string.Empty;
+        public string amount = string.Empty;
+        public string transactionID = string.Empty;
+        public string currency = string.Empty;
+        public string email = string.Empty;
+        public string language = string.Empty;
         string SenderEmail = ConfigurationManager.AppSettings["SupportEmail"].ToString();
 
         protected void Page_Load(object sender, EventArgs e)
@@ -49,9 +49,9 @@ namespace WebService.PaymentForms
                     lblAmtText.Text = MultiLingualResource.GetText("ET_Amount", languageCode);
                     chkSave.Text = MultiLingualResource.GetText("SaveCard", languageCode);
                     btnBack.Text = MultiLingualResource.GetText("Back", languageCode);
-                    lblOrder.Text = orderNumber;
-                    lblAmount.Text = amount;
-                    lblTransaction.Text = transactionID;
+                    lblOrder.Text = HttpUtility.HtmlEncode(orderNumber);
+                    lblAmount.Text = HttpUtility.HtmlEncode(amount);
+                    lblTransaction.Text = HttpUtility.HtmlEncode(transactionID);
 
                     ePay payment = new ePay
                     {
@@ -76,6 +76,9 @@ namespace WebService.PaymentForms
             orderID = int.Parse(HttpContext.Current.Request.QueryString["orderID"].ToString());
             var domain = ConfigurationManager.AppSettings["domain"].ToString();
             var url = "http://" + subDomain + "." + domain + "/orderSuccess/" + orderID + "/0";
+            Uri target;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out target) || !target.Authority.EndsWith("." + domain, StringComparison.OrdinalIgnoreCase))
+                return;
             Response.Redirect(url);
         }
 
