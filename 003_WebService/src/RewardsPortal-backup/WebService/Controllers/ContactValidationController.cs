@@ -115,7 +115,7 @@ namespace WebService.Controllers
 
 		public async Task SendEmail(string UserName, int OTP, string Email, string LanguageCode, string CustomerTheme, string CustomerName)
 		{
-			Task task = new Task(async () =>
+			Task task = new Task(() =>
 			{
 				if (Email != null)
 				{
@@ -123,9 +123,9 @@ namespace WebService.Controllers
 					string RewardCardLogo = EmailTemplateImagesUrl + "BralaLinLogo.png";
 
 					Body = Body.Replace("{OTP}", OTP.ToString());
-					Body = Body.Replace("{UserName}", UserName);
+					Body = Body.Replace("{UserName}", HttpUtility.HtmlEncode(UserName));
 					Body = Body.Replace("{BralaLinLogo}", RewardCardLogo);
-					Body = Body.Replace("{CustomerName}", CustomerName);
+					Body = Body.Replace("{CustomerName}", HttpUtility.HtmlEncode(CustomerName));
 
 					string Subject = string.Empty;
 					Subject = MultiLingualResource.GetText("ET_EmailOTPSubject", LanguageCode);
