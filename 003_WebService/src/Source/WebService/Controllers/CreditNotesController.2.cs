@@ -63,7 +63,7 @@ namespace WebService.Controllers
                         {
                             orderItemPGC.CurrentOrdPrice = orderItemPGC.Price * quantity;
                         }
-                        else if (orderItemPGC.CostTypeCode == "PerKg" && orderItem.PiecesPerUnit != null && orderItem.PiecesPerUnit > 0)
+                        else if (orderItemPGC.CostTypeCode == "PerKg" && orderItem.UnitWeight != null && orderItem.PiecesPerUnit != null && orderItem.PiecesPerUnit > 0)
                         {
                             orderItemPGC.CurrentOrdPrice = ((orderItemPGC.Price * (decimal)orderItem.OrderedQuantity.Value) * Convert.ToDecimal(orderItem.UnitWeight.Value)) / (decimal)orderItem.PiecesPerUnit.Value;
                             orderItemPGC.CurrentOrdPrice = FormatUtils.LinkRound(orderItemPGC.CurrentOrdPrice).Value;
@@ -86,7 +86,7 @@ namespace WebService.Controllers
                         {
                             orderItemPAC.CurrentOrdPrice = productPrice * quantity;
                         }
-                        else if (orderItemPAC.CostTypeCode == "PerKg" && productPrice != null && orderItem.PiecesPerUnit != null && orderItem.PiecesPerUnit > 0)
+                        else if (orderItemPAC.CostTypeCode == "PerKg" && productPrice != null && orderItem.UnitWeight != null && orderItem.PiecesPerUnit != null && orderItem.PiecesPerUnit > 0)
                         {
                             orderItemPAC.CurrentOrdPrice = ((productPrice * (decimal)orderItem.OrderedQuantity.Value) * Convert.ToDecimal(orderItem.UnitWeight.Value)) / (decimal)orderItem.PiecesPerUnit.Value;
                             orderItemPAC.CurrentOrdPrice = FormatUtils.LinkRound(orderItemPAC.CurrentOrdPrice).Value;
