@@ -83,8 +83,11 @@ namespace WebService.Controllers
                             {
                                 foreach (var orderItem in orderItemsList)
                                 {
-                                    item.ShippingCompany = (string)orderItem.ShippingCompany;
-                                    item.TrackingNumber = (string)orderItem.TrackingNumber;
+                                    if (item.OrderItemID == (int)orderItem.OrderItemID)
+                                    {
+                                        item.ShippingCompany = (string)orderItem.ShippingCompany;
+                                        item.TrackingNumber = (string)orderItem.TrackingNumber;
+                                    }
                                     objShipmentInvoice.OrderItemID = (int)orderItem.OrderItemID;
                                     objShipmentInvoice.IsShipmentInvoice = isShipmentInvoice;
                                     new DataLayer.OrderItemStates().UpdateShipmentInvoice(objShipmentInvoice);
