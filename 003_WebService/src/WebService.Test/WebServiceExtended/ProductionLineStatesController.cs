@@ -64,6 +64,7 @@ namespace WebService.Controllers
             catch (Exception ex)
             {
                 CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState Start: " + productionLineId, "", ex, (String)"EvraFenAPIRequestProcess");
+                throw;
             }
 
             if (properties.StateOptionCode == "DISPATCHED")
