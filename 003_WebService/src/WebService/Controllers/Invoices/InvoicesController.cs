@@ -68,7 +68,9 @@ namespace WebService.Controllers
                         jsonString = dr["InvoiceData"].ToString();
 
                         item.InvoiceData = JsonConvert.DeserializeObject(jsonString);
-                        List<Suborder> itemOrderDeatils = GetOrderItems((dynamic)item.InvoiceData, item.InvoiceCreationDate, out productIDs);
+                        List<int> invoiceProductIDs;
+                        List<Suborder> itemOrderDeatils = GetOrderItems((dynamic)item.InvoiceData, item.InvoiceCreationDate, out invoiceProductIDs);
+                        productIDs.AddRange(invoiceProductIDs);
                         item.SubOrderItems = itemOrderDeatils;
                         
 
