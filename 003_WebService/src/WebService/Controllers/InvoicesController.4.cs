@@ -40,7 +40,7 @@ namespace WebService.Controllers // Main namespace defined
                         {
                             decimal? suborderPrice = 0.0m;
                             suborderPrice = ((decimal?)suborder.SuborderTransportationCost != 0m) ? FormatUtils.RoundPriceTo2Digit((decimal?)suborder.SuborderTransportationCost) : suborderPrice;
-                            orderTotal = orderTotal + suborderPrice;
+                            orderTotal = suborderPrice;
 
                             foreach (dynamic oi in suborder.OrderItems)
                             {
