@@ -61,6 +61,13 @@ namespace WebService.Controllers
 
             string invoiceDate = (invoiceCreationDate ?? DateTime.Now).ToString("dd-MM-yyyy");
 
+            if (onlyISPs)
+            {
+                // only the internal stock products are on the document: its amounts are theirs
+                order.OrderCurrentAmount = order.OrderCurrentAmountISPs;
+                order.OrderCurrentAmountWithVAT = order.OrderCurrentAmountWithVATISPs;
+            }
+
             return CreateInvoicePdf(order, include, languageCode, invoiceNumber, invoiceDate, MultiLingualResource.GetText(titleKey, languageCode),
                 invoiceType != "DELIVERY_NOTE", invoiceType == "CREDIT_NOTE", invoiceType == "DELIVERY_NOTE", null, changeDeliveryDateText ?? false);
         }
@@ -147,7 +154,8 @@ namespace WebService.Controllers
             bool changeDeliveryDateText = invoiceRow.Table.Columns.Contains("ChangeDeliveryDateText") && invoiceRow["ChangeDeliveryDateText"] != DBNull.Value && bool.Parse(invoiceRow["ChangeDeliveryDateText"].ToString());
 
             // an invoice saved without a suborder is the order's (InvoicesReport: i.SubOrderID AS OrderWise), whichever suborder it was looked up by
-            return GenerateInvoicePdfData(invoiceData, Convert.ToString(invoiceRow["InvoiceNumber"]), invoiceDate, invoiceRow["SubOrderID"] == DBNull.Value, isShipmentInvoice, paymentTermsNumberOfDays, changeDeliveryDateText);
+            return GenerateInvoicePdfData(invoiceData, Convert.ToString(invoiceRow["InvoiceNumber"]), invoiceDate, invoiceRow["SubOrderID"] == DBNull.Value, isShipmentInvoice, paymentTermsNumberOfDays, changeDeliveryDateText,
+                invoiceType == "PARTIAL_PROFORMA", invoiceType == "PROFORMA_INVOICE");
         }
 
         private byte[] CreateInvoicePdf(Order order, Func<OrderItem, bool> include, string languageCode, string invoiceNumber, string invoiceDate, string title,
