@@ -211,8 +211,8 @@ namespace WebService.Controllers
                     {
                         if (add.CurrentOrdPrice > 0)
                         {
-                            decimal add2 = (add.ProductAdditionalCostOptions == null && add.Price.HasValue)
-                                ? (add.Price.Value)
+                            decimal add2 = (add.ProductAdditionalCostOptions == null)
+                                ? (add.Price.GetValueOrDefault())
                                 : (add.ProductAdditionalCostOptions[0].Price.Value);
                             if (add.CostTypeCode == "PerOrder")
                             {
