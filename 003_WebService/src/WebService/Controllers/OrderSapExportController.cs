@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web;
@@ -82,7 +83,7 @@ namespace WebService.Controllers
                     {
                         SapOrder.Suborders = new List<SapSuborder>();
                     }
-                    foreach (Suborder suborder in order.Suborders)
+                    foreach (Suborder suborder in order.Suborders ?? Enumerable.Empty<Suborder>())
                     {
                         // Create new suborder
                         SapSuborder sapsuborder = new SapSuborder()
@@ -107,7 +108,7 @@ namespace WebService.Controllers
                         {
                             sapsuborder.OrderItems = new List<SapOrderItem>();
                         }
-                        foreach (OrderItem orderItem in suborder.OrderItems)
+                        foreach (OrderItem orderItem in suborder.OrderItems ?? Enumerable.Empty<OrderItem>())
                         {
                             //create new order item
                             SapOrderItem sapOrderItem = new SapOrderItem()
@@ -159,7 +160,7 @@ namespace WebService.Controllers
                             {
                                 sapOrderItem.OrderItemStates = new List<SapOrderItemState>();
                             }
-                            foreach (OrderItemState itemstate in orderItem.OrderItemStates)
+                            foreach (OrderItemState itemstate in orderItem.OrderItemStates ?? Enumerable.Empty<OrderItemState>())
                             {
                                 // Create new item state
                                 SapOrderItemState sapItemState = new SapOrderItemState()
@@ -191,7 +192,7 @@ namespace WebService.Controllers
                                 {
                                     sapItemState.Options = new List<SapOrderItemStateOption>();
                                 }
-                                foreach (OrderItemStateOption itemstateoption in itemstate.Options)
+                                foreach (OrderItemStateOption itemstateoption in itemstate.Options ?? Enumerable.Empty<OrderItemStateOption>())
                                 {
                                     //create new option
                                     SapOrderItemStateOption sapItemStateOption = new SapOrderItemStateOption()
@@ -211,7 +212,7 @@ namespace WebService.Controllers
                             {
                                 sapOrderItem.ProductAdditionalCosts = new List<SapProductAdditionalCost>();
                             }
-                            foreach (OrderItem_ProductAdditionalCost productadditionalcost in orderItem.ProductAdditionalCosts)
+                            foreach (OrderItem_ProductAdditionalCost productadditionalcost in orderItem.ProductAdditionalCosts ?? Enumerable.Empty<OrderItem_ProductAdditionalCost>())
                             {
                                 //Create new product additional cost
                                 SapProductAdditionalCost sapProductAdditionalCost = new SapProductAdditionalCost()
@@ -232,7 +233,7 @@ namespace WebService.Controllers
                             {
                                 sapOrderItem.ProductGovernmentalCosts = new List<SapProductGovernmentalCost>();
                             }
-                            foreach (OrderItem_ProductGovernmentalCost productadditionalcost in orderItem.ProductGovernmentalCosts)
+                            foreach (OrderItem_ProductGovernmentalCost productadditionalcost in orderItem.ProductGovernmentalCosts ?? Enumerable.Empty<OrderItem_ProductGovernmentalCost>())
                             {
                                 //Create new product PD cost
                                 SapProductGovernmentalCost sapProductGovernmentalCost = new SapProductGovernmentalCost()
@@ -253,7 +254,7 @@ namespace WebService.Controllers
                             {
                                 sapOrderItem.OrderLogos = new List<SapOrderLogo>();
                             }
-                            foreach (OrderLogo orderLogo in orderItem.OrderLogos)
+                            foreach (OrderLogo orderLogo in orderItem.OrderLogos ?? Enumerable.Empty<OrderLogo>())
                             {
                                 // create new order logo
                                 SapOrderLogo sapOrderLogo = new SapOrderLogo()
