@@ -1,3 +1,4 @@
+using System;
 using DataLayer;
 using Models;
 using System.Configuration;
@@ -60,6 +61,14 @@ namespace WebService.Controllers
                 throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.NotFound, "Product image not found."));
             }
 
+            string filesRoot = Path.GetFullPath(ConfigurationManager.AppSettings["FilesPhysicalPath40"]).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
+            string newImagePath = Path.GetFullPath(ConfigurationManager.AppSettings["FilesPhysicalPath40"] + request.NewImageName);
+            if (!newImagePath.StartsWith(filesRoot, StringComparison.OrdinalIgnoreCase))
+            {
+                Utils.CommonUtils.Log4NetWriteErrorLog(HttpContext.Current.Request.HttpMethod, HttpContext.Current.Request.Path, HttpContext.Current.Request.Url.ToString(), "Invalid image name.", HttpStatusCode.BadRequest);
+                throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, "Invalid image name."));
+            }
+
             using (Image image = Image.FromFile(imagePath))
             using (Bitmap resized = new Bitmap(request.Width, request.Height))
             {
@@ -67,7 +76,7 @@ namespace WebService.Controllers
                 {
                     graphics.DrawImage(image, 0, 0, request.Width, request.Height);
                 }
-                resized.Save(ConfigurationManager.AppSettings["FilesPhysicalPath40"] + request.NewImageName, ImageFormat.Jpeg);
+                resized.Save(newImagePath, ImageFormat.Jpeg);
             }
 
             return new ResizeImageResponse { ImageName = request.NewImageName, ImageURL = ConfigurationManager.AppSettings["FilesURL40"] + request.NewImageName };
