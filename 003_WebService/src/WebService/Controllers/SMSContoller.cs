@@ -34,9 +34,9 @@ namespace WebService.Controllers
                         + "key=" + SMSAPIKey
                         + "&route=" + SMSRoute
                         + "&sender=" + SMSSender
-                        + "&number=" + MobileNo
-                        + "&sms=" + Message
-                        + "&templateid=" + TemplateId;
+                        + "&number=" + Uri.EscapeDataString(MobileNo)
+                        + "&sms=" + Uri.EscapeDataString(Message)
+                        + "&templateid=" + Uri.EscapeDataString(TemplateId);
                 
                 //Create Log
                 CommonUtils.Log4NetWriteInformation(SMSLink.Replace("key=" + SMSAPIKey, "key=***"), "EvraFenAPIRequestProcess");
