@@ -993,7 +993,7 @@ namespace WebService.Controllers
             if (TransportationCost > 0.0m)
             {
                 DateTime currentDate = DateTime.Now;
-                decimal? Rate = 0.0m;
+                decimal? Rate = null;
 
                 var data = new DataLayer.CurrencyExchangeRates().getCurrencyExchangeRates(currentDate, false, parentCustomerID);
                 string DHLCurrencyCodeAgainstID = string.Empty;
@@ -1136,7 +1136,7 @@ namespace WebService.Controllers
                 ac.AdditionalCostTypeName = pac.CostTypeName;
                 if (ac.ProductAdditionalCostOptionID == null)
                 {
-                    price = pac.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity).Price;
+                    price = pac.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity)?.Price;
                     if (price != null)
                     {
                         ac.AdditionalCostPrice = price.Value;
@@ -1149,7 +1149,7 @@ namespace WebService.Controllers
                     if (pacOption != null)
                     {
                         ac.AdditionalCostOptionName = pacOption.Name;
-                        price = pacOption.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity).Price;
+                        price = pacOption.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity)?.Price;
                         if (price != null)
                         {
                             ac.AdditionalCostOptionPrice = price.Value;
@@ -1195,7 +1195,7 @@ namespace WebService.Controllers
                 ac.AdditionalCostTypeName = plac.CostTypeName;
                 if (ac.ProductAdditionalCostOptionID == null)
                 {
-                    price = plac.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity).Price;
+                    price = plac.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity)?.Price;
                     if (price != null)
                     {
                         ac.AdditionalCostPrice = price.Value;
@@ -1208,7 +1208,7 @@ namespace WebService.Controllers
                     if (pacOption != null)
                     {
                         ac.AdditionalCostOptionName = pacOption.Name;
-                        price = pacOption.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity).Price;
+                        price = pacOption.Prices.FirstOrDefault(x => x.MinimumQuantity <= totalQuantity && x.MaximumQuantity >= totalQuantity)?.Price;
                         if (price != null)
                         {
                             ac.AdditionalCostOptionPrice = price.Value;
