@@ -61,6 +61,10 @@ namespace WebService.Controllers
             List<Product> products = new List<Product>();
             try
             {
+                if (reqParams.LanguageCode != System.IO.Path.GetFileName(reqParams.LanguageCode))
+                {
+                    throw new ArgumentException("Invalid language code.");
+                }
                 string folderName = "SitemapFiles";
                 string SaveLocation = ConfigurationManager.AppSettings["FilesPhysicalPath40"] +
                                       folderName + "/" + reqParams.customerID.ToString();
