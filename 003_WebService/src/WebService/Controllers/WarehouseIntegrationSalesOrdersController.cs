@@ -212,6 +212,14 @@ namespace WebService.Controllers
                 {
                     // get the order item quantities
                     SalesOrderItemResultQuantiesDTO salesOrderItemResultQuantities = request.SalesOrderItemResultQuanties?.FirstOrDefault(x => x.OrderItem.ProductIdManual == productIdManual);
+                    if (salesOrderItemResultQuantities == null)
+                    {
+                        messages.AppendLine($"SubOrderId {subOrderId} product {productIdManual} has no quantities.");
+                        AddFaultResult(request.FaultResults, FaultActionResultCode.DispatchDeniedItemsReceivedNotMatchingItemsSent);
+                        request.State = SalesOrderState.StateDispatchedWithErrors;
+                        returnError = true;
+                        continue;
+                    }
                     salesOrderItemResultQuantities.OrderItem.OrderItemId = orderItemId;
                     salesOrderItemResultQuantities.OrderItem.SubOrderId = subOrderId;
                     
