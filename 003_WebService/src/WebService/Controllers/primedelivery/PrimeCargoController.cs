@@ -14,22 +14,28 @@ namespace WebService.Controllers
             string excelFilePath = @"C:\Users\warehouse_user\Desktop\OrderStatusDetailed.xlsx";
             var xslxConnectionString = $"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={excelFilePath};" + "Extended Properties='Excel 12.0;HDR=YES;IMEX=1;';";
 
-            OleDbConnection connection = new OleDbConnection(xslxConnectionString);
-            connection.Open();
-
-            OleDbDataAdapter da = new OleDbDataAdapter();
-
-            OleDbCommand cmd = new OleDbCommand()
+            using (OleDbConnection connection = new OleDbConnection(xslxConnectionString))
             {
-                Connection = connection,
-                CommandType = CommandType.Text
-            };
+                connection.Open();
 
-            DataSet ds = new DataSet();
+                OleDbDataAdapter da = new OleDbDataAdapter();
 
-            cmd.CommandText = "SELECT [OrderNumber], [OrderClosed], [PartNumber], [CartonTrackingNumber] FROM [Salesorder closed$]";
-            da = new OleDbDataAdapter(cmd);
-            da.Fill(ds);
+                using (OleDbCommand cmd = new OleDbCommand()
+                {
+                    Connection = connection,
+                    CommandType = CommandType.Text
+                })
+                {
+                    DataSet ds = new DataSet();
+
+                    cmd.CommandText = "SELECT [OrderNumber], [OrderClosed], [PartNumber], [CartonTrackingNumber] FROM [Salesorder closed$]";
+                    da.Dispose();
+                    using (da = new OleDbDataAdapter(cmd))
+                    {
+                        da.Fill(ds);
+                    }
+                }
+            }
         }
 
         [System.Web.Http.HttpGet]
@@ -39,22 +45,28 @@ namespace WebService.Controllers
             string excelFilePath = @"C:\Users\warehouse_user\Desktop\LND2017.xlsm";
             var xslxConnectionString = $"Provider=Microsoft.ACE.OLEDB.12.0;Data Source={excelFilePath};" + "Extended Properties='Excel 12.0;HDR=YES;IMEX=1;';";
 
-            OleDbConnection connection = new OleDbConnection(xslxConnectionString);
-            connection.Open();
-
-            OleDbDataAdapter da = new OleDbDataAdapter();
-
-            OleDbCommand cmd = new OleDbCommand()
+            using (OleDbConnection connection = new OleDbConnection(xslxConnectionString))
             {
-                Connection = connection,
-                CommandType = CommandType.Text
-            };
+                connection.Open();
 
-            DataSet ds = new DataSet();
+                OleDbDataAdapter da = new OleDbDataAdapter();
 
-            cmd.CommandText = "SELECT * FROM [Plukinfo$]";
-            da = new OleDbDataAdapter(cmd);
-            da.Fill(ds);
+                using (OleDbCommand cmd = new OleDbCommand()
+                {
+                    Connection = connection,
+                    CommandType = CommandType.Text
+                })
+                {
+                    DataSet ds = new DataSet();
+
+                    cmd.CommandText = "SELECT * FROM [Plukinfo$]";
+                    da.Dispose();
+                    using (da = new OleDbDataAdapter(cmd))
+                    {
+                        da.Fill(ds);
+                    }
+                }
+            }
         }
     }
 }
