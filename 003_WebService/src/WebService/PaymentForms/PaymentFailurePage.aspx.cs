@@ -12,12 +12,12 @@ namespace WebService.PaymentForms
 {
     public partial class PaymentFailurePage : System.Web.UI.Page
     {
-        public static string subDomain = string.Empty;
-        public static string amount = string.Empty;
-        public static string transactionID = string.Empty;
-        public static string language = string.Empty;
-        public static string currency = string.Empty;
-        public static int orderID = 0;
+        public string subDomain = string.Empty;
+        public string amount = string.Empty;
+        public string transactionID = string.Empty;
+        public string language = string.Empty;
+        public string currency = string.Empty;
+        public int orderID = 0;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -43,6 +43,7 @@ namespace WebService.PaymentForms
 
                     orderID = int.Parse(HttpContext.Current.Request.QueryString["orderID"].ToString());
                     subDomain = HttpContext.Current.Request.QueryString["domain"].ToString();
+                    ViewState["subDomain"] = subDomain;
                     language = HttpContext.Current.Request.QueryString["lang"].ToString();
 
                     LogErrorMessage(orderID, paymentdetails);
@@ -54,9 +55,9 @@ namespace WebService.PaymentForms
                     lblAmtText.Text = Utils.MultiLingualResource.GetText("ET_Amount", languagecode);
                     btnBack.Text = Utils.MultiLingualResource.GetText("Back", languagecode);
 
-                    lblOrder.Text = shopOrderId;
-                    lblTransaction.Text = transactionID;
-                    lblAmount.Text = amount;
+                    lblOrder.Text = HttpUtility.HtmlEncode(shopOrderId);
+                    lblTransaction.Text = HttpUtility.HtmlEncode(transactionID);
+                    lblAmount.Text = HttpUtility.HtmlEncode(amount);
                     lblError.Text = Utils.MultiLingualResource.GetText("PaymentFailed", languagecode);
                 }
             }
@@ -90,7 +91,11 @@ namespace WebService.PaymentForms
         {
             string mainDomain = ConfigurationManager.AppSettings["domain"].ToString();
 
+            subDomain = ViewState["subDomain"] as string ?? string.Empty;
             string URL = "http://" + subDomain + "." + mainDomain;
+            Uri target;
+            if (!Uri.TryCreate(URL, UriKind.Absolute, out target) || !target.Host.EndsWith("." + mainDomain, StringComparison.OrdinalIgnoreCase))
+                URL = "http://" + mainDomain;
             Response.Redirect(URL);
         }
     }
