@@ -8,6 +8,7 @@ namespace WebService.SEO
     using System.Threading.Tasks;
     using System.Web;
     using System.Configuration;
+    using System.Text.RegularExpressions;
     using System.Web.UI.HtmlControls;
 
     public partial class ProductDetails : System.Web.UI.Page
@@ -16,7 +17,7 @@ namespace WebService.SEO
         {
             string languageCode = "en";
 
-            if (HttpContext.Current.Request.QueryString["LanguageCode"] != null)
+            if (HttpContext.Current.Request.QueryString["LanguageCode"] != null && Regex.IsMatch(HttpContext.Current.Request.QueryString["LanguageCode"].ToString(), "^[A-Za-z0-9_-]+$"))
             {
                 languageCode = HttpContext.Current.Request.QueryString["LanguageCode"].ToString();
             }
@@ -101,7 +102,7 @@ namespace WebService.SEO
 
         private async Task<Product> GetProductDetails(int productID, string languageCode, int? customerID)
         {
-            Product ret = new Product();
+            Product ret = null;
             var list = new System.Collections.Generic.List<Models.Product>();
 
             string URL = ConfigurationManager.AppSettings["baseApiUrl"].ToString() + "api/" + languageCode + "/products/" + productID + "?customerID=" + (customerID.HasValue ? customerID.ToString() : "");
