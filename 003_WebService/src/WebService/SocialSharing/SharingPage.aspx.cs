@@ -55,7 +55,7 @@ namespace WebService.SocialSharing
                 string subDomain = null;
                 if (HttpContext.Current.Request.QueryString["subDomain"] != null)
                 {
-                    subDomain = HttpContext.Current.Request.QueryString["subDomain"].ToString();
+                    subDomain = Uri.EscapeDataString(HttpContext.Current.Request.QueryString["subDomain"].ToString());
                 }
 
                 string social = null;
@@ -277,8 +277,10 @@ namespace WebService.SocialSharing
 
         private async Task<Product> GetProductDetails(int prodID, string language, int? custID)
         {
-            Product ret = new Product();
+            Product ret = null;
             List<Product> list = new List<Product>();
+
+            if (!language.All(c => char.IsLetterOrDigit(c) || c == '-')) return null;
 
             string URL = ConfigurationManager.AppSettings["baseApiUrl"].ToString() + "api/" + language + "/products/" + prodID + "?customerID=" + (custID.HasValue ? custID.ToString() : "");
 
