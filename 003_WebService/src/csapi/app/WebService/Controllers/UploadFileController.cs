@@ -122,10 +122,11 @@ namespace WebService.Controllers
                         string postfix;
                         if (filePath.ToLower() == "userlogos" || filePath.ToLower() == "inquiryfiles" )
                         {
-                            postfix = "_" + HttpUtility.UrlDecode(file.FileName);
+                            postfix = "_" + Path.GetFileNameWithoutExtension(HttpUtility.UrlDecode(file.FileName));
                             postfix = postfix.Replace(" ", "_");
-                            if (postfix.Length > 63)
-                                postfix = postfix.Substring(0, 63);
+                            if (postfix.Length + Path.GetExtension(file.FileName).Length > 63)
+                                postfix = postfix.Substring(0, 63 - Path.GetExtension(file.FileName).Length);
+                            postfix += Path.GetExtension(file.FileName);
 
                         }
                         else
