@@ -193,19 +193,17 @@ namespace WebService.Controllers
 				if (orderItem.OrderLogos != null && orderItem.OrderLogos.Count > 0)
 				{
 					itemPrice.Logos = new List<ShoppingCartItemLogoPrice>();
-					foreach (ShoppingCartItemLogoPrice oderItemLogo in itemPrice.Logos)
+					foreach (OrderLogo oderItemLogo in orderItem.OrderLogos)
 					{
 						ShoppingCartItemLogoPrice itemLogoPrice = new ShoppingCartItemLogoPrice
 						{
-							PrintPriceID = oderItemLogo.PrintPriceID,
-							NumberOfColors = oderItemLogo.NumberOfColors,
-							LogoTypeID = oderItemLogo.LogoTypeID,
+							NumberOfColors = oderItemLogo.NumberOfColors.Value,
+							LogoTypeID = oderItemLogo.LogoTypeID.Value,
 							LogoPositionID = oderItemLogo.LogoPositionID,
 							LogoPositionDescription = oderItemLogo.LogoPositionDescription,
 							LogoMaxAreaID = oderItemLogo.LogoMaxAreaID,
 							LogoMaxAreaDescription = oderItemLogo.LogoMaxAreaDescription,
 							FileName = oderItemLogo.FileName,
-							FileNameOriginal = oderItemLogo.FileNameOriginal,
 							LogoPositionComment = oderItemLogo.LogoPositionComment,
 							Comment = oderItemLogo.Comment
 						};
