@@ -42,6 +42,8 @@ namespace WebService.Controllers
                 totaladitionalCost = totaladitionalCost.Replace("{addUnitCost}", "");
                 totaladitionalCost = totaladitionalCost.Replace("{costoptionName}", "");
             }
+            totaladitionalCost = totaladitionalCost.Replace("{addUnitCost}", "");
+            totaladitionalCost = totaladitionalCost.Replace("{costoptionName}", "");
             return totaladitionalCost;
         }
     }
