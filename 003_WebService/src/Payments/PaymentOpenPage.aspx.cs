@@ -9,12 +9,12 @@ namespace WebService.PaymentForms
 {
     public partial class PaymentOpenPage : System.Web.UI.Page
     {
-        public static string subDomain = string.Empty;
-        public static string amount = string.Empty;
-        public static string transactionID = string.Empty;
-        public static string language = string.Empty;
-        public static int orderID = 0;
-        public static string email = string.Empty;
+        public string subDomain = string.Empty;
+        public string amount = string.Empty;
+        public string transactionID = string.Empty;
+        public string language = string.Empty;
+        public int orderID = 0;
+        public string email = string.Empty;
 
         string SenderEmail = ConfigurationManager.AppSettings["SupportEmail"].ToString();
 
@@ -42,9 +42,9 @@ namespace WebService.PaymentForms
                     lblTransText.Text = MultiLingualResource.GetText("ET_TransactionID", languageCode);
                     lblAmtText.Text = MultiLingualResource.GetText("ET_Amount", languageCode);
                     btnBack.Text = MultiLingualResource.GetText("Back", languageCode);
-                    lblOrder.Text = orderNumber;
-                    lblTransaction.Text = transactionID;
-                    lblAmount.Text = amount;
+                    lblOrder.Text = HttpUtility.HtmlEncode(orderNumber);
+                    lblTransaction.Text = HttpUtility.HtmlEncode(transactionID);
+                    lblAmount.Text = HttpUtility.HtmlEncode(amount);
                     lblError.Text = MultiLingualResource.GetText("PaymentPending", languageCode);
                 }
             }
@@ -52,6 +52,10 @@ namespace WebService.PaymentForms
 
         protected void btnBack_Click(object sender, EventArgs e)
         {
+            orderID = int.Parse(HttpContext.Current.Request.QueryString["orderID"].ToString());
+            language = HttpContext.Current.Request.QueryString["lang"].ToString();
+            email = HttpContext.Current.Request.QueryString["email"].ToString();
+            subDomain = HttpContext.Current.Request.QueryString["domain"].ToString();
             string _apiURL = "";
             _apiURL = ConfigurationManager.AppSettings["baseApiUrl"].ToString() + "/api/en/orders/paymentauthorizationstatus/" + orderID + "/PENDING";
 
@@ -68,6 +72,9 @@ namespace WebService.PaymentForms
             }
             var domain = ConfigurationManager.AppSettings["domain"].ToString();
             var url = "http://" + subDomain + "." + domain;
+            Uri target;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out target) || !target.Host.EndsWith("." + domain, StringComparison.OrdinalIgnoreCase))
+                url = "http://" + domain;
             Response.Redirect(url);
         }
 
