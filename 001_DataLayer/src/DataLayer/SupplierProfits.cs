@@ -64,6 +64,7 @@ namespace DataLayer
 
                 order = new SupplierProfit()
                 {
+                    SupplierProfitID = (int)row["SupplierProfitID"],
                     SupplierID = (int)row["SupplierID"],
                     SupplierName = row["SupplierName"].ToString(),
                     CustomerID = (int)row["CustomerID"],
@@ -119,7 +120,7 @@ namespace DataLayer
 
                 if (rowsSupplierProfitRates != null)
                 {
-                    order.SupplierProfitRates = ProcessSupplierProfitRatesDataRows(rowsSupplierProfitRates);
+                    order.SupplierProfitRates = ProcessSupplierProfitRatesDataRows(rowsSupplierProfitRates.Where(r => r["SupplierProfitID"].Equals(row["SupplierProfitID"])));
                 }
 
                 orders.Add(order);
