@@ -291,10 +291,9 @@ namespace DataLayer
 
              foreach (CurrencyExt item in currList)
             {
-                TranslationExportModel firstTranslation = translationsList.Where(p => p.ObjectID == item.CurrencyID).FirstOrDefault();
-                if (firstTranslation != null)
+                foreach (TranslationExportModel translation in translationsList.Where(p => p.ObjectID == item.CurrencyID))
                 {
-                    item.Translations.Add(firstTranslation);
+                    item.Translations.Add(translation);
                 }
                 
             }
