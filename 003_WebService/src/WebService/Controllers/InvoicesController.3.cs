@@ -163,6 +163,8 @@ namespace WebService.Controllers
                 templatePath = templatePath.Replace("{addUnitCost}", "");
                 templatePath = templatePath.Replace("{costoptionName}", "");
             }
+            templatePath = templatePath.Replace("{addUnitCost}", "");
+            templatePath = templatePath.Replace("{costoptionName}", "");
             return templatePath;
         }
 
