@@ -85,6 +85,7 @@ namespace WebService.Controllers
                 cmd.CommandText = "SELECT [FAKTURANUMMER] FROM [DeliveredOrders_ObviRix_A$]";
                 oleda = new OleDbDataAdapter(cmd);
                 oleda.Fill(ds);
+                cnn.Close();
             }
             catch (Exception ex)
             {
