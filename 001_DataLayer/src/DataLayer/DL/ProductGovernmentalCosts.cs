@@ -307,7 +307,7 @@ namespace DataLayer
                 }
                 catch
                 {
-                    success = 0;
+                    throw;
                 }
 
             } catch(Exception ex) {
