@@ -41,6 +41,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, updated.Status, updated.Text);
             customer = Api.Get("api/en/customers/" + id).Json;
             Assert.AreEqual("Renamed Ltd", (string)customer["CompanyName"]);
+            Assert.AreEqual(name.ToLower(), (string)Api.Get("api/en/customers/subdomain?customerName=" + name).Json["Subdomain"]);
             Assert.AreEqual(2, (int)customer["Languages"].Single()["LanguageID"]);
             Assert.IsTrue((bool)customer["Languages"].Single()["IsDefault"]);
             Assert.AreEqual("The webshop Renamed Ltd is ready.", FromMailTo(name + "@shop.example", "<p>(The webshop .*)</p>"));
@@ -315,6 +316,7 @@ namespace BackEnd.Tests
             var sent = Api.Post("api/en/users/ForgotPassword", new { UserName = email, CustomerID = customerID });
             Assert.AreEqual(HttpStatusCode.OK, sent.Status, sent.Text);
             string password = FromMailTo(email, "<b>([0-9a-f-]{36})</b>");
+            Assert.AreNotEqual(password, (string)Api.Get("api/en/users/list/" + customerID).Json["ItemsCollection"].Single()["HashKey"]);
             var login = new { UserName = email, Password = password, CustomerID = customerID, RoleCode = "User" };
             Assert.AreEqual(id, (int)Api.Post("api/en/users/login", login).Json["UserID"]);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Post("api/en/users/ForgotPassword", new { UserName = Unique("nobody"), CustomerID = customerID }).Status);
@@ -343,6 +345,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.BadRequest, Api.Get("api/en/ForgotPassOTP/" + Unique("nobody")).Status);
 
             Assert.AreEqual("1", Api.Get("api/en/EmailOTP/" + id + "?Email=" + email + "&UserName=Ann").Text);
+            Assert.AreEqual("1", Api.Get("api/en/EmailOTP/987654321?Email=" + Unique("nouser") + "@shop.example&UserName=Ann").Text);
             string shop = (string)Api.Get("api/en/customers/" + customerID).Json["Name"];
             Assert.AreEqual(shop, FromMailTo(email, "<p>(" + shop + ")</p>"));
         }

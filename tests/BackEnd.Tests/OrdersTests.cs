@@ -368,6 +368,12 @@ namespace BackEnd.Tests
             Assert.AreEqual(1, (int)profit.Json["NumberOfOrdersOnChildShops"]);
             StringAssert.Contains("OrdersProfit_", (string)profit.Json["ReportURL"]);
 
+            // in euros: a DKK shop without a rate list, and EUR orders at their own amounts
+            Assert.AreEqual(HttpStatusCode.OK, Api.Get("api/en/ordersprofit?customerID=1401&showPricesInEUR=true").Status);
+            var inEuros = Api.Get("api/en/ordersprofit?customerID=1402&showPricesInEUR=true").Json;
+            Assert.AreEqual("EUR", (string)inEuros["CurrencyCode"]);
+            StringAssert.Contains("S1414", System.Text.Encoding.Unicode.GetString(pages.GetByteArrayAsync((string)inEuros["ReportURL"]).Result));
+
             var extra = Api.Get("api/en/wsaordersextraprofit_temp?customerID=1402");
             Assert.AreEqual(HttpStatusCode.OK, extra.Status, extra.Text);
             Assert.AreEqual(2, (int)extra.Json["NumberOfOrders"]);

@@ -56,6 +56,7 @@ namespace BackEnd.Tests
 
             Assert.AreEqual("true", Api.Delete("api/en/productadditionalcosts/" + id).Text);
             Assert.AreEqual(HttpStatusCode.NotFound, Api.Get("api/en/productadditionalcosts/" + id).Status);
+            Assert.AreEqual(2, Api.Get("api/en/productadditionalcosts?supplierID=" + supplier + "&includeDeleted=true").Json.Count());
         }
 
         [Test]

@@ -324,6 +324,10 @@ namespace BackEnd.Tests
             StringAssert.Contains("name=\"twitter:image\" content=\"" + Api.Root + "var/files/NP-1001.jpg\"", twitter.Text);
             Assert.AreEqual(new Size(1200, 630), ImageSize(Api.Root + "var/files/NP-1001.jpg"));
 
+            var deleted = Api.Get("SocialSharing/SharingPage.aspx?productID=3");
+            Assert.AreEqual(HttpStatusCode.OK, deleted.Status, deleted.Text);
+            StringAssert.DoesNotContain("og:title", deleted.Text);
+
             var order = Api.Get("SocialSharing/SharingPage.aspx?productID=1&order=1&language=da");
             StringAssert.Contains("property=\"og:title\" content=\"Jeg har købt dette produkt.\"", order.Text);
         }

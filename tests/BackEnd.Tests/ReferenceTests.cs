@@ -41,6 +41,7 @@ namespace BackEnd.Tests
             var all = Api.Get("api/all/currencies/getall");
             Assert.AreEqual(HttpStatusCode.OK, all.Status, all.Text);
             Assert.AreEqual("Currencies", (string)all.Json.Single(c => (string)c["Code"] == "DKK")["Translations"][0]["ObjectType"]);
+            Assert.AreEqual(2, all.Json.Single(c => (string)c["Code"] == "DKK")["Translations"].Count());
         }
 
         [Test]
@@ -79,6 +80,7 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, export.Status, export.Text);
             Assert.IsFalse((bool)export.Json.Single(c => (string)c["Alpha2Code"] == "X1")["isCountry"]);
             Assert.AreEqual("Countries", (string)export.Json.Single(c => (string)c["Alpha2Code"] == "DK")["Translations"][0]["ObjectType"]);
+            Assert.AreEqual(2, export.Json.Single(c => (string)c["Alpha2Code"] == "DK")["Translations"].Count());
         }
 
         [Test]

@@ -53,6 +53,13 @@ namespace BackEnd.Tests
             Assert.AreEqual(HttpStatusCode.OK, deleted.Status, deleted.Text);
             Assert.IsEmpty(Cart(new { CustomerID = Shop, UserBrowserID = browser })["Items"]);
 
+            // the product is delivered in 1 to 2 weeks: a delivery in 3 days moves to the earliest day it can be made
+            var soon = JObject.FromObject(Item(browser, 100));
+            soon["DeliveryDate"] = DateTime.Today.AddDays(3);
+            Api.Post("api/en/AddUpdateShoppingCartItems", new { CustomerID = Shop, UserBrowserID = browser, Items = new[] { soon } });
+            var moved = Cart(new { CustomerID = Shop, UserBrowserID = browser, CurrencyID = 2, InitialDeliveryCountry = "DK" })["Items"].Single();
+            Assert.AreEqual(DateTime.Today.AddDays(2 * 7 + 1), ((DateTime)moved["EarliestDeliveryDate"]).Date);
+
             Assert.IsTrue(Api.Get("api/en/GetShippingMethod").Json.Any(m => (string)m["ShippingName"] == "Air" && !(bool)m["IsDeleted"]));
             var drafts = Api.Get("api/en/DeleteExpiredDraftShoppingCartItems");
             Assert.AreEqual(HttpStatusCode.OK, drafts.Status, drafts.Text);
@@ -128,6 +135,11 @@ namespace BackEnd.Tests
             Assert.AreEqual(1320m, (decimal)bySuborders.Json["TotalWithoutVAT"]);
             // the shop's handling price in DKK, converted for a cart in EUR
             Assert.AreEqual(2.69m, (decimal)Cart(new { query.CustomerID, query.UserBrowserID, CurrencyID = 1, query.CustomerCountry, query.InitialDeliveryCountry, query.DeliveryCountry })["OrderTotalHandlingCost"]);
+
+            // a shop without a handling price charges none
+            var noHandling = PenCart(2201, new { CurrencyID = 2, CustomerCountry = "DK", InitialDeliveryCountry = "SE", DeliveryCountry = "SE" }, logo: false);
+            Assert.AreEqual(HttpStatusCode.OK, noHandling.Status, noHandling.Text);
+            Assert.AreEqual(0m, (decimal)noHandling.Json["OrderTotalHandlingCost"]);
         }
 
         [Test]

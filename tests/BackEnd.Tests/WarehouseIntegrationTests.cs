@@ -221,6 +221,10 @@ namespace BackEnd.Tests
         public void AnUndispatchedNoteIsDispatchedItsInvoiceMailedAndItsStateSaved()
         {
             var since = System.DateTime.UtcNow.AddSeconds(-1);
+            var otherItem = Api.Post(SalesOrders + "dispatch/", new { DeliveryNoteNumber = "DN1804", State = 3, FaultResults = NoFaults,
+                SalesOrderItemResultQuanties = new[] { new { OrderItem = new { ProductIdManual = "WHI-9999" }, DispatchDate = "2026-02-02T09:00:00+00:00" } } });
+            Assert.AreEqual(HttpStatusCode.BadRequest, otherItem.Status, otherItem.Text);
+            StringAssert.Contains("has no quantities", otherItem.Text);
             var dispatched = Api.Post(SalesOrders + "dispatch/", new
             {
                 DeliveryNoteNumber = "DN1804", State = 3, TransporterName = "GLS", TrackingNumbers = new[] { "GLS-1804" }, FaultResults = NoFaults,
