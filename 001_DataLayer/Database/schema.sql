@@ -180,7 +180,7 @@ CREATE TABLE Users (
   LastActivityDate DATETIME NULL
 );
 
--- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims (issue 13).
+-- Suppliers, undersuppliers, supplier reviews, logistics vendors, warehouses, inquiries and claims.
 
 CREATE TABLE Suppliers (
   SupplierID INT AUTO_INCREMENT PRIMARY KEY,
@@ -365,7 +365,7 @@ CREATE TABLE Currencies (
   IsDefault BOOLEAN NOT NULL DEFAULT 0
 );
 
--- Price settings (issue 10): additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
+-- Price settings: additional and governmental costs, logos, print prices, profits, commissions, fees, handling costs.
 
 CREATE TABLE Translations (
   TranslationID INT AUTO_INCREMENT PRIMARY KEY,
@@ -455,7 +455,7 @@ CREATE TABLE SupplierPrintPrices (
   LogoMaxAreaID INT NULL
 );
 
--- how a print price's handling cost is counted, e.g. PerOrder (issue 21)
+-- how a print price's handling cost is counted, e.g. PerOrder
 CREATE TABLE HandlingCostTypes (
   HandlingCostTypeID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(50) NOT NULL
@@ -515,9 +515,9 @@ CREATE TABLE TransportationHandlingCostPrices (
   ValidTo DATETIME NOT NULL
 );
 
--- end of issue 10's tables
+-- end of the price settings' tables
 
--- Reference data and site content (issue 6): currencies, exchange rates, countries, VAT, translations,
+-- Reference data and site content: currencies, exchange rates, countries, VAT, translations,
 -- themes, social medias, footer links, billboard ads, folders, object change history, news subscriptions,
 -- product units, brands, additional cost types, supplier print techniques.
 
@@ -680,7 +680,7 @@ CREATE TABLE SupplierPrintTechniques (
   LogoTypeName VARCHAR(100) NULL
 );
 
--- Categories, bulk category operations and campaigns (issue 9)
+-- Categories, bulk category operations and campaigns
 
 CREATE TABLE Categories (
   CategoryID INT AUTO_INCREMENT PRIMARY KEY,
@@ -779,7 +779,7 @@ CREATE TABLE Products_ProductTags (
   PRIMARY KEY (ProductID, ProductTagID)
 );
 
--- Product attributes (issue 8): sizes, colours, properties, tags, roles, groups, batches, blocks, likes, reviews.
+-- Product attributes: sizes, colours, properties, tags, roles, groups, batches, blocks, likes, reviews.
 
 CREATE TABLE ProductSizes (
   ProductSizeID INT AUTO_INCREMENT PRIMARY KEY,
@@ -889,7 +889,7 @@ CREATE TABLE ProductReviews (
   ReviewDate DATETIME NOT NULL
 );
 
--- Orders and the payment pages (issue 14): orders, suborders, order items and what hangs on them.
+-- Orders and the payment pages: orders, suborders, order items and what hangs on them.
 CREATE TABLE OrderStatuses (
   OrderStatusID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(50) NOT NULL
@@ -975,7 +975,7 @@ CREATE TABLE Orders (
   isInternalOrder BOOLEAN NOT NULL DEFAULT 0
 );
 
--- the payment terms an order can be placed on (issue 21)
+-- the payment terms an order can be placed on
 CREATE TABLE PaymentTerms (
   PaymentTermID INT AUTO_INCREMENT PRIMARY KEY,
   Name VARCHAR(255) NOT NULL
@@ -1042,7 +1042,7 @@ CREATE TABLE OrderItems (
   isSampleWithoutLogo BOOLEAN NOT NULL DEFAULT 0
 );
 
--- what an order item carries: its chosen product options, additional and governmental costs, its logos and their colours (issue 21)
+-- what an order item carries: its chosen product options, additional and governmental costs, its logos and their colours
 CREATE TABLE OrderItems_ProductOptions (
   OrderItemID INT NOT NULL,
   ProductPropertyID INT NOT NULL,
@@ -1130,7 +1130,7 @@ CREATE TABLE OrderItemStates (
   isDeleted BOOLEAN NOT NULL DEFAULT 0
 );
 
--- the roles an order item state is shown to; a state with none is shown to every role (issue 21)
+-- the roles an order item state is shown to; a state with none is shown to every role
 CREATE TABLE OrderItemStateRoles (
   OrderItemStateID INT NOT NULL,
   RoleCode VARCHAR(256) NOT NULL,
@@ -1201,7 +1201,7 @@ CREATE TABLE Invoices (
   isSentToUser BOOLEAN NULL
 );
 
--- Customers, users, admin users, roles and sign-in (issue 12)
+-- Customers, users, admin users, roles and sign-in
 
 CREATE TABLE UsersDeliveryAddresses (
   UsersDeliveryAddressID INT AUTO_INCREMENT PRIMARY KEY,
@@ -1315,17 +1315,17 @@ CREATE TABLE WebshopMenus (
   URL VARCHAR(255) NOT NULL
 );
 
--- end of issue 12's tables
+-- end of the customers area's tables
 
--- Minimal copies of other areas' tables that issue 12's procedures read (the integrator joins their columns)
+-- Minimal copies of other areas' tables that the customers area's procedures read (the integrator joins their columns)
 
--- end of issue 10's tables
+-- end of the price settings' tables
 
--- Reference data and site content (issue 6): currencies, exchange rates, countries, VAT, translations,
+-- Reference data and site content: currencies, exchange rates, countries, VAT, translations,
 -- themes, social medias, footer links, billboard ads, folders, object change history, news subscriptions,
 -- product units, brands, additional cost types, supplier print techniques.
 
--- Shopping cart, cart prices and transport costs (issue 11)
+-- Shopping cart, cart prices and transport costs
 
 CREATE TABLE TransportationOrganisations (
   TransportationOrganisationID INT AUTO_INCREMENT PRIMARY KEY,
@@ -1498,7 +1498,7 @@ CREATE TABLE ShoppingCartItemProductSizes (
   SelectedDeliveryDate DATETIME NULL
 );
 
--- Warehouse integration (issue 18): products, purchase orders and sales orders sent to the logistics vendors' warehouses.
+-- Warehouse integration: products, purchase orders and sales orders sent to the logistics vendors' warehouses.
 
 CREATE TABLE ProductsToWarehouseDeliveryStatus (
   ProductToWarehouseId INT AUTO_INCREMENT PRIMARY KEY,
@@ -1544,7 +1544,7 @@ CREATE TABLE GeoAreas_Countries (
   PRIMARY KEY (AreaId, CountryID)
 );
 
--- Product catalogue (issue 7): products, their translations, images, prices, stocks and customer products.
+-- Product catalogue: products, their translations, images, prices, stocks and customer products.
 CREATE TABLE Products (
   ProductID INT AUTO_INCREMENT PRIMARY KEY,
   SupplierID INT NOT NULL,
@@ -1779,7 +1779,7 @@ CREATE TABLE ProductionLinePrintPrices (
   ToolCost DECIMAL(18,4) NULL, IsDefault BOOLEAN NOT NULL DEFAULT 0
 );
 
--- E-mails: the message centre and the log of auto-generated mails (issue 17).
+-- E-mails: the message centre and the log of auto-generated mails.
 
 CREATE TABLE EmailTypes (
   EmailTypeID INT AUTO_INCREMENT PRIMARY KEY,
@@ -1809,7 +1809,7 @@ CREATE TABLE Emails (
   isUnreadByUser BOOLEAN NOT NULL DEFAULT 1
 );
 
--- Order item states, dispatch, delivery notes and production lines (issue 15)
+-- Order item states, dispatch, delivery notes and production lines
 
 CREATE TABLE ProductionLinePrices (
   ProductionLinePriceID INT AUTO_INCREMENT PRIMARY KEY,
@@ -1821,7 +1821,7 @@ CREATE TABLE ProductionLinePrices (
   ProductPricePosition INT NULL
 );
 
--- a web shop's own supplier profit, EvraFen commission and customer fee on one price of a production line (issue 21)
+-- a web shop's own supplier profit, EvraFen commission and customer fee on one price of a production line
 CREATE TABLE ProductionLinePriceSupplierProfits (
   ProductionLinePriceSupplierProfitID INT AUTO_INCREMENT PRIMARY KEY,
   ProductionLinePriceID INT NOT NULL,
@@ -1884,7 +1884,7 @@ CREATE TABLE UPSShipmentTrackings (
   CreationDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
--- Invoices, credit notes and reports (issue 16): the types of invoice and the prefix of their numbers.
+-- Invoices, credit notes and reports: the types of invoice and the prefix of their numbers.
 CREATE TABLE InvoiceTypes (
   InvoiceTypeID INT AUTO_INCREMENT PRIMARY KEY,
   Code VARCHAR(50) NOT NULL,

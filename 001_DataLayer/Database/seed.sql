@@ -15,7 +15,7 @@ INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('ProductAdditionalCosts', 'AdditionalCostName'), ('ProductGovernmentalCosts', 'GovernmentalCostName'),
   ('LogoTypes', 'LogoTypeName'), ('LogoTypes', 'LogoTypeDescription'), ('LogoPositions', 'LogoPositionDescription');
 
--- Suppliers, inquiries and claims (issue 13): inquiry statuses, claim types, and inquiries (no route creates them).
+-- Suppliers, inquiries and claims: inquiry statuses, claim types, and inquiries (no route creates them).
 INSERT INTO InquiryStatuses (InquiryStatusID, Code) VALUES (1, 'New'), (2, 'Answered');
 
 INSERT INTO ClaimTypes (ClaimTypeID) VALUES (1), (2);
@@ -33,7 +33,7 @@ INSERT INTO Inquiries (InquiryID, InquiryStatusID, CustomerID, CompanyName, Emai
 
 INSERT INTO InquiryFiles (InquiryID, FileName) VALUES (1, 'mug-sketch.png'), (1, 'logo.pdf');
 
--- Reference data and site content (issue 6).
+-- Reference data and site content.
 
 INSERT INTO Currencies (CurrencyID, Name, Code, Symbol, Position, ParentCurrencyID, IsDefault) VALUES
   (2, 'Danish krone', 'DKK', 'kr', 1, NULL, 1),
@@ -99,7 +99,7 @@ INSERT IGNORE INTO TranslationProperties (ObjectType, PropertyName) VALUES
   ('Categories', 'CategoryName'), ('ProductSizes', 'ProductSizeName'), ('ProductColors', 'ProductColorName'),
   ('ProductProperties', 'PropertyName'), ('ProductUnits', 'ProductUnitName');
 
--- Orders (issue 14): no route places an order, so the orders the order routes work on are seeded here (S1405, S1406, S1409 and S1411..S1413 not yet authorised),
+-- Orders: no route places an order, so the orders the order routes work on are seeded here (S1405, S1406, S1409 and S1411..S1413 not yet authorised),
 -- with the customer, user, supplier, product and production line they belong to.
 INSERT INTO OrderStatuses (OrderStatusID, Code) VALUES (1, 'PROFORMA_INVOICE'), (2, 'ORDER_PLACED'), (3, 'ORDER_COMPLETED');
 
@@ -195,13 +195,13 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, isPlacedBelowMPQ) VALUES
   (1420, 1420, NULL, 'S1420-1', 1420, 1420, 90, 0, 0), (1421, 1421, 1421, 'S1421-1-1', 1420, 1420, 60, 0, 1);
 
--- Customers, users, admin users, roles and sign-in (issue 12): the items of the webshop set-up menu.
+-- Customers, users, admin users, roles and sign-in: the items of the webshop set-up menu.
 INSERT INTO WebshopMenus (Code, Name, URL) VALUES
   ('Shop', 'Shop details', 'shop-details'), ('Users', 'Users', 'users'), ('Payment', 'Payment', 'payment'),
   ('Currency', 'Currencies', 'currencies'), ('WebshopColor', 'Webshop colours', 'webshop-colors'), ('Categories', 'Categories', 'categories'),
   ('Products', 'Products', 'products'), ('Languages', 'Languages', 'languages'), ('Footer', 'Footer', 'footer');
 
--- Shopping cart, cart prices and transport costs (issue 11): transport organisations, price lists (the IDs the price-list
+-- Shopping cart, cart prices and transport costs: transport organisations, price lists (the IDs the price-list
 -- imports name), shipment (service) types, handling costs, shipping methods, regions of the China price lists;
 
 -- and a product on two web shops for the cart (the product catalogue's routes are not in this part yet).
@@ -247,7 +247,7 @@ INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price) V
 
 INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (11001, 11001), (11002, 11001), (11003, 11001);
 
--- Warehouse integration (issue 18): the EU area of the logistics API, order item states, and the queues of products,
+-- Warehouse integration: the EU area of the logistics API, order item states, and the queues of products,
 -- purchase orders and sales orders with the delivery notes they name (no route fills the queues).
 INSERT IGNORE INTO GeoAreas_Countries (AreaId, CountryID) VALUES (1, 1), (1, 2), (1, 3), (1, 6), (1, 8);
 
@@ -339,7 +339,7 @@ INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNot
   (1807, 1804, 'DN1804', 1804, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]',
     '[{"OrderItem":{"ProductId":1804,"ProductIdManual":"WHI-1804","ProductWarehouseId":"WH-1804","OrderItemId":1805,"SubOrderId":1804}}]');
 
--- Product catalogue (issue 7): no route creates products, so the catalogue's rows are seeded, with the suppliers they name.
+-- Product catalogue: no route creates products, so the catalogue's rows are seeded, with the suppliers they name.
 INSERT IGNORE INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (1, 'Nordic Promo', 4), (2, 'Print Partners', 2);
 
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, ImageName, CurrencyID, DeliveryWeeksFrom, DeliveryWeeksTo, MinimumOrder,
@@ -369,7 +369,7 @@ INSERT INTO ProductPrices (ProductID, MinimumQuantity, MaximumQuantity, Price, i
 
 INSERT INTO ProductFutureStocks (ProductID, Value, Date) VALUES (1, 1000, '2099-03-01');
 
--- Product attributes (issue 8): no route links colours and sizes to products, gives a colour its supplier's colour ID or a product
+-- Product attributes: no route links colours and sizes to products, gives a colour its supplier's colour ID or a product
 -- its downloads and print prices, so two products of their own supplier are seeded with them.
 INSERT INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (801, 'Attribute Textiles', 3);
 
@@ -395,7 +395,7 @@ INSERT INTO ProductPrintPrices (ProductPriceID, LogoTypeID, NumberOfColors, isFi
 
 INSERT INTO ProductDownloads (ProductDownloadID, ProductID, URL) VALUES (801, 801, 'http://127.0.0.1/files/tee-sheet.pdf');
 
--- E-mails (issue 17): the message centre's mails are written only by the mails that go out with an invoice or credit note,
+-- E-mails: the message centre's mails are written only by the mails that go out with an invoice or credit note,
 -- so the mails the message-centre routes work on are seeded here, each test with its own shop and user.
 INSERT INTO Customers (CustomerID, Name, ContactEmail, ImageName, ParentCustomerID) VALUES
   (1701, 'Mail shop A', 'a@mailshop.example', 'a.png', NULL), (1703, 'Mail shop B', 'b@mailshop.example', NULL, NULL),
@@ -422,7 +422,7 @@ INSERT INTO Emails (EmailID, SenderID, ReceiverID, CustomerID, EmailTypeID, Subj
   (1731, 0, 1705, 1705, 1, 'To the parent shop', 'P', '2026-01-05 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0),
   (1732, 0, 1706, 1706, 1, 'To the child shop', 'C', '2026-01-06 10:00:00', 'ADMIN', 'WEBSHOP', NULL, NULL, 0, 1, 0);
 
--- E-mails (issue 17): orders the order notification and MPQ mails are written from (no route places an order);
+-- E-mails: orders the order notification and MPQ mails are written from (no route places an order);
 -- production line 1707 is short of its minimum production quantity, line 1708 has reached it.
 INSERT INTO Customers (CustomerID, Name, ContactEmail, ContactNumber, SupportEmail, DomainName, isSocialMediaSharingEnabled) VALUES
   (1707, 'Mail order shop', 'shop@mailorders.example', '11223344', 'support@mailorders.example', 'mailorders', 1);
@@ -455,7 +455,7 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (1707, 1707, 1707, 'S1707-1-1', 1707, 1707, 100), (1708, 1708, 1708, 'S1708-1-1', 1707, 1707, 150),
   (1709, 1708, 1708, 'S1708-1-2', 1708, 1708, 200);
 
--- E-mails (issue 17): orders whose dispatch, invoice, shipping notice, credit note and changed delivery date are mailed
+-- E-mails: orders whose dispatch, invoice, shipping notice, credit note and changed delivery date are mailed
 -- (no route places an order), each with its buyer's, delivery and invoice addresses, on a shop with a sales address and a
 -- product with a description; S1714 is on its own production line.
 INSERT INTO Customers (CustomerID, Name, CompanyName, ContactEmail, SalesEmail, DomainName, PaymentTermsNumberOfDays) VALUES
@@ -494,7 +494,7 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (1711, 1711, 1711, 'S1711-1-1', 1711, 1711, 100, 0, 4), (1712, 1712, 1712, 'S1712-1-1', 1711, 1711, 100, 0, 4),
   (1713, 1713, 1713, 'S1713-1-1', 1711, 1711, 100, 0, 4), (1714, 1714, 1714, 'S1714-1-1', 1711, 1714, 100, 0, 4);
 
--- Order item states, dispatch, delivery notes and production lines (issue 15): the states and their options,
+-- Order item states, dispatch, delivery notes and production lines: the states and their options,
 -- production line states, names of the payment authorisation statuses; and, as no route places an order, the orders on
 -- production lines that the production line routes work on, with their customer, supplier and products.
 INSERT IGNORE INTO OrderItemStates (OrderItemStateID, Code, Name, isAutomatic) VALUES
@@ -614,7 +614,7 @@ INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Propertie
   (1501, 1, '{"date":"2026-01-05 10:00:00","StateOptionCode":"ORDER_ACCEPTED"}', '2026-01-05 10:00:00'),
   (1502, 2, '{"date":"2026-01-06 10:00:00","StateOptionCode":"NOT_PAID"}', '2026-01-06 10:00:00');
 
--- Invoices, credit notes and reports (issue 16): the types of invoice; an order with two suborders (S1601, completed,
+-- Invoices, credit notes and reports: the types of invoice; an order with two suborders (S1601, completed,
 -- for the old orders' invoices), an order on its own production line with a delivery note (S1602), orders to invoice
 -- and credit (S1603..S1606; the missing invoices' route names the suborder numbers of S1603 and S1604), and, on the
 -- shipment and WSA shop (CustomerID 45), a dispatched order (S1607); S1605 and S1607 have shipment invoices (no route
@@ -674,17 +674,17 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
   (1602, 1605, 1606, 'INVOICE', 2, 'INV-S1605-1', 1, '{"OrderID":1605,"OrderIdManual":"S1605","LanguageCode":"en","CustomerID":1601,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1606,"SuborderNumber":"S1605-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1606,"OrderItemIdManual":"S1605-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00'),
   (1603, 1607, 1608, 'INVOICE', 2, 'INV-S1607-1', 1, '{"OrderID":1607,"OrderIdManual":"S1607","LanguageCode":"en","CustomerID":45,"CurrencyCode":"DKK","VATPercentage":25,"OrderCurrentAmount":500,"OrderCurrentAmountWithVAT":625,"Suborders":[{"SuborderID":1608,"SuborderNumber":"S1607-1","DeliveryDate":"2026-02-16T00:00:00","SuborderTransportationCost":0,"OrderItems":[{"OrderItemID":1608,"OrderItemIdManual":"S1607-1-1","ProductID":1601,"ProductIdManual":"IT-1601","SupplierID":1401,"OrderedQuantity":100,"ProductName":"Invoice test pen","ProductImageName":"pen.png","ProductPrice":5,"OrderItemAmount":500,"OrderItemTransportationCost":0,"PiecesPerUnit":1,"isExpressOrder":false,"ProductProperties":[],"OrderLogos":[],"ProductGovernmentalCosts":[],"ProductAdditionalCosts":[]}]}]}', '2026-02-16 09:00:00');
 
--- Suppliers and brands (issue 23): a supplier's products of one brand, for the counts per web shop
+-- Suppliers and brands: a supplier's products of one brand, for the counts per web shop
 INSERT INTO Brands (BrandId, Name) VALUES (2350, 'Counted brand');
 INSERT INTO Suppliers (SupplierID, Name) VALUES (2350, 'Counted supplier');
 INSERT INTO Products (ProductID, ProductIdManual, SupplierID, BrandId) VALUES (2350, 'CS-2350', 2350, 2350), (2351, 'CS-2351', 2350, 2350);
 
--- Sign-in (issue 23): an admin user and a web-shop user that share the number 2350, which no route can arrange (password Secret7x)
+-- Sign-in: an admin user and a web-shop user that share the number 2350, which no route can arrange (password Secret7x)
 INSERT INTO AdminUsers (AdminUserID, Password, UserGuid, Name, Email) VALUES
   (2350, '4fd3c06a9b18dbb00052b5ee0a90151340475150', '2b0d5c2e-2350-4e6a-9c1f-000000002350', 'Ada Admin', 'ada@admin.example');
 INSERT INTO Users (UserID, CustomerID, Username, Name, Email) VALUES (2350, 1401, 'ada.shop', 'Ada Shopper', 'ada@shop.example');
 
--- Payment-page and cancellation mails (issue 25): as no route places an order, a shop with its logo, a buyer, two products and
+-- Payment-page and cancellation mails: as no route places an order, a shop with its logo, a buyer, two products and
 -- two card orders not yet authorised, each with two items: S2501 is paid on the payment pages, S2502 authorised and then deleted.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, ImageName) VALUES
   (2501, 'Card shop', 'Card Shop ApS', 'cardshop', 'shop@cardshop.example', '44556677', 'http://cardshop.example', 'cardshop.png');
@@ -714,7 +714,7 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (2501, 2501, 2501, 'S2501-1-1', 2501, 2501, 50, 50), (2502, 2501, 2501, 'S2501-1-2', 2502, 2502, 100, 50),
   (2503, 2502, 2502, 'S2502-1-1', 2501, 2501, 50, 50), (2504, 2502, 2502, 'S2502-1-2', 2502, 2502, 100, 50);
 
--- Catalogue prices, colours, likes and reviews (issue 23): no route creates products or links them to colours and categories,
+-- Catalogue prices, colours, likes and reviews: no route creates products or links them to colours and categories,
 -- so a supplier's two products (EUR prices), their colours, group, brand and category are seeded here.
 INSERT INTO Suppliers (SupplierID, Name, QualityLevel) VALUES (2300, 'Catalogue Ceramics', 3);
 INSERT INTO ProductGroups (ProductGroupID, Name, SupplierID) VALUES (2300, 'Catalogue cups', 2300);
@@ -735,7 +735,7 @@ INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, Proper
   (1, 2300, 'ProductColors', 'ProductColorName', 'Catalogue white'), (1, 2301, 'ProductColors', 'ProductColorName', 'Catalogue black'),
   (1, 2300, 'Categories', 'CategoryName', 'Catalogue tableware');
 
--- Cart prices (issue 22): two DK web shops carrying a pen with one price tier (position 1), a one-colour pad print price
+-- Cart prices: two DK web shops carrying a pen with one price tier (position 1), a one-colour pad print price
 -- on that tier, a DK governmental cost per unit, an optional packing cost per unit with a gift box option (no route links print
 -- prices and costs to a product or its tiers)
 INSERT INTO Customers (CustomerID, Name, Country) VALUES (2201, 'Print shop', 'DK'), (2202, 'Fee shop', 'DK');
@@ -759,7 +759,7 @@ INSERT INTO Products_ProductAdditionalCostOptions (ProductAdditionalCostOptionID
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 2201, 'ProductAdditionalCosts', 'AdditionalCostName', 'Packing'), (1, 2201, 'ProductAdditionalCostOptions', 'AdditionalCostOptionName', 'Gift box');
 
--- Orders split into suborders, partly dispatched (issue 24): a shop with two buyers, a mug and a pen on their production
+-- Orders split into suborders, partly dispatched: a shop with two buyers, a mug and a pen on their production
 -- lines (and a mug line without orders); S2400 paid by invoice in two suborders, one dispatched; S2401 not yet authorised,
 -- beside Sara's order placed below the mug's minimum production quantity (S2403); S2402 completed in euro, a suborder of
 -- 210.00 + 117.00 and one of 210.00; a shop order number longer than ten characters (WEBSHOPORDER2404); S2405 for delivery notes;
@@ -815,7 +815,7 @@ INSERT INTO Invoices (InvoiceID, OrderID, SubOrderID, InvoiceType, InvoiceTypeID
 INSERT INTO WarehouseIntegrationSalesOrderQueue (Id, DeliveryNoteId, DeliveryNoteNumber, CustomerId, WarehouseId, MasterTrackingInfo, State, FaultResults, SalesOrderItemResultQuanties) VALUES
   (2400, 2400, 'DN-S2406-1-1', 2400, 1801, '{"TransporterName":null,"TrackingUrls":[]}', 2, '[]', '[]');
 
--- Orders read from the data (issue 21): no route places an order, so a shop's two orders are seeded with what an order item
+-- Orders read from the data: no route places an order, so a shop's two orders are seeded with what an order item
 -- carries. S2101 holds two items on one priced production line of its supplier, the first with a printed logo in two colours,
 -- a chosen product option and a governmental cost; the line's price carries the shop's own supplier profit and EvraFen commission,
 -- and the shop takes its general customer fee (since January) on every price. S2102 is completed, sent to Sweden and holds an express item of another supplier with its tracking number.
@@ -866,7 +866,7 @@ INSERT INTO OrderItems_ProductGovernmentalCosts (OrderItemID, ProductGovernmenta
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName, Comment) VALUES (2101, 2101, 2101, 2, 'cap-logo.png', 'Left side');
 INSERT INTO OrderLogoColors (OrderLogoColorID, OrderLogoID, Color) VALUES (2101, 2101, 'Red'), (2102, 2101, 'White');
 
--- Orders on a line's price tiers (issue 21, review): no route places an order, so a shop's order S2150 holds two items of 40 and
+-- Orders on a line's price tiers: no route places an order, so a shop's order S2150 holds two items of 40 and
 -- 50 bags in one suborder on a line priced 8.00 below 100 pieces and 6.00 from 100 (the first item is dispatched, on a date
 -- written as the program writes it), and in a second suborder a bottle kept in stock (an ISP).
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail) VALUES (2150, 'Tier shop', 'Tier ApS', 'tier.example.com', 'shop@tier.example.com');
@@ -886,11 +886,11 @@ INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, Pro
   (2152, 2150, 2151, 'S2150-2-1', 2151, 2151, 20, 0);
 INSERT INTO OrderItems_OrderItemStates (OrderItemID, OrderItemStateID, Properties) VALUES (2150, 12, '{"date":"2026-06-16T09:30:00Z","StateOptionCode":"DISPATCHED"}');
 
--- Cart prices, review of issue 22: two child shops of the print shop 2201 carrying its pen, the second being the pen's supplier itself
+-- Cart prices: two child shops of the print shop 2201 carrying its pen, the second being the pen's supplier itself
 INSERT INTO Customers (CustomerID, Name, Country, ParentCustomerID, SupplierID) VALUES (2250, 'Child print shop', 'DK', 2201, NULL), (2251, 'Supplier child shop', 'DK', 2201, 2201);
 INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2250, 2201), (2251, 2201);
 
--- Danish order mails (issue 25 review): a Danish buyer's EUR card order S2550 with three items in two suborders of two suppliers;
+-- Danish order mails: a Danish buyer's EUR card order S2550 with three items in two suborders of two suppliers;
 -- the products are named in English and Danish, the mug has no description.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, ImageName) VALUES
   (2550, 'Tryk butik', 'Tryk Butik ApS', 'trykbutik', 'shop@tryk.example', '11223344', 'http://tryk.example', 'tryk.png');
@@ -920,7 +920,7 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Transpor
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, ProductID, ProductionLineID, Quantity, OrderItemCreationDate, OrderItemIdManual, TransportationCost,
   TransportationOrganisation, TransportationServiceType, IsPickupatWarehouse) VALUES (2560, 2560, 2560, 1503, 1502, 50, '2026-01-20', 'S2560-1-1', 0, 'DHL', 'P', 0);
 
--- Catalogue review (issue 23): Poland's Danish name, which the catalogue answers as a product's origin on Danish routes
+-- Catalogue: Poland's Danish name, which the catalogue answers as a product's origin on Danish routes
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (2, 8, 'Countries', 'CountryName', 'Polen');
 -- and a product whose own 5% discount ended in 2025, which a shop gives a discount of its own (no route sets a product's discount)
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, ProductDiscountPercentage, ProductDiscountEndDate) VALUES (2370, 2300, 'CC-2370', 1, 5, '2025-01-01');
@@ -934,7 +934,7 @@ INSERT INTO ProductColors (ProductColorID, SupplierID, ColorCode) VALUES (2371, 
 INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2371, 2371, 10);
 INSERT INTO Products_Categories (ProductID, CategoryID, CustomerID) VALUES (2371, 2371, 0);
 
--- Issue 24 review: S2450 in pounds, its proforma invoice of two suborders with their transport.
+-- An order in pounds: S2450, its proforma invoice of two suborders with their transport.
 INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, UserID, InvoiceRecipient, InvoiceAddress, InvoiceCity, InvoiceCountry,
   DeliveryRecipient, DeliveryAddress, DeliveryCity, DeliveryCountry, Email, InvoiceRecipientEmail, PhoneNumber, PaymentTypeID, CurrencyID, VATPercentage, LanguageCode,
   OrderAmount, isAuthorized) VALUES
@@ -975,7 +975,7 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice, isPlacedBelowMPQ) VALUES
   (2455, 2455, 2455, 'S2455-1-1', 2401, 2450, 100, 0, 1.5, 0);
 
--- Catalogue prices with a shop's fees (second pass over issues 22 and 23): a supplier's product, 5.00 EUR from 10 pieces, in white
+-- Catalogue prices with a shop's fees: a supplier's product, 5.00 EUR from 10 pieces, in white
 -- (no route creates a product or links a colour to it), which a test's shop takes with a fee of its own.
 INSERT INTO Suppliers (SupplierID, Name) VALUES (2660, 'Fee tote supplier');
 INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, MinimumOrder, VisibleDate) VALUES (2660, 2660, 'CC-2660', 1, 10, '2024-01-01');
@@ -985,7 +985,7 @@ INSERT INTO Products_ProductColors (ProductID, ProductColorID, MOQ) VALUES (2660
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES
   (1, 2660, 'Products', 'ProductName', 'Fee tote'), (1, 2660, 'ProductColors', 'ProductColorName', 'Fee white');
 
--- An order's life, second pass (issues 21 and 24): no route places an order, so a gift shop's order FJ2600 in kroner holds 40
+-- An order's life: no route places an order, so a gift shop's order FJ2600 in kroner holds 40
 -- tees with a two-colour print and a bottle deposit (a governmental cost of the order), in a second suborder one tee ordered as a
 -- sample (the tee may be ordered as a sample at 5.00), both on the tee's production line priced 4.50 from one piece.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail) VALUES (2600, 'Fjord gifts', 'Fjord Gaver ApS', 'fjordgaver.example.com', 'shop@fjordgaver.example.com');
@@ -1019,7 +1019,7 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES (2602, 2602, 2602, 'FJ2602-1-1', 2600, 2600, 30, 0);
 INSERT INTO OrderLogos (OrderLogoID, OrderItemID, LogoTypeID, NumberOfColors, FileName) VALUES (2602, 2602, 2600, 1, 'ribe-logo.png');
 
--- Languages, users and mails, second pass: a Danish bakery's shop with no logo uploaded yet, its buyer and a card order B2700
+-- Languages, users and mails: a Danish bakery's shop with no logo uploaded yet, its buyer and a card order B2700
 -- of two items of the pen on its priced line, authorised and then deleted.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, ContactNumber, Website, Country) VALUES
   (2700, 'Bageriet', 'Bageriet ApS', 'bageriet', 'kontakt@bageriet.example', '70101010', 'http://bageriet.example', 'DK');
@@ -1037,7 +1037,7 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost, AdjustedProductPrice) VALUES
   (2700, 2700, 2700, 'B2700-1-1', 2401, 2450, 250, 0, 2.8), (2701, 2700, 2700, 'B2700-1-2', 2401, 2450, 60, 0, 2.5);
 
--- Dispatch and documents, second pass (issues 21 and 24): no route places an order, so a Swedish shop's buyer, paying by invoice on
+-- Dispatch and documents: no route places an order, so a Swedish shop's buyer, paying by invoice on
 -- the shop's 30 days, has an order NW2750 in pounds of 80 pens on their own line priced 2.50, dispatched in parts.
 INSERT INTO Customers (CustomerID, Name, CompanyName, DomainName, ContactEmail, SalesEmail, PaymentTermsNumberOfDays) VALUES
   (2750, 'Nordic wares', 'Nordic Wares AB', 'nordicwares.example.com', 'shop@nordicwares.example.com', 'sales@nordicwares.example.com', 30);
@@ -1052,7 +1052,7 @@ INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, Delivery
 INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
   (2750, 2750, 2750, 'NW2750-1-1', 2401, 2750, 80, 0);
 
--- Price settings, second pass (issues 22 and 23): a Swedish gift shop carrying a German supplier's mug priced in euros (6.00 from
+-- Price settings: a Swedish gift shop carrying a German supplier's mug priced in euros (6.00 from
 -- 50 pieces), kept in a stock of a logistics vendor in Malmo whose handling price a test sets through the warehouse route (no route
 -- creates a product or puts it in a warehouse)
 INSERT INTO Customers (CustomerID, Name, Country) VALUES (2850, 'Swedish gift shop', 'SE');

@@ -5,7 +5,7 @@ using NUnit.Framework;
 
 namespace BackEnd.Tests
 {
-    // Seeded orders on production lines (seed.sql, issue 15), one order item an order: items 1501-1502 on line 1501, 1503, 1511, 1513
+    // Seeded orders on production lines (seed.sql), one order item an order: items 1501-1502 on line 1501, 1503, 1511, 1513
     // and 1514 on 1502, 1504 on 1503, 1505 on 1504, 1509 on 1508 and 1510 on 1509 (shop 1501); 1506 on 1505 (shop 1502); 1507-1508 on
     // 1506-1507 (shop 1503); 1512 on 1510, 1515 on 1511 and 1516 (sent by DHL) on 1502 (shop 1504). Product 1502 has no line, 1505 is internal stock.
     public class OrderItemStatesTests

@@ -1,4 +1,4 @@
--- Procedures of customers, users, admin users, roles and sign-in (issue 12).
+-- Procedures of customers, users, admin users, roles and sign-in.
 DELIMITER //
 
 -- A BIT sent in a table-valued parameter (JSON text: "True", "False", "1", "0") as BOOLEAN.
