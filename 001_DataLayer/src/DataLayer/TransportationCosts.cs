@@ -24,11 +24,11 @@ namespace DataLayer
             if (selectedShipmentMethod != null)
             {
                 var freightDsvTransportationCost = CalculateFreightDsvTransportationCost(originCountryCode, destinationCountryCode, mass, currencyID, selectedShipmentMethod, quareliaCustomerID);
-                if(freightDsvTransportationCost.ResutltType == DsvTransportationCostsResultType.NOT_CALCULATED)
+                if(freightDsvTransportationCost.ResultType == DsvTransportationCostsResultType.NOT_CALCULATED)
                 {
                     return -10;
                 }
-                else if(freightDsvTransportationCost.ResutltType == DsvTransportationCostsResultType.OK)
+                else if(freightDsvTransportationCost.ResultType == DsvTransportationCostsResultType.OK)
                 {
                     return freightDsvTransportationCost.TransportationCost;
                 }

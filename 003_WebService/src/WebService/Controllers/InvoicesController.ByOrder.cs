@@ -69,9 +69,9 @@ namespace WebService.Controllers
 
                         item.InvoiceData = JsonConvert.DeserializeObject(jsonString);
                         List<int> invoiceProductIDs;
-                        List<Suborder> itemOrderDeatils = GetOrderItems((dynamic)item.InvoiceData, item.InvoiceCreationDate, out invoiceProductIDs);
+                        List<Suborder> itemOrderDetails = GetOrderItems((dynamic)item.InvoiceData, item.InvoiceCreationDate, out invoiceProductIDs);
                         productIDs.AddRange(invoiceProductIDs);
-                        item.SubOrderItems = itemOrderDeatils;
+                        item.SubOrderItems = itemOrderDetails;
                         
 
                         response.Add(item);
@@ -152,8 +152,8 @@ namespace WebService.Controllers
 
                             item.InvoiceData = JsonConvert.DeserializeObject(jsonString);
                             List<int> productIDs = new List<int>();
-                            List<Suborder> itemOrderDeatils = GetOrderItems((dynamic)item.InvoiceData, null, out productIDs);
-                            item.SubOrderItems = itemOrderDeatils;
+                            List<Suborder> itemOrderDetails = GetOrderItems((dynamic)item.InvoiceData, null, out productIDs);
+                            item.SubOrderItems = itemOrderDetails;
                             if (!invoiceData)
                             {
                                 item.InvoiceData = null;

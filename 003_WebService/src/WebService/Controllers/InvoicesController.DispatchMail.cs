@@ -376,7 +376,7 @@ namespace WebService.Controllers
                 bodyContent = bodyContent.Replace("{OrderAmount}", Convert.ToString(FormatUtils.RoundPriceTo2Digit(order.OrderCurrentAmountWithVAT)));
             }
 
-            var pdfData = CreatPdf(bodyContent, orderId);
+            var pdfData = CreatePdf(bodyContent, orderId);
 
             if (pdfData != null)
             {

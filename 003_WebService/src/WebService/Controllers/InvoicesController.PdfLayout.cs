@@ -196,7 +196,7 @@ namespace WebService.Controllers
             }
         }
 
-        private string CreatPdf(string strHTML, int OrderId)
+        private string CreatePdf(string strHTML, int OrderId)
         {
             string returnFile = string.Empty;
             Byte[] bytPDF = null;

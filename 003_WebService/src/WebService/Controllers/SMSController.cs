@@ -112,7 +112,7 @@ namespace WebService.Controllers
         public async Task<bool> SMSSend(string Mobile, string Template, string LanguageCode, int? CustomerId)
         {
             string SMSBody = await SMSBodyTemplate(LanguageCode, Template, CustomerId);
-            return await PrepareSMSLink(Mobile, SMSBody, MultiLingualResource.GetSMSBoady(Template + "_Id", LanguageCode));
+            return await PrepareSMSLink(Mobile, SMSBody, MultiLingualResource.GetSMSBody(Template + "_Id", LanguageCode));
         }
 
         public async Task<string> SMSBodyTemplate(string languageCode, string TemplateName, int? CustomerId)
@@ -125,7 +125,7 @@ namespace WebService.Controllers
                 TemplateName = "BO" + "_" + TemplateName;
 
 
-            return MultiLingualResource.GetSMSBoady(TemplateName, languageCode);
+            return MultiLingualResource.GetSMSBody(TemplateName, languageCode);
 
         }
     }

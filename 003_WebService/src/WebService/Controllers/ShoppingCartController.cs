@@ -193,26 +193,26 @@ namespace WebService.Controllers
 				if (orderItem.OrderLogos != null && orderItem.OrderLogos.Count > 0)
 				{
 					itemPrice.Logos = new List<ShoppingCartItemLogoPrice>();
-					foreach (OrderLogo oderItemLogo in orderItem.OrderLogos)
+					foreach (OrderLogo orderItemLogo in orderItem.OrderLogos)
 					{
 						ShoppingCartItemLogoPrice itemLogoPrice = new ShoppingCartItemLogoPrice
 						{
-							NumberOfColors = oderItemLogo.NumberOfColors.Value,
-							LogoTypeID = oderItemLogo.LogoTypeID.Value,
-							LogoPositionID = oderItemLogo.LogoPositionID,
-							LogoPositionDescription = oderItemLogo.LogoPositionDescription,
-							LogoMaxAreaID = oderItemLogo.LogoMaxAreaID,
-							LogoMaxAreaDescription = oderItemLogo.LogoMaxAreaDescription,
-							FileName = oderItemLogo.FileName,
-							LogoPositionComment = oderItemLogo.LogoPositionComment,
-							Comment = oderItemLogo.Comment
+							NumberOfColors = orderItemLogo.NumberOfColors.Value,
+							LogoTypeID = orderItemLogo.LogoTypeID.Value,
+							LogoPositionID = orderItemLogo.LogoPositionID,
+							LogoPositionDescription = orderItemLogo.LogoPositionDescription,
+							LogoMaxAreaID = orderItemLogo.LogoMaxAreaID,
+							LogoMaxAreaDescription = orderItemLogo.LogoMaxAreaDescription,
+							FileName = orderItemLogo.FileName,
+							LogoPositionComment = orderItemLogo.LogoPositionComment,
+							Comment = orderItemLogo.Comment
 						};
 
 
-						if (oderItemLogo.OrderLogoColors != null && oderItemLogo.OrderLogoColors.Count > 0)
+						if (orderItemLogo.OrderLogoColors != null && orderItemLogo.OrderLogoColors.Count > 0)
 						{
 							itemLogoPrice.OrderLogoColors = new List<OrderLogoColor>();
-							foreach (OrderLogoColor logoColor in oderItemLogo.OrderLogoColors)
+							foreach (OrderLogoColor logoColor in orderItemLogo.OrderLogoColors)
 							{
 								itemLogoPrice.OrderLogoColors.Add(new OrderLogoColor { Color = logoColor.Color });
 							}

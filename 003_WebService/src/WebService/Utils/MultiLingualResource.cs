@@ -42,7 +42,7 @@ namespace WebService.Utils
             }
         }
 
-        public static string GetSMSBoady(string keyName, string languageCode)
+        public static string GetSMSBody(string keyName, string languageCode)
         {
             string path;
 

@@ -14,14 +14,14 @@ namespace DataLayer.Services.TransportationCosts.DSV
             var transportationMethod = Enum.TryParse(selectedShipmentMethod, out TransportationMethodsEnum enmTransportationMethod);
             if (!transportationMethod)
             {
-                result.ResutltType = DsvTransportationCostsResultType.TRANSPORTATION_METHOD_UNKNOWN;
+                result.ResultType = DsvTransportationCostsResultType.TRANSPORTATION_METHOD_UNKNOWN;
                 return result;
             }
 
             var ratesService = TransportationRatesFactory.GetByShippingMethodName(enmTransportationMethod);
             if (ratesService == null)
             {
-                result.ResutltType = DsvTransportationCostsResultType.TRANSPORTATION_METHOD_UNKNOWN;
+                result.ResultType = DsvTransportationCostsResultType.TRANSPORTATION_METHOD_UNKNOWN;
                 return result;
             }
 

@@ -3,7 +3,7 @@ namespace DataLayer.Services.TransportationCosts.DSV
     public class DsvTransportationCostsResult
     {
         public float TransportationCost { get; set; }
-        public DsvTransportationCostsResultType ResutltType { get; set; }
+        public DsvTransportationCostsResultType ResultType { get; set; }
     }
     
     public class FreightDestinationCharges

@@ -22,25 +22,25 @@ namespace DataLayer.Services.TransportationCosts.DSV
             var freightCharges = GetFreightCharges(originCountryCode, packageVolume, customerId);
             if (freightCharges < 0)
             {
-                result.ResutltType = DsvTransportationCostsResultType.NOT_CALCULATED;
+                result.ResultType = DsvTransportationCostsResultType.NOT_CALCULATED;
                 return result;
             }
             
             var destinationCharges = GetDestinationCharges(destinationCountryCode, packageVolume, customerId);
             if (destinationCharges < 0)
             {
-                result.ResutltType = DsvTransportationCostsResultType.NOT_CALCULATED;
+                result.ResultType = DsvTransportationCostsResultType.NOT_CALCULATED;
                 return result;
             }
 
             var transportationCost = _currencyExchanger.GetExchangedValue(customerId, 2, currencyId, destinationCharges + freightCharges);
             if (transportationCost < 0)
             {
-                result.ResutltType = DsvTransportationCostsResultType.NOT_CALCULATED;
+                result.ResultType = DsvTransportationCostsResultType.NOT_CALCULATED;
                 return result;
             }
 
-            result.ResutltType = DsvTransportationCostsResultType.OK;
+            result.ResultType = DsvTransportationCostsResultType.OK;
             result.TransportationCost = transportationCost;
             return result;
         }
