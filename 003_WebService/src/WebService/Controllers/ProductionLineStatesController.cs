@@ -54,7 +54,7 @@ namespace WebService.Controllers
         [Route("api/{language_id}/ProductionLineStates/{productionLineId}/{orderItemStateId}")]
         public void EnterProductionLineState(int productionLineId, int orderItemStateId, dynamic properties)
         {
-            CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState Start: " + productionLineId, "", null, (String)"EvraFenAPIRequestProcess");
+            CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState Start: " + productionLineId, "", null, "EvraFenAPIRequestProcess");
 
             DataSet DS = null;
             try
@@ -63,7 +63,7 @@ namespace WebService.Controllers
             }
             catch (Exception ex)
             {
-                CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState Start: " + productionLineId, "", ex, (String)"EvraFenAPIRequestProcess");
+                CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState Start: " + productionLineId, "", ex, "EvraFenAPIRequestProcess");
                 throw;
             }
 
@@ -83,17 +83,17 @@ namespace WebService.Controllers
                      
                         try
                         {
-                            CommonUtils.Log4NetWriteRequestLog("POST", "Loop Call : OrderID : " + OrderID, "", null, (String)"EvraFenAPIRequestProcess");
+                            CommonUtils.Log4NetWriteRequestLog("POST", "Loop Call : OrderID : " + OrderID, "", null, "EvraFenAPIRequestProcess");
                         }
                         catch (Exception ex)
                         {
-                            CommonUtils.Log4NetWriteRequestLog("POST", "SendDispatchedEmail Error : OrderID : " + OrderID, "", ex, (String)"EvraFenAPIRequestProcess");
+                            CommonUtils.Log4NetWriteRequestLog("POST", "SendDispatchedEmail Error : OrderID : " + OrderID, "", ex, "EvraFenAPIRequestProcess");
                         }
                     }
                 }
             }
 
-            CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState END: " + productionLineId, "", null, (String)"EvraFenAPIRequestProcess");
+            CommonUtils.Log4NetWriteRequestLog("POST", "EnterProductionLineState END: " + productionLineId, "", null, "EvraFenAPIRequestProcess");
         }
         private bool checkSameProductionLine(Suborder subOrder, int productionLineId)
         {
