@@ -134,10 +134,7 @@ namespace DataLayer
             {
                 foreach (var countryTranslation in countryTranslations.Where(p => p.ObjectID == item.CountryID))
                 {
-                    if (countryTranslation != null)
-                    {
-                        item.Translations.Add(countryTranslation);
-                    }
+                    item.Translations.Add(countryTranslation);
                 }
             }
 
