@@ -1192,9 +1192,6 @@ namespace DataLayer
                 {
                     if (product.ProductIdManual.ToLower() != OldProductIdManual.ToLower() || product.SupplierID != OldSupplierID)
                     {
-                        if (!IsImageFolderName(product.ProductIdManual) || !IsImageFolderName(OldProductIdManual))
-                            throw new ArgumentException("Product code cannot be used as an image folder name.");
-
                         if (!System.IO.Directory.Exists(System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + product.SupplierID + "\\" + product.ProductIdManual))
                         {
                             if (!System.IO.Directory.Exists(System.Configuration.ConfigurationManager.AppSettings["FilesPhysicalPath40"] + "ProductImages\\" + product.SupplierID))
