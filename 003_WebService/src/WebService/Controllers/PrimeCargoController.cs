@@ -18,8 +18,6 @@ namespace WebService.Controllers
             {
                 connection.Open();
 
-                OleDbDataAdapter da = new OleDbDataAdapter();
-
                 using (OleDbCommand cmd = new OleDbCommand()
                 {
                     Connection = connection,
@@ -29,8 +27,7 @@ namespace WebService.Controllers
                     DataSet ds = new DataSet();
 
                     cmd.CommandText = "SELECT [OrderNumber], [OrderClosed], [PartNumber], [CartonTrackingNumber] FROM [Salesorder closed$]";
-                    da.Dispose();
-                    using (da = new OleDbDataAdapter(cmd))
+                    using (OleDbDataAdapter da = new OleDbDataAdapter(cmd))
                     {
                         da.Fill(ds);
                     }
@@ -49,8 +46,6 @@ namespace WebService.Controllers
             {
                 connection.Open();
 
-                OleDbDataAdapter da = new OleDbDataAdapter();
-
                 using (OleDbCommand cmd = new OleDbCommand()
                 {
                     Connection = connection,
@@ -60,8 +55,7 @@ namespace WebService.Controllers
                     DataSet ds = new DataSet();
 
                     cmd.CommandText = "SELECT * FROM [Plukinfo$]";
-                    da.Dispose();
-                    using (da = new OleDbDataAdapter(cmd))
+                    using (OleDbDataAdapter da = new OleDbDataAdapter(cmd))
                     {
                         da.Fill(ds);
                     }
