@@ -414,6 +414,8 @@ namespace BackEnd.Tests
             var brand = Api.Get("api/en/productbrand").Json.Single(b => (string)b["BrandName"] == name);
             int id = (int)brand["BrandId"];
             StringAssert.EndsWith("/BrandImage/b.png", (string)brand["ImagePath"]);
+            var brands = Api.Get("api/en/productbrand?pageSize=1000").Json;
+            Assert.AreEqual((int)brands[1]["BrandId"], (int)Api.Get("api/en/productbrand?pageSize=1&pageIndex=2").Json.Single()["BrandId"]);
 
             Assert.AreEqual("true", Api.Post("api/en/productbrand", new { BrandName = name, BrandDescription = "Mugs", IsActive = true, IsUpdate = "1" }).Text);
             Assert.AreEqual("Mugs", (string)Api.Get("api/en/productbrand/" + id).Json["BrandDescription"]);

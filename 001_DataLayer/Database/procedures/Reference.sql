@@ -536,9 +536,12 @@ BEGIN
   END IF;
 END //
 
-CREATE PROCEDURE GetBrands(OUT RETURN_VALUE INT)
+CREATE PROCEDURE GetBrands(IN PageIndex INT, IN PageSize INT, OUT RETURN_VALUE INT)
 BEGIN
-  SELECT b.BrandId, b.Name, b.Description, b.IsActive, b.ImageName FROM Brands b ORDER BY b.Name;
+  DECLARE vSize INT DEFAULT IFNULL(PageSize, 20);
+  DECLARE vSkip INT DEFAULT (IFNULL(PageIndex, 1) - 1) * IFNULL(PageSize, 20);
+  SELECT b.BrandId, b.Name, b.Description, b.IsActive, b.ImageName FROM Brands b ORDER BY b.Name, b.BrandId
+  LIMIT vSize OFFSET vSkip;
 END //
 
 CREATE PROCEDURE GetBrand(IN BrandId INT, OUT RETURN_VALUE INT)

@@ -52,6 +52,8 @@ namespace DataLayer
                 SqlCommand command = connection.CreateCommand();
                 command.CommandType = CommandType.StoredProcedure;
                 command.CommandText = "[dbo].[GetBrands]";
+                command.Parameters.Add(new SqlParameter("PageIndex", PageIndex));
+                command.Parameters.Add(new SqlParameter("PageSize", PageSize));
                 using (SqlDataAdapter adapter = new SqlDataAdapter(command))
                 {
                     adapter.Fill(dataTable);
