@@ -450,6 +450,13 @@ namespace BackEnd.Tests
 
             var again = Ok(Upload("api/en/BulkCreation/BulkUserCreationV1", "users.xlsx", file, customerID.ToString(), "shop"));
             StringAssert.StartsWith("User with this username already exists", (string)again["creationError"].Single()["Error"]);
+
+            // the first workbook layout: user name, full name, password, ..., role, ..., company, phone, e-mail, ..., reward points
+            var older = Row(first + "x", first + " Marie Lee", "Secret7x", "Sales", "Buyer", "User", "", "", "Acme", "12345678", first.ToLower() + "x@example.com");
+            older[18] = "Y";
+            older[31] = "10";
+            Assert.IsEmpty(Ok(Upload("api/en/BulkCreation/BulkUserCreation", "users.xlsx", Workbook(Row("Username"), older), customerID.ToString()))["creationError"]);
+            Assert.AreEqual(first.ToLower() + "x@example.com", (string)Ok(Api.Get("api/en/users?name=" + first + "%20Marie&customerID=" + customerID)).Single()["EmailID"]);
         }
 
         [Test]

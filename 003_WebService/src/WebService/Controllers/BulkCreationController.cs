@@ -138,6 +138,9 @@ namespace WebService.Controllers
 
                                     ObjUser.UserName = dtTable.Rows[i][0].ToString();
                                     ObjUser.Name = dtTable.Rows[i][1].ToString();
+                                    string[] names = ObjUser.Name.Trim().Split(new[] { ' ' }, 2);
+                                    ObjUser.FirstName = names[0];
+                                    ObjUser.LastName = names.Length > 1 ? names[1].Trim() : "";
                                     ObjUser.Password = dtTable.Rows[i][2].ToString();
                                     ObjUser.Department = dtTable.Rows[i][3].ToString();
                                     ObjUser.JobPosition = dtTable.Rows[i][4].ToString();
