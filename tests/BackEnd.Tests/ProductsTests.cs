@@ -50,7 +50,11 @@ namespace BackEnd.Tests
             Assert.AreEqual("Nordic Promo", (string)mug["SupplierName"]);
             Assert.AreEqual(1000, (int)mug["IncomingStockBalance"]);
             Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/productspreview/2201"))["TransportationOriginCountryName"]);
-            Assert.AreEqual("Polen", (string)Ok(Api.Get("api/da/products/2201?customerID=2201"))["TransportationOriginCountryName"]);
+            var pen = Ok(Api.Get("api/da/products/2201?customerID=2201"));
+            Assert.AreEqual("Polen", (string)pen["TransportationOriginCountryName"]);
+            // delivered in one to two weeks
+            Assert.AreEqual(DateTime.Today.AddDays(14), ((DateTime)pen["EarliestDeliveryDate"]).Date);
+            Assert.AreEqual(DateTime.Today.AddDays(7), ((DateTime)pen["ExpressOrderDeliveryDate"]).Date);
         }
 
         [Test]

@@ -497,11 +497,11 @@ namespace DataLayer
 
                 if (!admin && !salesPrices)
                 {
-                    p.ExpressOrderDeliveryDate = DateTime.Now.Date.AddDays((p.DeliveryWeeksFrom > 0 ? p.DeliveryWeeksFrom : p.DeliveryWeeksTo).Value);
+                    p.ExpressOrderDeliveryDate = DateTime.Now.Date.AddDays((TreatDeliveryWeeksAsDaysForISPs && p.isInternalStockProduct == true ? 1 : 7) * (p.DeliveryWeeksFrom > 0 ? p.DeliveryWeeksFrom : p.DeliveryWeeksTo).Value);
 
                     p.ExpressOrderProductionStartsInNumberOfDays = 0;
 
-                    p.EarliestDeliveryDate = DateTime.Now.Date.AddDays(p.DeliveryWeeksTo.Value);
+                    p.EarliestDeliveryDate = DateTime.Now.Date.AddDays((TreatDeliveryWeeksAsDaysForISPs && p.isInternalStockProduct == true ? 1 : 7) * p.DeliveryWeeksTo.Value);
 
                     if (p.isInternalStockProduct == true)
                     {
