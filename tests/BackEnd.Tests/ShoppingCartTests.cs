@@ -310,6 +310,14 @@ namespace BackEnd.Tests
             var price = Cart(new { CustomerID = 2201, UserBrowserID = browser, CurrencyID = 2, InitialDeliveryCountry = "SE" })["Items"].Single()["Price"];
             Assert.AreEqual("Gift box", (string)price["AdditionalCosts"].Single()["AdditionalCostOptionName"]);
             Assert.AreEqual(250m, (decimal)price["TotalAdditionalCostsPrice"]);
+
+            // an order's item priced again for its transport keeps the option it chose
+            var orderItem = new { OrderItemID = 1, ProductID = 2201, OrderedQuantity = 100, DeliveryDate = DateTime.Today.AddDays(60), isSampleWithoutLogo = false,
+                isSampleWithLogo = false, IsPickupatWarehouse = false,
+                ProductAdditionalCosts = new[] { new { ProductAdditionalCostID = 2201, ProductAdditionalCostOptions = new[] { new { ProductAdditionalCostOptionID = 2201 } } } } };
+            var repriced = Api.Post("api/en/shoppingcart", new { LanguageCode = "en", CustomerID = 2201, CurrencyID = 2, CustomerCountry = "DK", DeliveryCountry = "SE", OrderItems = new[] { orderItem } });
+            Assert.AreEqual(HttpStatusCode.OK, repriced.Status, repriced.Text);
+            Assert.AreEqual("Gift box", (string)repriced.Json["Items"].Single()["Price"]["AdditionalCosts"].Single()["AdditionalCostOptionName"]);
         }
 
         [Test]

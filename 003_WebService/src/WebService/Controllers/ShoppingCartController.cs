@@ -227,18 +227,15 @@ namespace WebService.Controllers
 					itemPrice.AdditionalCosts = new List<ShoppingCartItemAdditionalCostPrice>();
 					foreach (OrderItem_ProductAdditionalCost item in orderItem.ProductAdditionalCosts)
 					{
-						if (item.ProductAdditionalCostOptions == null)
+						ShoppingCartItemAdditionalCostPrice shoppingCartItemAdditionalCostPrice = new ShoppingCartItemAdditionalCostPrice
 						{
-							ShoppingCartItemAdditionalCostPrice shoppingCartItemAdditionalCostPrice = new ShoppingCartItemAdditionalCostPrice
-							{
-								ProductAdditionalCostID = item.ProductAdditionalCostID.Value
-							};
-							if (item.ProductAdditionalCostOptions != null)
-							{
-								shoppingCartItemAdditionalCostPrice.ProductAdditionalCostOptionID = item.ProductAdditionalCostID;
-							}
-							itemPrice.AdditionalCosts.Add(shoppingCartItemAdditionalCostPrice);
+							ProductAdditionalCostID = item.ProductAdditionalCostID.Value
+						};
+						if (item.ProductAdditionalCostOptions != null && item.ProductAdditionalCostOptions.Count > 0)
+						{
+							shoppingCartItemAdditionalCostPrice.ProductAdditionalCostOptionID = item.ProductAdditionalCostOptions[0].ProductAdditionalCostOptionID;
 						}
+						itemPrice.AdditionalCosts.Add(shoppingCartItemAdditionalCostPrice);
 					}
 				}
 				
