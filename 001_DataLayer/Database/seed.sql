@@ -1065,3 +1065,18 @@ INSERT INTO Products (ProductID, SupplierID, ProductIdManual, CurrencyID, Pieces
 INSERT INTO ProductPrices (ProductPriceID, ProductID, MinimumQuantity, MaximumQuantity, Price, ProductPricePosition) VALUES (2850, 2850, 50, 2147483647, 6, 1);
 INSERT INTO Customers_Products (CustomerID, ProductID) VALUES (2850, 2850);
 INSERT INTO Translations (LanguageID, ObjectID, ObjectType, PropertyName, PropertyValue) VALUES (1, 2850, 'Products', 'ProductName', 'Gift mug');
+
+-- Extra profit: no route places an order, so a child shop of a partner shop has an order XP3601 in euros of two items of the
+-- order test mug on a line priced 10.00, on which the partner's own fee is 19.05 %.
+INSERT INTO Customers (CustomerID, Name, CompanyName) VALUES (3601, 'Partner shop', 'Partner ApS');
+INSERT INTO Customers (CustomerID, Name, ParentCustomerID) VALUES (3602, 'Partner child shop', 3601);
+INSERT INTO ProductionLines (ProductionLineID, ProductID, ProductionDate, DeliveryDate) VALUES (3601, 1401, '2026-03-02', '2026-03-16');
+INSERT INTO ProductionLinePrices (ProductionLinePriceID, ProductionLineID, MinimumQuantity, MaximumQuantity, Price, isFixedPrice, ProductPricePosition) VALUES (3601, 3601, 1, 100000, 10, 0, 1);
+INSERT INTO ProductionLinePriceCustomerFees (ProductionLinePriceID, CustomerID, CustomerFeePercentage) VALUES (3601, 3601, 19.05);
+INSERT INTO Orders (OrderID, OrderIdManual, OrderStatusID, CustomerID, InvoiceRecipient, InvoiceCountry, DeliveryCountry, Email, PaymentTypeID,
+  CurrencyID, VATPercentage, LanguageCode, OrderCreationDate, isAuthorized) VALUES
+  (3601, 'XP3601', 2, 3602, 'Per Partner', 'DK', 'DK', 'per@partner.example.com', 3, 1, 25, 'en', '2026-03-01 10:00:00', 1);
+INSERT INTO Suborders (SuborderID, OrderID, SuborderNumber, SupplierID, DeliveryDate, TransportationCost, TransportationHandlingCost) VALUES
+  (3601, 3601, 'XP3601-1', 1401, '2026-03-16', 0, 0);
+INSERT INTO OrderItems (OrderItemID, OrderID, SuborderID, OrderItemIdManual, ProductID, ProductionLineID, Quantity, TransportationCost) VALUES
+  (3601, 3601, 3601, 'XP3601-1-1', 1401, 3601, 100, 0), (3602, 3601, 3601, 'XP3601-1-2', 1401, 3601, 50, 0);

@@ -377,6 +377,11 @@ namespace BackEnd.Tests
             var extra = Api.Get("api/en/wsaordersextraprofit_temp?customerID=1402");
             Assert.AreEqual(HttpStatusCode.OK, extra.Status, extra.Text);
             Assert.AreEqual(2, (int)extra.Json["NumberOfOrders"]);
+            // XP3601's two items with the partner's 19.05 % fee: 190.50 and 95.25 EUR, also without the items' columns
+            Assert.AreEqual(285.75m, (decimal)Api.Get("api/en/wsaordersextraprofit_temp?customerID=3601").Json["ParentCustomerFeeAmount"]);
+            var withoutItems = Api.Get("api/en/wsaordersextraprofit_temp?customerID=3601&excludeOrderItems=true").Json;
+            Assert.AreEqual(285.75m, (decimal)withoutItems["ParentCustomerFeeAmount"]);
+            StringAssert.Contains("XP3601\t\tPer Partner\t19.05%\t", System.Text.Encoding.Unicode.GetString(pages.GetByteArrayAsync((string)withoutItems["ReportURL"]).Result));
 
             Assert.IsNull(Api.Get("api/en/ordersprofit").Json["NumberOfOrders"].Value<int?>());
             Assert.AreEqual(0, (int)Api.Get("api/en/ordersprofit?customerID=987654").Json["NumberOfOrders"]);

@@ -154,23 +154,68 @@ namespace DataLayer
                             EUR_ExchangeCurrentRate = (decimal)CurrencyExchangeRate.ExchangeRate / paymentCur;
                         }
                         
-                        if (!excludeOrderItems)
-                        {
-                            file.WriteLine("");
-                            file.WriteLine("");
+                        file.WriteLine("");
+                        file.WriteLine("");
 
-                            foreach (OrderItem x in Order.OrderItems)
+                        foreach (OrderItem x in Order.OrderItems)
+                        {
+                            if (x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 19.05 && x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 21.95) continue; 
+
+                            file.Write(Order.OrderIdManual + "\t");
+                            file.Write(Order.UserCompanyName + "\t");
+                            file.Write(Order.InvoiceRecipient + "\t");
+                            if (!excludeOrderItems)
+                            {
+                                file.Write(x.ProductIdManual + "\t");
+                                file.Write(x.ProductName + "\t");
+                            }
+
+                            if (x.OrderItemProfit.ParentCustomerFeeAmount != null)
+                            {
+                                file.Write(x.OrderItemProfit.ProductPriceParentCustomerFeePercentage
+                                    + "%"
+                                    + ((x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != x.OrderItemProfit.PrintPriceParentCustomerFeePercentage && x.OrderItemProfit.PrintPriceParentCustomerFeePercentage != null) ? (", " + x.OrderItemProfit.PrintPriceParentCustomerFeePercentage + "%") : "")
+                                    + "\t");
+
+                                if (x.OrderItemProfit.ProductPriceParentCustomerFeePercentage == 19.05)
+                                {
+                                    paymentInCurrencyID = paymentInCurrencyID + (decimal)7.94 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)19.05;
+                                    file.Write(Math.Round((decimal)7.94 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)19.05, 2).ToString("#0.00"));
+                                }
+                                else
+                                {
+                                    paymentInCurrencyID = paymentInCurrencyID + (decimal)8.31 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)21.95;
+                                    file.Write(Math.Round((decimal)8.31 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)21.95, 2).ToString("#0.00"));
+                                }
+                                file.Write("\t");
+
+                                OrdersProfit.ParentCustomerFeeAmount = OrdersProfit.ParentCustomerFeeAmount + x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate;
+                                file.Write(Math.Round((decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate, 2).ToString("#0.00"));
+                                file.Write("\t");
+                            }
+                            else
+                            {
+                                file.Write(" \t \t \t \t");
+                            }
+                            file.WriteLine("");
+                        }
+                        foreach (Suborder suborder in Order.Suborders)
+                        {
+                            foreach (OrderItem x in suborder.OrderItems)
                             {
                                 if (x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 19.05 && x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 21.95) continue; 
 
                                 file.Write(Order.OrderIdManual + "\t");
                                 file.Write(Order.UserCompanyName + "\t");
                                 file.Write(Order.InvoiceRecipient + "\t");
-                                file.Write(x.ProductIdManual + "\t");
-                                file.Write(x.ProductName + "\t");
+                                if (!excludeOrderItems)
+                                {
+                                    file.Write(x.ProductIdManual + "\t");
+                                    file.Write(x.ProductName + "\t");
+                                }
 
                                 if (x.OrderItemProfit.ParentCustomerFeeAmount != null)
-                                {
+                                {                                        
                                     file.Write(x.OrderItemProfit.ProductPriceParentCustomerFeePercentage
                                         + "%"
                                         + ((x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != x.OrderItemProfit.PrintPriceParentCustomerFeePercentage && x.OrderItemProfit.PrintPriceParentCustomerFeePercentage != null) ? (", " + x.OrderItemProfit.PrintPriceParentCustomerFeePercentage + "%") : "")
@@ -198,48 +243,6 @@ namespace DataLayer
                                 }
                                 file.WriteLine("");
                             }
-                            foreach (Suborder suborder in Order.Suborders)
-                            {
-                                foreach (OrderItem x in suborder.OrderItems)
-                                {
-                                    if (x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 19.05 && x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != 21.95) continue; 
-
-                                    file.Write(Order.OrderIdManual + "\t");
-                                    file.Write(Order.UserCompanyName + "\t");
-                                    file.Write(Order.InvoiceRecipient + "\t");
-                                    file.Write(x.ProductIdManual + "\t");
-                                    file.Write(x.ProductName + "\t");
-
-                                    if (x.OrderItemProfit.ParentCustomerFeeAmount != null)
-                                    {                                        
-                                        file.Write(x.OrderItemProfit.ProductPriceParentCustomerFeePercentage
-                                            + "%"
-                                            + ((x.OrderItemProfit.ProductPriceParentCustomerFeePercentage != x.OrderItemProfit.PrintPriceParentCustomerFeePercentage && x.OrderItemProfit.PrintPriceParentCustomerFeePercentage != null) ? (", " + x.OrderItemProfit.PrintPriceParentCustomerFeePercentage + "%") : "")
-                                            + "\t");
-
-                                        if (x.OrderItemProfit.ProductPriceParentCustomerFeePercentage == 19.05)
-                                        {
-                                            paymentInCurrencyID = paymentInCurrencyID + (decimal)7.94 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)19.05;
-                                            file.Write(Math.Round((decimal)7.94 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)19.05, 2).ToString("#0.00"));
-                                        }
-                                        else
-                                        {
-                                            paymentInCurrencyID = paymentInCurrencyID + (decimal)8.31 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)21.95;
-                                            file.Write(Math.Round((decimal)8.31 * (decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate / (decimal)21.95, 2).ToString("#0.00"));
-                                        }
-                                        file.Write("\t");
-
-                                        OrdersProfit.ParentCustomerFeeAmount = OrdersProfit.ParentCustomerFeeAmount + x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate;
-                                        file.Write(Math.Round((decimal)x.OrderItemProfit.ParentCustomerFeeAmount * EUR_ExchangeCurrentRate, 2).ToString("#0.00"));
-                                        file.Write("\t");
-                                    }
-                                    else
-                                    {
-                                        file.Write(" \t \t \t \t");
-                                    }
-                                    file.WriteLine("");
-                                }
-                            }
                         }
                     }
 
@@ -250,7 +253,7 @@ namespace DataLayer
                     file.WriteLine("");
                     if (OrdersProfit.ParentCustomerFeeAmount != 0)
                     {
-                        file.Write(" \t \t \t \t \t \t");
+                        file.Write(excludeOrderItems ? " \t \t \t \t" : " \t \t \t \t \t \t");
                         file.Write(paymentInCurrencyID.ToString("#0.00") + "\t");
                         file.Write(OrdersProfit.ParentCustomerFeeAmount.Value.ToString("#0.00") + "\t");
                         file.WriteLine("EUR");
