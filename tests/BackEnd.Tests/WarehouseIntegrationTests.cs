@@ -1,6 +1,9 @@
+using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
 using NUnit.Framework;
 
 namespace BackEnd.Tests
@@ -41,7 +44,13 @@ namespace BackEnd.Tests
             Assert.AreEqual("4", Api.Get(Products + "productwarhousestatus/1802").Text);
             Assert.AreEqual("5", Api.Get(Products + "productwarhousestatus/1899").Text);
             Assert.AreEqual("902", Api.Post(Products + "updatewarehousenewproductstatus/", new { ProductToWarehouseId = 1899, ProductId = 1899, ProductDeliveryStatus = 15 }).Text);
-            Assert.AreEqual(HttpStatusCode.NoContent, Api.Get(Products + "product/test/").Status);
+            // the test route queues a product only for a signed-in user's POST (admin user 2350 of seed.sql)
+            Assert.AreEqual(HttpStatusCode.MethodNotAllowed, Api.Get(Products + "product/test/").Status);
+            Assert.AreEqual(HttpStatusCode.Unauthorized, Api.Post(Products + "product/test/", null).Status);
+            var signedIn = new HttpRequestMessage(HttpMethod.Post, Api.Root + Products + "product/test/");
+            signedIn.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("ada@admin.example:Secret7x")));
+            using (var client = new HttpClient())
+                Assert.AreEqual(HttpStatusCode.NoContent, client.SendAsync(signedIn).Result.StatusCode);
         }
 
         [Test]

@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Security.Claims;
 using System.Web;
 using System.Web.Http;
+using WebService.Filters;
 
 namespace WebService.Controllers
 {
@@ -70,7 +71,8 @@ namespace WebService.Controllers
         }
 
 
-        [HttpGet, Route("api/{language_id}/transportexchanger/product/test/")]
+        [HttpPost, Route("api/{language_id}/transportexchanger/product/test/")]
+        [BasicAuthentication]
         public void Test()
         {
             var prod = productServices.getProduct(23140, false, "all", true, false, false, null, 15, null, false, false, false, null, null, false, null, false);
